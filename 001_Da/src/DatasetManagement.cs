@@ -1,0 +1,290 @@
+using Controls;
+using DelayCalculation;
+using Elmish;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using Drarotro;
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Da
+{
+    public static partial class DatasetManagement
+    {
+        internal static async Task<Tuple<StoredDataset, string, LoadedDataset, Dictionary<int, int[]>>> saveDataset(
+            Types.ApplicationContext appCtx,
+            OpenProjectModel model,
+            LoadedDataset loadedDataset,
+            HashSet<int> newSnapshots,
+            Unit unitVar)
+        {
+            await saveDatasetDebouncer.Processing;
+
+            return await saveDataset_afterDebounce(appCtx, model, loadedDataset, newSnapshots, null);
+        }
+
+        internal static Task<Tuple<StoredDataset, string, LoadedDataset, Dictionary<int, int[]>>> saveLoadedDataset(Types.ApplicationContext appCtx, OpenProjectModel model, LoadedDataset loadedDataset, Unit unitVar0)
+        {
+            async Task<Tuple<StoredDataset, string, LoadedDataset, Dictionary<int, int[]>>> savingLogic()
+            {
+                HashSet<int> newSnapshots;
+                if (model.schedulesToCompare == null)
+                {
+                    newSnapshots = new HashSet<int>();
+                }
+                else
+                {
+                    var preloadedSchedulesDb = model.databaseFile.FullName;
+                    var preloadedSchedulesDbAttach = model.databaseFileAttachSdaId;
+                    newSnapshots = await load_readExistingDatasetSnapshots(loadedDataset, preloadedSchedulesDb, preloadedSchedulesDbAttach);
+                }
+                return await saveDataset(appCtx, model, loadedDataset, newSnapshots, null);
+            }
+            return savingLogic();
+        }
+
+        internal static Tuple<OpenProjectModel, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>> showUnalignedActivitiesDialog(Msg msg, OpenProjectModel model, Unit unitVar)
+        {
+            var unalignedActivities = ((Msg.ShowUnalignedActivitiesDialog)msg)._unalignedActivities;
+            var storedDataset = ((Msg.ShowUnalignedActivitiesDialog)msg)._storedDataset;
+            var dataset = ((Msg.ShowUnalignedActivitiesDialog)msg)._dataset;
+            var datasetName = ((Msg.ShowUnalignedActivitiesDialog)msg)._datasetName;
+
+            var items =
+                new List<SuperListBoxItem>(capacity: unalignedActivities.Count);
+            foreach (var sch_unalignedActivities in unalignedActivities)
+            {
+                var unalignedActivitiesThisSchedule = sch_unalignedActivities.Value.Length;
+                if (unalignedActivitiesThisSchedule == 0)
+                {
+                    continue;
+                }
+
+                var scheduleInfo = dataset.scheduleInfos.rawArrayUnsafe[sch_unalignedActivities.Key];
+                items.Add(new SuperListBoxItem(
+                    items.Count,
+                    new
+                    {
+                        unalignedActivitiesThisSchedule,
+                        scheduleInfo.name,
+                        scheduleInfo.description
+                    }, itemStylingBindingIndex_override: -1, overrideTemplateIdx: 0));
+
+                var schedule = dataset.schedules.rawArrayUnsafe[sch_unalignedActivities.Key];
+                var unalignedActivitiesShownThisSchedule = 0;
+                var stringBuilderCache = new StringBuilder();
+
+                for (var i = 0; (i < sch_unalignedActivities.Value.Length) && (unalignedActivitiesShownThisSchedule < 10); i++)
+                {
+                    var index = sch_unalignedActivities.Value[i];
+
+                    var activity = schedule.Activities.rawArrayUnsafe[index];
+
+                    stringBuilderCache.Clear();
+                    if (activity.ActualStart.IsSome && (activity.ActualStart.Value.Minute != 0))
+                    {
+                        stringBuilderCache.Append($"act. start = {activity.ActualStart.Value.ToString()}");
+                    }
+
+                    if (activity.ActualFinish.IsSome && (activity.ActualFinish.Value.Minute != 0))
+                    {
+                        if (stringBuilderCache.Length > 0)
+                        {
+                            stringBuilderCache.Append(", ");
+                        }
+
+                        stringBuilderCache.Append($"act. finish = {activity.ActualFinish.Value.ToString()}");
+                    }
+
+                    if ((activity.RemainingDuration % 60) != 0)
+                    {
+                        if (stringBuilderCache.Length > 0)
+                        {
+                            stringBuilderCache.Append(", ");
+                        }
+
+                        stringBuilderCache.Append($"rem. dur. = {(activity.RemainingDuration / 60d).ToString("N2")} hrs"); /* remaining duration is in minutes; shown here in hours */
+                    }
+
+                    items.Add(new SuperListBoxItem(
+                        items.Count,
+                        new
+                        {
+                            activity.Code,
+                            Name = activity.Name,
+                            chances = stringBuilderCache.ToString()
+                        }, itemStylingBindingIndex_override: -1, overrideTemplateIdx: 1));
+                    unalignedActivitiesShownThisSchedule += 1;
+                }
+
+                if (unalignedActivitiesShownThisSchedule < unalignedActivitiesThisSchedule)
+                {
+                    items.Add(new SuperListBoxItem(
+                        items.Count,
+                        unalignedActivitiesThisSchedule - unalignedActivitiesShownThisSchedule,
+                        itemStylingBindingIndex_override: -1,
+                        overrideTemplateIdx: 2)); /* count of the activities not shown */
+                }
+            }
+
+            return Tuple.Create(
+                new OpenProjectModel(
+                    model.modelType,
+                    model.milestonePairingPressed,
+                    model.schedulesToCompare,
+                    model.alignmentActivityThresholdsToUse,
+                    model.databaseFile,
+                    model.databaseFileAttachSdaId,
+                    model.alignByFolders,
+                    model.alignByCodes,
+                    false,
+                    model.keepLowerValueContrib,
+                    null,
+                    model.isWorking,
+                    model.loadedDataset,
+                    model.errorModal,
+                    model.shiftTasksInDialog_alignment,
+                    model.pendingState,
+                    FSharpValueOption<Tuple<StoredDataset, string, LoadedDataset>>.NewValueSome(
+                        Tuple.Create(storedDataset, datasetName, dataset)
+                    ),
+                    FSharpValueOption<SuperListBoxItem[]>.NewValueSome(items.ToArray()),
+                    model.rdaConversionItems,
+                    model.tryAcquireRunLock
+                ),
+                FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>.Empty
+            );
+        }
+
+        internal static Tuple<OpenProjectModel, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>> continueAfterUnalignedActivitiesDialog(OpenProjectModel model, Unit unitVar)
+        {
+            if (model.pdHelper.IsNone)
+            {
+                throw new Exception("impossible");
+            }
+
+            var storedDataset = model.pdHelper.Value.Item1;
+            var datasetName = model.pdHelper.Value.Item2;
+            var dataset = model.pdHelper.Value.Item3;
+
+            var msg = dataset.rdaCounts.Length == 0 ?
+                Msg.NewExternal(
+                    ExternalMsg.NewDatasetLoaded(
+                        storedDataset,
+                        datasetName,
+                        dataset
+                    )
+                ) :
+                Msg.NewShowRdaConversionDialog(
+                    storedDataset,
+                    datasetName,
+                    dataset
+                );
+            return Tuple.Create(
+                new OpenProjectModel(
+                    model.modelType,
+                    model.milestonePairingPressed,
+                    model.schedulesToCompare,
+                    model.alignmentActivityThresholdsToUse,
+                    model.databaseFile,
+                    model.databaseFileAttachSdaId,
+                    model.alignByFolders,
+                    model.alignByCodes,
+                    model.attemptAutomaticSaveDealingWithDifferentActivityCodeSets,
+                    model.keepLowerValueContrib,
+                    model.clhMetadata,
+                    model.isWorking,
+                    model.loadedDataset,
+                    model.errorModal,
+                    model.shiftTasksInDialog_alignment,
+                    model.pendingState,
+                    model.pdHelper,
+                    FSharpValueOption<SuperListBoxItem[]>.ValueNone, /* reset items */
+                    model.rdaConversionItems,
+                    model.tryAcquireRunLock
+                ),
+                Cmd.OfFunc.result(msg)
+            );
+        }
+
+        internal static Tuple<OpenProjectModel, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>> showRdaConversionDialog(Msg msg, OpenProjectModel model, Unit unitVar)
+        {
+            var storedDataset = ((Msg.ShowRdaConversionDialog)msg)._storedDataset;
+            var dataset = ((Msg.ShowRdaConversionDialog)msg).item3;
+            var datasetName = ((Msg.ShowRdaConversionDialog)msg)._datasetName;
+
+            var items = new List<SuperListBoxItem>();
+
+            foreach (var i_and_unalignedCount in dataset.rdaCounts)
+            {
+                items.Add(new SuperListBoxItem(items.Count, new
+                {
+                    i_and_unalignedCount.Item2,
+                    dataset.scheduleInfos.rawArrayUnsafe[i_and_unalignedCount.Item1].name,
+                    dataset.scheduleInfos.rawArrayUnsafe[i_and_unalignedCount.Item1].description
+                }, itemStylingBindingIndex_override: -1, overrideTemplateIdx: 0));
+
+                var schedule = dataset.schedules.rawArrayUnsafe[i_and_unalignedCount.Item1];
+                var shown = 0;
+
+                for (var i = 0; (i < schedule.Activities.rawArrayUnsafe.Length) && (shown < 10); i++)
+                {
+                    var activity = schedule.Activities.rawArrayUnsafe[i];
+                    if (activity.ActivityType != ActivityType.ResourceDependent)
+                    {
+                        continue; /* continue if activity is not an RDA */
+                    }
+
+                    items.Add(new SuperListBoxItem(
+                        items.Count,
+                        new
+                        {
+                            activity.Code,
+                            activity.Name
+                        },
+                        itemStylingBindingIndex_override: -1, overrideTemplateIdx: 1));
+                    shown++;
+                }
+
+                if (shown < i_and_unalignedCount.Item2)
+                {
+                    items.Add(new SuperListBoxItem(
+                        items.Count,
+                        i_and_unalignedCount.Item2 - shown,
+                        itemStylingBindingIndex_override: -1,
+                        overrideTemplateIdx: 2)); /* count of the activities not shown */
+                }
+            }
+
+            return Tuple.Create(
+                new OpenProjectModel(
+                    model.modelType,
+                    model.milestonePairingPressed,
+                    model.schedulesToCompare,
+                    model.alignmentActivityThresholdsToUse,
+                    model.databaseFile,
+                    model.databaseFileAttachSdaId,
+                    model.alignByFolders,
+                    model.alignByCodes,
+                    false,
+                    model.keepLowerValueContrib,
+                    null,
+                    model.isWorking,
+                    model.loadedDataset,
+                    model.errorModal,
+                    model.shiftTasksInDialog_alignment,
+                    model.pendingState,
+                    FSharpValueOption<Tuple<StoredDataset, string, LoadedDataset>>.NewValueSome(
+                        Tuple.Create(storedDataset, datasetName, dataset)
+                    ),
+                    model.unalignedActivitiesItems,
+                    FSharpValueOption<SuperListBoxItem[]>.NewValueSome(items.ToArray()),
+                    model.tryAcquireRunLock
+                ),
+                FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>.Empty
+            );
+        }
+    }
+}

@@ -1,0 +1,189 @@
+namespace Da {
+  using Microsoft.FSharp.Core;
+  using System;
+  using System.Collections.Generic;
+  using static Microsoft.FSharp.Core.LanguagePrimitives.HashCompare;
+
+  [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Module)]
+  public static partial class DelayCalculation {
+    internal static int dbt(System.Collections.IEqualityComparer comp, global::Da.DelayCalculation.LoadedDataset @this, Unit unitVar) {
+      var hash = 0;
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<TimeSpan>(comp, @this.ddd) + ((hash << 6) + (hash >> 2)));
+      var seed = -1640531527;
+      var text = @this.ddc;
+      int textHash;
+      if (text == null) {
+        textHash = 0;
+      }
+      else {
+        textHash = text.GetHashCode();
+      }
+      hash = seed + (textHash + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<DateTime>(comp, @this.ddb) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + ((@this.dda ? 1 : 0) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<(int, int)[]>(comp, @this.dcz) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<(int, int)[]>(comp, @this.dcy) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(comp, @this.dcx) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(comp, @this.dcw) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(comp, @this.dcv) + ((hash << 6) + (hash >> 2)));
+      return -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(comp, @this.dcu) + ((hash << 6) + (hash >> 2)));
+    }
+
+    internal static bool dbu(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset that, System.Collections.IEqualityComparer comp, Unit unitVar) {
+      if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(comp, @this.dcv, that.dcv)) {
+        if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(comp, @this.dcw, that.dcw)) {
+          if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(comp, @this.dcx, that.dcx)) {
+            if (GenericEqualityWithComparerIntrinsic<(int, int)[]>(comp, @this.dcy, that.dcy)) {
+              if (GenericEqualityWithComparerIntrinsic<(int, int)[]>(comp, @this.dcz, that.dcz)) {
+                if (@this.dda == that.dda) {
+                  if (DateTime.Equals(@this.ddb, that.ddb)) {
+                    if (string.Equals(@this.ddc, that.ddc)) {
+                      return GenericEqualityWithComparerIntrinsic<TimeSpan>(comp, @this.ddd, that.ddd);
+                    }
+
+                    return false;
+                  }
+
+                  return false;
+                }
+
+                return false;
+              }
+
+              return false;
+            }
+
+            return false;
+          }
+
+          return false;
+        }
+
+        return false;
+      }
+
+      return false;
+    }
+
+    internal static bool dbv(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset obj, Unit unitVar) {
+      if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(@this.dcu, obj.dcu)) {
+        if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(@this.dcv, obj.dcv)) {
+          if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(@this.dcw, obj.dcw)) {
+            if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(@this.dcx, obj.dcx)) {
+              if (GenericEqualityERIntrinsic<(int, int)[]>(@this.dcy, obj.dcy)) {
+                if (GenericEqualityERIntrinsic<(int, int)[]>(@this.dcz, obj.dcz)) {
+                  if (@this.dda == obj.dda) {
+                    if (DateTime.Equals(@this.ddb, obj.ddb)) {
+                      if (string.Equals(@this.ddc, obj.ddc)) {
+                        return GenericEqualityERIntrinsic<TimeSpan>(@this.ddd, obj.ddd);
+                      }
+
+                      return false;
+                    }
+
+                    return false;
+                  }
+
+                  return false;
+                }
+
+                return false;
+              }
+
+              return false;
+            }
+
+            return false;
+          }
+
+          return false;
+        }
+
+        return false;
+      }
+
+      return false;
+    }
+
+    internal static void dbx(global::Drarotro.Helpers.AutoIncrementDictionary<string> fullCodeToNodeGlobalId, Dictionary<int, Types.UnifiedWbsNode> globalNodesById, global::Drarotro.Helpers.AutoIncrementDictionary<string> wbsNodeNames, global::UtilFs.Collections.TypedIndexArray<global::Drarotro.WbsNode> nodes, global::UtilFs.Collections.TypedIndexArray<global::System.Collections.Generic.List<int>> nodeIdToChildIds, global::UtilFs.Collections.TypedIndexArray<string> fullCodes, global::UtilFs.Collections.TypedIndexArray<int> nodeScheduleIdToGlobalId, global::Drarotro.WbsNode node) {
+      string fullCode;
+      var parentNodeId = node.ParentNodeId;
+      if (parentNodeId.Tag == 0) {
+        fullCode = "*";
+      }
+      else {
+        var parentId = parentNodeId.Item;
+        fullCode = PrintfModule.PrintFormatToStringThen<string>(new PrintfFormat<string, Unit, string, string, Tuple<string, string>>("%P()\u200b.%P()", new object[]{
+                fullCodes.rawArrayUnsafe[parentId],
+                node.ShortCode
+            }, null));
+      }
+
+      var nodeFullCode = fullCode;
+      var id = node.Id;
+      fullCodes.rawArrayUnsafe[id] = nodeFullCode;
+      var globalId = fullCodeToNodeGlobalId.GetOrIncrement(nodeFullCode);
+      var id2 = node.Id;
+      nodeScheduleIdToGlobalId.rawArrayUnsafe[id2] = globalId;
+      var nameId = wbsNodeNames.GetOrIncrement(node.Name);
+      if (UtilFs.General.__neced109b72586d28fcac4bd5(globalNodesById, globalId).Tag == 0) {
+        var parentNodeId2 = node.ParentNodeId;
+        if (parentNodeId2.Tag != 0) {
+          var parentId2 = parentNodeId2.Item;
+          var globalParent = globalNodesById[nodeScheduleIdToGlobalId.rawArrayUnsafe[parentId2]];
+          var globalNode = new Types.UnifiedWbsNode(globalId, node.ShortCode, nodeFullCode, nameId, globalParent.eib + 1, FSharpValueOption<Types.UnifiedWbsNode>.NewValueSome(globalParent), new List<Types.UnifiedWbsNode>());
+          globalNodesById.Add(globalId, globalNode);
+          globalParent.eid.Add(globalNode);
+        }
+        else {
+          globalNodesById.Add(globalId, new Types.UnifiedWbsNode(globalId, node.ShortCode, nodeFullCode, nameId, 0, FSharpValueOption<Types.UnifiedWbsNode>.ValueNone, new List<Types.UnifiedWbsNode>()));
+        }
+      }
+
+      var id3 = node.Id;
+      var list = nodeIdToChildIds.rawArrayUnsafe[id3];
+      list.Sort(new aru(nodes).Invoke);
+      var enumerator = list.GetEnumerator();
+      try {
+        while (enumerator.MoveNext()) {
+          var childId = enumerator.Current;
+          dbx(fullCodeToNodeGlobalId, globalNodesById, wbsNodeNames, nodes, nodeIdToChildIds, fullCodes, nodeScheduleIdToGlobalId, nodes.rawArrayUnsafe[childId]);
+        }
+      }
+      finally {
+        enumerator.Dispose();
+      }
+    }
+
+    internal static void dbz(global::Drarotro.Helpers.AutoIncrementDictionary<(int, string)> activityNames, Dictionary<string, int> globalActIdByActCode, Dictionary<(int, int, global::Drarotro.RelationshipType), int> globalRelIdByGlobalActIds, Types.UnifiedRel[] globalPredRels, Types.RelsHandle[] globalPredHandles, List<(int, string, int, global::Drarotro.RelationshipType)> deferredPredRels, string[] actCodes, FSharpRef<int> nextGlobalActId, FSharpRef<int> nextGlobalRelId, global::Da.DelayCalculation.UnificationActivity act) {
+      globalActIdByActCode.Add(act.dep, nextGlobalActId.contents);
+      globalPredHandles[nextGlobalActId.contents] = new Types.RelsHandle(nextGlobalRelId.contents, act.des.Count);
+      actCodes[nextGlobalActId.contents] = act.dep;
+      foreach (var name in act.deq) {
+        var nameId = activityNames.GetOrIncrement((nextGlobalActId.contents, name));
+      }
+
+      for (var i = 0; i <= act.des.Count - 1; i++) {
+        var pred = act.des[i];
+        var relType = pred.Item2;
+        var predActivity = pred.Item1;
+        var relId = nextGlobalRelId.contents + i * 1;
+        var predGlobalId = UtilFs.General.__neced109b72586d28fcac4bd5(globalActIdByActCode, predActivity.dep);
+        if (predGlobalId.Tag != 0) {
+          globalRelIdByGlobalActIds.Add((predGlobalId.Item, nextGlobalActId.contents, relType), relId);
+          globalPredRels[relId] = new Types.UnifiedRel(relId, predGlobalId.Item, nextGlobalActId.contents, relType);
+        }
+        else {
+          deferredPredRels.Add((relId, predActivity.dep, nextGlobalActId.contents, relType));
+        }
+      }
+
+      nextGlobalActId.contents += 1;
+      nextGlobalRelId.contents += act.des.Count * 1;
+    }
+
+    internal static Types.ExternalRelationshipWithDrivingDate dca(DateTime baseDate, Drarotro.ProjectInfo extProj, FSharpValueOption<int> extCal, FSharpValueOption<int> drivingDate, Drarotro.ExternalRelationship extRel) {
+      return new Types.ExternalRelationshipWithDrivingDate(extProj.ProjectId, extProj.ProjectName, ValueOption.Map<DateTime, int>(new arw(baseDate), extProj.DataDate), extRel.externalActivityId, extRel.externalActivityName, ValueOption.Map<DateTime, int>(new arx(baseDate), extRel.externalActivityRemStart), ValueOption.Map<DateTime, int>(new ary(baseDate), extRel.externalActivityRemFinish), ValueOption.Map<DateTime, int>(new arz(baseDate), extRel.externalActivityActualStart), ValueOption.Map<DateTime, int>(new asa(baseDate), extRel.externalActivityActualFinish), extRel.relType, extRel.lag, extCal, drivingDate);
+    }
+  }
+}

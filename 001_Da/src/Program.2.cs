@@ -1,0 +1,140 @@
+using System;
+using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Collections;
+using Controls;
+using Da.Shared;
+using Da.Views;
+using Annotations;
+using Gantt;
+using Report;
+using Drarotro.Scheduling;
+
+namespace Da
+{
+
+public static partial class Program
+{
+public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty;
+
+	internal static Msg handleBtnActivityOnGanttClick(Model m, DatasetModel<GanttViewState> d, ActivateActivityCommandOptions options, FSharpValueOption<int> matchValue, Unit unitVar) {
+		int activityIdx = matchValue.Item;
+		switch (m.gui.Tag) {
+		case Gui.Tags.cgPicker:
+			return Msg.NewSetActivityToFind(FSharpValueOption<ElementHandle>.NewValueSome(d.activityView.grid.GetActivityElementHandle(FSharpValueOption<int>.NewValueSome(activityIdx))), true);
+		case Gui.Tags.slGantt:
+			return Msg.NewGoToGanttActivity(FSharpValueOption<int>.NewValueSome(activityIdx), options.focusBehavior);
+		}
+		FSharpValueOption<DatasetModel<GanttViewState>> dataset = m.dataset;
+		if (dataset.IsNone) {
+			return Msg.NoOp;
+		}
+		DatasetModel<GanttViewState> loaded = dataset.Value;
+		LoadedReportSection section = loaded.report.sections.rawArrayUnsafe[loaded.report.selectedSectionIdx];
+		if (!(section is LoadedReportSection.Period period)) {
+			return Msg.NoOp;
+		}
+		int periodIdx = period.item;
+		TimelineNode root = loaded.timeline.nodesForest.periodRoots.rawArrayUnsafe[periodIdx];
+		int periodStart = loaded.timeline.snapshots.diffedByPeriod.rawArrayUnsafe[periodIdx].beg.instant;
+		return Msg.NewCompoundMsg(ListModule.OfArray(new[] {
+			Msg.NewSelectScreen(Screen.Gantt),
+			Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, SuperListBoxSelectionOffsetMode>>.NewValueSome(new TimelineNodeSelection<FSharpValueOption<int>, bool, int, SuperListBoxSelectionOffsetMode>(FSharpValueOption<int>.NewValueSome(periodStart), false, root.idx, SuperListBoxSelectionOffsetMode.SelectNodeWith_startTime))),
+			Msg.NewGoToGanttActivity(FSharpValueOption<int>.NewValueSome(activityIdx), options.focusBehavior)
+		}));
+	}
+
+
+
+	internal static Msg handleBtnGoToLastInstantWithActivityClick(object param, Model m, Unit unitVar) {
+		int activityIdx = (int)param;
+		int idx = activityIdx * 1;
+		FSharpValueOption<DatasetModel<GanttViewState>> dataset = m.dataset;
+		if (dataset.IsNone) {
+			return Msg.NoOp;
+		}
+		DatasetModel<GanttViewState> d = dataset.Value;
+		LoadedReportSection section = d.report.sections.rawArrayUnsafe[idx];
+		if (!(section is LoadedReportSection.Period period)) {
+			return Msg.NoOp;
+		}
+		int reportPeriodSectionIdx = period.item;
+		TimelineNode[] eventNodes = d.timeline.nodesForest.timelineEventNodesByPeriod.rawArrayUnsafe[reportPeriodSectionIdx].eventNodes;
+		if (eventNodes.Length == 0) {
+			return Msg.NoOp;
+		}
+		TimelineNode node = eventNodes[0];
+		if (node.ty is TimelineNodeType.ScheduleRevisedEvent revised) {
+			ScheduleRevisedEventProps props = revised.item;
+			return Msg.NewCompoundMsg(ListModule.OfArray(new[] {
+				Msg.NewSelectScreen(Screen.Gantt),
+				Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, SuperListBoxSelectionOffsetMode>>.NewValueSome(new TimelineNodeSelection<FSharpValueOption<int>, bool, int, SuperListBoxSelectionOffsetMode>(FSharpValueOption<int>.NewValueSome(props.schedule.finishInstant), true, node.idx, SuperListBoxSelectionOffsetMode.SelectNodeWith_endTime_minInterval)))
+			}));
+		}
+		throw new Exception("impossible");
+	}
+
+
+	internal static Msg handleSetCurrentInstantRequested(object param, DatasetModel<GanttViewState> d, Unit unitVar) {
+		SetCurrentInstantParameter req = (SetCurrentInstantParameter)param;
+		FSharpValueOption<TimelineNodePtr> current = d.viewState.currentInstant;
+		TimelineNode newNode;
+		int instant;
+		if (req.restrictedToCurrentInterval && current.IsSome) {
+			TimelineNode node = current.Value.Node;
+			int notBeforeStart = Math.Max(req.instant, TimelineModule.getStartInstant(node));
+			instant = Math.Min(notBeforeStart, TimelineModule.getFinishInstant(node));
+			newNode = node;
+		} else {
+			newNode = getNodeFromCurrentInstant<GanttViewState>(d, req.instant);
+			instant = req.instant;
+		}
+		if (current.IsSome && current.Value.nodeIdx == newNode.idx && current.Value.instant == instant) {
+			return Msg.NoOp;
+		}
+		return Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, SuperListBoxSelectionOffsetMode>>.NewValueSome(new TimelineNodeSelection<FSharpValueOption<int>, bool, int, SuperListBoxSelectionOffsetMode>(FSharpValueOption<int>.NewValueSome(instant), false, newNode.idx, SuperListBoxSelectionOffsetMode.SelectNodePreservingOffset_byInterval)));
+	}
+
+
+	internal static Msg handleMoveCurrentInstantRequested(object param, Model m, DatasetModel<GanttViewState> d, Unit unitVar) {
+		MoveCurrentInstantParameter req = (MoveCurrentInstantParameter)param;
+		double step = req.goBackward ? -1.0 : 1.0;
+		DateTime currentTime = d.viewState.currentTime;
+		DateTime time;
+		switch (req.unit) {
+		case MoveCurrentInstantUnit.Day:
+			time = currentTime.AddDays(step);
+			break;
+		case MoveCurrentInstantUnit.Hour:
+			time = currentTime.AddHours(step);
+			break;
+		case MoveCurrentInstantUnit.Minute:
+			time = currentTime.AddMinutes(step);
+			break;
+		default:
+			throw new Exception("impossible");
+		}
+		int minute = Calendars.dateTimeToMinForPotentialNegative(d.schedulingInterval.startTime, time);
+		GanttControlSessionParams sessionParams = m.ganttControl.SessionParams.Value;
+		CoordinateInterval bounds = sessionParams.currentInstantBounds;
+		int start = (int)bounds.Start;
+		int finish = (int)bounds.Finish;
+		int newInstant = Math.Max(start, Math.Min(finish, minute));
+		FSharpValueOption<TimelineNodePtr> current = d.viewState.currentInstant;
+		TimelineNode newNode;
+		int instant;
+		if (req.restrictedToCurrentInterval && current.IsSome) {
+			TimelineNode node = current.Value.Node;
+			int notBeforeStart = Math.Max(newInstant, TimelineModule.getStartInstant(node));
+			instant = Math.Min(notBeforeStart, TimelineModule.getFinishInstant(node));
+			newNode = node;
+		} else {
+			newNode = getNodeFromCurrentInstant<GanttViewState>(d, newInstant);
+			instant = newInstant;
+		}
+		if (current.IsSome && current.Value.nodeIdx == newNode.idx && current.Value.instant == instant) {
+			return Msg.NoOp;
+		}
+		return Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, SuperListBoxSelectionOffsetMode>>.NewValueSome(new TimelineNodeSelection<FSharpValueOption<int>, bool, int, SuperListBoxSelectionOffsetMode>(FSharpValueOption<int>.NewValueSome(instant), false, newNode.idx, SuperListBoxSelectionOffsetMode.SelectNodePreservingOffset_byInterval)));
+	}
+}
+}

@@ -1,0 +1,106 @@
+namespace Da
+{
+  using Da.Views;
+  using System;
+  using System.IO;
+  using System.Windows;
+  using System.Windows.Controls;
+  using System.Windows.Media;
+  using System.Windows.Media.Imaging;
+  using System.Windows.Shapes;
+
+  public static partial class Report
+  {
+    internal static (MemoryStream, MemoryStream) CreateCheckUncheckIcons() 
+    {
+      var onCheckUncheckMemStream = new MemoryStream();
+      {
+        var viewbox = new Grid
+        {
+          Children =
+          {
+            new Ellipse { Width = 18, Height = 18, Fill = Brushes.Green },
+
+            new Line { X1 = 4, Y1 = 9, X2 = 14, Y2 = 9, Stroke = Brushes.White, StrokeThickness = 2 },
+            new Line { X1 = 9, Y1 = 4, X2 = 9, Y2 = 14, Stroke = Brushes.White, StrokeThickness = 2 }
+          }
+        };
+
+        viewbox.Measure(new Size(18, 18));
+        viewbox.Arrange(new Rect(new Size(18, 18)));
+        viewbox.UpdateLayout();
+
+        RenderTargetBitmap rtb =
+          new RenderTargetBitmap(18, 18, 96, 96, PixelFormats.Pbgra32);
+
+        rtb.Render(viewbox);
+
+        PngBitmapEncoder pngImage = new PngBitmapEncoder();
+        pngImage.Frames.Add(BitmapFrame.Create(rtb));
+        pngImage.Save(onCheckUncheckMemStream);
+      }
+
+      var onUncheckCheckMemStream = new MemoryStream();
+      {
+        var viewbox = new Grid
+        {
+          Children =
+          {
+            new Ellipse { Width = 18, Height = 18, Fill = Brushes.Red },
+
+            new Line { X1 = 5,  Y1 = 5,  X2 = 13, Y2 = 13, Stroke = Brushes.White, StrokeThickness = 2 },
+            new Line { X1 = 5,  Y1 = 13, X2 = 13, Y2 = 5,  Stroke = Brushes.White, StrokeThickness = 2 }
+          }
+        };
+
+        viewbox.Measure(new Size(18, 18));
+        viewbox.Arrange(new Rect(new Size(18, 18)));
+        viewbox.UpdateLayout();
+
+        RenderTargetBitmap rtb =
+          new RenderTargetBitmap(18, 18, 96, 96, PixelFormats.Pbgra32);
+
+        rtb.Render(viewbox);
+
+        PngBitmapEncoder pngImage = new PngBitmapEncoder();
+        pngImage.Frames.Add(BitmapFrame.Create(rtb));
+        pngImage.Save(onUncheckCheckMemStream);
+      }
+
+      return (onCheckUncheckMemStream, onUncheckCheckMemStream);
+    }
+
+    internal static void RenderPeriodTableLegend(
+      bool showNearCritical,
+      MemoryStream stream)
+    {
+      var viewbox = new ReportControlPeriodTableLegend
+      {
+        DataContext =
+          new
+          {
+            showNearCritical = showNearCritical ? 1.0 : 0.0
+          }
+      };
+
+      viewbox.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
+      viewbox.Arrange(new Rect(viewbox.DesiredSize));
+      viewbox.UpdateLayout();
+
+      var targetRenderBitmap =
+        new RenderTargetBitmap
+        (
+          (int)Math.Ceiling(viewbox.ActualWidth),
+          (int)Math.Ceiling(viewbox.ActualHeight),
+          96,
+          96,
+          PixelFormats.Pbgra32);
+
+      targetRenderBitmap.Render(viewbox);
+
+      PngBitmapEncoder pngImage = new PngBitmapEncoder();
+      pngImage.Frames.Add(BitmapFrame.Create(targetRenderBitmap));
+      pngImage.Save(stream);
+    }
+  }
+}

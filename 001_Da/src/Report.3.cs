@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using ClosedXML.Excel;
+using Da.Shared;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+
+namespace Da;
+
+public static partial class Report {
+    internal static Report.PeriodValidationErrors validateImpactPeriodDates(DelayCalculation.PartitionedDataset partitioned, System.DateTime baseDate, Microsoft.FSharp.Core.FSharpValueOption<int> targetActivityId, int idx, Simulation.DiffSimulation sim) {
+        var a = targetActivityId.IsSome ? validateTargetFinishDates(baseDate, targetActivityId, sim, null) : validateProjectFinishDates(baseDate, sim, null);
+        var xerStartError = a.Item1; var xerFinishError = a.Item2;
+        var dateAligmentError = idx != partitioned.simulation.periodSimulations.rawArrayUnsafe.Length - 1 && sim.finishAtEnd != partitioned.simulation.periodSimulations.rawArrayUnsafe[idx + 1].finishAtStart ? FSharpValueOption<DateAligmentValidationError>.NewValueSome(new Report.DateAligmentValidationError(baseDate.AddMinutes((double)sim.finishAtEnd), baseDate.AddMinutes((double)partitioned.simulation.periodSimulations.rawArrayUnsafe[idx + 1].finishAtStart))) : FSharpValueOption<DateAligmentValidationError>.ValueNone;
+        var periodNodeType = partitioned.timeline.periodRoots.rawArrayUnsafe[sim.diff.periodIndex].nodeType;
+        var targetFinishStats = periodNodeType is TimelineNodeType.TimelinePeriod timelinePeriod ? timelinePeriod.item.targetFinishStats : throw new System.Exception("impossible");
+        var startImpactMismatch = sim.finishAtMid - sim.finishAtStart != targetFinishStats.startDelay - targetFinishStats.startRecovery ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes((double)sim.finishAtStart), baseDate.AddMinutes((double)sim.finishAtMid), targetFinishStats.startDelay - targetFinishStats.startRecovery)) : FSharpValueOption<ImpactValidationError>.ValueNone;
+        var endImpactMismatch = sim.finishAtEnd - sim.finishAtMid != targetFinishStats.finishDelay - targetFinishStats.finishRecovery ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes((double)sim.finishAtMid), baseDate.AddMinutes((double)sim.finishAtEnd), targetFinishStats.finishDelay - targetFinishStats.finishRecovery)) : FSharpValueOption<ImpactValidationError>.ValueNone;
+        var netImpactMismatch = sim.finishAtEnd - sim.finishAtStart != targetFinishStats.netImpact ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes((double)sim.finishAtStart), baseDate.AddMinutes((double)sim.finishAtEnd), targetFinishStats.netImpact)) : FSharpValueOption<ImpactValidationError>.ValueNone;
+        return new Report.PeriodValidationErrors(startImpactMismatch, endImpactMismatch, netImpactMismatch, xerStartError, xerFinishError, dateAligmentError);
+    }
+
+    internal static string getValidationString(DelayCalculation.PartitionedDataset partitioned, System.DateTime baseDate, Microsoft.FSharp.Core.FSharpValueOption<string> targetActivityIdString, int idx, Simulation.DiffSimulation sim, TargetFinishStats targetFinishStats, int cumStart, int cumFinish, Microsoft.FSharp.Core.FSharpValueOption<int> xerCumStart, Microsoft.FSharp.Core.FSharpValueOption<int> xerCumFinish, bool startMatchesPrevFinish, bool startDatesMatch, bool finishDatesMatch, bool netAgreesWithDates, Microsoft.FSharp.Core.Unit unitVar) {
+        var b = new System.Text.StringBuilder();
+        if (!startMatchesPrevFinish) { b.AppendLine("The calculated target finish date at the end of the previous period (" + baseDate.AddMinutes((double)partitioned.simulation.periodSimulations.rawArrayUnsafe[idx - 1].finishAtEnd).ToString() + ") does not match the calculated target finish date at the start of the current period (" + baseDate.AddMinutes((double)cumStart).ToString() + ").").AppendLine(); }
+        if (!startDatesMatch) {
+            if (targetActivityIdString.IsSome) { b.Append("Calculated target finish date at period start is " + baseDate.AddMinutes((double)cumStart).ToString() + ", which does not match xer date for activity '" + targetActivityIdString.Item + "' of " + baseDate.AddMinutes((double)xerCumStart.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.startSnapshot.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
+            else { b.Append("Calculated project finish date at period start is " + baseDate.AddMinutes((double)cumStart).ToString() + ", which does not match xer date of " + baseDate.AddMinutes((double)xerCumStart.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.startSnapshot.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
+        }
+        if (!finishDatesMatch) {
+            if (targetActivityIdString.IsSome) { b.Append("Calculated target finish date at period finish is " + baseDate.AddMinutes((double)cumFinish).ToString() + ", which does not match xer date for activity '" + targetActivityIdString.Item + "' of " + baseDate.AddMinutes((double)xerCumFinish.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.finishSnapshot.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
+            else { b.Append("Calculated project finish date at period finish is " + baseDate.AddMinutes((double)cumFinish).ToString() + ", which does not match xer date of " + baseDate.AddMinutes((double)xerCumFinish.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.finishSnapshot.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
+        }
+        if (startDatesMatch && finishDatesMatch && !netAgreesWithDates) { b.AppendLine("The calculated net impact to the target finish date (" + (targetFinishStats.netImpact / 1440.0).ToString("0.#") + " days) does not match the actual delta of that date from period start to period finish (" + ((cumFinish - cumStart) / 1440.0).ToString("0.#") + " days).").AppendLine(); }
+        if (startDatesMatch && finishDatesMatch) { b.Append("Please contact Belrovel."); }
+        else { b.Append("Please contact Belrovel if the source of the problem is not apparent."); }
+        return ((object)b).ToString();
+    }
+
+    internal static Drarotro.Scheduling.Calendars.ProcessedCalendar getPeriodCalendar(UtilFs.Collections.TypedIndexArray<Types.UnifiedCalendar> unifiedCalendars, UtilFs.Collections.TypedIndexArray<Types.UnifiedCalendarVersion> calendarVersions, UtilFs.Collections.TypedIndexArray<Drarotro.Scheduling.Calendars.ProcessedCalendar> processedCalendars, Customization.CustomizedDiff diff, UtilFs.Collections.TypedIndexArray<int> activityCalendarIds, int actId) => processedCalendars.rawArrayUnsafe[calendarVersions.rawArrayUnsafe[unifiedCalendars.rawArrayUnsafe[activityCalendarIds.rawArrayUnsafe[actId]].versionIdsBySnapshot.rawArrayUnsafe[diff.startSnapshot.snapshotIndex]].processedCalendarId];
+
+    internal static string getExportFilePath(string datasetName, DelayCalculation.PartitionedDataset partitioned, Microsoft.FSharp.Core.Unit unitVar) {
+        var chars = datasetName.ToCharArray();
+        for (var i = 0; i < chars.Length; i = i + 1) {
+            var ch = chars[i];
+            if (!char.IsLetterOrDigit(ch) && ch != ' ' && ch != '_' && ch != '-' && ch != '#' && ch != '.') { chars[i] = '-'; }
+        }
+        var safeName = new string(chars);
+        string folder;
+        try { folder = System.IO.Path.GetDirectoryName(partitioned.dataset.snapshots.rawArrayUnsafe[0].source.filePath); }
+        catch (System.Exception) { folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop); }
+        return System.IO.Path.Combine(folder, safeName.Length == 0 ? "export.xlsx" : safeName + ".xlsx");
+    }
+
+    internal static string getExportFolderPath(string datasetName, DelayCalculation.PartitionedDataset partitioned, Microsoft.FSharp.Core.Unit unitVar) {
+        var chars = datasetName.ToCharArray();
+        for (var i = 0; i < chars.Length; i = i + 1) {
+            var ch = chars[i];
+            if (!char.IsLetterOrDigit(ch) && ch != ' ' && ch != '_' && ch != '-' && ch != '#' && ch != '.') { chars[i] = '-'; }
+        }
+        var safeName = new string(chars);
+        string folder;
+        try { folder = System.IO.Path.GetDirectoryName(partitioned.dataset.snapshots.rawArrayUnsafe[0].source.filePath); }
+        catch (System.Exception) { folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop); }
+        return System.IO.Path.Combine(folder, safeName.Length == 0 ? "export" : "export_" + safeName);
+    }
+
+    public static global::Da.Report.ReportData goToSection(global::Controls.SuperListBoxController controller, global::Da.Report.ReportData report, int sectionId) {
+      if ((sectionId != report.currentSectionId)) {
+        var resetTransform = new global::Da.Shared.ActivityTimelineTransform(0.0, 1.0, 0.0, 1.0);
+        var newTransforms = (report.timeline.currentTransform.Equals((object)resetTransform, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)) ? ((global::Microsoft.FSharp.Collections.MapModule.Remove<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(report.currentSectionId, report.sectionTransforms))) : ((global::Microsoft.FSharp.Collections.MapModule.Add<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(report.currentSectionId, new global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>(report.timeline.currentTransform, report.timeline.currentRange), report.sectionTransforms)));
+        if ((sectionId == 0)) {
+          (report).timeline.periodStart = global::System.DateTime.MinValue;
+          (report).timeline.periodFinish = global::System.DateTime.MinValue;
+        }
+        else {
+          var i = (sectionId - 1);
+          var period = (report).periods.rawArrayUnsafe[i];
+          (report).timeline.periodStart = period.startDate;
+          (report).timeline.periodFinish = period.finishDate;
+        }
+        {
+          var matchValue = global::UtilFs.General.Map.tryGetv<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(sectionId, report.sectionTransforms);
+          if ((matchValue.IsSome)) {
+            var newTransform = matchValue.Item.Item1;
+            var newRange = matchValue.Item.Item2;
+            (report).timeline.CurrentTransform = (newTransform);
+            (report).timeline.CurrentRange = (newRange);
+          }
+          else {
+            var newRange = (sectionId == 0) ? emptyRange : new global::Da.Shared.TimescaleRange(report.periods.rawArrayUnsafe[sectionId - 1].startDate, report.periods.rawArrayUnsafe[sectionId - 1].finishDate);
+            (report).timeline.CurrentTransform = (new global::Da.Shared.ActivityTimelineTransform(0.0, 1.0, 0.0, 1.0));
+            (report).timeline.CurrentRange = (newRange);
+          }
+        }
+        (controller).UpdateTemplateId(report.currentSectionId, 0);
+        (controller).UpdateTemplateId((sectionId), 1);
+        return new global::Da.Report.ReportData(report.dataset, report.periods, (sectionId), report.sections, (newTransforms), report.timeline, report.settings);
+      }
+      else {
+        return report;
+      }
+    }
+
+    /// <summary>
+    /// Returns the filename corresponding to the specified period.
+    /// </summary>
+    public static string getPeriodFileName(Da.Report.PeriodData period) { return "Period " + period.periodNumber.ToString() + " (Start DD = " + period.startDate.ToString("MMM-dd-yy") + ").xlsx"; }
+
+    internal static string appendValidateAggregatePathTitleToStringBuilder(System.Text.StringBuilder sb, System.Collections.Generic.List<(int, int)> fragmentStringPathNumSpans, System.Collections.Generic.List<(int, int)> fragmentStringActIdSpans, int totalNumFragments, ActivityLabel<string, string>[][] fragments) {
+        var sb1 = sb.Clear(); fragmentStringPathNumSpans.Clear(); fragmentStringActIdSpans.Clear();
+        for (var i = 0; i < fragments.Length; i = i + 1) {
+            if (i > 0) { var sb3 = sb.AppendLine().AppendLine(); }
+            if (totalNumFragments > 1) {
+                var prevLength = sb.Length;
+                var sb2 = sb.Append("Path ").Append(i + 1).Append(" of ").Append(totalNumFragments).Append(": ");
+                fragmentStringPathNumSpans.Add(new System.ValueTuple<int, int>(prevLength, sb.Length - prevLength));
+            }
+            var fragment = fragments[i];
+            for (var j = 0; j < fragment.Length; j = j + 1) {
+                var actName__4 = fragment[j];
+                fragmentStringActIdSpans.Add(new System.ValueTuple<int, int>(sb.Length, actName__4.actId.Length + 2));
+                sb = sb.Append('[');
+                sb = sb.Append(actName__4.actId);
+                sb = sb.Append(']').Append(' ').Append(actName__4.actName).Append(" ▸ ");
+            }
+            if (fragment.Length > 0) { sb = sb.Remove(sb.Length - 3, 3); }
+        }
+        return ((object)sb).ToString();
+    }
+
+    /// <summary>
+    /// Helper method to assign a comment to a cell
+    /// </summary>
+    internal static void setCellComment(ClosedXML.Excel.XLColor errorBackgroundRed, ClosedXML.Excel.XLColor errorBorderRed, ClosedXML.Excel.IXLCell cell, string[] msg) {
+        var comment = cell.CreateComment();
+        for (var i = 0; i < msg.Length; i = i + 1) {
+            if (i > 0) { var text = comment.AddNewLine(); }
+            if (!string.Equals(msg[i], "")) { var text = comment.AddText(msg[i]); }
+        }
+        var __ = comment.Style.Size.SetAutomaticSize();
+        comment.Style.ColorsAndLines.FillColor = errorBackgroundRed;
+        comment.Style.ColorsAndLines.LineColor = errorBorderRed;
+    }
+
+    /// <summary>A function to populate worksheets with information about a period.</summary>
+    internal static Microsoft.FSharp.Core.FSharpFunc<System.IO.Stream, Microsoft.FSharp.Core.FSharpFunc<Da.Report.PeriodData, Microsoft.FSharp.Core.FSharpFunc<ClosedXML.Excel.IXLWorksheet, Microsoft.FSharp.Core.Unit>>> createPeriodWorksheetPopulationFunc(System.Windows.Threading.Dispatcher dispatcher, System.Threading.CancellationToken token) => new Report.PeriodWorksheetPopulator(dispatcher);
+}

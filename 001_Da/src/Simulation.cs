@@ -1,0 +1,413 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Collections;
+using System.Linq;
+using Da;
+using UtilFs;
+using static UtilFs.Collections;
+using Drarotro.Scheduling;
+using static Da.Simulation;
+
+namespace Da
+{
+	public static partial class Simulation
+	{
+		internal static bool isCachedPathsCompatible(
+			int[] drivingPaths,
+			TypedIndexArray<ActivityInputs> currActivities,
+			int[] cached,
+			Unit unitVar)
+		{
+			bool compatible = true;
+			int cachedIndex = 0;
+			int pathIndex = 0;
+			while (compatible && (cachedIndex < cached.Length && pathIndex < drivingPaths.Length))
+			{
+				int cachedId = cached[cachedIndex];
+				int pathId = drivingPaths[pathIndex];
+				if (cachedId == pathId)
+				{
+					cachedIndex = cachedIndex + 1;
+					pathIndex = pathIndex + 1;
+				}
+				else if (pathId < cachedId)
+				{
+					compatible = false;
+				}
+				else
+				{
+					ActivityInputs activity = currActivities.rawArrayUnsafe[cachedId];
+					compatible = activity.actualFinish < int.MaxValue;
+					cachedIndex = cachedIndex + 1;
+				}
+			}
+
+			if (compatible)
+			{
+				if (pathIndex < drivingPaths.Length)
+				{
+					return false;
+				}
+				else
+				{
+					while (compatible && cachedIndex < cached.Length)
+					{
+						int cachedId = cached[cachedIndex];
+						ActivityInputs activity = currActivities.rawArrayUnsafe[cachedId];
+						compatible = activity.actualFinish < int.MaxValue;
+						cachedIndex = cachedIndex + 1;
+					}
+
+					return compatible;
+				}
+			}
+			else
+			{
+				return false;
+			}
+		}
+
+		public static FSharpValueOption<int> tryGetCachedDrivingPathsId<a>(
+			System.Collections.Generic.List<int[]> cache,
+			int[] drivingPaths,
+			ScheduleInputs<a> currInputs)
+		{
+			TypedIndexArray<ActivityInputs> activities = currInputs.activities;
+			int i = 0;
+			bool searching = true;
+			while (searching && i < cache.Count)
+			{
+				var cached = cache[i];
+				bool matches;
+				if (cached.Length < drivingPaths.Length)
+				{
+					matches = false;
+				}
+				else
+				{
+					matches = isCachedPathsCompatible(drivingPaths, activities, cached, null);
+				}
+
+				if (matches)
+				{
+					searching = false;
+				}
+				else
+				{
+					i = i + 1;
+				}
+			}
+
+			if (searching)
+			{
+				return FSharpValueOption<int>.ValueNone;
+			}
+			else
+			{
+				return FSharpValueOption<int>.NewValueSome(i);
+			}
+		}
+
+		// note: if all activities in the two event frames are on the same driving paths w.r.t. their respective backward passes, then they had to have also experienced the same changes
+		public static bool areDrivingPathsEquivalent<a>(
+			BackwardPassOutput prevBackwardPass,
+			BackwardPassOutput currBackwardPass,
+			ScheduleInputs<a> currInputs)
+		{
+			TypedIndexArray<bool> prevBackwardPass_actStartIsWeaklyCritical = prevBackwardPass.actStartIsWeaklyCritical;
+			TypedIndexArray<bool> prevBackwardPass_actFinishIsWeaklyCritical = prevBackwardPass.actFinishIsWeaklyCritical;
+			TypedIndexArray<bool> currBackwardPass_actStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
+			TypedIndexArray<bool> currBackwardPass_actFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
+
+			TypedIndexArray<ActivityInputs> activities = currInputs.activities;
+			int i = 0;
+			bool result = true;
+			while (result && i < prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe.Length)
+			{
+				int q1 = i;
+
+				// compare driving paths
+				bool prevIsDriving = prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[q1] || prevBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[q1];
+				bool currIsDriving = currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[q1] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[q1];
+				if (prevIsDriving != currIsDriving)
+				{
+					ActivityInputs activity = activities.rawArrayUnsafe[q1];
+					result = prevIsDriving && activity.actualFinish < int.MaxValue || (activity.exists_activityConstraint & int.MinValue) == 0;
+				}
+
+				i = i + 1;
+			}
+
+			return result;
+		}
+
+		public static bool areDrivingPathsEquivalentAfterRevisions<a>(
+			HashSet<int> prevDrivingPaths,
+			BackwardPassOutput currBackwardPass,
+			ScheduleInputs<a> currInputs)
+		{
+			TypedIndexArray<bool> currBackwardPass_actStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
+			TypedIndexArray<bool> currBackwardPass_actFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
+
+			TypedIndexArray<ActivityInputs> activities = currInputs.activities;
+			int i = 0;
+			bool result = true;
+			while (result && i < currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe.Length)
+			{
+				int q1 = i;
+				ActivityInputs activity = activities.rawArrayUnsafe[q1];
+
+				// compare driving paths
+				bool prevIsDriving = prevDrivingPaths.Contains(q1);
+				bool currIsDriving = (currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[q1] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[q1]) && (activity.exists_activityConstraint & int.MinValue) != 0;
+				if (prevIsDriving != currIsDriving)
+				{
+					result = prevIsDriving && activity.actualFinish < int.MaxValue;
+				}
+
+				i = i + 1;
+			}
+
+			return result;
+		}
+
+		internal static Criticality criticalityOfCode(int n) => n switch
+		{
+			0 => Criticality.Critical,
+			1 => Criticality.NearCritical,
+			2 => Criticality.NonCritical,
+			_ => throw new Exception("impossible"),
+		};
+
+		internal static bool areRecoveryDetailsEquivalent(
+			System.Collections.Generic.Dictionary<int, (int, int, bool, bool, bool)> actuals1ByActId,
+			System.Collections.Generic.Dictionary<int, (short, bool)> progresses1ByActId,
+			RecoveryDetails details2,
+			RecoveryDetails details1,
+			Unit unitVar)
+		{
+			if (details1.dxc.Length != details2.dxc.Length || details1.dxd.Length != details2.dxd.Length) {
+				return false;
+			}
+
+			progresses1ByActId.Clear();
+			foreach (var x in details1.dxc) {
+				progresses1ByActId.Add(x.activityId, (x.progressAmount, x.hasImpact));
+			}
+
+			if (!details2.dxc.All(x =>
+				progresses1ByActId.TryGetValue(x.activityId, out var y) &&
+				x.progressAmount == y.Item1 &&
+				x.hasImpact == y.Item2)) {
+				return false;
+			}
+
+			actuals1ByActId.Clear();
+			foreach (var x in details1.dxd) {
+				actuals1ByActId.Add(x.activityId, (x.forecast, x.workingTimeDelta, x.isStart, x.forcedStart, x.hasImpact));
+			}
+
+			return details2.dxd.All(x =>
+				actuals1ByActId.TryGetValue(x.activityId, out var y) &&
+				x.forecast == y.Item1 &&
+				x.workingTimeDelta == y.Item2 &&
+				x.isStart == y.Item3 &&
+				x.forcedStart == y.Item4 &&
+				x.hasImpact == y.Item5);
+		}
+
+		public static bool areSimEventSequencesEquivalent(SimulationEvent[] simEvents1, SimulationEvent[] simEvents2)
+		{
+			if (simEvents1.Length != simEvents2.Length)
+			{
+				return false;
+			}
+
+			var statuesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
+			var actStart1Flags = new System.Collections.Generic.Dictionary<int, (bool, bool)>();
+			var actFinish1Flags = new System.Collections.Generic.Dictionary<int, (bool, bool)>();
+			var actuals1ByActId = new System.Collections.Generic.Dictionary<int, (int, int, bool, bool, bool)>();
+			var progresses1ByActId = new System.Collections.Generic.Dictionary<int, (short, bool)>();
+			return
+				Microsoft.FSharp.Collections.ArrayModule.ForAll<Tuple<SimulationEvent, SimulationEvent>>(
+					new ayu(statuesByActivityId, actStart1Flags, actFinish1Flags, actuals1ByActId, progresses1ByActId),
+					Microsoft.FSharp.Collections.ArrayModule.Zip<SimulationEvent, SimulationEvent>(simEvents1, simEvents2));
+		}
+
+		public static SimulationEvent[] normalizeSimEvents(SimulationEvent[] simEvents)
+		{
+			var statuesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
+			return Microsoft.FSharp.Collections.ArrayModule.MapIndexed<SimulationEvent[], SimulationEvent>(
+				ayv.dzj,
+				UtilFs.Collections.Array.chunk<SimulationEvent>(new ayx(statuesByActivityId), simEvents));
+		}
+
+		public static PostprocessedDrivingPathsInterval[] postprocessPathsSequence(
+			TypedIndexArray<SimulationEvent> events,
+			TypedIndexArray<int[]> paths,
+			DrivingPathsInterval[] sequence)
+		{
+			var list = new List<PostprocessedDrivingPathsInterval>();
+			var set = new System.Collections.Generic.HashSet<int>();
+			int currIntervalFinish = -1;
+			bool currIsLastInterval = false;
+			for (int i = 0; i < sequence.Length; i++)
+			{
+				DrivingPathsInterval currInterval = sequence[i];
+				int currPathsIndex = currInterval.dxp;
+				int[] currPaths = paths.rawArrayUnsafe[currPathsIndex];
+				FSharpValueOption<int> start = currInterval.dxq;
+				FSharpValueOption<int> finish = currInterval.dxr;
+
+				int intervalStart;
+				int intervalFinish;
+				bool isLastInterval;
+				if (start.IsNone)
+				{
+					if (finish.IsSome)
+					{
+						int finishIndex = finish.Value;
+						isLastInterval = false;
+						for (int j = 0; j <= finishIndex; j++)
+						{
+							if (!isLastInterval)
+							{
+								int tag = events.rawArrayUnsafe[j].dxi.Tag;
+								isLastInterval = tag == 4 || tag == 5;
+							}
+						}
+
+						intervalStart = events.rawArrayUnsafe[0].dxf;
+						intervalFinish = events.rawArrayUnsafe[0].dxf;
+					}
+					else
+					{
+						intervalStart = events.rawArrayUnsafe[0].dxf;
+						intervalFinish = events.rawArrayUnsafe[0].dxf;
+						isLastInterval = true;
+					}
+				}
+				else if (finish.IsNone)
+				{
+					throw new Exception("impossible");
+				}
+				else
+				{
+					int startIndex = start.Value;
+					int finishIndex = finish.Value;
+					SimulationEvent startEvent = events.rawArrayUnsafe[startIndex];
+					if (startEvent.dxi.Tag == 3)
+					{
+						bool hasNewPaths;
+						if (i == 0)
+						{
+							hasNewPaths = false;
+						}
+						else
+						{
+							set.Clear();
+							int[] prevPaths = paths.rawArrayUnsafe[sequence[i - 1].dxp];
+							UtilFs.Collections.__n7409ebe990114def53f57d73<int>(set, currPaths);
+							foreach (int path in prevPaths)
+							{
+								set.Remove(path);
+							}
+
+							hasNewPaths = set.Count > 0;
+						}
+
+						intervalFinish = hasNewPaths ? startEvent.dxg : startEvent.dxf;
+					}
+					else
+					{
+						intervalFinish = startEvent.dxf;
+					}
+
+					isLastInterval = false;
+					for (int j = startIndex; j <= finishIndex; j++)
+					{
+						if (!isLastInterval)
+						{
+							int tag = events.rawArrayUnsafe[j].dxi.Tag;
+							isLastInterval = tag == 4 || tag == 5;
+						}
+					}
+
+					intervalStart = events.rawArrayUnsafe[startIndex].dxf;
+				}
+
+				if (i > 0)
+				{
+					DrivingPathsInterval prevInterval = sequence[i - 1];
+					list.Add(
+						new PostprocessedDrivingPathsInterval(
+							prevInterval.dxp,
+							prevInterval.dxq,
+							intervalStart == intervalFinish ? prevInterval.dxr : currInterval.dxq,
+							currIntervalFinish,
+							intervalFinish,
+							currIsLastInterval));
+				}
+
+				currIntervalFinish = intervalFinish;
+				currIsLastInterval = isLastInterval;
+			}
+
+			DrivingPathsInterval lastInterval = sequence[sequence.Length - 1];
+			SimulationEvent lastEvent = events.rawArrayUnsafe[events.rawArrayUnsafe.Length - 1];
+			var finalInterval = new PostprocessedDrivingPathsInterval(lastInterval.dxp, lastInterval.dxq, lastInterval.dxr, currIntervalFinish, lastEvent.dxg, currIsLastInterval);
+			list.Add(finalInterval);
+
+			return list.ToArray();
+		}
+
+		internal static void applyIntervalActuals(
+			ScheduleInputs<Types.UnifiedCalendarVersion> scheduleInputs,
+			ForwardPassOutput forwardPassOutput,
+			System.Collections.Generic.Dictionary<int, int> actDailyOutOfSequenceProgress,
+			System.Collections.Generic.List<int> startingActivities,
+			System.Collections.Generic.List<int> finishingActivities,
+			System.Collections.Generic.HashSet<(int, int)> startingEarlyActivities,
+			System.Collections.Generic.HashSet<(int, int)> finishingEarlyActivities,
+			int intervalFinish,
+			Unit unitVar)
+		{
+			foreach (int actId in startingActivities)
+			{
+				int earlyStart = forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[actId];
+				if (earlyStart > intervalFinish)
+				{
+					startingEarlyActivities.Add((actId, earlyStart));
+				}
+			}
+
+			foreach (int actId in finishingActivities)
+			{
+				actDailyOutOfSequenceProgress.Remove(actId);
+				int earlyFinish = forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[actId];
+				if (earlyFinish > intervalFinish)
+				{
+					finishingEarlyActivities.Add((actId, earlyFinish));
+				}
+			}
+
+			foreach (int actId in startingActivities)
+			{
+				scheduleInputs.activities.rawArrayUnsafe[actId].actualStart = intervalFinish;
+			}
+
+			foreach (int actId in finishingActivities)
+			{
+				ref ActivityInputs activity = ref scheduleInputs.activities.rawArrayUnsafe[actId];
+				if (!(activity.actualStart < int.MaxValue))
+				{
+					activity.actualStart = intervalFinish;
+				}
+
+				activity.actualFinish = intervalFinish;
+				activity.remainingDuration = 0;
+			}
+		}
+	}
+}

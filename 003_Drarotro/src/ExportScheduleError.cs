@@ -1,0 +1,355 @@
+namespace Drarotro;
+
+using System;
+using System.Collections;
+using System.Diagnostics;
+using Microsoft.FSharp.Core;
+
+public static partial class XerOutput
+{
+    [Serializable]
+    [DebuggerDisplay("{__DebugDisplay(),nq}")]
+    public class ExportScheduleError : IEquatable<ExportScheduleError>, IStructuralEquatable
+    {
+        internal readonly int _tag;
+
+        internal ExportScheduleError(int _tag)
+        {
+            this._tag = _tag;
+        }
+
+        public static ExportScheduleError NewInputFileNotFound(Exception item)
+        {
+            return new InputFileNotFound(item);
+        }
+
+        public bool IsInputFileNotFound => Tag == 0;
+
+        public static ExportScheduleError NewInputFileOpenUnknown(Exception item)
+        {
+            return new InputFileOpenUnknown(item);
+        }
+
+        public bool IsInputFileOpenUnknown => Tag == 1;
+
+        public static ExportScheduleError NewOutputFileCreateUnknown(Exception item)
+        {
+            return new OutputFileCreateUnknown(item);
+        }
+
+        public bool IsOutputFileCreateUnknown => Tag == 2;
+
+        internal static readonly ExportScheduleError _unique_InvalidHeaderLine = new ExportScheduleError(_tag: 3);
+        public static ExportScheduleError InvalidHeaderLine => _unique_InvalidHeaderLine;
+
+        public bool IsInvalidHeaderLine => Tag == 3;
+
+        public static ExportScheduleError NewUnknown(Exception item)
+        {
+            return new Unknown(item);
+        }
+
+        public bool IsUnknown => Tag == 4;
+
+        public int Tag => _tag;
+
+        internal object __DebugDisplay()
+        {
+            return ExtraTopLevelOperators.PrintFormatToString(
+                new PrintfFormat<FSharpFunc<ExportScheduleError, string>, Unit, string, string, string>("%+0.8A")
+            ).Invoke(this);
+        }
+        public override string ToString()
+        {
+            return ExtraTopLevelOperators.PrintFormatToString(
+                new PrintfFormat<FSharpFunc<ExportScheduleError, string>, Unit, string, string, ExportScheduleError>("%+A")
+            ).Invoke(this);
+        }
+
+        public int GetHashCode(IEqualityComparer comp)
+        {
+            if (this is not null)
+            {
+                var hashes = 0;
+                switch (Tag)
+                {
+                    case 0:
+                    {
+                        var obj = (InputFileNotFound)this;
+                        hashes = 0;
+                        hashes = -1640531527 + (
+                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, obj.item)
+                            + ((hashes << 6) + (hashes >> 2))
+                        );
+                    }
+                        return hashes;
+
+                    case 1:
+                    {
+                        var obj = (InputFileOpenUnknown)this;
+                        hashes = 1;
+                        hashes = -1640531527 + (
+                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, obj.item)
+                            + ((hashes << 6) + (hashes >> 2))
+                        );
+                    }
+                        return hashes;
+
+                    case 2:
+                    {
+                        var obj = (OutputFileCreateUnknown)this;
+                        hashes = 2;
+                        hashes = -1640531527 + (
+                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, obj.item)
+                            + ((hashes << 6) + (hashes >> 2))
+                        );
+                    }
+                        return hashes;
+
+                    case 4:
+                    {
+                        var obj = (Unknown)this;
+                        hashes = 4;
+                        hashes = -1640531527 + (
+                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, obj.item)
+                            + ((hashes << 6) + (hashes >> 2))
+                        );
+                    }
+                        return hashes;
+
+                    default:
+                        return _tag;
+                }
+            }
+            else
+                return 0;
+        }
+        public sealed override int GetHashCode()
+        {
+            return GetHashCode(LanguagePrimitives.GenericEqualityComparer);
+        }
+        public bool Equals(object? obj, IEqualityComparer comp)
+        {
+            if (this is not null)
+            {
+                if (obj is ExportScheduleError other)
+                {
+                    if (_tag == other._tag)
+                    {
+                        switch (Tag)
+                        {
+                            case 0:
+                            {
+                                var x = (InputFileNotFound)this;
+                                var y = (InputFileNotFound)other;
+                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Exception>(
+                                    comp,
+                                    x.item,
+                                    y.item
+                                );
+                            }
+
+                            case 1:
+                            {
+                                var x = (InputFileOpenUnknown)this;
+                                var y = (InputFileOpenUnknown)other;
+                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Exception>(
+                                    comp,
+                                    x.item,
+                                    y.item
+                                );
+                            }
+
+                            case 2:
+                            {
+                                var x = (OutputFileCreateUnknown)this;
+                                var y = (OutputFileCreateUnknown)other;
+                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Exception>(
+                                    comp,
+                                    x.item,
+                                    y.item
+                                );
+                            }
+
+                            case 4:
+                            {
+                                var x = (Unknown)this;
+                                var y = (Unknown)other;
+                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Exception>(
+                                    comp,
+                                    x.item,
+                                    y.item
+                                );
+                            }
+
+                            default:
+                                return true;
+                        }
+                    }
+                    else
+                        return false;
+                }
+                else
+                    return false;
+            }
+            else
+                return obj is null;
+        }
+        public bool Equals(ExportScheduleError? obj)
+        {
+            if (this is not null)
+            {
+                if (obj is not null)
+                {
+                    if (_tag == obj._tag)
+                    {
+                        switch (Tag)
+                        {
+                            case 0:
+                            {
+                                var x = (InputFileNotFound)this;
+                                var y = (InputFileNotFound)(ExportScheduleError)obj;
+                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Exception>(x.item, y.item);
+                            }
+
+                            case 1:
+                            {
+                                var x = (InputFileOpenUnknown)this;
+                                var y = (InputFileOpenUnknown)(ExportScheduleError)obj;
+                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Exception>(x.item, y.item);
+                            }
+
+                            case 2:
+                            {
+                                var x = (OutputFileCreateUnknown)this;
+                                var y = (OutputFileCreateUnknown)(ExportScheduleError)obj;
+                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Exception>(x.item, y.item);
+                            }
+
+                            case 4:
+                            {
+                                var x = (Unknown)this;
+                                var y = (Unknown)(ExportScheduleError)obj;
+                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Exception>(x.item, y.item);
+                            }
+
+                            default:
+                                return true;
+                        }
+                    }
+                    else
+                        return false;
+                }
+                else
+                    return false;
+            }
+            else
+                return obj is null;
+        }
+        public sealed override bool Equals(object? obj)
+        {
+            if (obj is ExportScheduleError v)
+            {
+                return Equals(v);
+            }
+            else
+                return false;
+        }
+
+        internal class InputFileNotFoundDebugView
+        {
+            internal InputFileNotFound _obj;
+            public InputFileNotFoundDebugView(InputFileNotFound obj)
+            {
+                _obj = obj;
+            }
+            public Exception Item => _obj.item;
+        }
+
+        [Serializable]
+        [DebuggerTypeProxy(typeof(InputFileNotFoundDebugView))]
+        [DebuggerDisplay("{__DebugDisplay(),nq}")]
+        public class InputFileNotFound : ExportScheduleError
+        {
+            internal readonly Exception item;
+            internal InputFileNotFound(Exception item)
+                : base(_tag: 0)
+            {
+                this.item = item;
+            }
+            public Exception Item => item;
+        }
+
+        internal class InputFileOpenUnknownDebugView
+        {
+            internal InputFileOpenUnknown _obj;
+            public InputFileOpenUnknownDebugView(InputFileOpenUnknown obj)
+            {
+                _obj = obj;
+            }
+            public Exception Item => _obj.item;
+        }
+
+        [Serializable]
+        [DebuggerTypeProxy(typeof(InputFileOpenUnknownDebugView))]
+        [DebuggerDisplay("{__DebugDisplay(),nq}")]
+        public class InputFileOpenUnknown : ExportScheduleError
+        {
+            internal readonly Exception item;
+            internal InputFileOpenUnknown(Exception item)
+                : base(_tag: 1)
+            {
+                this.item = item;
+            }
+            public Exception Item => item;
+        }
+
+        internal class OutputFileCreateUnknownDebugView
+        {
+            internal OutputFileCreateUnknown _obj;
+            public OutputFileCreateUnknownDebugView(OutputFileCreateUnknown obj)
+            {
+                _obj = obj;
+            }
+            public Exception Item => _obj.item;
+        }
+
+        [Serializable]
+        [DebuggerTypeProxy(typeof(OutputFileCreateUnknownDebugView))]
+        [DebuggerDisplay("{__DebugDisplay(),nq}")]
+        public class OutputFileCreateUnknown : ExportScheduleError
+        {
+            internal readonly Exception item;
+            internal OutputFileCreateUnknown(Exception item)
+                : base(_tag: 2)
+            {
+                this.item = item;
+            }
+            public Exception Item => item;
+        }
+
+        internal class UnknownDebugView
+        {
+            internal Unknown _obj;
+            public UnknownDebugView(Unknown obj)
+            {
+                _obj = obj;
+            }
+            public Exception Item => _obj.item;
+        }
+
+        [Serializable]
+        [DebuggerTypeProxy(typeof(UnknownDebugView))]
+        [DebuggerDisplay("{__DebugDisplay(),nq}")]
+        public class Unknown : ExportScheduleError
+        {
+            internal readonly Exception item;
+            internal Unknown(Exception item)
+                : base(_tag: 4)
+            {
+                this.item = item;
+            }
+            public Exception Item => item;
+        }
+    }
+}

@@ -1,0 +1,437 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+using Microsoft.FSharp.Core;
+using Drarotro;
+using UtilFs;
+using UtilFs.Collections;
+using static Microsoft.FSharp.Core.ExtraTopLevelOperators;
+
+namespace Drarotro.Scheduling
+{
+  [CompilationMapping(SourceConstructFlags.Module)]
+  public static class CalculationScheduleModule
+  {
+    internal static void BuildActivityInputs(Drarotro.Schedule schedule, DateTime baseDate, int[] actScheduleIdToInputsId, int[] actInputsIdToScheduleId, UtilFs.Collections.TypedIndexArray<ActivityInputs> activities, UtilFs.Collections.TypedIndexArray<Drarotro.ActivityConstraint> activityConstraints, Dictionary<int, ValueTuple<int, int>> activitySuspendResume, List<int> topoSortedAlapActivityIds, FSharpRef<int> nextActInputsId, FSharpRef<int> nextPredRelOffset, FSharpRef<int> nextSuccRelOffset, Drarotro.Activity act)
+    {
+      int actInputsId = nextActInputsId.contents;
+      nextActInputsId.contents += 1;
+      actScheduleIdToInputsId[act.Id] = actInputsId;
+      actInputsIdToScheduleId[actInputsId] = act.Id;
+      int predCount = 0;
+      foreach (Drarotro.Relationship relationship in schedule.Predecessors.rawArrayUnsafe[act.Id])
+      {
+        Drarotro.ActivityType activityType = schedule.Activities.rawArrayUnsafe[relationship.PredActId].ActivityType;
+        if (activityType != Drarotro.ActivityType.LevelOfEffort && activityType != Drarotro.ActivityType.WbsSummary)
+          ++predCount;
+      }
+      int firstPredRelOffset;
+      if (predCount == 0)
+      {
+        firstPredRelOffset = -1;
+      }
+      else
+      {
+        firstPredRelOffset = nextPredRelOffset.contents;
+      }
+      nextPredRelOffset.contents += predCount;
+      int succCount = 0;
+      foreach (Drarotro.Relationship relationship in schedule.Successors.rawArrayUnsafe[act.Id])
+      {
+        Drarotro.ActivityType activityType = schedule.Activities.rawArrayUnsafe[relationship.SuccActId].ActivityType;
+        if (activityType != Drarotro.ActivityType.LevelOfEffort && activityType != Drarotro.ActivityType.WbsSummary)
+          ++succCount;
+      }
+      int firstSuccRelOffset;
+      if (succCount == 0)
+      {
+        firstSuccRelOffset = -1;
+      }
+      else
+      {
+        firstSuccRelOffset = nextSuccRelOffset.contents;
+      }
+      nextSuccRelOffset.contents += succCount;
+      var actualDates = Drarotro.Helpers.mapActualDates(baseDate, act);
+      int actualStart = actualDates.Item1;
+      int actualFinish = actualDates.Item2;
+      int calendarOffset = act.CalendarId * 1;
+      Drarotro.ActivityType actType = act.ActivityType;
+      int predRelOffset = (firstPredRelOffset << 3) + (int) actType;
+      int succRelOffset = firstSuccRelOffset;
+      int volHardInfOrSup = 0;
+      int remainingWork;
+      if (actualFinish >= int.MaxValue)
+      {
+        remainingWork = act.RemainingDuration;
+      }
+      else
+      {
+        remainingWork = 0;
+      }
+      ActivityInputs activityInputs = new ActivityInputs(actInputsId, calendarOffset, predRelOffset, succRelOffset, volHardInfOrSup, remainingWork, actualStart, actualFinish, (byte) 0);
+      int constraint = Drarotro.Helpers.mapActivityConstraint(baseDate, act.ActivityConstraint);
+      activityInputs.exists_activityConstraint = int.MinValue | constraint;
+      ActivityInputs inputsCopy = activityInputs;
+      int flags;
+      if ((constraint & 7) > 0)
+        flags = (int) activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained | 4;
+      else
+        flags = (int) activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained & 251;
+      inputsCopy.hasSuspension_hasExternalEarlyStart_isConstrained = (byte) flags;
+      activities.rawArrayUnsafe[actInputsId] = activityInputs;
+      activityConstraints.rawArrayUnsafe[actInputsId] = act.ActivityConstraint;
+      ValueTuple<FSharpValueOption<DateTime>, FSharpValueOption<DateTime>> suspendResume = act.SuspendResume;
+      FSharpValueOption<DateTime> suspend = suspendResume.Item1;
+      FSharpValueOption<DateTime> resume = suspendResume.Item2;
+      if (suspend.IsValueSome || resume.IsValueSome)
+      {
+        activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained = (byte) ((uint) activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained | 1U);
+        int suspendMin;
+        if (suspend.IsValueSome)
+          suspendMin = Calendars.dateTimeToMin(baseDate, suspend.Item) * 1;
+        else
+          suspendMin = int.MinValue;
+        int resumeMin;
+        if (resume.IsValueSome)
+          resumeMin = Calendars.dateTimeToMin(baseDate, resume.Item) * 1;
+        else
+          resumeMin = int.MinValue;
+        activitySuspendResume.Add(actInputsId, new ValueTuple<int, int>(suspendMin, resumeMin));
+      }
+      Drarotro.ActivityConstraint activityConstraint = act.ActivityConstraint;
+      if (activityConstraint.Equals((object) Drarotro.ActivityConstraint.AsLateAsPossible, LanguagePrimitives.GenericEqualityComparer))
+        topoSortedAlapActivityIds.Add(actInputsId);
+    }
+
+    [CompilationMapping(SourceConstructFlags.SumType)]
+    [Serializable]
+    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+    [DebuggerDisplay("{__DebugDisplay(),nq}")]
+    public abstract class CreationError : IEquatable<CalculationScheduleModule.CreationError>, IStructuralEquatable
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      internal static readonly CalculationScheduleModule.CreationError _unique_NoDataDate = new CalculationScheduleModule.CreationError._NoDataDate();
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      internal static readonly CalculationScheduleModule.CreationError _unique_ScheduleParsedWithoutFullCalendarDataMode = new CalculationScheduleModule.CreationError._ScheduleParsedWithoutFullCalendarDataMode();
+
+      [DebuggerNonUserCode]
+      internal CreationError()
+      {
+      }
+
+      [CompilationMapping(SourceConstructFlags.UnionCase, 0)]
+      [DebuggerNonUserCode]
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public static CalculationScheduleModule.CreationError NoDataDate
+      {
+        get
+        {
+          return CalculationScheduleModule.CreationError._unique_NoDataDate;
+        }
+      }
+
+      [DebuggerNonUserCode]
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public bool IsNoDataDate
+      {
+        [DebuggerNonUserCode] get
+        {
+          return this is CalculationScheduleModule.CreationError._NoDataDate;
+        }
+      }
+
+      [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
+      public static CalculationScheduleModule.CreationError NewCycleDetected(Drarotro.Activity[] item)
+      {
+        return new CalculationScheduleModule.CreationError.CycleDetected(item);
+      }
+
+      [DebuggerNonUserCode]
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public bool IsCycleDetected
+      {
+        [DebuggerNonUserCode] get
+        {
+          return this is CalculationScheduleModule.CreationError.CycleDetected;
+        }
+      }
+
+      [CompilationMapping(SourceConstructFlags.UnionCase, 2)]
+      [DebuggerNonUserCode]
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public static CalculationScheduleModule.CreationError ScheduleParsedWithoutFullCalendarDataMode
+      {
+        get
+        {
+          return CalculationScheduleModule.CreationError._unique_ScheduleParsedWithoutFullCalendarDataMode;
+        }
+      }
+
+      [DebuggerNonUserCode]
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public bool IsScheduleParsedWithoutFullCalendarDataMode
+      {
+        [DebuggerNonUserCode] get
+        {
+          return this is CalculationScheduleModule.CreationError._ScheduleParsedWithoutFullCalendarDataMode;
+        }
+      }
+
+      [DebuggerNonUserCode]
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public int Tag
+      {
+        [DebuggerNonUserCode] get
+        {
+          int tag;
+          if (this is CalculationScheduleModule.CreationError._ScheduleParsedWithoutFullCalendarDataMode)
+            tag = 2;
+          else if (this is CalculationScheduleModule.CreationError.CycleDetected)
+            tag = 1;
+          else
+            tag = 0;
+          return tag;
+        }
+      }
+
+      [DebuggerNonUserCode]
+      internal object __DebugDisplay()
+      {
+        return PrintFormatToString<FSharpFunc<CalculationScheduleModule.CreationError, string>>(new PrintfFormat<FSharpFunc<CalculationScheduleModule.CreationError, string>, Unit, string, string>("%+0.8A")).Invoke(this);
+      }
+
+      public override string ToString()
+      {
+        return PrintFormatToString<FSharpFunc<CalculationScheduleModule.CreationError, string>>(new PrintfFormat<FSharpFunc<CalculationScheduleModule.CreationError, string>, Unit, string, string>("%+A")).Invoke(this);
+      }
+
+      public int GetHashCode(IEqualityComparer comp)
+      {
+        if (this is CalculationScheduleModule.CreationError.CycleDetected cycleDetected)
+        {
+          int seed = 1;
+          return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Drarotro.Activity[]>(comp, cycleDetected.item) + ((seed << 6) + (seed >> 2)));
+        }
+        return this.Tag;
+      }
+
+      public sealed override int GetHashCode()
+      {
+        return this.GetHashCode(LanguagePrimitives.GenericEqualityComparer);
+      }
+
+      public bool Equals(object obj, IEqualityComparer comp)
+      {
+        CalculationScheduleModule.CreationError other = obj as CalculationScheduleModule.CreationError;
+        if (other == null || this.Tag != other.Tag)
+          return false;
+        if (this is CalculationScheduleModule.CreationError.CycleDetected thisCycle)
+          return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Drarotro.Activity[]>(comp, thisCycle.item, ((CalculationScheduleModule.CreationError.CycleDetected) other).item);
+        return true;
+      }
+
+      public bool Equals(CalculationScheduleModule.CreationError obj)
+      {
+        if (obj == null || this.Tag != obj.Tag)
+          return false;
+        if (this is CalculationScheduleModule.CreationError.CycleDetected thisCycle)
+          return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Drarotro.Activity[]>(thisCycle.item, ((CalculationScheduleModule.CreationError.CycleDetected) obj).item);
+        return true;
+      }
+
+      public sealed override bool Equals(object obj)
+      {
+        CalculationScheduleModule.CreationError other = obj as CalculationScheduleModule.CreationError;
+        if (other != null)
+          return this.Equals(other);
+        return false;
+      }
+
+      [Serializable]
+      [DebuggerTypeProxy(typeof (CalculationScheduleModule.CreationError.NoDataDateDebugView))]
+      [DebuggerDisplay("{__DebugDisplay(),nq}")]
+      internal class _NoDataDate : CalculationScheduleModule.CreationError
+      {
+        [DebuggerNonUserCode]
+        internal _NoDataDate()
+        {
+        }
+      }
+
+      [Serializable]
+      [DebuggerTypeProxy(typeof (CalculationScheduleModule.CreationError.CycleDetectedDebugView))]
+      [DebuggerDisplay("{__DebugDisplay(),nq}")]
+      public class CycleDetected : CalculationScheduleModule.CreationError
+      {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal readonly Drarotro.Activity[] item;
+
+        [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
+        [DebuggerNonUserCode]
+        public Drarotro.Activity[] Item
+        {
+          [DebuggerNonUserCode] get
+          {
+            return this.item;
+          }
+        }
+
+        [DebuggerNonUserCode]
+        internal CycleDetected(Drarotro.Activity[] item)
+        {
+          this.item = item;
+        }
+      }
+
+      [Serializable]
+      [DebuggerTypeProxy(typeof (CalculationScheduleModule.CreationError.ScheduleParsedWithoutFullCalendarDataModeDebugView))]
+      [DebuggerDisplay("{__DebugDisplay(),nq}")]
+      internal class _ScheduleParsedWithoutFullCalendarDataMode : CalculationScheduleModule.CreationError
+      {
+        [DebuggerNonUserCode]
+        internal _ScheduleParsedWithoutFullCalendarDataMode()
+        {
+        }
+      }
+
+      internal class NoDataDateDebugView
+      {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal CalculationScheduleModule.CreationError._NoDataDate _obj;
+
+        [DebuggerNonUserCode]
+        public NoDataDateDebugView(CalculationScheduleModule.CreationError._NoDataDate obj)
+        {
+          this._obj = obj;
+        }
+      }
+
+      internal class CycleDetectedDebugView
+      {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal CalculationScheduleModule.CreationError.CycleDetected _obj;
+
+        [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
+        [DebuggerNonUserCode]
+        public Drarotro.Activity[] Item
+        {
+          [DebuggerNonUserCode] get
+          {
+            return this._obj.item;
+          }
+        }
+
+        [DebuggerNonUserCode]
+        public CycleDetectedDebugView(CalculationScheduleModule.CreationError.CycleDetected obj)
+        {
+          this._obj = obj;
+        }
+      }
+
+      internal class ScheduleParsedWithoutFullCalendarDataModeDebugView
+      {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal CalculationScheduleModule.CreationError._ScheduleParsedWithoutFullCalendarDataMode _obj;
+
+        [DebuggerNonUserCode]
+        public ScheduleParsedWithoutFullCalendarDataModeDebugView(CalculationScheduleModule.CreationError._ScheduleParsedWithoutFullCalendarDataMode obj)
+        {
+          this._obj = obj;
+        }
+      }
+    }
+
+    [Serializable]
+    [CompilationMapping(SourceConstructFlags.Exception)]
+    internal class CreationFailedExn : Exception, IStructuralEquatable
+    {
+      internal CalculationScheduleModule.CreationError Error;
+
+      [CompilationMapping(SourceConstructFlags.Field, 0)]
+      internal CalculationScheduleModule.CreationError Data0
+      {
+        get
+        {
+          return this.Error;
+        }
+      }
+
+      internal CreationFailedExn(CalculationScheduleModule.CreationError data0)
+        : this()
+      {
+        this.Error = data0;
+      }
+
+      internal CreationFailedExn()
+      {
+      }
+
+      protected CreationFailedExn(SerializationInfo info, StreamingContext context)
+        : base(info, context)
+      {
+      }
+
+      public override string Message
+      {
+        get
+        {
+          return PrintFormatToString<FSharpFunc<CalculationScheduleModule.CreationFailedExn, string>>(new PrintfFormat<FSharpFunc<CalculationScheduleModule.CreationFailedExn, string>, Unit, string, string>("%+A")).Invoke(this);
+        }
+      }
+
+      public int GetHashCode(IEqualityComparer comp)
+      {
+        int num = 0;
+        return -1640531527 + (this.Data0.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+      }
+
+      public override int GetHashCode()
+      {
+        return this.GetHashCode(LanguagePrimitives.GenericEqualityComparer);
+      }
+
+      public bool Equals(object obj, IEqualityComparer comp)
+      {
+        Exception exception = obj as Exception;
+        if (exception != null)
+          return exception is CalculationScheduleModule.CreationFailedExn other && this.Data0.Equals((object) other.Data0, comp);
+        return false;
+      }
+
+      internal bool Equals(Exception obj)
+      {
+        if (obj != null)
+          return obj is CalculationScheduleModule.CreationFailedExn other && this.Data0.Equals(other.Data0);
+        return false;
+      }
+
+      public override bool Equals(object obj)
+      {
+        Exception exception = obj as Exception;
+        if (exception != null)
+          return this.Equals(exception);
+        return false;
+      }
+    }
+
+    [Serializable]
+    internal sealed class DateTruncator : FSharpFunc<DateTime, DateTime>
+    {
+      internal static readonly CalculationScheduleModule.DateTruncator Instance = new CalculationScheduleModule.DateTruncator();
+
+      [DebuggerNonUserCode]
+      internal DateTruncator()
+      {
+      }
+
+      public override DateTime Invoke(DateTime dt)
+      {
+        return dt.Date;
+      }
+    }
+  }
+}

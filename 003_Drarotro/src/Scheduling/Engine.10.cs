@@ -1,0 +1,139 @@
+/*
+ * Computes an activity's remaining start and finish as a pair, lazily, through F# unit-function
+ * thunks whose fields carry the data date, calendar, remaining duration and constraint. Dates move
+ * between real time and working time; a working-time point maps back to real time as a finish edge
+ * when hasBackwardImpulse is set, otherwise as a start edge. A returned finish is never earlier
+ * than its start.
+ */
+namespace Drarotro.Scheduling;
+
+using System;
+using Microsoft.Experimental.Collections;
+using Microsoft.FSharp.Core;
+using UtilFs.Collections;
+using static Calendars;
+using static Microsoft.FSharp.Core.Operators;
+
+public static partial class Engine        {
+  [CompilationMapping(SourceConstructFlags.Module)]
+  public static class ImpulseDataModule {
+    /// <summary>
+    /// Every read returns the single shared EmptyImpulse instance, so its collections are shared by
+    /// all callers.
+    /// </summary>
+    [CompilationMapping (SourceConstructFlags.Value)]
+    public static ImpulseData empty => SchedulingDefaults.DefaultValues.EmptyImpulse;
+  }
+
+  internal sealed partial class ActivityTypeWindowThunk : FSharpFunc<Unit, (int, int)> {
+    public override (int, int) Invoke(Unit unitVar) {
+      // The constraint date comes from clearing the sign bit of exists_activityConstraint and
+      // shifting out its low three bits.
+      int cs = (activity.exists_activityConstraint &  Int32.MaxValue) >> 3, s;
+      if  (activityType == ActivityType.Milestone) {
+        int sta = cs < dataDate ? dataDate: cs;
+        s = calendar.ShiftToNextStartOrFinish(sta);
+        return (s, s);
+      }
+      
+      int csWorkTime = calendar.ToWorkingTime(cs);
+      // Here the constraint acts as a finish, and the start steps remDuration back from it in
+      // working time. For example, csWorkTime 100 and remDuration 30 give working time 70. When
+      // remDuration exceeds csWorkTime, dataDate - 1 forces the data-date branch.
+      int s1 = remDuration > csWorkTime?
+        dataDate -1:
+        (hasBackwardImpulse ?
+          calendar.ToRealTimeFinish(csWorkTime - remDuration):
+          calendar.ToRealTimeStart (csWorkTime - remDuration));
+      
+      // If that start falls before the data date, the activity instead begins at the data date and
+      // runs remDuration of working time from there.
+      if (dataDate > s1) {
+        int dataDateWorkTime = calendar.ToWorkingTime(dataDate),
+          fStart = hasBackwardImpulse?
+            calendar.ToRealTimeFinish(dataDateWorkTime):
+            calendar.ToRealTimeStart (dataDateWorkTime),
+          fFinish = calendar.ToRealTimeFinish (dataDateWorkTime + remDuration),
+          ffFinish = fStart < fFinish? fFinish: fStart;
+        return (fStart, ffFinish);
+      }
+      else {
+        int f = calendar.ToRealTimeFinish (csWorkTime),
+          fs = s1 < f? f: s1;
+        return (s1, fs);
+      }
+    }
+  }   
+
+  [Serializable]
+  internal sealed class ConstrainedRemDatesGeneralThunk : FSharpFunc<Unit, (int, int)> {
+    public int dataDate;
+    public ActivityInputs activity;
+    public ActivityType activityType;
+    public ActivityConstraintType constraintType;
+    public ProcessedCalendar calendar;
+    public int remDuration;
+    public int remStart;
+    public int remFinish;
+    public bool hasBackwardImpulse;
+
+    internal ConstrainedRemDatesGeneralThunk(int dataDate, ActivityInputs activity, ActivityType activityType, ActivityConstraintType constraintType, ProcessedCalendar calendar, int remDuration, int remStart, int remFinish, bool hasBackwardImpulse) {
+      this.dataDate = dataDate;
+      this.activity = activity;
+      this.activityType = activityType;
+      this.constraintType = constraintType;
+      this.calendar = calendar;
+      this.remDuration = remDuration;
+      this.remStart = remStart;
+      this.remFinish = remFinish;
+      this.hasBackwardImpulse = hasBackwardImpulse;
+    }
+    
+    public override (int, int) Invoke(Unit unitVar) {
+      if (constraintType == ActivityConstraintType.StartOn) {
+        int cs = (activity.exists_activityConstraint &  Int32.MaxValue) >> 3;
+        // A start-on constraint only moves the activity later. When the constraint is not after
+        // remStart, the remaining dates are kept.
+        if (cs > remStart) {
+          int csMax = cs < dataDate? dataDate: cs,
+            csWorkTime = calendar.ToWorkingTime(csMax),
+            s = hasBackwardImpulse?
+              calendar.ToRealTimeFinish(csWorkTime):
+              calendar.ToRealTimeStart (csWorkTime),
+            csf = calendar.ToRealTimeFinish(csWorkTime + remDuration),
+            f = s < csf? csf: s;
+          return (s, f);
+        }
+        else {
+          return (remStart, remFinish);
+        }
+      }
+      else if (constraintType == ActivityConstraintType.FinishOn) {
+        // For a finish-on constraint the start is backed off from the constraint by remDuration.
+        // If that would go below working time zero, the start becomes 0. Milestones instead shift
+        // the constraint date itself.
+        int cf = (activity.exists_activityConstraint & Int32.MaxValue) >> 3,
+          cfWorkTime = calendar.ToWorkingTime(cf),
+          s = activityType == ActivityType.Milestone?
+            calendar.ShiftToNextStartOrFinish(cf):
+            (cfWorkTime < remDuration?
+              0:
+              hasBackwardImpulse?
+                calendar.ToRealTimeFinish(cfWorkTime - remDuration):
+                calendar.ToRealTimeStart (cfWorkTime - remDuration)),
+            ff = calendar.ToRealTimeFinish(cfWorkTime),
+            f = s < ff? ff: s;
+        // The constraint is applied only when it pushes the finish past remFinish.
+        if (f > remFinish) {
+          return (s, f);
+        }
+        else {
+          return (remStart, remFinish);
+        }
+      }
+      else {
+        return (remStart, remFinish);
+      }
+    }
+  }
+}

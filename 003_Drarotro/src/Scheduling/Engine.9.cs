@@ -1,0 +1,434 @@
+using System.Collections.Generic;
+
+using Calendars;
+
+using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Quotations;
+
+using UtilFs;
+using UtilFs.Collections;
+
+namespace Drarotro.Scheduling {
+
+	public static partial class Engine {
+
+		#region Backward pass target
+
+		public abstract partial class BackwardPassTarget :
+			System.IEquatable<BackwardPassTarget>,
+			System.Collections.IStructuralEquatable,
+			System.IComparable<BackwardPassTarget>,
+			System.IComparable,
+			System.Collections.IStructuralComparable
+		{
+			[System.Serializable]
+			[System.Diagnostics.DebuggerTypeProxy(typeof(ActivityDebugView))]
+			[System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
+			public class Activity : BackwardPassTarget {
+				internal readonly int item;
+				internal Activity(int item) => this.item = item;
+
+				/// <inheritdoc/> 
+				public int Item => this.item;
+			}
+			
+			[System.Serializable]
+			[System.Diagnostics.DebuggerTypeProxy(typeof(ProjectFinishDebugView))]
+			[System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
+			internal class _ProjectFinish : BackwardPassTarget {
+				internal _ProjectFinish() { }
+			}
+
+			internal class ProjectFinishDebugView {
+				[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+				internal _ProjectFinish _obj;
+
+				public ProjectFinishDebugView(_ProjectFinish obj) => this._obj = obj;
+			}
+
+			internal class ActivityDebugView {
+				[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+				internal Activity _obj;
+
+				public ActivityDebugView(Activity obj) => this._obj = obj;
+
+				public int Item => this._obj.item;
+			}
+
+			/// <inheritdoc/>
+			public bool Equals(object? obj, System.Collections.IEqualityComparer comparer) {
+				if (this is not null) {
+					if (obj is BackwardPassTarget that) {
+						bool 
+							isActivity1 = (this is Activity),
+							isActivity2 = (obj is Activity);
+							
+						if (isActivity1 == isActivity2) {
+							#pragma warning disable IDE0150
+							return isActivity1
+								? ((Activity)this).item == ((Activity)that).item
+								: true;
+							#pragma warning restore IDE0150
+						} else return false;
+					} else return false;
+				} else return obj is null;
+			}
+
+			/// <inheritdoc/>
+			public bool Equals(BackwardPassTarget? obj) {
+				if (this is not null) {
+					if (obj is not null) {
+						bool 
+							isActivity1 = (this is Activity),
+							isActivity2 = (obj is Activity);
+							
+						if (isActivity1 == isActivity2) {
+							#pragma warning disable IDE0150
+							return isActivity1
+								? ((Activity)this).item == ((Activity)obj).item
+								: true;
+							#pragma warning restore IDE0150
+						} else return false;
+					} else return false;
+				} else return obj is null;
+			}
+
+			public sealed override bool Equals(object obj) =>
+				obj is BackwardPassTarget that && this.Equals(that);
+		}
+
+		#endregion
+
+		#region Critical set calculation mode
+
+		[System.Serializable]
+		[System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
+		public abstract class CriticalSetCalculationMode :
+			System.IEquatable<CriticalSetCalculationMode>,
+			System.Collections.IStructuralEquatable
+		{
+			internal CriticalSetCalculationMode() { }
+			
+			[Microsoft.FSharp.Core.CompilationMapping(SourceConstructFlags.UnionCase, 0)]
+			public static CriticalSetCalculationMode Normal =>
+				CriticalSetCalculationMode._unique_Normal;
+
+			[Microsoft.FSharp.Core.CompilationMapping(SourceConstructFlags.UnionCase, 1)]
+			public static CriticalSetCalculationMode NewAnalyzeSetAdditionTime(
+				TypedIndexArray<bool> _activityWillBeShifting
+			) => new CriticalSetCalculationMode.AnalyzeSetAdditionTime(_activityWillBeShifting);
+
+			public bool IsNormal => this is _Normal;
+
+			[System.Serializable]
+			[System.Diagnostics.DebuggerTypeProxy(typeof(NormalDebugView))]
+			[System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
+			internal class _Normal : CriticalSetCalculationMode {
+				internal _Normal() { }
+			}
+
+			internal readonly static CriticalSetCalculationMode
+				_unique_Normal = new _Normal();
+
+			[System.Serializable]
+			[System.Diagnostics.DebuggerTypeProxy(typeof(AnalyzeSetAdditionTimeDebugView))]
+			[System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
+			public class AnalyzeSetAdditionTime : CriticalSetCalculationMode {
+				internal readonly TypedIndexArray<bool> _activityWillBeShifting;
+				internal AnalyzeSetAdditionTime(
+					TypedIndexArray<bool> _activityWillBeShifting
+				) => this._activityWillBeShifting = _activityWillBeShifting;
+
+				/// <inheritdoc/>
+				public TypedIndexArray<bool> activityWillBeShifting => this._activityWillBeShifting;
+			}
+
+			public bool IsAnalyzeSetAdditionTime => this is AnalyzeSetAdditionTime;
+
+			public int Tag => this is AnalyzeSetAdditionTime ? 1 : 0;
+
+			internal class NormalDebugView {
+				[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+				internal _Normal _obj;
+
+				public NormalDebugView(_Normal obj) => this._obj = obj;
+			}
+
+			internal class AnalyzeSetAdditionTimeDebugView {
+				[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+				internal AnalyzeSetAdditionTime _obj;
+
+				public AnalyzeSetAdditionTimeDebugView(AnalyzeSetAdditionTime obj) => this._obj = obj;
+
+				public TypedIndexArray<bool> activityWillBeShifting => this._obj._activityWillBeShifting;
+			}
+
+			internal object __DebugDisplay() =>
+				ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<CriticalSetCalculationMode, string>>(
+					new PrintfFormat<FSharpFunc<CriticalSetCalculationMode, string>, Unit, string, string, string>("%+0.8A")
+				).Invoke(this);
+
+			public override string ToString() =>
+				ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<CriticalSetCalculationMode, string>>(
+					new PrintfFormat<FSharpFunc<CriticalSetCalculationMode, string>, Unit, string, string, CriticalSetCalculationMode>("%+A")
+				).Invoke(this);
+
+			#region Unions
+			
+			/// <inheritdoc/>
+			public int GetHashCode(System.Collections.IEqualityComparer comparer) {
+				if (this is not null) {
+					int tag = 0;
+					
+					if (this is AnalyzeSetAdditionTime) {
+						var _this = (AnalyzeSetAdditionTime)this;
+						tag = 1;
+						return -1640531527 + (
+							LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(
+								comparer,
+								(_this._activityWillBeShifting )
+							) + ((tag << 6) + (tag >> 2))
+						);
+					} else return 0;
+				} else return 0;
+			}
+			public sealed override int GetHashCode() =>
+				GetHashCode(LanguagePrimitives.GenericEqualityComparer);
+				
+			/// <inheritdoc/>
+			public bool Equals(
+				object obj, System.Collections.IEqualityComparer comparer
+			) {
+				bool
+					tag1 = (this is AnalyzeSetAdditionTime),
+					tag2 = (obj is AnalyzeSetAdditionTime);
+
+				if (this is not null) {
+					if (obj is CriticalSetCalculationMode that) {
+						if (tag1 == tag2) {
+							if (tag1) {
+								AnalyzeSetAdditionTime
+									_this = (AnalyzeSetAdditionTime)this,
+									_that = (AnalyzeSetAdditionTime)that;
+
+								return true
+								&& LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(
+									comparer,
+									_this._activityWillBeShifting,
+									_that._activityWillBeShifting
+								)
+								;
+							} else return true;
+						} else return false;
+					} else return false;
+				} else return obj is null;
+			}
+
+			/// <inheritdoc/>
+			public bool Equals(CriticalSetCalculationMode? obj) {
+				bool
+						tag1 = (this is AnalyzeSetAdditionTime),
+						tag2 = (obj is AnalyzeSetAdditionTime);
+
+				if (this is not null) {
+					if (obj is not null) {
+						if (tag1 == tag2) {
+							if (tag1) {
+								AnalyzeSetAdditionTime
+									_this = (AnalyzeSetAdditionTime)this,
+									_obj = (AnalyzeSetAdditionTime)obj;
+
+								return true
+								&& LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(
+									(_this._activityWillBeShifting ),
+									(_obj._activityWillBeShifting )
+								)
+								;
+							} else return true;
+						} else return false;
+					} else return false;
+				} else return obj is null;
+			}
+
+			public sealed override bool Equals(object obj) =>
+				obj is CriticalSetCalculationMode that && this.Equals(that);
+			#endregion
+		}
+
+		#endregion
+
+		#region Remaining date windows
+
+		// anchored activity
+		[System.Serializable]
+		internal sealed class ActivityWindowThunk : FSharpFunc<Unit, (int, int)> {
+			public int dataDate;
+			public int logicalStart;
+			public int logicalFinish;
+			public ActivityInputs activity;
+			public ProcessedCalendar calendar;
+			public int remDuration;
+			public Dictionary<int, int> trueRemFinishesForActivitiesAffectedByP6Bug;
+			public bool isP6Mode;
+			public bool hasBackwardImpulse;
+
+			internal ActivityWindowThunk(
+				int dataDate,
+				int logicalStart, int logicalFinish,
+				ActivityInputs activity,
+				ProcessedCalendar calendar,
+				int remDuration,
+				Dictionary<int, int> trueRemFinishesForActivitiesAffectedByP6Bug,
+				bool isP6Mode, bool hasBackwardImpulse
+			) {
+				this.dataDate = dataDate;
+				this.logicalStart = logicalStart;
+				this.logicalFinish = logicalFinish;
+				this.activity = activity;
+				this.calendar = calendar;
+				this.remDuration = remDuration;
+				this.trueRemFinishesForActivitiesAffectedByP6Bug = trueRemFinishesForActivitiesAffectedByP6Bug;
+				this.isP6Mode = isP6Mode;
+				this.hasBackwardImpulse = hasBackwardImpulse;
+			}
+
+			public override (int, int) Invoke(Unit unitVar) {
+				int wFinish = calendar.ToWorkingTime(logicalFinish);
+
+				int projRemFinish =
+					wFinish < remDuration ? int.MinValue
+					: hasBackwardImpulse ? calendar.ToRealTimeFinish(wFinish - remDuration)
+					: calendar.ToRealTimeStart(wFinish - remDuration);
+
+				int remStart, remFinish;
+				if (logicalStart >= projRemFinish || dataDate > projRemFinish) {
+					int wDataDate = calendar.ToWorkingTime(System.Math.Max(dataDate, logicalStart));
+
+					// remaining early start
+					remStart = hasBackwardImpulse
+						? calendar.ToRealTimeFinish(wDataDate)
+						: calendar.ToRealTimeStart(wDataDate);
+
+					// remaining early finish
+					remFinish = System.Math.Max(remStart, calendar.ToRealTimeFinish(wDataDate + remDuration));
+
+					if (logicalStart == projRemFinish) {
+						int recalcProjRemFinish = calendar.ShiftToNextStartOrFinish(logicalFinish);
+						if (remFinish != recalcProjRemFinish)
+							trueRemFinishesForActivitiesAffectedByP6Bug.Add(activity.id, recalcProjRemFinish);
+					}
+				} else {
+					remStart = projRemFinish;
+					remFinish = System.Math.Max(projRemFinish, calendar.ShiftToNextStartOrFinish(logicalFinish));
+				}
+
+				if (activity.isFinished) {
+					int actualStart = System.Math.Min(dataDate, activity.actualStart);
+					int actualFinish = System.Math.Min(dataDate, activity.actualFinish);
+
+					if (isP6Mode) {
+						int logicalBound = System.Math.Max(logicalStart, logicalFinish);
+						return (
+							System.Math.Max(logicalBound, actualStart),
+							System.Math.Max(logicalBound, actualFinish)
+						);
+					}
+
+					return (
+						System.Math.Max(logicalStart, actualStart),
+						System.Math.Max(System.Math.Max(logicalStart, logicalFinish), actualFinish)
+					);
+				}
+
+				return (remStart, remFinish);
+			}
+		}
+
+		[System.Serializable]
+		internal sealed class LogicalWindowThunk : FSharpFunc<Unit, (int, int)> {
+			public int dataDate;
+			public int logicalStart;
+			public int logicalFinish;
+			public ActivityInputs activity;
+			public ProcessedCalendar calendar;
+			public int remDuration;
+			public Dictionary<int, int> trueRemFinishesForActivitiesAffectedByP6Bug;
+			public bool isP6Mode;
+			public bool hasBackwardImpulse;
+
+			internal LogicalWindowThunk(
+				int dataDate,
+				int logicalStart, int logicalFinish,
+				ActivityInputs activity,
+				ProcessedCalendar calendar,
+				int remDuration,
+				Dictionary<int, int> trueRemFinishesForActivitiesAffectedByP6Bug,
+				bool isP6Mode, bool hasBackwardImpulse
+			) {
+				this.dataDate = dataDate;
+				this.logicalStart = logicalStart;
+				this.logicalFinish = logicalFinish;
+				this.activity = activity;
+				this.calendar = calendar;
+				this.remDuration = remDuration;
+				this.trueRemFinishesForActivitiesAffectedByP6Bug = trueRemFinishesForActivitiesAffectedByP6Bug;
+				this.isP6Mode = isP6Mode;
+				this.hasBackwardImpulse = hasBackwardImpulse;
+			}
+
+			public override (int, int) Invoke(Unit unitVar) {
+				if (logicalFinish > int.MinValue) {
+					FSharpFunc<Unit, (int, int)> anchored = new ActivityWindowThunk(
+						dataDate, logicalStart, logicalFinish, activity, calendar, remDuration,
+						trueRemFinishesForActivitiesAffectedByP6Bug, isP6Mode, hasBackwardImpulse
+					);
+					return anchored.Invoke(null);
+				}
+
+				// open activity
+				if (activity.isFinished) {
+					return (
+						System.Math.Max(logicalStart, System.Math.Min(dataDate, activity.actualStart)),
+						System.Math.Max(logicalStart, System.Math.Min(dataDate, activity.actualFinish))
+					);
+				}
+
+				int wS = calendar.ToWorkingTime(System.Math.Max(dataDate, logicalStart));
+				int realS = hasBackwardImpulse
+					? calendar.ToRealTimeFinishUnsafe(wS)
+					: calendar.ToRealTimeStartUnsafe(wS);
+
+				int realF = calendar.ToRealTimeFinish(wS + remDuration);
+				return (realS, System.Math.Max(realS, realF));
+			}
+		}
+
+		[System.Serializable]
+		internal sealed partial class ActivityTypeWindowThunk : FSharpFunc<Unit, (int, int)> {
+			public int dataDate;
+			public ActivityInputs activity;
+			public Drarotro.ActivityType activityType;
+			public ProcessedCalendar calendar;
+			public int remDuration;
+			public bool hasBackwardImpulse;
+
+			internal ActivityTypeWindowThunk(
+				int dataDate,
+				ActivityInputs activity,
+				Drarotro.ActivityType activityType,
+				ProcessedCalendar calendar,
+				int remDuration,
+				bool hasBackwardImpulse
+			) {
+				this.dataDate = dataDate;
+				this.activity = activity;
+				this.activityType = activityType;
+				this.calendar = calendar;
+				this.remDuration = remDuration;
+				this.hasBackwardImpulse = hasBackwardImpulse;
+			}
+		}
+
+		#endregion
+	}
+}
