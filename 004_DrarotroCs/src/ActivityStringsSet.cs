@@ -276,7 +276,7 @@ namespace Drarotro.Cs
             }
 
             var orderedIndices = new int[numItems];
-            Da.Cs.DataProcessing.FillIncreasing(orderedIndices, 0);
+            DataProcessing.FillIncreasing(orderedIndices, 0);
 
             var orderedByCount = new int[numItems];
             Array.Copy(counts, orderedByCount, counts.Length);

@@ -40,5 +40,16 @@ namespace Drarotro.Cs
 
             return max;
         }
+
+        /// <summary>
+        /// Writes start, start + 1, start + 2, ... into every slot of array.
+        /// </summary>
+        public static void FillIncreasing(int[] array, int start)
+        {
+            for (var i = 0; i < array.Length; i++)
+            {
+                array[i] = start + i;
+            }
+        }
     }
 }
