@@ -8,10 +8,9 @@
 namespace Drarotro.Scheduling;
 
 using System;
-using Microsoft.Experimental.Collections;
 using Microsoft.FSharp.Core;
 using UtilFs.Collections;
-using static Calendars;
+using static Drarotro.Scheduling.Calendars;
 using static Microsoft.FSharp.Core.Operators;
 
 public static partial class Engine        {
@@ -30,7 +29,7 @@ public static partial class Engine        {
       // The constraint date comes from clearing the sign bit of exists_activityConstraint and
       // shifting out its low three bits.
       int cs = (activity.exists_activityConstraint &  Int32.MaxValue) >> 3, s;
-      if  (activityType == ActivityType.Milestone) {
+      if  (activityType == ActivityType.FinishMilestone) {
         int sta = cs < dataDate ? dataDate: cs;
         s = calendar.ShiftToNextStartOrFinish(sta);
         return (s, s);
@@ -114,7 +113,7 @@ public static partial class Engine        {
         // the constraint date itself.
         int cf = (activity.exists_activityConstraint & Int32.MaxValue) >> 3,
           cfWorkTime = calendar.ToWorkingTime(cf),
-          s = activityType == ActivityType.Milestone?
+          s = activityType == ActivityType.FinishMilestone?
             calendar.ShiftToNextStartOrFinish(cf):
             (cfWorkTime < remDuration?
               0:

@@ -3,12 +3,11 @@ using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using System;
 using System.Runtime.CompilerServices;
-using Microsoft.Experimental.Collections;
 using UtilFs;
 using UtilFs.Collections;
 using Drarotro;
 using static Drarotro.Helpers;
-using Calendars;
+using static Drarotro.Scheduling.Calendars;
 
 namespace Drarotro.Scheduling;
 
@@ -42,16 +41,16 @@ public static partial class Engine
         bool hasLag = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 536870912) != 0;
         int drivingDate;
         bool isActive;
-        if (relationshipType == RelationshipType.FS || relationshipType == RelationshipType.FF)
+        if (relationshipType == RelationshipType.FinishToStart || relationshipType == RelationshipType.FinishToFinish)
         {
           int predFinish = output.actRemEarlyFinishes.rawArrayUnsafe[relatedId];
           if (hasLag)
           {
             int lag = schedule.lags.rawArrayUnsafe[relId];
             Calendars.ProcessedCalendar calendar = schedule.calendars.rawArrayUnsafe[pred.calendarId];
-            if (impulse == Engine.Impulse.StartActivity && (actImpulse.rawArrayUnsafe[relatedId].cu & 6) != 0)
+            if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithFinishEndpoint(predFinish, lag, calendar);
-            else if (impulse == Engine.Impulse.PulseStartToFinish && (actImpulse.rawArrayUnsafe[relatedId].cu & 6) != 0)
+            else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithStartEndpoint(predFinish, lag, calendar);
             else
               drivingDate = applyLag(predFinish, lag, calendar);
@@ -87,9 +86,9 @@ public static partial class Engine
           {
             int lag = schedule.lags.rawArrayUnsafe[relId];
             Calendars.ProcessedCalendar calendar = schedule.calendars.rawArrayUnsafe[pred.calendarId];
-            if (impulse == Engine.Impulse.StartActivity && (actImpulse.rawArrayUnsafe[relatedId].cu & 6) != 0)
+            if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithFinishEndpoint(predStart, lag, calendar);
-            else if (impulse == Engine.Impulse.PulseStartToFinish && (actImpulse.rawArrayUnsafe[relatedId].cu & 6) != 0)
+            else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithStartEndpoint(predStart, lag, calendar);
             else
               drivingDate = applyLag(predStart, lag, calendar);
@@ -102,8 +101,8 @@ public static partial class Engine
         relDrivingIsActive.rawArrayUnsafe[relId] = isActive;
         switch (relationshipType)
         {
-          case RelationshipType.FS:
-          case RelationshipType.SS:
+          case RelationshipType.FinishToStart:
+          case RelationshipType.StartToStart:
             logicalStart = logicalStart < drivingDate ? drivingDate : logicalStart;
             break;
           default:
@@ -175,7 +174,7 @@ public static partial class Engine
         bool hasLag = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 536870912) != 0;
         int drivingDate;
         bool isActive;
-        if (relationshipType == RelationshipType.FS || relationshipType == RelationshipType.FF)
+        if (relationshipType == RelationshipType.FinishToStart || relationshipType == RelationshipType.FinishToFinish)
         {
           int predFinish = output.actRemEarlyFinishes.rawArrayUnsafe[relatedId];
           if (hasLag)
@@ -184,9 +183,9 @@ public static partial class Engine
             int remLag = remLags.rawArrayUnsafe[relId];
             if (pred.actualFinish >= int.MaxValue)
             {
-              if (impulse == Engine.Impulse.StartActivity && (actImpulse.rawArrayUnsafe[relatedId].cu & 2) != 0)
+              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0)
                 drivingDate = applyLagWithFinishEndpoint(predFinish, remLag, calendar);
-              else if (impulse == Engine.Impulse.PulseStartToFinish && (actImpulse.rawArrayUnsafe[relatedId].cu & 2) != 0)
+              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0)
                 drivingDate = applyLagWithStartEndpoint(predFinish, remLag, calendar);
               else
                 drivingDate = applyLag(predFinish, remLag, calendar);
@@ -195,9 +194,9 @@ public static partial class Engine
             else
             {
               int shifted;
-              if (impulse == Engine.Impulse.StartActivity && (actImpulse.rawArrayUnsafe[relatedId].cu & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
+              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
                 shifted = applyLagWithFinishEndpoint(predFinish, remLag, calendar);
-              else if (impulse == Engine.Impulse.PulseStartToFinish && (actImpulse.rawArrayUnsafe[relatedId].cu & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
+              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
                 shifted = applyLagWithStartEndpoint(predFinish, remLag, calendar);
               else
                 shifted = applyLag(predFinish, remLag, calendar);
@@ -219,7 +218,7 @@ public static partial class Engine
             isActive = pred.actualFinish >= int.MaxValue || retAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedFinishPred;
           }
         }
-        else if (relationshipType == RelationshipType.SS && schedule.ignoreRetainedLogicForStartToStart && pred.actualStart < int.MaxValue)
+        else if (relationshipType == RelationshipType.StartToStart && schedule.ignoreRetainedLogicForStartToStart && pred.actualStart < int.MaxValue)
         {
           int actualStart = pred.actualStart;
           int start = inputDataDate < actualStart ? inputDataDate : actualStart;
@@ -253,9 +252,9 @@ public static partial class Engine
               int shifted;
               if (predLogicalStart == int.MinValue)
                 shifted = int.MinValue;
-              else if (impulse == Engine.Impulse.StartActivity && (actImpulse.rawArrayUnsafe[relatedId].cu & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
+              else if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
                 shifted = applyLagWithFinishEndpoint(predLogicalStart, remLag, calendar);
-              else if (impulse == Engine.Impulse.PulseStartToFinish && (actImpulse.rawArrayUnsafe[relatedId].cu & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
+              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
                 shifted = applyLagWithStartEndpoint(predLogicalStart, remLag, calendar);
               else
                 shifted = applyLag(predLogicalStart, remLag, calendar);
@@ -264,9 +263,9 @@ public static partial class Engine
             }
             else if (pred.actualStart >= int.MaxValue)
             {
-              if (impulse == Engine.Impulse.StartActivity && (actImpulse.rawArrayUnsafe[relatedId].cu & 4) != 0)
+              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0)
                 drivingDate = applyLagWithFinishEndpoint(predStart, remLag, calendar);
-              else if (impulse == Engine.Impulse.PulseStartToFinish && (actImpulse.rawArrayUnsafe[relatedId].cu & 4) != 0)
+              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0)
                 drivingDate = applyLagWithStartEndpoint(predStart, remLag, calendar);
               else
                 drivingDate = applyLag(predStart, remLag, calendar);
@@ -275,9 +274,9 @@ public static partial class Engine
             else
             {
               int shifted;
-              if (impulse == Engine.Impulse.StartActivity && (actImpulse.rawArrayUnsafe[relatedId].cu & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
+              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
                 shifted = applyLagWithFinishEndpoint(predStart, remLag, calendar);
-              else if (impulse == Engine.Impulse.PulseStartToFinish && (actImpulse.rawArrayUnsafe[relatedId].cu & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
+              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
                 shifted = applyLagWithStartEndpoint(predStart, remLag, calendar);
               else
                 shifted = applyLag(predStart, remLag, calendar);
@@ -311,8 +310,8 @@ public static partial class Engine
         relDrivingIsActive.rawArrayUnsafe[relId] = isActive;
         switch (relationshipType)
         {
-          case RelationshipType.FS:
-          case RelationshipType.SS:
+          case RelationshipType.FinishToStart:
+          case RelationshipType.StartToStart:
             logicalStart = logicalStart < drivingDate ? drivingDate : logicalStart;
             hasRetainedStartPred = hasRetainedStartPred || isActive;
             break;

@@ -116,8 +116,8 @@ namespace Drarotro.Scheduling
                         // the successor's finish.
                         switch (relationshipType)
                         {
-                            case Drarotro.RelationshipType.StartStart:
-                            case Drarotro.RelationshipType.FinishStart:
+                            case Drarotro.RelationshipType.FinishToStart:
+                            case Drarotro.RelationshipType.StartToStart:
                                 successorRemLateStart = actBackwardRemStarts.rawArrayUnsafe[relationship.relatedId];
                                 successorRemLateStart_withCiel = MinInstant(actLateStarts.rawArrayUnsafe[relationship.relatedId], actLogicalLateStarts.rawArrayUnsafe[relationship.relatedId]);
                                 successorRemLateFinish = actStartWeakCriticalityCutoff.rawArrayUnsafe[relationship.relatedId];
@@ -193,13 +193,13 @@ namespace Drarotro.Scheduling
                         relIsDriving.rawArrayUnsafe[successorActivityId] = successorCalendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, successorRemLateStart) <= 0;
 
                         int relationshipTotalFloat;
-                        // Folds the link into the running state. SS and SF links update the
-                        // finish-named accumulators, FS links are excluded by the guarded case,
+                        // Folds the link into the running state. FS and FF links update the
+                        // finish-named accumulators, SS links are excluded by the guarded case,
                         // and every other type updates the start-named ones.
                         switch (relationshipType)
                         {
-                            case Drarotro.RelationshipType.StartStart:
-                            case Drarotro.RelationshipType.StartFinish:
+                            case Drarotro.RelationshipType.FinishToStart:
+                            case Drarotro.RelationshipType.FinishToFinish:
                             {
                                 remFinishWeakCriticalityCutoff = MinInstant(remFinishWeakCriticalityCutoff, laggedSuccessorRemLateStart_withCiel);
 
@@ -223,15 +223,15 @@ namespace Drarotro.Scheduling
                                 break;
                             }
                             // For a started activity under ignoreRetainedLogicForStartToStart, an
-                            // FS link gets unlimited float and updates none of the accumulators,
+                            // SS link gets unlimited float and updates none of the accumulators,
                             // though relIsDriving was already written for it.
-                            case Drarotro.RelationshipType.FinishStart when schedule.ignoreRetainedLogicForStartToStart && activity.actualStart < int.MaxValue:
+                            case Drarotro.RelationshipType.StartToStart when schedule.ignoreRetainedLogicForStartToStart && activity.actualStart < int.MaxValue:
                                 relationshipTotalFloat = int.MaxValue;
                                 break;
                             default:
                             {
-                                // Reached by FS links not caught by the guard above and by every
-                                // type other than SS and SF.
+                                // Reached by SS links not caught by the guard above and by every
+                                // type other than FS and FF.
                                 startFloatDrivingProjectFinish = Math.Min(startFloatDrivingProjectFinish, successorRemLateStart);
 
                                 int laggedSuccessorRemLateFinish;

@@ -123,7 +123,7 @@ namespace Drarotro.Scheduling
             int num;
             int num2;
             int num3;
-            if (activityType == Drarotro.ActivityType.Milestone)
+            if (activityType == Drarotro.ActivityType.FinishMilestone)
             {
                 if (activity.isFinished)
                 {
@@ -146,7 +146,7 @@ namespace Drarotro.Scheduling
             int num2;
             int num4;
             int num5;
-            if (constraintType == ActivityConstraintType.Mandatory)
+            if (constraintType == ActivityConstraintType.MandatoryStart)
             {
                 num = (activity.exists_activityConstraint & int.MaxValue) >> 3;
                 num2 = calendar.ToWorkingTime(((num < dataDate) ? dataDate : num));
@@ -154,7 +154,7 @@ namespace Drarotro.Scheduling
                 num5 = calendar.ToRealTimeFinish(num2 + remDuration);
                 return new ValueTuple<int, int>(num4, (num4 >= num5) ? num4 : num5);
             }
-            return (constraintType == ActivityConstraintType.ASAP) ?
+            return (constraintType == ActivityConstraintType.MandatoryFinish) ?
                 new ActivityTypeWindowThunk(dataDate, activity, activityType, calendar, remDuration, hasBackwardImpulse).Invoke(null) :
                 new ConstrainedRemDatesGeneralThunk(dataDate, activity, activityType, constraintType, calendar, remDuration, remStart, remFinish, hasBackwardImpulse).Invoke(null);
         }
@@ -303,7 +303,7 @@ namespace Drarotro.Scheduling
                     int num9;
                     int num12;
                     ValueTuple<int, int> tuple11;
-                    if (type == Drarotro.ActivityType.Milestone)
+                    if (type == Drarotro.ActivityType.FinishMilestone)
                     {
                         if (activity.actualFinish < int.MaxValue)
                         {
@@ -332,7 +332,7 @@ namespace Drarotro.Scheduling
                     if ((activity.hasSuspension_hasExternalEarlyStart_isConstrained & 4) != 0 && activity.actualStart == int.MaxValue)
                     {
                         ActivityConstraintType constraintType = (ActivityConstraintType)(activity.exists_activityConstraint & 7);
-                        if (constraintType == ActivityConstraintType.Mandatory)
+                        if (constraintType == ActivityConstraintType.MandatoryStart)
                         {
                             num12 = (activity.exists_activityConstraint & int.MaxValue) >> 3;
                             num9 = calendar.ToWorkingTime((num12 < num) ? num : num12);
@@ -340,15 +340,15 @@ namespace Drarotro.Scheduling
                             num5 = calendar.ToRealTimeFinish(num9 + inputInteger);
                             tuple12 = new ValueTuple<int, int>(num15, (num15 < num5) ? num5 : num15);
                         }
-                        else if (constraintType == ActivityConstraintType.ASAP)
+                        else if (constraintType == ActivityConstraintType.MandatoryFinish)
                         {
-                            tuple12 = ComputeAsapRemDates(num, activity, type, calendar,
-                                inputInteger, null);
+                            tuple12 = new ActivityTypeWindowThunk(num, activity, type, calendar,
+                                inputInteger, false).Invoke(null);
                         }
                         else
                         {
-                            tuple12 = ComputeConstrainedRemDates(num, activity, type, calendar,
-                                inputInteger, item3, item4, constraintType, null);
+                            tuple12 = new ConstrainedRemDatesGeneralThunk(num, activity, type, constraintType, calendar,
+                                inputInteger, item3, item4, false).Invoke(null);
                         }
                     }
                     else

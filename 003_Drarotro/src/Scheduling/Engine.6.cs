@@ -46,13 +46,13 @@ namespace Drarotro.Scheduling
         impulse == Impulse.Forward ? (false, true) :
         throw new Exception("impossible");
 
-      if (forwardImpulse) impulseData.thruForwardCalculableActivities.Clear();
+      if (forwardImpulse) impulseData.pseudoShiftingALAPActsOutput.Clear();
 
-      var dragLag = impulseData.dragLag;
-      var backwardShiftingChanges = impulseData.backwardShiftingChanges;
-      var forwardShiftingChanges = impulseData.forwardShiftingChanges;
-      var actShiftingStatuses = impulseData.actShiftingStatuses;
-      var forwardDirThrus = impulseData.thruForwardCalculableActivities;
+      var dragLag = impulseData.actMinRemainingBeforeStall;
+      var backwardShiftingChanges = impulseData.actWasPushedOutput;
+      var forwardShiftingChanges = impulseData.actIsBeingPushedOutput;
+      var actShiftingStatuses = impulseData.actIsShiftingOutput;
+      var forwardDirThrus = impulseData.pseudoShiftingALAPActsOutput;
 
       var minUntilNextPotentialIsShiftingChange_aux = Int32.MaxValue;
       var minUntilNextStartJump_aux = Int32.MaxValue;
@@ -68,7 +68,7 @@ namespace Drarotro.Scheduling
         var relId = rel.exists_ignored_hasLag_unused_isFinal_relType_id & RelIdMask;
         var drivingDate = relFinishDates.rawArrayUnsafe[relId];
 
-        if ((actShiftingStatuses.rawArrayUnsafe[rel.relatedId].flags & 2) == 0) return Int32.MaxValue;
+        if ((actShiftingStatuses.rawArrayUnsafe[rel.relatedId].StatusFlags & 2) == 0) return Int32.MaxValue;
         if (related.actualFinish == Int32.MaxValue)
           return relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, targetFinish);
 
@@ -86,7 +86,7 @@ namespace Drarotro.Scheduling
         var relatedCal = schedule.calendars.rawArrayUnsafe[related.calendarId];
         var relId = rel.exists_ignored_hasLag_unused_isFinal_relType_id & RelIdMask;
         var drivingDate = relFinishDates.rawArrayUnsafe[relId];
-        var relatedFlags = actShiftingStatuses.rawArrayUnsafe[rel.relatedId].flags;
+        var relatedFlags = actShiftingStatuses.rawArrayUnsafe[rel.relatedId].StatusFlags;
 
         if (related.actualStart == Int32.MaxValue)
           return (relatedFlags & 4) != 0 ? relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, targetFinish) : Int32.MaxValue;
@@ -116,7 +116,7 @@ namespace Drarotro.Scheduling
           var hasWorkPerformed_backwardPass = false;
 
           if (backwardImpulse)
-            hasWorkPerformed_backwardPass = (actShiftingStatuses.rawArrayUnsafe[act.id].flags & 6) != 0;
+            hasWorkPerformed_backwardPass = (actShiftingStatuses.rawArrayUnsafe[act.id].StatusFlags & 6) != 0;
 
           int actStart, actFinish;
           if (actType == Drarotro.ActivityType.FinishMilestone)
@@ -132,23 +132,23 @@ namespace Drarotro.Scheduling
           if ((act.hasSuspension_hasExternalEarlyStart_isConstrained & 4) != 0)
           {
             var hasStartConstraint =
-              constraintType == ActivityConstraintType.StartOnASpecificDate ||
-              constraintType == ActivityConstraintType.StartNoEarlierThan;
+              constraintType == ActivityConstraintType.MandatoryStart ||
+              constraintType == ActivityConstraintType.MandatoryFinish;
 
             if (act.actualStart == Int32.MaxValue || hasStartConstraint)
             {
               int actStart1, actFinish1;
-              if (constraintType == ActivityConstraintType.StartOnASpecificDate)
+              if (constraintType == ActivityConstraintType.MandatoryStart)
               {
                 var constraintDate = (act.exists_activityConstraint & Int32.MaxValue) >> 3;
                 var workingStart = cal.ToWorkingTime(Math.Max(constraintDate, dataDate));
                 actStart1 = hasWorkPerformed_backwardPass ? cal.ToRealTimeFinish(workingStart) : cal.ToRealTimeStart(workingStart);
                 actFinish1 = Math.Max(actStart1, cal.ToRealTimeFinish(workingStart + rd));
               }
-              else if (constraintType == ActivityConstraintType.StartNoEarlierThan)
-                (actStart1, actFinish1) = computeDatesForStartNoEarlierThan(dataDate, act, actType, cal, rd, hasWorkPerformed_backwardPass, null);
+              else if (constraintType == ActivityConstraintType.MandatoryFinish)
+                (actStart1, actFinish1) = new ActivityTypeWindowThunk(dataDate, act, actType, cal, rd, hasWorkPerformed_backwardPass).Invoke(null);
               else
-                (actStart1, actFinish1) = computeDatesConstrained(dataDate, act, actType, constraintType, cal, rd, hasWorkPerformed_backwardPass, actStart, actFinish, null);
+                (actStart1, actFinish1) = new ConstrainedRemDatesGeneralThunk(dataDate, act, actType, constraintType, cal, rd, actStart, actFinish, hasWorkPerformed_backwardPass).Invoke(null);
 
               if (hasStartConstraint)
               {
@@ -174,8 +174,8 @@ namespace Drarotro.Scheduling
 
             var retainedLogicApplies =
               (act.hasSuspension_hasExternalEarlyStart_isConstrained & 4) == 0 ||
-              !(constraintType == ActivityConstraintType.StartOnASpecificDate ||
-                constraintType == ActivityConstraintType.StartNoEarlierThan);
+              !(constraintType == ActivityConstraintType.MandatoryStart ||
+                constraintType == ActivityConstraintType.MandatoryFinish);
 
             var ignoreAssociatedConstraint = actStart == dataDate && newEarlyStart;
 
@@ -194,7 +194,7 @@ namespace Drarotro.Scheduling
 
                 var relId = rel.exists_ignored_hasLag_unused_isFinal_relType_id & RelIdMask;
                 var relType = (RelType) ((rel.exists_ignored_hasLag_unused_isFinal_relType_id >> RelTypeShift) & 3);
-                var relatedFlags = actShiftingStatuses.rawArrayUnsafe[rel.relatedId].flags;
+                var relatedFlags = actShiftingStatuses.rawArrayUnsafe[rel.relatedId].StatusFlags;
                 var drivingDate = relFinishDates.rawArrayUnsafe[relId];
                 var related = schedule.activities.rawArrayUnsafe[rel.relatedId];
                 var relatedCal = schedule.calendars.rawArrayUnsafe[related.calendarId];
@@ -204,7 +204,7 @@ namespace Drarotro.Scheduling
 
                 switch (relType)
                 {
-                  case RelType.FinToSta:
+                  case RelType.FinishToStart:
                   {
                     if ((relatedFlags & 2) == 0) break;
 
@@ -225,7 +225,7 @@ namespace Drarotro.Scheduling
                         laxEs == Int32.MinValue ? Int32.MaxValue : laxEs - drivingDate);
                     break;
                   }
-                  case RelType.StaToSta:
+                  case RelType.StartToStart:
                   {
                     if (schedule.ignoreRetainedLogicForStartToStart && related.actualStart < Int32.MaxValue) break;
 
@@ -252,7 +252,7 @@ namespace Drarotro.Scheduling
                         laxEs == Int32.MinValue ? Int32.MaxValue : relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, laxEs));
                     break;
                   }
-                  case RelType.FinToFin:
+                  case RelType.FinishToFinish:
                   {
                     var targetFinish = trueRemFinishesForP6BugActivities.TryGetValue(act.id, out var trueFinish) ? trueFinish : actFinish;
 
@@ -304,7 +304,7 @@ namespace Drarotro.Scheduling
                     minUntilNextStartJump_aux = Math.Min(minUntilNextStartJump_aux, relatedCal.GetRealTimeDistanceToNextNonworkingPeriodForPotentialNegative(drivingDate));
                 }
 
-                if (relType == RelType.FinToSta || relType == RelType.StaToSta)
+                if (relType == RelType.FinishToStart || relType == RelType.StartToStart)
                 {
                   earliestPossibleMaterialImpactOfForwardPassStart = Math.Min(earliestPossibleMaterialImpactOfForwardPassStart, impact);
                   earliestPossibleMaterialImpactOfLogicStart = Math.Min(earliestPossibleMaterialImpactOfLogicStart, logicalImpact);
@@ -345,7 +345,7 @@ namespace Drarotro.Scheduling
                     if ((rel.exists_ignored_hasLag_unused_isFinal_relType_id & RelExistsIgnoredMask) != Int32.MinValue) continue;
 
                     var relType = (RelType) ((rel.exists_ignored_hasLag_unused_isFinal_relType_id >> RelTypeShift) & 3);
-                    var candidate = relType == RelType.FinToSta || relType == RelType.FinToFin ?
+                    var candidate = relType == RelType.FinishToStart || relType == RelType.FinishToFinish ?
                       finishDrivenImpact(rel, actFinish1) :
                       startDrivenImpact(rel, actFinish1);
 
@@ -359,9 +359,9 @@ namespace Drarotro.Scheduling
                   if ((rel.exists_ignored_hasLag_unused_isFinal_relType_id & RelExistsIgnoredMask) != Int32.MinValue) continue;
 
                   var relType = (RelType) ((rel.exists_ignored_hasLag_unused_isFinal_relType_id >> RelTypeShift) & 3);
-                  if (relType == RelType.FinToFin)
+                  if (relType == RelType.FinishToFinish)
                     earliestPossibleMaterialImpactOfForwardPassFinish = Math.Min(earliestPossibleMaterialImpactOfForwardPassFinish, finishDrivenImpact(rel, actFinish1));
-                  else if (relType == RelType.StaToFin)
+                  else if (relType == RelType.StartToFinish)
                     earliestPossibleMaterialImpactOfForwardPassFinish = Math.Min(earliestPossibleMaterialImpactOfForwardPassFinish, startDrivenImpact(rel, actFinish1));
                 }
             }
@@ -415,7 +415,7 @@ namespace Drarotro.Scheduling
 
           if (act.actualFinish < Int32.MaxValue)
           {
-            statuses.rawArrayUnsafe[act.id] = ActivityStatus.Finished;
+            statuses.rawArrayUnsafe[act.id] = ActivityStatus.Completed;
             projFinish = Math.Max(projFinish, act.actualFinish);
           }
           else

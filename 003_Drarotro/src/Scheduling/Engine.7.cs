@@ -199,14 +199,14 @@ namespace Drarotro.Scheduling {
                     }
                     var (init_constrainedStart_In, init_constrainedFinish_In) = init_constrained;
 
-                    var isStartOrLateConstraint = constraintType == ActivityConstraintType.EarlyStart | constraintType == ActivityConstraintType.AsLateAsPossible;
+                    var isStartOrLateConstraint = constraintType == ActivityConstraintType.MandatoryStart | constraintType == ActivityConstraintType.MandatoryFinish;
                     ValueTuple<int, int> constrained;
                     // Bit value 4 marks a constraint. It applies to activities without an actual
-                    // start, and to started ones only for early-start or as-late-as-possible
+                    // start, and to started ones only for mandatory start or mandatory finish
                     // constraints.
                     if ((activity.hasSuspension_hasExternalEarlyStart_isConstrained & 4) != 0
                         && (activity.actualStart >= Int32.MaxValue || isStartOrLateConstraint)) {
-                        if (constraintType == ActivityConstraintType.EarlyStart) {
+                        if (constraintType == ActivityConstraintType.MandatoryStart) {
                             // The date sits above the three type bits, with the sign bit masked
                             // off. Example: field 0x8000_0051 gives type bits 1 and date 10.
                             var constraintDate = (activity.exists_activityConstraint & Int32.MaxValue) >> 3;
@@ -216,10 +216,10 @@ namespace Drarotro.Scheduling {
                             var t = activityCalendar.ToWorkingTime(Math.Max(constraintDate, dataDate));
                             var constrainedStart_ = backwardIsInEffect ? activityCalendar.ToRealTimeFinish(t) : activityCalendar.ToRealTimeStart(t);
                             constrained = (constrainedStart_, Math.Max(constrainedStart_, activityCalendar.ToRealTimeFinish(t + init_remDuration_)));
-                        } else if (constraintType == ActivityConstraintType.AsLateAsPossible) {
-                            constrained = cr(dataDate, activity, activityType, activityCalendar, init_remDuration_, backwardIsInEffect, null);
+                        } else if (constraintType == ActivityConstraintType.MandatoryFinish) {
+                            constrained = new ActivityTypeWindowThunk(dataDate, activity, activityType, activityCalendar, init_remDuration_, backwardIsInEffect).Invoke(null);
                         } else {
-                            constrained = cs(dataDate, activity, activityType, constraintType, activityCalendar, init_remDuration_, backwardIsInEffect, init_constrainedStart_In, init_constrainedFinish_In, null);
+                            constrained = new ConstrainedRemDatesGeneralThunk(dataDate, activity, activityType, constraintType, activityCalendar, init_remDuration_, init_constrainedStart_In, init_constrainedFinish_In, backwardIsInEffect).Invoke(null);
                         }
                     } else {
                         // Unconstrained or ineligible activities keep the dates from the logical
@@ -238,7 +238,7 @@ namespace Drarotro.Scheduling {
                                 ? autoCompute[activity.id] == 0
                                 : true;
                         // Only unfinished activities whose start isn't held by an active
-                        // early-start or as-late-as-possible constraint scan their predecessors.
+                        // mandatory start or mandatory finish constraint scan their predecessors.
                         // Otherwise both slacks stay at int.MaxValue.
                         var followsDrivingPredecessors = activity.actualFinish >= Int32.MaxValue
                             && ((activity.hasSuspension_hasExternalEarlyStart_isConstrained & 4) == 0 || !isStartOrLateConstraint);

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Calendars;
+using static Drarotro.Scheduling.Calendars;
 
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Quotations;

@@ -1,11 +1,10 @@
 using System;
 using System.Linq;
-using Microsoft.Experimental.Collections;
 using UtilFs;
 using UtilFs.Collections;
 
 using Drarotro;
-using Calendars;
+using static Drarotro.Scheduling.Calendars;
 
 /// Functions for computing logical dates in imported and simulated schedules.
 namespace Drarotro.Scheduling
@@ -98,10 +97,10 @@ namespace Drarotro.Scheduling
             ScheduleInputs<T> schedule, ActivityInputs activity, RelationshipInputs predRelationship)
             {
                 var predActivity = schedule.activities[predRelationship.relatedId];
-                var remainingLag = schedule.lags[predRelationship.id];
+                var remainingLag = schedule.lags[predRelationship.Id];
                 var predCalendar = schedule.calendars[predActivity.calendarId];
 
-                var relType = predRelationship.relType;
+                var relType = predRelationship.RelType;
                 if (relType == RelationshipType.FinishToStart)
                 {
                     if (activity.actualFinish < Int32.MaxValue && predActivity.actualFinish < Int32.MaxValue)
@@ -217,7 +216,7 @@ namespace Drarotro.Scheduling
                 var relationship = schedule.predecessorRelationships[i];
                 i++;
                 hasMorePreds = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & (1 << 27)) == 0;
-                int iRel = relationship.id;
+                int iRel = relationship.Id;
                 if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & (-(1 << 30))) != Int32.MinValue)
                 {
                     relDrivingDates.rawArrayUnsafe[iRel] = Int32.MinValue; // only for debugging
@@ -227,7 +226,7 @@ namespace Drarotro.Scheduling
                 }
 
                 var predIndex = relationship.relatedId;
-                var relType = relationship.relType;
+                var relType = relationship.RelType;
                 var pred = schedule.activities[predIndex];
 
                 int relDrivingDate;
@@ -367,7 +366,7 @@ namespace Drarotro.Scheduling
                 var relationship = schedule.predecessorRelationships[i];
                 i++;
                 hasMorePreds = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & (1 << 27)) == 0;
-                int iRel = relationship.id;
+                int iRel = relationship.Id;
                 if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & (-(1 << 30))) != Int32.MinValue)
                 {
                     relDrivingDates.rawArrayUnsafe[iRel] = Int32.MinValue; // only for debugging
@@ -377,7 +376,7 @@ namespace Drarotro.Scheduling
                 }
 
                 var predIndex = relationship.relatedId;
-                var relType = relationship.relType;
+                var relType = relationship.RelType;
                 var pred = schedule.activities[predIndex];
 
                 int relDrivingDate;

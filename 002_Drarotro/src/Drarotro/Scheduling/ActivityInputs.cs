@@ -261,6 +261,10 @@ namespace Drarotro.Scheduling
 
     public Boolean Equals(ForwardPassMode obj) => !(obj is null) && tag == obj.tag;
 
+    public Int32 GetHashCode(System.Collections.IEqualityComparer comp) => tag;
+
+    public Boolean Equals(Object obj, System.Collections.IEqualityComparer comp) => obj is ForwardPassMode other && tag == other.tag;
+
     public override Boolean Equals(Object obj) => obj is ForwardPassMode other && Equals(other);
   }
 }

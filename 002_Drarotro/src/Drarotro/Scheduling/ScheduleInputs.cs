@@ -19,7 +19,7 @@ namespace Drarotro.Scheduling
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         internal TypedIndexArray<int> activityWbsNodeIds;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal TypedIndexArray<Drarotro.Scheduling.ActivityConstraint> constraintList;
+        internal TypedIndexArray<Drarotro.ActivityConstraint> constraintList;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         internal Dictionary<int, ValueTuple<int, int>> suspendResumeWindows;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -100,7 +100,7 @@ namespace Drarotro.Scheduling
             }
         }
         [CompilationMapping(SourceConstructFlags.Field, 4)]
-        public TypedIndexArray<Drarotro.Scheduling.ActivityConstraint> activityConstraints
+        public TypedIndexArray<Drarotro.ActivityConstraint> activityConstraints
         {
             [System.Diagnostics.DebuggerNonUserCode]
             get
@@ -376,7 +376,7 @@ namespace Drarotro.Scheduling
                 num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Calendars.ProcessedCalendar>>(comp, calendarList) + (num << 6) + (num >> 2));
                 num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Dictionary<int, ExternalEarlyStartDate>>(comp, externalEarlyStartMap) + (num << 6) + (num >> 2));
                 num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Dictionary<int, ValueTuple<int, int>>>(comp, suspendResumeWindows) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Drarotro.Scheduling.ActivityConstraint>>(comp, constraintList) + (num << 6) + (num >> 2));
+                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Drarotro.ActivityConstraint>>(comp, constraintList) + (num << 6) + (num >> 2));
                 num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, activityWbsNodeIds) + (num << 6) + (num >> 2));
                 num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, activityNameIds) + (num << 6) + (num >> 2));
                 num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Drarotro.Scheduling.ActivityInputs>>(comp, activityList) + (num << 6) + (num >> 2));
