@@ -10,7 +10,6 @@ using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Linq;
-using Microsoft.Experimental.Collections;
 using System.Runtime.InteropServices;
 using HashCompare = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare;
 
@@ -196,6 +195,430 @@ namespace Drarotro
                 count = count + 1;
             }
             return count;
+        }
+
+        /// <summary>
+        /// Opens an XER file for reading and checks its ERMHDR header line.
+        /// </summary>
+        internal static LineByLineFileStreamReader openXerFile(string file)
+        {
+            System.IO.FileStream stream;
+            try
+            {
+                stream = new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read, 4096, System.IO.FileOptions.SequentialScan);
+            }
+            catch (System.IO.FileNotFoundException notFound)
+            {
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewFileNotFound(notFound));
+            }
+            catch (Exception ex)
+            {
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewFileOpenUnknown(ex));
+            }
+            LineByLineFileStreamReader reader = new LineByLineFileStreamReader(stream);
+            if (!reader.tryReadLine(out ReadOnlySpan<byte> header) || !header.StartsWith("ERMHDR"u8))
+            {
+                reader.Dispose();
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.InvalidHeaderLine);
+            }
+            return reader;
+        }
+
+        /// <summary>
+        /// Reads the "%F" line that follows a table's "%T" line and the column of each wanted field.
+        /// </summary>
+        internal static Dictionary<string, int> readTableColumns(LineByLineFileStreamReader reader, string tableName, string[] fieldNames, FSharpFunc<KeyValuePair<string, int>, bool> missingFilter)
+        {
+            if (!reader.tryReadLine(out ReadOnlySpan<byte> fieldsLine) || !fieldsLine.StartsWith("%F\t"u8))
+            {
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewTableMissingFieldsLine(tableName));
+            }
+            Dictionary<string, int> columns = getColumnIndices(fieldsLine, fieldNames);
+            if (SeqModule.Exists(missingFilter, columns))
+            {
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewTableIsMissingFields(tableName));
+            }
+            return columns;
+        }
+
+        /// <summary>
+        /// The date that stands for an activity: its start for a start milestone, else its finish;
+        /// the actual date where there is one, else the early date.
+        /// </summary>
+        internal static ParsedDateTime activityDate(ReadOnlySpan<byte> taskType, ReadOnlySpan<byte> actStart, ReadOnlySpan<byte> actEnd, ReadOnlySpan<byte> earlyStart, ReadOnlySpan<byte> earlyEnd)
+        {
+            bool isStartMilestone = taskType.SequenceEqual("TT_Mile"u8);
+            ParsedDateTime actual = ParsedDateTime.parse(isStartMilestone ? actStart : actEnd);
+            return actual.IsNone ? ParsedDateTime.parse(isStartMilestone ? earlyStart : earlyEnd) : actual;
+        }
+
+        internal static bool isMilestone(ReadOnlySpan<byte> taskType) => taskType.SequenceEqual("TT_Mile"u8) || taskType.SequenceEqual("TT_FinMile"u8);
+
+        /// <summary>
+        /// Reduces a project's candidate last activities (its milestones) to those from which no
+        /// other candidate can be reached along successor links inside the project.
+        /// </summary>
+        internal static ActualLastActivitiesResult getActualLastActivities(List<(int, int, int, int)> candidates, List<PredRelationship> relationships)
+        {
+            HashSet<int> candidateIds = new HashSet<int>();
+            foreach ((int, int, int, int) candidate in candidates)
+            {
+                candidateIds.Add(candidate.Item1);
+            }
+            Dictionary<int, List<int>> successors = new Dictionary<int, List<int>>();
+            foreach (PredRelationship relationship in relationships)
+            {
+                if (!successors.TryGetValue(relationship.predTaskId, out List<int> list))
+                {
+                    list = new List<int>();
+                    successors[relationship.predTaskId] = list;
+                }
+                list.Add(relationship.taskId);
+            }
+            // Activities already walked: true when a candidate lies after them.
+            Dictionary<int, bool> reachesCandidate = new Dictionary<int, bool>();
+            try
+            {
+                List<int> actualIds = new List<int>();
+                foreach (int id in candidateIds)
+                {
+                    if (!walkReachesCandidate(id, candidateIds, successors, reachesCandidate))
+                    {
+                        actualIds.Add(id);
+                    }
+                }
+                return ActualLastActivitiesResult.NewActualIds(actualIds.ToArray());
+            }
+            catch (CycleDetectedException)
+            {
+                return ActualLastActivitiesResult.CycleDetected;
+            }
+        }
+
+        /// <summary>
+        /// Walks the successors of start depth first (with its own stack, as logic chains can be
+        /// long) and tells whether a candidate lies after it. Meeting an activity that is still on
+        /// the walk means the logic loops: CycleDetectedException.
+        /// </summary>
+        internal static bool walkReachesCandidate(int start, HashSet<int> candidateIds, Dictionary<int, List<int>> successors, Dictionary<int, bool> reachesCandidate)
+        {
+            List<int> noSuccessors = new List<int>();
+            HashSet<int> onWalk = new HashSet<int> { start };
+            Stack<(int node, int nextSuccessor)> stack = new Stack<(int, int)>();
+            stack.Push((start, 0));
+            while (stack.Count > 0)
+            {
+                var (node, nextSuccessor) = stack.Pop();
+                List<int> nodeSuccessors = successors.TryGetValue(node, out List<int> list) ? list : noSuccessors;
+                if (nextSuccessor == nodeSuccessors.Count)
+                {
+                    reachesCandidate[node] = false;
+                    onWalk.Remove(node);
+                    continue;
+                }
+                stack.Push((node, nextSuccessor + 1));
+                int successor = nodeSuccessors[nextSuccessor];
+                if (onWalk.Contains(successor))
+                {
+                    throw new CycleDetectedException();
+                }
+                if (candidateIds.Contains(successor) || reachesCandidate.TryGetValue(successor, out bool reaches) && reaches)
+                {
+                    // Everything on the walk lies before that candidate.
+                    foreach (var (walked, _) in stack)
+                    {
+                        reachesCandidate[walked] = true;
+                    }
+                    return true;
+                }
+                if (!reachesCandidate.ContainsKey(successor))
+                {
+                    onWalk.Add(successor);
+                    stack.Push((successor, 0));
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Reads one file's projects into a catalog. The PROJECT and TASK tables are required;
+        /// PROJWBS (project names) and TASKPRED (relationships) are read when present.
+        /// </summary>
+        internal static FileCatalog parseFileCatalogInternal(CancellationToken token, ActivityIdSet idSet, ActivityStringsSet stringsSet, string file)
+        {
+            Encoding encoding = xerEncoding;
+            // Per PROJECT row in file order: its id, short name, stub flag and dates.
+            List<(int xerId, string projectId, bool isStub, ParsedDateTime rawDataDate, ParsedDateTime plannedStart, ParsedDateTime currentFinish, ParsedDateTime mustFinishBy)> projectRows = new List<(int, string, bool, ParsedDateTime, ParsedDateTime, ParsedDateTime, ParsedDateTime)>();
+            int numFailedProjects = 0;
+            Dictionary<int, string> projectNames = new Dictionary<int, string>();
+            Dictionary<int, int> numActivities = new Dictionary<int, int>();
+            Dictionary<int, LastActCandidateStorage> candidates = new Dictionary<int, LastActCandidateStorage>();
+            Dictionary<int, ParsedDateTime[]> selectedDates = new Dictionary<int, ParsedDateTime[]>();
+            Dictionary<int, List<PredRelationship>> relationships = new Dictionary<int, List<PredRelationship>>();
+            // Per project, the number of relationships from each predecessor project.
+            Dictionary<int, Dictionary<int, int>> externalCounts = new Dictionary<int, Dictionary<int, int>>();
+            bool sawProjectTable = false;
+            bool sawTaskTable = false;
+            Range[] ranges = new Range[16];
+
+            using (LineByLineFileStreamReader reader = openXerFile(file))
+            {
+                bool hasLine = reader.tryReadLine(out ReadOnlySpan<byte> line);
+                while (hasLine)
+                {
+                    if ((reader.currentLineNumber & LineCheckMask) == 0)
+                    {
+                        token.ThrowIfCancellationRequested();
+                    }
+                    if (!tryGetTableName(line, out ReadOnlySpan<byte> tableName))
+                    {
+                        hasLine = reader.tryReadLine(out line);
+                        continue;
+                    }
+                    if (tableName.SequenceEqual("PROJECT"u8))
+                    {
+                        sawProjectTable = true;
+                        Dictionary<string, int> columns = readTableColumns(reader, "PROJECT", new[] { "proj_id", "proj_short_name", "export_flag", "last_recalc_date", "plan_start_date", "scd_end_date", "plan_end_date" }, MissingIdFilterOne.Instance);
+                        while (reader.tryReadLine(out line) && line.StartsWith("%R\t"u8))
+                        {
+                            if ((reader.currentLineNumber & LineCheckMask) == 0)
+                            {
+                                token.ThrowIfCancellationRequested();
+                            }
+                            XerRow row = splitRow(line, ref ranges);
+                            if (!tryParseInt(row[columns["proj_id"]], out int projXerId))
+                            {
+                                numFailedProjects = numFailedProjects + 1;
+                                continue;
+                            }
+                            projectRows.Add((projXerId, encoding.GetString(row[columns["proj_short_name"]]), row[columns["export_flag"]].SequenceEqual("N"u8),
+                                ParsedDateTime.parse(row[columns["last_recalc_date"]]), ParsedDateTime.parse(row[columns["plan_start_date"]]),
+                                ParsedDateTime.parse(row[columns["scd_end_date"]]), ParsedDateTime.parse(row[columns["plan_end_date"]])));
+                        }
+                    }
+                    else if (tableName.SequenceEqual("PROJWBS"u8))
+                    {
+                        Dictionary<string, int> columns = readTableColumns(reader, "PROJWBS", new[] { "proj_id", "proj_node_flag", "wbs_name" }, MissingIdFilterTwo.Instance);
+                        while (reader.tryReadLine(out line) && line.StartsWith("%R\t"u8))
+                        {
+                            if ((reader.currentLineNumber & LineCheckMask) == 0)
+                            {
+                                token.ThrowIfCancellationRequested();
+                            }
+                            XerRow row = splitRow(line, ref ranges);
+                            if (row[columns["proj_node_flag"]].SequenceEqual("Y"u8) && tryParseInt(row[columns["proj_id"]], out int projXerId))
+                            {
+                                projectNames[projXerId] = encoding.GetString(row[columns["wbs_name"]]);
+                            }
+                        }
+                    }
+                    else if (tableName.SequenceEqual("TASK"u8))
+                    {
+                        sawTaskTable = true;
+                        Dictionary<string, int> columns = readTableColumns(reader, "TASK", new[] { "task_id", "proj_id", "task_code", "task_name", "task_type", "act_start_date", "act_end_date", "early_start_date", "early_end_date" }, MissingIdFilterThree.Instance);
+                        while (reader.tryReadLine(out line) && line.StartsWith("%R\t"u8))
+                        {
+                            if ((reader.currentLineNumber & LineCheckMask) == 0)
+                            {
+                                token.ThrowIfCancellationRequested();
+                            }
+                            XerRow row = splitRow(line, ref ranges);
+                            if (!tryParseInt(row[columns["proj_id"]], out int projXerId) || !tryParseInt(row[columns["task_id"]], out int taskXerId))
+                            {
+                                continue;
+                            }
+                            numActivities[projXerId] = numActivities.GetValueOrDefault(projXerId) + 1;
+                            ReadOnlySpan<byte> taskCode = row[columns["task_code"]];
+                            ReadOnlySpan<byte> taskType = row[columns["task_type"]];
+                            if (isMilestone(taskType))
+                            {
+                                stringsSet.Add(taskCode, row[columns["task_name"]]);
+                                if (!candidates.TryGetValue(projXerId, out LastActCandidateStorage storage))
+                                {
+                                    storage = new LastActCandidateStorage();
+                                    candidates[projXerId] = storage;
+                                }
+                                storage.AddCandidate(taskXerId, taskCode, row[columns["task_name"]]);
+                            }
+                            int? selectedIndex = idSet.TryGetIndex(taskCode);
+                            if (selectedIndex.HasValue)
+                            {
+                                if (!selectedDates.TryGetValue(projXerId, out ParsedDateTime[] dates))
+                                {
+                                    dates = new ParsedDateTime[idSet.Count];
+                                    selectedDates[projXerId] = dates;
+                                }
+                                dates[selectedIndex.Value] = activityDate(taskType, row[columns["act_start_date"]], row[columns["act_end_date"]], row[columns["early_start_date"]], row[columns["early_end_date"]]);
+                            }
+                        }
+                    }
+                    else if (tableName.SequenceEqual("TASKPRED"u8))
+                    {
+                        Dictionary<string, int> columns = readTableColumns(reader, "TASKPRED", new[] { "task_id", "pred_task_id", "proj_id", "pred_proj_id" }, MissingIdFilterFour.Instance);
+                        while (reader.tryReadLine(out line) && line.StartsWith("%R\t"u8))
+                        {
+                            if ((reader.currentLineNumber & LineCheckMask) == 0)
+                            {
+                                token.ThrowIfCancellationRequested();
+                            }
+                            XerRow row = splitRow(line, ref ranges);
+                            if (!tryParseInt(row[columns["proj_id"]], out int projXerId) || !tryParseInt(row[columns["pred_proj_id"]], out int predProjXerId)
+                                || !tryParseInt(row[columns["task_id"]], out int taskXerId) || !tryParseInt(row[columns["pred_task_id"]], out int predTaskXerId))
+                            {
+                                continue;
+                            }
+                            if (projXerId == predProjXerId)
+                            {
+                                if (!relationships.TryGetValue(projXerId, out List<PredRelationship> list))
+                                {
+                                    list = new List<PredRelationship>();
+                                    relationships[projXerId] = list;
+                                }
+                                list.Add(new PredRelationship(taskXerId, predTaskXerId));
+                            }
+                            else
+                            {
+                                if (!externalCounts.TryGetValue(projXerId, out Dictionary<int, int> counts))
+                                {
+                                    counts = new Dictionary<int, int>();
+                                    externalCounts[projXerId] = counts;
+                                }
+                                counts[predProjXerId] = counts.GetValueOrDefault(predProjXerId) + 1;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        hasLine = reader.tryReadLine(out line);
+                    }
+                }
+            }
+
+            if (!sawProjectTable)
+            {
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("PROJECT"));
+            }
+            if (!sawTaskTable)
+            {
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("TASK"));
+            }
+
+            CatalogProject[] projects = new CatalogProject[projectRows.Count];
+            for (int i = 0; i < projects.Length; i++)
+            {
+                var (xerId, projectId, isStub, rawDataDate, plannedStart, currentFinish, mustFinishBy) = projectRows[i];
+                // A project that was never scheduled has its planned start for data date.
+                ParsedDateTime dataDate = rawDataDate.IsNone ? plannedStart : rawDataDate;
+
+                FSharpResult<CatalogLastActivityInfo[], LastActivitiesError> lastActivities;
+                if (candidates.TryGetValue(xerId, out LastActCandidateStorage storage))
+                {
+                    List<PredRelationship> projectRelationships = relationships.GetValueOrDefault(xerId) ?? new List<PredRelationship>();
+                    lastActivities = getActualLastActivities(storage.candidates, projectRelationships) switch
+                    {
+                        ActualLastActivitiesResult.ActualIds actual => FSharpResult<CatalogLastActivityInfo[], LastActivitiesError>.NewOk(
+                            ArrayModule.Filter(new ActualIdFilter(new HashSet<int>(actual.Item)), storage.GetCandidates(dataDate.dateTime, encoding))),
+                        _ => FSharpResult<CatalogLastActivityInfo[], LastActivitiesError>.NewError(LastActivitiesError.CycleDetected),
+                    };
+                }
+                else
+                {
+                    lastActivities = FSharpResult<CatalogLastActivityInfo[], LastActivitiesError>.NewOk(Array.Empty<CatalogLastActivityInfo>());
+                }
+
+                List<ExternalProjectInfo> externals = new List<ExternalProjectInfo>();
+                foreach (KeyValuePair<int, int> external in externalCounts.GetValueOrDefault(xerId) ?? new Dictionary<int, int>())
+                {
+                    // A predecessor project missing from the PROJECT table is named by its XER id.
+                    int known = projectRows.FindIndex(p => p.xerId == external.Key);
+                    externals.Add(known >= 0
+                        ? new ExternalProjectInfo(projectRows[known].projectId, projectRows[known].isStub, external.Value)
+                        : new ExternalProjectInfo(external.Key.ToString(), false, external.Value));
+                }
+                ExternalProjectInfo[] externalsArray = externals.ToArray();
+                Array.Sort(externalsArray);
+
+                projects[i] = new CatalogProject(
+                    xerId,
+                    file,
+                    projectId,
+                    projectNames.TryGetValue(xerId, out string name) ? FSharpValueOption<string>.NewValueSome(name) : FSharpValueOption<string>.ValueNone,
+                    dataDate,
+                    rawDataDate,
+                    plannedStart,
+                    currentFinish,
+                    mustFinishBy,
+                    isStub,
+                    numActivities.GetValueOrDefault(xerId),
+                    lastActivities,
+                    selectedDates.GetValueOrDefault(xerId) ?? new ParsedDateTime[idSet.Count],
+                    externalsArray);
+            }
+            return new FileCatalog(projects, numFailedProjects);
+        }
+
+        /// <summary>
+        /// Adds the id and name of every milestone in a file to stringsSet, and gives the number of
+        /// projects in the file (what each milestone's count is out of).
+        /// </summary>
+        internal static int parseMilestoneStringsInternal(CancellationToken token, ActivityStringsSet stringsSet, string file)
+        {
+            int numProjects = 0;
+            bool sawProjectTable = false;
+            bool sawTaskTable = false;
+            Range[] ranges = new Range[16];
+
+            using (LineByLineFileStreamReader reader = openXerFile(file))
+            {
+                bool hasLine = reader.tryReadLine(out ReadOnlySpan<byte> line);
+                while (hasLine)
+                {
+                    if ((reader.currentLineNumber & LineCheckMask) == 0)
+                    {
+                        token.ThrowIfCancellationRequested();
+                    }
+                    if (!tryGetTableName(line, out ReadOnlySpan<byte> tableName))
+                    {
+                        hasLine = reader.tryReadLine(out line);
+                    }
+                    else if (tableName.SequenceEqual("PROJECT"u8))
+                    {
+                        sawProjectTable = true;
+                        numProjects = numProjects + processProjectTableCountOnly(token, xerEncoding, reader, ref line);
+                    }
+                    else if (tableName.SequenceEqual("TASK"u8))
+                    {
+                        sawTaskTable = true;
+                        Dictionary<string, int> columns = readTableColumns(reader, "TASK", new[] { "task_code", "task_name", "task_type" }, MissingIdFilterFive.Instance);
+                        while (reader.tryReadLine(out line) && line.StartsWith("%R\t"u8))
+                        {
+                            if ((reader.currentLineNumber & LineCheckMask) == 0)
+                            {
+                                token.ThrowIfCancellationRequested();
+                            }
+                            XerRow row = splitRow(line, ref ranges);
+                            if (isMilestone(row[columns["task_type"]]))
+                            {
+                                stringsSet.Add(row[columns["task_code"]], row[columns["task_name"]]);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        hasLine = reader.tryReadLine(out line);
+                    }
+                }
+            }
+
+            if (!sawProjectTable)
+            {
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("PROJECT"));
+            }
+            if (!sawTaskTable)
+            {
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("TASK"));
+            }
+            return numProjects;
         }
 
         [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1, 1, 1 })]
@@ -645,6 +1068,12 @@ namespace Drarotro
             internal byte[] bytesArray;
             internal int numBytes;
             internal List<(int, int, int, int)> candidates;
+            public LastActCandidateStorage()
+            {
+                bytesArray = new byte[1024];
+                numBytes = 0;
+                candidates = new List<(int, int, int, int)>();
+            }
             public void AddCandidate(int xerId, ReadOnlySpan<byte> idBytes, ReadOnlySpan<byte> nameBytes)
             {
                 int totalLength = idBytes.Length + nameBytes.Length;
