@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using Microsoft.FSharp.Core;
@@ -105,6 +106,169 @@ namespace Drarotro.Scheduling
       Drarotro.ActivityConstraint activityConstraint = act.ActivityConstraint;
       if (activityConstraint.Equals((object) Drarotro.ActivityConstraint.AsLateAsPossible, LanguagePrimitives.GenericEqualityComparer))
         topoSortedAlapActivityIds.Add(actInputsId);
+    }
+
+    private static bool IsScheduled(Drarotro.Schedule schedule, int actId)
+    {
+      Drarotro.ActivityType activityType = schedule.Activities.rawArrayUnsafe[actId].ActivityType;
+      return activityType != Drarotro.ActivityType.LevelOfEffort && activityType != Drarotro.ActivityType.WbsSummary;
+    }
+
+    /// <summary>
+    /// The scheduled activities (all but level-of-effort and WBS summary ones) with every
+    /// predecessor before its successors. Throws CreationFailedExn(CycleDetected) with the
+    /// activities that lie on or between cycles when there is no such order.
+    /// </summary>
+    private static List<Drarotro.Activity> TopologicalOrder(Drarotro.Schedule schedule)
+    {
+      Drarotro.Activity[] acts = schedule.Activities.rawArrayUnsafe;
+      int[] predCounts = new int[acts.Length];
+      var ready = new Queue<int>();
+      foreach (Drarotro.Activity act in acts)
+      {
+        if (!IsScheduled(schedule, act.Id))
+          continue;
+        foreach (Drarotro.Relationship rel in schedule.Predecessors.rawArrayUnsafe[act.Id])
+          if (IsScheduled(schedule, rel.PredActId))
+            predCounts[act.Id]++;
+        if (predCounts[act.Id] == 0)
+          ready.Enqueue(act.Id);
+      }
+      var order = new List<Drarotro.Activity>();
+      while (ready.Count > 0)
+      {
+        Drarotro.Activity act = acts[ready.Dequeue()];
+        order.Add(act);
+        foreach (Drarotro.Relationship rel in schedule.Successors.rawArrayUnsafe[act.Id])
+          if (IsScheduled(schedule, rel.SuccActId) && --predCounts[rel.SuccActId] == 0)
+            ready.Enqueue(rel.SuccActId);
+      }
+      if (order.Count == acts.Count(act => IsScheduled(schedule, act.Id)))
+        return order;
+
+      // Left over: the activities on cycles and those after them; peel off those with no
+      // left-over successor until only the cycles (and what joins them) remain.
+      var left = new HashSet<int>(acts.Where(act => IsScheduled(schedule, act.Id) && predCounts[act.Id] > 0).Select(act => act.Id));
+      bool removed = true;
+      while (removed)
+        removed = left.RemoveWhere(id => !schedule.Successors.rawArrayUnsafe[id].Any(rel => left.Contains(rel.SuccActId))) > 0;
+      throw new CreationFailedExn(CreationError.NewCycleDetected(left.OrderBy(id => id).Select(id => acts[id]).ToArray()));
+    }
+
+    /// <summary>
+    /// Builds the engine's inputs from a schedule: its scheduled activities in topological order
+    /// (inputs ids follow that order), their predecessor and successor links packed per activity
+    /// with one relationship id shared by both sides, lags and remaining lags, calendars,
+    /// suspend/resume dates, the ALAP activities and early starts from external predecessors.
+    /// Times are minutes from baseDate, which must be the base date of the schedule's calendars.
+    /// </summary>
+    public static FSharpResult<ScheduleInputs<TCalendarVersion>, CreationError> create<TCalendarVersion>(Drarotro.Schedule schedule, DateTime baseDate, TypedIndexArray<TCalendarVersion> calendarVersions, ForwardPassMode forwardPassMode, bool useProgressOverride, bool ignoreRetainedLogicForStartToStart)
+    {
+      if (schedule.Project.DataDate.IsNone)
+        return FSharpResult<ScheduleInputs<TCalendarVersion>, CreationError>.NewError(CreationError.NoDataDate);
+      if (schedule.Calendars.IsNone)
+        return FSharpResult<ScheduleInputs<TCalendarVersion>, CreationError>.NewError(CreationError.ScheduleParsedWithoutFullCalendarDataMode);
+      List<Drarotro.Activity> order;
+      try
+      {
+        order = TopologicalOrder(schedule);
+      }
+      catch (CreationFailedExn e)
+      {
+        return FSharpResult<ScheduleInputs<TCalendarVersion>, CreationError>.NewError(e.Data0);
+      }
+
+      int scheduleActCount = schedule.Activities.rawArrayUnsafe.Length;
+      int actCount = order.Count;
+      int[] actScheduleIdToInputsId = Enumerable.Repeat(-1, scheduleActCount).ToArray();
+      int[] actInputsIdToScheduleId = new int[actCount];
+      var activities = new TypedIndexArray<ActivityInputs>(new ActivityInputs[actCount]);
+      var activityConstraints = new TypedIndexArray<Drarotro.ActivityConstraint>(new Drarotro.ActivityConstraint[actCount]);
+      var suspendResume = new Dictionary<int, ValueTuple<int, int>>();
+      var alapIds = new List<int>();
+      var nextActInputsId = new FSharpRef<int>(0);
+      var nextPredRelOffset = new FSharpRef<int>(0);
+      var nextSuccRelOffset = new FSharpRef<int>(0);
+      foreach (Drarotro.Activity act in order)
+        BuildActivityInputs(schedule, baseDate, actScheduleIdToInputsId, actInputsIdToScheduleId, activities, activityConstraints, suspendResume, alapIds, nextActInputsId, nextPredRelOffset, nextSuccRelOffset, act);
+
+      // Relationship ids in the order of the schedule's relationships between scheduled activities.
+      Drarotro.Relationship[] rels = schedule.Relationships.rawArrayUnsafe.Where(rel => IsScheduled(schedule, rel.PredActId) && IsScheduled(schedule, rel.SuccActId)).ToArray();
+      var relIds = new Dictionary<Drarotro.Relationship, int>(ReferenceEqualityComparer.Instance);
+      for (int i = 0; i < rels.Length; i++)
+        relIds.Add(rels[i], i);
+      var predLinks = new RelationshipInputs[rels.Length];
+      var succLinks = new RelationshipInputs[rels.Length];
+      void Pack(RelationshipInputs[] links, int offset, IEnumerable<Drarotro.Relationship> actRels, Func<Drarotro.Relationship, int> relatedScheduleId)
+      {
+        Drarotro.Relationship[] list = actRels.Where(rel => IsScheduled(schedule, relatedScheduleId(rel))).ToArray();
+        for (int k = 0; k < list.Length; k++)
+          links[offset + k] = new RelationshipInputs(
+            RelationshipInputs.GetExistsIgnoredHasLagIsFinalRelTypeId(true, false, list[k].Lag != 0, k == list.Length - 1, list[k].RelType, relIds[list[k]]),
+            actScheduleIdToInputsId[relatedScheduleId(list[k])]);
+      }
+      foreach (ActivityInputs activity in activities.rawArrayUnsafe)
+      {
+        int scheduleId = actInputsIdToScheduleId[activity.id];
+        if (activity.PredsOffset >= 0)
+          Pack(predLinks, activity.PredsOffset, schedule.Predecessors.rawArrayUnsafe[scheduleId], rel => rel.PredActId);
+        if (activity.succsOffset >= 0)
+          Pack(succLinks, activity.succsOffset, schedule.Successors.rawArrayUnsafe[scheduleId], rel => rel.SuccActId);
+      }
+
+      TypedIndexArray<Calendars.ProcessedCalendar> calendars = schedule.Calendars.Value;
+      int dataDate = Calendars.dateTimeToMin(baseDate, schedule.Project.DataDate.Value);
+
+      // An external predecessor gives its successor an early start: its finish (FS) or start
+      // (SS), actual if it has one, moved by the lag on the successor's calendar.
+      var externalEarlyStarts = new Dictionary<int, ExternalEarlyStartDate>();
+      foreach (Drarotro.ExternalRelationship ext in schedule.ExternalRelationships)
+      {
+        FSharpValueOption<DateTime> date =
+          ext.relType == Drarotro.RelationshipType.FinishToStart ? (ext.externalActivityActualFinish.IsSome ? ext.externalActivityActualFinish : ext.externalActivityRemFinish)
+          : ext.relType == Drarotro.RelationshipType.StartToStart ? (ext.externalActivityActualStart.IsSome ? ext.externalActivityActualStart : ext.externalActivityRemStart)
+          : FSharpValueOption<DateTime>.ValueNone;
+        int inputsId = actScheduleIdToInputsId[ext.SuccActId];
+        if (date.IsNone || inputsId < 0)
+          continue;
+        ActivityInputs activity = activities.rawArrayUnsafe[inputsId];
+        int earlyStart = Engine.applyLag(Calendars.dateTimeToMin(baseDate, date.Value), ext.lag, calendars.rawArrayUnsafe[activity.calendarId]);
+        if (!externalEarlyStarts.TryGetValue(inputsId, out ExternalEarlyStartDate known) || known.Date < earlyStart)
+          externalEarlyStarts[inputsId] = new ExternalEarlyStartDate(earlyStart, false);
+        activity.HasExternalEarlyStart = true;
+      }
+
+      var wbsNodeExists = new bool[schedule.WbsNodes.rawArrayUnsafe.Length];
+      Array.Fill(wbsNodeExists, true);
+      var inputs = new ScheduleInputs<TCalendarVersion>(
+        dataDate,
+        activities,
+        new TypedIndexArray<int>(actInputsIdToScheduleId),
+        new TypedIndexArray<int>(actInputsIdToScheduleId.Select(id => schedule.Activities.rawArrayUnsafe[id].WbsNodeId.IsSome ? schedule.Activities.rawArrayUnsafe[id].WbsNodeId.Value : -1).ToArray()),
+        activityConstraints,
+        suspendResume,
+        externalEarlyStarts,
+        calendars,
+        calendarVersions,
+        new TypedIndexArray<RelationshipInputs>(predLinks),
+        succLinks,
+        new TypedIndexArray<int>(rels.Select(rel => rel.Lag).ToArray()),
+        new TypedIndexArray<int>(new int[rels.Length]),
+        new TypedIndexArray<bool>(wbsNodeExists),
+        new TypedIndexArray<int>(schedule.WbsNodes.rawArrayUnsafe.Select(node => node.Id).ToArray()),
+        schedule.ExternalRelationships.Length > 0,
+        false,
+        ignoreRetainedLogicForStartToStart,
+        useProgressOverride,
+        0,
+        Enumerable.Range(0, actCount).ToArray(),
+        alapIds,
+        0,
+        forwardPassMode);
+      foreach (ActivityInputs activity in activities.rawArrayUnsafe)
+        foreach (RelationshipInputs link in Drarotro.Helpers.getActivityPredecessorRelationships(inputs, activity))
+          inputs.remLags.rawArrayUnsafe[link.Id] = Engine.computeRemainingLagWithInputs(inputs, activity, link);
+      return FSharpResult<ScheduleInputs<TCalendarVersion>, CreationError>.NewOk(inputs);
     }
 
     [CompilationMapping(SourceConstructFlags.SumType)]
