@@ -141,7 +141,7 @@ namespace Drarotro.Scheduling
                 {
                     return computeRemainingLag(schedule.dataDate, relType,
                         true, remainingLag, predCalendar, predActivity.actualStart,
-                        predActivity.actualFinish, activity.actualStart < Int32.MaxValue);
+                        predActivity.actualFinish, activity.actualFinish < Int32.MaxValue);
                 }
             }
         }
