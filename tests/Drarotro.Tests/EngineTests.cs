@@ -103,6 +103,19 @@ public class EngineTests
         Assert.DoesNotContain(true, run.Bwd.actTotalFloatDrivenByProjectFinish.rawArrayUnsafe);
     }
 
+    [Theory]
+    [MemberData(nameof(Modes))]
+    public void AsLateAsPossibleActivityMovesUpToItsSuccessor(bool sda, bool progressOverride)
+    {
+        // C as late as possible: its 900 minutes of float are used up, so it ends when D starts.
+        var chain = Chain();
+        var schedule = chain with { Activities = new TypedIndexArray<Activity>(chain.Activities.rawArrayUnsafe.Select(act => act.Id == 2 ? act with { ActivityConstraint = ActivityConstraint.AsLateAsPossible } : act).ToArray()) };
+        var run = Schedule(schedule, Mode(sda), progressOverride);
+
+        Assert.Equal((1980, 2280), run.Early(2));
+        Assert.Equal(new[] { run.Inputs.activityNames.rawArrayUnsafe.ToList().IndexOf(2) }, run.Inputs.topoSortedAlapActivityIds);
+    }
+
     [Fact]
     public void StartToStartLagAndFinishToFinishLagAcrossCalendars()
     {

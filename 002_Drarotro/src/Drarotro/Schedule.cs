@@ -71,7 +71,9 @@ namespace Drarotro
 
     /// <summary>
     /// A schedule. Calendars is ValueNone when the file was read without full calendar data.
-    /// Predecessors and Successors list, per activity id, the relationships into and out of it.
+    /// Predecessors and Successors list, per activity id, the relationships into and out of it;
+    /// they are computed when the record is built, so a `with` that changes Activities' length
+    /// or Relationships must build a new Schedule instead.
     /// </summary>
     public sealed record Schedule(
         ProjectInfo Project,
