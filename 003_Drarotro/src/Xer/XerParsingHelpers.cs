@@ -110,4 +110,15 @@ public static class XerParsingHelpers
     /// </summary>
     public static bool tryParseInt(ReadOnlySpan<byte> value, out int result) =>
         Utf8Parser.TryParse(value, out result, out var consumed) && consumed == value.Length && value.Length > 0;
+
+    /// <summary>
+    /// Reads a whole value in hours, decimals allowed (XER durations and lags), as minutes rounded
+    /// to the nearest whole minute; false when empty or not a number.
+    /// </summary>
+    public static bool tryParseHoursAsMinutes(ReadOnlySpan<byte> value, out int minutes)
+    {
+        var parsed = Utf8Parser.TryParse(value, out decimal hours, out var consumed) && consumed == value.Length && value.Length > 0;
+        minutes = parsed ? (int)Math.Round(hours * 60m) : 0;
+        return parsed;
+    }
 }
