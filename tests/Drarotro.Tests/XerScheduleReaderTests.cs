@@ -1,7 +1,7 @@
 /*
  * XER schedule reader tests on hand-written files under data/schedule: project.xer is read, built
  * into ScheduleInputs and scheduled, and the dates are checked against ones worked out by hand;
- * the other two files lack the TASK table or a TASK column. Times are minutes from Monday
+ * the others have an unreadable calendar, lack the TASK table or lack a TASK column. Times are minutes from Monday
  * 2024-01-01 00:00.
  */
 using System;
@@ -61,6 +61,15 @@ public class XerScheduleReaderTests
         Assert.Equal(14 * Day + 600, fwd.projectFinish);
         // D may slip to Monday 10:00: Thursday 14:00-17:00, Friday and Monday 08:00-10:00.
         Assert.Equal(13 * 60, bwd.actFinishTotalFloats[Ix(3)]);
+    }
+
+    [Fact]
+    public void UnreadableCalendarLeavesTheScheduleWithoutCalendars()
+    {
+        // The only calendar's working period starts at "8am".
+        var schedule = XerScheduleReader.readSchedules(DataFile("bad-calendar.xer"), Base).ResultValue.Single();
+        var created = CalculationScheduleModule.create(schedule, Base, new TypedIndexArray<int>(new[] { 0 }), ForwardPassMode.P6, false, false);
+        Assert.True(created.ErrorValue.IsScheduleParsedWithoutFullCalendarDataMode);
     }
 
     [Fact]
