@@ -1,7 +1,7 @@
 /*
  * XER schedule reader tests on hand-written files under data/schedule: project.xer is read, built
  * into ScheduleInputs and scheduled, and the dates are checked against ones worked out by hand;
- * the others have an unreadable calendar, lack the TASK table or lack a TASK column. Times are minutes from Monday
+ * the others have unreadable calendars, lack the TASK table or lack a TASK column. Times are minutes from Monday
  * 2024-01-01 00:00.
  */
 using System;
@@ -66,7 +66,7 @@ public class XerScheduleReaderTests
     [Fact]
     public void UnreadableCalendarLeavesTheScheduleWithoutCalendars()
     {
-        // The only calendar's working period starts at "8am".
+        // Calendar 10's working period starts at "8am"; calendar 11 has an exception day past DateTime's range.
         var schedule = XerScheduleReader.readSchedules(DataFile("bad-calendar.xer"), Base).ResultValue.Single();
         var created = CalculationScheduleModule.create(schedule, Base, new TypedIndexArray<int>(new[] { 0 }), ForwardPassMode.P6, false, false);
         Assert.True(created.ErrorValue.IsScheduleParsedWithoutFullCalendarDataMode);
@@ -76,13 +76,13 @@ public class XerScheduleReaderTests
     public void MissingTaskTableIsAnError()
     {
         var read = XerScheduleReader.readSchedules(DataFile("no-task-table.xer"), Base);
-        Assert.Equal(new XerScheduleReadError.MissingTable("TASK"), read.ErrorValue);
+        Assert.Equal(XerCatalogParser.ParseFileCatalogError.NewMissingTable("TASK"), read.ErrorValue);
     }
 
     [Fact]
     public void MissingTaskColumnIsAnError()
     {
         var read = XerScheduleReader.readSchedules(DataFile("missing-column.xer"), Base);
-        Assert.Equal(new XerScheduleReadError.TableIsMissingField("TASK", "task_code"), read.ErrorValue);
+        Assert.Equal(XerCatalogParser.ParseFileCatalogError.NewTableIsMissingFields("TASK"), read.ErrorValue);
     }
 }

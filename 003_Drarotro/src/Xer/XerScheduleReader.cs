@@ -4,7 +4,8 @@
  * WbsNode, TASK -> Activity, TASKPRED -> Relationship, or ExternalRelationship when the predecessor
  * lies in another project. PROJECT and TASK must be there; a file without CALENDAR, or an activity
  * whose calendar is absent or unreadable, gives a schedule read without full calendar data
- * (Calendars = ValueNone). Errors come back as XerScheduleReadError values.
+ * (Calendars = ValueNone). Errors come back as XerCatalogParser.ParseFileCatalogError values: the
+ * file is opened and each table's %F line read by XerCatalogParser.openXerFile and readTableColumns.
  *
  * clndr_data is nested text, each node "(0||NAME(ATTRIBUTES)(CHILDREN))" with attributes as
  * "key|value|key|value", e.g.
@@ -18,33 +19,15 @@ namespace Drarotro;
 
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Drarotro.Scheduling;
 using Microsoft.FSharp.Core;
 using UtilFs.Collections;
 using static Drarotro.XerParsingHelpers;
-
-public abstract record XerScheduleReadError
-{
-    public sealed record FileNotFound(string Path) : XerScheduleReadError;
-
-    public sealed record FileOpenFailed(string Path, string Message) : XerScheduleReadError;
-
-    public sealed record MissingTable(string Table) : XerScheduleReadError;
-
-    public sealed record TableMissingFieldsLine(string Table) : XerScheduleReadError;
-
-    public sealed record TableIsMissingField(string Table, string Field) : XerScheduleReadError;
-}
+using static Drarotro.XerCatalogParser;
 
 public static class XerScheduleReader
 {
-    sealed class ReadErrorException(XerScheduleReadError error) : Exception
-    {
-        public XerScheduleReadError Error { get; } = error;
-    }
-
     // An activity as read, with Id, CalendarId and WbsNodeId still to be given per schedule.
     sealed record TaskRow(int ProjId, int WbsId, int ClndrId, Activity Activity, FSharpValueOption<DateTime> RemStart, FSharpValueOption<DateTime> RemFinish);
 
@@ -56,15 +39,15 @@ public static class XerScheduleReader
     /// Reads every project of the XER file at path into a schedule. Times in the calendars are
     /// minutes from baseDate: pass the same baseDate to CalculationScheduleModule.create.
     /// </summary>
-    public static FSharpResult<Schedule[], XerScheduleReadError> readSchedules(string path, DateTime baseDate)
+    public static FSharpResult<Schedule[], ParseFileCatalogError> readSchedules(string path, DateTime baseDate)
     {
         try
         {
-            return FSharpResult<Schedule[], XerScheduleReadError>.NewOk(read(path, baseDate));
+            return FSharpResult<Schedule[], ParseFileCatalogError>.NewOk(read(path, baseDate));
         }
-        catch (ReadErrorException e)
+        catch (ParseFileCatalogErrorException e)
         {
-            return FSharpResult<Schedule[], XerScheduleReadError>.NewError(e.Error);
+            return FSharpResult<Schedule[], ParseFileCatalogError>.NewError(e.Data0);
         }
     }
 
@@ -80,7 +63,7 @@ public static class XerScheduleReader
         var sawTaskTable = false;
         var ranges = new Range[16];
 
-        using (var reader = open(path))
+        using (var reader = openXerFile(path))
         {
             var hasLine = reader.tryReadLine(out ReadOnlySpan<byte> line);
             while (hasLine)
@@ -181,11 +164,11 @@ public static class XerScheduleReader
 
         if (!sawProjectTable)
         {
-            throw new ReadErrorException(new XerScheduleReadError.MissingTable("PROJECT"));
+            throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("PROJECT"));
         }
         if (!sawTaskTable)
         {
-            throw new ReadErrorException(new XerScheduleReadError.MissingTable("TASK"));
+            throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("TASK"));
         }
         return projects.Select(project => buildSchedule(project, calendars, wbsRows, taskRows, predRows)).ToArray();
     }
@@ -253,38 +236,8 @@ public static class XerScheduleReader
                 : FSharpValueOption<TypedIndexArray<Calendars.ProcessedCalendar>>.NewValueSome(new TypedIndexArray<Calendars.ProcessedCalendar>(scheduleCalendars)));
     }
 
-    static LineByLineFileStreamReader open(string path)
-    {
-        try
-        {
-            return new LineByLineFileStreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.SequentialScan));
-        }
-        catch (Exception e) when (e is FileNotFoundException or DirectoryNotFoundException)
-        {
-            throw new ReadErrorException(new XerScheduleReadError.FileNotFound(path));
-        }
-        catch (Exception e) when (e is IOException or UnauthorizedAccessException or ArgumentException or NotSupportedException)
-        {
-            throw new ReadErrorException(new XerScheduleReadError.FileOpenFailed(path, e.Message));
-        }
-    }
-
-    static Dictionary<string, int> readColumns(LineByLineFileStreamReader reader, string table, string[] fields)
-    {
-        if (!reader.tryReadLine(out ReadOnlySpan<byte> fieldsLine) || !fieldsLine.StartsWith("%F\t"u8))
-        {
-            throw new ReadErrorException(new XerScheduleReadError.TableMissingFieldsLine(table));
-        }
-        var columns = getColumnIndices(fieldsLine, fields);
-        foreach (var field in fields)
-        {
-            if (columns[field] == -1)
-            {
-                throw new ReadErrorException(new XerScheduleReadError.TableIsMissingField(table, field));
-            }
-        }
-        return columns;
-    }
+    static Dictionary<string, int> readColumns(LineByLineFileStreamReader reader, string table, string[] fields) =>
+        readTableColumns(reader, table, fields, MissingIdFilterOne.Instance);
 
     static FSharpValueOption<int> optionalIndex(Dictionary<int, int> index, int key) =>
         index.TryGetValue(key, out var i) ? FSharpValueOption<int>.NewValueSome(i) : FSharpValueOption<int>.ValueNone;
@@ -399,7 +352,8 @@ public static class XerScheduleReader
         foreach (var node in root.Child("Exceptions")?.Children ?? new List<CalendarNode>())
         {
             var dayPeriods = periods(node);
-            if (!int.TryParse(node.Attribute("d"), out var dayNumber) || dayPeriods == null) return null;
+            if (!int.TryParse(node.Attribute("d"), out var dayNumber) || dayPeriods == null
+                || dayNumber < 0 || dayNumber > (DateTime.MaxValue - exceptionDayZero).Days) return null;
             exceptions[exceptionDayZero.AddDays(dayNumber)] = dayPeriods;
         }
         return new Calendars.ProcessedCalendar(baseDate, weekly, exceptions);
