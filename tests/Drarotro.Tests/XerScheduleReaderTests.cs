@@ -66,8 +66,10 @@ public class XerScheduleReaderTests
     [Fact]
     public void UnreadableCalendarLeavesTheScheduleWithoutCalendars()
     {
-        // Calendar 10's working period starts at "8am"; calendar 11 has an exception day past DateTime's range.
+        // Calendar 10's working period starts at "8am"; calendar 11 has an exception day past DateTime's
+        // range; B's remaining duration is past int minutes (read as none).
         var schedule = XerScheduleReader.readSchedules(DataFile("bad-calendar.xer"), Base).ResultValue.Single();
+        Assert.Equal(0, schedule.Activities.rawArrayUnsafe[1].RemainingDuration);
         var created = CalculationScheduleModule.create(schedule, Base, new TypedIndexArray<int>(new[] { 0 }), ForwardPassMode.P6, false, false);
         Assert.True(created.ErrorValue.IsScheduleParsedWithoutFullCalendarDataMode);
     }

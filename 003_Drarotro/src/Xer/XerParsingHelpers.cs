@@ -113,11 +113,12 @@ public static class XerParsingHelpers
 
     /// <summary>
     /// Reads a whole value in hours, decimals allowed (XER durations and lags), as minutes rounded
-    /// to the nearest whole minute; false when empty or not a number.
+    /// to the nearest whole minute; false when empty, not a number or past int minutes.
     /// </summary>
     public static bool tryParseHoursAsMinutes(ReadOnlySpan<byte> value, out int minutes)
     {
-        var parsed = Utf8Parser.TryParse(value, out decimal hours, out var consumed) && consumed == value.Length && value.Length > 0;
+        var parsed = Utf8Parser.TryParse(value, out decimal hours, out var consumed) && consumed == value.Length && value.Length > 0
+            && Math.Abs(hours) <= int.MaxValue / 60m;
         minutes = parsed ? (int)Math.Round(hours * 60m) : 0;
         return parsed;
     }
