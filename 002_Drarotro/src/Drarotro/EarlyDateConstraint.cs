@@ -18,10 +18,6 @@ namespace Drarotro
 
         public static EarlyDateConstraint NewFinishOnOrAfter(DateTime item) => new FinishOnOrAfter(item);
 
-        public bool IsStartOnOrAfter => this is StartOnOrAfter;
-
-        public bool IsFinishOnOrAfter => this is FinishOnOrAfter;
-
         public int Tag => this is FinishOnOrAfter ? 1 : 0;
 
         internal DateTime Date => this switch

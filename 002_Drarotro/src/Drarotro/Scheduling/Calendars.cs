@@ -47,7 +47,6 @@ namespace Drarotro.Scheduling
             public ProcessedCalendar(DateTime baseDate, (int start, int finish)[][] weeklyPeriods,
                 IReadOnlyDictionary<DateTime, (int start, int finish)[]> exceptions)
             {
-                this.baseDate = baseDate;
                 dayOffset = (int)(baseDate.TimeOfDay.Ticks / TimeSpan.TicksPerMinute);
                 baseDay = baseDate.Date;
                 weekly = weeklyPeriods.Select(Normalize).ToArray();
@@ -85,7 +84,6 @@ namespace Drarotro.Scheduling
                 originCum = WorkAbs(dayOffset);
             }
 
-            public readonly DateTime baseDate;
             readonly DateTime baseDay;
             readonly int dayOffset;                    // minutes from the base day's midnight to minute 0
             readonly (int start, int finish)[][] weekly;
