@@ -198,6 +198,21 @@ namespace Drarotro
         }
 
         /// <summary>
+        /// Fails with MissingTable when a file had no PROJECT or no TASK table.
+        /// </summary>
+        internal static void requireProjectAndTaskTables(bool sawProjectTable, bool sawTaskTable)
+        {
+            if (!sawProjectTable)
+            {
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("PROJECT"));
+            }
+            if (!sawTaskTable)
+            {
+                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("TASK"));
+            }
+        }
+
+        /// <summary>
         /// Opens an XER file for reading and checks its ERMHDR header line.
         /// </summary>
         internal static LineByLineFileStreamReader openXerFile(string file)
@@ -494,14 +509,7 @@ namespace Drarotro
                 }
             }
 
-            if (!sawProjectTable)
-            {
-                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("PROJECT"));
-            }
-            if (!sawTaskTable)
-            {
-                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("TASK"));
-            }
+            requireProjectAndTaskTables(sawProjectTable, sawTaskTable);
 
             CatalogProject[] projects = new CatalogProject[projectRows.Count];
             for (int i = 0; i < projects.Length; i++)
@@ -610,14 +618,7 @@ namespace Drarotro
                 }
             }
 
-            if (!sawProjectTable)
-            {
-                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("PROJECT"));
-            }
-            if (!sawTaskTable)
-            {
-                throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("TASK"));
-            }
+            requireProjectAndTaskTables(sawProjectTable, sawTaskTable);
             return numProjects;
         }
 

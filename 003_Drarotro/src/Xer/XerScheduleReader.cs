@@ -162,14 +162,7 @@ public static class XerScheduleReader
             }
         }
 
-        if (!sawProjectTable)
-        {
-            throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("PROJECT"));
-        }
-        if (!sawTaskTable)
-        {
-            throw new ParseFileCatalogErrorException(ParseFileCatalogError.NewMissingTable("TASK"));
-        }
+        requireProjectAndTaskTables(sawProjectTable, sawTaskTable);
         return projects.Select(project => buildSchedule(project, calendars, wbsRows, taskRows, predRows)).ToArray();
     }
 
