@@ -8,6 +8,7 @@ using Microsoft.FSharp.Core;
 public static partial class XerOutput
 {
     [Serializable]
+    [CompilationMapping(SourceConstructFlags.SumType)]
     [DebuggerDisplay("{__DebugDisplay(),nq}")]
     public class ExportScheduleError : IEquatable<ExportScheduleError>, IStructuralEquatable
     {
@@ -18,6 +19,7 @@ public static partial class XerOutput
             this._tag = _tag;
         }
 
+        [CompilationMapping(SourceConstructFlags.UnionCase, 0)]
         public static ExportScheduleError NewInputFileNotFound(Exception item)
         {
             return new InputFileNotFound(item);
@@ -25,6 +27,7 @@ public static partial class XerOutput
 
         public bool IsInputFileNotFound => Tag == 0;
 
+        [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
         public static ExportScheduleError NewInputFileOpenUnknown(Exception item)
         {
             return new InputFileOpenUnknown(item);
@@ -32,6 +35,7 @@ public static partial class XerOutput
 
         public bool IsInputFileOpenUnknown => Tag == 1;
 
+        [CompilationMapping(SourceConstructFlags.UnionCase, 2)]
         public static ExportScheduleError NewOutputFileCreateUnknown(Exception item)
         {
             return new OutputFileCreateUnknown(item);
@@ -40,10 +44,11 @@ public static partial class XerOutput
         public bool IsOutputFileCreateUnknown => Tag == 2;
 
         internal static readonly ExportScheduleError _unique_InvalidHeaderLine = new ExportScheduleError(_tag: 3);
-        public static ExportScheduleError InvalidHeaderLine => _unique_InvalidHeaderLine;
+        public static ExportScheduleError InvalidHeaderLine { [CompilationMapping(SourceConstructFlags.UnionCase, 3)] get => _unique_InvalidHeaderLine; }
 
         public bool IsInvalidHeaderLine => Tag == 3;
 
+        [CompilationMapping(SourceConstructFlags.UnionCase, 4)]
         public static ExportScheduleError NewUnknown(Exception item)
         {
             return new Unknown(item);
@@ -277,6 +282,7 @@ public static partial class XerOutput
             {
                 this.item = item;
             }
+            [CompilationMapping(SourceConstructFlags.Field, 0, 0)]
             public Exception Item => item;
         }
 
@@ -301,6 +307,7 @@ public static partial class XerOutput
             {
                 this.item = item;
             }
+            [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
             public Exception Item => item;
         }
 
@@ -325,6 +332,7 @@ public static partial class XerOutput
             {
                 this.item = item;
             }
+            [CompilationMapping(SourceConstructFlags.Field, 2, 0)]
             public Exception Item => item;
         }
 
@@ -349,6 +357,7 @@ public static partial class XerOutput
             {
                 this.item = item;
             }
+            [CompilationMapping(SourceConstructFlags.Field, 4, 0)]
             public Exception Item => item;
         }
     }

@@ -213,6 +213,16 @@ public class EngineTests
     }
 
     [Fact]
+    public void ErrorValuesPrintTheirCaseNameAndPayload()
+    {
+        var creation = CalculationScheduleModule.CreationError.NewCycleDetected(new[] { Act(7, 60) }).ToString();
+        var export = XerOutput.ExportScheduleError.NewInputFileNotFound(new System.IO.FileNotFoundException("absent.xer")).ToString();
+
+        Assert.True(creation.Contains("CycleDetected") && creation.Contains("Activity 7"), creation);
+        Assert.True(export.Contains("InputFileNotFound") && export.Contains("absent.xer"), export);
+    }
+
+    [Fact]
     public void ScheduleWithoutDataDateIsRefused()
     {
         var result = CalculationScheduleModule.create(MakeSchedule(0, new[] { Act(0, 60) }, Array.Empty<Relationship>(), withDataDate: false),

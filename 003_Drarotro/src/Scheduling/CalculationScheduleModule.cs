@@ -287,12 +287,11 @@ namespace Drarotro.Scheduling
       {
       }
 
-      [CompilationMapping(SourceConstructFlags.UnionCase, 0)]
       [DebuggerNonUserCode]
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public static CalculationScheduleModule.CreationError NoDataDate
       {
-        get
+        [CompilationMapping(SourceConstructFlags.UnionCase, 0)] get
         {
           return CalculationScheduleModule.CreationError._unique_NoDataDate;
         }
@@ -324,12 +323,11 @@ namespace Drarotro.Scheduling
         }
       }
 
-      [CompilationMapping(SourceConstructFlags.UnionCase, 2)]
       [DebuggerNonUserCode]
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public static CalculationScheduleModule.CreationError ScheduleParsedWithoutFullCalendarDataMode
       {
-        get
+        [CompilationMapping(SourceConstructFlags.UnionCase, 2)] get
         {
           return CalculationScheduleModule.CreationError._unique_ScheduleParsedWithoutFullCalendarDataMode;
         }
