@@ -6,17 +6,13 @@ using System.Runtime.CompilerServices;
 using ClosedXML.Excel;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
-using Newtonsoft.Json;
-using Simulation;
 using System.Windows.Threading;
 using System.IO;
 using Da.Shared;
 using Da.Views;
 using static Da.Views.GanttControlGeometry;
-using DelayCalculation;
 using Microsoft.FSharp.Collections;
 using System.Windows.Controls;
-using System.Xml.Serialization;
 
 namespace Da {
     public static partial class Report {
@@ -53,7 +49,7 @@ namespace Da {
         }
 
         static void RenderCurCumChart(ReportData reportData, MemoryStream stream) {
-            var chart = new CurCumChart { Data = reportData.Summary.CurCumData };
+            var chart = new CurCumChart { Data = reportData.overview.overallCurCumChartData };
             chart.Measure(new Size(1736, 360));
             chart.Arrange(new Rect(new Size(1736, 360)));
             chart.UpdateLayout();
@@ -66,7 +62,7 @@ namespace Da {
 
         static void RenderImpactChart(PeriodData period, MemoryStream stream) {
             var chart = new ImpactChart {
-                Data = period.ImpactData,
+                Data = period.impactChartData,
                 ChartStartOffsetX = 70,
                 ChartFinishOffsetX = 70,
                 UseLayoutRounding = true,
@@ -84,7 +80,7 @@ namespace Da {
             };
             border.Child = chart;
             var timescale = new TimescaleControl {
-                Range = new TimescaleRange(period.Start, period.Finish),
+                Range = new TimescaleRange(period.periodStart, period.periodFinish),
                 RangeStartOffset = 70,
                 RangeFinishOffset = 70,
                 InvertRows = true,

@@ -66,36 +66,36 @@ public static partial class Report {
     }
 
     public static global::Da.Report.ReportData goToSection(global::Controls.SuperListBoxController controller, global::Da.Report.ReportData report, int sectionId) {
-      if ((sectionId != report.currentSectionId)) {
+      if ((sectionId != report.loadedSection)) {
         var resetTransform = new global::Da.Shared.ActivityTimelineTransform(0.0, 1.0, 0.0, 1.0);
-        var newTransforms = (report.timeline.currentTransform.Equals((object)resetTransform, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)) ? ((global::Microsoft.FSharp.Collections.MapModule.Remove<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(report.currentSectionId, report.sectionTransforms))) : ((global::Microsoft.FSharp.Collections.MapModule.Add<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(report.currentSectionId, new global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>(report.timeline.currentTransform, report.timeline.currentRange), report.sectionTransforms)));
+        var newTransforms = (report.vm.currentTransform.Equals((object)resetTransform, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)) ? ((global::Microsoft.FSharp.Collections.MapModule.Remove<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(report.loadedSection, report.storedTimelineAdjustments))) : ((global::Microsoft.FSharp.Collections.MapModule.Add<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(report.loadedSection, new global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>(report.vm.currentTransform, report.vm.currentRange), report.storedTimelineAdjustments)));
         if ((sectionId == 0)) {
-          (report).timeline.periodStart = global::System.DateTime.MinValue;
-          (report).timeline.periodFinish = global::System.DateTime.MinValue;
+          (report).vm.PeriodStart = global::System.DateTime.MinValue;
+          (report).vm.PeriodFinish = global::System.DateTime.MinValue;
         }
         else {
           var i = (sectionId - 1);
           var period = (report).periods.rawArrayUnsafe[i];
-          (report).timeline.periodStart = period.startDate;
-          (report).timeline.periodFinish = period.finishDate;
+          (report).vm.PeriodStart = period.periodStart;
+          (report).vm.PeriodFinish = period.periodFinish;
         }
         {
-          var matchValue = global::UtilFs.General.Map.tryGetv<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(sectionId, report.sectionTransforms);
+          var matchValue = global::UtilFs.General.Map.tryGetv<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(sectionId, report.storedTimelineAdjustments);
           if ((matchValue.IsSome)) {
             var newTransform = matchValue.Item.Item1;
             var newRange = matchValue.Item.Item2;
-            (report).timeline.CurrentTransform = (newTransform);
-            (report).timeline.CurrentRange = (newRange);
+            (report).vm.CurrentTransform = (newTransform);
+            (report).vm.CurrentRange = (newRange);
           }
           else {
-            var newRange = (sectionId == 0) ? emptyRange : new global::Da.Shared.TimescaleRange(report.periods.rawArrayUnsafe[sectionId - 1].startDate, report.periods.rawArrayUnsafe[sectionId - 1].finishDate);
-            (report).timeline.CurrentTransform = (new global::Da.Shared.ActivityTimelineTransform(0.0, 1.0, 0.0, 1.0));
-            (report).timeline.CurrentRange = (newRange);
+            var newRange = (sectionId == 0) ? emptyRange : new global::Da.Shared.TimescaleRange(report.periods.rawArrayUnsafe[sectionId - 1].periodStart, report.periods.rawArrayUnsafe[sectionId - 1].periodFinish);
+            (report).vm.CurrentTransform = (new global::Da.Shared.ActivityTimelineTransform(0.0, 1.0, 0.0, 1.0));
+            (report).vm.CurrentRange = (newRange);
           }
         }
-        (controller).UpdateTemplateId(report.currentSectionId, 0);
+        (controller).UpdateTemplateId(report.loadedSection, 0);
         (controller).UpdateTemplateId((sectionId), 1);
-        return new global::Da.Report.ReportData(report.dataset, report.periods, (sectionId), report.sections, (newTransforms), report.timeline, report.settings);
+        return report with { loadedSection = sectionId, storedTimelineAdjustments = newTransforms };
       }
       else {
         return report;
@@ -105,7 +105,7 @@ public static partial class Report {
     /// <summary>
     /// Returns the filename corresponding to the specified period.
     /// </summary>
-    public static string getPeriodFileName(Da.Report.PeriodData period) { return "Period " + period.periodNumber.ToString() + " (Start DD = " + period.startDate.ToString("MMM-dd-yy") + ").xlsx"; }
+    public static string getPeriodFileName(Da.Report.PeriodData period) { return "Period " + period.periodNumber.ToString() + " (Start DD = " + period.periodStart.ToString("MMM-dd-yy") + ").xlsx"; }
 
     internal static string appendValidateAggregatePathTitleToStringBuilder(System.Text.StringBuilder sb, System.Collections.Generic.List<(int, int)> fragmentStringPathNumSpans, System.Collections.Generic.List<(int, int)> fragmentStringActIdSpans, int totalNumFragments, ActivityLabel<string, string>[][] fragments) {
         var sb1 = sb.Clear(); fragmentStringPathNumSpans.Clear(); fragmentStringActIdSpans.Clear();

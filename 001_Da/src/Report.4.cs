@@ -23,46 +23,46 @@ namespace Da
             DrivingPathInfo firstRightDisplayedPath = period.drivingPaths[halfMaxNumPaths + numToTrim];
 
             var activitiesFirstRight = new HashSet<int>();
-            combineIds(
-                firstRightDisplayedPath.acts.Select(act => act.id),
-                lastLeftDisplayedPath.acts.Select(act => act.id),
+            CollectUniqueTo1(
+                firstRightDisplayedPath.acts.Select(act => act.act),
+                lastLeftDisplayedPath.acts.Select(act => act.act),
                 activitiesFirstRight);
 
             var activitiesLastLeft = new HashSet<int>();
-            combineIds(
-                lastLeftDisplayedPath.acts.Select(act => act.id),
-                firstRightDisplayedPath.acts.Select(act => act.id),
+            CollectUniqueTo1(
+                lastLeftDisplayedPath.acts.Select(act => act.act),
+                firstRightDisplayedPath.acts.Select(act => act.act),
                 activitiesLastLeft);
 
             DrivingPathActInfo[] leftActs = Array.ConvertAll(
                 lastLeftDisplayedPath.acts,
-                act => new DrivingPathActInfo(act.id, act.isStartTrimmed, activitiesLastLeft.Contains(act.id)));
+                act => new DrivingPathActInfo(act.act, act.wasAdded, activitiesLastLeft.Contains(act.act)));
             var trimmedLeftPath = new DrivingPathInfo(
-                lastLeftDisplayedPath.name,
-                lastLeftDisplayedPath.startDate,
-                lastLeftDisplayedPath.finishDate,
-                lastLeftDisplayedPath.startSlack,
-                lastLeftDisplayedPath.finishSlack,
-                lastLeftDisplayedPath.startIndex,
-                lastLeftDisplayedPath.finishIndex,
-                lastLeftDisplayedPath.isConstrained,
+                lastLeftDisplayedPath.id,
+                lastLeftDisplayedPath.start,
+                lastLeftDisplayedPath.finish,
+                lastLeftDisplayedPath.startIdx,
+                lastLeftDisplayedPath.finishIdx,
+                lastLeftDisplayedPath.startInstant,
+                lastLeftDisplayedPath.finishInstant,
+                lastLeftDisplayedPath.useBeforeNames,
                 leftActs,
-                lastLeftDisplayedPath.source);
+                lastLeftDisplayedPath.orderDiffersFromPrevious);
 
             DrivingPathActInfo[] rightActs = Array.ConvertAll(
                 firstRightDisplayedPath.acts,
-                act => new DrivingPathActInfo(act.id, activitiesFirstRight.Contains(act.id), act.isFinishTrimmed));
+                act => new DrivingPathActInfo(act.act, activitiesFirstRight.Contains(act.act), act.willBeRemoved));
             var trimmedRightPath = new DrivingPathInfo(
-                firstRightDisplayedPath.name,
-                firstRightDisplayedPath.startDate,
-                firstRightDisplayedPath.finishDate,
-                firstRightDisplayedPath.startSlack,
-                firstRightDisplayedPath.finishSlack,
-                firstRightDisplayedPath.startIndex,
-                firstRightDisplayedPath.finishIndex,
-                firstRightDisplayedPath.isConstrained,
+                firstRightDisplayedPath.id,
+                firstRightDisplayedPath.start,
+                firstRightDisplayedPath.finish,
+                firstRightDisplayedPath.startIdx,
+                firstRightDisplayedPath.finishIdx,
+                firstRightDisplayedPath.startInstant,
+                firstRightDisplayedPath.finishInstant,
+                firstRightDisplayedPath.useBeforeNames,
                 rightActs,
-                firstRightDisplayedPath.source);
+                firstRightDisplayedPath.orderDiffersFromPrevious);
 
             DrivingPathInfo[] drivingPaths =
                 period.drivingPaths.Take(halfMaxNumPaths)
@@ -74,11 +74,11 @@ namespace Da
             DrivingPathInfo firstTrimmedPath = period.drivingPaths[halfMaxNumPaths];
             DrivingPathInfo lastTrimmedPath = period.drivingPaths[halfMaxNumPaths + numToTrim - 1];
             var summary = new TrimmedPathsSummary<string, int, int, string, int>(
-                lastTrimmedPath.name,
-                lastTrimmedPath.finishIndex,
+                lastTrimmedPath.id,
+                lastTrimmedPath.finishInstant,
                 numToTrim,
-                firstTrimmedPath.name,
-                firstTrimmedPath.startIndex);
+                firstTrimmedPath.id,
+                firstTrimmedPath.startInstant);
 
             return (
                 drivingPaths,
@@ -216,8 +216,8 @@ namespace Da
 
             FSharpValueOption<ExportError> res =
                 mode is ExportMode.Consolidated consolidated
-                    ? exportConsolidated(dispatcher, token, reportProgressPercent, database, datasetId, partitioned, showNearCritical, inputsOutputsCache, dpiScale, reportData, maxLongestPathFragments, consolidated._path)
-                    : exportSeparated(dispatcher, token, reportProgressPercent, database, datasetId, partitioned, showNearCritical, inputsOutputsCache, dpiScale, reportData, maxLongestPathFragments, ((ExportMode.Separated)mode)._directory);
+                    ? exportConsolidated(dispatcher, token, reportProgressPercent, database, datasetId, partitioned, showNearCritical, inputsOutputsCache, dpiScale, reportData, maxLongestPathFragments, consolidated.path)
+                    : exportSeparated(dispatcher, token, reportProgressPercent, database, datasetId, partitioned, showNearCritical, inputsOutputsCache, dpiScale, reportData, maxLongestPathFragments, ((ExportMode.Separated)mode).directory);
 
             if (res.IsSome)
             {
@@ -227,27 +227,27 @@ namespace Da
                     case ExportError.Tags.CouldNotCreateDirectory:
                         reason = "couldn't create output dir";
                         break;
-                    case ExportError.Tags.DirectoryEnumerationFailed:
+                    case ExportError.Tags.DirectoryOverwriteScanFailed:
                         reason = "dir scan failed";
                         break;
-                    case ExportError.Tags.ProcessLock:
+                    case ExportError.Tags.SaveAsFailedLockedByOtherProcess:
                         reason = "process lock";
                         break;
-                    case ExportError.Tags.UnknownSaveAsFailure:
+                    case ExportError.Tags.SaveAsFailedUnknown:
                         reason = "unknown save as";
                         break;
                     case ExportError.Tags.SaveAsFailedDueToFileExtension:
                         reason = "save as failed due to file extension";
                         break;
                     default:
-                        reason = "unkown";
+                        reason = "unknown";
                         break;
                 }
                 Log.Error("report export failed after {reportExportTimeMs} ms for reason: {reportExportFailureReason}", stopwatch.ElapsedMilliseconds, reason);
             }
             else
             {
-                Log.Information("report exported with {numDatasetPeriods} periods with {numDatasetActivities} in {reportExportTimeMs} ms", partitioned.timeline.periodRoots.rawArrayUnsafe.Length, partitioned.dataset.schedule.activities.count, stopwatch.ElapsedMilliseconds);
+                Log.Information("report exported with {numDatasetPeriods} periods with {numDatasetActivities} activities in {reportExportTimeMs} ms", partitioned.timeline.periodRoots.rawArrayUnsafe.Length, partitioned.dataset.schedule.activities.count, stopwatch.ElapsedMilliseconds);
             }
 
             if (token.IsCancellationRequested)

@@ -1,5 +1,5 @@
 using System;
-using PathFragment = System.Tuple<string, string>;
+using PathFragment = Da.Report.ActivityLabel<string, string>;
 
 namespace Da
 {

@@ -36,10 +36,10 @@ public static partial class Report
             {
                 return false;
             }
-            return czj == obj.czj
-                && czk == obj.czk
-                && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(czl, obj.czl)
-                && czm == obj.czm;
+            return _useBeforeNames == obj._useBeforeNames
+                && _numPrimaryPathFragments == obj._numPrimaryPathFragments
+                && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(_pathFragments, obj._pathFragments)
+                && _numOtherPaths == obj._numOtherPaths;
         }
 
         public sealed override bool Equals(object? obj)

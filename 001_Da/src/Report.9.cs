@@ -1,30 +1,25 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Drarotro.Shared.Domain;
-using Serilog;
-using Serilog.Context;
-using static Da.Shared.IOExtensions;
-using ContextLoggerMemo = System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ProjID, Da.Report.ReportData>>;
 
 namespace Da
 {
   public static partial class Report
   {
     /// Returns all paths from sources to targets.
-    static IEnumerable<PathEntry<string, string>[]> CollectPaths(Types.UnifiedNetwork network, DelayCalculation.CachedScheduleInputsAndOutputs inputsAndOutputs, List<int> pathsSources, Dictionary<int, List<int>> pathsSuccs, Dictionary<int, int> numPaths)
+    static IEnumerable<ActivityLabel<string, string>[]> CollectPaths(Types.UnifiedNetwork network, DelayCalculation.CachedScheduleInputsAndOutputs inputsAndOutputs, List<int> pathsSources, Dictionary<int, List<int>> pathsSuccs, Dictionary<int, int> numPaths)
     {
       var path = new List<int>();
-      var pathStrings = new List<PathEntry<string, string>>();
+      var pathStrings = new List<ActivityLabel<string, string>>();
       foreach (var source in pathsSources)
       {
-        yield return CollectPath(network, inputsAndOutputs, pathsSuccs, numPaths, path, pathStrings, source, 0);
+        yield return PathStrings(network, inputsAndOutputs, pathsSuccs, numPaths, path, pathStrings, source, 0);
       }
       foreach (var source in pathsSources)
       {
         for (var k = 1; k <= numPaths[source] - 1; k++)
         {
-          yield return CollectPath(network, inputsAndOutputs, pathsSuccs, numPaths, path, pathStrings, source, k);
+          yield return PathStrings(network, inputsAndOutputs, pathsSuccs, numPaths, path, pathStrings, source, k);
         }
       }
     }

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using ClosedXML.Excel;
 using Da.Shared;
 using Da.Views;
-using DelayCalculation;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 
@@ -20,7 +19,7 @@ public static partial class Report
     internal static readonly TimescaleRange emptyTimescaleRange = new TimescaleRange(DateTime.MinValue, DateTime.MinValue);
 
     [Serializable]
-    internal sealed class CreatePeriodSheetWriter : FSharpFunc<CancellationToken, FSharpFunc<int, FSharpFunc<bool, FSharpFunc<Stack<GanttControlGeometry.ComputeTileGeometryArgs>, FSharpFunc<MemoryStream, FSharpFunc<MemoryStream, FSharpFunc<Report.PeriodData, FSharpFunc<IXLWorksheet, Unit>>>>>>>>
+    internal sealed class CreatePeriodSheetWriter : FSharpFunc<CancellationToken, FSharpFunc<int, FSharpFunc<bool, FSharpFunc<Stack<GanttControlGeometry.ComputeTileGeometryArgs>, FSharpFunc<Stream, FSharpFunc<Stream, FSharpFunc<Report.PeriodData, FSharpFunc<IXLWorksheet, Unit>>>>>>>>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public Dispatcher dispatcher;
@@ -47,10 +46,9 @@ public static partial class Report
             this.reportData = reportData;
         }
 
-        public override FSharpFunc<int, FSharpFunc<bool, FSharpFunc<Stack<GanttControlGeometry.ComputeTileGeometryArgs>, FSharpFunc<MemoryStream, FSharpFunc<MemoryStream, FSharpFunc<Report.PeriodData, FSharpFunc<IXLWorksheet, Unit>>>>>>> Invoke(CancellationToken arg00)
+        public override FSharpFunc<int, FSharpFunc<bool, FSharpFunc<Stack<GanttControlGeometry.ComputeTileGeometryArgs>, FSharpFunc<Stream, FSharpFunc<Stream, FSharpFunc<Report.PeriodData, FSharpFunc<IXLWorksheet, Unit>>>>>>> Invoke(CancellationToken arg00)
         {
-            var f = Report.cxa(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, arg00);
-            return new Report.aqg(f);
+            return Report.createPeriodSheetWriter(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, arg00);
         }
     }
 
@@ -112,7 +110,7 @@ public static partial class Report
 
         public override FSharpValueOption<Report.ExportError> Invoke(Unit unitVar0)
         {
-            var result = Report.cxg(dispatcher, partitioned, reportData, maxLongestPathFragments, linkedCts.Token, Report.cxi(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, 0), overviewPath);
+            var result = Report.cxg(dispatcher, partitioned, reportData, maxLongestPathFragments, linkedCts.Token, Report.createProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, 0), overviewPath);
             if (result.Tag != 0)
             {
                 var b = result.Item;
@@ -176,7 +174,7 @@ public static partial class Report
 
         public override FSharpValueOption<Report.ExportError> Invoke(Unit unitVar0)
         {
-            var result = Report.cxh(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, plusIcon, minusIcon, periodSummaryTableLegend, linkedCts.Token, Report.cxi(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, period.czr), periodPath, period);
+            var result = Report.cxh(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, plusIcon, minusIcon, periodSummaryTableLegend, linkedCts.Token, Report.createProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, period.reportSectionId), periodPath, period);
             if (result.Tag != 0)
             {
                 var b = result.Item;

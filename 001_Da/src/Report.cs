@@ -6,24 +6,14 @@ using Da;
 using Da.Shared;
 using UtilFs;
 using UtilFs.Collections;
-using Core.Db;
-using Core.Reports;
 using Drarotro;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
-using Core.ImpactMonitor;
 using TimelineAggregation;
 using ClosedXML.Excel;
-using static UtilFs.UtilExcel;
-using static Core.ImpactMonitor.DelayCalculation;
-using static Core.ImpactMonitor.Types;
-using static Core.ImpactMonitor.Classification;
-using static Core.ImpactMonitor.Dto;
 using static ClosedXML.Excel.XLPredefinedFormat.DateTime;
 using static System.ConsoleColor;
-using static UtilFs.Operators;
-using static UtilFs.Logging;
 
 namespace Da
 {
@@ -82,7 +72,7 @@ public static partial class Report
         }
     }
 
-    internal static Pair<string, string>[] PathStrings(Types.UnifiedNetwork network, DelayCalculation.CachedScheduleInputsAndOutputs inputsAndOutputs, Dictionary<int, List<int>> pathsSuccs, Dictionary<int, int> numPaths, List<int> path, List<Pair<string, string>> pathStrings, int actId, int pathIdx)
+    internal static ActivityLabel<string, string>[] PathStrings(Types.UnifiedNetwork network, DelayCalculation.CachedScheduleInputsAndOutputs inputsAndOutputs, Dictionary<int, List<int>> pathsSuccs, Dictionary<int, int> numPaths, List<int> path, List<ActivityLabel<string, string>> pathStrings, int actId, int pathIdx)
     {
         path.Clear();
         FollowPath(pathsSuccs, numPaths, actId, pathIdx, path);
@@ -91,12 +81,12 @@ public static partial class Report
         {
             var code    = network.activityCodes.rawArrayUnsafe[id];
             var nameIdx = inputsAndOutputs.inputs.activityNames.rawArrayUnsafe[id];
-            pathStrings.Add(new Pair<string, string>(code, network.names.rawArrayUnsafe[nameIdx]));
+            pathStrings.Add(new ActivityLabel<string, string>(code, network.names.rawArrayUnsafe[nameIdx]));
         }
         return pathStrings.ToArray();
     }
 
-    internal static void CollectUniqueTo1<T>(T[] ids1, T[] ids2, HashSet<T> uniqueTo1)
+    internal static void CollectUniqueTo1<T>(IEnumerable<T> ids1, IEnumerable<T> ids2, HashSet<T> uniqueTo1)
     {
         uniqueTo1.UnionWith(ids1);
         foreach (var id in ids2)

@@ -3,7 +3,6 @@ using System.Collections;
 using System.ComponentModel;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using utils;
 
 namespace Da
 {
@@ -16,14 +15,14 @@ namespace Da
         {
             public DateTime PeriodStart
             {
-                get { return cyh; }
-                set { cyh = value; }
+                get { return _firstDate; }
+                set { _firstDate = value; }
             }
 
             public DateTime PeriodFinish
             {
-                get { return cyi; }
-                set { cyi = value; }
+                get { return _secondDate; }
+                set { _secondDate = value; }
             }
 
             public Shared.ActivityTimelineTransform CurrentTransform
@@ -110,6 +109,16 @@ namespace Da
 
             public int Tag => tag;
 
+            public static class Tags
+            {
+                public const int CouldNotCreateDirectory = 0;
+                public const int DirectoryOverwriteScanFailed = 1;
+                public const int SaveAsFailedLockedByOtherProcess = 2;
+                public const int SaveAsFailedUnknown = 3;
+                public const int SaveAsFailedDueToFileExtension = 4;
+                public const int Unknown = 5;
+            }
+
             public override string ToString()
             {
                 return caseNames[tag];
@@ -163,7 +172,7 @@ namespace Da
 
         /// Represents the data relevant to the Export section of the UI.
         [Serializable]
-        public class ExportVM : INotifyPropertyChanged
+        public partial class ExportVM : INotifyPropertyChanged
         {
             internal FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs> ev =
                 new FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs>();

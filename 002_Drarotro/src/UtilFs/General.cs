@@ -1,6 +1,6 @@
 /*
  * UtilFs.General: small helpers shared by Drarotro and Da. __neced109b72586d28fcac4bd5 is
- * Dictionary.TryGetValue returning a ValueOption.
+ * Dictionary.TryGetValue returning a ValueOption; Map.tryGetv is Map.tryFind returning one.
  */
 using System.Collections.Generic;
 using Microsoft.FSharp.Core;
@@ -13,5 +13,13 @@ namespace UtilFs
             dictionary.TryGetValue(key, out TValue value)
                 ? FSharpValueOption<TValue>.NewValueSome(value)
                 : FSharpValueOption<TValue>.ValueNone;
+
+        public static class Map
+        {
+            public static FSharpValueOption<TValue> tryGetv<TKey, TValue>(TKey key, Microsoft.FSharp.Collections.FSharpMap<TKey, TValue> map) =>
+                map.TryGetValue(key, out TValue value)
+                    ? FSharpValueOption<TValue>.NewValueSome(value)
+                    : FSharpValueOption<TValue>.ValueNone;
+        }
     }
 }
