@@ -62,7 +62,7 @@ namespace Da
                     continue;
                 }
 
-                var scheduleInfo = dataset.scheduleInfos.rawArrayUnsafe[sch_unalignedActivities.Key];
+                var scheduleInfo = dataset.dcv.rawArrayUnsafe[sch_unalignedActivities.Key];
                 items.Add(new SuperListBoxItem(
                     items.Count,
                     new
@@ -72,7 +72,7 @@ namespace Da
                         scheduleInfo.description
                     }, itemStylingBindingIndex_override: -1, overrideTemplateIdx: 0));
 
-                var schedule = dataset.schedules.rawArrayUnsafe[sch_unalignedActivities.Key];
+                var schedule = dataset.dcx.rawArrayUnsafe[sch_unalignedActivities.Key];
                 var unalignedActivitiesShownThisSchedule = 0;
                 var stringBuilderCache = new StringBuilder();
 
@@ -169,7 +169,7 @@ namespace Da
             var datasetName = model.pdHelper.Value.Item2;
             var dataset = model.pdHelper.Value.Item3;
 
-            var msg = dataset.rdaCounts.Length == 0 ?
+            var msg = dataset.dcy.Length == 0 ?
                 Msg.NewExternal(
                     ExternalMsg.NewDatasetLoaded(
                         storedDataset,
@@ -217,16 +217,16 @@ namespace Da
 
             var items = new List<SuperListBoxItem>();
 
-            foreach (var i_and_unalignedCount in dataset.rdaCounts)
+            foreach (var i_and_unalignedCount in dataset.dcy)
             {
                 items.Add(new SuperListBoxItem(items.Count, new
                 {
                     i_and_unalignedCount.Item2,
-                    dataset.scheduleInfos.rawArrayUnsafe[i_and_unalignedCount.Item1].name,
-                    dataset.scheduleInfos.rawArrayUnsafe[i_and_unalignedCount.Item1].description
+                    dataset.dcv.rawArrayUnsafe[i_and_unalignedCount.Item1].name,
+                    dataset.dcv.rawArrayUnsafe[i_and_unalignedCount.Item1].description
                 }, itemStylingBindingIndex_override: -1, overrideTemplateIdx: 0));
 
-                var schedule = dataset.schedules.rawArrayUnsafe[i_and_unalignedCount.Item1];
+                var schedule = dataset.dcx.rawArrayUnsafe[i_and_unalignedCount.Item1];
                 var shown = 0;
 
                 for (var i = 0; (i < schedule.Activities.rawArrayUnsafe.Length) && (shown < 10); i++)

@@ -30,7 +30,7 @@ namespace Da {
     }
 
     internal static bool dbu(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset that, System.Collections.IEqualityComparer comp, Unit unitVar) {
-      if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(comp, @this.dcv, that.dcv)) {
+      if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(comp, @this.dcu, that.dcu) && GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(comp, @this.dcv, that.dcv)) {
         if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(comp, @this.dcw, that.dcw)) {
           if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(comp, @this.dcx, that.dcx)) {
             if (GenericEqualityWithComparerIntrinsic<(int, int)[]>(comp, @this.dcy, that.dcy)) {
