@@ -58,7 +58,7 @@ namespace Da
         /// <summary>An activity as the unification sees it: its code (dep), its names (deq) and its predecessors with the relationship types (des).</summary>
         public sealed record UnificationActivity(string dep, List<string> deq, List<(UnificationActivity, RelationshipType)> des);
 
-        /// <summary>The base date of every loaded dataset: minute 0 of the schedules, before any date the files hold.</summary>
+        /// <summary>The base date of every loaded dataset (minute 0 of its schedules), fixed before the dates that XER files hold.</summary>
         public static readonly DateTime baseDate = new DateTime(1990, 1, 1);
 
         /// <summary>Reads the snapshots into a dataset named name, or says which file failed and why.</summary>
