@@ -181,7 +181,7 @@ namespace Da
 
         internal static FSharpFunc<int, Unit> createProgressReporter(FSharpFunc<int, Unit> reportProgressPercent, Dictionary<int, double> percentCompleteByFuncIndex, double invNumFuncs, int index)
         {
-            return new ProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, index);
+            return new ReportFuncProgress(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, index);
         }
 
         internal static FSharpValueOption<ExportError> exportSeparated(Dispatcher dispatcher, CancellationToken token, FSharpFunc<int, Unit> reportProgressPercent, Types.DatabaseMetadata database, Guid datasetId, DelayCalculation.PartitionedDataset partitioned, bool showNearCritical, DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache, DpiScale dpiScale, ReportData reportData, int maxLongestPathFragments, string directory)
