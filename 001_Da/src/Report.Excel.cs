@@ -237,6 +237,13 @@ namespace Da
             return result;
         }
 
+        /// <summary>Stores the dataset's last successful export: its mode and its path or directory.</summary>
+        static void rememberExport(Types.DatabaseMetadata database, Guid datasetId, bool consolidated, string path)
+        {
+            Database.tryWriteDatasetSetting(database, datasetId, ReportDatasetLastSuccessfulExportWasConsolidated, consolidated ? "true" : "false");
+            Database.tryWriteDatasetSetting(database, datasetId, consolidated ? ReportDatasetLastSuccessfulExportPath : ReportDatasetLastSuccessfulExportDirectory, path);
+        }
+
         /// <summary>The error to show of several exports' results: the first by ExportErrorRank.</summary>
         internal static FSharpValueOption<ExportError> firstExportError(FSharpValueOption<ExportError>[] results)
         {
