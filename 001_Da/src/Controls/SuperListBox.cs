@@ -1,0 +1,64 @@
+/*
+ * The plain-C# state of Da's list and grid boxes (their WPF elements draw it): the items a box
+ * shows and the rows holding them in order, with the selected row's id.
+ */
+using System;
+using System.Collections.Generic;
+
+namespace Controls
+{
+    /// <summary>
+    /// One row: its id (what callers map back to their data), the data a template shows, the
+    /// styling binding and template overrides (-1 / 0 for the box's own), and the row's flags,
+    /// of which callers set isSelectable on rows the user picks from.
+    /// </summary>
+    public sealed record SuperListBoxItem(
+        int id,
+        object data,
+        int itemStylingBindingIndex_override,
+        int overrideTemplateIdx,
+        bool isSelectable = false,
+        bool isSelected = false,
+        bool isExpandable = false,
+        bool isExpanded = false,
+        bool isHighlighted = false);
+
+    /// <summary>The rows of a box in display order and the id of the selected one.</summary>
+    public sealed class SuperListBoxRows
+    {
+        private readonly List<SuperListBoxItem> items = new List<SuperListBoxItem>();
+        private int? selectedId;
+
+        /// <summary>Raised when the rows or the selection change, for the element to redraw.</summary>
+        public event Action Changed;
+
+        public int? SelectedId
+        {
+            get => selectedId;
+            set
+            {
+                selectedId = value;
+                Changed?.Invoke();
+            }
+        }
+
+        public void Clear()
+        {
+            items.Clear();
+            selectedId = null;
+            Changed?.Invoke();
+        }
+
+        public void AddRange(IEnumerable<SuperListBoxItem> rows)
+        {
+            items.AddRange(rows);
+            Changed?.Invoke();
+        }
+
+        /// <summary>Adds the rows' ids to buffer, in display order.</summary>
+        public void CollectOrderedIds(List<int> buffer)
+        {
+            foreach (var item in items) buffer.Add(item.id);
+        }
+    }
+}
