@@ -36,7 +36,7 @@ CREATE TABLE IF NOT EXISTS datasets (
     id TEXT PRIMARY KEY, name TEXT NOT NULL, path TEXT NOT NULL, first_load TEXT NOT NULL, last_load TEXT NOT NULL);
 CREATE TABLE IF NOT EXISTS dataset_snapshots (
     dataset_id TEXT NOT NULL REFERENCES datasets(id) ON DELETE CASCADE, position INTEGER NOT NULL,
-    file_path TEXT NOT NULL, project_id TEXT NOT NULL, is_active INTEGER NOT NULL, PRIMARY KEY (dataset_id, position));
+    file_path TEXT NOT NULL, project_id INTEGER NOT NULL, is_active INTEGER NOT NULL, PRIMARY KEY (dataset_id, position));
 CREATE TABLE IF NOT EXISTS dataset_settings (
     dataset_id TEXT NOT NULL, name TEXT NOT NULL, value TEXT NOT NULL, PRIMARY KEY (dataset_id, name));";
 
@@ -84,7 +84,7 @@ CREATE TABLE IF NOT EXISTS dataset_settings (
         /// Stores a dataset loaded at loadTime with its snapshots (file, project id, whether it is
         /// active), replacing what was stored under its id but its first load; returns the first load.
         /// </summary>
-        public static DateTime writeDataset(DatabaseMetadata database, Guid id, string name, string path, DateTime loadTime, IEnumerable<(string filePath, string projectId, bool isActive)> snapshots)
+        public static DateTime writeDataset(DatabaseMetadata database, Guid id, string name, string path, DateTime loadTime, IEnumerable<(string filePath, int projectId, bool isActive)> snapshots)
         {
             using var connection = open(database);
             using var transaction = connection.BeginTransaction();
@@ -105,14 +105,14 @@ CREATE TABLE IF NOT EXISTS dataset_settings (
         }
 
         /// <summary>The snapshots a dataset was loaded from, in their order.</summary>
-        public static (string filePath, string projectId, bool isActive)[] readDatasetSnapshots(DatabaseMetadata database, Guid id)
+        public static (string filePath, int projectId, bool isActive)[] readDatasetSnapshots(DatabaseMetadata database, Guid id)
         {
             using var connection = open(database);
             using var reader = command(connection,
                 "SELECT file_path, project_id, is_active FROM dataset_snapshots WHERE dataset_id = $p0 ORDER BY position", id.ToString()).ExecuteReader();
-            var snapshots = new List<(string, string, bool)>();
+            var snapshots = new List<(string, int, bool)>();
             while (reader.Read())
-                snapshots.Add((reader.GetString(0), reader.GetString(1), reader.GetBoolean(2)));
+                snapshots.Add((reader.GetString(0), reader.GetInt32(1), reader.GetBoolean(2)));
             return snapshots.ToArray();
         }
 

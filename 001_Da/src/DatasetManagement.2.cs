@@ -205,6 +205,12 @@ namespace Da
             internal DatasetManagement.StoredDataset[] storedDatasets;
             internal List<int> resultsBuf;
 
+            public StoredDatasetsSearchProvider(DatasetManagement.StoredDataset[] storedDatasets)
+            {
+                this.storedDatasets = storedDatasets;
+                this.resultsBuf = new List<int>();
+            }
+
             ValueTask<(IEnumerable<int>, int, Da.Views.SuperSearchProvidedHandleTypes, string, TOperationId)> Da.Views.ISuperSearchBoxProvider.GetFilteredInHandles<TOperationId>(string searchText, TOperationId operationId)
             {
                 var ss = this.storedDatasets;

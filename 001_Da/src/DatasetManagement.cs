@@ -1,5 +1,5 @@
 using Controls;
-using DelayCalculation;
+using static Da.DelayCalculation;
 using Elmish;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
@@ -30,14 +30,14 @@ namespace Da
             async Task<Tuple<StoredDataset, string, LoadedDataset, Dictionary<int, int[]>>> savingLogic()
             {
                 HashSet<int> newSnapshots;
-                if (model.schedulesToCompare == null)
+                if (model.selectedStoredDatasetIdx == null)
                 {
                     newSnapshots = new HashSet<int>();
                 }
                 else
                 {
-                    var preloadedSchedulesDb = model.databaseFile.FullName;
-                    var preloadedSchedulesDbAttach = model.databaseFileAttachSdaId;
+                    var preloadedSchedulesDb = appCtx.database.path;
+                    var preloadedSchedulesDbAttach = model.storedDatasets[model.selectedStoredDatasetIdx.Value].id;
                     newSnapshots = await load_readExistingDatasetSnapshots(loadedDataset, preloadedSchedulesDb, preloadedSchedulesDbAttach);
                 }
                 return await saveDataset(appCtx, model, loadedDataset, newSnapshots, null);
@@ -131,28 +131,28 @@ namespace Da
 
             return Tuple.Create(
                 new OpenProjectModel(
-                    model.modelType,
-                    model.milestonePairingPressed,
-                    model.schedulesToCompare,
-                    model.alignmentActivityThresholdsToUse,
-                    model.databaseFile,
-                    model.databaseFileAttachSdaId,
-                    model.alignByFolders,
-                    model.alignByCodes,
+                    model.rootNodes,
+                    model.inactiveNodes,
+                    model.nextNodeId,
+                    model.alignActivities,
+                    model.storageErrors,
+                    model.dataErrors,
+                    model.hasNameBeenEdited,
+                    model.analysisSetName,
                     false,
-                    model.keepLowerValueContrib,
+                    model.isQuickLoadRequested,
                     null,
-                    model.isWorking,
-                    model.loadedDataset,
-                    model.errorModal,
-                    model.shiftTasksInDialog_alignment,
-                    model.pendingState,
+                    model.nodeStats,
+                    model.storedDatasets,
+                    model.selectedStoredDatasetIdx,
+                    model.storedDatasetsListBoxController,
+                    model.storedDatasetsSearchProvider,
                     FSharpValueOption<Tuple<StoredDataset, string, LoadedDataset>>.NewValueSome(
                         Tuple.Create(storedDataset, datasetName, dataset)
                     ),
                     FSharpValueOption<SuperListBoxItem[]>.NewValueSome(items.ToArray()),
                     model.rdaConversionItems,
-                    model.tryAcquireRunLock
+                    model.xerCatalogModel
                 ),
                 FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>.Empty
             );
@@ -160,14 +160,14 @@ namespace Da
 
         internal static Tuple<OpenProjectModel, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>> continueAfterUnalignedActivitiesDialog(OpenProjectModel model, Unit unitVar)
         {
-            if (model.pdHelper.IsNone)
+            if (model.loadedDataset.IsNone)
             {
                 throw new Exception("impossible");
             }
 
-            var storedDataset = model.pdHelper.Value.Item1;
-            var datasetName = model.pdHelper.Value.Item2;
-            var dataset = model.pdHelper.Value.Item3;
+            var storedDataset = model.loadedDataset.Value.Item1;
+            var datasetName = model.loadedDataset.Value.Item2;
+            var dataset = model.loadedDataset.Value.Item3;
 
             var msg = dataset.dcy.Length == 0 ?
                 Msg.NewExternal(
@@ -184,26 +184,26 @@ namespace Da
                 );
             return Tuple.Create(
                 new OpenProjectModel(
-                    model.modelType,
-                    model.milestonePairingPressed,
-                    model.schedulesToCompare,
-                    model.alignmentActivityThresholdsToUse,
-                    model.databaseFile,
-                    model.databaseFileAttachSdaId,
-                    model.alignByFolders,
-                    model.alignByCodes,
-                    model.attemptAutomaticSaveDealingWithDifferentActivityCodeSets,
-                    model.keepLowerValueContrib,
-                    model.clhMetadata,
-                    model.isWorking,
+                    model.rootNodes,
+                    model.inactiveNodes,
+                    model.nextNodeId,
+                    model.alignActivities,
+                    model.storageErrors,
+                    model.dataErrors,
+                    model.hasNameBeenEdited,
+                    model.analysisSetName,
+                    model.isBusy,
+                    model.isQuickLoadRequested,
+                    model.processingMessage,
+                    model.nodeStats,
+                    model.storedDatasets,
+                    model.selectedStoredDatasetIdx,
+                    model.storedDatasetsListBoxController,
+                    model.storedDatasetsSearchProvider,
                     model.loadedDataset,
-                    model.errorModal,
-                    model.shiftTasksInDialog_alignment,
-                    model.pendingState,
-                    model.pdHelper,
                     FSharpValueOption<SuperListBoxItem[]>.ValueNone, /* reset items */
                     model.rdaConversionItems,
-                    model.tryAcquireRunLock
+                    model.xerCatalogModel
                 ),
                 Cmd.OfFunc.result(msg)
             );
@@ -260,28 +260,28 @@ namespace Da
 
             return Tuple.Create(
                 new OpenProjectModel(
-                    model.modelType,
-                    model.milestonePairingPressed,
-                    model.schedulesToCompare,
-                    model.alignmentActivityThresholdsToUse,
-                    model.databaseFile,
-                    model.databaseFileAttachSdaId,
-                    model.alignByFolders,
-                    model.alignByCodes,
+                    model.rootNodes,
+                    model.inactiveNodes,
+                    model.nextNodeId,
+                    model.alignActivities,
+                    model.storageErrors,
+                    model.dataErrors,
+                    model.hasNameBeenEdited,
+                    model.analysisSetName,
                     false,
-                    model.keepLowerValueContrib,
+                    model.isQuickLoadRequested,
                     null,
-                    model.isWorking,
-                    model.loadedDataset,
-                    model.errorModal,
-                    model.shiftTasksInDialog_alignment,
-                    model.pendingState,
+                    model.nodeStats,
+                    model.storedDatasets,
+                    model.selectedStoredDatasetIdx,
+                    model.storedDatasetsListBoxController,
+                    model.storedDatasetsSearchProvider,
                     FSharpValueOption<Tuple<StoredDataset, string, LoadedDataset>>.NewValueSome(
                         Tuple.Create(storedDataset, datasetName, dataset)
                     ),
-                    model.unalignedActivitiesItems,
+                    model.unalignedActivityItems,
                     FSharpValueOption<SuperListBoxItem[]>.NewValueSome(items.ToArray()),
-                    model.tryAcquireRunLock
+                    model.xerCatalogModel
                 ),
                 FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>.Empty
             );

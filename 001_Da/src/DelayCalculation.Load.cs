@@ -25,7 +25,12 @@ namespace Da
         public sealed record SnapshotToLoad(string filePath, int projectId);
 
         /// <summary>Why loading failed, and the file it failed on.</summary>
-        public sealed record LoadFailureInfo(string filePath, string reason);
+        public sealed record LoadFailureInfo(string filePath, string reason) : IStructuralEquatable
+        {
+            public bool Equals(object other, IEqualityComparer comparer) => Equals(other as LoadFailureInfo);
+
+            public int GetHashCode(IEqualityComparer comparer) => GetHashCode();
+        }
 
         /// <summary>
         /// The snapshots ordered by data date (dcu), their infos (dcv), ids (dcw, from the file's
@@ -172,7 +177,7 @@ namespace Da
         static FSharpResult<LoadedDataset, LoadFailureInfo> failure(string filePath, string reason) =>
             FSharpResult<LoadedDataset, LoadFailureInfo>.NewError(new LoadFailureInfo(filePath, reason));
 
-        static string describe(XerCatalogParser.ParseFileCatalogError error) => error switch
+        internal static string describe(XerCatalogParser.ParseFileCatalogError error) => error switch
         {
             XerCatalogParser.ParseFileCatalogError.FileNotFound => "the file was not found",
             XerCatalogParser.ParseFileCatalogError.MissingTable e => $"the file has no {e.tableName} table",

@@ -60,5 +60,14 @@ namespace Controls
         {
             foreach (var item in items) buffer.Add(item.id);
         }
+
+        /// <summary>Shows the row id with the template templateIdx.</summary>
+        public void UpdateTemplateId(int id, int templateIdx)
+        {
+            var index = items.FindIndex(item => item.id == id);
+            if (index < 0) return;
+            items[index] = items[index] with { overrideTemplateIdx = templateIdx };
+            Changed?.Invoke();
+        }
     }
 }
