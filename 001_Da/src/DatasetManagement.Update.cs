@@ -27,7 +27,7 @@ namespace Da
     public static partial class DatasetManagement
     {
         /// <summary>Writes one at a time, each after a quiet delay; a newer write drops one still waiting.</summary>
-        internal sealed class Debouncer(TimeSpan delay)
+        public sealed class Debouncer(TimeSpan delay)
         {
             Task processing = Task.CompletedTask;
             CancellationTokenSource waiting = new CancellationTokenSource();
@@ -52,7 +52,7 @@ namespace Da
         }
 
         /// <summary>Renames of stored datasets wait here; a save waits for them first.</summary>
-        internal static readonly Debouncer saveDatasetDebouncer = new Debouncer(TimeSpan.FromMilliseconds(300));
+        public static readonly Debouncer saveDatasetDebouncer = new Debouncer(TimeSpan.FromMilliseconds(300));
 
         public sealed partial class OpenProjectModel
         {
