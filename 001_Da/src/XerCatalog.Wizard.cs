@@ -130,17 +130,17 @@ namespace Da
             };
         }
 
-        public partial class BrowseExportPathCommand
+        /// <summary>The base of the wizard's commands (see the top): CanExecuteChanged never fires.</summary>
+        public abstract class AlwaysExecutableCommand
         {
             public event EventHandler CanExecuteChanged { add { } remove { } }
-            bool ICommand.CanExecute(object param) => true;
+            public bool CanExecute(object param) => true;
         }
 
-        public partial class BrowseXerDirCommand
-        {
-            public event EventHandler CanExecuteChanged { add { } remove { } }
-            bool ICommand.CanExecute(object param) => true;
+        public partial class BrowseExportPathCommand : AlwaysExecutableCommand { }
 
+        public partial class BrowseXerDirCommand : AlwaysExecutableCommand
+        {
             void ICommand.Execute(object param)
             {
                 var dialog = new OpenFolderDialog();
@@ -153,25 +153,18 @@ namespace Da
             }
         }
 
-        public partial class CancelCommand
+        public partial class CancelCommand : AlwaysExecutableCommand
         {
-            public event EventHandler CanExecuteChanged { add { } remove { } }
-            bool ICommand.CanExecute(object param) => true;
             void ICommand.Execute(object param) => vm.Cancel();
         }
 
-        public partial class EnterIdCommand
+        public partial class EnterIdCommand : AlwaysExecutableCommand
         {
-            public event EventHandler CanExecuteChanged { add { } remove { } }
-            bool ICommand.CanExecute(object param) => true;
             void ICommand.Execute(object param) => vm.EnterId();
         }
 
-        public partial class ProceedCommand
+        public partial class ProceedCommand : AlwaysExecutableCommand
         {
-            public event EventHandler CanExecuteChanged { add { } remove { } }
-            bool ICommand.CanExecute(object param) => true;
-
             void ICommand.Execute(object param)
             {
                 if (vm.CanProceed && !vm.IsBusy)
@@ -181,24 +174,18 @@ namespace Da
             }
         }
 
-        public partial class RemoveAllIdsCommand
+        public partial class RemoveAllIdsCommand : AlwaysExecutableCommand
         {
-            public event EventHandler CanExecuteChanged { add { } remove { } }
-            bool ICommand.CanExecute(object param) => true;
             void ICommand.Execute(object param) => vm.RemoveAllIds();
         }
 
-        public partial class RemoveIdCommand
+        public partial class RemoveIdCommand : AlwaysExecutableCommand
         {
-            public event EventHandler CanExecuteChanged { add { } remove { } }
-            bool ICommand.CanExecute(object param) => true;
             void ICommand.Execute(object param) => vm.RemoveId();
         }
 
-        public partial class SelectIdFromTableCommand
+        public partial class SelectIdFromTableCommand : AlwaysExecutableCommand
         {
-            public event EventHandler CanExecuteChanged { add { } remove { } }
-            bool ICommand.CanExecute(object param) => true;
             void ICommand.Execute(object param) => vm.SelectIdFromTable();
         }
     }
