@@ -26,7 +26,7 @@ namespace Da
 
     public static partial class DatasetManagement
     {
-        /// <summary>Writes one at a time, each after a quiet delay; a newer write drops one still waiting.</summary>
+        /// <summary>Writes one at a time, each after a quiet delay; a newer write drops one still waiting, and a failed one does not stop the next.</summary>
         public sealed class Debouncer(TimeSpan delay)
         {
             Task processing = Task.CompletedTask;
@@ -44,7 +44,7 @@ namespace Da
                     var previous = processing;
                     processing = Task.Run(async () =>
                     {
-                        await Task.WhenAll(previous, Task.Delay(delay, token).ContinueWith(_ => { }));
+                        await Task.WhenAll(previous.ContinueWith(_ => { }), Task.Delay(delay, token).ContinueWith(_ => { }));
                         if (!token.IsCancellationRequested) write();
                     });
                 }
