@@ -115,7 +115,7 @@ namespace Da
             Dictionary<int, int> nextPathActIndexLookup = pathActIndexLookups[nextPathIdx];
             for (int pathActIdx = pathActIdYCoords.Count; pathActIdx < actIdx; pathActIdx++)
             {
-                int pathActId = pathActs[pathActIdx].id;
+                int pathActId = pathActs[pathActIdx].act;
                 if (nextPathActIndexLookup.ContainsKey(pathActId))
                 {
                     int yCoord = computeStartYCoord(drivingPaths, pathActIndexLookups, actYCoordinateLookups, nextPathIdx, locYCoord, pathActId);
@@ -247,7 +247,7 @@ namespace Da
             }
             else
             {
-                Log.Information("report exported with {numDatasetPeriods} periods with {numDatasetActivities} activities in {reportExportTimeMs} ms", partitioned.timeline.periodRoots.rawArrayUnsafe.Length, partitioned.dataset.schedule.activities.count, stopwatch.ElapsedMilliseconds);
+                Log.Information("report exported with {numDatasetPeriods} periods with {numDatasetActivities} activities in {reportExportTimeMs} ms", partitioned.timeline.periodRoots.rawArrayUnsafe.Length, partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe.Length, stopwatch.ElapsedMilliseconds);
             }
 
             if (token.IsCancellationRequested)

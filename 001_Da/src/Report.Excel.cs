@@ -64,7 +64,7 @@ namespace Da
                 }
                 else
                 {
-                    var dialog = new Microsoft.Win32.OpenFolderDialog { InitialFolder = vm.SeparatedDirectory };
+                    var dialog = new Microsoft.Win32.OpenFolderDialog { InitialDirectory = vm.SeparatedDirectory };
                     if (dialog.ShowDialog() == true)
                         vm.SeparatedDirectory = dialog.FolderName;
                 }
@@ -281,7 +281,7 @@ namespace Da
                 workbook.SaveAs(path);
                 return FSharpValueOption<ExportError>.ValueNone;
             }
-            catch (IOException e) when ((e.HResult & 0xFFFF) is 32 or 33)
+            catch (IOException) when (isLockedByOtherProcess(path))
             {
                 error = ExportError.SaveAsFailedLockedByOtherProcess;
             }
@@ -298,6 +298,21 @@ namespace Da
                 error = ExportError.Unknown;
             }
             return FSharpValueOption<ExportError>.NewValueSome(error);
+        }
+
+        static bool isLockedByOtherProcess(string path)
+        {
+            if (!File.Exists(path))
+                return false;
+            try
+            {
+                using var stream = File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                return false;
+            }
+            catch (IOException)
+            {
+                return true;
+            }
         }
 
         static string periodSheetName(PeriodData period) => "Period " + period.periodNumber.ToString();

@@ -10,7 +10,6 @@ using Drarotro;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
-using TimelineAggregation;
 using ClosedXML.Excel;
 using static ClosedXML.Excel.XLPredefinedFormat.DateTime;
 using static System.ConsoleColor;
