@@ -2,7 +2,7 @@ using Customization;
 using Da;
 using Microsoft.FSharp.Core;
 using Drarotro.Scheduling;
-using Drarotro.Scheduling.Calendars;
+using static Drarotro.Scheduling.Calendars;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +22,7 @@ namespace Da
             bool flag2 = flag;
             if (flag2)
             {
-                Simulation.dwq(scheduleInputs, forwardPassOutput, actDailyOutOfSequenceProgress, startingActivities, finishingActivities, startingEarlyActivities, finishingEarlyActivities, intervalFinish, null);
+                Simulation.applyIntervalActuals(scheduleInputs, forwardPassOutput, actDailyOutOfSequenceProgress, startingActivities, finishingActivities, startingEarlyActivities, finishingEarlyActivities, intervalFinish, null);
             }
 
             actOosProgressRecoveryBuffer.Clear();
@@ -57,7 +57,7 @@ namespace Da
                         idx = current.Key;
                         activity = activities.rawArrayUnsafe[idx];
                         num = activity.remainingDuration - current.Value;
-                        actRemainingDuration = diff.dzw.ekf;
+                        actRemainingDuration = diff.after.remainingDurations;
                         idx2 = current.Key;
                         num2 = actRemainingDuration.rawArrayUnsafe[idx2];
                         int num3;
@@ -319,7 +319,7 @@ namespace Da
                     while (enumerator4.MoveNext())
                     {
                         int current3 = enumerator4.Current;
-                        actRemainingDuration = diff.dzw.ekf;
+                        actRemainingDuration = diff.after.remainingDurations;
                         num2 = actRemainingDuration.rawArrayUnsafe[current3];
                         Dictionary<int, int> dictionary = actMinRemainingBeforeStall;
                         int key = current3;

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using FSharp.Collections.ParallelSeq;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using UtilFs.Collections;
 using Drarotro.Scheduling;
-using Drarotro.Scheduling.Calendars;
+using static Drarotro.Scheduling.Calendars;
 using static Drarotro.Scheduling.Engine;
 using Customization;
 
@@ -39,7 +38,7 @@ namespace Da {
             while (true) {
                 numSamples.contents = numSamples.contents + 1;
                 Array.Copy(forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe, actRemStartsCopy, actRemStartsCopy.Length);
-                Engine.scheduleWithImpulse(Engine.Impulse.ImpulseIsExternal, impulseData, parameters.dyi, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
+                Engine.scheduleWithImpulse(Engine.Impulse.Forward, impulseData, parameters.dyi, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
                 dwp(maxProjectFinish, forwardPassOutput);
                 int targetFinish = getTargetFinish.Invoke(forwardPassOutput);
                 bool drivingPathsEquivalent = areDrivingPathsEquivalent(backwardPassOutputA.contents, backwardPassOutputB.contents, scheduleInputs);
@@ -66,7 +65,7 @@ namespace Da {
                             ActivityInputs actInputs = activities.rawArrayUnsafe[i];
                             if ((actInputs.exists_activityConstraint & int.MinValue) != 0) {
                                 switch (actStatuses.rawArrayUnsafe[i]) {
-                                case ActivityStatus.WillStart: {
+                                case ActivityStatus.NotStarted: {
                                     bool st = backwardPassOutputA.contents.actStartTotalFloats.rawArrayUnsafe[i] <= 0;
                                     bool ed = backwardPassOutputA.contents.actFinishTotalFloats.rawArrayUnsafe[i] <= 0;
                                     if (st || ed) {
@@ -77,7 +76,7 @@ namespace Da {
                                     }
                                     break;
                                 }
-                                case ActivityStatus.WillExecute: {
+                                case ActivityStatus.InProgress: {
                                     if (actMinRemainingBeforeStall[i] == 0 && backwardPassOutputA.contents.actFinishTotalFloats.rawArrayUnsafe[i] <= 0) {
                                         bool canJump = !backwardPassOutputB.contents.actFinishIsWeaklyCritical.rawArrayUnsafe[i];
                                         if (!canJump)
@@ -222,7 +221,7 @@ namespace Da {
                     foreach (int actIdx in executingActivitiesWithFinishJump) {
                         actIsShifting.rawArrayUnsafe[actIdx] = new ActShiftingStatus(true, true, (actIsShifting.rawArrayUnsafe[actIdx].payload & 1) != 0);
                     }
-                    Engine.scheduleWithImpulse(Engine.Impulse.ImpulseIsExternalAndPotentialFinishJumps, impulseData, parameters.dyi, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
+                    Engine.scheduleWithImpulse(Engine.Impulse.Backward, impulseData, parameters.dyi, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
                 } else {
                     Engine.schedule(parameters.dyi, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
                 }

@@ -5,7 +5,7 @@ using Microsoft.FSharp.Collections;
 using System.Linq;
 using Da;
 using UtilFs;
-using static UtilFs.Collections;
+using UtilFs.Collections;
 using Drarotro.Scheduling;
 using static Da.Simulation;
 
@@ -205,7 +205,7 @@ namespace Da
 
 			actuals1ByActId.Clear();
 			foreach (var x in details1.dxd) {
-				actuals1ByActId.Add(x.activityId, (x.forecast, x.workingTimeDelta, x.isStart, x.forcedStart, x.hasImpact));
+				actuals1ByActId.Add(x.activityId, (x.forecast, x.workingTimeDelta, x.isStart, x.wasInFinishEarlyPassAfterStall, x.hasImpact));
 			}
 
 			return details2.dxd.All(x =>
@@ -213,7 +213,7 @@ namespace Da
 				x.forecast == y.Item1 &&
 				x.workingTimeDelta == y.Item2 &&
 				x.isStart == y.Item3 &&
-				x.forcedStart == y.Item4 &&
+				x.wasInFinishEarlyPassAfterStall == y.Item4 &&
 				x.hasImpact == y.Item5);
 		}
 
@@ -240,7 +240,7 @@ namespace Da
 			var statuesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
 			return Microsoft.FSharp.Collections.ArrayModule.MapIndexed<SimulationEvent[], SimulationEvent>(
 				ayv.dzj,
-				UtilFs.Collections.Array.chunk<SimulationEvent>(new ayx(statuesByActivityId), simEvents));
+				UtilFs.Collections.ArrayUtil.chunk<SimulationEvent>(new ayx(statuesByActivityId), simEvents));
 		}
 
 		public static PostprocessedDrivingPathsInterval[] postprocessPathsSequence(
@@ -308,7 +308,7 @@ namespace Da
 						{
 							set.Clear();
 							int[] prevPaths = paths.rawArrayUnsafe[sequence[i - 1].dxp];
-							UtilFs.Collections.__n7409ebe990114def53f57d73<int>(set, currPaths);
+							UtilFs.Collections.HashSetUtil.__n7409ebe990114def53f57d73<int>(set, currPaths);
 							foreach (int path in prevPaths)
 							{
 								set.Remove(path);

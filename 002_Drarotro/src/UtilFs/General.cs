@@ -13,5 +13,10 @@ namespace UtilFs
             dictionary.TryGetValue(key, out TValue value)
                 ? FSharpValueOption<TValue>.NewValueSome(value)
                 : FSharpValueOption<TValue>.ValueNone;
+
+        /// <summary>The least of ten values.</summary>
+        public static int min10(int a, int b, int c, int d, int e, int f, int g, int h, int i, int j) =>
+            System.Math.Min(System.Math.Min(System.Math.Min(a, b), System.Math.Min(c, d)),
+                System.Math.Min(System.Math.Min(System.Math.Min(e, f), System.Math.Min(g, h)), System.Math.Min(i, j)));
     }
 }
