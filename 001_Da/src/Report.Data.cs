@@ -286,7 +286,7 @@ namespace Da
                 var actIds = Enumerable.Range(0, diff.before.activityExists.Length)
                     .Where(a => (diff.before.activityExists[a] && diff.before.activityFinishes.rawArrayUnsafe[a] == int.MinValue) || (diff.after.activityExists[a] && !diff.before.activityExists[a]));
                 var sequence = sim.drivingPathsSequence;
-                var halfStep = sequence.LastOrDefault(i => !i.isLastInterval);
+                var halfStep = sequence.Where(i => !i.isLastInterval).DefaultIfEmpty(sequence.FirstOrDefault()).Last();
                 var summary = atStart.IsNone || sequence.Length == 0 ? null : new PeriodSummaryDrivingPaths(
                     summaryDrivingPaths(network, diff.before, atStart.Value, sim.drivingPaths.rawArrayUnsafe[sequence[0].pathsIdx], true),
                     summaryDrivingPaths(network, diff.before, atStart.Value, sim.drivingPaths.rawArrayUnsafe[halfStep.pathsIdx], true));

@@ -328,6 +328,12 @@ namespace Da
             range.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
         }
 
+        static void writeRow(IXLWorksheet sheet, int row, int col, params XLCellValue[] values)
+        {
+            for (var i = 0; i < values.Length; i++)
+                sheet.Cell(row, col + i).Value = values[i];
+        }
+
         static void picture(IXLWorksheet sheet, Stream image, int row, int col)
         {
             if (image == null || image.Length == 0)
@@ -397,13 +403,8 @@ namespace Da
             {
                 var period = periods[i];
                 var row = OverviewFirstContentRow + i;
-                sheet.Cell(row, c).Value = period.periodNumber;
-                sheet.Cell(row, c + 1).Value = period.periodStart;
-                sheet.Cell(row, c + 2).Value = period.periodFinish;
-                sheet.Cell(row, c + 3).Value = period.numScheduleRevisions;
-                sheet.Cell(row, c + 4).Value = period.revisionImpactDays;
-                sheet.Cell(row, c + 5).Value = chartData.currentImpactDays[i];
-                sheet.Cell(row, c + 6).Value = chartData.cumulativeImpactDays[i];
+                writeRow(sheet, row, c, period.periodNumber, period.periodStart, period.periodFinish, period.numScheduleRevisions, period.revisionImpactDays,
+                         chartData.currentImpactDays[i], chartData.cumulativeImpactDays[i]);
                 var start = period.summaryDrivingPaths.start;
                 var fragments = start.pathFragments.Take(maxLongestPathFragments).ToArray();
                 sheet.Cell(row, c + 7).Value = appendValidateAggregatePathTitleToStringBuilder(sb, new List<(int, int)>(), new List<(int, int)>(), start.numPrimaryPathFragments, fragments)
@@ -451,13 +452,7 @@ namespace Da
             {
                 var a = acts[i];
                 var row = PeriodFirstContentRow + i;
-                sheet.Cell(row, c).Value = a.code;
-                sheet.Cell(row, c + 1).Value = a.name;
-                sheet.Cell(row, c + 2).Value = a.remDurationStartWorkDays;
-                sheet.Cell(row, c + 3).Value = a.remDurationFinishWorkDays;
-                sheet.Cell(row, c + 4).Value = a.totalAvailableWorkDays;
-                sheet.Cell(row, c + 5).Value = a.emptyWorkDays;
-                sheet.Cell(row, c + 6).Value = a.isComplete ? "yes" : "";
+                writeRow(sheet, row, c, a.code, a.name, a.remDurationStartWorkDays, a.remDurationFinishWorkDays, a.totalAvailableWorkDays, a.emptyWorkDays, a.isComplete ? "yes" : "");
                 if (showNearCritical && a.nearCriticalThreshold.IsSome)
                     sheet.Cell(row, c + 7).Value = a.nearCriticalThreshold.Value;
             }

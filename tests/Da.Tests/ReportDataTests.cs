@@ -77,16 +77,33 @@ public class ReportDataTests
     }
 
     [Fact]
-    public void ADrivingPathIsFollowedThroughItsActivities()
+    public void APeriodWhoseDrivingPathChangesHasTwoPathsMarkingTheActivitiesThatChange()
     {
-        var period = Report().periods.rawArrayUnsafe[0];
+        var (partitioned, cache) = Analyse();
+        var codes = partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe;
+        int[] ids(params string[] wanted) => wanted.Select(code => Array.IndexOf(codes, code)).OrderBy(id => id).ToArray();
+        var sims = partitioned.simulation.periodSimulations.rawArrayUnsafe;
+        var sim = sims[0];
+        int start = sim.diff.before.dataDate, finish = sim.diff.after.dataDate, mid = (start + finish) / 2;
+        var none = FSharpValueOption<int>.ValueNone;
+        sim = sim with
+        {
+            drivingPaths = new TypedIndexArray<int[]>(new[] { ids("A1010", "A1020", "A1040", "A1050"), ids("A1030", "A1040", "A1050") }),
+            drivingPathsSequence = new[] { new Simulation.PostprocessedDrivingPathsInterval(0, none, none, start, mid, false), new Simulation.PostprocessedDrivingPathsInterval(1, none, none, mid, finish, true) }
+        };
+        partitioned = partitioned with { simulation = partitioned.simulation with { periodSimulations = new TypedIndexArray<Simulation.DiffSimulation>(new[] { sim, sims[1] }) } };
 
-        Assert.NotEmpty(period.drivingPaths);
-        var codes = period.activitySummaries.ToDictionary(a => a.id, a => a.code);
-        Assert.Equal(new[] { "A1020", "A1040", "A1050" }, period.drivingPaths[^1].acts.Select(a => codes[a.act]).TakeLast(3));
-        var start = period.summaryDrivingPaths.start;
-        Assert.Equal(1, start.numPrimaryPathFragments);
-        Assert.Equal("A1050", start.pathFragments[0][^1].actId);
+        var period = createReportData(partitioned, cache, "Demo").periods.rawArrayUnsafe[0];
+
+        Assert.Equal(new[] { "1", "2" }, period.drivingPaths.Select(p => p.id));
+        Assert.Equal(new[] { ("A1010", false, true), ("A1020", false, true), ("A1040", false, false), ("A1050", false, false) },
+            period.drivingPaths[0].acts.Select(a => (codes[a.act], a.wasAdded, a.willBeRemoved)));
+        Assert.Equal(new[] { ("A1030", true, false), ("A1040", false, false), ("A1050", false, false) },
+            period.drivingPaths[1].acts.Select(a => (codes[a.act], a.wasAdded, a.willBeRemoved)));
+        Assert.Equal((baseDate.AddMinutes(mid), true, false), (period.drivingPaths[1].start, period.drivingPaths[0].useBeforeNames, period.drivingPaths[1].useBeforeNames));
+        var summary = period.summaryDrivingPaths;
+        Assert.Equal(new[] { "A1010", "A1020", "A1040", "A1050" }, summary.start.pathFragments.Single().Select(f => f.actId));
+        Assert.Equal(("A1010", "Design"), (summary.halfStep.pathFragments[0][0].actId, summary.halfStep.pathFragments[0][0].actName));
     }
 
     static DrivingPathInfo DrivingPath(string id, params int[] acts) =>
