@@ -153,7 +153,7 @@ namespace Da
             // global ids in the engine's order (dbz)
             List<UnificationActivity> ordered = topologicalOrder(appearance);
             int numActs = ordered.Count, numRels = predKeys.Count;
-            var activityNames = new Helpers.AutoIncrementDictionary<(int, string)>();
+            var activityNames = new Drarotro.Helpers.AutoIncrementDictionary<(int, string)>();
             var globalActIdByActCode = new Dictionary<string, int>();
             var globalRelIdByGlobalActIds = new Dictionary<(int, int, RelationshipType), int>();
             var predRels = new UnifiedRel[numRels];
@@ -186,9 +186,9 @@ namespace Da
                 new TypedIndexArray<RelsHandle>(predHandles), new TypedIndexArray<UnifiedRel>(predRels), new TypedIndexArray<RelsHandle>(succHandles), succRels);
 
             // WBS by full code (dbx), calendars by index
-            var fullCodeToNodeGlobalId = new Helpers.AutoIncrementDictionary<string>();
+            var fullCodeToNodeGlobalId = new Drarotro.Helpers.AutoIncrementDictionary<string>();
             var globalNodesById = new Dictionary<int, UnifiedWbsNode>();
-            var wbsNodeNames = new Helpers.AutoIncrementDictionary<string>();
+            var wbsNodeNames = new Drarotro.Helpers.AutoIncrementDictionary<string>();
             var nodeGlobalIdsBySnapshot = new TypedIndexArray<int>[numSnapshots];
             var processedCalendars = new List<ProcessedCalendar>();
             var calendarVersions = new List<UnifiedCalendarVersion>();
@@ -413,10 +413,10 @@ namespace Da
 
         /// <summary>
         /// Reanalysis: the simulation rerun on the unified snapshots of an analysed dataset (source)
-        /// with a new target or near-critical threshold. appCtx and partitionScheme are the caller's
-        /// and pass through untouched.
+        /// with a new target or near-critical threshold. appCtx and partitionScheme (the Network
+        /// view's, a type no file defines yet) are the caller's and pass through untouched.
         /// </summary>
-        public static Cancellable<PartitionedDataset> resimulationPipeline<TAppCtx, TPartitionScheme>(CancellationToken token, IProgress<CalculationProgress> progress, TAppCtx appCtx,
+        public static Cancellable<PartitionedDataset> resimulationPipeline<TPartitionScheme>(CancellationToken token, IProgress<CalculationProgress> progress, ApplicationContext appCtx,
             ScheduleInputsOutputsCache cache, Engine.BackwardPassTarget target, int nearCriticalMinutes, SchedulingOptions schedulingOptions, TPartitionScheme partitionScheme,
             UnifiedDataset source) =>
             simulateDataset(token, progress, cache, target, nearCriticalMinutes, schedulingOptions, source);

@@ -30,7 +30,7 @@ public class AnalysisTests
     }
 
     static PartitionedDataset Reanalyse(PartitionedDataset partitioned, Engine.BackwardPassTarget target, int nearCriticalMinutes) =>
-        ((Types.Cancellable<PartitionedDataset>.Complete)resimulationPipeline(CancellationToken.None, new Progress<CalculationProgress>(), (object)null,
+        ((Types.Cancellable<PartitionedDataset>.Complete)resimulationPipeline(CancellationToken.None, new Progress<CalculationProgress>(), null,
             new ScheduleInputsOutputsCache(), target, nearCriticalMinutes, options, (object)null, partitioned.dataset)).Item;
 
     static (int, int, int) Finishes(Simulation.DiffSimulation sim) => (sim.finishAtStart, sim.finishAtMid, sim.finishAtEnd);
@@ -102,7 +102,7 @@ public class AnalysisTests
     {
         var (partitioned, _) = Analyse();
         var cache = new ScheduleInputsOutputsCache();
-        var result = resimulationPipeline(new CancellationToken(true), new Progress<CalculationProgress>(), (object)null, cache,
+        var result = resimulationPipeline(new CancellationToken(true), new Progress<CalculationProgress>(), null, cache,
             Engine.BackwardPassTarget.ProjectFinish, 0, options, (object)null, partitioned.dataset);
 
         Assert.True(result.IsCanceled);
