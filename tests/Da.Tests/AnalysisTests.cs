@@ -97,13 +97,22 @@ public class AnalysisTests
         Assert.Equal(3360, Reanalyse(partitioned, Engine.BackwardPassTarget.ProjectFinish, 3360).simulation.parameters.dyj);
     }
 
+    sealed class CancelOnProgress(CancellationTokenSource cts) : IProgress<CalculationProgress>
+    {
+        public void Report(CalculationProgress progress)
+        {
+            if (progress.percent > 0)
+                cts.Cancel();
+        }
+    }
+
     [Fact]
-    public void CancellationGivesCanceledAndEmptiesTheCache()
+    public void CancellingMidPeriodGivesCanceledAndEmptiesTheCache()
     {
         var (partitioned, _) = Analyse();
+        var cts = new CancellationTokenSource();
         var cache = new ScheduleInputsOutputsCache();
-        var result = resimulationPipeline(new CancellationToken(true), new Progress<CalculationProgress>(), null, cache,
-            Engine.BackwardPassTarget.ProjectFinish, 0, options, (object)null, partitioned.dataset);
+        var result = resimulationPipeline(cts.Token, new CancelOnProgress(cts), null, cache, Engine.BackwardPassTarget.ProjectFinish, 0, options, (object)null, partitioned.dataset);
 
         Assert.True(result.IsCanceled);
         Assert.True(cache.tryGet(new Simulation.SimulationPtr(0, -1)).IsNone);
