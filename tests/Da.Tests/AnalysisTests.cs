@@ -30,7 +30,7 @@ public class AnalysisTests
     }
 
     static PartitionedDataset Reanalyse(PartitionedDataset partitioned, Engine.BackwardPassTarget target, int nearCriticalMinutes) =>
-        ((Types.Cancellable<PartitionedDataset>.Complete)resimulationPipeline(CancellationToken.None, new Progress<CalculationProgress>(), (object)null,
+        ((Types.Cancellable<PartitionedDataset>.Complete)resimulationPipeline(CancellationToken.None, new Progress<CalculationProgress>(), null,
             new ScheduleInputsOutputsCache(), target, nearCriticalMinutes, options, (object)null, partitioned.dataset)).Item;
 
     static (int, int, int) Finishes(Simulation.DiffSimulation sim) => (sim.finishAtStart, sim.finishAtMid, sim.finishAtEnd);
@@ -97,13 +97,22 @@ public class AnalysisTests
         Assert.Equal(3360, Reanalyse(partitioned, Engine.BackwardPassTarget.ProjectFinish, 3360).simulation.parameters.dyj);
     }
 
+    sealed class CancelOnProgress(CancellationTokenSource cts) : IProgress<CalculationProgress>
+    {
+        public void Report(CalculationProgress progress)
+        {
+            if (progress.percent > 0)
+                cts.Cancel();
+        }
+    }
+
     [Fact]
-    public void CancellationGivesCanceledAndEmptiesTheCache()
+    public void CancellingMidPeriodGivesCanceledAndEmptiesTheCache()
     {
         var (partitioned, _) = Analyse();
+        var cts = new CancellationTokenSource();
         var cache = new ScheduleInputsOutputsCache();
-        var result = resimulationPipeline(new CancellationToken(true), new Progress<CalculationProgress>(), (object)null, cache,
-            Engine.BackwardPassTarget.ProjectFinish, 0, options, (object)null, partitioned.dataset);
+        var result = resimulationPipeline(cts.Token, new CancelOnProgress(cts), null, cache, Engine.BackwardPassTarget.ProjectFinish, 0, options, (object)null, partitioned.dataset);
 
         Assert.True(result.IsCanceled);
         Assert.True(cache.tryGet(new Simulation.SimulationPtr(0, -1)).IsNone);
