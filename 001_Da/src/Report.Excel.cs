@@ -9,6 +9,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using ClosedXML.Excel;
 using Da.Views;
@@ -125,8 +127,22 @@ namespace Da
                         if (token.IsCancellationRequested)
                             return;
                         var timescale = new MemoryStream();
-                        dispatcher.Invoke(() => RenderTimescale(new Shared.TimescaleRange(period.periodStart, period.periodFinish), timescale));
-                        writePeriodSheet(sheet, period, maxNumPaths, showNearCritical, plusIcon, minusIcon, timescale);
+                        var tiles = new MemoryStream[period.activitySummaries.Length];
+                        var periodDays = (period.periodFinish - period.periodStart).TotalDays;
+                        dispatcher.Invoke(() =>
+                        {
+                            RenderTimescale(new Shared.TimescaleRange(period.periodStart, period.periodFinish), timescale);
+                            for (var i = 0; i < tiles.Length; i++)
+                            {
+                                var args = tileArgs.Count > 0 ? tileArgs.Pop() : new GanttControlGeometry.ComputeTileGeometryArgs();
+                                args.data = period.activitySummaries[i].timelineData;
+                                args.periodDays = periodDays;
+                                tiles[i] = new MemoryStream();
+                                RenderActivityTile(args, tiles[i]);
+                                tileArgs.Push(args);
+                            }
+                        });
+                        writePeriodSheet(sheet, period, maxNumPaths, showNearCritical, plusIcon, minusIcon, timescale, tiles);
                     }));
         }
 
@@ -145,6 +161,34 @@ namespace Da
                         dispatcher.Invoke(() => RenderImpactChart(period, chart));
                         addPeriodImages(sheet, period, chart, legend);
                     }));
+        }
+
+        /// <summary>
+        /// Draws an activity's timeline tile, the period across 300 px: its remaining work at the
+        /// period's start (grey, above) and at its finish (blue, below), and when it progressed (green).
+        /// </summary>
+        static void RenderActivityTile(GanttControlGeometry.ComputeTileGeometryArgs args, MemoryStream stream)
+        {
+            var (scale, offset) = computeStartEndXExtents(0.0, args.periodDays, 4.0, 4.0);
+            double x(double fraction) => offset + scale * Math.Clamp(fraction, 0.0, 1.0) * args.periodDays;
+            var visual = new DrawingVisual();
+            using (var dc = visual.RenderOpen())
+            {
+                void bar(double from, double to, Brush brush, double top, double height)
+                {
+                    if (!double.IsNaN(from) && !double.IsNaN(to) && to >= from)
+                        dc.DrawRectangle(brush, null, new Rect(x(from), top, Math.Max(1.0, x(to) - x(from)), height));
+                }
+                var d = args.data;
+                bar(d.startAtStartFraction, d.finishAtStartFraction, Brushes.LightGray, 1.0, 5.0);
+                bar(d.startAtFinishFraction, d.finishAtFinishFraction, Brushes.SteelBlue, 8.0, 5.0);
+                bar(d.progressStartFraction, d.progressFinishFraction, Brushes.SeaGreen, 6.0, 2.0);
+            }
+            var bitmap = new RenderTargetBitmap(300, 14, 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(visual);
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(bitmap));
+            encoder.Save(stream);
         }
 
         static byte[] render(Dispatcher dispatcher, Action<MemoryStream> draw)
@@ -430,7 +474,7 @@ namespace Da
         /// one row, added ones marked with the plus icon and ones to be removed with the minus icon;
         /// past maxNumPaths the middle paths are trimmed and summed up in one column.
         /// </summary>
-        internal static void writePeriodSheet(IXLWorksheet sheet, PeriodData period, int maxNumPaths, bool showNearCritical, Stream plusIcon, Stream minusIcon, Stream timescale)
+        internal static void writePeriodSheet(IXLWorksheet sheet, PeriodData period, int maxNumPaths, bool showNearCritical, Stream plusIcon, Stream minusIcon, Stream timescale, Stream[] tiles)
         {
             var c = PeriodTableStartCol;
             sheet.Cell(1, c).Value = "Period " + period.periodNumber + ": " + string.Concat(period.rangeFragments.Select(f => f.text))
@@ -445,7 +489,10 @@ namespace Da
             header(sheet, PeriodMajorHeaderRow, c + 4, 2, "Work days");
             for (var i = 0; i < columns.Count; i++)
                 header(sheet, PeriodMinorHeaderRow, c + i, 1, columns[i]);
-            picture(sheet, timescale, 1, c + columns.Count + 1);
+            var timelineCol = c + columns.Count;
+            header(sheet, PeriodMajorHeaderRow, timelineCol, 1, "Timeline");
+            picture(sheet, timescale, PeriodMinorHeaderRow, timelineCol);
+            sheet.Column(timelineCol).Width = 48;
 
             var acts = period.activitySummaries;
             for (var i = 0; i < acts.Length; i++)
@@ -455,11 +502,13 @@ namespace Da
                 writeRow(sheet, row, c, a.code, a.name, a.remDurationStartWorkDays, a.remDurationFinishWorkDays, a.totalAvailableWorkDays, a.emptyWorkDays, a.isComplete ? "yes" : "");
                 if (showNearCritical && a.nearCriticalThreshold.IsSome)
                     sheet.Cell(row, c + 7).Value = a.nearCriticalThreshold.Value;
+                if (tiles != null)
+                    picture(sheet, tiles[i], row, timelineCol);
             }
             sheet.Range(PeriodFirstContentRow, c + 2, PeriodFirstContentRow + acts.Length, c + 5).Style.NumberFormat.Format = "0.0";
             sheet.Column(c + 1).Width = 40;
 
-            writePathsTable(sheet, period, c + columns.Count + PathsTableStartCol, maxNumPaths, plusIcon, minusIcon);
+            writePathsTable(sheet, period, timelineCol + PathsTableStartCol, maxNumPaths, plusIcon, minusIcon);
         }
 
         static void writePathsTable(IXLWorksheet sheet, PeriodData period, int startCol, int maxNumPaths, Stream plusIcon, Stream minusIcon)

@@ -17,8 +17,12 @@ namespace Da.Views
 {
     public static class GanttControlGeometry
     {
-        /// <summary>What a timeline tile's geometry is computed from: the activity's timeline and the tile's size in pixels.</summary>
-        public sealed record ComputeTileGeometryArgs(ActivityTimelineData data, double width, double height);
+        /// <summary>What an activity's timeline tile is drawn from: its timeline in fractions of the period, and the period's length in days (reused from a pool).</summary>
+        public sealed class ComputeTileGeometryArgs
+        {
+            public ActivityTimelineData data;
+            public double periodDays;
+        }
     }
 
     static class ChartDrawing

@@ -155,7 +155,7 @@ public class ReportDataTests
         var sheet = workbook.AddWorksheet("Period 1");
 
         writeOverviewSheet(overview, report, new[] { "", "" }, 3, null);
-        writePeriodSheet(sheet, report.periods.rawArrayUnsafe[0], MaxPeriodSheetPaths, true, null, null, null);
+        writePeriodSheet(sheet, report.periods.rawArrayUnsafe[0], MaxPeriodSheetPaths, true, null, null, null, null);
 
         Assert.Equal("Demo", overview.Cell(1, OverviewTableStartCol).GetString());
         Assert.Equal(2.0, overview.Cell(OverviewFirstContentRow + 1, OverviewTableStartCol).GetDouble());
@@ -163,5 +163,8 @@ public class ReportDataTests
         Assert.Equal("A1010", sheet.Cell(PeriodFirstContentRow, PeriodTableStartCol).GetString());
         Assert.Equal("Design", sheet.Cell(PeriodFirstContentRow, PeriodTableStartCol + 1).GetString());
         Assert.Equal("2.5 days", sheet.Cell(PeriodFirstContentRow, PeriodTableStartCol + 7).GetString());
+        var pathsCol = PeriodTableStartCol + 8 + PathsTableStartCol;
+        Assert.Equal(new[] { "[A1010] Design", "[A1020] Build", "[A1040] Test", "[A1050] Finish" },
+            Enumerable.Range(PathsTableMajorHeaderRow + 2, 4).Select(row => sheet.Cell(row, pathsCol).GetString()));
     }
 }
