@@ -5,7 +5,7 @@ using System.Threading;
 using DelayCalculation;
 using Framework;
 using Microsoft.FSharp.Core;
-using Drarotro.XerOutput;
+using static Drarotro.XerOutput;
 using Types;
 using UtilFs.Collections;
 
@@ -165,19 +165,19 @@ namespace Da
         /// </summary>
         public sealed partial class GanttWbsActivityUnificationTree : IEquatable<GanttWbsActivityUnificationTree>, IStructuralEquatable
         {
-            public TypedIndexArray<ActivityOrWbsNode> rowDirectory { get; }
+            public TypedIndexArray<ActivityOrWbsNode> cbv { get; }
 
-            public TypedIndexArray<int> wbsRowLookup { get; }
+            public TypedIndexArray<int> cbw { get; }
 
-            public TypedIndexArray<bool> fadeWhenExpandedInfo { get; }
+            public TypedIndexArray<bool> cbx { get; }
 
-            public int[] flattenedNodeActivityBuffers { get; }
+            public int[] cby { get; }
 
-            public WbsNodeStructureInfo[] wbsNodeStructure { get; }
+            public WbsNodeStructureInfo[] cbz { get; }
 
-            public int[] flattenedActivityRowIds { get; }
+            public int[] cca { get; }
 
-            public TypedIndexArray<(int, int)> activityRowSegments { get; }
+            public TypedIndexArray<(int, int)> ccb { get; }
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace Da
         public static GanttViewState setFilterIsActive(
             DatabaseMetadata database, Guid datasetId, PartitionedDataset partitioned, TimelineEventPtr timelineEvtPtr, BuiltInActivityFilter filter, bool isActive, GanttViewState viewState)
         {            
-            var newActIdFilters = viewState.cct.ccl;
+            var newActIdFilters = viewState.filterGroupSortOptions.activeFilters;
             ReadOnlyHashSet<BuiltInActivityFilter> newActIdFilters2;
             if (isActive)
             {
@@ -198,17 +198,17 @@ namespace Da
                 newActIdFilters2 = newActIdFilters.Remove(filter);
             }
 
-            var oldSortAndFilters = viewState.cct;
-            var newSortAndFilters = new Gantt.FilterGroupSortOptions(oldSortAndFilters.ccg, oldSortAndFilters.cch, oldSortAndFilters.cci, oldSortAndFilters.ccj, oldSortAndFilters.cck, newActIdFilters2);
+            var oldSortAndFilters = viewState.filterGroupSortOptions;
+            var newSortAndFilters = oldSortAndFilters with { activeFilters = newActIdFilters2 };
 
             var simPtr = TimelineModule.convertToSimPtr(partitioned.deg.ded, timelineEvtPtr);
             var structureRequest = new Gantt.StructureRequest(true, partitioned, simPtr, newSortAndFilters);
-            viewState.ccu.SubmitRequest(structureRequest);
+            viewState.structureProcessor.SubmitRequest(structureRequest);
 
             var currentFilterSettingName =
                 filter == Gantt.BuiltInActivityFilter.DrivingPath ? GanttBuiltInFilterDrivingPathSetting :
-                filter == Gantt.BuiltInActivityFilter.DrivingPathInPeriod ? GanttBuiltInFilterDrivingPathPeriodSetting :
-                filter == Gantt.BuiltInActivityFilter.DrivingPathInAllPeriods ? GanttBuiltInFilterDrivingPathAllPeriodsSetting :
+                filter == Gantt.BuiltInActivityFilter.DrivingPathFromPeriod ? GanttBuiltInFilterDrivingPathPeriodSetting :
+                filter == Gantt.BuiltInActivityFilter.DrivingPathFromAllPeriods ? GanttBuiltInFilterDrivingPathAllPeriodsSetting :
                 filter == Gantt.BuiltInActivityFilter.Critical ? GanttBuiltInFilterCriticalSetting :
                 filter == Gantt.BuiltInActivityFilter.NearCritical ? GanttBuiltInFilterNearCriticalSetting :
                 filter == Gantt.BuiltInActivityFilter.NonCritical ? GanttBuiltInFilterNonCriticalSetting :
@@ -217,27 +217,7 @@ namespace Da
                 GanttBuiltInFilterCompleteSetting;
             Database.tryWriteDatasetSetting(database, datasetId, currentFilterSettingName, isActive.ToString().ToLowerInvariant());
 
-            return new GanttViewState(
-                newSortAndFilters,
-                viewState.ccu,
-                viewState.ccv,
-                viewState.ccw,
-                viewState.ccx,
-                viewState.ccy,
-                viewState.ccz,
-                viewState.cda,
-                viewState.cdb,
-                viewState.cdc,
-                viewState.cdd,
-                viewState.cde,
-                viewState.cdf,
-                viewState.cdg,
-                viewState.cdh,
-                viewState.cdi,
-                viewState.cdj,
-                viewState.cdk,
-                viewState.cdl,
-                viewState.cdm);
+            return copyViewState(viewState, options: newSortAndFilters);
         }
 
         /// <summary>
@@ -313,20 +293,20 @@ namespace Da
                 var exportError = partialRes.Item;
                 var reportExportFailureReason =
                     exportError.IsCouldNotCreateDirectory ? "couldn't create output dir" :
-                    exportError.IsDirectoryScanFailed ? "dir scan failed" :
+                    exportError.IsDirectoryOverwriteScanFailed ? "dir scan failed" :
                     exportError is ExportError.ScheduleExportFailed scheduleExportErr ?
                         (scheduleExportErr.item is ExportScheduleError.InputFileOpenUnknown inputOpenErr ? $"input file could not be opened ({inputOpenErr.Item.Message})" :
                          scheduleExportErr.item is ExportScheduleError.OutputFileCreateUnknown outputOpenErr ? $"output file could not be created ({outputOpenErr.Item.Message})" :
-                         scheduleExportErr.item.IsInputFileHeaderInvalid ? "input file has invalid header line" :
+                         scheduleExportErr.item.IsInvalidHeaderLine ? "input file has invalid header line" :
                          scheduleExportErr.item is ExportScheduleError.Unknown unknownScheduleExportErr ? $"unknown schedule export error: ({unknownScheduleExportErr.Item.Message})" :
                          "input file not found") :
-                    "unkown";
+                    "unknown";
 
                 Log.Error("gantt export failed after {reportExportTimeMs} ms for reason: {reportExportFailureReason}", sw.ElapsedMilliseconds, reportExportFailureReason);
             }
             else
             {
-                Log.Information("gantt exported with {numDatasetPeriods} periods with {numDatasetActivities} in {reportExportTimeMs} ms", partitioned.del.periodRoots.rawArrayUnsafe.Length, partitioned.dek.dde.ejb.eio, sw.ElapsedMilliseconds);
+                Log.Information("gantt exported with {numDatasetPeriods} periods with {numDatasetActivities} activities in {reportExportTimeMs} ms", partitioned.del.periodRoots.rawArrayUnsafe.Length, partitioned.dek.dde.ejb.eio, sw.ElapsedMilliseconds);
             }
 
             if (token.IsCancellationRequested)

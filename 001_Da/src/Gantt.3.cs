@@ -75,16 +75,16 @@ namespace Da
       {
         if (isUsingWbs)
         {
-          // The node at position rowId; a cbq equal to int.MinValue marks a WBS node, and any
+          // The node at position rowId; an activityId equal to int.MinValue marks a WBS node, and any
           // other value marks an activity node.
           var node = wbsUnificationTree.cbv.rawArrayUnsafe[rowId];
 
-          // Example: a node with cbq 7 and cbp 2 yields ActivityRow(7, ValueSome 2), while a node
-          // with cbq int.MinValue and cbp 2 yields WbsRow(2).
-          if (node.cbq != int.MinValue)
-            return GanttRowData.NewActivityRow(node.cbq,FSharpValueOption<int>.NewValueSome(node.cbp));
+          // Example: a node with activityId 7 and wbsNodeId 2 yields ActivityRow(7, ValueSome 2), while a node
+          // with activityId int.MinValue and wbsNodeId 2 yields WbsRow(2).
+          if (node.activityId != int.MinValue)
+            return GanttRowData.NewActivityRow(node.activityId,FSharpValueOption<int>.NewValueSome(node.wbsNodeId));
           else
-            return GanttRowData.NewWbsRow(node.cbp);
+            return GanttRowData.NewWbsRow(node.wbsNodeId);
         }
         else
         {
@@ -340,7 +340,7 @@ namespace Da
       }
 
       /// <summary>
-      /// Case 1 of GanttRowData; in GetRowData its single int comes from the node's cbp.
+      /// Case 1 of GanttRowData; in GetRowData its single int comes from the node's wbsNodeId.
       /// </summary>
       [System.Diagnostics.DebuggerDisplayAttribute("{__DebugDisplay(),nq}")]
       [System.Diagnostics.DebuggerTypeProxyAttribute(typeof(Gantt.GanttRowData.WbsRowDebugView))]

@@ -17,10 +17,7 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
-using System.Windows.Controls;
 using System.Xml.Linq;
-using static Da.Types;
-using static ScheduleStructure;
 
 namespace Da {
     public static partial class Gantt {
@@ -157,10 +154,10 @@ namespace Da {
                 if (partitionedDataset.IsSome && currentActId.IsSome) {
                     var parto = partitionedDataset.Value;
                     var actId = currentActId.Value;
-                    // Both lookups come from wbsUnificationTree. An activity's entry gives its WBS
-                    // id in Item1, and that id is then mapped to a Gantt WBS node id.
-                    var wbsNodeIdsToGanttWbsNodeIds = wbsUnificationTree.wbsNodeIdsToGanttWbsNodeIds;
-                    var actIdsAndWbsIds = wbsUnificationTree.actIdAndWbsIdForActId;
+                    // Both lookups come from wbsUnificationTree. An activity's segment gives in Item1
+                    // the index of its first row id in the flattened activity row ids.
+                    var wbsNodeIdsToGanttWbsNodeIds = wbsUnificationTree.cca;
+                    var actIdsAndWbsIds = wbsUnificationTree.ccb;
 
                     // This is the rels array whose indexes SetRowsForSelectedActivity stored as
                     // row ids. Positive rows index it directly, and negative rows index it by

@@ -19,7 +19,7 @@ using System.Threading.Tasks;
 using Microsoft.FSharp.Core;
 using Types;
 using Drarotro.Scheduling;
-using Drarotro.Scheduling.Calendars;
+using static Drarotro.Scheduling.Calendars;
 using UtilFs.Collections;
 using DelayCalculation;
 using Simulation;
@@ -32,23 +32,23 @@ namespace Da
 		{
 			public string ResultMessage
 			{
-				get { return resultMessage; }
+				get { return _resultMessage; }
 				// Every assignment raises PropertyChanged, even when the new text equals the old
 				// one.
 				set
 				{
-					resultMessage = value;
-					ev.Trigger(this, new PropertyChangedEventArgs("ResultMessage"));
+					_resultMessage = value;
+					_ev?.Invoke(this, new PropertyChangedEventArgs("ResultMessage"));
 				}
 			}
 
 			public bool ResultMessageIsError
 			{
-				get { return resultMessageIsError; }
+				get { return _resultMessageIsError; }
 				set
 				{
-					resultMessageIsError = value;
-					ev.Trigger(this, new PropertyChangedEventArgs("ResultMessageIsError"));
+					_resultMessageIsError = value;
+					_ev?.Invoke(this, new PropertyChangedEventArgs("ResultMessageIsError"));
 				}
 			}
 
@@ -81,11 +81,11 @@ namespace Da
 					// generic message.
 					ExportError err = complete.Item.Value;
 					string errorDescrip;
-					if (err.IsExportDirNotCreated)
+					if (err.IsCouldNotCreateDirectory)
 					{
 						errorDescrip = "Export failed: the output directory could not be created; please try creating the directory manually.";
 					}
-					else if (err.IsErrorScanningPreexistingFiles)
+					else if (err.IsDirectoryOverwriteScanFailed)
 					{
 						errorDescrip = "Export failed: an error occurred when attempting to scan the output directory for pre-existing files.";
 					}
@@ -94,19 +94,19 @@ namespace Da
 						// The nested schedule error picks a more specific message; unknown inner
 						// cases also get the generic text.
 						var schedErr = scheduleExportFailed.Item;
-						if (schedErr.IsSourceFileNotFound)
+						if (schedErr.IsInputFileNotFound)
 						{
 							errorDescrip = "Export failed: one or more of the original .xer files could not be found (have they been moved since opening the dataset?)";
 						}
-						else if (schedErr.IsCouldntOpenSourceFile)
+						else if (schedErr.IsInputFileOpenUnknown)
 						{
 							errorDescrip = "Export failed: one or more of the original .xer files could not be opened";
 						}
-						else if (schedErr.IsCouldntCreateDestFile)
+						else if (schedErr.IsOutputFileCreateUnknown)
 						{
 							errorDescrip = "Export failed: one or more of the exported files could not be created (is the export directory protected?)";
 						}
-						else if (schedErr.IsIncompleteXerTable)
+						else if (schedErr.IsInvalidHeaderLine)
 						{
 							errorDescrip = "Export failed: one or more of the original .xer files has an invalid format";
 						}
@@ -153,8 +153,8 @@ namespace Da
 			/// INotifyPropertyChanged Event.
 			event PropertyChangedEventHandler INotifyPropertyChanged.PropertyChanged
 			{
-				add { ev.Publish.AddHandler(value); }
-				remove { ev.Publish.RemoveHandler(value); }
+				add { _ev += value; }
+				remove { _ev -= value; }
 			}
 		}
 

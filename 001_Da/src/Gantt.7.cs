@@ -169,7 +169,7 @@ internal void Invoke(object delegateArg0) {
 [SpecialName, CompilationMapping(SourceConstructFlags.Closure)]
 internal sealed class ProcessRequestsStarter {
 public StructureProcessor? @this;
-internal Task Invoke() => @this!.processRequests(@this!.cts.Token);
+internal Task Invoke() => @this!.ProcessRequestsAsync();
 }
 [Serializable]
 internal sealed class IdentityFunc : FSharpFunc<int, int> {
@@ -188,37 +188,6 @@ internal IdentityFunc2() {
 public override int Invoke(int value) => value;
 
 internal static readonly IdentityFunc2 Instance = new();
-}
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-[SpecialName, CompilationMapping(SourceConstructFlags.Closure)]
-internal partial struct StructureProcessorTaskStateMachine : IAsyncStateMachine, IResumableStateMachine<TaskStateMachineData<Unit>> {
-public TaskStateMachineData<Unit> Data;
-public int ResumptionPoint;
-public StructureProcessor? @this;
-public System.Runtime.CompilerServices.TaskAwaiter awaiter;
-int IResumableStateMachine<TaskStateMachineData<Unit>>.ResumptionPoint => ResumptionPoint;
-
-TaskStateMachineData<Unit> IResumableStateMachine<TaskStateMachineData<Unit>>.Data {
-  get => Data;
-  set => Data = value;
-}
-}
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-[SpecialName, CompilationMapping(SourceConstructFlags.Closure)]
-internal partial struct ProcessRequestsStateMachine : IAsyncStateMachine, IResumableStateMachine<TaskStateMachineData<Unit>> {
-public TaskStateMachineData<Unit> Data;
-public int ResumptionPoint;
-public StructureProcessor? @this;
-public CancellationToken token;
-public ChannelReader<Da.Gantt.StructureRequest>? reader;
-public FSharpRef<bool>? cont;
-public ConfiguredValueTaskAwaitable<bool>.ConfiguredValueTaskAwaiter awaiter;
-int IResumableStateMachine<TaskStateMachineData<Unit>>.ResumptionPoint => ResumptionPoint;
-
-TaskStateMachineData<Unit> IResumableStateMachine<TaskStateMachineData<Unit>>.Data {
-  get => Data;
-  set => Data = value;
-}
 }
 }
 }

@@ -114,6 +114,12 @@ namespace Drarotro.Scheduling
 
     public Boolean isFinished => actualFinish < Int32.MaxValue;
 
+    /// <summary>
+    /// Whether the engine schedules this activity: it exists and is neither level of effort nor
+    /// WBS summary (the ScheduleInputs builder leaves those out of the links).
+    /// </summary>
+    public Boolean isComputableActivity => Exists && ActivityType != ActivityType.LevelOfEffort && ActivityType != ActivityType.WbsSummary;
+
     public Int32 PredsOffset => (predsOffset_activityType >> 3) * 1;
 
     public ActivityType ActivityType { get => (ActivityType)(predsOffset_activityType & 7); set => predsOffset_activityType = (predsOffset_activityType & -8) + (Int32)value; }
