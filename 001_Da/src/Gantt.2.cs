@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.Threading;
-using DelayCalculation;
+using static Da.DelayCalculation;
 using Framework;
 using Microsoft.FSharp.Core;
 using static Drarotro.XerOutput;

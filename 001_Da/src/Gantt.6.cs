@@ -21,8 +21,8 @@ using Types;
 using Drarotro.Scheduling;
 using static Drarotro.Scheduling.Calendars;
 using UtilFs.Collections;
-using DelayCalculation;
-using Simulation;
+using static Da.DelayCalculation;
+using static Da.Simulation;
 
 namespace Da
 {

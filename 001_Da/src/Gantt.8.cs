@@ -49,7 +49,7 @@ public static partial class Gantt
         internal FSharpEvent<EventHandler, EventArgs> ev;
     }
 
-    public class ScheduleDetailsManager
+    public partial class ScheduleDetailsManager
     {
         internal DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache;
         internal Da.Views.ScheduleDetailsController controller;
@@ -62,7 +62,7 @@ public static partial class Gantt
         internal FSharpValueOption<Simulation.SimulationPtr> simEventPtr;
     }
 
-    public class SelectedActivityDetailsManager
+    public partial class SelectedActivityDetailsManager
     {
         internal DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache;
         internal Da.Views.SelectedActivityDetailsController controller;
@@ -75,7 +75,7 @@ public static partial class Gantt
     /// <summary>
     /// Unlike the other two managers, keeps no trends field.
     /// </summary>
-    public class SelectedWbsNodeDetailsManager
+    public partial class SelectedWbsNodeDetailsManager
     {
         internal DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache;
         internal Da.Views.SelectedWbsNodeDetailsController controller;

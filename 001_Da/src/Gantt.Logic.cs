@@ -19,14 +19,15 @@ using System.Windows.Input;
 using Controls;
 using Da.Shared;
 using Da.Views;
-using DelayCalculation;
+using static Da.DelayCalculation;
 using Drarotro;
 using Drarotro.Scheduling;
 using Microsoft.FSharp.Core;
-using Simulation;
+using static Da.Simulation;
 using Types;
 using UtilFs.Collections;
 using static Microsoft.FSharp.Core.LanguagePrimitives.HashCompare;
+using DrarotroHelpers = Drarotro.Helpers;
 
 namespace Da
 {
@@ -73,6 +74,22 @@ namespace Da
             new GanttViewState(options ?? v.filterGroupSortOptions, v.structureProcessor, v.selectedActivityDetailsManager, v.predsTableManager, v.succsTableManager, v.selectedWbsNodeDetailsManager, v.scheduleDetailsManager, tree ?? v.wbsActivityUnificationTree, v.wbsDrivingPathBufferPool, v.wbsDrivingPathRenderBuffers, showHistoryAnnotations ?? v.showHistoryAnnotations, showExceptionLines ?? v.showExceptionLines, v.expandAllCommand, v.collapseAllCommand, v.collapsedWbsRowIds, v.exportVM, selectedRow ?? v.selectedRow, selectedActivity ?? v.selectedActivity, subView ?? v.selectedActivitySubView, selectedWbsNode ?? v.selectedWbsNode);
 
         static string lower(bool value) => value ? "true" : "false";
+
+        /// <summary>
+        /// The engine's inputs and both passes' outputs of the unified schedule at one instant.
+        /// </summary>
+        internal readonly record struct ScheduleState(ScheduleInputs<UnifiedCalendarVersion> inputs, ForwardPassOutput forward, BackwardPassOutput backward);
+
+        // What the Gantt reads of the analysis (issue 11: PartitionedDataset, SimulationPtr, the
+        // timeline, ScheduleInputsOutputsCache), bound to its names once they land:
+        //   stateAt(cache, partitioned, simPtr) -> ScheduleState
+        //   activityCode / activityName / activityOrdinal(partitioned, actId)
+        //   unifiedActivityId(partitioned, code) -> FSharpValueOption<int>
+        //   activityWbsNode(partitioned, simPtr, actId) -> unified WBS node id; wbsPath(partitioned, simPtr, actId)
+        //   wbsRoots(partitioned) -> IReadOnlyList<UnifiedWbsNode>; wbsNodesById(partitioned) -> Dictionary<int, UnifiedWbsNode>; wbsNodeName(partitioned, node)
+        //   nearCriticalMaxMinutes(partitioned); drivingPathActivitiesInPeriod(partitioned, simPtr) / InAllPeriods(partitioned) -> HashSet<int>
+        //   numberOfPeriods(partitioned); periodOf(partitioned, simPtr); periodStartSnapshot(partitioned, p) -> Drarotro.Schedule
+        //   periodStartPtr / periodHalfStepPtr(partitioned, p) -> SimulationPtr; periodFinishInstant(partitioned, p)
 
         // ---------------- settings ----------------
 
@@ -249,6 +266,626 @@ namespace Da
             return actId < segments.Length && segments[actId].Item2 > 0
                 ? FSharpValueOption<int>.NewValueSome(tree.cca[segments[actId].Item1])
                 : FSharpValueOption<int>.ValueNone;
+        }
+
+        // ---------------- the structure processor ----------------
+
+        public partial class StructureProcessor
+        {
+            /// <summary>
+            /// dispatchStructureUpdate is called (from the timer) when an update is pending.
+            /// </summary>
+            public StructureProcessor(ScheduleInputsOutputsCache inputsOutputsCache, FSharpFunc<Unit, Unit> dispatchStructureUpdate)
+            {
+                this.inputsOutputsCache = inputsOutputsCache;
+                this.dispatchStructureUpdate = dispatchStructureUpdate;
+                latestRequestChannel = Channel.CreateUnbounded<StructureRequest>(new UnboundedChannelOptions { SingleReader = true });
+                isBufferReserved = new bool[2];
+                encodingBuffers = new[] { new List<int>(), new List<int>() };
+                depthFirstStack = new Stack<(int, int, byte)>();
+                indexSortBuffer = Array.Empty<int>();
+                intSortBuffer = Array.Empty<int>();
+                stringSortBuffer = Array.Empty<string>();
+                boolFilterBuffer = Array.Empty<bool>();
+                byteFilterMergeBuffer = Array.Empty<byte>();
+                updateTimer = new Timer(new UpdateTimerTickCallback { @this = this }.Invoke, null, Timeout.Infinite, Timeout.Infinite);
+            }
+
+            /// <summary>
+            /// Takes the latest request of the channel (skipping older ones), computes its rows and
+            /// leaves them as the pending update; the timer dispatches it at once or after a short
+            /// pause that lets further requests replace it.
+            /// </summary>
+            internal async Task ProcessRequestsAsync()
+            {
+                var token = cts.Token;
+                var reader = latestRequestChannel.Reader;
+                try
+                {
+                    while (await reader.WaitToReadAsync(token).ConfigureAwait(false))
+                    {
+                        StructureRequest request = null;
+                        while (reader.TryRead(out var r))
+                            request = r;
+                        if (request == null)
+                            continue;
+                        var update = new StructureUpdate(request, computeEncoding(request));
+                        lock (this)
+                            pendingUpdate = FSharpValueOption<Tuple<StructureUpdate, long>>.NewValueSome(Tuple.Create(update, DateTime.UtcNow.Ticks));
+                        updateTimer.Change(request.updateImmediately ? 0 : 150, Timeout.Infinite);
+                    }
+                }
+                catch (OperationCanceledException)
+                {
+                }
+            }
+
+            /// <summary>
+            /// The update computed last, taken once (ValueNone when there is none).
+            /// </summary>
+            public FSharpValueOption<StructureUpdate> TryTakePendingUpdate()
+            {
+                lock (this)
+                {
+                    var pending = pendingUpdate;
+                    pendingUpdate = FSharpValueOption<Tuple<StructureUpdate, long>>.ValueNone;
+                    return pending.IsSome ? FSharpValueOption<StructureUpdate>.NewValueSome(pending.Value.Item1) : FSharpValueOption<StructureUpdate>.ValueNone;
+                }
+            }
+
+            /// <summary>
+            /// Stops the loop, drops queued requests and the pending update; StartProcessingRequests
+            /// may be called again afterwards.
+            /// </summary>
+            public void StopProcessingRequestsAndClearQueue()
+            {
+                if (!isProcessing) return;
+                isStopping = true;
+                updateTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                cts.Cancel();
+                try { processingTask.Wait(); } catch (AggregateException) { }
+                while (latestRequestChannel.Reader.TryRead(out _)) { }
+                lock (this)
+                    pendingUpdate = FSharpValueOption<Tuple<StructureUpdate, long>>.ValueNone;
+                cts.Dispose();
+                isProcessing = false;
+                isStopping = false;
+            }
+
+            void ensureBuffers(int numActivities)
+            {
+                if (boolFilterBuffer.Length == numActivities) return;
+                boolFilterBuffer = new bool[numActivities];
+                byteFilterMergeBuffer = new byte[numActivities];
+                indexSortBuffer = new int[numActivities];
+                intSortBuffer = new int[numActivities];
+                stringSortBuffer = new string[numActivities];
+            }
+
+            ReadOnlySpan<byte> applyFilter(BuiltInActivityFilter filter, PartitionedDataset dataset, SimulationPtr simPtr, ScheduleState state) =>
+                filter.Tag switch
+                {
+                    0 => filterDrivingPath(state.inputs, state.backward),
+                    1 => filterFromActivitySet(drivingPathActivitiesInPeriod(dataset, simPtr)),
+                    2 => filterFromActivitySet(drivingPathActivitiesInAllPeriods(dataset)),
+                    3 => filterCritical(state.inputs, state.backward),
+                    4 => filterNearCritical(state.inputs, nearCriticalMaxMinutes(dataset), state.backward),
+                    5 => filterNonCritical(state.inputs, nearCriticalMaxMinutes(dataset), state.backward),
+                    6 => filterUnstarted(state.inputs, state.forward),
+                    7 => filterInProgress(state.inputs, state.forward),
+                    _ => filterComplete(state.inputs, state.forward)
+                };
+
+            /// <summary>
+            /// The rows of a request: the activities that exist at its instant and pass the active
+            /// filters (all of them or any), sorted by the sort field (ties by activity id), and
+            /// with WBS grouping each WBS node that holds a shown activity opened (as ~node id)
+            /// before its activities and its child nodes.
+            /// </summary>
+            internal List<int> computeEncoding(StructureRequest request)
+            {
+                var state = stateAt(inputsOutputsCache, request.dataset, request.simPtr);
+                var acts = state.inputs.activities.rawArrayUnsafe;
+                int n = acts.Length;
+                ensureBuffers(n);
+                var options = request.options;
+                bool filtering = options.enableFiltering && options.activeFilters.Count > 0;
+                byte init = (byte)(options.mustMatchAllFilters ? 1 : 0);
+                for (int i = 0; i < n; i++)
+                    byteFilterMergeBuffer[i] = filtering ? init : (byte)1;
+                if (filtering)
+                {
+                    foreach (var filter in options.activeFilters.OrderBy(f => f.Tag))
+                    {
+                        var pass = applyFilter(filter, request.dataset, request.simPtr, state);
+                        for (int i = 0; i < n; i++)
+                            byteFilterMergeBuffer[i] = options.mustMatchAllFilters ? (byte)(byteFilterMergeBuffer[i] & pass[i]) : (byte)(byteFilterMergeBuffer[i] | pass[i]);
+                    }
+                }
+                int count = 0;
+                for (int i = 0; i < n; i++)
+                    if (byteFilterMergeBuffer[i] != 0 && acts[i].Exists)
+                        indexSortBuffer[count++] = i;
+                var shown = new ArraySegment<int>(indexSortBuffer, 0, count);
+                var field = options.sortField;
+                Comparison<int> byField;
+                if (field.Equals(ActivitySortField.ActivityId))
+                {
+                    for (int i = 0; i < n; i++) stringSortBuffer[i] = activityCode(request.dataset, i);
+                    byField = (a, b) => string.CompareOrdinal(stringSortBuffer[a], stringSortBuffer[b]);
+                }
+                else
+                {
+                    for (int i = 0; i < n; i++)
+                        intSortBuffer[i] = field.Equals(ActivitySortField.TopoOrdinal) ? activityOrdinal(request.dataset, i)
+                            : field.Equals(ActivitySortField.RemainingEarlyStart) ? state.forward.actRemEarlyStarts.rawArrayUnsafe[i]
+                            : state.forward.actRemEarlyFinishes.rawArrayUnsafe[i];
+                    byField = (a, b) => intSortBuffer[a].CompareTo(intSortBuffer[b]);
+                }
+                int sign = options.sortAscending ? 1 : -1;
+                Array.Sort(indexSortBuffer, 0, count, Comparer<int>.Create((a, b) => { int c = byField(a, b); return c != 0 ? sign * c : a.CompareTo(b); }));
+
+                var encoding = new List<int>(count);
+                if (!options.groupByWbs)
+                {
+                    encoding.AddRange(shown);
+                    return encoding;
+                }
+                var actsByNode = new Dictionary<int, List<int>>();
+                foreach (var act in shown)
+                {
+                    int node = activityWbsNode(request.dataset, request.simPtr, act);
+                    if (!actsByNode.TryGetValue(node, out var list))
+                        actsByNode[node] = list = new List<int>();
+                    list.Add(act);
+                }
+                var holdsShown = new Dictionary<int, bool>();
+                bool holds(UnifiedWbsNode node)
+                {
+                    if (!holdsShown.TryGetValue(node.ehx, out var h))
+                    {
+                        h = actsByNode.ContainsKey(node.ehx);
+                        foreach (var child in node.eid)
+                            h |= holds(child);
+                        holdsShown[node.ehx] = h;
+                    }
+                    return h;
+                }
+                depthFirstStack.Clear();
+                var roots = wbsRoots(request.dataset);
+                for (int r = roots.Count - 1; r >= 0; r--)
+                    depthFirstStack.Push((roots[r].ehx, 0, 0));
+                var nodesById = wbsNodesById(request.dataset);
+                while (depthFirstStack.Count > 0)
+                {
+                    var (nodeId, _, _) = depthFirstStack.Pop();
+                    var node = nodesById[nodeId];
+                    if (!holds(node)) continue;
+                    encoding.Add(~nodeId);
+                    if (actsByNode.TryGetValue(nodeId, out var nodeActs))
+                        encoding.AddRange(nodeActs);
+                    for (int c = node.eid.Count - 1; c >= 0; c--)
+                        depthFirstStack.Push((node.eid[c].ehx, node.eib + 1, 0));
+                }
+                return encoding;
+            }
+        }
+
+        /// <summary>
+        /// Applies the pending structure update (Msg UpdateGanttStructure): the tree of its rows, the
+        /// rows drawn, and the repository's row source.
+        /// </summary>
+        public static GanttViewState updateGanttStructure(GanttControlController ganttControl, GanttDataRepository repository, GanttViewState viewState)
+        {
+            var update = viewState.structureProcessor.TryTakePendingUpdate();
+            if (update.IsNone)
+                return viewState;
+            var request = update.Value.request;
+            var encoding = update.Value.encoding;
+            int numActivities = stateAt(viewState.structureProcessor.inputsOutputsCache, request.dataset, request.simPtr).inputs.activities.rawArrayUnsafe.Length;
+            var nodesById = wbsNodesById(request.dataset);
+            var tree = buildUnificationTree(request.options.groupByWbs ? encoding : new List<int>(), numActivities, nodesById.Count,
+                id => nodesById[id].eic.IsSome ? nodesById[id].eic.Value.ehx : -1);
+            repository.wbsUnificationTree = tree;
+            repository.isUsingWbs = request.options.groupByWbs;
+            repository.partitionedDataset = FSharpValueOption<PartitionedDataset>.NewValueSome(request.dataset);
+            repository.simEventPtr = FSharpValueOption<SimulationPtr>.NewValueSome(request.simPtr);
+            foreach (var manager in new[] { viewState.predsTableManager, viewState.succsTableManager })
+            {
+                manager.wbsUnificationTree = tree;
+                manager.isUsingWbs = request.options.groupByWbs;
+            }
+            ganttControl.SetRows(visibleRows(request.options.groupByWbs, encoding, tree, viewState.collapsedWbsRowIds));
+            ganttControl.encoding = encoding;
+            return copyViewState(viewState, tree: tree);
+        }
+
+        // ---------------- collapse / expand ----------------
+
+        static void storeCollapsed(DatabaseMetadata database, Guid datasetId, GanttViewState viewState)
+        {
+            var tree = viewState.wbsActivityUnificationTree;
+            var ids = viewState.collapsedWbsRowIds.Select(row => tree.cbv.rawArrayUnsafe[row].WbsNodeId);
+            Database.tryWriteDatasetSetting(database, datasetId, GanttCollapsedWbsIdsSetting, string.Join(",", ids));
+        }
+
+        static void showRows(GanttControlController ganttControl, GanttViewState viewState) =>
+            ganttControl.SetRows(visibleRows(viewState.filterGroupSortOptions.groupByWbs, ganttControl.encoding, viewState.wbsActivityUnificationTree, viewState.collapsedWbsRowIds));
+
+        /// <summary>
+        /// Collapses an expanded WBS row or expands a collapsed one.
+        /// </summary>
+        public static GanttViewState toggleWbsRowCollapsed(DatabaseMetadata database, Guid datasetId, GanttControlController ganttControl, int rowId, GanttViewState viewState)
+        {
+            if (!viewState.collapsedWbsRowIds.Remove(rowId))
+                viewState.collapsedWbsRowIds.Add(rowId);
+            storeCollapsed(database, datasetId, viewState);
+            showRows(ganttControl, viewState);
+            return viewState;
+        }
+
+        public static GanttViewState collapseAll(DatabaseMetadata database, Guid datasetId, GanttControlController ganttControl, GanttViewState viewState)
+        {
+            viewState.collapsedWbsRowIds.Clear();
+            viewState.collapsedWbsRowIds.AddRange(viewState.wbsActivityUnificationTree.cbz.Select(s => s.rowId));
+            storeCollapsed(database, datasetId, viewState);
+            showRows(ganttControl, viewState);
+            return viewState;
+        }
+
+        public static GanttViewState expandAll(DatabaseMetadata database, Guid datasetId, GanttControlController ganttControl, GanttViewState viewState)
+        {
+            viewState.collapsedWbsRowIds.Clear();
+            storeCollapsed(database, datasetId, viewState);
+            showRows(ganttControl, viewState);
+            return viewState;
+        }
+
+        // ---------------- selection and navigation ----------------
+
+        /// <summary>
+        /// Selects a row: an activity row fills the relationships tables and the activity details, a
+        /// WBS row the WBS node details.
+        /// </summary>
+        public static GanttViewState selectRow(ScheduleInputsOutputsCache cache, PartitionedDataset partitioned, SimulationPtr simPtr, GanttViewState viewState, GanttControlController ganttControl, FSharpValueOption<int> rowId)
+        {
+            var grouped = viewState.filterGroupSortOptions.groupByWbs;
+            var actId = rowId.IsSome ? getActIdFromRowId(grouped, viewState.wbsActivityUnificationTree, rowId.Value) : FSharpValueOption<int>.ValueNone;
+            var wbsNode = rowId.IsSome && actId.IsNone ? FSharpValueOption<int>.NewValueSome(viewState.wbsActivityUnificationTree.cbv.rawArrayUnsafe[rowId.Value].WbsNodeId) : FSharpValueOption<int>.ValueNone;
+            ganttControl.SetSelectedRow(rowId);
+            if (actId.IsSome)
+            {
+                foreach (var manager in new[] { viewState.predsTableManager, viewState.succsTableManager })
+                {
+                    manager.partitionedDataset = FSharpValueOption<PartitionedDataset>.NewValueSome(partitioned);
+                    manager.SetRowsForSelectedActivity(actId.Value);
+                    manager.UpdateGanttSlimControlRows();
+                }
+            }
+            viewState.selectedActivityDetailsManager.SetSelection(cache, partitioned, simPtr, actId);
+            viewState.selectedWbsNodeDetailsManager.SetSelection(cache, partitioned, simPtr, wbsNode, ganttControl.encoding, viewState.wbsActivityUnificationTree);
+            return copyViewState(viewState, selectedRow: rowId, selectedActivity: actId, selectedWbsNode: wbsNode);
+        }
+
+        static GanttViewState moveSelectedRow(int step, ScheduleInputsOutputsCache cache, PartitionedDataset partitioned, SimulationPtr simPtr, GanttViewState viewState, GanttControlController ganttControl, BarFocusBehavior focusBehavior)
+        {
+            var rows = ganttControl.Rows;
+            int index = viewState.selectedRow.IsSome ? rows.IndexOf(viewState.selectedRow.Value) : -1;
+            int next = index < 0 ? (step > 0 ? 0 : rows.Count - 1) : index + step;
+            if (next < 0 || next >= rows.Count || next == index)
+                return viewState;
+            var newState = selectRow(cache, partitioned, simPtr, viewState, ganttControl, FSharpValueOption<int>.NewValueSome(rows[next]));
+            ganttControl.FocusOnBar(new BarFocusArgs(rows[next], focusBehavior));
+            return newState;
+        }
+
+        /// <summary>
+        /// Selects the next row drawn (WBS rows included); the same view state when there is none.
+        /// </summary>
+        public static GanttViewState moveSelectedRowDown(ScheduleInputsOutputsCache cache, PartitionedDataset partitioned, SimulationPtr simPtr, GanttViewState viewState, GanttControlController ganttControl, BarFocusBehavior focusBehavior) =>
+            moveSelectedRow(1, cache, partitioned, simPtr, viewState, ganttControl, focusBehavior);
+
+        public static GanttViewState moveSelectedRowUp(ScheduleInputsOutputsCache cache, PartitionedDataset partitioned, SimulationPtr simPtr, GanttViewState viewState, GanttControlController ganttControl, BarFocusBehavior focusBehavior) =>
+            moveSelectedRow(-1, cache, partitioned, simPtr, viewState, ganttControl, focusBehavior);
+
+        /// <summary>
+        /// Goes to an activity (Msg GoToGanttActivity): expands the WBS rows above it, selects its row
+        /// and focuses on its bar; the same view state when it is not shown.
+        /// </summary>
+        public static GanttViewState goToActivity(ScheduleInputsOutputsCache cache, PartitionedDataset partitioned, SimulationPtr simPtr, GanttViewState viewState, GanttControlController ganttControl, int actId, ActivityFocusBehavior focusBehavior)
+        {
+            var tree = viewState.wbsActivityUnificationTree;
+            bool grouped = viewState.filterGroupSortOptions.groupByWbs;
+            var rowId = getRowIdFromActId(grouped, tree, ganttControl.encoding, actId);
+            if (rowId.IsNone)
+                return viewState;
+            if (grouped)
+            {
+                var wbsParentRows = tree.cbz.ToDictionary(s => s.rowId, s => s.parentRowId);
+                for (int parent = parentRowOf(tree, wbsParentRows, rowId.Value); parent >= 0; parent = parentRowOf(tree, wbsParentRows, parent))
+                    viewState.collapsedWbsRowIds.Remove(parent);
+                showRows(ganttControl, viewState);
+            }
+            var newState = selectRow(cache, partitioned, simPtr, viewState, ganttControl, rowId);
+            ganttControl.FocusOnBar(new BarFocusArgs(rowId.Value, focusBehavior == ActivityFocusBehavior.ZoomToBar ? BarFocusBehavior.ZoomToBar : BarFocusBehavior.FocusOnBar));
+            return newState;
+        }
+
+        /// <summary>
+        /// After a reanalysis (new target, near-critical threshold, or its cancellation): the rows are
+        /// recomputed at once for the new dataset and the details follow it.
+        /// </summary>
+        public static GanttViewState updateViewStateAfterReanalysis(GanttControlController ganttControl, PartitionedDataset partitioned, FSharpValueOption<TimelineEventPtr> timelineEvtPtr, GanttViewState viewState)
+        {
+            var simPtr = timelineEvtPtr.IsSome ? TimelineModule.convertToSimPtr(partitioned.timeline, timelineEvtPtr.Value) : periodStartPtr(partitioned, 0);
+            viewState.structureProcessor.SubmitRequest(new StructureRequest(true, partitioned, simPtr, viewState.filterGroupSortOptions));
+            var cache = viewState.structureProcessor.inputsOutputsCache;
+            viewState.scheduleDetailsManager.SetDataset(cache, partitioned, simPtr);
+            return selectRow(cache, partitioned, simPtr, viewState, ganttControl, viewState.selectedRow);
+        }
+
+        // ---------------- relationships and details ----------------
+
+        public partial class RelationshipsTableManager
+        {
+            internal readonly List<UnifiedRel> relsSortBuf = new();
+            internal readonly List<SuperListBoxItem> controllerRowsBuf = new();
+            internal readonly HashSet<int> actIdGrouper = new();
+            internal readonly List<int> intBuffer = new();
+            internal readonly List<int> intBuffer2 = new();
+            internal FSharpValueOption<PartitionedDataset> partitionedDataset;
+            internal FSharpValueOption<int> currentActId;
+            internal GanttWbsActivityUnificationTree wbsUnificationTree;
+            internal bool isUsingWbs;
+            internal readonly bool isShowingPreds;
+            internal readonly SuperGridBoxController controller;
+            internal readonly GanttSlimController ganttSlimController;
+
+            public RelationshipsTableManager(bool isShowingPreds, SuperGridBoxController controller, GanttSlimController ganttSlimController)
+            {
+                this.isShowingPreds = isShowingPreds;
+                this.controller = controller;
+                this.ganttSlimController = ganttSlimController;
+            }
+        }
+
+        static int period(PartitionedDataset p, SimulationPtr ptr) => periodOf(p, ptr);
+
+        public partial class SelectedActivityDetailsManager
+        {
+            public SelectedActivityDetailsManager(ScheduleInputsOutputsCache cache, SelectedActivityDetailsController controller)
+            {
+                inputsOutputsCache = cache;
+                this.controller = controller;
+            }
+
+            /// <summary>
+            /// Shows the activity at the instant, with the changes of its dates and float since the
+            /// start of the instant's period (nothing when no activity is selected).
+            /// </summary>
+            public void SetSelection(ScheduleInputsOutputsCache cache, PartitionedDataset partitioned, SimulationPtr simPtr, FSharpValueOption<int> actId)
+            {
+                inputsOutputsCache = cache;
+                partitionedDataset = FSharpValueOption<PartitionedDataset>.NewValueSome(partitioned);
+                simEventPtr = FSharpValueOption<SimulationPtr>.NewValueSome(simPtr);
+                if (actId.IsNone)
+                {
+                    currentInfo = null;
+                    currentTrends = null;
+                    controller.Update(FSharpValueOption<SelectedActivityInfoValues>.ValueNone, FSharpValueOption<SelectedActivityInfoTrends>.ValueNone);
+                    return;
+                }
+                int a = actId.Value;
+                var now = stateAt(cache, partitioned, simPtr);
+                var start = stateAt(cache, partitioned, periodStartPtr(partitioned, period(partitioned, simPtr)));
+                var act = now.inputs.activities.rawArrayUnsafe[a];
+                int totalFloat(ScheduleState s) => Math.Min(s.backward.actStartTotalFloats.rawArrayUnsafe[a], s.backward.actFinishTotalFloats.rawArrayUnsafe[a]);
+                var preds = DrarotroHelpers.getActivityPredecessorRelationships(now.inputs, act).Length;
+                var succs = DrarotroHelpers.getActivitySuccessorRelationships(now.inputs, act).Length;
+                currentInfo = new SelectedActivityInfoValues(activityCode(partitioned, a), activityName(partitioned, a), wbsPath(partitioned, simPtr, a), act.remainingDuration, act.actualStart, act.actualFinish,
+                    now.forward.actRemEarlyStarts.rawArrayUnsafe[a], now.forward.actRemEarlyFinishes.rawArrayUnsafe[a], totalFloat(now),
+                    now.backward.actStartIsWeaklyCritical.rawArrayUnsafe[a] || now.backward.actFinishIsWeaklyCritical.rawArrayUnsafe[a], preds, succs);
+                currentTrends = new SelectedActivityInfoTrends(now.forward.actRemEarlyStarts.rawArrayUnsafe[a] - start.forward.actRemEarlyStarts.rawArrayUnsafe[a],
+                    now.forward.actRemEarlyFinishes.rawArrayUnsafe[a] - start.forward.actRemEarlyFinishes.rawArrayUnsafe[a], totalFloat(now) - totalFloat(start));
+                controller.Update(FSharpValueOption<SelectedActivityInfoValues>.NewValueSome(currentInfo), FSharpValueOption<SelectedActivityInfoTrends>.NewValueSome(currentTrends));
+            }
+        }
+
+        public partial class SelectedWbsNodeDetailsManager
+        {
+            public SelectedWbsNodeDetailsManager(ScheduleInputsOutputsCache cache, SelectedWbsNodeDetailsController controller)
+            {
+                inputsOutputsCache = cache;
+                this.controller = controller;
+            }
+
+            /// <summary>
+            /// Shows the WBS node with the activities shown under it: their number, earliest start,
+            /// latest finish and how many are critical.
+            /// </summary>
+            public void SetSelection(ScheduleInputsOutputsCache cache, PartitionedDataset partitioned, SimulationPtr simPtr, FSharpValueOption<int> wbsNodeId, List<int> encoding, GanttWbsActivityUnificationTree tree)
+            {
+                inputsOutputsCache = cache;
+                partitionedDataset = FSharpValueOption<PartitionedDataset>.NewValueSome(partitioned);
+                simEventPtr = FSharpValueOption<SimulationPtr>.NewValueSome(simPtr);
+                if (wbsNodeId.IsNone)
+                {
+                    currentInfo = null;
+                    controller.Update(FSharpValueOption<SelectedWbsNodeInfoValues>.ValueNone, FSharpValueOption<Unit>.ValueNone);
+                    return;
+                }
+                var now = stateAt(cache, partitioned, simPtr);
+                var node = wbsNodesById(partitioned)[wbsNodeId.Value];
+                var structure = tree.cbz.First(s => s.rowId == tree.cbw.rawArrayUnsafe[node.ehx]);
+                int endRow = tree.cbz.Where(s => s.rowId > structure.rowId && wbsNodesById(partitioned)[tree.cbv.rawArrayUnsafe[s.rowId].WbsNodeId].eib <= node.eib).Select(s => s.rowId).DefaultIfEmpty(tree.cbv.rawArrayUnsafe.Length).First();
+                var acts = Enumerable.Range(structure.rowId, endRow - structure.rowId).Select(r => tree.cbv.rawArrayUnsafe[r]).Where(r => r.IsActivity).Select(r => r.ActivityId).ToList();
+                int earlyStart = acts.Count == 0 ? int.MaxValue : acts.Min(a => now.forward.actRemEarlyStarts.rawArrayUnsafe[a]);
+                int earlyFinish = acts.Count == 0 ? int.MinValue : acts.Max(a => now.forward.actRemEarlyFinishes.rawArrayUnsafe[a]);
+                int critical = acts.Count(a => Math.Min(now.backward.actStartTotalFloats.rawArrayUnsafe[a], now.backward.actFinishTotalFloats.rawArrayUnsafe[a]) <= 0);
+                currentInfo = new SelectedWbsNodeInfoValues(node.ehy, wbsNodeName(partitioned, node), acts.Count, earlyStart, earlyFinish, critical);
+                controller.Update(FSharpValueOption<SelectedWbsNodeInfoValues>.NewValueSome(currentInfo), FSharpValueOption<Unit>.ValueNone);
+            }
+        }
+
+        public partial class ScheduleDetailsManager
+        {
+            public ScheduleDetailsManager(ScheduleInputsOutputsCache cache, ScheduleDetailsController controller)
+            {
+                inputsOutputsCache = cache;
+                this.controller = controller;
+            }
+
+            /// <summary>
+            /// Shows the schedule at the instant, with the change of its finish and of the number of
+            /// complete activities since the start of the instant's period.
+            /// </summary>
+            public void SetDataset(ScheduleInputsOutputsCache cache, PartitionedDataset partitioned, SimulationPtr simPtr)
+            {
+                inputsOutputsCache = cache;
+                partitionedDataset = FSharpValueOption<PartitionedDataset>.NewValueSome(partitioned);
+                simEventPtr = FSharpValueOption<SimulationPtr>.NewValueSome(simPtr);
+                var now = stateAt(cache, partitioned, simPtr);
+                var start = stateAt(cache, partitioned, periodStartPtr(partitioned, period(partitioned, simPtr)));
+                int count(ScheduleState s, Func<ActivityInputs, bool> pred) => s.inputs.activities.rawArrayUnsafe.Count(a => a.Exists && a.isComputableActivity && pred(a));
+                int complete(ScheduleState s) => count(s, a => a.isFinished);
+                int critical = Enumerable.Range(0, now.inputs.activities.rawArrayUnsafe.Length).Count(i => now.inputs.activities.rawArrayUnsafe[i].isComputableActivity
+                    && Math.Min(now.backward.actStartTotalFloats.rawArrayUnsafe[i], now.backward.actFinishTotalFloats.rawArrayUnsafe[i]) <= 0);
+                currentInfo = new ScheduleInfoValues(now.inputs.dataDate, now.forward.projectFinish, count(now, _ => true), count(now, a => !a.isStarted), count(now, a => a.isStarted && !a.isFinished), complete(now), critical);
+                currentTrends = new ScheduleInfoTrends(now.forward.projectFinish - start.forward.projectFinish, complete(now) - complete(start));
+                controller.Update(FSharpValueOption<ScheduleInfoValues>.NewValueSome(currentInfo), FSharpValueOption<ScheduleInfoTrends>.NewValueSome(currentTrends));
+            }
+        }
+
+        // ---------------- unions, sets and the export view model ----------------
+
+        public partial class ReadOnlyHashSet<a>
+        {
+            public ReadOnlyHashSet(HashSet<a> inner)
+            {
+                this.inner = inner;
+            }
+        }
+
+        public abstract partial class RelationshipsTableColumn
+        {
+            public bool IsSuccessorActivity => this is SuccessorActivity;
+            public int Tag => this is Relationship ? 0 : this is PredecessorActivity ? 1 : 2;
+            int itemTag => this switch { Relationship r => r.Item.Tag, PredecessorActivity p => p.Item.Tag, SuccessorActivity s => s.Item.Tag, _ => 0 };
+
+            public sealed class Relationship : RelationshipsTableColumn
+            {
+                internal Relationship(RelationshipColumnKind item) => Item = item;
+                public RelationshipColumnKind Item { get; }
+            }
+
+            public sealed class PredecessorActivity : RelationshipsTableColumn
+            {
+                internal PredecessorActivity(ActivityColumnKind item) => Item = item;
+                public ActivityColumnKind Item { get; }
+            }
+
+            public sealed class SuccessorActivity : RelationshipsTableColumn
+            {
+                internal SuccessorActivity(ActivityColumnKind item) => Item = item;
+                public ActivityColumnKind Item { get; }
+            }
+
+            public int CompareTo(RelationshipsTableColumn obj) => obj is null ? 1 : Tag != obj.Tag ? Tag - obj.Tag : itemTag - obj.itemTag;
+            public int CompareTo(object obj) => CompareTo((RelationshipsTableColumn)obj);
+            public int CompareTo(object obj, IComparer comp) => CompareTo((RelationshipsTableColumn)obj);
+            public bool Equals(RelationshipsTableColumn obj) => obj is not null && Tag == obj.Tag && itemTag == obj.itemTag;
+            public override bool Equals(object obj) => obj is RelationshipsTableColumn other && Equals(other);
+            public bool Equals(object obj, IEqualityComparer comp) => Equals(obj);
+            public override int GetHashCode() => Tag * 16 + itemTag;
+            public int GetHashCode(IEqualityComparer comp) => GetHashCode();
+        }
+
+        public partial class ExportVM
+        {
+            public ExportVM()
+            {
+                BrowseCommand = new BrowseExportPathCommand(this);
+            }
+        }
+
+        /// <summary>
+        /// Picks the export folder with the system's folder dialog.
+        /// </summary>
+        public partial class BrowseExportPathCommand
+        {
+            public BrowseExportPathCommand(ExportVM vm)
+            {
+                this.vm = vm;
+                ev = new Microsoft.FSharp.Control.FSharpEvent<EventHandler, EventArgs>();
+            }
+
+            public event EventHandler CanExecuteChanged
+            {
+                add => ev.Publish.AddHandler(value);
+                remove => ev.Publish.RemoveHandler(value);
+            }
+
+            public bool CanExecute(object parameter) => !vm.IsExporting;
+
+            public void Execute(object parameter)
+            {
+                var dialog = new Microsoft.Win32.OpenFolderDialog { InitialDirectory = vm.ExportDirectory ?? "" };
+                if (dialog.ShowDialog() == true)
+                    vm.ExportDirectory = dialog.FolderName;
+            }
+        }
+
+        // ---------------- XER export of each period ----------------
+
+        static bool isExportFileName(string fileName, bool startOfPeriod, bool halfStep) =>
+            (startOfPeriod && fileName.StartsWith("Period ") && fileName.Contains(" Start (DD = ") && fileName.EndsWith(").xer"))
+            || (halfStep && fileName.StartsWith("Period ") && fileName.Contains(" Half-Step (DD = ") && fileName.EndsWith(").xer"));
+
+        /// <summary>
+        /// Deletes the export files (of the chosen kinds) that a previous export left in the folder.
+        /// </summary>
+        internal static void deleteFilesWithPredicates2(PartitionedDataset partitioned, bool exportStartOfPeriod, bool exportHalfStep, string directory, DateTime baseDate)
+        {
+            if (!Directory.Exists(directory))
+                return;
+            foreach (var path in Directory.GetFiles(directory, "*.xer"))
+                if (isExportFileName(Path.GetFileName(path), exportStartOfPeriod, exportHalfStep))
+                    File.Delete(path);
+        }
+
+        /// <summary>
+        /// Writes, for each period, the schedule at its start and at its half step (the start
+        /// snapshot progressed to the next data date) as copies of the start snapshot's XER file
+        /// with the simulated actuals and remaining durations at that instant.
+        /// </summary>
+        internal static FSharpValueOption<ExportError> exportWithOutput(CancellationToken token, FSharpFunc<int, Unit> reportProgressPercent, DatabaseMetadata database, Guid datasetId, PartitionedDataset partitioned, ScheduleInputsOutputsCache inputsOutputsCache, bool exportStartOfPeriod, bool exportHalfStep, string directory, DateTime baseDate)
+        {
+            int numPeriods = numberOfPeriods(partitioned);
+            for (int p = 0; p < numPeriods && !token.IsCancellationRequested; p++)
+            {
+                var snapshot = periodStartSnapshot(partitioned, p);
+                var modifiedActs = new Dictionary<int, int>();
+                foreach (var act in snapshot.Activities.rawArrayUnsafe)
+                {
+                    var actId = unifiedActivityId(partitioned, act.Code);
+                    if (actId.IsSome)
+                        modifiedActs[act.TaskId] = actId.Value;
+                }
+                var exports = new List<(SimulationPtr, string)>();
+                if (exportStartOfPeriod)
+                    exports.Add((periodStartPtr(partitioned, p), getStartOfPeriodExportFileName(p + 1, snapshot.Project.DataDate.Value)));
+                if (exportHalfStep)
+                    exports.Add((periodHalfStepPtr(partitioned, p), getHalfStepFileName(p + 1, baseDate.AddMinutes(periodFinishInstant(partitioned, p)))));
+                foreach (var (ptr, fileName) in exports)
+                {
+                    var state = stateAt(inputsOutputsCache, partitioned, ptr);
+                    var res = XerOutput.exportModifiedSchedule(token, snapshot.Project, Array.Empty<int>(), modifiedActs, baseDate, state.inputs, Path.Combine(directory, fileName));
+                    if (res.IsError)
+                        return FSharpValueOption<ExportError>.NewValueSome(ExportError.NewScheduleExportFailed(res.ErrorValue));
+                }
+                reportProgressPercent.Invoke((p + 1) * 100 / numPeriods);
+            }
+            return FSharpValueOption<ExportError>.ValueNone;
         }
     }
 }

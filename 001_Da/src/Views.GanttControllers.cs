@@ -17,6 +17,10 @@ namespace Da.Views
     public sealed class GanttControlController
     {
         public readonly List<int> Rows = new();
+        /// <summary>
+        /// The rows of the current structure before collapsed WBS rows are left out.
+        /// </summary>
+        public List<int> encoding = new();
         public FSharpValueOption<GanttControlSessionParams> SessionParams;
         public FSharpValueOption<int> SelectedRow;
         public int? HighlightedRow { get; private set; }
