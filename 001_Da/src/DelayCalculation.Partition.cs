@@ -66,7 +66,7 @@ namespace Da
         /// <summary>A snapshot's engine inputs as simulated at a point, with the engine's outputs on them.</summary>
         public sealed record CachedScheduleInputsAndOutputs(ScheduleInputs<UnifiedCalendarVersion> inputs, ForwardPassOutput forwardPassOutput, BackwardPassOutput backwardPassOutput);
 
-        /// <summary>The inputs and outputs of the points of the simulation computed so far: each period's start and its end after the revisions.</summary>
+        /// <summary>The inputs and outputs of the points of the simulation computed so far: each period's start, its state before the revisions and its end after them, and the points replayed (scheduleAt).</summary>
         public sealed class ScheduleInputsOutputsCache
         {
             readonly Dictionary<Simulation.SimulationPtr, CachedScheduleInputsAndOutputs> entries = new();
@@ -361,6 +361,27 @@ namespace Da
                     && !(before.activityExists[i] && before.schedule.Activities.rawArrayUnsafe[i].ActualStart.IsSome)));
                 return new Customization.CustomizedDiff(p, before, after, toRemove, eac);
             }).ToArray();
+        }
+
+        /// <summary>
+        /// The inputs and outputs at a point of the simulation: from the cache, else the point's period
+        /// replayed from its start to the end of the point's event with the options of the start's
+        /// inputs (then cached).
+        /// </summary>
+        public static CachedScheduleInputsAndOutputs scheduleAt(ScheduleInputsOutputsCache cache, PartitionedDataset partitioned, Simulation.SimulationPtr ptr)
+        {
+            var cached = cache.tryGet(ptr);
+            if (cached.IsSome)
+                return cached.Value;
+            var sim = partitioned.simulation.periodSimulations.rawArrayUnsafe[ptr.periodIdx];
+            var start = cache.tryGet(new Simulation.SimulationPtr(ptr.periodIdx, -1)).Value.inputs;
+            var options = new SchedulingOptions(start.useProgressOverride, start.ignoreRetainedLogicForStartToStart);
+            CachedScheduleInputsAndOutputs replayed = null;
+            Simulation.simulateDiff(CancellationToken.None, FSharpFunc<double, Unit>.FromConverter(_ => null), partitioned.simulation.parameters, sim.diff,
+                snapshot => createInputs(partitioned.dataset, snapshot, options), (int)partitioned.dataset.baseDate.TimeOfDay.TotalMinutes,
+                (point, entry) => replayed ??= point.eventIdx >= 0 ? entry : null, sim.events.rawArrayUnsafe[ptr.eventIdx].dxg);
+            cache.Add(ptr, replayed);
+            return replayed;
         }
 
         /// <summary>

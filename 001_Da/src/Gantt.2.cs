@@ -201,7 +201,7 @@ namespace Da
             var oldSortAndFilters = viewState.filterGroupSortOptions;
             var newSortAndFilters = oldSortAndFilters with { activeFilters = newActIdFilters2 };
 
-            var simPtr = TimelineModule.convertToSimPtr(partitioned.deg.ded, timelineEvtPtr);
+            var simPtr = TimelineModule.convertToSimPtr(partitioned.timeline, timelineEvtPtr);
             var structureRequest = new Gantt.StructureRequest(true, partitioned, simPtr, newSortAndFilters);
             viewState.structureProcessor.SubmitRequest(structureRequest);
 
@@ -239,7 +239,7 @@ namespace Da
         {
             var sw = Stopwatch.StartNew();
 
-            var dataDate = partitioned.dek.dde.eja;
+            var dataDate = partitioned.dataset.baseDate;
 
             reportProgressPercent.Invoke(0);
             try
@@ -306,7 +306,7 @@ namespace Da
             }
             else
             {
-                Log.Information("gantt exported with {numDatasetPeriods} periods with {numDatasetActivities} activities in {reportExportTimeMs} ms", partitioned.del.periodRoots.rawArrayUnsafe.Length, partitioned.dek.dde.ejb.eio, sw.ElapsedMilliseconds);
+                Log.Information("gantt exported with {numDatasetPeriods} periods with {numDatasetActivities} activities in {reportExportTimeMs} ms", partitioned.timeline.periodRoots.rawArrayUnsafe.Length, partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe.Length, sw.ElapsedMilliseconds);
             }
 
             if (token.IsCancellationRequested)

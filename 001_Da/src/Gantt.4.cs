@@ -42,10 +42,10 @@ namespace Da {
                 // before the controller's rows are touched, so the table keeps its previous rows.
                 if (partitionedDataset.IsSome) {
                     var dataset = partitionedDataset.Value;
-                    var gen0 = dataset.unifiedSchedule.data.network;
+                    var gen0 = dataset.dataset.schedule.data.network;
                     // Sorting uses the activity ordinals of the first schedule in the set, indexed
                     // by activity id.
-                    var ordinals = dataset.scheduleSet.schedules.rawArrayUnsafe[0].activityOrdinals;
+                    var ordinals = dataset.dataset.snapshots.rawArrayUnsafe[0].activityOrdinals;
 
                     if (isShowingPreds) {
                         // The handle for actId gives the start and count of this activity's block
@@ -162,7 +162,7 @@ namespace Da {
                     // This is the rels array whose indexes SetRowsForSelectedActivity stored as
                     // row ids. Positive rows index it directly, and negative rows index it by
                     // their negation.
-                    var relsIncPreds = parto.unifiedSchedule.data.network.rels;
+                    var relsIncPreds = parto.dataset.schedule.data.network.rels;
                     intBuffer.Clear();
                     intBuffer2.Clear();
                     // intBuffer2 receives the controller's row ids, and intBuffer receives the

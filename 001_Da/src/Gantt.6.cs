@@ -195,7 +195,7 @@ namespace Da
 				int hash = 0;
 				hash = -1640531527 + (options.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
 				hash = -1640531527 + (simPtr.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
-				hash = -1640531527 + (dataset.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+				hash = -1640531527 + (dataset.GetHashCode() + ((hash << 6) + (hash >> 2)));
 				hash = -1640531527 + ((updateImmediately ? 1 : 0) + ((hash << 6) + (hash >> 2)));
 				return hash;
 			}
@@ -213,7 +213,7 @@ namespace Da
 			{
 				return obj is StructureRequest other
 					&& updateImmediately == other.updateImmediately
-					&& dataset.Equals(other.dataset, comp)
+					&& dataset.Equals(other.dataset)
 					&& simPtr.Equals(other.simPtr, comp)
 					&& options.Equals(other.options, comp);
 			}

@@ -75,21 +75,35 @@ namespace Da
 
         static string lower(bool value) => value ? "true" : "false";
 
-        /// <summary>
-        /// The engine's inputs and both passes' outputs of the unified schedule at one instant.
-        /// </summary>
-        internal readonly record struct ScheduleState(ScheduleInputs<UnifiedCalendarVersion> inputs, ForwardPassOutput forward, BackwardPassOutput backward);
+        // ---------------- what the Gantt reads of the analysis ----------------
 
-        // What the Gantt reads of the analysis (issue 11: PartitionedDataset, SimulationPtr, the
-        // timeline, ScheduleInputsOutputsCache), bound to its names once they land:
-        //   stateAt(cache, partitioned, simPtr) -> ScheduleState
-        //   activityCode / activityName / activityOrdinal(partitioned, actId)
-        //   unifiedActivityId(partitioned, code) -> FSharpValueOption<int>
-        //   activityWbsNode(partitioned, simPtr, actId) -> unified WBS node id; wbsPath(partitioned, simPtr, actId)
-        //   wbsRoots(partitioned) -> IReadOnlyList<UnifiedWbsNode>; wbsNodesById(partitioned) -> Dictionary<int, UnifiedWbsNode>; wbsNodeName(partitioned, node)
-        //   nearCriticalMaxMinutes(partitioned); drivingPathActivitiesInPeriod(partitioned, simPtr) / InAllPeriods(partitioned) -> HashSet<int>
-        //   numberOfPeriods(partitioned); periodOf(partitioned, simPtr); periodStartSnapshot(partitioned, p) -> Drarotro.Schedule
-        //   periodStartPtr / periodHalfStepPtr(partitioned, p) -> SimulationPtr; periodFinishInstant(partitioned, p)
+        static UnifiedScheduleData unifiedData(PartitionedDataset partitioned) => partitioned.dataset.schedule.data;
+
+        static string activityCode(PartitionedDataset partitioned, int actId) => unifiedData(partitioned).network.activityCodes.rawArrayUnsafe[actId];
+
+        /// <summary>
+        /// The name an activity has at a point of the simulation (its snapshot's).
+        /// </summary>
+        static string activityName(PartitionedDataset partitioned, CachedScheduleInputsAndOutputs state, int actId) =>
+            unifiedData(partitioned).network.names.rawArrayUnsafe[state.inputs.activityNames.rawArrayUnsafe[actId]];
+
+        /// <summary>
+        /// The unified WBS nodes, each at its id.
+        /// </summary>
+        static UnifiedWbsNode[] wbsNodes(PartitionedDataset partitioned) => unifiedData(partitioned).wbsNodes.rawArrayUnsafe;
+
+        /// <summary>
+        /// The WBS node of an activity (-1 when it has none).
+        /// </summary>
+        static int activityWbsNode(PartitionedDataset partitioned, int actId) => unifiedData(partitioned).activityWbsNodeIds.rawArrayUnsafe[actId];
+
+        static string wbsNodeName(PartitionedDataset partitioned, UnifiedWbsNode node) => unifiedData(partitioned).wbsNodeNames.rawArrayUnsafe[node.eia];
+
+        /// <summary>
+        /// The activities on any driving path of the periods.
+        /// </summary>
+        static HashSet<int> drivingPathActivities(IEnumerable<DiffSimulation> periods) =>
+            new HashSet<int>(periods.SelectMany(sim => sim.drivingPaths.rawArrayUnsafe.SelectMany(path => path)));
 
         // ---------------- settings ----------------
 
@@ -362,18 +376,18 @@ namespace Da
                 stringSortBuffer = new string[numActivities];
             }
 
-            ReadOnlySpan<byte> applyFilter(BuiltInActivityFilter filter, PartitionedDataset dataset, SimulationPtr simPtr, ScheduleState state) =>
+            ReadOnlySpan<byte> applyFilter(BuiltInActivityFilter filter, PartitionedDataset dataset, SimulationPtr simPtr, CachedScheduleInputsAndOutputs state) =>
                 filter.Tag switch
                 {
-                    0 => filterDrivingPath(state.inputs, state.backward),
-                    1 => filterFromActivitySet(drivingPathActivitiesInPeriod(dataset, simPtr)),
-                    2 => filterFromActivitySet(drivingPathActivitiesInAllPeriods(dataset)),
-                    3 => filterCritical(state.inputs, state.backward),
-                    4 => filterNearCritical(state.inputs, nearCriticalMaxMinutes(dataset), state.backward),
-                    5 => filterNonCritical(state.inputs, nearCriticalMaxMinutes(dataset), state.backward),
-                    6 => filterUnstarted(state.inputs, state.forward),
-                    7 => filterInProgress(state.inputs, state.forward),
-                    _ => filterComplete(state.inputs, state.forward)
+                    0 => filterDrivingPath(state.inputs, state.backwardPassOutput),
+                    1 => filterFromActivitySet(drivingPathActivities(new[] { dataset.simulation.periodSimulations.rawArrayUnsafe[simPtr.periodIdx] })),
+                    2 => filterFromActivitySet(drivingPathActivities(dataset.simulation.periodSimulations.rawArrayUnsafe)),
+                    3 => filterCritical(state.inputs, state.backwardPassOutput),
+                    4 => filterNearCritical(state.inputs, dataset.simulation.parameters.dyj, state.backwardPassOutput),
+                    5 => filterNonCritical(state.inputs, dataset.simulation.parameters.dyj, state.backwardPassOutput),
+                    6 => filterUnstarted(state.inputs, state.forwardPassOutput),
+                    7 => filterInProgress(state.inputs, state.forwardPassOutput),
+                    _ => filterComplete(state.inputs, state.forwardPassOutput)
                 };
 
             /// <summary>
@@ -384,7 +398,7 @@ namespace Da
             /// </summary>
             internal List<int> computeEncoding(StructureRequest request)
             {
-                var state = stateAt(inputsOutputsCache, request.dataset, request.simPtr);
+                var state = scheduleAt(inputsOutputsCache, request.dataset, request.simPtr);
                 var acts = state.inputs.activities.rawArrayUnsafe;
                 int n = acts.Length;
                 ensureBuffers(n);
@@ -417,9 +431,9 @@ namespace Da
                 else
                 {
                     for (int i = 0; i < n; i++)
-                        intSortBuffer[i] = field.Equals(ActivitySortField.TopoOrdinal) ? activityOrdinal(request.dataset, i)
-                            : field.Equals(ActivitySortField.RemainingEarlyStart) ? state.forward.actRemEarlyStarts.rawArrayUnsafe[i]
-                            : state.forward.actRemEarlyFinishes.rawArrayUnsafe[i];
+                        intSortBuffer[i] = field.Equals(ActivitySortField.TopoOrdinal) ? i
+                            : field.Equals(ActivitySortField.RemainingEarlyStart) ? state.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[i]
+                            : state.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[i];
                     byField = (a, b) => intSortBuffer[a].CompareTo(intSortBuffer[b]);
                 }
                 int sign = options.sortAscending ? 1 : -1;
@@ -434,7 +448,7 @@ namespace Da
                 var actsByNode = new Dictionary<int, List<int>>();
                 foreach (var act in shown)
                 {
-                    int node = activityWbsNode(request.dataset, request.simPtr, act);
+                    int node = activityWbsNode(request.dataset, act);
                     if (!actsByNode.TryGetValue(node, out var list))
                         actsByNode[node] = list = new List<int>();
                     list.Add(act);
@@ -452,10 +466,10 @@ namespace Da
                     return h;
                 }
                 depthFirstStack.Clear();
-                var roots = wbsRoots(request.dataset);
+                var nodesById = wbsNodes(request.dataset);
+                var roots = nodesById.Where(node => node.eic.IsNone).ToList();
                 for (int r = roots.Count - 1; r >= 0; r--)
                     depthFirstStack.Push((roots[r].ehx, 0, 0));
-                var nodesById = wbsNodesById(request.dataset);
                 while (depthFirstStack.Count > 0)
                 {
                     var (nodeId, _, _) = depthFirstStack.Pop();
@@ -482,9 +496,9 @@ namespace Da
                 return viewState;
             var request = update.Value.request;
             var encoding = update.Value.encoding;
-            int numActivities = stateAt(viewState.structureProcessor.inputsOutputsCache, request.dataset, request.simPtr).inputs.activities.rawArrayUnsafe.Length;
-            var nodesById = wbsNodesById(request.dataset);
-            var tree = buildUnificationTree(request.options.groupByWbs ? encoding : new List<int>(), numActivities, nodesById.Count,
+            int numActivities = scheduleAt(viewState.structureProcessor.inputsOutputsCache, request.dataset, request.simPtr).inputs.activities.rawArrayUnsafe.Length;
+            var nodesById = wbsNodes(request.dataset);
+            var tree = buildUnificationTree(request.options.groupByWbs ? encoding : new List<int>(), numActivities, nodesById.Length,
                 id => nodesById[id].eic.IsSome ? nodesById[id].eic.Value.ehx : -1);
             repository.wbsUnificationTree = tree;
             repository.isUsingWbs = request.options.groupByWbs;
@@ -558,6 +572,8 @@ namespace Da
                 foreach (var manager in new[] { viewState.predsTableManager, viewState.succsTableManager })
                 {
                     manager.partitionedDataset = FSharpValueOption<PartitionedDataset>.NewValueSome(partitioned);
+                    manager.inputsOutputsCache = cache;
+                    manager.simEventPtr = FSharpValueOption<SimulationPtr>.NewValueSome(simPtr);
                     manager.SetRowsForSelectedActivity(actId.Value);
                     manager.UpdateGanttSlimControlRows();
                 }
@@ -617,7 +633,7 @@ namespace Da
         /// </summary>
         public static GanttViewState updateViewStateAfterReanalysis(GanttControlController ganttControl, PartitionedDataset partitioned, FSharpValueOption<TimelineEventPtr> timelineEvtPtr, GanttViewState viewState)
         {
-            var simPtr = timelineEvtPtr.IsSome ? TimelineModule.convertToSimPtr(partitioned.timeline, timelineEvtPtr.Value) : periodStartPtr(partitioned, 0);
+            var simPtr = timelineEvtPtr.IsSome ? TimelineModule.convertToSimPtr(partitioned.timeline, timelineEvtPtr.Value) : new SimulationPtr(0, -1);
             viewState.structureProcessor.SubmitRequest(new StructureRequest(true, partitioned, simPtr, viewState.filterGroupSortOptions));
             var cache = viewState.structureProcessor.inputsOutputsCache;
             viewState.scheduleDetailsManager.SetDataset(cache, partitioned, simPtr);
@@ -641,15 +657,56 @@ namespace Da
             internal readonly SuperGridBoxController controller;
             internal readonly GanttSlimController ganttSlimController;
 
+            internal ScheduleInputsOutputsCache inputsOutputsCache;
+            internal FSharpValueOption<SimulationPtr> simEventPtr;
+
             public RelationshipsTableManager(bool isShowingPreds, SuperGridBoxController controller, GanttSlimController ganttSlimController)
             {
                 this.isShowingPreds = isShowingPreds;
                 this.controller = controller;
                 this.ganttSlimController = ganttSlimController;
+                controller.DataSource = this;
+            }
+
+            /// <summary>
+            /// The text of a cell at the current instant: a row is a relationship (its id, negated for
+            /// a repeated link) or the selected activity (int.MinValue); a column is a
+            /// RelationshipsTableColumn's Id.
+            /// </summary>
+            public string GetCellText(int rowId, int columnId)
+            {
+                var partitioned = partitionedDataset.Value;
+                var state = scheduleAt(inputsOutputsCache, partitioned, simEventPtr.Value);
+                UnifiedRel? rel = rowId == int.MinValue ? null : partitioned.dataset.schedule.data.network.rels.rawArrayUnsafe[Math.Abs(rowId)];
+                int tag = columnId >> 4, kind = columnId & 15;
+                string hours(int minutes) => (minutes / 60d).ToString("0.##");
+                string date(int minutes) => minutes == int.MaxValue || minutes == int.MinValue ? "" : partitioned.dataset.baseDate.AddMinutes(minutes).ToString("dd-MMM-yy HH:mm");
+                if (tag == 0)
+                    return rel is not UnifiedRel r ? "" : kind switch
+                    {
+                        0 => r.relType switch { RelationshipType.FinishToStart => "FS", RelationshipType.StartToStart => "SS", RelationshipType.FinishToFinish => "FF", _ => "SF" },
+                        1 => hours(state.inputs.lags.rawArrayUnsafe[r.id]),
+                        _ => state.backwardPassOutput.relIsDriving.rawArrayUnsafe[r.id] ? "Yes" : "No"
+                    };
+                int a = rel is UnifiedRel x ? (tag == 1 ? x.predId : x.succId) : currentActId.Value;
+                var backward = state.backwardPassOutput;
+                return kind switch
+                {
+                    0 => activityCode(partitioned, a),
+                    1 => activityName(partitioned, state, a),
+                    2 => hours(state.inputs.activities.rawArrayUnsafe[a].remainingDuration),
+                    3 => date(state.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a]),
+                    4 => date(state.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a]),
+                    5 => date(backward.actRemLateStarts.rawArrayUnsafe[a].Instant),
+                    6 => date(backward.actRemLateFinishes.rawArrayUnsafe[a].Instant),
+                    7 => hours(backward.actStartTotalFloats.rawArrayUnsafe[a]),
+                    8 => hours(backward.actFinishTotalFloats.rawArrayUnsafe[a]),
+                    9 => hours(Math.Min(backward.actStartTotalFloats.rawArrayUnsafe[a], backward.actFinishTotalFloats.rawArrayUnsafe[a])),
+                    10 => backward.actStartIsWeaklyCritical.rawArrayUnsafe[a] || backward.actFinishIsWeaklyCritical.rawArrayUnsafe[a] ? "Yes" : "No",
+                    _ => ""
+                };
             }
         }
-
-        static int period(PartitionedDataset p, SimulationPtr ptr) => periodOf(p, ptr);
 
         public partial class SelectedActivityDetailsManager
         {
@@ -676,17 +733,17 @@ namespace Da
                     return;
                 }
                 int a = actId.Value;
-                var now = stateAt(cache, partitioned, simPtr);
-                var start = stateAt(cache, partitioned, periodStartPtr(partitioned, period(partitioned, simPtr)));
+                var now = scheduleAt(cache, partitioned, simPtr);
+                var start = scheduleAt(cache, partitioned, new SimulationPtr(simPtr.periodIdx, -1));
                 var act = now.inputs.activities.rawArrayUnsafe[a];
-                int totalFloat(ScheduleState s) => Math.Min(s.backward.actStartTotalFloats.rawArrayUnsafe[a], s.backward.actFinishTotalFloats.rawArrayUnsafe[a]);
+                int totalFloat(CachedScheduleInputsAndOutputs s) => Math.Min(s.backwardPassOutput.actStartTotalFloats.rawArrayUnsafe[a], s.backwardPassOutput.actFinishTotalFloats.rawArrayUnsafe[a]);
                 var preds = DrarotroHelpers.getActivityPredecessorRelationships(now.inputs, act).Length;
                 var succs = DrarotroHelpers.getActivitySuccessorRelationships(now.inputs, act).Length;
-                currentInfo = new SelectedActivityInfoValues(activityCode(partitioned, a), activityName(partitioned, a), wbsPath(partitioned, simPtr, a), act.remainingDuration, act.actualStart, act.actualFinish,
-                    now.forward.actRemEarlyStarts.rawArrayUnsafe[a], now.forward.actRemEarlyFinishes.rawArrayUnsafe[a], totalFloat(now),
-                    now.backward.actStartIsWeaklyCritical.rawArrayUnsafe[a] || now.backward.actFinishIsWeaklyCritical.rawArrayUnsafe[a], preds, succs);
-                currentTrends = new SelectedActivityInfoTrends(now.forward.actRemEarlyStarts.rawArrayUnsafe[a] - start.forward.actRemEarlyStarts.rawArrayUnsafe[a],
-                    now.forward.actRemEarlyFinishes.rawArrayUnsafe[a] - start.forward.actRemEarlyFinishes.rawArrayUnsafe[a], totalFloat(now) - totalFloat(start));
+                currentInfo = new SelectedActivityInfoValues(activityCode(partitioned, a), activityName(partitioned, now, a), activityWbsNode(partitioned, a) is var w and >= 0 ? wbsNodes(partitioned)[w].ehz : "", act.remainingDuration, act.actualStart, act.actualFinish,
+                    now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a], now.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a], totalFloat(now),
+                    now.backwardPassOutput.actStartIsWeaklyCritical.rawArrayUnsafe[a] || now.backwardPassOutput.actFinishIsWeaklyCritical.rawArrayUnsafe[a], preds, succs);
+                currentTrends = new SelectedActivityInfoTrends(now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a] - start.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a],
+                    now.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a] - start.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a], totalFloat(now) - totalFloat(start));
                 controller.Update(FSharpValueOption<SelectedActivityInfoValues>.NewValueSome(currentInfo), FSharpValueOption<SelectedActivityInfoTrends>.NewValueSome(currentTrends));
             }
         }
@@ -714,14 +771,14 @@ namespace Da
                     controller.Update(FSharpValueOption<SelectedWbsNodeInfoValues>.ValueNone, FSharpValueOption<Unit>.ValueNone);
                     return;
                 }
-                var now = stateAt(cache, partitioned, simPtr);
-                var node = wbsNodesById(partitioned)[wbsNodeId.Value];
+                var now = scheduleAt(cache, partitioned, simPtr);
+                var node = wbsNodes(partitioned)[wbsNodeId.Value];
                 var structure = tree.cbz.First(s => s.rowId == tree.cbw.rawArrayUnsafe[node.ehx]);
-                int endRow = tree.cbz.Where(s => s.rowId > structure.rowId && wbsNodesById(partitioned)[tree.cbv.rawArrayUnsafe[s.rowId].WbsNodeId].eib <= node.eib).Select(s => s.rowId).DefaultIfEmpty(tree.cbv.rawArrayUnsafe.Length).First();
+                int endRow = tree.cbz.Where(s => s.rowId > structure.rowId && wbsNodes(partitioned)[tree.cbv.rawArrayUnsafe[s.rowId].WbsNodeId].eib <= node.eib).Select(s => s.rowId).DefaultIfEmpty(tree.cbv.rawArrayUnsafe.Length).First();
                 var acts = Enumerable.Range(structure.rowId, endRow - structure.rowId).Select(r => tree.cbv.rawArrayUnsafe[r]).Where(r => r.IsActivity).Select(r => r.ActivityId).ToList();
-                int earlyStart = acts.Count == 0 ? int.MaxValue : acts.Min(a => now.forward.actRemEarlyStarts.rawArrayUnsafe[a]);
-                int earlyFinish = acts.Count == 0 ? int.MinValue : acts.Max(a => now.forward.actRemEarlyFinishes.rawArrayUnsafe[a]);
-                int critical = acts.Count(a => Math.Min(now.backward.actStartTotalFloats.rawArrayUnsafe[a], now.backward.actFinishTotalFloats.rawArrayUnsafe[a]) <= 0);
+                int earlyStart = acts.Count == 0 ? int.MaxValue : acts.Min(a => now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a]);
+                int earlyFinish = acts.Count == 0 ? int.MinValue : acts.Max(a => now.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a]);
+                int critical = acts.Count(a => Math.Min(now.backwardPassOutput.actStartTotalFloats.rawArrayUnsafe[a], now.backwardPassOutput.actFinishTotalFloats.rawArrayUnsafe[a]) <= 0);
                 currentInfo = new SelectedWbsNodeInfoValues(node.ehy, wbsNodeName(partitioned, node), acts.Count, earlyStart, earlyFinish, critical);
                 controller.Update(FSharpValueOption<SelectedWbsNodeInfoValues>.NewValueSome(currentInfo), FSharpValueOption<Unit>.ValueNone);
             }
@@ -744,14 +801,14 @@ namespace Da
                 inputsOutputsCache = cache;
                 partitionedDataset = FSharpValueOption<PartitionedDataset>.NewValueSome(partitioned);
                 simEventPtr = FSharpValueOption<SimulationPtr>.NewValueSome(simPtr);
-                var now = stateAt(cache, partitioned, simPtr);
-                var start = stateAt(cache, partitioned, periodStartPtr(partitioned, period(partitioned, simPtr)));
-                int count(ScheduleState s, Func<ActivityInputs, bool> pred) => s.inputs.activities.rawArrayUnsafe.Count(a => a.Exists && a.isComputableActivity && pred(a));
-                int complete(ScheduleState s) => count(s, a => a.isFinished);
+                var now = scheduleAt(cache, partitioned, simPtr);
+                var start = scheduleAt(cache, partitioned, new SimulationPtr(simPtr.periodIdx, -1));
+                int count(CachedScheduleInputsAndOutputs s, Func<ActivityInputs, bool> pred) => s.inputs.activities.rawArrayUnsafe.Count(a => a.Exists && a.isComputableActivity && pred(a));
+                int complete(CachedScheduleInputsAndOutputs s) => count(s, a => a.isFinished);
                 int critical = Enumerable.Range(0, now.inputs.activities.rawArrayUnsafe.Length).Count(i => now.inputs.activities.rawArrayUnsafe[i].isComputableActivity
-                    && Math.Min(now.backward.actStartTotalFloats.rawArrayUnsafe[i], now.backward.actFinishTotalFloats.rawArrayUnsafe[i]) <= 0);
-                currentInfo = new ScheduleInfoValues(now.inputs.dataDate, now.forward.projectFinish, count(now, _ => true), count(now, a => !a.isStarted), count(now, a => a.isStarted && !a.isFinished), complete(now), critical);
-                currentTrends = new ScheduleInfoTrends(now.forward.projectFinish - start.forward.projectFinish, complete(now) - complete(start));
+                    && Math.Min(now.backwardPassOutput.actStartTotalFloats.rawArrayUnsafe[i], now.backwardPassOutput.actFinishTotalFloats.rawArrayUnsafe[i]) <= 0);
+                currentInfo = new ScheduleInfoValues(now.inputs.dataDate, now.forwardPassOutput.projectFinish, count(now, _ => true), count(now, a => !a.isStarted), count(now, a => a.isStarted && !a.isFinished), complete(now), critical);
+                currentTrends = new ScheduleInfoTrends(now.forwardPassOutput.projectFinish - start.forwardPassOutput.projectFinish, complete(now) - complete(start));
                 controller.Update(FSharpValueOption<ScheduleInfoValues>.NewValueSome(currentInfo), FSharpValueOption<ScheduleInfoTrends>.NewValueSome(currentTrends));
             }
         }
@@ -770,6 +827,10 @@ namespace Da
         {
             public bool IsSuccessorActivity => this is SuccessorActivity;
             public int Tag => this is Relationship ? 0 : this is PredecessorActivity ? 1 : 2;
+            /// <summary>
+            /// The column's id in its grid: its case and its kind.
+            /// </summary>
+            public int Id => Tag * 16 + itemTag;
             int itemTag => this switch { Relationship r => r.Item.Tag, PredecessorActivity p => p.Item.Tag, SuccessorActivity s => s.Item.Tag, _ => 0 };
 
             public sealed class Relationship : RelationshipsTableColumn
@@ -796,7 +857,7 @@ namespace Da
             public bool Equals(RelationshipsTableColumn obj) => obj is not null && Tag == obj.Tag && itemTag == obj.itemTag;
             public override bool Equals(object obj) => obj is RelationshipsTableColumn other && Equals(other);
             public bool Equals(object obj, IEqualityComparer comp) => Equals(obj);
-            public override int GetHashCode() => Tag * 16 + itemTag;
+            public override int GetHashCode() => Id;
             public int GetHashCode(IEqualityComparer comp) => GetHashCode();
         }
 
@@ -855,35 +916,32 @@ namespace Da
 
         /// <summary>
         /// Writes, for each period, the schedule at its start and at its half step (the start
-        /// snapshot progressed to the next data date) as copies of the start snapshot's XER file
-        /// with the simulated actuals and remaining durations at that instant.
+        /// snapshot progressed to the next data date, before that snapshot's revisions) as copies of
+        /// the start snapshot's XER file with the simulated actuals and remaining durations there.
         /// </summary>
         internal static FSharpValueOption<ExportError> exportWithOutput(CancellationToken token, FSharpFunc<int, Unit> reportProgressPercent, DatabaseMetadata database, Guid datasetId, PartitionedDataset partitioned, ScheduleInputsOutputsCache inputsOutputsCache, bool exportStartOfPeriod, bool exportHalfStep, string directory, DateTime baseDate)
         {
-            int numPeriods = numberOfPeriods(partitioned);
-            for (int p = 0; p < numPeriods && !token.IsCancellationRequested; p++)
+            var periods = partitioned.simulation.periodSimulations.rawArrayUnsafe;
+            for (int p = 0; p < periods.Length && !token.IsCancellationRequested; p++)
             {
-                var snapshot = periodStartSnapshot(partitioned, p);
+                var snapshot = periods[p].diff.before;
                 var modifiedActs = new Dictionary<int, int>();
-                foreach (var act in snapshot.Activities.rawArrayUnsafe)
-                {
-                    var actId = unifiedActivityId(partitioned, act.Code);
-                    if (actId.IsSome)
-                        modifiedActs[act.TaskId] = actId.Value;
-                }
+                for (int i = 0; i < snapshot.activityExists.Length; i++)
+                    if (snapshot.activityExists[i])
+                        modifiedActs[snapshot.schedule.Activities.rawArrayUnsafe[i].TaskId] = i;
                 var exports = new List<(SimulationPtr, string)>();
                 if (exportStartOfPeriod)
-                    exports.Add((periodStartPtr(partitioned, p), getStartOfPeriodExportFileName(p + 1, snapshot.Project.DataDate.Value)));
+                    exports.Add((new SimulationPtr(p, -1), getStartOfPeriodExportFileName(p + 1, snapshot.schedule.Project.DataDate.Value)));
                 if (exportHalfStep)
-                    exports.Add((periodHalfStepPtr(partitioned, p), getHalfStepFileName(p + 1, baseDate.AddMinutes(periodFinishInstant(partitioned, p)))));
+                    exports.Add((new SimulationPtr(p, periods[p].events.rawArrayUnsafe.Length - 2), getHalfStepFileName(p + 1, baseDate.AddMinutes(periods[p].diff.after.dataDate))));
                 foreach (var (ptr, fileName) in exports)
                 {
-                    var state = stateAt(inputsOutputsCache, partitioned, ptr);
-                    var res = XerOutput.exportModifiedSchedule(token, snapshot.Project, Array.Empty<int>(), modifiedActs, baseDate, state.inputs, Path.Combine(directory, fileName));
+                    var state = scheduleAt(inputsOutputsCache, partitioned, ptr);
+                    var res = XerOutput.exportModifiedSchedule(token, snapshot.schedule.Project, Array.Empty<int>(), modifiedActs, baseDate, state.inputs, Path.Combine(directory, fileName));
                     if (res.IsError)
                         return FSharpValueOption<ExportError>.NewValueSome(ExportError.NewScheduleExportFailed(res.ErrorValue));
                 }
-                reportProgressPercent.Invoke((p + 1) * 100 / numPeriods);
+                reportProgressPercent.Invoke((p + 1) * 100 / periods.Length);
             }
             return FSharpValueOption<ExportError>.ValueNone;
         }

@@ -33,10 +33,12 @@ namespace Da
         /// <summary>
         /// Simulates the period diff: its start snapshot's inputs run to the finish snapshot's data
         /// date, then the finish snapshot's revisions. inputsOf gives fresh inputs of a snapshot; cache
-        /// gets the period's start and its end after the revisions.
+        /// gets the period's start, its state before the revisions (at its last event) and its end
+        /// after them. A replay stops at runTo, before the period's finish: cache gets the state
+        /// there (at the last event begun by then) and no simulation is returned.
         /// </summary>
         public static DiffSimulation simulateDiff(CancellationToken token, FSharpFunc<double, Unit> reportFraction, SimulationParameters parameters, CustomizedDiff diff,
-            Func<int, ScheduleInputs<UnifiedCalendarVersion>> inputsOf, int baseDateDayOffset, Action<SimulationPtr, DelayCalculation.CachedScheduleInputsAndOutputs> cache)
+            Func<int, ScheduleInputs<UnifiedCalendarVersion>> inputsOf, int baseDateDayOffset, Action<SimulationPtr, DelayCalculation.CachedScheduleInputsAndOutputs> cache, int runTo = int.MaxValue)
         {
             var target = parameters.dyi;
             int periodStart = diff.before.dataDate, periodFinish = diff.after.dataDate;
@@ -92,7 +94,7 @@ namespace Da
             var oosConsumptionInstants = new List<OutOfSequenceDurationConsumptionInstant>();
             int periodLength = periodFinish - periodStart;
             int reportingUnit = Math.Max(1, periodLength / 100);
-            dws(token, reportFraction, parameters, diff, events, periodStart, periodFinish, periodLength > 0 ? 1.0 / periodLength : 0.0, baseDateDayOffset, reportingUnit,
+            dws(token, reportFraction, parameters, diff, events, periodStart, Math.Min(runTo, periodFinish), periodLength > 0 ? 1.0 / periodLength : 0.0, baseDateDayOffset, reportingUnit,
                 scheduleInputs, engineBuffers, forwardPassOutput, diff.activitiesToRemove, syntheticActualStarts, syntheticActualFinishes,
                 new Queue<ActivityStartedEvent>(starts.OrderBy(e => e.bau)), new Queue<ActivityFinishedEvent>(finishes.OrderBy(e => e.baw)), actMinRemainingBeforeStall,
                 new TypedIndexArray<int>(new int[scheduleInputs.calendars.rawArrayUnsafe.Length]), new Dictionary<int, int>(),
@@ -104,6 +106,13 @@ namespace Da
                 currTargetFinish, new FSharpRef<int>(int.MaxValue), new FSharpRef<bool>(false), currDrivingPaths, currDrivingPathsFirstEvtIdx,
                 new FSharpRef<int>(0), new FSharpRef<int>(periodStart + reportingUnit), periodStart);
             int finishAtMid = currTargetFinish.contents;
+            if (events.Count > 0 || runTo < periodFinish)
+            {
+                var (midForward, midBackward, _) = scheduleOnce(target, scheduleInputs);
+                cache(new SimulationPtr(diff.periodIndex, events.Count - 1), new DelayCalculation.CachedScheduleInputsAndOutputs(scheduleInputs, midForward, midBackward));
+            }
+            if (runTo < periodFinish)
+                return null;
 
             // the finish snapshot's revisions: what its inputs hold that the simulation did not reach
             int[] revised = Enumerable.Range(0, numActs).Where(i =>

@@ -38,6 +38,9 @@ namespace Controls
             }
         }
 
+        /// <summary>Redraws the cells, e.g. when the data source's values changed.</summary>
+        public void Refresh() => Changed?.Invoke();
+
         public void ClearColumns()
         {
             columns.Clear();

@@ -32,6 +32,9 @@ namespace Controls
         /// <summary>Raised when the rows or the selection change, for the element to redraw.</summary>
         public event Action Changed;
 
+        /// <summary>The vertical offset of the first row shown, which the element keeps as it scrolls.</summary>
+        public double ViewportTopY { get; set; }
+
         public int? SelectedId
         {
             get => selectedId;
