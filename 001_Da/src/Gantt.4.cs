@@ -17,10 +17,7 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
-using System.Windows.Controls;
 using System.Xml.Linq;
-using static Da.Types;
-using static ScheduleStructure;
 
 namespace Da {
     public static partial class Gantt {
@@ -45,10 +42,10 @@ namespace Da {
                 // before the controller's rows are touched, so the table keeps its previous rows.
                 if (partitionedDataset.IsSome) {
                     var dataset = partitionedDataset.Value;
-                    var gen0 = dataset.unifiedSchedule.data.network;
+                    var gen0 = dataset.dataset.schedule.data.network;
                     // Sorting uses the activity ordinals of the first schedule in the set, indexed
                     // by activity id.
-                    var ordinals = dataset.scheduleSet.schedules.rawArrayUnsafe[0].activityOrdinals;
+                    var ordinals = dataset.dataset.snapshots.rawArrayUnsafe[0].activityOrdinals;
 
                     if (isShowingPreds) {
                         // The handle for actId gives the start and count of this activity's block
@@ -157,15 +154,15 @@ namespace Da {
                 if (partitionedDataset.IsSome && currentActId.IsSome) {
                     var parto = partitionedDataset.Value;
                     var actId = currentActId.Value;
-                    // Both lookups come from wbsUnificationTree. An activity's entry gives its WBS
-                    // id in Item1, and that id is then mapped to a Gantt WBS node id.
-                    var wbsNodeIdsToGanttWbsNodeIds = wbsUnificationTree.wbsNodeIdsToGanttWbsNodeIds;
-                    var actIdsAndWbsIds = wbsUnificationTree.actIdAndWbsIdForActId;
+                    // Both lookups come from wbsUnificationTree. An activity's segment gives in Item1
+                    // the index of its first row id in the flattened activity row ids.
+                    var wbsNodeIdsToGanttWbsNodeIds = wbsUnificationTree.cca;
+                    var actIdsAndWbsIds = wbsUnificationTree.ccb;
 
                     // This is the rels array whose indexes SetRowsForSelectedActivity stored as
                     // row ids. Positive rows index it directly, and negative rows index it by
                     // their negation.
-                    var relsIncPreds = parto.unifiedSchedule.data.network.rels;
+                    var relsIncPreds = parto.dataset.schedule.data.network.rels;
                     intBuffer.Clear();
                     intBuffer2.Clear();
                     // intBuffer2 receives the controller's row ids, and intBuffer receives the
