@@ -58,6 +58,9 @@ namespace Controls
             Changed?.Invoke();
         }
 
+        /// <summary>The rows in display order, for the element to draw.</summary>
+        public IReadOnlyList<SuperListBoxItem> Items => items;
+
         /// <summary>Adds the rows' ids to buffer, in display order.</summary>
         public void CollectOrderedIds(List<int> buffer)
         {
