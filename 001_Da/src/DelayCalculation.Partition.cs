@@ -195,7 +195,11 @@ namespace Da
             var versionsBySnapshot = new TypedIndexArray<UnifiedCalendarVersion>[numSnapshots];
             for (int s = 0; s < numSnapshots; s++)
             {
-                var nodes = schedules[s].WbsNodes;
+                // the project node, which the reader leaves out, as the one root dbx expects (full code "*")
+                var read = schedules[s].WbsNodes.rawArrayUnsafe;
+                var project = schedules[s].Project;
+                var nodes = new TypedIndexArray<WbsNode>(read.Select(node => node.ParentNodeId.IsSome ? node : node with { ParentNodeId = FSharpValueOption<int>.NewValueSome(read.Length) })
+                    .Append(new WbsNode(read.Length, FSharpValueOption<int>.ValueNone, project.ProjectName, project.ProjectName)).ToArray());
                 var childIds = new TypedIndexArray<List<int>>(nodes.rawArrayUnsafe.Select(_ => new List<int>()).ToArray());
                 foreach (var node in nodes.rawArrayUnsafe.Where(node => node.ParentNodeId.IsSome))
                     childIds.rawArrayUnsafe[node.ParentNodeId.Value].Add(node.Id);

@@ -97,6 +97,18 @@ namespace Da
         /// </summary>
         static int activityWbsNode(PartitionedDataset partitioned, int actId) => unifiedData(partitioned).activityWbsNodeIds.rawArrayUnsafe[actId];
 
+        /// <summary>
+        /// The short codes of an activity's WBS node and its ancestors, from the root ("" without a node).
+        /// </summary>
+        static string wbsPath(PartitionedDataset partitioned, int actId)
+        {
+            var codes = new List<string>();
+            int w = activityWbsNode(partitioned, actId);
+            for (var node = w < 0 ? FSharpValueOption<UnifiedWbsNode>.ValueNone : FSharpValueOption<UnifiedWbsNode>.NewValueSome(wbsNodes(partitioned)[w]); node.IsSome; node = node.Value.eic)
+                codes.Insert(0, node.Value.ehy);
+            return string.Join(".", codes);
+        }
+
         static string wbsNodeName(PartitionedDataset partitioned, UnifiedWbsNode node) => unifiedData(partitioned).wbsNodeNames.rawArrayUnsafe[node.eia];
 
         /// <summary>
@@ -174,6 +186,29 @@ namespace Da
                 readBool(GanttIsFilteringEnabledSetting, false), readBool(GanttMustMatchAllFiltersSetting, false), new ReadOnlyHashSet<BuiltInActivityFilter>(filters));
             var collapsed = (read(GanttCollapsedWbsIdsSetting) ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
             return (options, readBool(GanttShowDelayAnnotationsSetting, true), readBool(GanttShowExceptionLinesSetting, false), collapsed);
+        }
+
+        /// <summary>
+        /// The view state of a dataset being opened: its stored choices (readViewSettings), its
+        /// structure processor started, and the managers over the views' controllers. The rows come
+        /// with the first structure update (updateViewStateAfterReanalysis submits its request); until
+        /// then the tree holds the collapsed WBS nodes alone, as its rows.
+        /// </summary>
+        public static GanttViewState initViewState(DatabaseMetadata database, Guid datasetId, ScheduleInputsOutputsCache cache, FSharpFunc<Unit, Unit> dispatchStructureUpdate,
+            SuperGridBoxController predsGrid, GanttSlimController predsSlim, SuperGridBoxController succsGrid, GanttSlimController succsSlim,
+            SelectedActivityDetailsController activityDetails, SelectedWbsNodeDetailsController wbsNodeDetails, ScheduleDetailsController scheduleDetails,
+            CommandManagerCommand expandAllCommand, CommandManagerCommand collapseAllCommand)
+        {
+            var (options, showDelayAnnotations, showExceptionLines, collapsedWbsNodeIds) = readViewSettings(database, datasetId);
+            var processor = new StructureProcessor(cache, dispatchStructureUpdate);
+            processor.StartProcessingRequests();
+            var tree = buildUnificationTree(collapsedWbsNodeIds.Select(id => ~id).ToList(), 0, collapsedWbsNodeIds.DefaultIfEmpty(-1).Max() + 1, _ => -1);
+            return new GanttViewState(options, processor, new SelectedActivityDetailsManager(cache, activityDetails),
+                new RelationshipsTableManager(true, predsGrid, predsSlim), new RelationshipsTableManager(false, succsGrid, succsSlim),
+                new SelectedWbsNodeDetailsManager(cache, wbsNodeDetails), new ScheduleDetailsManager(cache, scheduleDetails), tree,
+                new Stack<List<CriticalInterval>>(), new TypedIndexArray<List<CriticalInterval>>(Array.Empty<List<CriticalInterval>>()), showDelayAnnotations, showExceptionLines,
+                expandAllCommand, collapseAllCommand, Enumerable.Range(0, collapsedWbsNodeIds.Length).ToList(), new ExportVM(),
+                FSharpValueOption<int>.ValueNone, FSharpValueOption<int>.ValueNone, SelectedActivityDetailsSubView.Details, FSharpValueOption<int>.ValueNone);
         }
 
         // ---------------- rows: unification tree and visible rows ----------------
@@ -498,8 +533,15 @@ namespace Da
             var encoding = update.Value.encoding;
             int numActivities = scheduleAt(viewState.structureProcessor.inputsOutputsCache, request.dataset, request.simPtr).inputs.activities.rawArrayUnsafe.Length;
             var nodesById = wbsNodes(request.dataset);
-            var tree = buildUnificationTree(request.options.groupByWbs ? encoding : new List<int>(), numActivities, nodesById.Length,
-                id => nodesById[id].eic.IsSome ? nodesById[id].eic.Value.ehx : -1);
+            // without WBS grouping the tree is kept, so the collapsed WBS rows are found again once grouped
+            var oldTree = viewState.wbsActivityUnificationTree;
+            var tree = request.options.groupByWbs
+                ? buildUnificationTree(encoding, numActivities, nodesById.Length, id => nodesById[id].eic.IsSome ? nodesById[id].eic.Value.ehx : -1)
+                : oldTree;
+            var collapsedNodes = viewState.collapsedWbsRowIds.Select(row => oldTree.cbv.rawArrayUnsafe[row].WbsNodeId).ToList();
+            viewState.collapsedWbsRowIds.Clear();
+            viewState.collapsedWbsRowIds.AddRange(collapsedNodes.Where(node => node < tree.cbw.rawArrayUnsafe.Length && tree.cbw.rawArrayUnsafe[node] >= 0).Select(node => tree.cbw.rawArrayUnsafe[node]));
+            repository.inputsOutputsCache = viewState.structureProcessor.inputsOutputsCache;
             repository.wbsUnificationTree = tree;
             repository.isUsingWbs = request.options.groupByWbs;
             repository.partitionedDataset = FSharpValueOption<PartitionedDataset>.NewValueSome(request.dataset);
@@ -739,7 +781,7 @@ namespace Da
                 int totalFloat(CachedScheduleInputsAndOutputs s) => Math.Min(s.backwardPassOutput.actStartTotalFloats.rawArrayUnsafe[a], s.backwardPassOutput.actFinishTotalFloats.rawArrayUnsafe[a]);
                 var preds = DrarotroHelpers.getActivityPredecessorRelationships(now.inputs, act).Length;
                 var succs = DrarotroHelpers.getActivitySuccessorRelationships(now.inputs, act).Length;
-                currentInfo = new SelectedActivityInfoValues(activityCode(partitioned, a), activityName(partitioned, now, a), activityWbsNode(partitioned, a) is var w and >= 0 ? wbsNodes(partitioned)[w].ehz : "", act.remainingDuration, act.actualStart, act.actualFinish,
+                currentInfo = new SelectedActivityInfoValues(activityCode(partitioned, a), activityName(partitioned, now, a), wbsPath(partitioned, a), act.remainingDuration, act.actualStart, act.actualFinish,
                     now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a], now.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a], totalFloat(now),
                     now.backwardPassOutput.actStartIsWeaklyCritical.rawArrayUnsafe[a] || now.backwardPassOutput.actFinishIsWeaklyCritical.rawArrayUnsafe[a], preds, succs);
                 currentTrends = new SelectedActivityInfoTrends(now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a] - start.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a],

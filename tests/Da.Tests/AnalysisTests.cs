@@ -20,11 +20,11 @@ public class AnalysisTests
 
     static readonly SchedulingOptions options = new SchedulingOptions(false, false);
 
-    static (PartitionedDataset, ScheduleInputsOutputsCache) Analyse()
+    internal static (PartitionedDataset, ScheduleInputsOutputsCache) Analyse(int nearCriticalMinutes = 0)
     {
         var loaded = loadDataset(new[] { 1, 2, 3 }.Select(i => new SnapshotToLoad(DataFile($"snapshots/demo-{i}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
         var result = partitionLoadedDataset(CancellationToken.None, new Progress<CalculationProgress>(), convertResourceDependentActivities(alignUnalignedActivities(loaded)),
-            Engine.BackwardPassTarget.ProjectFinish, 0, options);
+            Engine.BackwardPassTarget.ProjectFinish, nearCriticalMinutes, options);
         var complete = ((Types.Cancellable<Tuple<PartitionedDataset, ScheduleInputsOutputsCache>>.Complete)result).Item;
         return (complete.Item1, complete.Item2);
     }
