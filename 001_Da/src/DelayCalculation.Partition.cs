@@ -413,10 +413,10 @@ namespace Da
 
         /// <summary>
         /// Reanalysis: the simulation rerun on the unified snapshots of an analysed dataset (source)
-        /// with a new target or near-critical threshold. appCtx and partitionScheme are the caller's
-        /// and pass through untouched.
+        /// with a new target or near-critical threshold. appCtx and partitionScheme (the Network
+        /// view's, a type no file defines yet) are the caller's and pass through untouched.
         /// </summary>
-        public static Cancellable<PartitionedDataset> resimulationPipeline<TAppCtx, TPartitionScheme>(CancellationToken token, IProgress<CalculationProgress> progress, TAppCtx appCtx,
+        public static Cancellable<PartitionedDataset> resimulationPipeline<TPartitionScheme>(CancellationToken token, IProgress<CalculationProgress> progress, ApplicationContext appCtx,
             ScheduleInputsOutputsCache cache, Engine.BackwardPassTarget target, int nearCriticalMinutes, SchedulingOptions schedulingOptions, TPartitionScheme partitionScheme,
             UnifiedDataset source) =>
             simulateDataset(token, progress, cache, target, nearCriticalMinutes, schedulingOptions, source);
