@@ -19,6 +19,13 @@ namespace Framework
 
         public static void Error(string messageTemplate, params object[] values) => logger.Value.Error(messageTemplate, values);
 
+        /// <summary>Writes out what the log holds and closes its file (at exit).</summary>
+        public static void Flush()
+        {
+            if (logger.IsValueCreated)
+                (logger.Value as IDisposable)?.Dispose();
+        }
+
         public static void Error(Exception exception, string messageTemplate, params object[] values) => logger.Value.Error(exception, messageTemplate, values);
     }
 }

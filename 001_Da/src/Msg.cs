@@ -6,7 +6,9 @@ using System.Diagnostics;
 
 using Microsoft.FSharp.Core;
 
-using DelayCalculation;
+using static DelayCalculation;
+
+using Annotations;
 
 using Da.Shared;
 

@@ -5,8 +5,8 @@ using Controls;
 using Da.Shared;
 using Da.Views;
 using Annotations;
-using Gantt;
-using Report;
+using static Da.Gantt;
+using static Da.Report;
 using Drarotro.Scheduling;
 
 namespace Da
@@ -18,24 +18,24 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 
 	internal static Msg handleBtnActivityOnGanttClick(Model m, DatasetModel<GanttViewState> d, ActivateActivityCommandOptions options, FSharpValueOption<int> matchValue, Unit unitVar) {
 		int activityIdx = matchValue.Item;
-		switch (m.gui.Tag) {
+		switch (m.Gui.Tag) {
 		case Gui.Tags.cgPicker:
-			return Msg.NewSetActivityToFind(FSharpValueOption<ElementHandle>.NewValueSome(d.activityView.grid.GetActivityElementHandle(FSharpValueOption<int>.NewValueSome(activityIdx))), true);
+			return Msg.NewSetActivityToFind(FSharpValueOption<ElementHandle>.NewValueSome(activityHandle(d.Partitioned, activityIdx)), true);
 		case Gui.Tags.slGantt:
 			return Msg.NewGoToGanttActivity(FSharpValueOption<int>.NewValueSome(activityIdx), options.focusBehavior);
 		}
-		FSharpValueOption<DatasetModel<GanttViewState>> dataset = m.dataset;
+		FSharpValueOption<DatasetModel<GanttViewState>> dataset = m.Dataset;
 		if (dataset.IsNone) {
 			return Msg.NoOp;
 		}
 		DatasetModel<GanttViewState> loaded = dataset.Value;
-		LoadedReportSection section = loaded.report.sections.rawArrayUnsafe[loaded.report.selectedSectionIdx];
+		LoadedReportSection section = loaded.Report.sections.rawArrayUnsafe[loaded.Report.loadedSection];
 		if (!(section is LoadedReportSection.Period period)) {
 			return Msg.NoOp;
 		}
 		int periodIdx = period.item;
-		TimelineNode root = loaded.timeline.nodesForest.periodRoots.rawArrayUnsafe[periodIdx];
-		int periodStart = loaded.timeline.snapshots.diffedByPeriod.rawArrayUnsafe[periodIdx].beg.instant;
+		TimelineNode root = loaded.Partitioned.timeline.periodRoots.rawArrayUnsafe[periodIdx];
+		int periodStart = root.startInstant;
 		return Msg.NewCompoundMsg(ListModule.OfArray(new[] {
 			Msg.NewSelectScreen(Screen.Gantt),
 			Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, SuperListBoxSelectionOffsetMode>>.NewValueSome(new TimelineNodeSelection<FSharpValueOption<int>, bool, int, SuperListBoxSelectionOffsetMode>(FSharpValueOption<int>.NewValueSome(periodStart), false, root.idx, SuperListBoxSelectionOffsetMode.SelectNodeWith_startTime))),
@@ -48,17 +48,17 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 	internal static Msg handleBtnGoToLastInstantWithActivityClick(object param, Model m, Unit unitVar) {
 		int activityIdx = (int)param;
 		int idx = activityIdx * 1;
-		FSharpValueOption<DatasetModel<GanttViewState>> dataset = m.dataset;
+		FSharpValueOption<DatasetModel<GanttViewState>> dataset = m.Dataset;
 		if (dataset.IsNone) {
 			return Msg.NoOp;
 		}
 		DatasetModel<GanttViewState> d = dataset.Value;
-		LoadedReportSection section = d.report.sections.rawArrayUnsafe[idx];
+		LoadedReportSection section = d.Report.sections.rawArrayUnsafe[idx];
 		if (!(section is LoadedReportSection.Period period)) {
 			return Msg.NoOp;
 		}
 		int reportPeriodSectionIdx = period.item;
-		TimelineNode[] eventNodes = d.timeline.nodesForest.timelineEventNodesByPeriod.rawArrayUnsafe[reportPeriodSectionIdx].eventNodes;
+		TimelineNode[] eventNodes = d.Partitioned.timeline.timelineEventNodesByPeriod.rawArrayUnsafe[reportPeriodSectionIdx].eventNodes;
 		if (eventNodes.Length == 0) {
 			return Msg.NoOp;
 		}
@@ -76,7 +76,7 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 
 	internal static Msg handleSetCurrentInstantRequested(object param, DatasetModel<GanttViewState> d, Unit unitVar) {
 		SetCurrentInstantParameter req = (SetCurrentInstantParameter)param;
-		FSharpValueOption<TimelineNodePtr> current = d.viewState.currentInstant;
+		FSharpValueOption<TimelineNodePtr> current = d.CurrentInstant;
 		TimelineNode newNode;
 		int instant;
 		if (req.restrictedToCurrentInterval && current.IsSome) {
@@ -98,7 +98,7 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 	internal static Msg handleMoveCurrentInstantRequested(object param, Model m, DatasetModel<GanttViewState> d, Unit unitVar) {
 		MoveCurrentInstantParameter req = (MoveCurrentInstantParameter)param;
 		double step = req.goBackward ? -1.0 : 1.0;
-		DateTime currentTime = d.viewState.currentTime;
+		DateTime currentTime = d.CurrentTime;
 		DateTime time;
 		switch (req.unit) {
 		case MoveCurrentInstantUnit.Day:
@@ -113,13 +113,13 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 		default:
 			throw new Exception("impossible");
 		}
-		int minute = Calendars.dateTimeToMinForPotentialNegative(d.schedulingInterval.startTime, time);
-		GanttControlSessionParams sessionParams = m.ganttControl.SessionParams.Value;
+		int minute = Calendars.dateTimeToMinForPotentialNegative(d.Partitioned.dataset.baseDate, time);
+		GanttControlSessionParams sessionParams = m.GanttControl.SessionParams.Value;
 		CoordinateInterval bounds = sessionParams.currentInstantBounds;
 		int start = (int)bounds.Start;
 		int finish = (int)bounds.Finish;
 		int newInstant = Math.Max(start, Math.Min(finish, minute));
-		FSharpValueOption<TimelineNodePtr> current = d.viewState.currentInstant;
+		FSharpValueOption<TimelineNodePtr> current = d.CurrentInstant;
 		TimelineNode newNode;
 		int instant;
 		if (req.restrictedToCurrentInterval && current.IsSome) {

@@ -182,7 +182,7 @@ namespace Da
                 get { return Tag == 6; }
             }
 
-            public static Program.Msg NewSelectTimelineNode(FSharpValueOption<(FSharpValueOption<int>, bool, int, Controls.SuperListBoxSelectionOffsetMode)> item)
+            public static Program.Msg NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, Controls.SuperListBoxSelectionOffsetMode>> item)
             {
                 return new Program.Msg.SelectTimelineNode(item);
             }

@@ -1,4 +1,5 @@
 using Microsoft.FSharp.Core;
+using Da.Shared;
 
 namespace Da {
 public static partial class Program { 
@@ -15,7 +16,7 @@ public static partial class Program {
         public bool IsReanalysisCompletedAfterNearCriticalEdit => this.Tag == 53;
         public static Msg NewSelectNetworkNode(Da.Shared.NodeClickType item1, int item2) => new Msg.SelectNetworkNode(item1, item2);
         public bool IsSelectNetworkNode => this.Tag == 54;
-        public static Msg NewSetAnnotationPages(Da.Shared.AnnotationPage[] item) => new Msg.SetAnnotationPages(item);
+        public static Msg NewSetAnnotationPages(Annotations.AnnotationPage[] item) => new Msg.SetAnnotationPages(item);
         public bool IsSetAnnotationPages => this.Tag == 55;
         public static Msg PrevAnnotationPage => Msg._unique_PrevAnnotationPage;
         public bool IsPrevAnnotationPage => this.Tag == 56;

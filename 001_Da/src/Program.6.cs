@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Microsoft.FSharp.Core;
 using Da.Shared;
+using Annotations;
 
 namespace Da
 {

@@ -7,7 +7,6 @@ namespace Da
 {
     public static partial class Program
     {
-        [Serializable]
         public partial class Msg
         {
             [Serializable]
@@ -421,14 +420,6 @@ namespace Da
                     this._isActive = _isActive;
                     this._openSearchAutomatically = _openSearchAutomatically;
                 }
-            }
-
-            [Serializable]
-            public partial class SetActivityToFind : Msg
-            {
-                internal readonly FSharpValueOption<ElementHandle> item1;
-
-                internal readonly bool _focusOnActivity;
             }
         }
     }

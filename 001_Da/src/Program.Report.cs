@@ -15,7 +15,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                var activeFilters = modelAndDataset.Item2.ViewState.Filters.ActiveBuiltInFilters;
+                var activeFilters = modelAndDataset.Item2.ViewState.filterGroupSortOptions.activeFilters;
                 return activeFilters.inner.Contains(Gantt.BuiltInActivityFilter.DrivingPathFromPeriod);
             }
 
@@ -44,7 +44,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                var activeFilters = modelAndDataset.Item2.ViewState.Filters.ActiveBuiltInFilters;
+                var activeFilters = modelAndDataset.Item2.ViewState.filterGroupSortOptions.activeFilters;
                 return activeFilters.inner.Contains(Gantt.BuiltInActivityFilter.DrivingPathFromAllPeriods);
             }
 
@@ -73,7 +73,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                var activeFilters = modelAndDataset.Item2.ViewState.Filters.ActiveBuiltInFilters;
+                var activeFilters = modelAndDataset.Item2.ViewState.filterGroupSortOptions.activeFilters;
                 return activeFilters.inner.Contains(Gantt.BuiltInActivityFilter.Critical);
             }
 
@@ -102,7 +102,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                var activeFilters = modelAndDataset.Item2.ViewState.Filters.ActiveBuiltInFilters;
+                var activeFilters = modelAndDataset.Item2.ViewState.filterGroupSortOptions.activeFilters;
                 return activeFilters.inner.Contains(Gantt.BuiltInActivityFilter.NearCritical);
             }
 
@@ -131,7 +131,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                var activeFilters = modelAndDataset.Item2.ViewState.Filters.ActiveBuiltInFilters;
+                var activeFilters = modelAndDataset.Item2.ViewState.filterGroupSortOptions.activeFilters;
                 return activeFilters.inner.Contains(Gantt.BuiltInActivityFilter.NonCritical);
             }
 
@@ -160,7 +160,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                var activeFilters = modelAndDataset.Item2.ViewState.Filters.ActiveBuiltInFilters;
+                var activeFilters = modelAndDataset.Item2.ViewState.filterGroupSortOptions.activeFilters;
                 return activeFilters.inner.Contains(Gantt.BuiltInActivityFilter.Unstarted);
             }
 
@@ -189,7 +189,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                var activeFilters = modelAndDataset.Item2.ViewState.Filters.ActiveBuiltInFilters;
+                var activeFilters = modelAndDataset.Item2.ViewState.filterGroupSortOptions.activeFilters;
                 return activeFilters.inner.Contains(Gantt.BuiltInActivityFilter.InProgress);
             }
 
@@ -218,7 +218,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                var activeFilters = modelAndDataset.Item2.ViewState.Filters.ActiveBuiltInFilters;
+                var activeFilters = modelAndDataset.Item2.ViewState.filterGroupSortOptions.activeFilters;
                 return activeFilters.inner.Contains(Gantt.BuiltInActivityFilter.Complete);
             }
 
@@ -247,7 +247,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                return modelAndDataset.Item2.ViewState.ExceptionLinesAvailable;
+                return modelAndDataset.Item1.Screen.IsGantt;
             }
 
             internal static readonly ExceptionLinesAreAvailable Instance = new ExceptionLinesAreAvailable();
@@ -261,7 +261,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                return modelAndDataset.Item2.ViewState.ShowExceptionLines;
+                return modelAndDataset.Item2.ViewState.showExceptionLines;
             }
 
             internal static readonly ShowExceptionLinesIsOn Instance = new ShowExceptionLinesIsOn();
@@ -296,7 +296,7 @@ namespace Da
                 var model = modelAndDataset.Item1;
                 var datasetModel = modelAndDataset.Item2;
                 if (model.Screen.Equals(Screen.Gantt)) {
-                    return Msg.NewSetGanttShowExceptionLines(!datasetModel.ViewState.ShowExceptionLines);
+                    return Msg.NewSetGanttShowExceptionLines(!datasetModel.ViewState.showExceptionLines);
                 }
                 return Msg.NoOp;
             }
@@ -312,7 +312,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                return modelAndDataset.Item2.ViewState.SelectedActivity.IsSome;
+                return modelAndDataset.Item2.ViewState.selectedActivity.IsSome;
             }
 
             internal static readonly HasSelectedActivity Instance = new HasSelectedActivity();
@@ -326,7 +326,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                return modelAndDataset.Item2.ViewState.SelectedRelationship.IsSome;
+                return modelAndDataset.Item2.ViewState.selectedActivity.IsSome && modelAndDataset.Item2.ViewState.selectedActivitySubView == SelectedActivityDetailsSubView.Relationships;
             }
 
             internal static readonly HasSelectedRelationship Instance = new HasSelectedRelationship();
@@ -340,7 +340,7 @@ namespace Da
             }
 
             public override bool Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                return modelAndDataset.Item2.ViewState.SelectedWbsNode.IsSome;
+                return modelAndDataset.Item2.ViewState.selectedWbsNode.IsSome;
             }
 
             internal static readonly HasSelectedWbsNode Instance = new HasSelectedWbsNode();
@@ -354,7 +354,7 @@ namespace Da
             }
 
             public override SelectedActivityDetailsSubView Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                return modelAndDataset.Item2.ViewState.SelectedActivityDetailsSubView;
+                return modelAndDataset.Item2.ViewState.selectedActivitySubView;
             }
 
             internal static readonly GetSelectedActivitySubView Instance = new GetSelectedActivitySubView();
@@ -384,8 +384,8 @@ namespace Da
             public override FSharpValueOption<Msg> Invoke(object param, Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
                 var model = modelAndDataset.Item1;
                 var datasetModel = modelAndDataset.Item2;
-                if (param is FindNodeParams findParams && model.ModalDisplay.Equals(ModalDisplay.NoModal)) {
-                    var activityId = Gantt.getActIdFromRowId(model.GanttRowLayout, datasetModel.ViewState.Rows, findParams.BarIdx);
+                if (param is FindNodeParams findParams && model.Modal.Equals(ModalDisplay.NoModal)) {
+                    var activityId = Gantt.getActIdFromRowId(datasetModel.ViewState.filterGroupSortOptions.groupByWbs, datasetModel.ViewState.wbsActivityUnificationTree, findParams.BarIdx);
                     if (findParams.Screen.IsNetwork) {
                         if (activityId.IsSome) {
                             return FSharpValueOption<Msg>.NewValueSome(Msg.NewGoToNetworkActivity(FSharpValueOption<int>.NewValueSome(activityId.Value)));
@@ -416,8 +416,8 @@ namespace Da
             public override FSharpValueOption<Msg> Invoke(object param, Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
                 var model = modelAndDataset.Item1;
                 var datasetModel = modelAndDataset.Item2;
-                if (param is string activityCode && model.ModalDisplay.Equals(ModalDisplay.NoModal)) {
-                    var activityId = datasetModel.Dataset.Schedule.Activities.Lookup.IdByCode[activityCode];
+                if (param is string activityCode && model.Modal.Equals(ModalDisplay.NoModal)) {
+                    var activityId = Array.IndexOf(datasetModel.Partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe, activityCode);
                     return FSharpValueOption<Msg>.NewValueSome(Msg.NewGoToGanttActivity(FSharpValueOption<int>.NewValueSome(activityId), ActivityFocusBehavior.ZoomToBar));
                 }
                 return FSharpValueOption<Msg>.ValueNone;
@@ -436,8 +436,8 @@ namespace Da
             public override FSharpValueOption<Msg> Invoke(object param, Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
                 var model = modelAndDataset.Item1;
                 var datasetModel = modelAndDataset.Item2;
-                if (param is int rowIdx && model.ModalDisplay.Equals(ModalDisplay.NoModal)) {
-                    var node = datasetModel.ViewState.Rows.Nodes.rawArrayUnsafe[rowIdx];
+                if (param is int rowIdx && model.Modal.Equals(ModalDisplay.NoModal)) {
+                    var node = datasetModel.ViewState.wbsActivityUnificationTree.cbv.rawArrayUnsafe[rowIdx];
                     if (node.ActivityId != int.MinValue) {
                         return FSharpValueOption<Msg>.NewValueSome(Msg.NewGoToGanttActivity(FSharpValueOption<int>.NewValueSome(node.ActivityId), ActivityFocusBehavior.ZoomToBar));
                     }
@@ -459,7 +459,7 @@ namespace Da
             public override Msg Invoke(object param, Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
                 var datasetModel = modelAndDataset.Item2;
                 if (param is SetCurrentInstantParameter) {
-                    return setCurrentInstant(param, datasetModel, null);
+                    return handleSetCurrentInstantRequested(param, datasetModel, null);
                 }
                 return Msg.NoOp;
             }
@@ -478,7 +478,7 @@ namespace Da
                 var model = modelAndDataset.Item1;
                 var datasetModel = modelAndDataset.Item2;
                 if (param is MoveCurrentInstantParameter) {
-                    return moveCurrentInstant(param, model, datasetModel, null);
+                    return handleMoveCurrentInstantRequested(param, model, datasetModel, null);
                 }
                 return Msg.NoOp;
             }
@@ -494,7 +494,7 @@ namespace Da
             }
 
             public override NetworkRenderInputs Invoke(Tuple<Model, Annotations.DatasetModel<Gantt.GanttViewState>> modelAndDataset) {
-                return modelAndDataset.Item2.NetworkViewState.RenderInputs;
+                return modelAndDataset.Item2.Network.RenderInputs;
             }
 
             internal static readonly GetNetworkRenderInputs Instance = new GetNetworkRenderInputs();

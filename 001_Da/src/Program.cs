@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
-using Drarotro.Scheduling.Engine;
+using static Drarotro.Scheduling.Engine;
 
 namespace Da
 {
@@ -46,7 +46,7 @@ namespace Da
 
         internal static Update RestoreNearCriticalThreshold(Model model, DatasetModel dataset)
         {
-            int nearCriticalMaxMinutes = dataset.Partitioned.Result.Parameters.NearCriticalMaxMinutes;
+            int nearCriticalMaxMinutes = dataset.Partitioned.simulation.parameters.dyj;
             double nearCriticalHours = nearCriticalMaxMinutes / 60d;
             var viewState = Gantt.updateViewStateAfterReanalysis(model.GanttControl, dataset.Partitioned, FSharpValueOption<TimelineEventPtr>.ValueNone, dataset.ViewState);
             var restored = dataset with
@@ -124,8 +124,8 @@ namespace Da
 
         internal static Update MoveSelectedRowDown(Model model, DatasetModel dataset, TimelineNodePtr node)
         {
-            Simulation.SimulationPtr simPtr = TimelineModule.convertToSimPtr(dataset.Partitioned.Result.Timeline, TimelineModule.convertToEventPtr(node));
-            var viewState = Gantt.moveSelectedRowDown(dataset.Cache, dataset.Partitioned, simPtr, dataset.ViewState, model.GanttControl, model.GanttOptions);
+            Simulation.SimulationPtr simPtr = TimelineModule.convertToSimPtr(dataset.Partitioned.timeline, TimelineModule.convertToEventPtr(node));
+            var viewState = Gantt.moveSelectedRowDown(dataset.Cache, dataset.Partitioned, simPtr, dataset.ViewState, model.GanttControl, Da.Shared.BarFocusBehavior.FocusOnBar);
             Model updated;
             if (WbsTrees.isSameObject(viewState, dataset.ViewState))
                 updated = model;
@@ -136,8 +136,8 @@ namespace Da
 
         internal static Update MoveSelectedRowUp(Model model, DatasetModel dataset, TimelineNodePtr node)
         {
-            Simulation.SimulationPtr simPtr = TimelineModule.convertToSimPtr(dataset.Partitioned.Result.Timeline, TimelineModule.convertToEventPtr(node));
-            var viewState = Gantt.moveSelectedRowUp(dataset.Cache, dataset.Partitioned, simPtr, dataset.ViewState, model.GanttControl, model.GanttOptions);
+            Simulation.SimulationPtr simPtr = TimelineModule.convertToSimPtr(dataset.Partitioned.timeline, TimelineModule.convertToEventPtr(node));
+            var viewState = Gantt.moveSelectedRowUp(dataset.Cache, dataset.Partitioned, simPtr, dataset.ViewState, model.GanttControl, Da.Shared.BarFocusBehavior.FocusOnBar);
             Model updated;
             if (WbsTrees.isSameObject(viewState, dataset.ViewState))
                 updated = model;
@@ -170,7 +170,7 @@ namespace Da
             Da.Shared.TimelinePartitionScheme partitionScheme)
         {
             dataset.Cache.Clear();
-            return DelayCalculation.resimulationPipeline(cancellationSession.token, progress, appCtx, dataset.Cache, newTarget, nearCriticalMax, model.SchedulingOptions, partitionScheme, dataset.Partitioned.Source);
+            return DelayCalculation.resimulationPipeline(cancellationSession.token, progress, appCtx, dataset.Cache, newTarget, nearCriticalMax, model.SchedulingOptions, partitionScheme, dataset.Partitioned.dataset);
         }
 
         internal static Task<ResimulationResult> ResimulateWithTargetAfterGanttStopped(
@@ -189,7 +189,7 @@ namespace Da
             IProgress<DelayCalculation.CalculationProgress> progress =
                 new Progress<DelayCalculation.CalculationProgress>(p => ReportCalculationProgress(model, p));
             progress.Report(new DelayCalculation.CalculationProgress(1, 2, "Stopping Gantt Processing", 0));
-            Task ganttStoppingTask = dataset.ViewState.RequestProcessor.StopProcessingRequestsAndClearQueue();
+            Task ganttStoppingTask = Task.Run(dataset.ViewState.structureProcessor.StopProcessingRequestsAndClearQueue);
             return Task.Run(() => ResimulateWithTargetAfterGanttStopped(appCtx, model, dataset, newTarget, progress, ganttStoppingTask));
         }
 
@@ -204,7 +204,7 @@ namespace Da
             Da.Shared.TimelinePartitionScheme partitionScheme)
         {
             dataset.Cache.Clear();
-            return DelayCalculation.resimulationPipeline(cancellationSession.token, progress, appCtx, dataset.Cache, backwardPassTarget, nearCriticalMaxMinutes, model.SchedulingOptions, partitionScheme, dataset.Partitioned.Source);
+            return DelayCalculation.resimulationPipeline(cancellationSession.token, progress, appCtx, dataset.Cache, backwardPassTarget, nearCriticalMaxMinutes, model.SchedulingOptions, partitionScheme, dataset.Partitioned.dataset);
         }
 
         internal static Task<ResimulationResult> ResimulateWithNearCriticalMaxAfterGanttStopped(
@@ -223,7 +223,7 @@ namespace Da
             IProgress<DelayCalculation.CalculationProgress> progress =
                 new Progress<DelayCalculation.CalculationProgress>(p => ReportCalculationProgress(model, p));
             progress.Report(new DelayCalculation.CalculationProgress(1, 2, "Stopping Gantt Processing", 0));
-            Task ganttStoppingTask = dataset.ViewState.RequestProcessor.StopProcessingRequestsAndClearQueue();
+            Task ganttStoppingTask = Task.Run(dataset.ViewState.structureProcessor.StopProcessingRequestsAndClearQueue);
             return Task.Run(() => ResimulateWithNearCriticalMaxAfterGanttStopped(appCtx, model, dataset, nearCriticalMaxMinutes, progress, ganttStoppingTask));
         }
     }
