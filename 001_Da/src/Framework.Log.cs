@@ -10,7 +10,9 @@ namespace Framework
 {
     public static class Log
     {
-        static readonly Lazy<ILogger> logger = new(() => new LoggerConfiguration()
+        static Lazy<ILogger> logger = newLogger();
+
+        static Lazy<ILogger> newLogger() => new(() => new LoggerConfiguration()
             .WriteTo.File(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Da", "logs", "da-.log"),
                           rollingInterval: RollingInterval.Day, shared: true)
             .CreateLogger());
@@ -19,11 +21,12 @@ namespace Framework
 
         public static void Error(string messageTemplate, params object[] values) => logger.Value.Error(messageTemplate, values);
 
-        /// <summary>Writes out what the log holds and closes its file (at exit).</summary>
+        /// <summary>Writes out what the log holds and closes its file; a later entry opens it again.</summary>
         public static void Flush()
         {
-            if (logger.IsValueCreated)
-                (logger.Value as IDisposable)?.Dispose();
+            var flushed = System.Threading.Interlocked.Exchange(ref logger, newLogger());
+            if (flushed.IsValueCreated)
+                (flushed.Value as IDisposable)?.Dispose();
         }
 
         public static void Error(Exception exception, string messageTemplate, params object[] values) => logger.Value.Error(exception, messageTemplate, values);

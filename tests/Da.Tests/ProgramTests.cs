@@ -1,0 +1,171 @@
+/*
+ * The program's init and update as its Elmish loop drives them: the licence check, then, with a
+ * model holding the demo dataset (data/snapshots) analysed through DatasetInitialized, the jobs of
+ * the screens. Commands run with a dispatch that collects the messages they send.
+ */
+using System.Collections.Concurrent;
+using Da.Shared;
+using Drarotro.Scheduling;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using Xunit;
+using static Da.DelayCalculation;
+using static Da.Program;
+using Cmds = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Da.Program.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
+
+namespace Da.Tests;
+
+public class ProgramTests
+{
+    static string DataFile(string name) => Path.Combine(AppContext.BaseDirectory, "data", name);
+
+    bool shutDown;
+
+    Model Init() =>
+        init(new Types.ApplicationContext(new Types.DatabaseMetadata(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"))), new DispatchHolder(), () => shutDown = true).Item1;
+
+    /// <summary>The messages the commands send, waiting for those sent in the background.</summary>
+    static Msg[] Run(Cmds cmds, int expected = 1)
+    {
+        var sent = new BlockingCollection<Msg>();
+        foreach (var cmd in cmds)
+            cmd.Invoke(FSharpFunc<Msg, Unit>.FromConverter(msg => { sent.Add(msg); return null; }));
+        var msgs = new List<Msg>();
+        while (msgs.Count < expected && sent.TryTake(out var msg, TimeSpan.FromSeconds(30)))
+            msgs.Add(msg);
+        return msgs.ToArray();
+    }
+
+    /// <summary>update, then the single message its command sends back, updated in turn.</summary>
+    static Model UpdateThrough(Msg msg, Model model)
+    {
+        var (next, cmds) = update(msg, model);
+        return update(Assert.Single(Run(cmds)), next).Item1;
+    }
+
+    Model WithDataset()
+    {
+        var loaded = loadDataset(new[] { 1, 2, 3 }.Select(i => new SnapshotToLoad(DataFile($"snapshots/demo-{i}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
+        var result = partitionLoadedDataset(CancellationToken.None, new Progress<CalculationProgress>(), convertResourceDependentActivities(alignUnalignedActivities(loaded)),
+            Engine.BackwardPassTarget.ProjectFinish, 0, new SchedulingOptions(false, false));
+        var (partitioned, cache) = ((Types.Cancellable<Tuple<PartitionedDataset, ScheduleInputsOutputsCache>>.Complete)result).Item;
+        return update(Msg.NewDatasetInitialized(TimeSpan.Zero, Guid.NewGuid(), "Demo", cache, partitioned), Init()).Item1;
+    }
+
+    [Fact]
+    public void StartChecksTheLicenceWhoseRefusalKeepsTheDatasetDialogClosed()
+    {
+        var (model, cmds) = init(new Types.ApplicationContext(new Types.DatabaseMetadata(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"))), new DispatchHolder(), () => { });
+        var check = Assert.Single(Run(cmds));
+        Assert.True(check.IsCheckLicense);
+
+        model = update(check, model).Item1;
+        Assert.False(model.License.IsLicensed);
+        var (opened, openCmds) = update(Msg.OpenDataset, model);
+        Assert.Equal(ModalDisplay.License, opened.Modal);
+        Assert.Null(opened.DatasetManagement);
+        Assert.Empty(openCmds);
+    }
+
+    [Fact]
+    public void PeriodSectionThenGanttButtonGoesToTheGanttAtThePeriodsStart()
+    {
+        var model = WithDataset();
+        var dataset = model.Dataset.Value with { Report = model.Dataset.Value.Report with { loadedSection = 2 } };
+        var msg = handleBtnActivityOnGanttClick(model, dataset, new ActivateActivityCommandOptions(ActivityFocusBehavior.ZoomToBar), FSharpValueOption<int>.NewValueSome(2), null);
+
+        Assert.True(msg.IsCompoundMsg);
+        model = update(msg, model with { Dataset = FSharpValueOption<Annotations.DatasetModel<Gantt.GanttViewState>>.NewValueSome(dataset) }).Item1;
+        var periodRoot = dataset.Partitioned.timeline.periodRoots.rawArrayUnsafe[1];
+        Assert.True(model.Screen.IsGantt);
+        Assert.Equal((periodRoot.idx, periodRoot.startInstant), (model.Dataset.Value.CurrentInstant.Value.nodeIdx, model.Dataset.Value.CurrentInstant.Value.instant));
+    }
+
+    [Fact]
+    public void MovingTheCurrentInstantByADaySelectsTheNodeADayLater()
+    {
+        var model = WithDataset();
+        var root = model.Dataset.Value.Partitioned.timeline.periodRoots.rawArrayUnsafe[0];
+        model = update(Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, Controls.SuperListBoxSelectionOffsetMode>>.NewValueSome(
+            new(FSharpValueOption<int>.NewValueSome(root.startInstant), false, root.idx, Controls.SuperListBoxSelectionOffsetMode.SelectNodeWith_startTime))), model).Item1;
+        model.GanttControl.SetSessionParams(new GanttControlSessionParams(new CoordinateInterval(root.startInstant, root.finishInstant)));
+
+        var msg = handleMoveCurrentInstantRequested(new MoveCurrentInstantParameter(false, MoveCurrentInstantUnit.Day, true), model, model.Dataset.Value, null);
+        model = update(msg, model).Item1;
+        Assert.Equal((root.idx, root.startInstant + 1440), (model.Dataset.Value.CurrentInstant.Value.nodeIdx, model.Dataset.Value.CurrentInstant.Value.instant));
+        // restricted to the period, a move past its end stops at it
+        var late = handleSetCurrentInstantRequested(new SetCurrentInstantParameter(root.finishInstant + 99999, true), model.Dataset.Value, null);
+        Assert.Equal(root.finishInstant, ((Msg.SelectTimelineNode)late).Item.Value.instant.Value);
+    }
+
+    [Fact]
+    public void AGanttFilterToggledIsStoredWithTheDataset()
+    {
+        var model = WithDataset();
+        model = update(Msg.NewSetGanttFilterIsActive(Gantt.BuiltInActivityFilter.Critical, true), model).Item1;
+        var dataset = model.Dataset.Value;
+        Assert.Contains(Gantt.BuiltInActivityFilter.Critical, dataset.ViewState.filterGroupSortOptions.activeFilters);
+        Assert.Contains(Gantt.BuiltInActivityFilter.Critical, Gantt.readViewSettings(model.AppCtx.database, dataset.Id).options.activeFilters);
+    }
+
+    [Fact]
+    public void ATargetChangeReanalysesAndACancelledOneRestoresTheOldTarget()
+    {
+        var model = WithDataset();
+        var build = new ElementHandle(FSharpValueOption<int>.NewValueSome(2), "A1020", "Build");
+        var changed = UpdateThrough(Msg.NewSetTargetActivityView(build), model);
+        Assert.Equal(ModalDisplay.NoModal, changed.Modal);
+        Assert.Equal(Engine.BackwardPassTarget.NewActivity(2), changed.Dataset.Value.Partitioned.simulation.parameters.dyi);
+        Assert.Equal("A1020", changed.Dataset.Value.Simulation.TargetHandle.code);
+
+        var (processing, _) = update(Msg.NewSetTargetActivityView(build), model);
+        var restore = ((ModalDisplay.Processing)processing.Modal).Restore;
+        var cancelled = update(Msg.NewCancelDatasetProcessing(restore), processing).Item1;
+        Assert.Equal(ModalDisplay.NoModal, cancelled.Modal);
+        Assert.Equal(Engine.BackwardPassTarget.ProjectFinish, cancelled.Dataset.Value.Simulation.BackwardPassTarget);
+        Assert.Equal(ElementHandle.ProjectFinish, cancelled.Dataset.Value.Simulation.TargetHandle);
+    }
+
+    [Fact]
+    public void ANearCriticalEditSubmittedReanalysesWithTheThreshold()
+    {
+        var model = WithDataset();
+        model = update(Msg.StartNearCriticalEdit, model).Item1;
+        model = update(Msg.NewEditNearCritical(8), model).Item1;
+        model = UpdateThrough(Msg.SubmitNearCriticalEdit, model);
+        Assert.Equal(480, model.Dataset.Value.Partitioned.simulation.parameters.dyj);
+        Assert.False(model.Dataset.Value.Simulation.IsEditingNearCritical);
+    }
+
+    [Fact]
+    public void FindByCodeHoldsTheActivityAndGoesToItOnTheScreenShown()
+    {
+        var model = update(Msg.NewSelectScreen(Screen.Network), WithDataset()).Item1;
+        var (found, cmds) = update(Msg.NewFindActivity(new FindActivityArgs("a1030")), model);
+        Assert.Equal("A1030", found.Dataset.Value.FindState.ToFind.Value.handle.code);
+        Assert.Equal(Msg.NewGoToNetworkActivity(FSharpValueOption<int>.NewValueSome(3)), Assert.Single(Run(cmds)));
+        Assert.Empty(update(Msg.NewFindActivity(new FindActivityArgs("nope")), model).Item2);
+    }
+
+    [Fact]
+    public void AnErrorIsShown()
+    {
+        var error = new InvalidOperationException("broken");
+        Assert.Equal(new ModalDisplay.Error(error), update(Msg.NewErrorOccurred(error), Init()).Item1.Modal);
+    }
+
+    [Fact]
+    public void ExitFlushesTheLogsThenShutsDown()
+    {
+        var (exiting, cmds) = update(Msg.Exit, Init());
+        var flush = Assert.Single(Run(cmds));
+        Assert.True(flush.IsFlushLogs);
+        var (_, flushCmds) = update(flush, exiting);
+        var completed = Assert.Single(Run(flushCmds));
+        Assert.True(completed.IsFlushLogsCompleted);
+        var shut = Assert.Single(Run(update(completed, exiting).Item2));
+        Assert.True(shut.IsShutDown);
+        update(shut, exiting);
+        Assert.True(shutDown);
+    }
+}
