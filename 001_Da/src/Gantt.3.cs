@@ -24,7 +24,7 @@ namespace Da
     /// </summary>
     [System.Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public class GanttDataRepository : Da.Shared.IGanttDataRepository
+    public partial class GanttDataRepository : Da.Shared.IGanttDataRepository
     {
       /// <summary>
       /// Read by GetRowData through cbv.rawArrayUnsafe, indexed directly by row id when isUsingWbs

@@ -682,6 +682,51 @@ namespace Da
             return selectRow(cache, partitioned, simPtr, viewState, ganttControl, viewState.selectedRow);
         }
 
+        /// <summary>
+        /// The activities shown under a WBS row: in its node and the nodes below it.
+        /// </summary>
+        static List<int> wbsRowActivities(PartitionedDataset partitioned, GanttWbsActivityUnificationTree tree, int rowId)
+        {
+            var nodes = wbsNodes(partitioned);
+            var rows = tree.cbv.rawArrayUnsafe;
+            int level = nodes[rows[rowId].WbsNodeId].eib;
+            var acts = new List<int>();
+            for (int r = rowId + 1; r < rows.Length && (rows[r].IsActivity || nodes[rows[r].WbsNodeId].eib > level); r++)
+                if (rows[r].IsActivity)
+                    acts.Add(rows[r].ActivityId);
+            return acts;
+        }
+
+        public partial class GanttDataRepository
+        {
+            /// <summary>
+            /// The geometry of a row at the repository's instant: an activity's bar from its start
+            /// (actual once started) to its finish (actual once finished, else early) with its links;
+            /// a WBS row's bar over its activities' bars.
+            /// </summary>
+            public RowGeometry GetRowGeometry(int rowId)
+            {
+                var partitioned = partitionedDataset.Value;
+                var state = scheduleAt(inputsOutputsCache, partitioned, simEventPtr.Value);
+                var acts = state.inputs.activities.rawArrayUnsafe;
+                var forward = state.forwardPassOutput;
+                var backward = state.backwardPassOutput;
+                int start(int a) => acts[a].actualStart < int.MaxValue ? acts[a].actualStart : forward.actRemEarlyStarts.rawArrayUnsafe[a];
+                int finish(int a) => acts[a].actualFinish < int.MaxValue ? acts[a].actualFinish : forward.actRemEarlyFinishes.rawArrayUnsafe[a];
+                var geom = new RowGeometry { rowId = rowId };
+                if (GetRowData(rowId) is GanttRowData.ActivityRow row)
+                {
+                    (geom.start, geom.finish) = (start(row.Item1), finish(row.Item1));
+                    updateRowLinks(state.inputs, state.inputs.remLags, forward.relDrivingDates, forward.relDrivingDateIsActive, backward.relIsDriving,
+                        backward.actStartIsWeaklyCritical, backward.actFinishIsWeaklyCritical, geom, row.Item1, acts[row.Item1]);
+                    return geom;
+                }
+                var below = wbsRowActivities(partitioned, wbsUnificationTree, rowId);
+                (geom.start, geom.finish) = below.Count == 0 ? (double.NaN, double.NaN) : (below.Min(start), below.Max(finish));
+                return geom;
+            }
+        }
+
         // ---------------- relationships and details ----------------
 
         public partial class RelationshipsTableManager
@@ -815,9 +860,7 @@ namespace Da
                 }
                 var now = scheduleAt(cache, partitioned, simPtr);
                 var node = wbsNodes(partitioned)[wbsNodeId.Value];
-                var structure = tree.cbz.First(s => s.rowId == tree.cbw.rawArrayUnsafe[node.ehx]);
-                int endRow = tree.cbz.Where(s => s.rowId > structure.rowId && wbsNodes(partitioned)[tree.cbv.rawArrayUnsafe[s.rowId].WbsNodeId].eib <= node.eib).Select(s => s.rowId).DefaultIfEmpty(tree.cbv.rawArrayUnsafe.Length).First();
-                var acts = Enumerable.Range(structure.rowId, endRow - structure.rowId).Select(r => tree.cbv.rawArrayUnsafe[r]).Where(r => r.IsActivity).Select(r => r.ActivityId).ToList();
+                var acts = wbsRowActivities(partitioned, tree, tree.cbw.rawArrayUnsafe[node.ehx]);
                 int earlyStart = acts.Count == 0 ? int.MaxValue : acts.Min(a => now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a]);
                 int earlyFinish = acts.Count == 0 ? int.MinValue : acts.Max(a => now.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a]);
                 int critical = acts.Count(a => Math.Min(now.backwardPassOutput.actStartTotalFloats.rawArrayUnsafe[a], now.backwardPassOutput.actFinishTotalFloats.rawArrayUnsafe[a]) <= 0);
@@ -998,5 +1041,7 @@ namespace Da.Shared
     public interface IGanttDataRepository
     {
         Da.Gantt.GanttRowData GetRowData(int rowId);
+
+        RowGeometry GetRowGeometry(int rowId);
     }
 }

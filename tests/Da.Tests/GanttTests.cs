@@ -217,6 +217,13 @@ public class GanttTests
         Assert.Equal(new[] { "A1020", "SS", "No" }, new[] { RelationshipsTableColumn.NewPredecessorActivity(ActivityColumnKind.Id), RelationshipsTableColumn.NewRelationship(RelationshipColumnKind.RelType), RelationshipsTableColumn.NewRelationship(RelationshipColumnKind.IsDriving) }
             .Select(column => screen.state.predsTableManager.GetCellText(-5, column.Id)));
 
+        // Test's bar, 01-25 08:00 to 01-31 16:00, driven by Build's finish (both critical); the SS link
+        // from Build, already started, is inactive
+        var bar = screen.repository.GetRowGeometry(5);
+        Assert.Equal((screen.Min(25, 8), screen.Min(31, 16)), (bar.start, bar.finish));
+        Assert.Equal(new[] { (2, RelationshipType.FinishToStart, LinkStyle.CriticalDriving), (3, RelationshipType.FinishToStart, LinkStyle.NonDriving), (2, RelationshipType.StartToStart, LinkStyle.Inactive) },
+            bar.incomingLinks.Select(link => (link.relatedId, link.relType, link.style)));
+
         // Build's successors: Build, then Test FS and SS
         screen.Select(2);
         Assert.Equal(new[] { int.MinValue, 3, -5 }, Ids(screen.succsGrid));
