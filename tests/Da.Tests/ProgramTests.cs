@@ -72,10 +72,11 @@ public class ProgramTests
     {
         var model = WithDataset();
         var dataset = model.Dataset.Value with { Report = model.Dataset.Value.Report with { loadedSection = 2 } };
+        model = model with { Dataset = FSharpValueOption<Annotations.DatasetModel<Gantt.GanttViewState>>.NewValueSome(dataset) };
         var msg = handleBtnActivityOnGanttClick(model, dataset, new ActivateActivityCommandOptions(ActivityFocusBehavior.ZoomToBar), FSharpValueOption<int>.NewValueSome(2), null);
 
         Assert.True(msg.IsCompoundMsg);
-        model = update(msg, model with { Dataset = FSharpValueOption<Annotations.DatasetModel<Gantt.GanttViewState>>.NewValueSome(dataset) }).Item1;
+        model = update(msg, model).Item1;
         var periodRoot = dataset.Partitioned.timeline.periodRoots.rawArrayUnsafe[1];
         Assert.True(model.Screen.IsGantt);
         Assert.Equal((periodRoot.idx, periodRoot.startInstant), (model.Dataset.Value.CurrentInstant.Value.nodeIdx, model.Dataset.Value.CurrentInstant.Value.instant));
