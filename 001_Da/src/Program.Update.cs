@@ -154,22 +154,14 @@ namespace Da
                 network.names.rawArrayUnsafe[snapshot.activityNames.rawArrayUnsafe[activityId]]);
         }
 
-        /// <summary>The Gantt's view state of a new dataset, with its stored settings read back.</summary>
+        /// <summary>The Gantt's view state of a new dataset, with its stored settings read back, shown at the dataset's start.</summary>
         static Gantt.GanttViewState newGanttViewState(Model model, Guid datasetId, DelayCalculation.PartitionedDataset partitioned, DelayCalculation.ScheduleInputsOutputsCache cache)
         {
-            var (options, showDelayAnnotations, showExceptionLines, _) = Gantt.readViewSettings(model.AppCtx.database, datasetId);
-            var processor = new Gantt.StructureProcessor(cache, FSharpFunc<Unit, Unit>.FromConverter(_ => { model.Dispatch.Dispatch(Msg.UpdateGanttStructure); return null; }));
-            processor.StartProcessingRequests();
-            var numWbsNodes = partitioned.dataset.schedule.data.wbsNodes.rawArrayUnsafe.Length;
-            var viewState = new Gantt.GanttViewState(options, processor, new Gantt.SelectedActivityDetailsManager(cache, new Views.SelectedActivityDetailsController()),
-                new Gantt.RelationshipsTableManager(true, new Controls.SuperGridBoxController(), new Views.GanttSlimController()),
-                new Gantt.RelationshipsTableManager(false, new Controls.SuperGridBoxController(), new Views.GanttSlimController()),
-                new Gantt.SelectedWbsNodeDetailsManager(cache, new Views.SelectedWbsNodeDetailsController()), new Gantt.ScheduleDetailsManager(cache, new Views.ScheduleDetailsController()),
-                Gantt.buildUnificationTree(new List<int>(), 0, numWbsNodes, _ => -1), new Stack<List<CriticalInterval>>(),
-                new UtilFs.Collections.TypedIndexArray<List<CriticalInterval>>(Array.Empty<List<CriticalInterval>>()), showDelayAnnotations, showExceptionLines,
+            var viewState = Gantt.initViewState(model.AppCtx.database, datasetId, cache, FSharpFunc<Unit, Unit>.FromConverter(_ => { model.Dispatch.Dispatch(Msg.UpdateGanttStructure); return null; }),
+                new Controls.SuperGridBoxController(), new Views.GanttSlimController(), new Controls.SuperGridBoxController(), new Views.GanttSlimController(),
+                new Views.SelectedActivityDetailsController(), new Views.SelectedWbsNodeDetailsController(), new Views.ScheduleDetailsController(),
                 new Views.CommandManagerCommand(_ => model.Dispatch.Dispatch(Msg.GanttExpandAll), _ => true),
-                new Views.CommandManagerCommand(_ => model.Dispatch.Dispatch(Msg.GanttCollapseAll), _ => true),
-                new List<int>(), new Gantt.ExportVM(), FSharpValueOption<int>.ValueNone, FSharpValueOption<int>.ValueNone, SelectedActivityDetailsSubView.Details, FSharpValueOption<int>.ValueNone);
+                new Views.CommandManagerCommand(_ => model.Dispatch.Dispatch(Msg.GanttCollapseAll), _ => true));
             return Gantt.updateViewStateAfterReanalysis(model.GanttControl, partitioned, FSharpValueOption<TimelineEventPtr>.ValueNone, viewState);
         }
 
