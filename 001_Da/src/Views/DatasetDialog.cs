@@ -16,7 +16,7 @@ using Msg = Da.DatasetManagement.Msg;
 
 namespace Da.Views
 {
-    public class DatasetDialog : Window
+    public class DatasetDialog : ModalWindow
     {
         readonly Action<Msg> dispatch;
         readonly TreeView nodes = new TreeView { Height = 260 };
@@ -33,12 +33,11 @@ namespace Da.Views
         SuperListBox storedList;
         DatasetManagement.OpenProjectModel model;
         XerCatalogWindow catalogWindow;
-        bool closedByModel;
 
-        public DatasetDialog(Action<Msg> dispatch)
+        public DatasetDialog(Action<Msg> dispatch) : base("Open dataset", () => dispatch(Msg.CancelDialog))
         {
             this.dispatch = dispatch;
-            Title = "Open dataset";
+            SizeToContent = SizeToContent.Manual;
             Width = 760;
             Height = 820;
             AllowDrop = true;
@@ -77,13 +76,6 @@ namespace Da.Views
             Content = new DockPanel { Margin = new Thickness(8), Children = { busy, main, confirm } };
             DockPanel.SetDock(busy, Dock.Top);
             DockPanel.SetDock(main, Dock.Top);
-
-            Closing += (_, e) =>
-            {
-                if (closedByModel) return;
-                e.Cancel = true;
-                dispatch(Msg.CancelDialog);
-            };
         }
 
         /// <summary>Draws the model.</summary>
@@ -125,8 +117,7 @@ namespace Da.Views
 
             if (model.xerCatalogModel.IsSome && catalogWindow == null)
             {
-                catalogWindow = new XerCatalogWindow(model.xerCatalogModel.Value) { Owner = this };
-                catalogWindow.CloseAsked += () => dispatch(Msg.CloseExportXerCatalogDialog);
+                catalogWindow = new XerCatalogWindow(model.xerCatalogModel.Value, () => dispatch(Msg.CloseExportXerCatalogDialog)) { Owner = this };
                 catalogWindow.Show();
             }
             else if (model.xerCatalogModel.IsNone && catalogWindow != null)
@@ -136,12 +127,11 @@ namespace Da.Views
             }
         }
 
-        /// <summary>Closes the dialog when the program no longer shows it.</summary>
-        public void CloseFromModel()
+        /// <summary>Closes the dialog (and its wizard) when the program no longer shows it.</summary>
+        public override void CloseFromModel()
         {
-            closedByModel = true;
             catalogWindow?.CloseFromModel();
-            Close();
+            base.CloseFromModel();
         }
 
         /// <summary>A row of the unaligned-activities or RDA list: a snapshot's header, an activity, or the count of those not shown.</summary>

@@ -35,6 +35,10 @@ namespace Da.Views
                 : string.Join("   ", properties.Select(p => p.GetValue(data)));
         }
 
+        /// <summary>A record's public properties as name: value lines.</summary>
+        public static string Fields(object data) =>
+            string.Join("\n", data.GetType().GetProperties().Select(p => $"{p.Name}: {p.GetValue(data)}"));
+
         public static Button Button(string text, Action click)
         {
             var button = new Button { Content = text, Margin = new Thickness(2), Padding = new Thickness(8, 2, 8, 2) };
@@ -206,6 +210,54 @@ namespace Da.Views
                 var matches = new HashSet<int>(handles);
                 if (answeredId == operationId) Matched?.Invoke(matches);
             };
+        }
+    }
+}
+
+namespace Da.Views
+{
+    using Da.Shared;
+    using Microsoft.FSharp.Collections;
+
+    /// <summary>
+    /// A pane beside a screen's content, its width one setting of the model's PaneStates: dragging
+    /// the splitter, or double-clicking it to collapse or restore the pane, asks update to store it.
+    /// </summary>
+    public class PaneHost : Grid
+    {
+        readonly ColumnDefinition paneColumn;
+        PaneStates panes;
+        ScreenPaneState state;
+
+        public PaneHost(string setting, UIElement pane, UIElement content, double defaultSize, Action<PaneStates, string, ScreenPaneState> update)
+        {
+            state = new ScreenPaneState(defaultSize, false);
+            paneColumn = new ColumnDefinition { Width = new GridLength(defaultSize) };
+            ColumnDefinitions.Add(paneColumn);
+            ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            ColumnDefinitions.Add(new ColumnDefinition());
+            var splitter = new GridSplitter { Width = 5, HorizontalAlignment = HorizontalAlignment.Stretch, ResizeBehavior = GridResizeBehavior.PreviousAndNext };
+            void store(ScreenPaneState newState) =>
+                update(new PaneStates((panes?.byName ?? MapModule.Empty<string, ScreenPaneState>()).Add(setting, newState)), setting, newState);
+            splitter.DragCompleted += (_, _) => store(new ScreenPaneState(paneColumn.ActualWidth, false));
+            splitter.MouseDoubleClick += (_, _) => store(state with { isCollapsed = !state.isCollapsed });
+            SetColumn(pane, 0);
+            SetColumn(splitter, 1);
+            SetColumn(content, 2);
+            Children.Add(pane);
+            Children.Add(splitter);
+            Children.Add(content);
+            Setting = setting;
+        }
+
+        public string Setting { get; }
+
+        public void Update(PaneStates newPanes)
+        {
+            panes = newPanes;
+            var stored = panes.byName.TryFind(Setting);
+            if (stored != null) state = stored.Value;
+            paneColumn.Width = new GridLength(state.isCollapsed ? 0 : state.size);
         }
     }
 }

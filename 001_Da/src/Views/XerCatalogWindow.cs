@@ -12,19 +12,13 @@ using System.Windows.Media;
 
 namespace Da.Views
 {
-    public class XerCatalogWindow : Window
+    public class XerCatalogWindow : ModalWindow
     {
-        readonly XerCatalog.ExportXerCatalogVM vm;
-        bool closedByModel;
-
-        /// <summary>The window closed (the VM let it): the owner dispatches the close of the dialog.</summary>
-        public event Action CloseAsked;
-
-        public XerCatalogWindow(XerCatalog.ExportXerCatalogVM vm)
+        /// <summary>closeDialog closes the wizard in the model; a close while the VM is busy cancels its work first.</summary>
+        public XerCatalogWindow(XerCatalog.ExportXerCatalogVM vm, Action closeDialog) : base("XER catalog", () => { if (vm.TryClose()) closeDialog(); })
         {
-            this.vm = vm;
             DataContext = vm;
-            Title = "XER catalog";
+            SizeToContent = SizeToContent.Manual;
             Width = 900;
             Height = 760;
 
@@ -61,12 +55,6 @@ namespace Da.Views
                 Ui.Row(chosen, Ui.Column(Ui.Button("Remove", vm.RemoveIdCommand), Ui.Button("Remove all", vm.RemoveAllIdsCommand)))),
                 VisibilityProperty, "IsStep3Visible", converter: Ui.Visible);
 
-            var result = Ui.Bound(new TextBlock { TextWrapping = TextWrapping.Wrap }, TextBlock.TextProperty, "ResultMessage");
-            ((INotifyPropertyChanged)vm).PropertyChanged += (_, e) =>
-            {
-                if (e.PropertyName == "ResultMessageIsError")
-                    Ui.OnUiThread(this, () => result.Foreground = vm.ResultMessageIsError ? Brushes.Red : Brushes.Black);
-            };
             var proceed = Ui.Bound(Ui.Button("", vm.ProceedCommand), ContentProperty, "ProceedButtonText");
             Ui.Bound(proceed, IsEnabledProperty, "CanProceed");
             var cancel = Ui.Bound(Ui.Button("Cancel", vm.CancelCommand), IsEnabledProperty, "IsBusy");
@@ -74,24 +62,10 @@ namespace Da.Views
             Content = new ScrollViewer
             {
                 Content = Ui.Column(step1, step2, step3,
-                    Ui.Bound(new ProgressBar { Height = 16, Margin = new Thickness(2) }, ProgressBar.ValueProperty, "PercentComplete"),
-                    result,
+                    ReportExportWindow.Progress(), ReportExportWindow.Result(vm),
                     Ui.Row(proceed, cancel)),
                 Padding = new Thickness(8),
             };
-
-            Closing += (_, e) =>
-            {
-                if (!closedByModel && !vm.TryClose()) e.Cancel = true;
-            };
-            Closed += (_, _) => { if (!closedByModel) CloseAsked?.Invoke(); };
-        }
-
-        /// <summary>Closes the window when the model no longer holds its VM.</summary>
-        public void CloseFromModel()
-        {
-            closedByModel = true;
-            Close();
         }
     }
 }
