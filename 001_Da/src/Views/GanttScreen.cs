@@ -101,7 +101,7 @@ namespace Da.Views
             expandAll.Command = dataset.ViewState.expandAllCommand;
             pane.Update(model.Panes);
             chart.Update(model, dataset);
-            if (drawnDetails != dataset.ViewState) DrawDetails(dataset.ViewState, modelAndDataset);
+            if (!ReferenceEquals(drawnDetails, dataset.ViewState)) DrawDetails(dataset.ViewState, modelAndDataset);
         }
 
         void DrawDetails(Gantt.GanttViewState viewState, Tuple<Model, DatasetModel> modelAndDataset)
@@ -242,7 +242,7 @@ namespace Da.Views
 
         public void Update(Model newModel, DatasetModel newDataset)
         {
-            var changed = model == null || newDataset != dataset;
+            var changed = model == null || !ReferenceEquals(newDataset, dataset);
             model = newModel;
             dataset = newDataset;
             foreach (var column in view.Columns)

@@ -155,7 +155,7 @@ namespace Da.Views
             errorText.Text = model.Modal is ModalDisplay.Error { Exception: var exception } ? "Error: " + exception.Message : "";
             error.Visibility = model.Modal is ModalDisplay.Error e && e.Exception != dismissedError ? Visibility.Visible : Visibility.Collapsed;
             progress.Visibility = model.Modal is ModalDisplay.Processing ? Visibility.Visible : Visibility.Collapsed;
-            if (previous?.Progress != model.Progress)
+            if (!ReferenceEquals(previous?.Progress, model.Progress))
                 model.Progress.Changed += (_, _) => Ui.OnUiThread(this, DrawProgress);
             DrawProgress();
             timelinePane.Update(model.Panes);
@@ -198,7 +198,7 @@ namespace Da.Views
         void DrawTimeline(DatasetModel before, DatasetModel dataset)
         {
             drawing = true;
-            if (before?.Partitioned != dataset.Partitioned)
+            if (!ReferenceEquals(before?.Partitioned, dataset.Partitioned))
             {
                 timeline.Items.Clear();
                 var baseDate = dataset.Partitioned.dataset.baseDate;

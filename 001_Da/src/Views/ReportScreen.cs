@@ -79,7 +79,7 @@ namespace Da.Views
                 sections.Content = list;
             }
             var report = dataset.Report;
-            if (drawn?.sections != report.sections)
+            if (!ReferenceEquals(drawn?.sections, report.sections))
             {
                 // The sections' rows: id = section index (0 the overview, i period i - 1), the loaded one in template 1.
                 controller.Rows.Clear();
@@ -87,7 +87,7 @@ namespace Da.Views
                     s is Report.LoadedReportSection.Period p ? $"Period {report.periods.rawArrayUnsafe[p.Item].periodNumber}" : "Project overview",
                     -1, i == report.loadedSection ? 1 : 0, isSelectable: true)));
             }
-            if (drawn == report) return;
+            if (ReferenceEquals(drawn, report)) return;
             drawn = report;
             section.Content = report.loadedSection == 0 ? Overview(report) : Period(report, report.loadedSection);
         }
