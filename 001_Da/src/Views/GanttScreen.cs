@@ -56,6 +56,12 @@ namespace Da.Views
                 Toggle("Delay annotations", Is(d => d.ViewState.showHistoryAnnotations), on => Msg.NewSetShowDelayAnnotations(on)),
                 collapseAll, expandAll,
                 Ui.Button("Up", () => send(Msg.GanttMoveSelectionUp)), Ui.Button("Down", () => send(Msg.GanttMoveSelectionDown)),
+                Ui.Button("Show in the Network", () =>
+                {
+                    var row = dataset.ViewState.selectedRow;
+                    if (row.IsSome && Program.FindNode.Instance.Invoke(new FindNodeParams(row.Value, Screen.Network), Tuple.Create(model, dataset)) is { IsSome: true } go)
+                        send(Msg.NewCompoundMsg(new[] { Msg.NewSelectScreen(Screen.Network), go.Value }));
+                }),
                 Ui.Button("Export...", () => send(Msg.LaunchGanttExport)));
             var filters = Ui.Row(new Label { Content = "Filters" },
                 Toggle("Driving path", Is(d => d.ViewState.filterGroupSortOptions.activeFilters.inner.Contains(Gantt.BuiltInActivityFilter.DrivingPath)), on => Msg.NewSetGanttFilterIsActive(Gantt.BuiltInActivityFilter.DrivingPath, on)),
@@ -187,8 +193,11 @@ namespace Da.Views
             {
                 get
                 {
-                    var canvas = new Canvas { Width = BarWidth, Height = 14 };
+                    var canvas = new Canvas { Width = BarWidth, Height = 14, Background = Brushes.Transparent };
                     double x(double minutes) => Math.Clamp((minutes - bounds.Start) / Math.Max(1, bounds.Finish - bounds.Start) * BarWidth, 0, BarWidth);
+                    // A click sets the current instant there.
+                    canvas.MouseLeftButtonDown += (_, e) => owner.send(Program.SetCurrentInstant.Instance.Invoke(
+                        new SetCurrentInstantParameter((int)Math.Round(bounds.Start + e.GetPosition(canvas).X / BarWidth * (bounds.Finish - bounds.Start)), false), Tuple.Create(owner.model, dataset)));
                     if (!double.IsNaN(Geometry.start))
                     {
                         var bar = new Rectangle { Width = Math.Max(2, x(Geometry.finish) - x(Geometry.start)), Height = 10, Fill = Data is Gantt.GanttRowData.WbsRow ? Brushes.DimGray : Brushes.SteelBlue };

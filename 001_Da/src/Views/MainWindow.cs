@@ -179,12 +179,11 @@ namespace Da.Views
             annotations.Visibility = dataset.Annotations.Pages.Length > 0 ? Visibility.Visible : Visibility.Collapsed;
             annotationText.Text = $"{dataset.Annotations.Current.title}: {dataset.Annotations.Current.text}";
 
-            if (model.Screen.IsReport) screen.Content = report ??= new ReportScreen(msg => send(msg));
-            else if (model.Screen.IsGantt) screen.Content = gantt ??= new GanttScreen(msg => send(msg));
-            else screen.Content = network ??= new NetworkScreen(msg => send(msg));
-            report?.Update(model, dataset);
-            gantt?.Update(model, dataset);
-            network?.Update(model, dataset);
+            // Only the screen shown is drawn; a screen is drawn again when it is shown.
+            if (model.Screen.IsReport) (report ??= new ReportScreen(msg => send(msg))).Update(model, dataset);
+            else if (model.Screen.IsGantt) (gantt ??= new GanttScreen(msg => send(msg))).Update(model, dataset);
+            else (network ??= new NetworkScreen(msg => send(msg))).Update(model, dataset);
+            screen.Content = model.Screen.IsReport ? report : model.Screen.IsGantt ? gantt : network;
         }
 
         void DrawProgress()

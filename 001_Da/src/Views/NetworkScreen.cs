@@ -124,6 +124,12 @@ namespace Da.Views
                 else if (below.Length > 0) item.Items.Add(new TreeViewItem());
                 item.Expanded += (_, e) => { if (!drawing && e.OriginalSource == item) send(Msg.NewSelectNetworkNode(NodeClickType.ToggleExpansion, a)); };
                 item.Collapsed += (_, e) => { if (!drawing && e.OriginalSource == item) send(Msg.NewSelectNetworkNode(NodeClickType.ToggleExpansion, a)); };
+                // A double click on the node shows the activity on the Gantt.
+                ((Border)item.Header).MouseLeftButtonDown += (_, e) =>
+                {
+                    if (e.ClickCount == 2)
+                        send(Msg.NewCompoundMsg(new[] { Msg.NewSelectScreen(Screen.Gantt), Msg.NewSelectActivity(new SelectActivityArgs(a, Screen.Gantt)) }));
+                };
                 item.Selected += (_, e) => { if (!drawing && e.OriginalSource == item) send(Msg.NewSelectNetworkNode(NodeClickType.Select, a)); };
                 return item;
             }
