@@ -75,6 +75,12 @@ namespace Da
 
         static string lower(bool value) => value ? "true" : "false";
 
+        /// <summary>
+        /// A stored setting of a dataset, or null.
+        /// </summary>
+        static string readSetting(DatabaseMetadata database, Guid datasetId, string name) =>
+            Database.tryReadDatasetSetting(database, datasetId, name) is { IsSome: true } v ? v.Value : null;
+
         // ---------------- what the Gantt reads of the analysis ----------------
 
         static UnifiedScheduleData unifiedData(PartitionedDataset partitioned) => partitioned.dataset.schedule.data;
@@ -177,7 +183,7 @@ namespace Da
         /// </summary>
         public static (FilterGroupSortOptions options, bool showDelayAnnotations, bool showExceptionLines, int[] collapsedWbsNodeIds) readViewSettings(DatabaseMetadata database, Guid datasetId)
         {
-            string read(string name) => Database.tryReadDatasetSetting(database, datasetId, name) is { IsSome: true } v ? v.Value : null;
+            string read(string name) => readSetting(database, datasetId, name);
             bool readBool(string name, bool byDefault) => read(name) is string s ? s == "true" : byDefault;
             var sortName = read(GanttSortFieldSetting);
             var sortField = orderedSortFields.FirstOrDefault(f => f.ToString() == sortName) ?? ActivitySortField.ActivityId;
@@ -200,6 +206,8 @@ namespace Da
             CommandManagerCommand expandAllCommand, CommandManagerCommand collapseAllCommand)
         {
             var (options, showDelayAnnotations, showExceptionLines, collapsedWbsNodeIds) = readViewSettings(database, datasetId);
+            string read(string name) => readSetting(database, datasetId, name);
+            var exportVM = new ExportVM { ExportDirectory = read(GanttLastSuccessfulExportDirectory), ExportStartOfPeriod = read(GanttLastExportContainedPeriodStart) != "false", ExportHalfStep = read(GanttLastExportContainedHalfStep) != "false" };
             var processor = new StructureProcessor(cache, dispatchStructureUpdate);
             processor.StartProcessingRequests();
             var tree = buildUnificationTree(collapsedWbsNodeIds.Select(id => ~id).ToList(), 0, collapsedWbsNodeIds.DefaultIfEmpty(-1).Max() + 1, _ => -1);
@@ -207,7 +215,7 @@ namespace Da
                 new RelationshipsTableManager(true, predsGrid, predsSlim), new RelationshipsTableManager(false, succsGrid, succsSlim),
                 new SelectedWbsNodeDetailsManager(cache, wbsNodeDetails), new ScheduleDetailsManager(cache, scheduleDetails), tree,
                 new Stack<List<CriticalInterval>>(), new TypedIndexArray<List<CriticalInterval>>(Array.Empty<List<CriticalInterval>>()), showDelayAnnotations, showExceptionLines,
-                expandAllCommand, collapseAllCommand, Enumerable.Range(0, collapsedWbsNodeIds.Length).ToList(), new ExportVM(),
+                expandAllCommand, collapseAllCommand, Enumerable.Range(0, collapsedWbsNodeIds.Length).ToList(), exportVM,
                 FSharpValueOption<int>.ValueNone, FSharpValueOption<int>.ValueNone, SelectedActivityDetailsSubView.Details, FSharpValueOption<int>.ValueNone);
         }
 
@@ -337,7 +345,7 @@ namespace Da
                 stringSortBuffer = Array.Empty<string>();
                 boolFilterBuffer = Array.Empty<bool>();
                 byteFilterMergeBuffer = Array.Empty<byte>();
-                updateTimer = new Timer(new UpdateTimerTickCallback { @this = this }.Invoke, null, Timeout.Infinite, Timeout.Infinite);
+                updateTimer = new Timer(new UpdateTimerTickCallback { @this = this }.Invoke);
             }
 
             /// <summary>
@@ -1002,7 +1010,8 @@ namespace Da
         /// <summary>
         /// Writes, for each period, the schedule at its start and at its half step (the start
         /// snapshot progressed to the next data date, before that snapshot's revisions) as copies of
-        /// the start snapshot's XER file with the simulated actuals and remaining durations there.
+        /// the start snapshot's XER file with the simulated actuals and remaining durations there;
+        /// once all are written, stores the directory and the kinds chosen.
         /// </summary>
         internal static FSharpValueOption<ExportError> exportWithOutput(CancellationToken token, FSharpFunc<int, Unit> reportProgressPercent, DatabaseMetadata database, Guid datasetId, PartitionedDataset partitioned, ScheduleInputsOutputsCache inputsOutputsCache, bool exportStartOfPeriod, bool exportHalfStep, string directory, DateTime baseDate)
         {
@@ -1028,20 +1037,13 @@ namespace Da
                 }
                 reportProgressPercent.Invoke((p + 1) * 100 / periods.Length);
             }
+            if (!token.IsCancellationRequested)
+            {
+                Database.tryWriteDatasetSetting(database, datasetId, GanttLastSuccessfulExportDirectory, directory);
+                Database.tryWriteDatasetSetting(database, datasetId, GanttLastExportContainedPeriodStart, lower(exportStartOfPeriod));
+                Database.tryWriteDatasetSetting(database, datasetId, GanttLastExportContainedHalfStep, lower(exportHalfStep));
+            }
             return FSharpValueOption<ExportError>.ValueNone;
         }
-    }
-}
-
-namespace Da.Shared
-{
-    /// <summary>
-    /// What the Gantt control reads its rows through.
-    /// </summary>
-    public interface IGanttDataRepository
-    {
-        Da.Gantt.GanttRowData GetRowData(int rowId);
-
-        RowGeometry GetRowGeometry(int rowId);
     }
 }

@@ -123,4 +123,14 @@ namespace Da.Shared
     public sealed record ScheduleInfoValues(int currentInstant, int projectFinish, int numActivities, int numUnstarted, int numInProgress, int numComplete, int numCritical);
 
     public sealed record ScheduleInfoTrends(int projectFinishChange, int numCompleteChange);
+
+    /// <summary>
+    /// What the Gantt control reads its rows through.
+    /// </summary>
+    public interface IGanttDataRepository
+    {
+        Gantt.GanttRowData GetRowData(int rowId);
+
+        RowGeometry GetRowGeometry(int rowId);
+    }
 }

@@ -249,8 +249,7 @@ public class GanttTests
         Types.Cancellable<FSharpValueOption<ExportError>> Export(string path) =>
             export(CancellationToken.None, FSharpFunc<int, Unit>.FromConverter(_ => null), screen.database, screen.datasetId, screen.partitioned, screen.cache, true, true, path);
 
-        var r = ((Types.Cancellable<FSharpValueOption<ExportError>>.Complete)Export(directory)).Item;
-        Assert.True(r.IsNone, r.IsSome ? r.Value.ToString() : "");
+        Assert.True(((Types.Cancellable<FSharpValueOption<ExportError>>.Complete)Export(directory)).Item.IsNone);
         Assert.Equal(new[] { "Period 1 Half-Step (DD = Jan-15-24).xer", "Period 1 Start (DD = Jan-08-24).xer", "Period 2 Half-Step (DD = Jan-22-24).xer", "Period 2 Start (DD = Jan-15-24).xer" },
             Directory.GetFiles(directory).Select(Path.GetFileName).Order());
         // period 1 at 01-15 08:00 before the second snapshot's revisions: Design done 01-10 16:00, Build 64 h left
@@ -259,6 +258,10 @@ public class GanttTests
         Assert.Equal(new DateTime(2024, 1, 15, 8, 0, 0), halfStep.Project.DataDate.Value);
         Assert.Equal(new DateTime(2024, 1, 10, 16, 0, 0), acts[1].ActualFinish.Value);
         Assert.Equal((new DateTime(2024, 1, 11, 8, 0, 0), 3840), (acts[2].ActualStart.Value, acts[2].RemainingDuration));
+
+        // the export's choices come back when the dataset is opened again
+        var exportVM = new Screen(screen.database, screen.datasetId).state.exportVM;
+        Assert.Equal((directory, true, true), (exportVM.ExportDirectory, exportVM.ExportStartOfPeriod, exportVM.ExportHalfStep));
 
         var file = Path.Combine(directory, "Period 1 Start (DD = Jan-08-24).xer");
         Assert.Equal(ExportError.CouldNotCreateDirectory, ((Types.Cancellable<FSharpValueOption<ExportError>>.Complete)Export(Path.Combine(file, "out"))).Item.Value);
