@@ -678,11 +678,14 @@ namespace Da
         }
 
         /// <summary>
-        /// After a reanalysis (new target, near-critical threshold, or its cancellation): the rows are
-        /// recomputed at once for the new dataset and the details follow it.
+        /// After a reanalysis (new target, near-critical threshold, or its cancellation) or an opening:
+        /// the rows are recomputed at once for the new dataset, the details follow it, and the current
+        /// instant may move from the first period's start to the last one's finish.
         /// </summary>
         public static GanttViewState updateViewStateAfterReanalysis(GanttControlController ganttControl, PartitionedDataset partitioned, FSharpValueOption<TimelineEventPtr> timelineEvtPtr, GanttViewState viewState)
         {
+            var periods = partitioned.timeline.periodRoots.rawArrayUnsafe;
+            ganttControl.SetSessionParams(new GanttControlSessionParams(new CoordinateInterval(periods[0].startInstant, periods[^1].finishInstant)));
             var simPtr = timelineEvtPtr.IsSome ? TimelineModule.convertToSimPtr(partitioned.timeline, timelineEvtPtr.Value) : new SimulationPtr(0, -1);
             viewState.structureProcessor.SubmitRequest(new StructureRequest(true, partitioned, simPtr, viewState.filterGroupSortOptions));
             var cache = viewState.structureProcessor.inputsOutputsCache;

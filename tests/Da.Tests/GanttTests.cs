@@ -177,6 +177,7 @@ public class GanttTests
     public void MovingTheSelectionStopsOnWbsRowsAndSkipsCollapsedOnes()
     {
         var screen = new Screen();
+        Assert.Equal(new CoordinateInterval(screen.Min(8, 8), screen.Min(22, 8)), screen.control.SessionParams.Value.currentInstantBounds);
         screen.Select(3);
         Assert.Equal((Some(3), Some(3)), (screen.state.selectedRow, screen.state.selectedActivity));
 
