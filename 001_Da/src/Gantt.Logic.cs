@@ -1,10 +1,12 @@
 /*
  * The Gantt logic the first commit's files call and do not hold: the structural helpers of the
- * view state and unification tree (cat, cbf, cbg), the StructureProcessor's constructor and loop
- * (filter, sort, WBS grouping, row encoding), the unification tree built from an encoding and the
- * visible rows under collapsed WBS rows, the view-state setters that store each choice as a dataset
- * setting and read it back, selection and navigation, the relationships and details managers, and
- * the XER export of each period.
+ * view state and unification tree (cat, cbf, cbg), what the Gantt reads of the analysis (states at
+ * a point of the simulation come from DelayCalculation.scheduleAt), the view state of an opened
+ * dataset, the StructureProcessor's constructor and loop (filter, sort, WBS grouping, row
+ * encoding), the unification tree built from an encoding and the visible rows under collapsed WBS
+ * rows, the view-state setters that store each choice as a dataset setting and read it back, the
+ * rows' geometry, selection and navigation, the relationships and details managers, and the XER
+ * export of each period.
  */
 using System;
 using System.Collections;
