@@ -351,9 +351,9 @@ namespace Da
             }
 
             /// <summary>
-            /// Takes the latest request of the channel (skipping older ones), computes its rows and
-            /// leaves them as the pending update; the timer dispatches it at once or after a short
-            /// pause that lets further requests replace it.
+            /// Takes the latest request of the channel (skipping older ones), computes its rows (a
+            /// request that fails is logged and dropped) and leaves them as the pending update; the
+            /// timer dispatches it at once or after a short pause that lets further requests replace it.
             /// </summary>
             internal async Task ProcessRequestsAsync()
             {
@@ -368,7 +368,17 @@ namespace Da
                             request = r;
                         if (request == null)
                             continue;
-                        var update = new StructureUpdate(request, computeEncoding(request));
+                        StructureUpdate update;
+                        try
+                        {
+                            update = new StructureUpdate(request, computeEncoding(request));
+                        }
+                        catch (Exception ex)
+                        {
+                            // e.g. a request for a dataset whose cache a reanalysis cleared: the next request follows
+                            Framework.Log.Error(ex, "gantt structure request failed");
+                            continue;
+                        }
                         lock (this)
                             pendingUpdate = FSharpValueOption<Tuple<StructureUpdate, long>>.NewValueSome(Tuple.Create(update, DateTime.UtcNow.Ticks));
                         updateTimer.Change(request.updateImmediately ? 0 : 150, Timeout.Infinite);

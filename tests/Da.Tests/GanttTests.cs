@@ -65,6 +65,8 @@ public class GanttTests
             return Rows();
         }
 
+        internal bool Dispatched(int milliseconds) => updated.Wait(milliseconds);
+
         internal string[] Rows() => control.Rows.Select(row => repository.GetRowData(row) switch
         {
             GanttRowData.ActivityRow act => partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[act.Item1],
@@ -156,6 +158,20 @@ public class GanttTests
         Assert.Equal(new[] { "A1020", "A1030", "A1040", "A1050" }, Filtered(BuiltInActivityFilter.InProgress, true));
         Assert.Equal(new[] { "A1020" }, screen.Apply(setMustMatchAllFilters(screen.database, screen.datasetId, screen.partitioned, screen.instant, true, screen.state)));
         Assert.Equal(6, screen.Apply(setIsFilteringEnabled(screen.database, screen.datasetId, screen.partitioned, screen.instant, false, screen.state)).Length);
+    }
+
+    [Fact]
+    public void ARequestThatFailsLeavesTheStructureProcessorServingTheNextOne()
+    {
+        var screen = new Screen();
+        // a reanalysis clears the cache while a request for the old dataset is pending
+        screen.cache.Clear();
+        screen.state = setIsGroupedByWbs(screen.database, screen.datasetId, screen.partitioned, screen.instant, false, screen.state);
+        Assert.False(screen.Dispatched(500));
+
+        var reanalysed = ((Types.Cancellable<PartitionedDataset>.Complete)resimulationPipeline(CancellationToken.None, new Progress<CalculationProgress>(), null, screen.cache,
+            Engine.BackwardPassTarget.ProjectFinish, 2400, new SchedulingOptions(false, false), (object)null, screen.partitioned.dataset)).Item;
+        Assert.Equal(6, screen.Apply(updateViewStateAfterReanalysis(screen.control, reanalysed, FSharpValueOption<TimelineEventPtr>.NewValueSome(screen.instant), screen.state)).Length);
     }
 
     [Fact]
