@@ -1006,19 +1006,32 @@ namespace Da
 
         // ---------------- XER export of each period ----------------
 
-        static bool isExportFileName(string fileName, bool startOfPeriod, bool halfStep) =>
-            (startOfPeriod && fileName.StartsWith("Period ") && fileName.Contains(" Start (DD = ") && fileName.EndsWith(").xer"))
-            || (halfStep && fileName.StartsWith("Period ") && fileName.Contains(" Half-Step (DD = ") && fileName.EndsWith(").xer"));
+        /// <summary>
+        /// The files an export of a period writes, with the point of the simulation each shows: its
+        /// start, and its half step (the state before the finish snapshot's revisions).
+        /// </summary>
+        static List<(SimulationPtr, string)> exportFiles(PartitionedDataset partitioned, int p, bool exportStartOfPeriod, bool exportHalfStep, DateTime baseDate)
+        {
+            var sim = partitioned.simulation.periodSimulations.rawArrayUnsafe[p];
+            var files = new List<(SimulationPtr, string)>();
+            if (exportStartOfPeriod)
+                files.Add((new SimulationPtr(p, -1), getStartOfPeriodExportFileName(p + 1, baseDate.AddMinutes(sim.diff.before.dataDate))));
+            if (exportHalfStep)
+                files.Add((new SimulationPtr(p, sim.events.rawArrayUnsafe.Length - 2), getHalfStepFileName(p + 1, baseDate.AddMinutes(sim.diff.after.dataDate))));
+            return files;
+        }
 
         /// <summary>
-        /// Deletes the export files (of the chosen kinds) that a previous export left in the folder.
+        /// Deletes the files of the folder that an export of the dataset (of the chosen kinds) writes.
         /// </summary>
         internal static void deleteFilesWithPredicates2(PartitionedDataset partitioned, bool exportStartOfPeriod, bool exportHalfStep, string directory, DateTime baseDate)
         {
             if (!Directory.Exists(directory))
                 return;
-            foreach (var path in Directory.GetFiles(directory, "*.xer"))
-                if (isExportFileName(Path.GetFileName(path), exportStartOfPeriod, exportHalfStep))
+            var names = Enumerable.Range(0, partitioned.simulation.periodSimulations.rawArrayUnsafe.Length)
+                .SelectMany(p => exportFiles(partitioned, p, exportStartOfPeriod, exportHalfStep, baseDate)).Select(file => file.Item2).ToHashSet();
+            foreach (var path in Directory.GetFiles(directory))
+                if (names.Contains(Path.GetFileName(path)))
                     File.Delete(path);
         }
 
@@ -1038,12 +1051,7 @@ namespace Da
                 for (int i = 0; i < snapshot.activityExists.Length; i++)
                     if (snapshot.activityExists[i])
                         modifiedActs[snapshot.schedule.Activities.rawArrayUnsafe[i].TaskId] = i;
-                var exports = new List<(SimulationPtr, string)>();
-                if (exportStartOfPeriod)
-                    exports.Add((new SimulationPtr(p, -1), getStartOfPeriodExportFileName(p + 1, snapshot.schedule.Project.DataDate.Value)));
-                if (exportHalfStep)
-                    exports.Add((new SimulationPtr(p, periods[p].events.rawArrayUnsafe.Length - 2), getHalfStepFileName(p + 1, baseDate.AddMinutes(periods[p].diff.after.dataDate))));
-                foreach (var (ptr, fileName) in exports)
+                foreach (var (ptr, fileName) in exportFiles(partitioned, p, exportStartOfPeriod, exportHalfStep, baseDate))
                 {
                     var state = scheduleAt(inputsOutputsCache, partitioned, ptr);
                     var res = XerOutput.exportModifiedSchedule(token, snapshot.schedule.Project, Array.Empty<int>(), modifiedActs, baseDate, state.inputs, Path.Combine(directory, fileName));
