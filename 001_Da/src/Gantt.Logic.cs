@@ -573,7 +573,13 @@ namespace Da
             }
             ganttControl.SetRows(visibleRows(request.options.groupByWbs, encoding, tree, viewState.collapsedWbsRowIds));
             ganttControl.encoding = encoding;
-            return copyViewState(viewState, tree: tree);
+            // the selection stays on its activity or WBS node, wherever its row went
+            var wbsRows = tree.cbw.rawArrayUnsafe;
+            var selectedRow = viewState.selectedActivity.IsSome ? getRowIdFromActId(request.options.groupByWbs, tree, encoding, viewState.selectedActivity.Value)
+                : viewState.selectedWbsNode.IsSome && request.options.groupByWbs && wbsRows[viewState.selectedWbsNode.Value] >= 0 ? FSharpValueOption<int>.NewValueSome(wbsRows[viewState.selectedWbsNode.Value])
+                : FSharpValueOption<int>.ValueNone;
+            ganttControl.SetSelectedRow(selectedRow);
+            return copyViewState(viewState, tree: tree, selectedRow: selectedRow);
         }
 
         // ---------------- collapse / expand ----------------

@@ -214,6 +214,10 @@ public class GanttTests
         screen.Select(4);
         Assert.Equal((Some(5), 10), (screen.state.selectedRow, screen.control.Rows.Count));
         Assert.Equal(new BarFocusArgs(5, BarFocusBehavior.ZoomToBar), screen.control.LastFocus.Value);
+
+        // sorted the other way, the selection stays on Test: DEMO, CON, Procure, Build, T, Finish, Test
+        screen.Apply(setSortFieldIsAscending(screen.database, screen.datasetId, screen.partitioned, screen.instant, false, screen.state));
+        Assert.Equal((Some(6), Some(6)), (screen.state.selectedRow, screen.control.SelectedRow));
     }
 
     [Fact]
