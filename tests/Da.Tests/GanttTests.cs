@@ -263,12 +263,12 @@ public class GanttTests
     }
 
     [Fact]
-    public void ExportWritesEachPeriodsStartAndHalfStepAndFailsOnADirectoryThatCannotBeMade()
+    public void ExportWritesEachPeriodsStartAndHalfStepFailsOnADirectoryThatCannotBeMadeAndCancelsClean()
     {
         var screen = new Screen();
         var directory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        Types.Cancellable<FSharpValueOption<ExportError>> Export(string path) =>
-            export(CancellationToken.None, FSharpFunc<int, Unit>.FromConverter(_ => null), screen.database, screen.datasetId, screen.partitioned, screen.cache, true, true, path);
+        Types.Cancellable<FSharpValueOption<ExportError>> Export(string path, CancellationToken token = default) =>
+            export(token, FSharpFunc<int, Unit>.FromConverter(_ => null), screen.database, screen.datasetId, screen.partitioned, screen.cache, true, true, path);
 
         Assert.True(((Types.Cancellable<FSharpValueOption<ExportError>>.Complete)Export(directory)).Item.IsNone);
         Assert.Equal(new[] { "Period 1 Half-Step (DD = Jan-15-24).xer", "Period 1 Start (DD = Jan-08-24).xer", "Period 2 Half-Step (DD = Jan-22-24).xer", "Period 2 Start (DD = Jan-15-24).xer" },
@@ -286,5 +286,11 @@ public class GanttTests
 
         var file = Path.Combine(directory, "Period 1 Start (DD = Jan-08-24).xer");
         Assert.Equal(ExportError.CouldNotCreateDirectory, ((Types.Cancellable<FSharpValueOption<ExportError>>.Complete)Export(Path.Combine(file, "out"))).Item.Value);
+
+        // a cancelled export leaves none of its files
+        var cancelled = new CancellationTokenSource();
+        cancelled.Cancel();
+        Assert.True(Export(directory, cancelled.Token).IsCanceled);
+        Assert.Empty(Directory.GetFiles(directory));
     }
 }
