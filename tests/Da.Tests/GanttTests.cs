@@ -65,6 +65,8 @@ public class GanttTests
             return Rows();
         }
 
+        internal bool Dispatched(int milliseconds) => updated.Wait(milliseconds);
+
         internal string[] Rows() => control.Rows.Select(row => repository.GetRowData(row) switch
         {
             GanttRowData.ActivityRow act => partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[act.Item1],
@@ -159,6 +161,20 @@ public class GanttTests
     }
 
     [Fact]
+    public void ARequestThatFailsLeavesTheStructureProcessorServingTheNextOne()
+    {
+        var screen = new Screen();
+        // a reanalysis clears the cache while a request for the old dataset is pending
+        screen.cache.Clear();
+        screen.state = setIsGroupedByWbs(screen.database, screen.datasetId, screen.partitioned, screen.instant, false, screen.state);
+        Assert.False(screen.Dispatched(500));
+
+        var reanalysed = ((Types.Cancellable<PartitionedDataset>.Complete)resimulationPipeline(CancellationToken.None, new Progress<CalculationProgress>(), null, screen.cache,
+            Engine.BackwardPassTarget.ProjectFinish, 2400, new SchedulingOptions(false, false), (object)null, screen.partitioned.dataset)).Item;
+        Assert.Equal(6, screen.Apply(updateViewStateAfterReanalysis(screen.control, reanalysed, FSharpValueOption<TimelineEventPtr>.NewValueSome(screen.instant), screen.state)).Length);
+    }
+
+    [Fact]
     public void ChoicesAreStoredAndReadBackPerDataset()
     {
         var screen = new Screen();
@@ -177,6 +193,7 @@ public class GanttTests
     public void MovingTheSelectionStopsOnWbsRowsAndSkipsCollapsedOnes()
     {
         var screen = new Screen();
+        Assert.Equal(new CoordinateInterval(screen.Min(8, 8), screen.Min(22, 8)), screen.control.SessionParams.Value.currentInstantBounds);
         screen.Select(3);
         Assert.Equal((Some(3), Some(3)), (screen.state.selectedRow, screen.state.selectedActivity));
 
@@ -197,6 +214,10 @@ public class GanttTests
         screen.Select(4);
         Assert.Equal((Some(5), 10), (screen.state.selectedRow, screen.control.Rows.Count));
         Assert.Equal(new BarFocusArgs(5, BarFocusBehavior.ZoomToBar), screen.control.LastFocus.Value);
+
+        // sorted the other way, the selection stays on Test: DEMO, CON, Procure, Build, T, Finish, Test
+        screen.Apply(setSortFieldIsAscending(screen.database, screen.datasetId, screen.partitioned, screen.instant, false, screen.state));
+        Assert.Equal((Some(6), Some(6)), (screen.state.selectedRow, screen.control.SelectedRow));
     }
 
     [Fact]
@@ -242,15 +263,14 @@ public class GanttTests
     }
 
     [Fact]
-    public void ExportWritesEachPeriodsStartAndHalfStepAndFailsOnADirectoryThatCannotBeMade()
+    public void ExportWritesEachPeriodsStartAndHalfStepFailsOnADirectoryThatCannotBeMadeAndCancelsClean()
     {
         var screen = new Screen();
         var directory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        Types.Cancellable<FSharpValueOption<ExportError>> Export(string path) =>
-            export(CancellationToken.None, FSharpFunc<int, Unit>.FromConverter(_ => null), screen.database, screen.datasetId, screen.partitioned, screen.cache, true, true, path);
+        Types.Cancellable<FSharpValueOption<ExportError>> Export(string path, CancellationToken token = default) =>
+            export(token, FSharpFunc<int, Unit>.FromConverter(_ => null), screen.database, screen.datasetId, screen.partitioned, screen.cache, true, true, path);
 
-        var r = ((Types.Cancellable<FSharpValueOption<ExportError>>.Complete)Export(directory)).Item;
-        Assert.True(r.IsNone, r.IsSome ? r.Value.ToString() : "");
+        Assert.True(((Types.Cancellable<FSharpValueOption<ExportError>>.Complete)Export(directory)).Item.IsNone);
         Assert.Equal(new[] { "Period 1 Half-Step (DD = Jan-15-24).xer", "Period 1 Start (DD = Jan-08-24).xer", "Period 2 Half-Step (DD = Jan-22-24).xer", "Period 2 Start (DD = Jan-15-24).xer" },
             Directory.GetFiles(directory).Select(Path.GetFileName).Order());
         // period 1 at 01-15 08:00 before the second snapshot's revisions: Design done 01-10 16:00, Build 64 h left
@@ -260,7 +280,17 @@ public class GanttTests
         Assert.Equal(new DateTime(2024, 1, 10, 16, 0, 0), acts[1].ActualFinish.Value);
         Assert.Equal((new DateTime(2024, 1, 11, 8, 0, 0), 3840), (acts[2].ActualStart.Value, acts[2].RemainingDuration));
 
+        // the export's choices come back when the dataset is opened again
+        var exportVM = new Screen(screen.database, screen.datasetId).state.exportVM;
+        Assert.Equal((directory, true, true), (exportVM.ExportDirectory, exportVM.ExportStartOfPeriod, exportVM.ExportHalfStep));
+
         var file = Path.Combine(directory, "Period 1 Start (DD = Jan-08-24).xer");
         Assert.Equal(ExportError.CouldNotCreateDirectory, ((Types.Cancellable<FSharpValueOption<ExportError>>.Complete)Export(Path.Combine(file, "out"))).Item.Value);
+
+        // a cancelled export leaves none of its files
+        var cancelled = new CancellationTokenSource();
+        cancelled.Cancel();
+        Assert.True(Export(directory, cancelled.Token).IsCanceled);
+        Assert.Empty(Directory.GetFiles(directory));
     }
 }
