@@ -295,6 +295,8 @@ namespace Da
             {
                 case Msg.DatasetManagement { Item: var dialogMsg }:
                     return datasetManagement(model, dialogMsg);
+                case Msg.DatasetInitialized when model.Modal is not ModalDisplay.Processing: // cancelled meanwhile
+                    return noCmd(model);
                 case Msg.DatasetInitialized initialized:
                     return datasetInitialized(model, initialized.Item1, initialized.Item2, initialized.Item3, initialized.Item4, initialized.Item5);
                 case Msg.CancelDatasetProcessing:
@@ -451,6 +453,8 @@ namespace Da
                         background(() => ResimulateWithTargetAsync(model.AppCtx, model, dataset, target), result => ofCancellable(result, Msg.NewReanalysisCompletedAfterTargetChanged)));
                 case Msg.EditNearCritical { Item: var hours }:
                     return withDataset(model, dataset with { Simulation = dataset.Simulation with { NearCriticalThresholdHours = hours } });
+                case Msg.ReanalysisCompletedAfterTargetChanged or Msg.ReanalysisCompletedAfterNearCriticalEdit when model.Modal is not ModalDisplay.Processing: // cancelled meanwhile
+                    return noCmd(model);
                 case Msg.ReanalysisCompletedAfterTargetChanged { Item: var partitioned }:
                     return reanalysisCompleted(model, dataset, partitioned);
                 case Msg.ReanalysisCompletedAfterNearCriticalEdit { Item: var partitioned }:
