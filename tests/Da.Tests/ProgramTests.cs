@@ -49,7 +49,8 @@ public class ProgramTests
         var result = partitionLoadedDataset(CancellationToken.None, new Progress<CalculationProgress>(), convertResourceDependentActivities(alignUnalignedActivities(loaded)),
             Engine.BackwardPassTarget.ProjectFinish, 0, new SchedulingOptions(false, false));
         var (partitioned, cache) = ((Types.Cancellable<Tuple<PartitionedDataset, ScheduleInputsOutputsCache>>.Complete)result).Item;
-        return update(Msg.NewDatasetInitialized(TimeSpan.Zero, Guid.NewGuid(), "Demo", cache, partitioned), Init()).Item1;
+        var processing = Init() with { Modal = new ModalDisplay.Processing(RestorationStep.NewRestorePrevTitle("")) };
+        return update(Msg.NewDatasetInitialized(TimeSpan.Zero, Guid.NewGuid(), "Demo", cache, partitioned), processing).Item1;
     }
 
     [Fact]
