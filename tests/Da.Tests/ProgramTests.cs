@@ -43,14 +43,15 @@ public class ProgramTests
         return update(Assert.Single(Run(cmds)), next).Item1;
     }
 
+    /// <summary>The demo dataset as the dataset dialog hands it on (DatasetLoaded), analysed in the background.</summary>
     Model WithDataset()
     {
         var loaded = loadDataset(new[] { 1, 2, 3 }.Select(i => new SnapshotToLoad(DataFile($"snapshots/demo-{i}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
-        var result = partitionLoadedDataset(CancellationToken.None, new Progress<CalculationProgress>(), convertResourceDependentActivities(alignUnalignedActivities(loaded)),
-            Engine.BackwardPassTarget.ProjectFinish, 0, new SchedulingOptions(false, false));
-        var (partitioned, cache) = ((Types.Cancellable<Tuple<PartitionedDataset, ScheduleInputsOutputsCache>>.Complete)result).Item;
-        var processing = Init() with { Modal = new ModalDisplay.Processing(RestorationStep.NewRestorePrevTitle("")) };
-        return update(Msg.NewDatasetInitialized(TimeSpan.Zero, Guid.NewGuid(), "Demo", cache, partitioned), processing).Item1;
+        var stored = new DatasetManagement.StoredDataset(Guid.NewGuid(), 0, DataFile("snapshots"), "Demo", DateTime.Now, DateTime.Now);
+        var model = UpdateThrough(Msg.NewDatasetManagement(DatasetManagement.Msg.NewExternal(DatasetManagement.ExternalMsg.NewDatasetLoaded(stored, "Demo",
+            convertResourceDependentActivities(alignUnalignedActivities(loaded))))), Init());
+        Assert.Equal((ModalDisplay.NoModal, "Demo"), (model.Modal, model.Title));
+        return model;
     }
 
     [Fact]
