@@ -1,10 +1,12 @@
 /*
  * The Gantt logic the first commit's files call and do not hold: the structural helpers of the
- * view state and unification tree (cat, cbf, cbg), the StructureProcessor's constructor and loop
- * (filter, sort, WBS grouping, row encoding), the unification tree built from an encoding and the
- * visible rows under collapsed WBS rows, the view-state setters that store each choice as a dataset
- * setting and read it back, selection and navigation, the relationships and details managers, and
- * the XER export of each period.
+ * view state and unification tree (cat, cbf, cbg), what the Gantt reads of the analysis (states at
+ * a point of the simulation come from DelayCalculation.scheduleAt), the view state of an opened
+ * dataset, the StructureProcessor's constructor and loop (filter, sort, WBS grouping, row
+ * encoding), the unification tree built from an encoding and the visible rows under collapsed WBS
+ * rows, the view-state setters that store each choice as a dataset setting and read it back, the
+ * rows' geometry, selection and navigation, the relationships and details managers, and the XER
+ * export of each period.
  */
 using System;
 using System.Collections;
@@ -74,6 +76,12 @@ namespace Da
             new GanttViewState(options ?? v.filterGroupSortOptions, v.structureProcessor, v.selectedActivityDetailsManager, v.predsTableManager, v.succsTableManager, v.selectedWbsNodeDetailsManager, v.scheduleDetailsManager, tree ?? v.wbsActivityUnificationTree, v.wbsDrivingPathBufferPool, v.wbsDrivingPathRenderBuffers, showHistoryAnnotations ?? v.showHistoryAnnotations, showExceptionLines ?? v.showExceptionLines, v.expandAllCommand, v.collapseAllCommand, v.collapsedWbsRowIds, v.exportVM, selectedRow ?? v.selectedRow, selectedActivity ?? v.selectedActivity, subView ?? v.selectedActivitySubView, selectedWbsNode ?? v.selectedWbsNode);
 
         static string lower(bool value) => value ? "true" : "false";
+
+        /// <summary>
+        /// A stored setting of a dataset, or null.
+        /// </summary>
+        static string readSetting(DatabaseMetadata database, Guid datasetId, string name) =>
+            Database.tryReadDatasetSetting(database, datasetId, name) is { IsSome: true } v ? v.Value : null;
 
         // ---------------- what the Gantt reads of the analysis ----------------
 
@@ -177,7 +185,7 @@ namespace Da
         /// </summary>
         public static (FilterGroupSortOptions options, bool showDelayAnnotations, bool showExceptionLines, int[] collapsedWbsNodeIds) readViewSettings(DatabaseMetadata database, Guid datasetId)
         {
-            string read(string name) => Database.tryReadDatasetSetting(database, datasetId, name) is { IsSome: true } v ? v.Value : null;
+            string read(string name) => readSetting(database, datasetId, name);
             bool readBool(string name, bool byDefault) => read(name) is string s ? s == "true" : byDefault;
             var sortName = read(GanttSortFieldSetting);
             var sortField = orderedSortFields.FirstOrDefault(f => f.ToString() == sortName) ?? ActivitySortField.ActivityId;
@@ -200,6 +208,8 @@ namespace Da
             CommandManagerCommand expandAllCommand, CommandManagerCommand collapseAllCommand)
         {
             var (options, showDelayAnnotations, showExceptionLines, collapsedWbsNodeIds) = readViewSettings(database, datasetId);
+            string read(string name) => readSetting(database, datasetId, name);
+            var exportVM = new ExportVM { ExportDirectory = read(GanttLastSuccessfulExportDirectory), ExportStartOfPeriod = read(GanttLastExportContainedPeriodStart) != "false", ExportHalfStep = read(GanttLastExportContainedHalfStep) != "false" };
             var processor = new StructureProcessor(cache, dispatchStructureUpdate);
             processor.StartProcessingRequests();
             var tree = buildUnificationTree(collapsedWbsNodeIds.Select(id => ~id).ToList(), 0, collapsedWbsNodeIds.DefaultIfEmpty(-1).Max() + 1, _ => -1);
@@ -207,7 +217,7 @@ namespace Da
                 new RelationshipsTableManager(true, predsGrid, predsSlim), new RelationshipsTableManager(false, succsGrid, succsSlim),
                 new SelectedWbsNodeDetailsManager(cache, wbsNodeDetails), new ScheduleDetailsManager(cache, scheduleDetails), tree,
                 new Stack<List<CriticalInterval>>(), new TypedIndexArray<List<CriticalInterval>>(Array.Empty<List<CriticalInterval>>()), showDelayAnnotations, showExceptionLines,
-                expandAllCommand, collapseAllCommand, Enumerable.Range(0, collapsedWbsNodeIds.Length).ToList(), new ExportVM(),
+                expandAllCommand, collapseAllCommand, Enumerable.Range(0, collapsedWbsNodeIds.Length).ToList(), exportVM,
                 FSharpValueOption<int>.ValueNone, FSharpValueOption<int>.ValueNone, SelectedActivityDetailsSubView.Details, FSharpValueOption<int>.ValueNone);
         }
 
@@ -337,13 +347,13 @@ namespace Da
                 stringSortBuffer = Array.Empty<string>();
                 boolFilterBuffer = Array.Empty<bool>();
                 byteFilterMergeBuffer = Array.Empty<byte>();
-                updateTimer = new Timer(new UpdateTimerTickCallback { @this = this }.Invoke, null, Timeout.Infinite, Timeout.Infinite);
+                updateTimer = new Timer(new UpdateTimerTickCallback { @this = this }.Invoke);
             }
 
             /// <summary>
-            /// Takes the latest request of the channel (skipping older ones), computes its rows and
-            /// leaves them as the pending update; the timer dispatches it at once or after a short
-            /// pause that lets further requests replace it.
+            /// Takes the latest request of the channel (skipping older ones), computes its rows (a
+            /// request that fails is logged and dropped) and leaves them as the pending update; the
+            /// timer dispatches it at once or after a short pause that lets further requests replace it.
             /// </summary>
             internal async Task ProcessRequestsAsync()
             {
@@ -358,7 +368,17 @@ namespace Da
                             request = r;
                         if (request == null)
                             continue;
-                        var update = new StructureUpdate(request, computeEncoding(request));
+                        StructureUpdate update;
+                        try
+                        {
+                            update = new StructureUpdate(request, computeEncoding(request));
+                        }
+                        catch (Exception ex)
+                        {
+                            // e.g. a request for a dataset whose cache a reanalysis cleared: the next request follows
+                            Framework.Log.Error(ex, "gantt structure request failed");
+                            continue;
+                        }
                         lock (this)
                             pendingUpdate = FSharpValueOption<Tuple<StructureUpdate, long>>.NewValueSome(Tuple.Create(update, DateTime.UtcNow.Ticks));
                         updateTimer.Change(request.updateImmediately ? 0 : 150, Timeout.Infinite);
@@ -670,11 +690,14 @@ namespace Da
         }
 
         /// <summary>
-        /// After a reanalysis (new target, near-critical threshold, or its cancellation): the rows are
-        /// recomputed at once for the new dataset and the details follow it.
+        /// After a reanalysis (new target, near-critical threshold, or its cancellation) or an opening:
+        /// the rows are recomputed at once for the new dataset, the details follow it, and the current
+        /// instant may move from the first period's start to the last one's finish.
         /// </summary>
         public static GanttViewState updateViewStateAfterReanalysis(GanttControlController ganttControl, PartitionedDataset partitioned, FSharpValueOption<TimelineEventPtr> timelineEvtPtr, GanttViewState viewState)
         {
+            var periods = partitioned.timeline.periodRoots.rawArrayUnsafe;
+            ganttControl.SetSessionParams(new GanttControlSessionParams(new CoordinateInterval(periods[0].startInstant, periods[^1].finishInstant)));
             var simPtr = timelineEvtPtr.IsSome ? TimelineModule.convertToSimPtr(partitioned.timeline, timelineEvtPtr.Value) : new SimulationPtr(0, -1);
             viewState.structureProcessor.SubmitRequest(new StructureRequest(true, partitioned, simPtr, viewState.filterGroupSortOptions));
             var cache = viewState.structureProcessor.inputsOutputsCache;
@@ -1002,7 +1025,8 @@ namespace Da
         /// <summary>
         /// Writes, for each period, the schedule at its start and at its half step (the start
         /// snapshot progressed to the next data date, before that snapshot's revisions) as copies of
-        /// the start snapshot's XER file with the simulated actuals and remaining durations there.
+        /// the start snapshot's XER file with the simulated actuals and remaining durations there;
+        /// once all are written, stores the directory and the kinds chosen.
         /// </summary>
         internal static FSharpValueOption<ExportError> exportWithOutput(CancellationToken token, FSharpFunc<int, Unit> reportProgressPercent, DatabaseMetadata database, Guid datasetId, PartitionedDataset partitioned, ScheduleInputsOutputsCache inputsOutputsCache, bool exportStartOfPeriod, bool exportHalfStep, string directory, DateTime baseDate)
         {
@@ -1028,20 +1052,13 @@ namespace Da
                 }
                 reportProgressPercent.Invoke((p + 1) * 100 / periods.Length);
             }
+            if (!token.IsCancellationRequested)
+            {
+                Database.tryWriteDatasetSetting(database, datasetId, GanttLastSuccessfulExportDirectory, directory);
+                Database.tryWriteDatasetSetting(database, datasetId, GanttLastExportContainedPeriodStart, lower(exportStartOfPeriod));
+                Database.tryWriteDatasetSetting(database, datasetId, GanttLastExportContainedHalfStep, lower(exportHalfStep));
+            }
             return FSharpValueOption<ExportError>.ValueNone;
         }
-    }
-}
-
-namespace Da.Shared
-{
-    /// <summary>
-    /// What the Gantt control reads its rows through.
-    /// </summary>
-    public interface IGanttDataRepository
-    {
-        Da.Gantt.GanttRowData GetRowData(int rowId);
-
-        RowGeometry GetRowGeometry(int rowId);
     }
 }
