@@ -171,6 +171,9 @@ namespace Da
             var parameters = partitioned.simulation.parameters;
             var target = parameters.dyi is Engine.BackwardPassTarget.Activity a ? activityHandle(partitioned, a.Item) : ElementHandle.ProjectFinish;
             var report = Report.createReportData(partitioned, cache, name);
+            var sectionRows = model.ReportSections.Rows;
+            sectionRows.Clear();
+            sectionRows.AddRange(report.sections.rawArrayUnsafe.Select((section, id) => new Controls.SuperListBoxItem(id, section, -1, id == report.loadedSection ? 1 : 0, isSelectable: true)));
             var network = new Annotations.NetworkState(new Views.NetworkViewController(),
                 new NetworkRenderInputs(LabelsMode.ActivityId, ColorsMode.Criticality, model.PartitionScheme, SetModule.Empty<int>(), FSharpValueOption<int>.ValueNone), false);
             var exportOptions = new Annotations.ReportExportOptions(report.exportVM.IsInConsolidatedMode, report.exportVM.ConsolidatedPath, report.exportVM.SeparatedDirectory, true);

@@ -72,9 +72,8 @@ public class ProgramTests
     [Fact]
     public void PeriodSectionThenGanttButtonGoesToTheGanttAtThePeriodsStart()
     {
-        var model = WithDataset();
-        var dataset = model.Dataset.Value with { Report = model.Dataset.Value.Report with { loadedSection = 2 } };
-        model = model with { Dataset = FSharpValueOption<Annotations.DatasetModel<Gantt.GanttViewState>>.NewValueSome(dataset) };
+        var model = update(Msg.NewGoToReportSection(2), WithDataset()).Item1;
+        var dataset = model.Dataset.Value;
         var msg = handleBtnActivityOnGanttClick(model, dataset, new ActivateActivityCommandOptions(ActivityFocusBehavior.ZoomToBar), FSharpValueOption<int>.NewValueSome(2), null);
 
         Assert.True(msg.IsCompoundMsg);
