@@ -70,6 +70,21 @@ public class ProgramTests
     }
 
     [Fact]
+    public void PanesColumnsAndReportingSettingAreReadBackAtStart()
+    {
+        var model = Init();
+        var pane = new ScreenPaneState(0.25, true);
+        model = update(Msg.NewUpdatePanes(new PaneStates(MapModule.OfSeq(new[] { Tuple.Create("timeline pane", pane) })), "timeline pane", pane), model).Item1;
+        model = update(Msg.NewUpdateGanttColumns(new[] { new GanttColumn("Name", 120.5) }), model).Item1;
+        model = update(Msg.ChangeReportingSetting, model).Item1;
+
+        var restarted = init(model.AppCtx, new DispatchHolder(), () => { }).Item1;
+        Assert.Equal(pane, restarted.Panes.byName["timeline pane"]);
+        Assert.Equal(new[] { new GanttColumn("Name", 120.5) }, restarted.GanttColumns);
+        Assert.True(restarted.ShowNearCriticalInReport);
+    }
+
+    [Fact]
     public void PeriodSectionThenGanttButtonGoesToTheGanttAtThePeriodsStart()
     {
         var model = update(Msg.NewGoToReportSection(2), WithDataset()).Item1;
