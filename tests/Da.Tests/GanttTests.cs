@@ -214,6 +214,10 @@ public class GanttTests
         screen.Select(4);
         Assert.Equal((Some(5), 10), (screen.state.selectedRow, screen.control.Rows.Count));
         Assert.Equal(new BarFocusArgs(5, BarFocusBehavior.ZoomToBar), screen.control.LastFocus.Value);
+
+        // sorted the other way, the selection stays on Test: DEMO, CON, Procure, Build, T, Finish, Test
+        screen.Apply(setSortFieldIsAscending(screen.database, screen.datasetId, screen.partitioned, screen.instant, false, screen.state));
+        Assert.Equal((Some(6), Some(6)), (screen.state.selectedRow, screen.control.SelectedRow));
     }
 
     [Fact]
@@ -259,12 +263,12 @@ public class GanttTests
     }
 
     [Fact]
-    public void ExportWritesEachPeriodsStartAndHalfStepAndFailsOnADirectoryThatCannotBeMade()
+    public void ExportWritesEachPeriodsStartAndHalfStepFailsOnADirectoryThatCannotBeMadeAndCancelsClean()
     {
         var screen = new Screen();
         var directory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        Types.Cancellable<FSharpValueOption<ExportError>> Export(string path) =>
-            export(CancellationToken.None, FSharpFunc<int, Unit>.FromConverter(_ => null), screen.database, screen.datasetId, screen.partitioned, screen.cache, true, true, path);
+        Types.Cancellable<FSharpValueOption<ExportError>> Export(string path, CancellationToken token = default) =>
+            export(token, FSharpFunc<int, Unit>.FromConverter(_ => null), screen.database, screen.datasetId, screen.partitioned, screen.cache, true, true, path);
 
         Assert.True(((Types.Cancellable<FSharpValueOption<ExportError>>.Complete)Export(directory)).Item.IsNone);
         Assert.Equal(new[] { "Period 1 Half-Step (DD = Jan-15-24).xer", "Period 1 Start (DD = Jan-08-24).xer", "Period 2 Half-Step (DD = Jan-22-24).xer", "Period 2 Start (DD = Jan-15-24).xer" },
@@ -282,5 +286,11 @@ public class GanttTests
 
         var file = Path.Combine(directory, "Period 1 Start (DD = Jan-08-24).xer");
         Assert.Equal(ExportError.CouldNotCreateDirectory, ((Types.Cancellable<FSharpValueOption<ExportError>>.Complete)Export(Path.Combine(file, "out"))).Item.Value);
+
+        // a cancelled export leaves none of its files
+        var cancelled = new CancellationTokenSource();
+        cancelled.Cancel();
+        Assert.True(Export(directory, cancelled.Token).IsCanceled);
+        Assert.Empty(Directory.GetFiles(directory));
     }
 }
