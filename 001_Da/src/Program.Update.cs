@@ -171,6 +171,9 @@ namespace Da
             var parameters = partitioned.simulation.parameters;
             var target = parameters.dyi is Engine.BackwardPassTarget.Activity a ? activityHandle(partitioned, a.Item) : ElementHandle.ProjectFinish;
             var report = Report.createReportData(partitioned, cache, name);
+            var sectionRows = model.ReportSections.Rows;
+            sectionRows.Clear();
+            sectionRows.AddRange(report.sections.rawArrayUnsafe.Select((section, id) => new Controls.SuperListBoxItem(id, section, -1, id == report.loadedSection ? 1 : 0, isSelectable: true)));
             var network = new Annotations.NetworkState(new Views.NetworkViewController(),
                 new NetworkRenderInputs(LabelsMode.ActivityId, ColorsMode.Criticality, model.PartitionScheme, SetModule.Empty<int>(), FSharpValueOption<int>.ValueNone), false);
             var exportOptions = new Annotations.ReportExportOptions(report.exportVM.IsInConsolidatedMode, report.exportVM.ConsolidatedPath, report.exportVM.SeparatedDirectory, true);
@@ -295,6 +298,8 @@ namespace Da
             {
                 case Msg.DatasetManagement { Item: var dialogMsg }:
                     return datasetManagement(model, dialogMsg);
+                case Msg.DatasetInitialized when model.Modal is not ModalDisplay.Processing: // cancelled meanwhile
+                    return noCmd(model);
                 case Msg.DatasetInitialized initialized:
                     return datasetInitialized(model, initialized.Item1, initialized.Item2, initialized.Item3, initialized.Item4, initialized.Item5);
                 case Msg.CancelDatasetProcessing:
@@ -451,6 +456,8 @@ namespace Da
                         background(() => ResimulateWithTargetAsync(model.AppCtx, model, dataset, target), result => ofCancellable(result, Msg.NewReanalysisCompletedAfterTargetChanged)));
                 case Msg.EditNearCritical { Item: var hours }:
                     return withDataset(model, dataset with { Simulation = dataset.Simulation with { NearCriticalThresholdHours = hours } });
+                case Msg.ReanalysisCompletedAfterTargetChanged or Msg.ReanalysisCompletedAfterNearCriticalEdit when model.Modal is not ModalDisplay.Processing: // cancelled meanwhile
+                    return noCmd(model);
                 case Msg.ReanalysisCompletedAfterTargetChanged { Item: var partitioned }:
                     return reanalysisCompleted(model, dataset, partitioned);
                 case Msg.ReanalysisCompletedAfterNearCriticalEdit { Item: var partitioned }:

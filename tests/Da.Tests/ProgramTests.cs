@@ -43,13 +43,15 @@ public class ProgramTests
         return update(Assert.Single(Run(cmds)), next).Item1;
     }
 
+    /// <summary>The demo dataset as the dataset dialog hands it on (DatasetLoaded), analysed in the background.</summary>
     Model WithDataset()
     {
         var loaded = loadDataset(new[] { 1, 2, 3 }.Select(i => new SnapshotToLoad(DataFile($"snapshots/demo-{i}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
-        var result = partitionLoadedDataset(CancellationToken.None, new Progress<CalculationProgress>(), convertResourceDependentActivities(alignUnalignedActivities(loaded)),
-            Engine.BackwardPassTarget.ProjectFinish, 0, new SchedulingOptions(false, false));
-        var (partitioned, cache) = ((Types.Cancellable<Tuple<PartitionedDataset, ScheduleInputsOutputsCache>>.Complete)result).Item;
-        return update(Msg.NewDatasetInitialized(TimeSpan.Zero, Guid.NewGuid(), "Demo", cache, partitioned), Init()).Item1;
+        var stored = new DatasetManagement.StoredDataset(Guid.NewGuid(), 0, DataFile("snapshots"), "Demo", DateTime.Now, DateTime.Now);
+        var model = UpdateThrough(Msg.NewDatasetManagement(DatasetManagement.Msg.NewExternal(DatasetManagement.ExternalMsg.NewDatasetLoaded(stored, "Demo",
+            convertResourceDependentActivities(alignUnalignedActivities(loaded))))), Init());
+        Assert.Equal((ModalDisplay.NoModal, "Demo"), (model.Modal, model.Title));
+        return model;
     }
 
     [Fact]
@@ -68,11 +70,25 @@ public class ProgramTests
     }
 
     [Fact]
+    public void PanesColumnsAndReportingSettingAreReadBackAtStart()
+    {
+        var model = Init();
+        var pane = new ScreenPaneState(0.25, true);
+        model = update(Msg.NewUpdatePanes(new PaneStates(MapModule.OfSeq(new[] { Tuple.Create("timeline pane", pane) })), "timeline pane", pane), model).Item1;
+        model = update(Msg.NewUpdateGanttColumns(new[] { new GanttColumn("Name", 120.5) }), model).Item1;
+        model = update(Msg.ChangeReportingSetting, model).Item1;
+
+        var restarted = init(model.AppCtx, new DispatchHolder(), () => { }).Item1;
+        Assert.Equal(pane, restarted.Panes.byName["timeline pane"]);
+        Assert.Equal(new[] { new GanttColumn("Name", 120.5) }, restarted.GanttColumns);
+        Assert.True(restarted.ShowNearCriticalInReport);
+    }
+
+    [Fact]
     public void PeriodSectionThenGanttButtonGoesToTheGanttAtThePeriodsStart()
     {
-        var model = WithDataset();
-        var dataset = model.Dataset.Value with { Report = model.Dataset.Value.Report with { loadedSection = 2 } };
-        model = model with { Dataset = FSharpValueOption<Annotations.DatasetModel<Gantt.GanttViewState>>.NewValueSome(dataset) };
+        var model = update(Msg.NewGoToReportSection(2), WithDataset()).Item1;
+        var dataset = model.Dataset.Value;
         var msg = handleBtnActivityOnGanttClick(model, dataset, new ActivateActivityCommandOptions(ActivityFocusBehavior.ZoomToBar), FSharpValueOption<int>.NewValueSome(2), null);
 
         Assert.True(msg.IsCompoundMsg);
