@@ -37,7 +37,7 @@ namespace Da.Views
         }
     }
 
-    /// <summary>The licence's state and a key to check; the licence server's stand-in refuses every check.</summary>
+    /// <summary>The licence's state and its check (CheckLicense carries no key, so the window asks for none); the licence server's stand-in refuses every check.</summary>
     public class LicenseWindow : ModalWindow
     {
         readonly TextBlock state = new TextBlock { TextWrapping = TextWrapping.Wrap, Width = 420, Margin = new Thickness(2) };
@@ -45,7 +45,6 @@ namespace Da.Views
         public LicenseWindow(Action<Msg> send, Action close) : base("Licence", close)
         {
             Content = Ui.Column(state,
-                Ui.Row(new Label { Content = "Licence key" }, new TextBox { Width = 300 }),
                 Ui.Row(Ui.Button("Check the licence", () => send(Msg.CheckLicense)), Ui.Button("Close", close)));
         }
 

@@ -160,8 +160,8 @@ namespace Da.Views
 
     /// <summary>
     /// The Gantt control: a row per row id of the GanttControlController (WBS rows in bold), its
-    /// code, name and bar at the current instant (GanttDataRepository), the current instant as a
-    /// red line; the selected, highlighted (find) and focused rows; column widths as UpdateGanttColumns stores them.
+    /// code, name and bar at the current instant (GanttDataRepository) with ticks where its links
+    /// drive it, the current instant as a red line (a click on a bar sets it); the selected, highlighted (find) and focused rows; column widths as UpdateGanttColumns stores them.
     /// </summary>
     public class GanttControlView : ListView
     {
@@ -205,6 +205,10 @@ namespace Da.Views
                         Canvas.SetTop(bar, 2);
                         canvas.Children.Add(bar);
                     }
+                    // The incoming links: a tick at the date each drives the bar to, coloured by its style.
+                    foreach (var link in Geometry.incomingLinks.Where(l => l.exists && l.style != LinkStyle.Inactive && !double.IsNaN(l.drivingDate)))
+                        canvas.Children.Add(new Line { X1 = x(link.drivingDate), X2 = x(link.drivingDate), Y1 = 0, Y2 = 6,
+                            Stroke = link.style == LinkStyle.CriticalDriving ? Brushes.Red : link.style == LinkStyle.Driving ? Brushes.Orange : Brushes.LightGray });
                     if (dataset.CurrentInstant.IsSome)
                         canvas.Children.Add(new Line { X1 = x(dataset.CurrentInstant.Value.instant), X2 = x(dataset.CurrentInstant.Value.instant), Y1 = 0, Y2 = 14, Stroke = Brushes.Red });
                     return canvas;
