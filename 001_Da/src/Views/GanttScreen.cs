@@ -38,6 +38,9 @@ namespace Da.Views
         Model model;
         DatasetModel dataset;
         Gantt.GanttViewState drawnDetails;
+        object detailsBuiltFor;
+        RadioButton detailsChoice, relationshipsChoice;
+        FrameworkElement wbsNode, activity, activityDetails, relationships;
         bool drawing;
 
         public GanttScreen(Action<Msg> send)
@@ -110,26 +113,34 @@ namespace Da.Views
             if (!ReferenceEquals(drawnDetails, dataset.ViewState)) DrawDetails(dataset.ViewState, modelAndDataset);
         }
 
+        /// <summary>Shows the parts of the details pane the selection asks for; the pane is built once per dataset's managers.</summary>
         void DrawDetails(Gantt.GanttViewState viewState, Tuple<Model, DatasetModel> modelAndDataset)
         {
             drawnDetails = viewState;
-            var panel = Ui.Column(new TextBlock { Text = "Schedule", FontWeight = FontWeights.Bold }, Details(viewState.scheduleDetailsManager.controller));
-            if (Program.HasSelectedWbsNode.Instance.Invoke(modelAndDataset))
-                panel.Children.Add(Ui.Column(new TextBlock { Text = "WBS node", FontWeight = FontWeights.Bold }, Details(viewState.selectedWbsNodeDetailsManager.controller)));
-            if (Program.HasSelectedActivity.Instance.Invoke(modelAndDataset))
-            {
-                var subView = Program.GetSelectedActivitySubView.Instance.Invoke(modelAndDataset);
-                var details = new RadioButton { Content = "Details", IsChecked = subView == SelectedActivityDetailsSubView.Details };
-                var relationships = new RadioButton { Content = "Relationships", IsChecked = subView == SelectedActivityDetailsSubView.Relationships };
-                details.Click += (_, _) => send(Program.ChangeSelectedActivitySubView.Instance.Invoke(SelectedActivityDetailsSubView.Details, Tuple.Create(model, dataset)));
-                relationships.Click += (_, _) => send(Program.ChangeSelectedActivitySubView.Instance.Invoke(SelectedActivityDetailsSubView.Relationships, Tuple.Create(model, dataset)));
-                panel.Children.Add(Ui.Row(new TextBlock { Text = "Activity  ", FontWeight = FontWeights.Bold }, details, relationships));
-                panel.Children.Add(subView == SelectedActivityDetailsSubView.Details
-                    ? Details(viewState.selectedActivityDetailsManager.controller)
-                    : Ui.Column(new TextBlock { Text = "Predecessors" }, Relationships(viewState.predsTableManager, true),
-                        new TextBlock { Text = "Successors" }, Relationships(viewState.succsTableManager, false)));
-            }
-            this.details.Content = panel;
+            if (!ReferenceEquals(detailsBuiltFor, viewState.scheduleDetailsManager)) BuildDetails(viewState);
+            static Visibility visible(bool isVisible) => isVisible ? Visibility.Visible : Visibility.Collapsed;
+            var subView = Program.GetSelectedActivitySubView.Instance.Invoke(modelAndDataset);
+            wbsNode.Visibility = visible(Program.HasSelectedWbsNode.Instance.Invoke(modelAndDataset));
+            activity.Visibility = visible(Program.HasSelectedActivity.Instance.Invoke(modelAndDataset));
+            activityDetails.Visibility = visible(subView == SelectedActivityDetailsSubView.Details);
+            relationships.Visibility = visible(Program.HasSelectedRelationship.Instance.Invoke(modelAndDataset));
+            detailsChoice.IsChecked = subView == SelectedActivityDetailsSubView.Details;
+            relationshipsChoice.IsChecked = subView == SelectedActivityDetailsSubView.Relationships;
+        }
+
+        void BuildDetails(Gantt.GanttViewState viewState)
+        {
+            detailsBuiltFor = viewState.scheduleDetailsManager;
+            detailsChoice = new RadioButton { Content = "Details" };
+            relationshipsChoice = new RadioButton { Content = "Relationships" };
+            detailsChoice.Click += (_, _) => send(Program.ChangeSelectedActivitySubView.Instance.Invoke(SelectedActivityDetailsSubView.Details, Tuple.Create(model, dataset)));
+            relationshipsChoice.Click += (_, _) => send(Program.ChangeSelectedActivitySubView.Instance.Invoke(SelectedActivityDetailsSubView.Relationships, Tuple.Create(model, dataset)));
+            wbsNode = Ui.Column(new TextBlock { Text = "WBS node", FontWeight = FontWeights.Bold }, Details(viewState.selectedWbsNodeDetailsManager.controller));
+            activityDetails = Details(viewState.selectedActivityDetailsManager.controller);
+            relationships = Ui.Column(new TextBlock { Text = "Predecessors" }, Relationships(viewState.predsTableManager, true),
+                new TextBlock { Text = "Successors" }, Relationships(viewState.succsTableManager, false));
+            activity = Ui.Column(Ui.Row(new TextBlock { Text = "Activity  ", FontWeight = FontWeights.Bold }, detailsChoice, relationshipsChoice), activityDetails, relationships);
+            details.Content = Ui.Column(new TextBlock { Text = "Schedule", FontWeight = FontWeights.Bold }, Details(viewState.scheduleDetailsManager.controller), wbsNode, activity);
         }
 
         /// <summary>A details controller's values (and trends) as name: value lines, redrawn when it changes.</summary>

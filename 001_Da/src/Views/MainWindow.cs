@@ -108,6 +108,7 @@ namespace Da.Views
             };
             timelinePane = new PaneHost(Program.paneSettings[1], timeline, screen, 280, (panes, setting, state) => send(Msg.NewUpdatePanes(panes, setting, state)));
 
+            error.Visibility = progress.Visibility = find.Visibility = annotations.Visibility = Visibility.Collapsed;
             var top = Ui.Column(menu, toolbar, error, progress, find);
             var root = new DockPanel();
             DockPanel.SetDock(top, Dock.Top);
