@@ -4,7 +4,7 @@
  * (GanttControlView: a row per row id of the model's GanttControlController, its bar at the
  * current instant from the GanttDataRepository, selection, highlight and focus, columns); the
  * details pane beside it: the schedule, the selected WBS node and activity (details or its
- * predecessor and successor tables).
+ * predecessor and successor tables with their slim Gantts).
  */
 using System;
 using System.Collections.Generic;
@@ -154,8 +154,8 @@ namespace Da.Views
             return text;
         }
 
-        /// <summary>A relationships table; double-clicking a relationship goes to the activity at its other end.</summary>
-        SuperGridBox Relationships(Gantt.RelationshipsTableManager manager, bool isShowingPreds)
+        /// <summary>A relationships table and its slim Gantt; double-clicking a relationship goes to the activity at its other end.</summary>
+        StackPanel Relationships(Gantt.RelationshipsTableManager manager, bool isShowingPreds)
         {
             var grid = new SuperGridBox(manager.controller) { Height = 200 };
             grid.RowActivated += row =>
@@ -165,7 +165,7 @@ namespace Da.Views
                 send(Program.handleBtnActivityOnGanttClick(model, dataset, new ActivateActivityCommandOptions(ActivityFocusBehavior.FocusOnBar),
                     FSharpValueOption<int>.NewValueSome(isShowingPreds ? rel.predId : rel.succId), null));
             };
-            return grid;
+            return Ui.Row(grid, new GanttSlimView(manager.ganttSlimController, chart) { Height = 200 });
         }
     }
 
@@ -258,6 +258,17 @@ namespace Da.Views
             };
         }
 
+        CoordinateInterval Bounds()
+        {
+            var timeline = dataset.Partitioned.timeline.nodes;
+            return controller.SessionParams.IsSome ? controller.SessionParams.Value.currentInstantBounds
+                : new CoordinateInterval(timeline.Min(n => n.startInstant), timeline.Max(n => n.finishInstant));
+        }
+
+        /// <summary>The row id drawn at the current instant (null while the repository has no schedule).</summary>
+        internal Row RowOf(int rowId) => model.GanttRepository.partitionedDataset.IsSome && model.GanttRepository.simEventPtr.IsSome
+            ? new Row(this, rowId, dataset, model.GanttRepository, Bounds()) : null;
+
         string ActivityName(int activityId)
         {
             var snapshot = dataset.Partitioned.dataset.snapshots.rawArrayUnsafe.Last(s => s.activityExists[activityId]);
@@ -283,18 +294,37 @@ namespace Da.Views
         void Draw()
         {
             drawing = true;
-            var repository = model.GanttRepository;
-            var timeline = dataset.Partitioned.timeline.nodes;
-            var bounds = controller.SessionParams.IsSome ? controller.SessionParams.Value.currentInstantBounds
-                : new CoordinateInterval(timeline.Min(n => n.startInstant), timeline.Max(n => n.finishInstant));
-            var rows = repository.partitionedDataset.IsSome && repository.simEventPtr.IsSome
-                ? controller.Rows.Select(id => new Row(this, id, dataset, repository, bounds)).ToList() : new List<Row>();
+            var rows = controller.Rows.Select(RowOf).Where(row => row != null).ToList();
             ItemsSource = rows;
             var selected = rows.FirstOrDefault(r => controller.SelectedRow.IsSome && r.RowId == controller.SelectedRow.Value);
             SelectedItem = selected;
             var focused = controller.LastFocus.IsSome ? rows.FirstOrDefault(r => r.RowId == controller.LastFocus.Value.rowId) : null;
             if (focused != null || selected != null) ScrollIntoView(focused ?? selected);
             drawing = false;
+        }
+    }
+
+    /// <summary>The slim Gantt beside a relationships table: a bar per table row at the Gantt's scale (a repeated link's faded).</summary>
+    public class GanttSlimView : ItemsControl
+    {
+        public GanttSlimView(GanttSlimController controller, GanttControlView chart)
+        {
+            Padding = new Thickness(0, 26, 0, 0);
+            controller.Changed += (_, _) => Ui.OnUiThread(this, () => Draw(controller, chart));
+            Draw(controller, chart);
+        }
+
+        void Draw(GanttSlimController controller, GanttControlView chart)
+        {
+            Items.Clear();
+            foreach (var id in controller.Rows)
+                if (chart.RowOf(Math.Abs(id)) is GanttControlView.Row row)
+                {
+                    var bar = row.Bar;
+                    bar.Opacity = id < 0 ? 0.4 : 1;
+                    ((FrameworkElement)bar).Margin = new Thickness(0, 3, 0, 3);
+                    Items.Add(bar);
+                }
         }
     }
 }
