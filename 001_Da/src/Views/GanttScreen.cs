@@ -193,8 +193,10 @@ namespace Da.Views
             RowGeometry Geometry => geometry ??= repository.GetRowGeometry(rowId);
             Gantt.GanttRowData Data => repository.GetRowData(rowId);
             string Date(double minutes) => double.IsNaN(minutes) || minutes >= int.MaxValue ? "" : dataset.Partitioned.dataset.baseDate.AddMinutes(minutes).ToString("dd-MMM-yy HH:mm");
-            public string Code => Data is Gantt.GanttRowData.ActivityRow a ? dataset.Partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[a.Item1] : "";
-            public string Name => Data is Gantt.GanttRowData.WbsRow w ? Gantt.WbsNodeSelector.Instance.Invoke(dataset.Partitioned.dataset.schedule.data.wbsNodes.rawArrayUnsafe[w.Item]) : owner.ActivityName(((Gantt.GanttRowData.ActivityRow)Data).Item1);
+            Types.UnifiedWbsNode WbsNode => dataset.Partitioned.dataset.schedule.data.wbsNodes.rawArrayUnsafe[((Gantt.GanttRowData.WbsRow)Data).Item];
+            /// <summary>An activity's code, a WBS node's full code.</summary>
+            public string Code => Data is Gantt.GanttRowData.ActivityRow a ? dataset.Partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[a.Item1] : Gantt.WbsNodeSelector.Instance.Invoke(WbsNode);
+            public string Name => Data is Gantt.GanttRowData.WbsRow ? dataset.Partitioned.dataset.schedule.data.wbsNodeNames.rawArrayUnsafe[WbsNode.eia] : owner.ActivityName(((Gantt.GanttRowData.ActivityRow)Data).Item1);
             public string Start => Date(Geometry.start);
             public string Finish => Date(Geometry.finish);
             public FontWeight Weight => Data is Gantt.GanttRowData.WbsRow ? FontWeights.Bold : FontWeights.Normal;
