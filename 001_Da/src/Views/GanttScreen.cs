@@ -39,6 +39,7 @@ namespace Da.Views
         DatasetModel dataset;
         Gantt.GanttViewState drawnDetails;
         object detailsBuiltFor;
+        CheckBox exceptionLines;
         RadioButton detailsChoice, relationshipsChoice;
         FrameworkElement wbsNode, activity, activityDetails, relationships;
         bool drawing;
@@ -55,7 +56,7 @@ namespace Da.Views
                 Toggle("Group by WBS", Is(d => d.ViewState.filterGroupSortOptions.groupByWbs), on => Msg.NewSetGanttIsGroupedByWbs(on)),
                 Toggle("Filter", Is(d => d.ViewState.filterGroupSortOptions.enableFiltering), on => Msg.NewSetGanttIsFilteringEnabled(on)),
                 Toggle("All filters must match", Is(d => d.ViewState.filterGroupSortOptions.mustMatchAllFilters), on => Msg.NewSetGanttMustAllFiltersMatch(on)),
-                Toggle("Exception lines", Program.ShowExceptionLinesIsOn.Instance, Program.SetShowExceptionLines.Instance),
+                exceptionLines = Toggle("Exception lines", Program.ShowExceptionLinesIsOn.Instance, Program.SetShowExceptionLines.Instance),
                 Toggle("Delay annotations", Is(d => d.ViewState.showHistoryAnnotations), on => Msg.NewSetShowDelayAnnotations(on)),
                 collapseAll, expandAll,
                 Ui.Button("Up", () => send(Msg.GanttMoveSelectionUp)), Ui.Button("Down", () => send(Msg.GanttMoveSelectionDown)),
@@ -104,6 +105,7 @@ namespace Da.Views
             drawing = true;
             var modelAndDataset = Tuple.Create(model, dataset);
             foreach (var (box, isOn) in toggles) box.IsChecked = isOn.Invoke(modelAndDataset);
+            exceptionLines.IsEnabled = Program.ExceptionLinesAreAvailable.Instance.Invoke(modelAndDataset);
             sortField.SelectedItem = dataset.ViewState.filterGroupSortOptions.sortField;
             drawing = false;
             collapseAll.Command = dataset.ViewState.collapseAllCommand;
