@@ -176,7 +176,7 @@ namespace Da
             sectionRows.AddRange(report.sections.rawArrayUnsafe.Select((section, id) => new Controls.SuperListBoxItem(id, section, -1, id == report.loadedSection ? 1 : 0, isSelectable: true)));
             var network = new Annotations.NetworkState(new Views.NetworkViewController(),
                 new NetworkRenderInputs(LabelsMode.ActivityId, ColorsMode.Criticality, model.PartitionScheme, SetModule.Empty<int>(), FSharpValueOption<int>.ValueNone), false);
-            var exportOptions = new Annotations.ReportExportOptions(report.exportVM.IsInConsolidatedMode, report.exportVM.ConsolidatedPath, report.exportVM.SeparatedDirectory, true);
+            var exportOptions = new Annotations.ReportExportOptions(report.exportVM.IsInConsolidatedMode, report.exportVM.ConsolidatedPath, report.exportVM.SeparatedDirectory, report.exportVM.AutoOpen);
             var dataset = new DatasetModel(datasetId, name, partitioned, cache, report, newGanttViewState(model, datasetId, partitioned, cache),
                 FSharpValueOption<TimelineNodePtr>.ValueNone, new Annotations.SimulationState(parameters.dyi, target, parameters.dyj / 60d, false), network,
                 new Annotations.ReportExport(exportOptions), new Annotations.FindState(false, false, true, FSharpValueOption<Annotations.ActivityToFind>.ValueNone),
@@ -240,8 +240,8 @@ namespace Da
         static Update exportReport(Model model, DatasetModel dataset)
         {
             var vm = dataset.Report.exportVM;
-            var options = new Annotations.ReportExportOptions(vm.IsInConsolidatedMode, vm.ConsolidatedPath, vm.SeparatedDirectory, dataset.Export.Options.AutoOpen);
-            vm.IsExporting = true;
+            var options = new Annotations.ReportExportOptions(vm.IsInConsolidatedMode, vm.ConsolidatedPath, vm.SeparatedDirectory, vm.AutoOpen);
+            vm.StartExport();
             Report.ExportMode mode = options.IsInConsolidatedMode ? new Report.ExportMode.Consolidated(options.ConsolidatedPath) : new Report.ExportMode.Separated(options.SeparatedDirectory);
             var dispatcher = System.Windows.Application.Current?.Dispatcher;
             var updated = dataset with { Export = new Annotations.ReportExport(options) };
@@ -257,7 +257,7 @@ namespace Da
         static Update exportGantt(Model model, DatasetModel dataset)
         {
             var vm = dataset.ViewState.exportVM;
-            vm.IsExporting = true;
+            vm.StartExport();
             return Tuple.Create(model, background(() =>
             {
                 using var session = model.Cancellation.StartSession();
@@ -386,7 +386,7 @@ namespace Da
                 case Msg.GoToReportSection { sectionId: var sectionId }:
                     return withDataset(model, dataset with { Report = Report.goToSection(model.ReportSections, dataset.Report, sectionId) });
                 case Msg.OnReportExportComplete { Item: var result }:
-                    dataset.Report.exportVM.IsExporting = false;
+                    dataset.Report.exportVM.StopExport(result);
                     if (result is Types.Cancellable<FSharpValueOption<Report.ExportError>>.Complete)
                         OpenExportedReport(result, dataset);
                     return noCmd(model);
@@ -411,12 +411,7 @@ namespace Da
                 case Msg.SetShowDelayAnnotations { Item: var show }:
                     return withViewState(Gantt.setShowDelayAnnotations(database, dataset.Id, show, viewState));
                 case Msg.OnGanttExportComplete { Item: var result }:
-                    viewState.exportVM.IsExporting = false;
-                    if (result is Types.Cancellable<FSharpValueOption<Gantt.ExportError>>.Complete { Item: var error })
-                    {
-                        viewState.exportVM.ResultMessageIsError = error.IsSome;
-                        viewState.exportVM.ResultMessage = error.IsSome ? "The export failed: " + error.Value : "Exported to " + viewState.exportVM.ExportDirectory;
-                    }
+                    viewState.exportVM.StopExport(result);
                     return noCmd(model);
                 case Msg.SetLabelsMode { Item: var mode }:
                     return updateNetwork(model, dataset, inputs => inputs with { labelsMode = mode });
