@@ -359,8 +359,10 @@ namespace Drarotro
         /// Reads one file's projects into a catalog. The PROJECT and TASK tables are required;
         /// PROJWBS (project names) and TASKPRED (relationships) are read when present.
         /// </summary>
-        internal static FileCatalog parseFileCatalogInternal(CancellationToken token, ActivityIdSet idSet, ActivityStringsSet stringsSet, string file)
+        internal static FileCatalog parseFileCatalogInternal(CancellationToken token, ActivityIdSet idSet, ActivityStringsSet sharedStringsSet, string file)
         {
+            // The file's strings reach the shared set only once the whole file has been read.
+            ActivityStringsSet stringsSet = new ActivityStringsSet();
             Encoding encoding = xerEncoding;
             // Per PROJECT row in file order: its id, short name, stub flag and dates.
             List<(int xerId, string projectId, bool isStub, ParsedDateTime rawDataDate, ParsedDateTime plannedStart, ParsedDateTime currentFinish, ParsedDateTime mustFinishBy)> projectRows = new List<(int, string, bool, ParsedDateTime, ParsedDateTime, ParsedDateTime, ParsedDateTime)>();
@@ -562,15 +564,17 @@ namespace Drarotro
                     selectedDates.GetValueOrDefault(xerId) ?? new ParsedDateTime[idSet.Count],
                     externalsArray);
             }
+            sharedStringsSet.AddRange(stringsSet);
             return new FileCatalog(projects, numFailedProjects);
         }
 
         /// <summary>
         /// Adds the id and name of every milestone in a file to stringsSet, and gives the number of
-        /// projects in the file (what each milestone's count is out of).
+        /// projects in the file (what each milestone's count is out of). A file that fails adds nothing.
         /// </summary>
-        internal static int parseMilestoneStringsInternal(CancellationToken token, ActivityStringsSet stringsSet, string file)
+        internal static int parseMilestoneStringsInternal(CancellationToken token, ActivityStringsSet sharedStringsSet, string file)
         {
+            ActivityStringsSet stringsSet = new ActivityStringsSet();
             int numProjects = 0;
             bool sawProjectTable = false;
             bool sawTaskTable = false;
@@ -619,6 +623,7 @@ namespace Drarotro
             }
 
             requireProjectAndTaskTables(sawProjectTable, sawTaskTable);
+            sharedStringsSet.AddRange(stringsSet);
             return numProjects;
         }
 

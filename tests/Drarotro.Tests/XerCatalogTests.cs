@@ -94,6 +94,24 @@ public class XerCatalogTests
         Assert.All(entries.Skip(1), e => Assert.Equal(1, e.Item3));
     }
 
+    [Fact]
+    public void A_file_that_fails_adds_no_milestone_strings()
+    {
+        var milestones = new ActivityStringsSet();
+        var catalog = new ActivityStringsSet();
+
+        Assert.True(ParseMilestoneStrings(CancellationToken.None, milestones, Data("milestones2.xer")).IsOk);
+        Assert.True(ParseMilestoneStrings(CancellationToken.None, milestones, Data("no_project_table.xer")).IsError);
+        Assert.True(ParseFileCatalog(CancellationToken.None, new ActivityIdSet(), catalog, Data("milestones2.xer")).IsOk);
+        Assert.True(ParseFileCatalog(CancellationToken.None, new ActivityIdSet(), catalog, Data("no_project_table.xer")).IsError);
+
+        foreach (var set in new[] { milestones, catalog })
+        {
+            var list = set.BuildSortedList(CancellationToken.None, XerParsingHelpers.xerEncoding, true);
+            Assert.Equal(new[] { "A1070", "B100" }, list.OrderedIndices.Select(i => list.AllocateActivityId(i)).OrderBy(id => id));
+        }
+    }
+
     [Theory]
     [InlineData("no_project_table.xer", 2, "PROJECT")]
     [InlineData("no_fields_line.xer", 3, "PROJECT")]
