@@ -94,9 +94,16 @@ namespace Da
             var oosConsumptionInstants = new List<OutOfSequenceDurationConsumptionInstant>();
             int periodLength = periodFinish - periodStart;
             int reportingUnit = Math.Max(1, periodLength / 100);
+            // the actuals at the period start are applied before dws's first step, as dws applies each later one at the end of the step that reaches it
+            dwr(parameters, diff, events, scheduleInputs, engineBuffers, forwardPassOutput, actMinRemainingBeforeStall, new Dictionary<int, int>(), getTarget,
+                starts.Where(e => e.bau == periodStart).Select(e => e.bat).ToList(), finishes.Where(e => e.baw == periodStart).Select(e => e.bav).ToList(),
+                new HashSet<(int, int)>(), new HashSet<(int, int)>(), new List<EarlyActual>(), new List<OutOfSequenceActivityProgress>(), oosConsumptionInstants, drivingPaths,
+                drivingPathsSequence, new List<(int, int)>(), backwardPassOutputA, backwardPassOutputB, new FSharpRef<int>(forwardPassOutput.projectFinish), currTargetFinish,
+                currDrivingPaths, currDrivingPathsFirstEvtIdx, periodStart, false);
             dws(token, reportFraction, parameters, diff, events, periodStart, Math.Min(runTo, periodFinish), periodLength > 0 ? 1.0 / periodLength : 0.0, baseDateDayOffset, reportingUnit,
                 scheduleInputs, engineBuffers, forwardPassOutput, diff.activitiesToRemove, syntheticActualStarts, syntheticActualFinishes,
-                new Queue<ActivityStartedEvent>(starts.OrderBy(e => e.bau)), new Queue<ActivityFinishedEvent>(finishes.OrderBy(e => e.baw)), actMinRemainingBeforeStall,
+                new Queue<ActivityStartedEvent>(starts.Where(e => e.bau > periodStart).OrderBy(e => e.bau)),
+                new Queue<ActivityFinishedEvent>(finishes.Where(e => e.baw > periodStart).OrderBy(e => e.baw)), actMinRemainingBeforeStall,
                 new TypedIndexArray<int>(new int[scheduleInputs.calendars.rawArrayUnsafe.Length]), new Dictionary<int, int>(),
                 actWasPushed, actIsBeingPushed, actIsShifting, pseudoShiftingALAPActs, impulseData, getTarget, new int[numActs],
                 new List<int>(), new List<int>(), new List<int>(), new List<int>(), new HashSet<int>(), new List<int>(), new List<int>(),

@@ -84,6 +84,17 @@ public class AnalysisTests
     }
 
     [Fact]
+    public void AnActivityStartingAtThePeriodStartOnTimeGivesNeitherDelayNorRecovery()
+    {
+        // Procure (24 h once aligned) starts exactly at period 2's start, 01-15 08:00, and finishes
+        // 01-17 16:00 as forecast: its finish holds, no +960 (16:00 read as the next day's 08:00) and -960 pair
+        var procure = Reanalyse(Analyse().Item1, Engine.BackwardPassTarget.NewActivity(3), 0);
+
+        Assert.Equal((Min(1, 17, 16), Min(1, 17, 16), Min(1, 17, 16)), Finishes(procure.simulation.periodSimulations.rawArrayUnsafe[1]));
+        Assert.Equal(new TargetFinishStats(0, 0, 0, 0, 0), Stats(procure, 1));
+    }
+
+    [Fact]
     public void ANearCriticalThresholdAtProcuresFloatMakesItNearCritical()
     {
         var (partitioned, _) = Analyse();
