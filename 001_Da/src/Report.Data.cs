@@ -143,8 +143,8 @@ namespace Da
         static double fraction(int instant, int start, int finish) =>
             instant == int.MaxValue || instant == int.MinValue || finish == start ? double.NaN : (double)(instant - start) / (finish - start);
 
-        /// <summary>The chains of a driving set: each activity's successors in it (by the relationships that exist in the snapshot), the sources and the number of chains from each activity.</summary>
-        static (List<int> sources, Dictionary<int, List<int>> succs, Dictionary<int, int> numPaths) drivingChains(Types.UnifiedNetwork network, DelayCalculation.UnifiedSnapshot snapshot, int[] drivingSet)
+        /// <summary>The chains of a driving set: each activity's successors in it (by the relationships that exist in the snapshot and drive, relIsDriving), the sources and the number of chains from each activity.</summary>
+        static (List<int> sources, Dictionary<int, List<int>> succs, Dictionary<int, int> numPaths) drivingChains(Types.UnifiedNetwork network, DelayCalculation.UnifiedSnapshot snapshot, TypedIndexArray<bool> relIsDriving, int[] drivingSet)
         {
             var members = new HashSet<int>(drivingSet);
             var succs = drivingSet.ToDictionary(a => a, _ => new List<int>());
@@ -155,7 +155,7 @@ namespace Da
                 for (var r = handle.start; r < handle.start + handle.count; r++)
                 {
                     var rel = network.succRels[r];
-                    if (members.Contains(rel.succId) && snapshot.relationshipExists[rel.id] && !succs[a].Contains(rel.succId))
+                    if (members.Contains(rel.succId) && snapshot.relationshipExists[rel.id] && relIsDriving.rawArrayUnsafe[rel.id] && !succs[a].Contains(rel.succId))
                     {
                         succs[a].Add(rel.succId);
                         hasPred.Add(rel.succId);
@@ -178,15 +178,15 @@ namespace Da
             return (sources, succs, numPaths);
         }
 
-        static PeriodSummaryDrivingPathsInfo summaryDrivingPaths(Types.UnifiedNetwork network, DelayCalculation.UnifiedSnapshot snapshot, DelayCalculation.CachedScheduleInputsAndOutputs inputsAndOutputs, int[] drivingSet, bool useBeforeNames)
+        static PeriodSummaryDrivingPathsInfo summaryDrivingPaths(Types.UnifiedNetwork network, DelayCalculation.UnifiedSnapshot snapshot, DelayCalculation.CachedScheduleInputsAndOutputs inputsAndOutputs, TypedIndexArray<bool> relIsDriving, int[] drivingSet, bool useBeforeNames)
         {
-            var (sources, succs, numPaths) = drivingChains(network, snapshot, drivingSet);
+            var (sources, succs, numPaths) = drivingChains(network, snapshot, relIsDriving, drivingSet);
             var fragments = CollectPaths(network, inputsAndOutputs, sources, succs, numPaths).Take(sources.Count).ToArray();
             return new PeriodSummaryDrivingPathsInfo(useBeforeNames, sources.Count, fragments, sources.Sum(s => numPaths[s]) - sources.Count);
         }
 
         /// <summary>One DrivingPathInfo per chain of each interval's driving set; activities added since the previous interval and removed by the next are marked.</summary>
-        static DrivingPathInfo[] periodDrivingPaths(Types.UnifiedNetwork network, DateTime baseDate, Simulation.DiffSimulation sim)
+        static DrivingPathInfo[] periodDrivingPaths(Types.UnifiedNetwork network, DateTime baseDate, Simulation.DiffSimulation sim, Func<int, TypedIndexArray<bool>> relIsDriving)
         {
             var sequence = sim.drivingPathsSequence;
             var sets = sequence.Select(interval => new HashSet<int>(sim.drivingPaths.rawArrayUnsafe[interval.pathsIdx])).ToArray();
@@ -197,7 +197,7 @@ namespace Da
             {
                 var interval = sequence[k];
                 var snapshot = interval.isLastInterval ? sim.diff.after : sim.diff.before;
-                var (sources, succs, numPaths) = drivingChains(network, snapshot, sim.drivingPaths.rawArrayUnsafe[interval.pathsIdx]);
+                var (sources, succs, numPaths) = drivingChains(network, snapshot, relIsDriving(k), sim.drivingPaths.rawArrayUnsafe[interval.pathsIdx]);
                 var chains = sources.SelectMany(s => Enumerable.Range(0, numPaths[s]).Select(j => (s, j))).ToArray();
                 for (var c = 0; c < chains.Length; c++)
                 {
@@ -287,15 +287,18 @@ namespace Da
                     .Where(a => (diff.before.activityExists[a] && diff.before.activityFinishes.rawArrayUnsafe[a] == int.MinValue) || (diff.after.activityExists[a] && !diff.before.activityExists[a]));
                 var sequence = sim.drivingPathsSequence;
                 var halfStep = sequence.Where(i => !i.isLastInterval).DefaultIfEmpty(sequence.FirstOrDefault()).Last();
+                // which relationships drive, where the driving set of the k-th interval was found: the period start, else the interval's first event
+                TypedIndexArray<bool> relIsDriving(int k) => DelayCalculation.scheduleAt(inputsOutputsCache, partitioned,
+                    new Simulation.SimulationPtr(p, k == 0 || sequence[k].firstEvent.IsNone ? -1 : sequence[k].firstEvent.Value)).backwardPassOutput.relIsDriving;
                 var summary = atStart.IsNone || sequence.Length == 0 ? null : new PeriodSummaryDrivingPaths(
-                    summaryDrivingPaths(network, diff.before, atStart.Value, sim.drivingPaths.rawArrayUnsafe[sequence[0].pathsIdx], true),
-                    summaryDrivingPaths(network, diff.before, atStart.Value, sim.drivingPaths.rawArrayUnsafe[halfStep.pathsIdx], true));
+                    summaryDrivingPaths(network, diff.before, atStart.Value, relIsDriving(0), sim.drivingPaths.rawArrayUnsafe[sequence[0].pathsIdx], true),
+                    summaryDrivingPaths(network, diff.before, atStart.Value, relIsDriving(Array.IndexOf(sequence, halfStep)), sim.drivingPaths.rawArrayUnsafe[halfStep.pathsIdx], true));
                 periods[p] = new PeriodData(diff.periodIndex, p + 1, p + 1, baseDate.AddMinutes(diff.before.dataDate), baseDate.AddMinutes(diff.after.dataDate),
                     DateRangeFragments(baseDate, p, diff), targetCode, nearCriticalThreshold,
                     events.Where(e => e.dxi is Simulation.SimulationEventDetail.ScheduleRevised).Sum(e => ((Simulation.SimulationEventDetail.ScheduleRevised)e.dxi).item.Length),
                     (sim.finishAtEnd - sim.finishAtMid) / 1440.0,
                     actIds.Select(a => activitySummary(partitioned, sim, atStart, atEnd, nearCriticalThreshold, vm, a)).ToArray(),
-                    summary, periodDrivingPaths(network, baseDate, sim), impactChartData(baseDate, sim), vm);
+                    summary, periodDrivingPaths(network, baseDate, sim, relIsDriving), impactChartData(baseDate, sim), vm);
             }
             var snapshots = dataset.snapshots.rawArrayUnsafe;
             var overview = new ProjectOverviewData(datasetName,

@@ -28,6 +28,19 @@ public class ReportDataTests
         return (partitioned, cache);
     }
 
+    /// <summary>
+    /// Bridge (data/bridge, one 7-day 08:00-16:00 calendar): A1000 A1010 A1020 A1040 M1050 with a branch A1000 A1030 A1040.
+    /// bridge-3 is exported unrescheduled (finish and A1040 still 03-17 16:00, computed 03-19 16:00); bridge-4 adds A1045
+    /// between A1040 and M1050 and keeps A1040 - M1050.
+    /// </summary>
+    static (PartitionedDataset, ScheduleInputsOutputsCache) AnalyseBridge(Engine.BackwardPassTarget target)
+    {
+        var loaded = loadDataset(new[] { 2, 3, 4 }.Select(i => new SnapshotToLoad(DataFile($"bridge/bridge-{i}.xer"), 100)).ToArray(), true, "Bridge").ResultValue;
+        var result = partitionLoadedDataset(CancellationToken.None, new Progress<CalculationProgress>(), loaded, target, 0, new SchedulingOptions(false, false));
+        var (partitioned, cache) = ((Types.Cancellable<Tuple<PartitionedDataset, ScheduleInputsOutputsCache>>.Complete)result).Item;
+        return (partitioned, cache);
+    }
+
     static ReportData Report()
     {
         var (partitioned, cache) = Analyse();
@@ -77,7 +90,7 @@ public class ReportDataTests
     }
 
     [Fact]
-    public void APeriodWhoseDrivingPathChangesHasTwoPathsMarkingTheActivitiesThatChange()
+    public void APeriodWhoseDrivingPathChangesHasAPathPerDrivingChainMarkingTheActivitiesThatChange()
     {
         var (partitioned, cache) = Analyse();
         var codes = partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe;
@@ -95,15 +108,29 @@ public class ReportDataTests
 
         var period = createReportData(partitioned, cache, "Demo").periods.rawArrayUnsafe[0];
 
-        Assert.Equal(new[] { "1", "2" }, period.drivingPaths.Select(p => p.id));
+        // Procure's link to Test does not drive at the period start: the second set is two chains
+        Assert.Equal(new[] { "1", "2.1", "2.2" }, period.drivingPaths.Select(p => p.id));
         Assert.Equal(new[] { ("A1010", false, true), ("A1020", false, true), ("A1040", false, false), ("A1050", false, false) },
             period.drivingPaths[0].acts.Select(a => (codes[a.act], a.wasAdded, a.willBeRemoved)));
-        Assert.Equal(new[] { ("A1030", true, false), ("A1040", false, false), ("A1050", false, false) },
-            period.drivingPaths[1].acts.Select(a => (codes[a.act], a.wasAdded, a.willBeRemoved)));
+        Assert.Equal(new[] { ("A1030", true, false) }, period.drivingPaths[1].acts.Select(a => (codes[a.act], a.wasAdded, a.willBeRemoved)));
+        Assert.Equal(new[] { ("A1040", false, false), ("A1050", false, false) }, period.drivingPaths[2].acts.Select(a => (codes[a.act], a.wasAdded, a.willBeRemoved)));
         Assert.Equal((baseDate.AddMinutes(mid), true, false), (period.drivingPaths[1].start, period.drivingPaths[0].useBeforeNames, period.drivingPaths[1].useBeforeNames));
         var summary = period.summaryDrivingPaths;
         Assert.Equal(new[] { "A1010", "A1020", "A1040", "A1050" }, summary.start.pathFragments.Single().Select(f => f.actId));
         Assert.Equal(("A1010", "Design"), (summary.halfStep.pathFragments[0][0].actId, summary.halfStep.pathFragments[0][0].actName));
+    }
+
+    [Fact]
+    public void DrivingPathsFollowOnlyTheRelationshipsThatDrive()
+    {
+        var (partitioned, cache) = AnalyseBridge(Engine.BackwardPassTarget.ProjectFinish);
+        var codes = partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe;
+
+        var period = createReportData(partitioned, cache, "Bridge").periods.rawArrayUnsafe[1];
+
+        // after the revision M1050 is driven through A1045 (03-20 16:00), not by its link from A1040 (03-19 16:00)
+        Assert.Equal(new[] { "1: A1020 A1040 M1050", "2: A1020 A1040 A1045+ M1050" },
+            period.drivingPaths.Select(p => p.id + ": " + string.Join(" ", p.acts.Select(a => codes[a.act] + (a.wasAdded ? "+" : "")))));
     }
 
     static DrivingPathInfo DrivingPath(string id, params int[] acts) =>
