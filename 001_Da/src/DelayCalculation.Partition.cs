@@ -35,8 +35,9 @@ namespace Da
         /// A snapshot over the unified activities: its schedule holds every unified activity and
         /// relationship at its unified id (those the snapshot lacks, with activityExists or
         /// relationshipExists false, copied from another snapshot); each activity's name id, WBS
-        /// node, position in the file (activityOrdinals, int.MaxValue when absent), actual finish
-        /// (activityFinishes, int.MinValue when none) and remaining duration (0 when finished or absent);
+        /// node, position in the file (activityOrdinals, int.MaxValue when absent), finish as the XER gives it
+        /// (activityFinishes: actual, else remaining; int.MinValue when none) and remaining duration (0 when finished or absent);
+        /// the project's finish as the XER gives it (projectFinish, scd_end_date);
         /// warnings (resource-dependent activities) and errors (unaligned activities) of loading.
         /// </summary>
         public sealed record UnifiedSnapshot(
@@ -266,9 +267,10 @@ namespace Da
                         if (act.WbsNodeId.IsSome)
                             wbsIds[i] = activityWbsNodeIds[i] = nodeGlobalIdsBySnapshot[s].rawArrayUnsafe[act.WbsNodeId.Value];
                         activityCalendarIds[i] = act.CalendarId;
-                        if (act.ActualFinish.IsSome)
-                            finishes[i] = dateTimeToMin(baseDate, act.ActualFinish.Value);
-                        else
+                        var xerFinish = act.ActualFinish.IsSome ? act.ActualFinish : act.RemFinish;
+                        if (xerFinish.IsSome)
+                            finishes[i] = dateTimeToMin(baseDate, xerFinish.Value);
+                        if (act.ActualFinish.IsNone)
                             remaining[i] = act.RemainingDuration;
                     }
                     unifiedActs[i] = act with { Id = i };
@@ -305,7 +307,8 @@ namespace Da
                 string[] counted(IEnumerable<(int, int)> counts, string what) => counts.Where(c => c.Item1 == s).Select(c => $"{c.Item2} {what}").ToArray();
                 snapshots[s] = new UnifiedSnapshot(s, loaded.dcu.rawArrayUnsafe[s], unifiedSchedule, exists, relExists,
                     new TypedIndexArray<int>(nameIds), new TypedIndexArray<int>(wbsIds), new TypedIndexArray<int>(ordinals),
-                    dateTimeToMin(baseDate, schedule.Project.DataDate.Value), new TypedIndexArray<int>(finishes), FSharpValueOption<int>.ValueNone,
+                    dateTimeToMin(baseDate, schedule.Project.DataDate.Value), new TypedIndexArray<int>(finishes),
+                    schedule.Project.CurrentFinish.IsSome ? FSharpValueOption<int>.NewValueSome(dateTimeToMin(baseDate, schedule.Project.CurrentFinish.Value)) : FSharpValueOption<int>.ValueNone,
                     new TypedIndexArray<int>(remaining), counted(loaded.dcy, "resource-dependent activities"), counted(loaded.dcz, "activities not on whole hours"), versionsBySnapshot[s]);
             }
 

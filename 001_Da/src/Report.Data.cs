@@ -255,7 +255,7 @@ namespace Da
             var snapshot = diff.after.activityExists[actId] ? diff.after : diff.before;
             var name = network.names.rawArrayUnsafe[snapshot.activityNames.rawArrayUnsafe[actId]];
             return new ActivitySummary(actId, network.activityCodes.rawArrayUnsafe[actId], name, remStart, remFinish, available, empty,
-                diff.after.activityFinishes.rawArrayUnsafe[actId] != int.MinValue, stats, timeline, nearCriticalThreshold, vm);
+                diff.after.schedule.Activities.rawArrayUnsafe[actId].ActualFinish.IsSome, stats, timeline, nearCriticalThreshold, vm);
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace Da
                 var atStart = inputsOutputsCache.tryGet(new Simulation.SimulationPtr(p, -1));
                 var atEnd = revision == null ? FSharpValueOption<DelayCalculation.CachedScheduleInputsAndOutputs>.ValueNone : inputsOutputsCache.tryGet(new Simulation.SimulationPtr(p, revision.dxe));
                 var actIds = Enumerable.Range(0, diff.before.activityExists.Length)
-                    .Where(a => (diff.before.activityExists[a] && diff.before.activityFinishes.rawArrayUnsafe[a] == int.MinValue) || (diff.after.activityExists[a] && !diff.before.activityExists[a]));
+                    .Where(a => (diff.before.activityExists[a] && diff.before.schedule.Activities.rawArrayUnsafe[a].ActualFinish.IsNone) || (diff.after.activityExists[a] && !diff.before.activityExists[a]));
                 var sequence = sim.drivingPathsSequence;
                 var halfStep = sequence.Where(i => !i.isLastInterval).DefaultIfEmpty(sequence.FirstOrDefault()).Last();
                 // which relationships drive, where the driving set of the k-th interval was found: the period start, else the interval's first event

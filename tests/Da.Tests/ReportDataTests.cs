@@ -121,6 +121,24 @@ public class ReportDataTests
     }
 
     [Fact]
+    public void TheXerFinishesOfTheProjectAndOfATargetActivityAreValidated()
+    {
+        var (partitioned, _) = AnalyseBridge(Engine.BackwardPassTarget.ProjectFinish);
+        var inspect = Array.IndexOf(partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe, "A1040");
+        var (calculated, xer) = (new DateTime(2024, 3, 19, 16, 0, 0), new DateTime(2024, 3, 17, 16, 0, 0));
+
+        // bridge-3, unrescheduled, ends period 1 and starts period 2: one error each, on the project's and on A1040's finish alike
+        foreach (var target in new[] { Engine.BackwardPassTarget.ProjectFinish, Engine.BackwardPassTarget.NewActivity(inspect) })
+        {
+            var (analysed, cache) = AnalyseBridge(target);
+            var errors = createReportData(analysed, cache, "Bridge").overview.periodValidationErrors.rawArrayUnsafe;
+            Assert.Equal(new[] { 1, 1 }, errors.Select(e => validationErrorLines(e).Length));
+            Assert.Equal((calculated, xer), (errors[0].finishDateXerError.Value.actualDate, errors[0].finishDateXerError.Value.xerDate));
+            Assert.Equal((calculated, xer), (errors[1].startDateXerError.Value.actualDate, errors[1].startDateXerError.Value.xerDate));
+        }
+    }
+
+    [Fact]
     public void DrivingPathsFollowOnlyTheRelationshipsThatDrive()
     {
         var (partitioned, cache) = AnalyseBridge(Engine.BackwardPassTarget.ProjectFinish);

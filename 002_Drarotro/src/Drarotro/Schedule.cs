@@ -28,14 +28,15 @@ namespace Drarotro
         StartToFinish = 3,
     }
 
-    /// <summary>The project of a schedule; SourceFilePath is the XER file it was read from.</summary>
-    public sealed record ProjectInfo(int ProjectId, string ProjectName, FSharpValueOption<DateTime> DataDate, string SourceFilePath);
+    /// <summary>The project of a schedule; SourceFilePath is the XER file it was read from; CurrentFinish is the finish the file gives (scd_end_date).</summary>
+    public sealed record ProjectInfo(int ProjectId, string ProjectName, FSharpValueOption<DateTime> DataDate, string SourceFilePath, FSharpValueOption<DateTime> CurrentFinish = default);
 
     public sealed record WbsNode(int Id, FSharpValueOption<int> ParentNodeId, string ShortCode, string Name);
 
     /// <summary>
     /// An activity; TaskId is its id in the source file. ActualStart/ActualFinish are ValueNone
-    /// when the activity has no actual date; SuspendResume holds the suspend and resume dates.
+    /// when the activity has no actual date; SuspendResume holds the suspend and resume dates;
+    /// RemFinish is the remaining finish the file gives (reend_date).
     /// </summary>
     public sealed record Activity(
         int Id,
@@ -49,7 +50,8 @@ namespace Drarotro
         FSharpValueOption<DateTime> ActualFinish,
         ActivityConstraint ActivityConstraint,
         ValueTuple<FSharpValueOption<DateTime>, FSharpValueOption<DateTime>> SuspendResume,
-        FSharpValueOption<int> WbsNodeId);
+        FSharpValueOption<int> WbsNodeId,
+        FSharpValueOption<DateTime> RemFinish = default);
 
     public sealed record Relationship(int Id, int PredActId, int SuccActId, RelationshipType RelType, int Lag);
 

@@ -76,13 +76,16 @@ public static class XerScheduleReader
                 if (tableName.SequenceEqual("PROJECT"u8))
                 {
                     sawProjectTable = true;
-                    var columns = readColumns(reader, "PROJECT", new[] { "proj_id", "proj_short_name", "last_recalc_date" });
+                    // scd_end_date, the project's finish, may be absent (column -1)
+                    var columns = readTableColumns(reader, "PROJECT", new[] { "proj_id", "proj_short_name", "last_recalc_date", "scd_end_date" },
+                        FSharpFunc<KeyValuePair<string, int>, bool>.FromConverter(column => column.Value == -1 && column.Key != "scd_end_date"));
                     while ((hasLine = reader.tryReadLine(out line)) && line.StartsWith("%R\t"u8))
                     {
                         var row = splitRow(line, ref ranges);
                         if (tryParseInt(row[columns["proj_id"]], out var projId))
                         {
-                            projects.Add(new ProjectInfo(projId, encoding.GetString(row[columns["proj_short_name"]]), date(row[columns["last_recalc_date"]]), path));
+                            projects.Add(new ProjectInfo(projId, encoding.GetString(row[columns["proj_short_name"]]), date(row[columns["last_recalc_date"]]), path,
+                                columns["scd_end_date"] < 0 ? FSharpValueOption<DateTime>.ValueNone : date(row[columns["scd_end_date"]])));
                         }
                     }
                 }
@@ -137,7 +140,7 @@ public static class XerScheduleReader
                             date(row[columns["act_start_date"]]), date(row[columns["act_end_date"]]),
                             constraint(row[columns["cstr_type"]], row[columns["cstr_date"]], row[columns["cstr_type2"]], row[columns["cstr_date2"]]),
                             (date(row[columns["suspend_date"]]), date(row[columns["resume_date"]])),
-                            FSharpValueOption<int>.ValueNone);
+                            FSharpValueOption<int>.ValueNone, date(row[columns["reend_date"]]));
                         taskRows.Add(new TaskRow(projId, wbsId, clndrId, activity, date(row[columns["restart_date"]]), date(row[columns["reend_date"]])));
                     }
                 }
