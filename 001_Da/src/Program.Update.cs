@@ -170,7 +170,7 @@ namespace Da
             Framework.Log.Information("dataset analysed in {analysisTimeMs} ms", (long)elapsed.TotalMilliseconds);
             var parameters = partitioned.simulation.parameters;
             var target = parameters.dyi is Engine.BackwardPassTarget.Activity a ? activityHandle(partitioned, a.Item) : ElementHandle.ProjectFinish;
-            var report = Report.createReportData(partitioned, cache, name);
+            var report = Report.createReportData(model.AppCtx.database, datasetId, partitioned, cache, name);
             var sectionRows = model.ReportSections.Rows;
             sectionRows.Clear();
             sectionRows.AddRange(report.sections.rawArrayUnsafe.Select((section, id) => new Controls.SuperListBoxItem(id, section, -1, id == report.loadedSection ? 1 : 0, isSelectable: true)));
@@ -191,7 +191,7 @@ namespace Da
             var updated = dataset with
             {
                 Partitioned = partitioned,
-                Report = Report.createReportData(partitioned, dataset.Cache, dataset.Name),
+                Report = Report.createReportData(model.AppCtx.database, dataset.Id, partitioned, dataset.Cache, dataset.Name),
                 ViewState = viewState,
                 Simulation = dataset.Simulation with { NearCriticalThresholdHours = partitioned.simulation.parameters.dyj / 60d, IsEditingNearCritical = false },
             };

@@ -261,9 +261,10 @@ namespace Da
         /// <summary>
         /// The report of an analysed dataset: the overview (validation of each period, the
         /// cumulative chart, the load's resource-dependent and unaligned counts) and one PeriodData
-        /// per period, with the target and near-critical threshold the dataset was simulated with.
+        /// per period, with the target and near-critical threshold the dataset was simulated with;
+        /// the export starts from the dataset's last successful export (rememberExport), else the defaults.
         /// </summary>
-        public static ReportData createReportData(DelayCalculation.PartitionedDataset partitioned, DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache, string datasetName)
+        public static ReportData createReportData(Types.DatabaseMetadata database, Guid datasetId, DelayCalculation.PartitionedDataset partitioned, DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache, string datasetName)
         {
             var dataset = partitioned.dataset;
             var baseDate = dataset.baseDate;
@@ -309,7 +310,9 @@ namespace Da
                 snapshots.Sum(s => loadCount(s.warnings)), snapshots.Count(s => s.warnings.Length > 0),
                 snapshots.Sum(s => loadCount(s.errors)), snapshots.Count(s => s.errors.Length > 0));
             var sections = new[] { LoadedReportSection.ProjectOverview }.Concat(periods.Select((_, p) => LoadedReportSection.NewPeriod(p))).ToArray();
-            var exportVM = new ExportVM { ConsolidatedPath = getExportFilePath(datasetName, partitioned, null), SeparatedDirectory = getExportFolderPath(datasetName, partitioned, null), IsInConsolidatedMode = true };
+            string stored(string name, string otherwise) => Database.tryReadDatasetSetting(database, datasetId, name) is { IsSome: true } v ? v.Value : otherwise;
+            var exportVM = new ExportVM { ConsolidatedPath = stored(ReportDatasetLastSuccessfulExportPath, getExportFilePath(datasetName, partitioned, null)),
+                SeparatedDirectory = stored(ReportDatasetLastSuccessfulExportDirectory, getExportFolderPath(datasetName, partitioned, null)), IsInConsolidatedMode = stored(ReportDatasetLastSuccessfulExportWasConsolidated, "true") != "false" };
             return new ReportData(overview, new TypedIndexArray<PeriodData>(periods), 0, new TypedIndexArray<LoadedReportSection>(sections),
                 MapModule.Empty<int, (ActivityTimelineTransform, TimescaleRange)>(), vm, exportVM);
         }

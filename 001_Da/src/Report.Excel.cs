@@ -282,7 +282,7 @@ namespace Da
         }
 
         /// <summary>Stores the dataset's last successful export: its mode and its path or directory.</summary>
-        static void rememberExport(Types.DatabaseMetadata database, Guid datasetId, bool consolidated, string path)
+        internal static void rememberExport(Types.DatabaseMetadata database, Guid datasetId, bool consolidated, string path)
         {
             Database.tryWriteDatasetSetting(database, datasetId, ReportDatasetLastSuccessfulExportWasConsolidated, consolidated ? "true" : "false");
             Database.tryWriteDatasetSetting(database, datasetId, consolidated ? ReportDatasetLastSuccessfulExportPath : ReportDatasetLastSuccessfulExportDirectory, path);

@@ -19,6 +19,8 @@ public class ReportDataTests
 {
     static string DataFile(string name) => Path.Combine(AppContext.BaseDirectory, "data", name);
 
+    static readonly Types.DatabaseMetadata database = new(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"));
+
     /// <summary>The demo dataset analysed for its finish, its resource-dependent and unaligned activities left as loaded.</summary>
     static (PartitionedDataset, ScheduleInputsOutputsCache) Analyse()
     {
@@ -44,7 +46,7 @@ public class ReportDataTests
     static ReportData Report()
     {
         var (partitioned, cache) = Analyse();
-        return createReportData(partitioned, cache, "Demo");
+        return createReportData(database, Guid.Empty, partitioned, cache, "Demo");
     }
 
     [Fact]
@@ -77,7 +79,7 @@ public class ReportDataTests
         var changed = new[] { sims[0], sims[1] with { diff = sims[1].diff with { after = after } } };
         partitioned = partitioned with { simulation = partitioned.simulation with { periodSimulations = new TypedIndexArray<Simulation.DiffSimulation>(changed) } };
 
-        var report = createReportData(partitioned, cache, "Demo");
+        var report = createReportData(database, Guid.Empty, partitioned, cache, "Demo");
         var errors = report.overview.periodValidationErrors.rawArrayUnsafe;
 
         Assert.Empty(validationErrorLines(errors[0]));
@@ -106,7 +108,7 @@ public class ReportDataTests
         };
         partitioned = partitioned with { simulation = partitioned.simulation with { periodSimulations = new TypedIndexArray<Simulation.DiffSimulation>(new[] { sim, sims[1] }) } };
 
-        var period = createReportData(partitioned, cache, "Demo").periods.rawArrayUnsafe[0];
+        var period = createReportData(database, Guid.Empty, partitioned, cache, "Demo").periods.rawArrayUnsafe[0];
 
         // Procure's link to Test does not drive at the period start: the second set is two chains
         Assert.Equal(new[] { "1", "2.1", "2.2" }, period.drivingPaths.Select(p => p.id));
@@ -131,7 +133,7 @@ public class ReportDataTests
         foreach (var target in new[] { Engine.BackwardPassTarget.ProjectFinish, Engine.BackwardPassTarget.NewActivity(inspect) })
         {
             var (analysed, cache) = AnalyseBridge(target);
-            var errors = createReportData(analysed, cache, "Bridge").overview.periodValidationErrors.rawArrayUnsafe;
+            var errors = createReportData(database, Guid.Empty, analysed, cache, "Bridge").overview.periodValidationErrors.rawArrayUnsafe;
             Assert.Equal(new[] { 1, 1 }, errors.Select(e => validationErrorLines(e).Length));
             Assert.Equal((calculated, xer), (errors[0].finishDateXerError.Value.actualDate, errors[0].finishDateXerError.Value.xerDate));
             Assert.Equal((calculated, xer), (errors[1].startDateXerError.Value.actualDate, errors[1].startDateXerError.Value.xerDate));
@@ -144,7 +146,7 @@ public class ReportDataTests
         var (partitioned, cache) = AnalyseBridge(Engine.BackwardPassTarget.ProjectFinish);
         var codes = partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe;
 
-        var period = createReportData(partitioned, cache, "Bridge").periods.rawArrayUnsafe[1];
+        var period = createReportData(database, Guid.Empty, partitioned, cache, "Bridge").periods.rawArrayUnsafe[1];
 
         // after the revision M1050 is driven through A1045 (03-20 16:00), not by its link from A1040 (03-19 16:00)
         Assert.Equal(new[] { "1: A1020 A1040 M1050", "2: A1020 A1040 A1045+ M1050" },
@@ -169,6 +171,21 @@ public class ReportDataTests
         Assert.Equal(("4", 45, 2, "3", 30), (summary.Value.lastTrimmedPathName, summary.Value.lastTrimmedPathFinish, summary.Value.numTrimmedPaths, summary.Value.firstTrimmedPathName, summary.Value.firstTrimmedPathStart));
         Assert.Equal(new[] { true, false }, kept[1].acts.Select(a => a.willBeRemoved));
         Assert.Equal(new[] { false, true }, kept[2].acts.Select(a => a.wasAdded));
+    }
+
+    [Fact]
+    public void TheExportStartsFromTheDatasetsLastSuccessfulExport()
+    {
+        var (partitioned, cache) = Analyse();
+        var datasetId = Guid.NewGuid();
+        var defaults = createReportData(database, datasetId, partitioned, cache, "Demo").exportVM;
+        Assert.Equal((true, getExportFilePath("Demo", partitioned, null), getExportFolderPath("Demo", partitioned, null)),
+            (defaults.IsInConsolidatedMode, defaults.ConsolidatedPath, defaults.SeparatedDirectory));
+
+        rememberExport(database, datasetId, false, "/exports/demo");
+        var reopened = createReportData(database, datasetId, partitioned, cache, "Demo").exportVM;
+
+        Assert.Equal((false, defaults.ConsolidatedPath, "/exports/demo"), (reopened.IsInConsolidatedMode, reopened.ConsolidatedPath, reopened.SeparatedDirectory));
     }
 
     [Fact]
