@@ -143,8 +143,8 @@ namespace Da
         static double fraction(int instant, int start, int finish) =>
             instant == int.MaxValue || instant == int.MinValue || finish == start ? double.NaN : (double)(instant - start) / (finish - start);
 
-        /// <summary>The chains of a driving set: each activity's successors in it (by the relationships that exist in the snapshot), the sources and the number of chains from each activity.</summary>
-        static (List<int> sources, Dictionary<int, List<int>> succs, Dictionary<int, int> numPaths) drivingChains(Types.UnifiedNetwork network, DelayCalculation.UnifiedSnapshot snapshot, int[] drivingSet)
+        /// <summary>The chains of a driving set: each activity's successors in it (by the relationships that exist in the snapshot and drive, relIsDriving), the sources and the number of chains from each activity.</summary>
+        static (List<int> sources, Dictionary<int, List<int>> succs, Dictionary<int, int> numPaths) drivingChains(Types.UnifiedNetwork network, DelayCalculation.UnifiedSnapshot snapshot, TypedIndexArray<bool> relIsDriving, int[] drivingSet)
         {
             var members = new HashSet<int>(drivingSet);
             var succs = drivingSet.ToDictionary(a => a, _ => new List<int>());
@@ -155,7 +155,7 @@ namespace Da
                 for (var r = handle.start; r < handle.start + handle.count; r++)
                 {
                     var rel = network.succRels[r];
-                    if (members.Contains(rel.succId) && snapshot.relationshipExists[rel.id] && !succs[a].Contains(rel.succId))
+                    if (members.Contains(rel.succId) && snapshot.relationshipExists[rel.id] && relIsDriving.rawArrayUnsafe[rel.id] && !succs[a].Contains(rel.succId))
                     {
                         succs[a].Add(rel.succId);
                         hasPred.Add(rel.succId);
@@ -178,15 +178,15 @@ namespace Da
             return (sources, succs, numPaths);
         }
 
-        static PeriodSummaryDrivingPathsInfo summaryDrivingPaths(Types.UnifiedNetwork network, DelayCalculation.UnifiedSnapshot snapshot, DelayCalculation.CachedScheduleInputsAndOutputs inputsAndOutputs, int[] drivingSet, bool useBeforeNames)
+        static PeriodSummaryDrivingPathsInfo summaryDrivingPaths(Types.UnifiedNetwork network, DelayCalculation.UnifiedSnapshot snapshot, DelayCalculation.CachedScheduleInputsAndOutputs inputsAndOutputs, TypedIndexArray<bool> relIsDriving, int[] drivingSet, bool useBeforeNames)
         {
-            var (sources, succs, numPaths) = drivingChains(network, snapshot, drivingSet);
+            var (sources, succs, numPaths) = drivingChains(network, snapshot, relIsDriving, drivingSet);
             var fragments = CollectPaths(network, inputsAndOutputs, sources, succs, numPaths).Take(sources.Count).ToArray();
             return new PeriodSummaryDrivingPathsInfo(useBeforeNames, sources.Count, fragments, sources.Sum(s => numPaths[s]) - sources.Count);
         }
 
         /// <summary>One DrivingPathInfo per chain of each interval's driving set; activities added since the previous interval and removed by the next are marked.</summary>
-        static DrivingPathInfo[] periodDrivingPaths(Types.UnifiedNetwork network, DateTime baseDate, Simulation.DiffSimulation sim)
+        static DrivingPathInfo[] periodDrivingPaths(Types.UnifiedNetwork network, DateTime baseDate, Simulation.DiffSimulation sim, Func<int, TypedIndexArray<bool>> relIsDriving)
         {
             var sequence = sim.drivingPathsSequence;
             var sets = sequence.Select(interval => new HashSet<int>(sim.drivingPaths.rawArrayUnsafe[interval.pathsIdx])).ToArray();
@@ -197,7 +197,7 @@ namespace Da
             {
                 var interval = sequence[k];
                 var snapshot = interval.isLastInterval ? sim.diff.after : sim.diff.before;
-                var (sources, succs, numPaths) = drivingChains(network, snapshot, sim.drivingPaths.rawArrayUnsafe[interval.pathsIdx]);
+                var (sources, succs, numPaths) = drivingChains(network, snapshot, relIsDriving(k), sim.drivingPaths.rawArrayUnsafe[interval.pathsIdx]);
                 var chains = sources.SelectMany(s => Enumerable.Range(0, numPaths[s]).Select(j => (s, j))).ToArray();
                 for (var c = 0; c < chains.Length; c++)
                 {
@@ -255,15 +255,16 @@ namespace Da
             var snapshot = diff.after.activityExists[actId] ? diff.after : diff.before;
             var name = network.names.rawArrayUnsafe[snapshot.activityNames.rawArrayUnsafe[actId]];
             return new ActivitySummary(actId, network.activityCodes.rawArrayUnsafe[actId], name, remStart, remFinish, available, empty,
-                diff.after.activityFinishes.rawArrayUnsafe[actId] != int.MinValue, stats, timeline, nearCriticalThreshold, vm);
+                diff.after.schedule.Activities.rawArrayUnsafe[actId].ActualFinish.IsSome, stats, timeline, nearCriticalThreshold, vm);
         }
 
         /// <summary>
         /// The report of an analysed dataset: the overview (validation of each period, the
         /// cumulative chart, the load's resource-dependent and unaligned counts) and one PeriodData
-        /// per period, with the target and near-critical threshold the dataset was simulated with.
+        /// per period, with the target and near-critical threshold the dataset was simulated with;
+        /// the export starts from the dataset's last successful export (rememberExport), else the defaults.
         /// </summary>
-        public static ReportData createReportData(DelayCalculation.PartitionedDataset partitioned, DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache, string datasetName)
+        public static ReportData createReportData(Types.DatabaseMetadata database, Guid datasetId, DelayCalculation.PartitionedDataset partitioned, DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache, string datasetName)
         {
             var dataset = partitioned.dataset;
             var baseDate = dataset.baseDate;
@@ -284,18 +285,21 @@ namespace Da
                 var atStart = inputsOutputsCache.tryGet(new Simulation.SimulationPtr(p, -1));
                 var atEnd = revision == null ? FSharpValueOption<DelayCalculation.CachedScheduleInputsAndOutputs>.ValueNone : inputsOutputsCache.tryGet(new Simulation.SimulationPtr(p, revision.dxe));
                 var actIds = Enumerable.Range(0, diff.before.activityExists.Length)
-                    .Where(a => (diff.before.activityExists[a] && diff.before.activityFinishes.rawArrayUnsafe[a] == int.MinValue) || (diff.after.activityExists[a] && !diff.before.activityExists[a]));
+                    .Where(a => (diff.before.activityExists[a] && diff.before.schedule.Activities.rawArrayUnsafe[a].ActualFinish.IsNone) || (diff.after.activityExists[a] && !diff.before.activityExists[a]));
                 var sequence = sim.drivingPathsSequence;
                 var halfStep = sequence.Where(i => !i.isLastInterval).DefaultIfEmpty(sequence.FirstOrDefault()).Last();
+                // which relationships drive, where the driving set of the k-th interval was found: the period start, else the interval's first event
+                TypedIndexArray<bool> relIsDriving(int k) => DelayCalculation.scheduleAt(inputsOutputsCache, partitioned,
+                    new Simulation.SimulationPtr(p, k == 0 || sequence[k].firstEvent.IsNone ? -1 : sequence[k].firstEvent.Value)).backwardPassOutput.relIsDriving;
                 var summary = atStart.IsNone || sequence.Length == 0 ? null : new PeriodSummaryDrivingPaths(
-                    summaryDrivingPaths(network, diff.before, atStart.Value, sim.drivingPaths.rawArrayUnsafe[sequence[0].pathsIdx], true),
-                    summaryDrivingPaths(network, diff.before, atStart.Value, sim.drivingPaths.rawArrayUnsafe[halfStep.pathsIdx], true));
+                    summaryDrivingPaths(network, diff.before, atStart.Value, relIsDriving(0), sim.drivingPaths.rawArrayUnsafe[sequence[0].pathsIdx], true),
+                    summaryDrivingPaths(network, diff.before, atStart.Value, relIsDriving(Array.IndexOf(sequence, halfStep)), sim.drivingPaths.rawArrayUnsafe[halfStep.pathsIdx], true));
                 periods[p] = new PeriodData(diff.periodIndex, p + 1, p + 1, baseDate.AddMinutes(diff.before.dataDate), baseDate.AddMinutes(diff.after.dataDate),
                     DateRangeFragments(baseDate, p, diff), targetCode, nearCriticalThreshold,
                     events.Where(e => e.dxi is Simulation.SimulationEventDetail.ScheduleRevised).Sum(e => ((Simulation.SimulationEventDetail.ScheduleRevised)e.dxi).item.Length),
                     (sim.finishAtEnd - sim.finishAtMid) / 1440.0,
                     actIds.Select(a => activitySummary(partitioned, sim, atStart, atEnd, nearCriticalThreshold, vm, a)).ToArray(),
-                    summary, periodDrivingPaths(network, baseDate, sim), impactChartData(baseDate, sim), vm);
+                    summary, periodDrivingPaths(network, baseDate, sim, relIsDriving), impactChartData(baseDate, sim), vm);
             }
             var snapshots = dataset.snapshots.rawArrayUnsafe;
             var overview = new ProjectOverviewData(datasetName,
@@ -306,7 +310,9 @@ namespace Da
                 snapshots.Sum(s => loadCount(s.warnings)), snapshots.Count(s => s.warnings.Length > 0),
                 snapshots.Sum(s => loadCount(s.errors)), snapshots.Count(s => s.errors.Length > 0));
             var sections = new[] { LoadedReportSection.ProjectOverview }.Concat(periods.Select((_, p) => LoadedReportSection.NewPeriod(p))).ToArray();
-            var exportVM = new ExportVM { ConsolidatedPath = getExportFilePath(datasetName, partitioned, null), SeparatedDirectory = getExportFolderPath(datasetName, partitioned, null), IsInConsolidatedMode = true };
+            string stored(string name, string otherwise) => Database.tryReadDatasetSetting(database, datasetId, name) is { IsSome: true } v ? v.Value : otherwise;
+            var exportVM = new ExportVM { ConsolidatedPath = stored(ReportDatasetLastSuccessfulExportPath, getExportFilePath(datasetName, partitioned, null)),
+                SeparatedDirectory = stored(ReportDatasetLastSuccessfulExportDirectory, getExportFolderPath(datasetName, partitioned, null)), IsInConsolidatedMode = stored(ReportDatasetLastSuccessfulExportWasConsolidated, "true") != "false" };
             return new ReportData(overview, new TypedIndexArray<PeriodData>(periods), 0, new TypedIndexArray<LoadedReportSection>(sections),
                 MapModule.Empty<int, (ActivityTimelineTransform, TimescaleRange)>(), vm, exportVM);
         }

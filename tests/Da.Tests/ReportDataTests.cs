@@ -19,6 +19,8 @@ public class ReportDataTests
 {
     static string DataFile(string name) => Path.Combine(AppContext.BaseDirectory, "data", name);
 
+    static readonly Types.DatabaseMetadata database = new(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"));
+
     /// <summary>The demo dataset analysed for its finish, its resource-dependent and unaligned activities left as loaded.</summary>
     static (PartitionedDataset, ScheduleInputsOutputsCache) Analyse()
     {
@@ -28,10 +30,23 @@ public class ReportDataTests
         return (partitioned, cache);
     }
 
+    /// <summary>
+    /// Bridge (data/bridge, one 7-day 08:00-16:00 calendar): A1000 A1010 A1020 A1040 M1050 with a branch A1000 A1030 A1040.
+    /// bridge-3 is exported unrescheduled (finish and A1040 still 03-17 16:00, computed 03-19 16:00); bridge-4 adds A1045
+    /// between A1040 and M1050 and keeps A1040 - M1050.
+    /// </summary>
+    static (PartitionedDataset, ScheduleInputsOutputsCache) AnalyseBridge(Engine.BackwardPassTarget target)
+    {
+        var loaded = loadDataset(new[] { 2, 3, 4 }.Select(i => new SnapshotToLoad(DataFile($"bridge/bridge-{i}.xer"), 100)).ToArray(), true, "Bridge").ResultValue;
+        var result = partitionLoadedDataset(CancellationToken.None, new Progress<CalculationProgress>(), loaded, target, 0, new SchedulingOptions(false, false));
+        var (partitioned, cache) = ((Types.Cancellable<Tuple<PartitionedDataset, ScheduleInputsOutputsCache>>.Complete)result).Item;
+        return (partitioned, cache);
+    }
+
     static ReportData Report()
     {
         var (partitioned, cache) = Analyse();
-        return createReportData(partitioned, cache, "Demo");
+        return createReportData(database, Guid.Empty, partitioned, cache, "Demo");
     }
 
     [Fact]
@@ -64,7 +79,7 @@ public class ReportDataTests
         var changed = new[] { sims[0], sims[1] with { diff = sims[1].diff with { after = after } } };
         partitioned = partitioned with { simulation = partitioned.simulation with { periodSimulations = new TypedIndexArray<Simulation.DiffSimulation>(changed) } };
 
-        var report = createReportData(partitioned, cache, "Demo");
+        var report = createReportData(database, Guid.Empty, partitioned, cache, "Demo");
         var errors = report.overview.periodValidationErrors.rawArrayUnsafe;
 
         Assert.Empty(validationErrorLines(errors[0]));
@@ -77,7 +92,7 @@ public class ReportDataTests
     }
 
     [Fact]
-    public void APeriodWhoseDrivingPathChangesHasTwoPathsMarkingTheActivitiesThatChange()
+    public void APeriodWhoseDrivingPathChangesHasAPathPerDrivingChainMarkingTheActivitiesThatChange()
     {
         var (partitioned, cache) = Analyse();
         var codes = partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe;
@@ -93,17 +108,49 @@ public class ReportDataTests
         };
         partitioned = partitioned with { simulation = partitioned.simulation with { periodSimulations = new TypedIndexArray<Simulation.DiffSimulation>(new[] { sim, sims[1] }) } };
 
-        var period = createReportData(partitioned, cache, "Demo").periods.rawArrayUnsafe[0];
+        var period = createReportData(database, Guid.Empty, partitioned, cache, "Demo").periods.rawArrayUnsafe[0];
 
-        Assert.Equal(new[] { "1", "2" }, period.drivingPaths.Select(p => p.id));
+        // Procure's link to Test does not drive at the period start: the second set is two chains
+        Assert.Equal(new[] { "1", "2.1", "2.2" }, period.drivingPaths.Select(p => p.id));
         Assert.Equal(new[] { ("A1010", false, true), ("A1020", false, true), ("A1040", false, false), ("A1050", false, false) },
             period.drivingPaths[0].acts.Select(a => (codes[a.act], a.wasAdded, a.willBeRemoved)));
-        Assert.Equal(new[] { ("A1030", true, false), ("A1040", false, false), ("A1050", false, false) },
-            period.drivingPaths[1].acts.Select(a => (codes[a.act], a.wasAdded, a.willBeRemoved)));
+        Assert.Equal(new[] { ("A1030", true, false) }, period.drivingPaths[1].acts.Select(a => (codes[a.act], a.wasAdded, a.willBeRemoved)));
+        Assert.Equal(new[] { ("A1040", false, false), ("A1050", false, false) }, period.drivingPaths[2].acts.Select(a => (codes[a.act], a.wasAdded, a.willBeRemoved)));
         Assert.Equal((baseDate.AddMinutes(mid), true, false), (period.drivingPaths[1].start, period.drivingPaths[0].useBeforeNames, period.drivingPaths[1].useBeforeNames));
         var summary = period.summaryDrivingPaths;
         Assert.Equal(new[] { "A1010", "A1020", "A1040", "A1050" }, summary.start.pathFragments.Single().Select(f => f.actId));
         Assert.Equal(("A1010", "Design"), (summary.halfStep.pathFragments[0][0].actId, summary.halfStep.pathFragments[0][0].actName));
+    }
+
+    [Fact]
+    public void TheXerFinishesOfTheProjectAndOfATargetActivityAreValidated()
+    {
+        var (partitioned, _) = AnalyseBridge(Engine.BackwardPassTarget.ProjectFinish);
+        var inspect = Array.IndexOf(partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe, "A1040");
+        var (calculated, xer) = (new DateTime(2024, 3, 19, 16, 0, 0), new DateTime(2024, 3, 17, 16, 0, 0));
+
+        // bridge-3, unrescheduled, ends period 1 and starts period 2: one error each, on the project's and on A1040's finish alike
+        foreach (var target in new[] { Engine.BackwardPassTarget.ProjectFinish, Engine.BackwardPassTarget.NewActivity(inspect) })
+        {
+            var (analysed, cache) = AnalyseBridge(target);
+            var errors = createReportData(database, Guid.Empty, analysed, cache, "Bridge").overview.periodValidationErrors.rawArrayUnsafe;
+            Assert.Equal(new[] { 1, 1 }, errors.Select(e => validationErrorLines(e).Length));
+            Assert.Equal((calculated, xer), (errors[0].finishDateXerError.Value.actualDate, errors[0].finishDateXerError.Value.xerDate));
+            Assert.Equal((calculated, xer), (errors[1].startDateXerError.Value.actualDate, errors[1].startDateXerError.Value.xerDate));
+        }
+    }
+
+    [Fact]
+    public void DrivingPathsFollowOnlyTheRelationshipsThatDrive()
+    {
+        var (partitioned, cache) = AnalyseBridge(Engine.BackwardPassTarget.ProjectFinish);
+        var codes = partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe;
+
+        var period = createReportData(database, Guid.Empty, partitioned, cache, "Bridge").periods.rawArrayUnsafe[1];
+
+        // after the revision M1050 is driven through A1045 (03-20 16:00), not by its link from A1040 (03-19 16:00)
+        Assert.Equal(new[] { "1: A1020 A1040 M1050", "2: A1020 A1040 A1045+ M1050" },
+            period.drivingPaths.Select(p => p.id + ": " + string.Join(" ", p.acts.Select(a => codes[a.act] + (a.wasAdded ? "+" : "")))));
     }
 
     static DrivingPathInfo DrivingPath(string id, params int[] acts) =>
@@ -124,6 +171,21 @@ public class ReportDataTests
         Assert.Equal(("4", 45, 2, "3", 30), (summary.Value.lastTrimmedPathName, summary.Value.lastTrimmedPathFinish, summary.Value.numTrimmedPaths, summary.Value.firstTrimmedPathName, summary.Value.firstTrimmedPathStart));
         Assert.Equal(new[] { true, false }, kept[1].acts.Select(a => a.willBeRemoved));
         Assert.Equal(new[] { false, true }, kept[2].acts.Select(a => a.wasAdded));
+    }
+
+    [Fact]
+    public void TheExportStartsFromTheDatasetsLastSuccessfulExport()
+    {
+        var (partitioned, cache) = Analyse();
+        var datasetId = Guid.NewGuid();
+        var defaults = createReportData(database, datasetId, partitioned, cache, "Demo").exportVM;
+        Assert.Equal((true, getExportFilePath("Demo", partitioned, null), getExportFolderPath("Demo", partitioned, null)),
+            (defaults.IsInConsolidatedMode, defaults.ConsolidatedPath, defaults.SeparatedDirectory));
+
+        rememberExport(database, datasetId, false, "/exports/demo");
+        var reopened = createReportData(database, datasetId, partitioned, cache, "Demo").exportVM;
+
+        Assert.Equal((false, defaults.ConsolidatedPath, "/exports/demo"), (reopened.IsInConsolidatedMode, reopened.ConsolidatedPath, reopened.SeparatedDirectory));
     }
 
     [Fact]
