@@ -58,7 +58,7 @@ namespace Da
 
         public sealed record UnifiedDataset(DateTime baseDate, string name, TypedIndexArray<UnifiedSnapshot> snapshots, UnifiedSchedule<ProcessedCalendar> schedule);
 
-        public sealed record DatasetSimulation(Simulation.SimulationParameters parameters, TypedIndexArray<Simulation.DiffSimulation> periodSimulations);
+        public sealed record DatasetSimulation(Simulation.SimulationParameters parameters, TypedIndexArray<Simulation.DiffSimulation> periodSimulations, SchedulingOptions options);
 
         /// <summary>An analysed dataset: the unified snapshots (the source of reanalysis), the period simulations and their timeline.</summary>
         public sealed record PartitionedDataset(UnifiedDataset dataset, DatasetSimulation simulation, Timeline timeline);
@@ -84,6 +84,17 @@ namespace Da
             public FSharpValueOption<CachedScheduleInputsAndOutputs> tryGet(Simulation.SimulationPtr ptr)
             {
                 lock (entries) return UtilFs.General.__neced109b72586d28fcac4bd5(entries, ptr);
+            }
+
+            /// <summary>Holds the entries of other alone, in one step.</summary>
+            public void ReplaceWith(ScheduleInputsOutputsCache other)
+            {
+                lock (entries)
+                {
+                    entries.Clear();
+                    foreach (var pair in other.entries)
+                        entries[pair.Key] = pair.Value;
+                }
             }
         }
 
@@ -369,8 +380,9 @@ namespace Da
 
         /// <summary>
         /// The inputs and outputs at a point of the simulation: from the cache, else the point's period
-        /// replayed from its start to the end of the point's event with the options of the start's
-        /// inputs (then cached).
+        /// replayed with the analysis's options to the end of the point's event (to the period's
+        /// start for the start), taking the point's own entry where the replay makes one (the start,
+        /// the revisions), else the state it reached (then cached).
         /// </summary>
         public static CachedScheduleInputsAndOutputs scheduleAt(ScheduleInputsOutputsCache cache, PartitionedDataset partitioned, Simulation.SimulationPtr ptr)
         {
@@ -378,25 +390,25 @@ namespace Da
             if (cached.IsSome)
                 return cached.Value;
             var sim = partitioned.simulation.periodSimulations.rawArrayUnsafe[ptr.periodIdx];
-            var start = cache.tryGet(new Simulation.SimulationPtr(ptr.periodIdx, -1)).Value.inputs;
-            var options = new SchedulingOptions(start.useProgressOverride, start.ignoreRetainedLogicForStartToStart);
             CachedScheduleInputsAndOutputs replayed = null;
             Simulation.simulateDiff(CancellationToken.None, FSharpFunc<double, Unit>.FromConverter(_ => null), partitioned.simulation.parameters, sim.diff,
-                snapshot => createInputs(partitioned.dataset, snapshot, options), (int)partitioned.dataset.baseDate.TimeOfDay.TotalMinutes,
-                (point, entry) => replayed ??= point.eventIdx >= 0 ? entry : null, sim.events.rawArrayUnsafe[ptr.eventIdx].dxg);
+                snapshot => createInputs(partitioned.dataset, snapshot, partitioned.simulation.options), (int)partitioned.dataset.baseDate.TimeOfDay.TotalMinutes,
+                (point, entry) => replayed = point.eventIdx == ptr.eventIdx || replayed == null && point.eventIdx >= 0 ? entry : replayed, ptr.eventIdx < 0 ? sim.diff.before.dataDate : sim.events.rawArrayUnsafe[ptr.eventIdx].dxg);
             cache.Add(ptr, replayed);
             return replayed;
         }
 
         /// <summary>
         /// Simulates every period of the unified dataset with the target and near-critical
-        /// threshold, filling cache; progress says the period and the percent of it done.
+        /// threshold; cache gets the points computed once all periods are done and no cancel came
+        /// (a cancelled run leaves it as it was); progress says the period and the percent of it done.
         /// </summary>
         public static Cancellable<PartitionedDataset> simulateDataset(CancellationToken token, IProgress<CalculationProgress> progress, ScheduleInputsOutputsCache cache,
             Engine.BackwardPassTarget target, int nearCriticalMinutes, SchedulingOptions options, UnifiedDataset dataset)
         {
             try
             {
+                var computed = new ScheduleInputsOutputsCache();
                 var parameters = new Simulation.SimulationParameters(target, nearCriticalMinutes);
                 var diffs = createDiffs(dataset);
                 var simulations = new Simulation.DiffSimulation[diffs.Length];
@@ -412,14 +424,15 @@ namespace Da
                             progress.Report(new CalculationProgress(step, diffs.Length, description, (int)(fraction * 100)));
                             return null;
                         }),
-                        parameters, diffs[p], snapshot => createInputs(dataset, snapshot, options), dayOffset, cache.Add);
+                        parameters, diffs[p], snapshot => createInputs(dataset, snapshot, options), dayOffset, computed.Add);
                 }
+                token.ThrowIfCancellationRequested();
+                cache.ReplaceWith(computed);
                 var periodSimulations = new TypedIndexArray<Simulation.DiffSimulation>(simulations);
-                return Cancellable<PartitionedDataset>.NewComplete(new PartitionedDataset(dataset, new DatasetSimulation(parameters, periodSimulations), TimelineModule.create(periodSimulations)));
+                return Cancellable<PartitionedDataset>.NewComplete(new PartitionedDataset(dataset, new DatasetSimulation(parameters, periodSimulations, options), TimelineModule.create(periodSimulations)));
             }
             catch (OperationCanceledException) when (token.IsCancellationRequested)
             {
-                cache.Clear();
                 return Cancellable<PartitionedDataset>.Canceled;
             }
         }

@@ -375,7 +375,7 @@ namespace Da
                         }
                         catch (Exception ex)
                         {
-                            // e.g. a request for a dataset whose cache a reanalysis cleared: the next request follows
+                            // the next request follows
                             Framework.Log.Error(ex, "gantt structure request failed");
                             continue;
                         }

@@ -65,6 +65,8 @@ public class AnalysisTests
         var ptr = TimelineModule.convertToSimPtr(partitioned.timeline, TimelineModule.convertToEventPtr(new TimelineNodePtr(top, Min(1, 22, 8))));
         Assert.Equal(new Simulation.SimulationPtr(1, periods[1].events.rawArrayUnsafe.Length - 1), ptr);
         Assert.True(cache.tryGet(ptr).IsSome);
+        // replayed from an empty cache (as after a cancelled reanalysis), the revision holds Test's 64 hours
+        Assert.Equal(Min(2, 5, 16), scheduleAt(new ScheduleInputsOutputsCache(), partitioned, ptr).forwardPassOutput.projectFinish);
         // on a period node, the last event begun by the instant: Design stalling on 01-10 (event 6, after its finish jump, event 5)
         Assert.Equal(new Simulation.SimulationPtr(0, 6), TimelineModule.convertToSimPtr(partitioned.timeline, new TimelineEventPtr(partitioned.timeline.periodRoots.rawArrayUnsafe[0].idx, Min(1, 10, 12))));
     }

@@ -164,14 +164,13 @@ public class GanttTests
     public void ARequestThatFailsLeavesTheStructureProcessorServingTheNextOne()
     {
         var screen = new Screen();
-        // a reanalysis clears the cache while a request for the old dataset is pending
-        screen.cache.Clear();
-        screen.state = setIsGroupedByWbs(screen.database, screen.datasetId, screen.partitioned, screen.instant, false, screen.state);
+        // a request for a period the dataset does not have
+        screen.state.structureProcessor.SubmitRequest(new StructureRequest(true, screen.partitioned, new Simulation.SimulationPtr(9, -1), screen.state.filterGroupSortOptions));
         Assert.False(screen.Dispatched(500));
 
         var reanalysed = ((Types.Cancellable<PartitionedDataset>.Complete)resimulationPipeline(CancellationToken.None, new Progress<CalculationProgress>(), null, screen.cache,
             Engine.BackwardPassTarget.ProjectFinish, 2400, new SchedulingOptions(false, false), (object)null, screen.partitioned.dataset)).Item;
-        Assert.Equal(6, screen.Apply(updateViewStateAfterReanalysis(screen.control, reanalysed, FSharpValueOption<TimelineEventPtr>.NewValueSome(screen.instant), screen.state)).Length);
+        Assert.Equal(10, screen.Apply(updateViewStateAfterReanalysis(screen.control, reanalysed, FSharpValueOption<TimelineEventPtr>.NewValueSome(screen.instant), screen.state)).Length);
     }
 
     [Fact]

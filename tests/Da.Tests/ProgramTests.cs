@@ -21,8 +21,8 @@ public class ProgramTests
 
     bool shutDown;
 
-    Model Init() =>
-        init(new Types.ApplicationContext(new Types.DatabaseMetadata(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"))), new DispatchHolder(), () => shutDown = true).Item1;
+    Model Init(FSharpFunc<Msg, Unit> dispatch = null) =>
+        init(new Types.ApplicationContext(new Types.DatabaseMetadata(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"))), new DispatchHolder { dispatch = dispatch }, () => shutDown = true).Item1;
 
     /// <summary>The messages the commands send, waiting for those sent in the background.</summary>
     static Msg[] Run(Cmds cmds, int expected = 1)
@@ -44,12 +44,12 @@ public class ProgramTests
     }
 
     /// <summary>The demo dataset as the dataset dialog hands it on (DatasetLoaded), analysed in the background.</summary>
-    Model WithDataset()
+    Model WithDataset(FSharpFunc<Msg, Unit> dispatch = null)
     {
         var loaded = loadDataset(new[] { 1, 2, 3 }.Select(i => new SnapshotToLoad(DataFile($"snapshots/demo-{i}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
         var stored = new DatasetManagement.StoredDataset(Guid.NewGuid(), 0, DataFile("snapshots"), "Demo", DateTime.Now, DateTime.Now);
         var model = UpdateThrough(Msg.NewDatasetManagement(DatasetManagement.Msg.NewExternal(DatasetManagement.ExternalMsg.NewDatasetLoaded(stored, "Demo",
-            convertResourceDependentActivities(alignUnalignedActivities(loaded))))), Init());
+            convertResourceDependentActivities(alignUnalignedActivities(loaded))))), Init(dispatch));
         Assert.Equal((ModalDisplay.NoModal, "Demo"), (model.Modal, model.Title));
         return model;
     }
@@ -141,6 +141,66 @@ public class ProgramTests
         Assert.Equal(ModalDisplay.NoModal, cancelled.Modal);
         Assert.Equal(Engine.BackwardPassTarget.ProjectFinish, cancelled.Dataset.Value.Simulation.BackwardPassTarget);
         Assert.Equal(ElementHandle.ProjectFinish, cancelled.Dataset.Value.Simulation.TargetHandle);
+    }
+
+    /// <summary>Cancels as the processing window's Cancel does (CancelDatasetProcessing) once the analysis has simulated the percent of the period.</summary>
+    sealed class CancelInPeriod(int period, int percent, Func<Model> cancel) : IProgress<CalculationProgress>
+    {
+        internal Model cancelled;
+
+        public void Report(CalculationProgress progress)
+        {
+            if ((progress.step, progress.percent) == (period, percent))
+                cancelled ??= cancel();
+        }
+    }
+
+    /// <summary>
+    /// The Gantt shows the driving path (its filter on) of the project finish; Procure (A1030, float
+    /// 56 h) is made the target, and the reanalysis cancelled as period 1 begins or as period 2, the
+    /// last, ends (after the simulation's last look at the cancel). The restored Gantt and schedule
+    /// details at period 1's start, then at period 2's, are the project finish's: Design - Build -
+    /// Test - Finish to 01-30 16:00, then Build - Test - Finish to 01-31 16:00, critical these alone
+    /// (Procure's driving path would be Design - Procure).
+    /// </summary>
+    [Theory]
+    [InlineData(1, 0)]
+    [InlineData(2, 100)]
+    public void AReanalysisCancelledInAPeriodLeavesThePreviousTargetsScheduleAtEachPeriodsStart(int period, int percent)
+    {
+        var structureUpdates = new SemaphoreSlim(0);
+        var model = WithDataset(FSharpFunc<Msg, Unit>.FromConverter(msg => { if (msg.IsUpdateGanttStructure) structureUpdates.Release(); return null; }));
+        Model Applied(Model updated)
+        {
+            Assert.True(structureUpdates.Wait(10000));
+            return update(Msg.UpdateGanttStructure, updated).Item1;
+        }
+        model = Applied(model);
+        model = Applied(update(Msg.NewSetGanttIsFilteringEnabled(true), model).Item1);
+        model = Applied(update(Msg.NewSetGanttFilterIsActive(Gantt.BuiltInActivityFilter.DrivingPath, true), model).Item1);
+
+        var (processing, _) = update(Msg.NewSetTargetActivityView(new ElementHandle(FSharpValueOption<int>.NewValueSome(3), "A1030", "Procure")), model);
+        var cancel = new CancelInPeriod(period, percent, () => update(Msg.NewCancelDatasetProcessing(((ModalDisplay.Processing)processing.Modal).Restore), processing).Item1);
+        Assert.True(RunResimulationWithTarget(processing.AppCtx, processing, processing.Dataset.Value, Engine.BackwardPassTarget.NewActivity(3), cancel, Task.CompletedTask).Result.IsCanceled);
+
+        var data = model.Dataset.Value.Partitioned.dataset;
+        void AssertShown(Model shown, string drivingPath, int finishDay, int critical)
+        {
+            Assert.Equal(drivingPath, string.Join(" ", shown.GanttControl.Rows.Select(row => shown.GanttRepository.GetRowData(row) switch
+            {
+                Gantt.GanttRowData.ActivityRow act => data.schedule.data.network.activityCodes.rawArrayUnsafe[act.Item1],
+                Gantt.GanttRowData.WbsRow wbs => data.schedule.data.wbsNodes.rawArrayUnsafe[wbs.Item].ehy,
+                _ => null
+            })));
+            var details = shown.Dataset.Value.ViewState.scheduleDetailsManager.currentInfo;
+            Assert.Equal((Calendars.dateTimeToMin(data.baseDate, new DateTime(2024, 1, finishDay, 16, 0, 0)), critical), (details.projectFinish, details.numCritical));
+        }
+        model = Applied(cancel.cancelled);
+        AssertShown(model, "DEMO CON A1020 T A1040 A1050 ENG A1010", 30, 4);
+        var root = model.Dataset.Value.Partitioned.timeline.periodRoots.rawArrayUnsafe[1];
+        AssertShown(Applied(update(Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, Controls.SuperListBoxSelectionOffsetMode>>.NewValueSome(
+            new(FSharpValueOption<int>.NewValueSome(root.startInstant), false, root.idx, Controls.SuperListBoxSelectionOffsetMode.SelectNodeWith_startTime))), model).Item1),
+            "DEMO CON A1020 T A1040 A1050", 31, 3);
     }
 
     [Fact]
