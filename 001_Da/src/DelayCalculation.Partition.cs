@@ -263,8 +263,8 @@ namespace Da
                     {
                         nameIds[i] = activityNames[(i, act.Name)];
                         ordinals[i] = act.Id;
-                        if (act.WbsNodeId.IsSome)
-                            wbsIds[i] = activityWbsNodeIds[i] = nodeGlobalIdsBySnapshot[s].rawArrayUnsafe[act.WbsNodeId.Value];
+                        // an activity the reader leaves without a WBS node is in the project node (appended last)
+                        wbsIds[i] = activityWbsNodeIds[i] = nodeGlobalIdsBySnapshot[s].rawArrayUnsafe[act.WbsNodeId.IsSome ? act.WbsNodeId.Value : schedule.WbsNodes.rawArrayUnsafe.Length];
                         activityCalendarIds[i] = act.CalendarId;
                         if (act.ActualFinish.IsSome)
                             finishes[i] = dateTimeToMin(baseDate, act.ActualFinish.Value);

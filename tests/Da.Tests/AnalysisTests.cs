@@ -20,9 +20,11 @@ public class AnalysisTests
 
     static readonly SchedulingOptions options = new SchedulingOptions(false, false);
 
-    internal static (PartitionedDataset, ScheduleInputsOutputsCache) Analyse(int nearCriticalMinutes = 0)
+    /// <summary>The snapshots named (data/snapshots, the demo's three by default) loaded and analysed.</summary>
+    internal static (PartitionedDataset, ScheduleInputsOutputsCache) Analyse(int nearCriticalMinutes = 0, params string[] snapshots)
     {
-        var loaded = loadDataset(new[] { 1, 2, 3 }.Select(i => new SnapshotToLoad(DataFile($"snapshots/demo-{i}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
+        var files = snapshots.Length > 0 ? snapshots : new[] { "demo-1", "demo-2", "demo-3" };
+        var loaded = loadDataset(files.Select(name => new SnapshotToLoad(DataFile($"snapshots/{name}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
         var result = partitionLoadedDataset(CancellationToken.None, new Progress<CalculationProgress>(), convertResourceDependentActivities(alignUnalignedActivities(loaded)),
             Engine.BackwardPassTarget.ProjectFinish, nearCriticalMinutes, options);
         var complete = ((Types.Cancellable<Tuple<PartitionedDataset, ScheduleInputsOutputsCache>>.Complete)result).Item;

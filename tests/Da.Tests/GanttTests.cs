@@ -42,12 +42,15 @@ public class GanttTests
         internal readonly TimelineEventPtr instant;
         internal GanttViewState state;
 
-        internal Screen(DatabaseMetadata database = null, Guid datasetId = default)
+        /// <summary>The demo dataset at 01-16 12:00; or the snapshots named at their first period's start.</summary>
+        internal Screen(DatabaseMetadata database = null, Guid datasetId = default, params string[] snapshots)
         {
             this.database = database ?? new DatabaseMetadata(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"));
             this.datasetId = datasetId == default ? Guid.NewGuid() : datasetId;
-            (partitioned, cache) = AnalysisTests.Analyse(2400);
-            instant = new TimelineEventPtr(partitioned.timeline.periodRoots.rawArrayUnsafe[1].idx, Calendars.dateTimeToMin(partitioned.dataset.baseDate, new DateTime(2024, 1, 16, 12, 0, 0)));
+            (partitioned, cache) = AnalysisTests.Analyse(2400, snapshots);
+            var first = partitioned.timeline.periodRoots.rawArrayUnsafe[0];
+            instant = snapshots.Length > 0 ? new TimelineEventPtr(first.idx, first.startInstant)
+                : new TimelineEventPtr(partitioned.timeline.periodRoots.rawArrayUnsafe[1].idx, Calendars.dateTimeToMin(partitioned.dataset.baseDate, new DateTime(2024, 1, 16, 12, 0, 0)));
             state = initViewState(this.database, this.datasetId, cache, FSharpFunc<Unit, Unit>.FromConverter(_ => { updated.Release(); return null; }),
                 predsGrid, predsSlim, succsGrid, succsSlim, activityDetails, wbsNodeDetails, new ScheduleDetailsController(), null, null);
             Apply(updateViewStateAfterReanalysis(control, partitioned, FSharpValueOption<TimelineEventPtr>.NewValueSome(instant), state));
@@ -127,6 +130,17 @@ public class GanttTests
         Assert.Equal(10, screen.control.Rows.Count);
         screen.state = collapseAll(screen.database, screen.datasetId, screen.control, screen.state);
         Assert.Equal(new[] { "DEMO" }, screen.Rows());
+    }
+
+    [Fact]
+    public void AnActivityInTheProjectNodeIsShownUnderIt()
+    {
+        // plant-2 and plant-3: B300, a finish milestone in the project node PLT; B220 only in plant-3
+        var screen = new Screen(null, default, "plant-2", "plant-3");
+
+        Assert.Equal(new[] { "PLT", "B300", "CIV", "B100", "FND", "B110", "B120", "MEC", "B200", "B210" }, screen.Rows());
+        screen.Select(Array.IndexOf(screen.partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe, "B300"));
+        Assert.Equal(Some(1), screen.state.selectedRow);
     }
 
     [Fact]
