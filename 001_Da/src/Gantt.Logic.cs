@@ -704,7 +704,7 @@ namespace Da
         {
             var periods = partitioned.timeline.periodRoots.rawArrayUnsafe;
             ganttControl.SetSessionParams(new GanttControlSessionParams(new CoordinateInterval(periods[0].startInstant, periods[^1].finishInstant)));
-            var simPtr = timelineEvtPtr.IsSome ? TimelineModule.convertToSimPtr(partitioned.timeline, timelineEvtPtr.Value) : new SimulationPtr(0, -1);
+            var simPtr = TimelineModule.convertToSimPtr(partitioned.timeline, timelineEvtPtr.IsSome ? timelineEvtPtr.Value : new TimelineEventPtr(periods[0].idx, periods[0].startInstant));
             viewState.structureProcessor.SubmitRequest(new StructureRequest(true, partitioned, simPtr, viewState.filterGroupSortOptions));
             var cache = viewState.structureProcessor.inputsOutputsCache;
             viewState.scheduleDetailsManager.SetDataset(cache, partitioned, simPtr);

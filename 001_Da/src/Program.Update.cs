@@ -139,9 +139,11 @@ namespace Da
         static Simulation.SimulationPtr simPtr(DatasetModel dataset) =>
             TimelineModule.convertToSimPtr(dataset.Partitioned.timeline, eventPtr(dataset));
 
-        static TimelineEventPtr eventPtr(DatasetModel dataset) =>
-            dataset.CurrentInstant.IsSome ? TimelineModule.convertToEventPtr(dataset.CurrentInstant.Value)
-            : new TimelineEventPtr(0, dataset.Partitioned.timeline.nodes[0].startInstant);
+        static TimelineEventPtr eventPtr(DatasetModel dataset) => TimelineModule.convertToEventPtr(nodePtr(dataset));
+
+        /// <summary>The current instant, else the default one: the first period's start.</summary>
+        static TimelineNodePtr nodePtr(DatasetModel dataset) =>
+            dataset.CurrentInstant.IsSome ? dataset.CurrentInstant.Value : new TimelineNodePtr(dataset.Partitioned.timeline.nodes[0], dataset.Partitioned.timeline.nodes[0].startInstant);
 
         static FSharpValueOption<TimelineEventPtr> currentEventPtr(DatasetModel dataset) =>
             dataset.CurrentInstant.IsSome ? FSharpValueOption<TimelineEventPtr>.NewValueSome(eventPtr(dataset)) : FSharpValueOption<TimelineEventPtr>.ValueNone;
@@ -474,9 +476,9 @@ namespace Da
                 case 35: // CloseGanttExport
                     return noCmd(model with { Modal = ModalDisplay.NoModal });
                 case 18: // GanttMoveSelectionDown
-                    return dataset.CurrentInstant.IsSome ? MoveSelectedRowDown(model, dataset, dataset.CurrentInstant.Value) : noCmd(model);
+                    return MoveSelectedRowDown(model, dataset, nodePtr(dataset));
                 case 19: // GanttMoveSelectionUp
-                    return dataset.CurrentInstant.IsSome ? MoveSelectedRowUp(model, dataset, dataset.CurrentInstant.Value) : noCmd(model);
+                    return MoveSelectedRowUp(model, dataset, nodePtr(dataset));
                 case 28: // UpdateGanttStructure
                     return withViewState(Gantt.updateGanttStructure(model.GanttControl, model.GanttRepository, viewState));
                 case 29: // GanttCollapseAll

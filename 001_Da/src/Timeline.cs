@@ -59,7 +59,7 @@ namespace Da
 
         /// <summary>
         /// The point of the simulation a pointer shows: an event node's event; on a period node, the
-        /// last event starting at or before the instant (-1, the period start, before any).
+        /// state at the instant, after the last event finished by then (-1, the period start, before any).
         /// </summary>
         public static Simulation.SimulationPtr convertToSimPtr(Timeline timeline, TimelineEventPtr ptr)
         {
@@ -72,7 +72,7 @@ namespace Da
                 case TimelineNodeType.TimelinePeriod p:
                     int eventIdx = -1;
                     foreach (var node in timeline.timelineEventNodesByPeriod.rawArrayUnsafe[p.item.periodIdx].eventNodes)
-                        if (node.ty is TimelineNodeType.SimulationEvent ev && node.startInstant <= ptr.instant && ev.item.eventIdx > eventIdx)
+                        if (node.ty is TimelineNodeType.SimulationEvent ev && node.finishInstant <= ptr.instant && ev.item.eventIdx > eventIdx)
                             eventIdx = ev.item.eventIdx;
                     return new Simulation.SimulationPtr(p.item.periodIdx, eventIdx);
                 default:

@@ -67,8 +67,8 @@ public class AnalysisTests
         var ptr = TimelineModule.convertToSimPtr(partitioned.timeline, TimelineModule.convertToEventPtr(new TimelineNodePtr(top, Min(1, 22, 8))));
         Assert.Equal(new Simulation.SimulationPtr(1, periods[1].events.rawArrayUnsafe.Length - 1), ptr);
         Assert.True(cache.tryGet(ptr).IsSome);
-        // on a period node, the last event begun by the instant: Design stalling on 01-10 (event 6, after its finish jump, event 5)
-        Assert.Equal(new Simulation.SimulationPtr(0, 6), TimelineModule.convertToSimPtr(partitioned.timeline, new TimelineEventPtr(partitioned.timeline.periodRoots.rawArrayUnsafe[0].idx, Min(1, 10, 12))));
+        // on a period node, the state after the last event finished by the instant: at 01-10 12:00 Design's finish jump at 08:00 (event 5), not its stalling to 16:00 (event 6)
+        Assert.Equal(new Simulation.SimulationPtr(0, 5), TimelineModule.convertToSimPtr(partitioned.timeline, new TimelineEventPtr(partitioned.timeline.periodRoots.rawArrayUnsafe[0].idx, Min(1, 10, 12))));
     }
 
     [Fact]

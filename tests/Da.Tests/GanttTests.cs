@@ -1,9 +1,9 @@
 /*
  * The Gantt over the demo dataset (data/snapshots, analysed as AnalysisTests does, near-critical
- * up to 40 hours) at 01-16 12:00 in period 2: the point SimulationPtr(1, 2), replayed to 01-17
- * 00:00. There Start and Design are done, Build (started 01-11, 48 h left) and Procure (started
- * 01-15, 8 h left) run, Test and Finish wait; total floats: Start 96 h, Design 32 h, Procure 40 h,
- * the rest 0. Ids 0..5: A1000 Start, A1010 Design, A1020 Build, A1030 Procure, A1040 Test, A1050
+ * up to 40 hours) at 01-16 12:00 in period 2: the state after the last event finished by then, the
+ * point SimulationPtr(1, 1), replayed to 01-16 08:00. There Start and Design are done, Build
+ * (started 01-11, 56 h left) and Procure (started 01-15, 16 h left) run, Test and Finish wait;
+ * total floats: Start 88 h, Design 24 h, Procure 40 h, the rest 0. Ids 0..5: A1000 Start, A1010 Design, A1020 Build, A1030 Procure, A1040 Test, A1050
  * Finish. WBS: DEMO > CON (Build, Procure) > T (Test, Finish), DEMO > ENG (Start, Design).
  */
 using Controls;
@@ -101,7 +101,7 @@ public class GanttTests
         Assert.Equal(new[] { "A1000", "A1010", "A1020", "A1030", "A1040", "A1050" }, screen.Sorted(ActivitySortField.ActivityId, true));
         Assert.Equal(new[] { "A1000", "A1010", "A1020", "A1030", "A1040", "A1050" }, screen.Sorted(ActivitySortField.TopoOrdinal, true));
         Assert.Equal(new[] { "A1050", "A1040", "A1030", "A1020", "A1010", "A1000" }, screen.Sorted(ActivitySortField.TopoOrdinal, false));
-        // Build and Procure both start 01-17 08:00, Test and Finish both finish 01-31 16:00
+        // Build and Procure both start 01-16 08:00, Test and Finish both finish 01-31 16:00
         Assert.Equal(new[] { "A1050", "A1040", "A1020", "A1030", "A1010", "A1000" }, screen.Sorted(ActivitySortField.RemainingEarlyStart, false));
         Assert.Equal(new[] { "A1000", "A1010", "A1020", "A1030", "A1040", "A1050" }, screen.Sorted(ActivitySortField.RemainingEarlyStart, true));
         Assert.Equal(new[] { "A1000", "A1010", "A1030", "A1020", "A1040", "A1050" }, screen.Sorted(ActivitySortField.RemainingEarlyFinish, true));
@@ -271,9 +271,9 @@ public class GanttTests
         var screen = new Screen();
         screen.Select(2);
 
-        Assert.Equal(new SelectedActivityInfoValues("A1020", "Build", "DEMO.CON", 2880, screen.Min(11, 8), int.MaxValue, screen.Min(17, 8), screen.Min(24, 16), 0, true, 1, 2), screen.activityDetails.Values.Value);
-        // two days later than at 01-15 08:00, no later to finish
-        Assert.Equal(new SelectedActivityInfoTrends(2880, 0, 0), screen.activityDetails.Trends.Value);
+        Assert.Equal(new SelectedActivityInfoValues("A1020", "Build", "DEMO.CON", 3360, screen.Min(11, 8), int.MaxValue, screen.Min(16, 8), screen.Min(24, 16), 0, true, 1, 2), screen.activityDetails.Values.Value);
+        // a day later than at 01-15 08:00, no later to finish
+        Assert.Equal(new SelectedActivityInfoTrends(1440, 0, 0), screen.activityDetails.Trends.Value);
     }
 
     [Fact]

@@ -20,9 +20,13 @@ public class ProgramTests
     static string DataFile(string name) => Path.Combine(AppContext.BaseDirectory, "data", name);
 
     bool shutDown;
+    readonly DispatchHolder holder = new();
+    readonly BlockingCollection<Msg> dispatched = new();
+
+    public ProgramTests() => holder.dispatch = FSharpFunc<Msg, Unit>.FromConverter(msg => { dispatched.Add(msg); return null; });
 
     Model Init() =>
-        init(new Types.ApplicationContext(new Types.DatabaseMetadata(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"))), new DispatchHolder(), () => shutDown = true).Item1;
+        init(new Types.ApplicationContext(new Types.DatabaseMetadata(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"))), holder, () => shutDown = true).Item1;
 
     /// <summary>The messages the commands send, waiting for those sent in the background.</summary>
     static Msg[] Run(Cmds cmds, int expected = 1)
@@ -43,10 +47,19 @@ public class ProgramTests
         return update(Assert.Single(Run(cmds)), next).Item1;
     }
 
-    /// <summary>The demo dataset as the dataset dialog hands it on (DatasetLoaded), analysed in the background.</summary>
-    Model WithDataset()
+    /// <summary>update, then the message the Gantt's structure processor dispatches once done (UpdateGanttStructure), updated in turn.</summary>
+    Model UpdateGanttThrough(Msg msg, Model model)
     {
-        var loaded = loadDataset(new[] { 1, 2, 3 }.Select(i => new SnapshotToLoad(DataFile($"snapshots/demo-{i}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
+        model = update(msg, model).Item1;
+        Assert.True(dispatched.TryTake(out var updated, TimeSpan.FromSeconds(30)));
+        return update(updated, model).Item1;
+    }
+
+    /// <summary>The snapshots named (the demo's three by default) as the dataset dialog hands them on (DatasetLoaded), analysed in the background.</summary>
+    Model WithDataset(params string[] snapshots)
+    {
+        var files = snapshots.Length > 0 ? snapshots : new[] { "demo-1", "demo-2", "demo-3" };
+        var loaded = loadDataset(files.Select(name => new SnapshotToLoad(DataFile($"snapshots/{name}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
         var stored = new DatasetManagement.StoredDataset(Guid.NewGuid(), 0, DataFile("snapshots"), "Demo", DateTime.Now, DateTime.Now);
         var model = UpdateThrough(Msg.NewDatasetManagement(DatasetManagement.Msg.NewExternal(DatasetManagement.ExternalMsg.NewDatasetLoaded(stored, "Demo",
             convertResourceDependentActivities(alignUnalignedActivities(loaded))))), Init());
@@ -113,6 +126,28 @@ public class ProgramTests
         // restricted to the period, a move past its end stops at it
         var late = handleSetCurrentInstantRequested(new SetCurrentInstantParameter(root.finishInstant + 99999, true), model.Dataset.Value, null);
         Assert.Equal(root.finishInstant, ((Msg.SelectTimelineNode)late).Item.Value.instant.Value);
+    }
+
+    [Fact]
+    public void TheGanttShowsTheStateAtTheInstantChosenAndAtTheFirstPeriodsStartBeforeAny()
+    {
+        // plant-2 and plant-3 at 03-10 08:00: B110 and B200 in progress; B110 finishes 03-10 16:00, at the end of the first event
+        var model = WithDataset("plant-2", "plant-3");
+        Assert.True(dispatched.TryTake(out _, TimeSpan.FromSeconds(30)));
+        string[] Shown() => model.GanttControl.Rows.Select(model.GanttRepository.GetRowData).OfType<Gantt.GanttRowData.ActivityRow>()
+            .Select(row => model.Dataset.Value.Partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[row.Item1]).ToArray();
+
+        model = UpdateGanttThrough(Msg.NewSetGanttIsFilteringEnabled(true), model);
+        model = UpdateGanttThrough(Msg.NewSetGanttFilterIsActive(Gantt.BuiltInActivityFilter.InProgress, true), model);
+        Assert.Equal(new[] { "B110", "B200" }, Shown());
+        model = update(Msg.GanttMoveSelectionDown, model).Item1;
+        Assert.Equal(FSharpValueOption<int>.NewValueSome(model.GanttControl.Rows[0]), model.Dataset.Value.ViewState.selectedRow);
+
+        // the period's node chosen at its start, as the report's Gantt button does
+        var root = model.Dataset.Value.Partitioned.timeline.periodRoots.rawArrayUnsafe[0];
+        model = UpdateGanttThrough(Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, Controls.SuperListBoxSelectionOffsetMode>>.NewValueSome(
+            new(FSharpValueOption<int>.NewValueSome(root.startInstant), false, root.idx, Controls.SuperListBoxSelectionOffsetMode.SelectNodeWith_startTime))), model);
+        Assert.Equal(new[] { "B110", "B200" }, Shown());
     }
 
     [Fact]
