@@ -782,6 +782,25 @@ namespace Da
                 this.controller = controller;
                 this.ganttSlimController = ganttSlimController;
                 controller.DataSource = this;
+                // the related activity's columns and the relationship's, one per cell text GetCellText gives
+                Func<ActivityColumnKind, RelationshipsTableColumn> activity = isShowingPreds ? RelationshipsTableColumn.NewPredecessorActivity : RelationshipsTableColumn.NewSuccessorActivity;
+                controller.AddColumns(new[]
+                {
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.Id).Id, "Activity ID", 0, 90d),
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.Name).Id, "Activity Name", 0, 200d),
+                    new SuperGridBoxColumn(RelationshipsTableColumn.NewRelationship(RelationshipColumnKind.RelType).Id, "Type", 0, 45d),
+                    new SuperGridBoxColumn(RelationshipsTableColumn.NewRelationship(RelationshipColumnKind.Lag).Id, "Lag (h)", 1, 55d),
+                    new SuperGridBoxColumn(RelationshipsTableColumn.NewRelationship(RelationshipColumnKind.IsDriving).Id, "Driving", 0, 55d),
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.RemDuration).Id, "Rem. Duration (h)", 1, 80d),
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.RemEarlyStart).Id, "Early Start", 0, 110d),
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.RemEarlyFinish).Id, "Early Finish", 0, 110d),
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.RemLateStart).Id, "Late Start", 0, 110d),
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.RemLateFinish).Id, "Late Finish", 0, 110d),
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.TotalStartFloat).Id, "Start Float (h)", 1, 80d),
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.TotalFinishFloat).Id, "Finish Float (h)", 1, 80d),
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.TotalFloat).Id, "Total Float (h)", 1, 80d),
+                    new SuperGridBoxColumn(activity(ActivityColumnKind.OnLongestPath).Id, "Longest Path", 0, 80d),
+                });
             }
 
             /// <summary>

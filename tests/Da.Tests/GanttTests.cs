@@ -249,8 +249,10 @@ public class GanttTests
         screen.Select(4);
         Assert.Equal(new[] { 3, -5, 4, int.MinValue }, Ids(screen.predsGrid));
         Assert.Equal(new[] { 2, -2, 3, 5 }, screen.predsSlim.Rows);
-        Assert.Equal(new[] { "A1020", "SS", "No" }, new[] { RelationshipsTableColumn.NewPredecessorActivity(ActivityColumnKind.Id), RelationshipsTableColumn.NewRelationship(RelationshipColumnKind.RelType), RelationshipsTableColumn.NewRelationship(RelationshipColumnKind.IsDriving) }
-            .Select(column => screen.state.predsTableManager.GetCellText(-5, column.Id)));
+        // the repeated link's cells, one per column of the grid: Build (critical, 56 h left; its late finish
+        // is Test's late start, the same working instant as 01-24 16:00), SS, no lag, not driving
+        Assert.Equal(new[] { "A1020", "Build", "SS", "0", "No", "56", "16-Jan-24 08:00", "24-Jan-24 16:00", "16-Jan-24 08:00", "25-Jan-24 08:00", "0", "0", "0", "Yes" },
+            screen.predsGrid.Columns.Select(column => screen.state.predsTableManager.GetCellText(-5, column.id)));
 
         // Test's bar, 01-25 08:00 to 01-31 16:00, driven by Build's finish (both critical); the SS link
         // from Build, already started, is inactive
@@ -262,6 +264,7 @@ public class GanttTests
         // Build's successors: Build, then Test FS and SS
         screen.Select(2);
         Assert.Equal(new[] { int.MinValue, 3, -5 }, Ids(screen.succsGrid));
+        Assert.Equal(("A1040", "Test"), (screen.state.succsTableManager.GetCellText(3, screen.succsGrid.Columns[0].id), screen.state.succsTableManager.GetCellText(3, screen.succsGrid.Columns[1].id)));
         Assert.Equal(new[] { 2, 5, -5 }, screen.succsSlim.Rows);
     }
 
