@@ -20,9 +20,11 @@ public class AnalysisTests
 
     static readonly SchedulingOptions options = new SchedulingOptions(false, false);
 
-    internal static (PartitionedDataset, ScheduleInputsOutputsCache) Analyse(int nearCriticalMinutes = 0)
+    /// <summary>The snapshots named (data/snapshots, the demo's three by default) loaded and analysed.</summary>
+    internal static (PartitionedDataset, ScheduleInputsOutputsCache) Analyse(int nearCriticalMinutes = 0, params string[] snapshots)
     {
-        var loaded = loadDataset(new[] { 1, 2, 3 }.Select(i => new SnapshotToLoad(DataFile($"snapshots/demo-{i}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
+        var files = snapshots.Length > 0 ? snapshots : new[] { "demo-1", "demo-2", "demo-3" };
+        var loaded = loadDataset(files.Select(name => new SnapshotToLoad(DataFile($"snapshots/{name}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
         var result = partitionLoadedDataset(CancellationToken.None, new Progress<CalculationProgress>(), convertResourceDependentActivities(alignUnalignedActivities(loaded)),
             Engine.BackwardPassTarget.ProjectFinish, nearCriticalMinutes, options);
         var complete = ((Types.Cancellable<Tuple<PartitionedDataset, ScheduleInputsOutputsCache>>.Complete)result).Item;
@@ -67,8 +69,8 @@ public class AnalysisTests
         Assert.True(cache.tryGet(ptr).IsSome);
         // replayed from an empty cache (as after a cancelled reanalysis), the revision holds Test's 64 hours
         Assert.Equal(Min(2, 5, 16), scheduleAt(new ScheduleInputsOutputsCache(), partitioned, ptr).forwardPassOutput.projectFinish);
-        // on a period node, the last event begun by the instant: Design stalling on 01-10 (event 6, after its finish jump, event 5)
-        Assert.Equal(new Simulation.SimulationPtr(0, 6), TimelineModule.convertToSimPtr(partitioned.timeline, new TimelineEventPtr(partitioned.timeline.periodRoots.rawArrayUnsafe[0].idx, Min(1, 10, 12))));
+        // on a period node, the state after the last event finished by the instant: at 01-10 12:00 Design's finish jump at 08:00 (event 5), not its stalling to 16:00 (event 6)
+        Assert.Equal(new Simulation.SimulationPtr(0, 5), TimelineModule.convertToSimPtr(partitioned.timeline, new TimelineEventPtr(partitioned.timeline.periodRoots.rawArrayUnsafe[0].idx, Min(1, 10, 12))));
     }
 
     [Fact]

@@ -1,9 +1,9 @@
 /*
  * The Gantt over the demo dataset (data/snapshots, analysed as AnalysisTests does, near-critical
- * up to 40 hours) at 01-16 12:00 in period 2: the point SimulationPtr(1, 2), replayed to 01-17
- * 00:00. There Start and Design are done, Build (started 01-11, 48 h left) and Procure (started
- * 01-15, 8 h left) run, Test and Finish wait; total floats: Start 96 h, Design 32 h, Procure 40 h,
- * the rest 0. Ids 0..5: A1000 Start, A1010 Design, A1020 Build, A1030 Procure, A1040 Test, A1050
+ * up to 40 hours) at 01-16 12:00 in period 2: the state after the last event finished by then, the
+ * point SimulationPtr(1, 1), replayed to 01-16 08:00. There Start and Design are done, Build
+ * (started 01-11, 56 h left) and Procure (started 01-15, 16 h left) run, Test and Finish wait;
+ * total floats: Start 88 h, Design 24 h, Procure 40 h, the rest 0. Ids 0..5: A1000 Start, A1010 Design, A1020 Build, A1030 Procure, A1040 Test, A1050
  * Finish. WBS: DEMO > CON (Build, Procure) > T (Test, Finish), DEMO > ENG (Start, Design).
  */
 using Controls;
@@ -42,12 +42,15 @@ public class GanttTests
         internal readonly TimelineEventPtr instant;
         internal GanttViewState state;
 
-        internal Screen(DatabaseMetadata database = null, Guid datasetId = default)
+        /// <summary>The demo dataset at 01-16 12:00; or the snapshots named at their first period's start.</summary>
+        internal Screen(DatabaseMetadata database = null, Guid datasetId = default, params string[] snapshots)
         {
             this.database = database ?? new DatabaseMetadata(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"));
             this.datasetId = datasetId == default ? Guid.NewGuid() : datasetId;
-            (partitioned, cache) = AnalysisTests.Analyse(2400);
-            instant = new TimelineEventPtr(partitioned.timeline.periodRoots.rawArrayUnsafe[1].idx, Calendars.dateTimeToMin(partitioned.dataset.baseDate, new DateTime(2024, 1, 16, 12, 0, 0)));
+            (partitioned, cache) = AnalysisTests.Analyse(2400, snapshots);
+            var first = partitioned.timeline.periodRoots.rawArrayUnsafe[0];
+            instant = snapshots.Length > 0 ? new TimelineEventPtr(first.idx, first.startInstant)
+                : new TimelineEventPtr(partitioned.timeline.periodRoots.rawArrayUnsafe[1].idx, Calendars.dateTimeToMin(partitioned.dataset.baseDate, new DateTime(2024, 1, 16, 12, 0, 0)));
             state = initViewState(this.database, this.datasetId, cache, FSharpFunc<Unit, Unit>.FromConverter(_ => { updated.Release(); return null; }),
                 predsGrid, predsSlim, succsGrid, succsSlim, activityDetails, wbsNodeDetails, new ScheduleDetailsController(), null, null);
             Apply(updateViewStateAfterReanalysis(control, partitioned, FSharpValueOption<TimelineEventPtr>.NewValueSome(instant), state));
@@ -98,7 +101,7 @@ public class GanttTests
         Assert.Equal(new[] { "A1000", "A1010", "A1020", "A1030", "A1040", "A1050" }, screen.Sorted(ActivitySortField.ActivityId, true));
         Assert.Equal(new[] { "A1000", "A1010", "A1020", "A1030", "A1040", "A1050" }, screen.Sorted(ActivitySortField.TopoOrdinal, true));
         Assert.Equal(new[] { "A1050", "A1040", "A1030", "A1020", "A1010", "A1000" }, screen.Sorted(ActivitySortField.TopoOrdinal, false));
-        // Build and Procure both start 01-17 08:00, Test and Finish both finish 01-31 16:00
+        // Build and Procure both start 01-16 08:00, Test and Finish both finish 01-31 16:00
         Assert.Equal(new[] { "A1050", "A1040", "A1020", "A1030", "A1010", "A1000" }, screen.Sorted(ActivitySortField.RemainingEarlyStart, false));
         Assert.Equal(new[] { "A1000", "A1010", "A1020", "A1030", "A1040", "A1050" }, screen.Sorted(ActivitySortField.RemainingEarlyStart, true));
         Assert.Equal(new[] { "A1000", "A1010", "A1030", "A1020", "A1040", "A1050" }, screen.Sorted(ActivitySortField.RemainingEarlyFinish, true));
@@ -127,6 +130,17 @@ public class GanttTests
         Assert.Equal(10, screen.control.Rows.Count);
         screen.state = collapseAll(screen.database, screen.datasetId, screen.control, screen.state);
         Assert.Equal(new[] { "DEMO" }, screen.Rows());
+    }
+
+    [Fact]
+    public void AnActivityInTheProjectNodeIsShownUnderIt()
+    {
+        // plant-2 and plant-3: B300, a finish milestone in the project node PLT; B220 only in plant-3
+        var screen = new Screen(null, default, "plant-2", "plant-3");
+
+        Assert.Equal(new[] { "PLT", "B300", "CIV", "B100", "FND", "B110", "B120", "MEC", "B200", "B210" }, screen.Rows());
+        screen.Select(Array.IndexOf(screen.partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe, "B300"));
+        Assert.Equal(Some(1), screen.state.selectedRow);
     }
 
     [Fact]
@@ -234,8 +248,10 @@ public class GanttTests
         screen.Select(4);
         Assert.Equal(new[] { 3, -5, 4, int.MinValue }, Ids(screen.predsGrid));
         Assert.Equal(new[] { 2, -2, 3, 5 }, screen.predsSlim.Rows);
-        Assert.Equal(new[] { "A1020", "SS", "No" }, new[] { RelationshipsTableColumn.NewPredecessorActivity(ActivityColumnKind.Id), RelationshipsTableColumn.NewRelationship(RelationshipColumnKind.RelType), RelationshipsTableColumn.NewRelationship(RelationshipColumnKind.IsDriving) }
-            .Select(column => screen.state.predsTableManager.GetCellText(-5, column.Id)));
+        // the repeated link's cells, one per column of the grid: Build (critical, 56 h left; its late finish
+        // is Test's late start, the same working instant as 01-24 16:00), SS, no lag, not driving
+        Assert.Equal(new[] { "A1020", "Build", "SS", "0", "No", "56", "16-Jan-24 08:00", "24-Jan-24 16:00", "16-Jan-24 08:00", "25-Jan-24 08:00", "0", "0", "0", "Yes" },
+            screen.predsGrid.Columns.Select(column => screen.state.predsTableManager.GetCellText(-5, column.id)));
 
         // Test's bar, 01-25 08:00 to 01-31 16:00, driven by Build's finish (both critical); the SS link
         // from Build, already started, is inactive
@@ -247,6 +263,7 @@ public class GanttTests
         // Build's successors: Build, then Test FS and SS
         screen.Select(2);
         Assert.Equal(new[] { int.MinValue, 3, -5 }, Ids(screen.succsGrid));
+        Assert.Equal(("A1040", "Test"), (screen.state.succsTableManager.GetCellText(3, screen.succsGrid.Columns[0].id), screen.state.succsTableManager.GetCellText(3, screen.succsGrid.Columns[1].id)));
         Assert.Equal(new[] { 2, 5, -5 }, screen.succsSlim.Rows);
     }
 
@@ -256,9 +273,9 @@ public class GanttTests
         var screen = new Screen();
         screen.Select(2);
 
-        Assert.Equal(new SelectedActivityInfoValues("A1020", "Build", "DEMO.CON", 2880, screen.Min(11, 8), int.MaxValue, screen.Min(17, 8), screen.Min(24, 16), 0, true, 1, 2), screen.activityDetails.Values.Value);
-        // two days later than at 01-15 08:00, no later to finish
-        Assert.Equal(new SelectedActivityInfoTrends(2880, 0, 0), screen.activityDetails.Trends.Value);
+        Assert.Equal(new SelectedActivityInfoValues("A1020", "Build", "DEMO.CON", 3360, screen.Min(11, 8), int.MaxValue, screen.Min(16, 8), screen.Min(24, 16), 0, true, 1, 2), screen.activityDetails.Values.Value);
+        // a day later than at 01-15 08:00, no later to finish
+        Assert.Equal(new SelectedActivityInfoTrends(1440, 0, 0), screen.activityDetails.Trends.Value);
     }
 
     [Fact]

@@ -20,9 +20,13 @@ public class ProgramTests
     static string DataFile(string name) => Path.Combine(AppContext.BaseDirectory, "data", name);
 
     bool shutDown;
+    readonly DispatchHolder holder = new();
+    readonly BlockingCollection<Msg> dispatched = new();
 
-    Model Init(FSharpFunc<Msg, Unit> dispatch = null) =>
-        init(new Types.ApplicationContext(new Types.DatabaseMetadata(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"))), new DispatchHolder { dispatch = dispatch }, () => shutDown = true).Item1;
+    public ProgramTests() => holder.dispatch = FSharpFunc<Msg, Unit>.FromConverter(msg => { dispatched.Add(msg); return null; });
+
+    Model Init() =>
+        init(new Types.ApplicationContext(new Types.DatabaseMetadata(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"))), holder, () => shutDown = true).Item1;
 
     /// <summary>The messages the commands send, waiting for those sent in the background.</summary>
     static Msg[] Run(Cmds cmds, int expected = 1)
@@ -43,13 +47,26 @@ public class ProgramTests
         return update(Assert.Single(Run(cmds)), next).Item1;
     }
 
-    /// <summary>The demo dataset as the dataset dialog hands it on (DatasetLoaded), analysed in the background.</summary>
-    Model WithDataset(FSharpFunc<Msg, Unit> dispatch = null)
+    /// <summary>update, then the message the Gantt's structure processor dispatches once done (UpdateGanttStructure), updated in turn.</summary>
+    Model UpdateGanttThrough(Msg msg, Model model) => GanttUpdated(update(msg, model).Item1);
+
+    /// <summary>model updated with the next UpdateGanttStructure the structure processor dispatches.</summary>
+    Model GanttUpdated(Model model)
     {
-        var loaded = loadDataset(new[] { 1, 2, 3 }.Select(i => new SnapshotToLoad(DataFile($"snapshots/demo-{i}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
+        Msg updated;
+        do Assert.True(dispatched.TryTake(out updated, TimeSpan.FromSeconds(30)));
+        while (!updated.IsUpdateGanttStructure);
+        return update(updated, model).Item1;
+    }
+
+    /// <summary>The snapshots named (the demo's three by default) as the dataset dialog hands them on (DatasetLoaded), analysed in the background.</summary>
+    Model WithDataset(params string[] snapshots)
+    {
+        var files = snapshots.Length > 0 ? snapshots : new[] { "demo-1", "demo-2", "demo-3" };
+        var loaded = loadDataset(files.Select(name => new SnapshotToLoad(DataFile($"snapshots/{name}.xer"), 1)).ToArray(), true, "Demo").ResultValue;
         var stored = new DatasetManagement.StoredDataset(Guid.NewGuid(), 0, DataFile("snapshots"), "Demo", DateTime.Now, DateTime.Now);
         var model = UpdateThrough(Msg.NewDatasetManagement(DatasetManagement.Msg.NewExternal(DatasetManagement.ExternalMsg.NewDatasetLoaded(stored, "Demo",
-            convertResourceDependentActivities(alignUnalignedActivities(loaded))))), Init(dispatch));
+            convertResourceDependentActivities(alignUnalignedActivities(loaded))))), Init());
         Assert.Equal((ModalDisplay.NoModal, "Demo"), (model.Modal, model.Title));
         return model;
     }
@@ -116,6 +133,27 @@ public class ProgramTests
     }
 
     [Fact]
+    public void TheGanttShowsTheStateAtTheInstantChosenAndAtTheFirstPeriodsStartBeforeAny()
+    {
+        // plant-2 and plant-3 at 03-10 08:00: B110 and B200 in progress; B110 finishes 03-10 16:00, at the end of the first event
+        var model = GanttUpdated(WithDataset("plant-2", "plant-3"));
+        string[] Shown() => model.GanttControl.Rows.Select(model.GanttRepository.GetRowData).OfType<Gantt.GanttRowData.ActivityRow>()
+            .Select(row => model.Dataset.Value.Partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[row.Item1]).ToArray();
+
+        model = UpdateGanttThrough(Msg.NewSetGanttIsFilteringEnabled(true), model);
+        model = UpdateGanttThrough(Msg.NewSetGanttFilterIsActive(Gantt.BuiltInActivityFilter.InProgress, true), model);
+        Assert.Equal(new[] { "B110", "B200" }, Shown());
+        model = update(Msg.GanttMoveSelectionDown, model).Item1;
+        Assert.Equal(FSharpValueOption<int>.NewValueSome(model.GanttControl.Rows[0]), model.Dataset.Value.ViewState.selectedRow);
+
+        // the period's node chosen at its start, as the report's Gantt button does
+        var root = model.Dataset.Value.Partitioned.timeline.periodRoots.rawArrayUnsafe[0];
+        model = UpdateGanttThrough(Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, Controls.SuperListBoxSelectionOffsetMode>>.NewValueSome(
+            new(FSharpValueOption<int>.NewValueSome(root.startInstant), false, root.idx, Controls.SuperListBoxSelectionOffsetMode.SelectNodeWith_startTime))), model);
+        Assert.Equal(new[] { "B110", "B200" }, Shown());
+    }
+
+    [Fact]
     public void AGanttFilterToggledIsStoredWithTheDataset()
     {
         var model = WithDataset();
@@ -168,16 +206,9 @@ public class ProgramTests
     [InlineData(2, 100)]
     public void AReanalysisCancelledInAPeriodLeavesThePreviousTargetsScheduleAtEachPeriodsStart(int period, int percent)
     {
-        var structureUpdates = new SemaphoreSlim(0);
-        var model = WithDataset(FSharpFunc<Msg, Unit>.FromConverter(msg => { if (msg.IsUpdateGanttStructure) structureUpdates.Release(); return null; }));
-        Model Applied(Model updated)
-        {
-            Assert.True(structureUpdates.Wait(10000));
-            return update(Msg.UpdateGanttStructure, updated).Item1;
-        }
-        model = Applied(model);
-        model = Applied(update(Msg.NewSetGanttIsFilteringEnabled(true), model).Item1);
-        model = Applied(update(Msg.NewSetGanttFilterIsActive(Gantt.BuiltInActivityFilter.DrivingPath, true), model).Item1);
+        var model = GanttUpdated(WithDataset());
+        model = UpdateGanttThrough(Msg.NewSetGanttIsFilteringEnabled(true), model);
+        model = UpdateGanttThrough(Msg.NewSetGanttFilterIsActive(Gantt.BuiltInActivityFilter.DrivingPath, true), model);
 
         var (processing, _) = update(Msg.NewSetTargetActivityView(new ElementHandle(FSharpValueOption<int>.NewValueSome(3), "A1030", "Procure")), model);
         var cancel = new CancelInPeriod(period, percent, () => update(Msg.NewCancelDatasetProcessing(((ModalDisplay.Processing)processing.Modal).Restore), processing).Item1);
@@ -195,11 +226,11 @@ public class ProgramTests
             var details = shown.Dataset.Value.ViewState.scheduleDetailsManager.currentInfo;
             Assert.Equal((Calendars.dateTimeToMin(data.baseDate, new DateTime(2024, 1, finishDay, 16, 0, 0)), critical), (details.projectFinish, details.numCritical));
         }
-        model = Applied(cancel.cancelled);
+        model = GanttUpdated(cancel.cancelled);
         AssertShown(model, "DEMO CON A1020 T A1040 A1050 ENG A1010", 30, 4);
         var root = model.Dataset.Value.Partitioned.timeline.periodRoots.rawArrayUnsafe[1];
-        AssertShown(Applied(update(Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, Controls.SuperListBoxSelectionOffsetMode>>.NewValueSome(
-            new(FSharpValueOption<int>.NewValueSome(root.startInstant), false, root.idx, Controls.SuperListBoxSelectionOffsetMode.SelectNodeWith_startTime))), model).Item1),
+        AssertShown(UpdateGanttThrough(Msg.NewSelectTimelineNode(FSharpValueOption<TimelineNodeSelection<FSharpValueOption<int>, bool, int, Controls.SuperListBoxSelectionOffsetMode>>.NewValueSome(
+            new(FSharpValueOption<int>.NewValueSome(root.startInstant), false, root.idx, Controls.SuperListBoxSelectionOffsetMode.SelectNodeWith_startTime))), model),
             "DEMO CON A1020 T A1040 A1050", 31, 3);
     }
 
