@@ -29,7 +29,7 @@ using static Drarotro.XerCatalogParser;
 public static class XerScheduleReader
 {
     // An activity as read, with Id, CalendarId and WbsNodeId still to be given per schedule.
-    sealed record TaskRow(int ProjId, int WbsId, int ClndrId, Activity Activity, FSharpValueOption<DateTime> RemStart, FSharpValueOption<DateTime> RemFinish);
+    sealed record TaskRow(int ProjId, int WbsId, int ClndrId, Activity Activity, FSharpValueOption<DateTime> RemStart);
 
     sealed record PredRow(int TaskId, int PredTaskId, int ProjId, int PredProjId, RelationshipType RelType, int Lag);
 
@@ -141,7 +141,7 @@ public static class XerScheduleReader
                             constraint(row[columns["cstr_type"]], row[columns["cstr_date"]], row[columns["cstr_type2"]], row[columns["cstr_date2"]]),
                             (date(row[columns["suspend_date"]]), date(row[columns["resume_date"]])),
                             FSharpValueOption<int>.ValueNone, date(row[columns["reend_date"]]));
-                        taskRows.Add(new TaskRow(projId, wbsId, clndrId, activity, date(row[columns["restart_date"]]), date(row[columns["reend_date"]])));
+                        taskRows.Add(new TaskRow(projId, wbsId, clndrId, activity, date(row[columns["restart_date"]])));
                     }
                 }
                 else if (tableName.SequenceEqual("TASKPRED"u8))
@@ -216,7 +216,7 @@ public static class XerScheduleReader
             else if (taskRows.Find(row => row.Activity.TaskId == pred.PredTaskId) is { } external)
             {
                 externals.Add(new ExternalRelationship(succ, pred.PredProjId, external.Activity.Code, external.Activity.Name,
-                    external.RemStart, external.RemFinish, external.Activity.ActualStart, external.Activity.ActualFinish, pred.RelType, pred.Lag));
+                    external.RemStart, external.Activity.RemFinish, external.Activity.ActualStart, external.Activity.ActualFinish, pred.RelType, pred.Lag));
             }
             else
             {
