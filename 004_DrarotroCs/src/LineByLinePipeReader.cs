@@ -1,5 +1,6 @@
 /*
- * Splits the bytes from a PipeReader into lines ending in '\n' and hands them out one at a time
+ * Splits the bytes from a PipeReader into lines ending in '\n' (the last one may end without it)
+ * and hands them out one at a time
  * without allocating a new array for each line. Data read from the pipe is kept in buffer, and
  * lines are cut from its front. Only when no '\n' remains does the reader mark all examined bytes
  * and read more. A returned line is valid only until the next call to TryReadLine, because the
@@ -40,6 +41,15 @@ namespace Drarotro.Cs
                 // The line excludes the '\n' but keeps any '\r' that comes before it.
                 line = buffer.Slice(0, realFoundPosOfLine);
                 buffer = buffer.Slice(buffer.GetPosition(1, realFoundPosOfLine));
+                ++currentLine;
+                return true;
+            }
+
+            if (isComplete && !buffer.IsEmpty)
+            {
+                // The bytes after the last '\n' are the last line.
+                line = buffer;
+                buffer = buffer.Slice(buffer.End);
                 ++currentLine;
                 return true;
             }

@@ -52,7 +52,7 @@ public class DrarotroCsTests
     }
 
     [Fact]
-    public async Task LineByLinePipeReader_joins_lines_split_across_segments()
+    public async Task LineByLinePipeReader_joins_lines_split_across_segments_and_returns_an_unterminated_last_line()
     {
         var pipe = new Pipe();
         var reader = new LineByLinePipeReader(pipe.Reader);
@@ -72,6 +72,14 @@ public class DrarotroCsTests
         await writing;
         Assert.Equal(new[] { "first line\r", "second" }, lines);
         Assert.Equal(1, reader.LastReadLineNumber);
+
+        var unterminated = new Pipe();
+        await unterminated.Writer.WriteAsync(B("a\nlast"));
+        await unterminated.Writer.CompleteAsync();
+        var tail = new LineByLinePipeReader(unterminated.Reader);
+        await tail.TryReadLine();
+        Assert.Equal("last", Encoding.UTF8.GetString((await tail.TryReadLine())!.Value.Span));
+        Assert.Null(await tail.TryReadLine());
     }
 
     [Fact]
