@@ -46,8 +46,8 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 
 
 	internal static Msg handleBtnGoToLastInstantWithActivityClick(object param, Model m, Unit unitVar) {
-		int activityIdx = (int)param;
-		int idx = activityIdx * 1;
+		int sectionIdx = (int)param;
+		int idx = sectionIdx * 1;
 		FSharpValueOption<DatasetModel<GanttViewState>> dataset = m.Dataset;
 		if (dataset.IsNone) {
 			return Msg.NoOp;

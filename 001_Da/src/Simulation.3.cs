@@ -232,7 +232,7 @@ namespace Da {
                 foreach (int actIdx in postponingActivities) {
                     int totalFloat = Math.Min(actsTotalFloat.rawArrayUnsafe[actIdx], actsTotalFloat2.rawArrayUnsafe[actIdx]);
                     Criticality criticality2;
-                    if (totalFloat == 0) {
+                    if (totalFloat <= 0) {
                         criticality2 = Criticality.Critical;
                     } else if (totalFloat <= parameters.dyj) {
                         criticality2 = Criticality.NearCritical;
@@ -244,7 +244,7 @@ namespace Da {
                 foreach (int actIdx in stallingActivities) {
                     int totalFloat = actsTotalFloat2.rawArrayUnsafe[actIdx];
                     Criticality criticality2;
-                    if (totalFloat == 0) {
+                    if (totalFloat <= 0) {
                         criticality2 = Criticality.Critical;
                     } else if (totalFloat <= parameters.dyj) {
                         criticality2 = Criticality.NearCritical;
@@ -256,7 +256,7 @@ namespace Da {
                 foreach (int actIdx in normallyExecutingActivities) {
                     int totalFloat = Math.Min(actsTotalFloat.rawArrayUnsafe[actIdx], actsTotalFloat2.rawArrayUnsafe[actIdx]);
                     Criticality criticality2;
-                    if (totalFloat == 0) {
+                    if (totalFloat <= 0) {
                         criticality2 = Criticality.Critical;
                     } else if (totalFloat <= parameters.dyj) {
                         criticality2 = Criticality.NearCritical;
