@@ -219,7 +219,7 @@ namespace Drarotro.Scheduling
             {
                 int projectFinishFloat = calendar.GetWorkingMinutesBetween(earlyFinish, forwardOutput.projectFinish);
                 finishTotalFloat = Math.Min(projectFinishFloat, finishTotalFloat);
-                backwardOutput.actTotalFloatDrivenByProjectFinish.rawArrayUnsafe[activity.id] = projectFinishFloat < Math.Min(startTotalFloat, finishTotalFloat);
+                backwardOutput.actTotalFloatDrivenByProjectFinish.rawArrayUnsafe[activity.id] = projectFinishFloat <= Math.Min(startTotalFloat, finishTotalFloat);
             }
             backwardOutput.actStartTotalFloats.rawArrayUnsafe[activity.id] = startTotalFloat;
             backwardOutput.actFinishTotalFloats.rawArrayUnsafe[activity.id] = finishTotalFloat;

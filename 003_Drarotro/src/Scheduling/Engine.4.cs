@@ -419,7 +419,7 @@ namespace Drarotro.Scheduling
                 // float 900 with 300 minutes left gives 300.
                 int projectFinishFloat = calendar.GetWorkingMinutesBetween(actEarlyFinish, forwardOutput.projectFinish);
                 finishTotalFloat = Math.Min(projectFinishFloat, finishTotalFloat);
-                actTotalFloatDrivenByProjectFinish.rawArrayUnsafe[activity.id] = projectFinishFloat < Math.Min(startTotalFloat, finishTotalFloat);
+                actTotalFloatDrivenByProjectFinish.rawArrayUnsafe[activity.id] = projectFinishFloat <= Math.Min(startTotalFloat, finishTotalFloat);
             }
 
             actStartTotalFloats.rawArrayUnsafe[activity.id] = startTotalFloat;
