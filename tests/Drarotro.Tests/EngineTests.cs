@@ -90,6 +90,8 @@ public class EngineTests
         Assert.Equal(new[] { 0, 0, 900, 0 }, new[] { 0, 1, 2, 3 }.Select(run.FinishFloat));
         Assert.Equal(new[] { true, true, true, false }, run.Bwd.relIsDriving.rawArrayUnsafe);
         Assert.Equal(new[] { 0, 0, 900, 900 }, run.Bwd.relTotalFloat.rawArrayUnsafe);
+        // Only D's float is limited by the project finish.
+        Assert.Equal(new[] { false, false, false, true }, run.Bwd.actTotalFloatDrivenByProjectFinish.rawArrayUnsafe);
     }
 
     [Theory]
@@ -198,6 +200,17 @@ public class EngineTests
             new[] { Act(0, 0, actualStart: Some(480), actualFinish: Some(720)), Act(1, 300, actualStart: Some(600)) },
             new[] { Rel(0, 0, 1, RelationshipType.FinishToFinish, 480) });
         Assert.Equal(240, Build(schedule, ForwardPassMode.P6, false).remLags[0]);
+    }
+
+    [Fact]
+    public void FinishSideDriverKeepsStartSuccessorsOfAFinishedActivityInactive()
+    {
+        // X finished out of sequence while its FF predecessor P is still to do; the SS successor
+        // Y follows X's actual start, which nothing active drives.
+        var schedule = MakeSchedule(960,
+            new[] { Act(0, 600), Act(1, 240, actualStart: Some(480), actualFinish: Some(720)), Act(2, 300) },
+            new[] { Rel(0, 0, 1, RelationshipType.FinishToFinish), Rel(1, 1, 2, RelationshipType.StartToStart) });
+        Assert.Equal(new[] { true, false }, Schedule(schedule, ForwardPassMode.P6, false).Fwd.relDrivingDateIsActive.rawArrayUnsafe);
     }
 
     [Fact]

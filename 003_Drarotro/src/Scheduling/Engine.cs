@@ -507,7 +507,7 @@ namespace Drarotro.Scheduling
             bool anyActivelyScheduled = drivingEarlyStartActivelyScheduled_mut || drivingEarlyFinishActivelyScheduled_mut;
             retainedFlagsArray.rawArrayUnsafe[activity.id] =
                 new ActivityRetainedAncestorFlags(
-                    (byte)((anyActivelyScheduled ? 2 : 0) | (anyActivelyScheduled ? 1 : 0)));
+                    (byte)((drivingEarlyStartActivelyScheduled_mut ? 2 : 0) | (anyActivelyScheduled ? 1 : 0)));
             return coerceAndStoreLogicalDates(output, activity, drivingEarlyStart, drivingEarlyFinish);
         }
     }
