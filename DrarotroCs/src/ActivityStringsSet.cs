@@ -107,7 +107,7 @@ namespace Drarotro.Cs
             var currBufferOffsetLocal = currBufferOffset;
             // Zero bytes are dropped so that the separator stays unique. This flag tells the cased
             // copy to drop them too, which keeps both copies the same length.
-            var idShouldBeLowerCase = false;
+            var idHasZeroBytes = false;
             foreach (var b in id)
             {
                 if (b > 0)
@@ -120,12 +120,12 @@ namespace Drarotro.Cs
                 }
                 else
                 {
-                    idShouldBeLowerCase = true;
+                    idHasZeroBytes = true;
                 }
             }
             currBuffer[currBufferOffsetLocal++] = 0;
 
-            var nameShouldBeLowerCase = false;
+            var nameHasZeroBytes = false;
             foreach (var b in name)
             {
                 if (b > 0)
@@ -138,7 +138,7 @@ namespace Drarotro.Cs
                 }
                 else
                 {
-                    nameShouldBeLowerCase = true;
+                    nameHasZeroBytes = true;
                 }
             }
 
@@ -156,7 +156,7 @@ namespace Drarotro.Cs
                 // occurrence is the one kept. "ABC"/"Pump" followed by "abc"/"PUMP" keeps
                 // "ABC"/"Pump" with a count of 2.
                 currBufferOffsetLocal = currBufferOffset;
-                if (idShouldBeLowerCase)
+                if (idHasZeroBytes)
                 {
                     foreach (var b in id)
                     {
@@ -173,7 +173,7 @@ namespace Drarotro.Cs
                 }
                 currCasedBuffer[currBufferOffsetLocal++] = 0;
 
-                if (nameShouldBeLowerCase)
+                if (nameHasZeroBytes)
                 {
                     foreach (var b in name)
                     {
