@@ -84,7 +84,7 @@ namespace Da
 
             public FSharpValueOption<CachedScheduleInputsAndOutputs> tryGet(Simulation.SimulationPtr ptr)
             {
-                lock (entries) return UtilFs.General.__neced109b72586d28fcac4bd5(entries, ptr);
+                lock (entries) return UtilFs.General.tryGetv(entries, ptr);
             }
 
             /// <summary>Holds the entries of other alone, in one step.</summary>

@@ -126,7 +126,7 @@ namespace Da {
       var id2 = node.Id;
       nodeScheduleIdToGlobalId.rawArrayUnsafe[id2] = globalId;
       var nameId = wbsNodeNames.GetOrIncrement(node.Name);
-      if (UtilFs.General.__neced109b72586d28fcac4bd5(globalNodesById, globalId).Tag == 0) {
+      if (UtilFs.General.tryGetv(globalNodesById, globalId).Tag == 0) {
         var parentNodeId2 = node.ParentNodeId;
         if (parentNodeId2.Tag != 0) {
           var parentId2 = parentNodeId2.Item;
@@ -168,7 +168,7 @@ namespace Da {
         var relType = pred.Item2;
         var predActivity = pred.Item1;
         var relId = nextGlobalRelId.contents + i * 1;
-        var predGlobalId = UtilFs.General.__neced109b72586d28fcac4bd5(globalActIdByActCode, predActivity.dep);
+        var predGlobalId = UtilFs.General.tryGetv(globalActIdByActCode, predActivity.dep);
         if (predGlobalId.Tag != 0) {
           globalRelIdByGlobalActIds.Add((predGlobalId.Item, nextGlobalActId.contents, relType), relId);
           globalPredRels[relId] = new Types.UnifiedRel(relId, predGlobalId.Item, nextGlobalActId.contents, relType);

@@ -207,7 +207,7 @@ namespace Da {
                         int previousMinRemaining = actMinRemainingBeforeStall[actIdx];
                         int consumedMin = Math.Min(calWorkingMin, previousMinRemaining);
                         actMinRemainingBeforeStall[actIdx] = previousMinRemaining - consumedMin;
-                        FSharpValueOption<int> existing = UtilFs.General.__neced109b72586d28fcac4bd5<int, int>(actDailyOutOfSequenceProgress, actIdx);
+                        FSharpValueOption<int> existing = UtilFs.General.tryGetv<int, int>(actDailyOutOfSequenceProgress, actIdx);
                         if (existing.IsSome) {
                             int newConsignedMin = existing.Value + consumedMin;
                             actDailyOutOfSequenceProgress[actIdx] = newConsignedMin;

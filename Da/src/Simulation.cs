@@ -308,7 +308,7 @@ namespace Da
 						{
 							set.Clear();
 							int[] prevPaths = paths.rawArrayUnsafe[sequence[i - 1].dxp];
-							UtilFs.Collections.HashSetUtil.__n7409ebe990114def53f57d73<int>(set, currPaths);
+							UtilFs.Collections.HashSetUtil.addRange<int>(set, currPaths);
 							foreach (int path in prevPaths)
 							{
 								set.Remove(path);

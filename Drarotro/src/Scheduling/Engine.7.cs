@@ -159,7 +159,7 @@ namespace Drarotro.Scheduling {
             // Returns the finish ComputeLogicalDates recorded for this activity in this pass, or
             // the fallback when none was recorded.
             int trueRemFinishOr(int activityId, int fallback) {
-                var found = UtilFs.General.__neced109b72586d28fcac4bd5<int, int>(trueRemFinishesForActivitiesAffectedByP6Bug, activityId);
+                var found = UtilFs.General.tryGetv<int, int>(trueRemFinishesForActivitiesAffectedByP6Bug, activityId);
                 return found.IsSome ? found.Item : fallback;
             }
 

@@ -1,6 +1,6 @@
 /*
  * UtilFs.Collections helpers that Da calls: chunking an array into runs of neighbours, and adding
- * an array's items to a HashSet (__n7409ebe990114def53f57d73).
+ * an array's items to a HashSet (addRange).
  */
 using System.Collections.Generic;
 using Microsoft.FSharp.Core;
@@ -32,7 +32,7 @@ namespace UtilFs.Collections
     public static class HashSetUtil
     {
         /// <summary>Adds every item of items to set.</summary>
-        public static void __n7409ebe990114def53f57d73<T>(HashSet<T> set, T[] items)
+        public static void addRange<T>(HashSet<T> set, T[] items)
         {
             foreach (T item in items)
                 set.Add(item);

@@ -1,5 +1,5 @@
 /*
- * UtilFs.General: small helpers shared by Drarotro and Da. __neced109b72586d28fcac4bd5 is
+ * UtilFs.General: small helpers shared by Drarotro and Da. tryGetv is
  * Dictionary.TryGetValue returning a ValueOption; Map.tryGetv is Map.tryFind returning one.
  */
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ namespace UtilFs
 {
     public static class General
     {
-        public static FSharpValueOption<TValue> __neced109b72586d28fcac4bd5<TKey, TValue>(Dictionary<TKey, TValue> dictionary, TKey key) =>
+        public static FSharpValueOption<TValue> tryGetv<TKey, TValue>(Dictionary<TKey, TValue> dictionary, TKey key) =>
             dictionary.TryGetValue(key, out TValue value)
                 ? FSharpValueOption<TValue>.NewValueSome(value)
                 : FSharpValueOption<TValue>.ValueNone;
