@@ -395,7 +395,7 @@ namespace Drarotro
                     if (tableName.SequenceEqual("PROJECT"u8))
                     {
                         sawProjectTable = true;
-                        Dictionary<string, int> columns = readTableColumns(reader, "PROJECT", new[] { "proj_id", "proj_short_name", "export_flag", "last_recalc_date", "plan_start_date", "scd_end_date", "plan_end_date" }, MissingIdFilterOne.Instance);
+                        Dictionary<string, int> columns = readTableColumns(reader, "PROJECT", new[] { "proj_id", "proj_short_name", "export_flag", "last_recalc_date", "plan_start_date", "scd_end_date", "plan_end_date" }, MissingProjectFieldFilter.Instance);
                         while (reader.tryReadLine(out line) && line.StartsWith("%R\t"u8))
                         {
                             if ((reader.currentLineNumber & LineCheckMask) == 0)
@@ -415,7 +415,7 @@ namespace Drarotro
                     }
                     else if (tableName.SequenceEqual("PROJWBS"u8))
                     {
-                        Dictionary<string, int> columns = readTableColumns(reader, "PROJWBS", new[] { "proj_id", "proj_node_flag", "wbs_name" }, MissingIdFilterTwo.Instance);
+                        Dictionary<string, int> columns = readTableColumns(reader, "PROJWBS", new[] { "proj_id", "proj_node_flag", "wbs_name" }, MissingProjWbsFieldFilter.Instance);
                         while (reader.tryReadLine(out line) && line.StartsWith("%R\t"u8))
                         {
                             if ((reader.currentLineNumber & LineCheckMask) == 0)
@@ -432,7 +432,7 @@ namespace Drarotro
                     else if (tableName.SequenceEqual("TASK"u8))
                     {
                         sawTaskTable = true;
-                        Dictionary<string, int> columns = readTableColumns(reader, "TASK", new[] { "task_id", "proj_id", "task_code", "task_name", "task_type", "act_start_date", "act_end_date", "early_start_date", "early_end_date" }, MissingIdFilterThree.Instance);
+                        Dictionary<string, int> columns = readTableColumns(reader, "TASK", new[] { "task_id", "proj_id", "task_code", "task_name", "task_type", "act_start_date", "act_end_date", "early_start_date", "early_end_date" }, MissingTaskFieldFilter.Instance);
                         while (reader.tryReadLine(out line) && line.StartsWith("%R\t"u8))
                         {
                             if ((reader.currentLineNumber & LineCheckMask) == 0)
@@ -471,7 +471,7 @@ namespace Drarotro
                     }
                     else if (tableName.SequenceEqual("TASKPRED"u8))
                     {
-                        Dictionary<string, int> columns = readTableColumns(reader, "TASKPRED", new[] { "task_id", "pred_task_id", "proj_id", "pred_proj_id" }, MissingIdFilterFour.Instance);
+                        Dictionary<string, int> columns = readTableColumns(reader, "TASKPRED", new[] { "task_id", "pred_task_id", "proj_id", "pred_proj_id" }, MissingTaskPredFieldFilter.Instance);
                         while (reader.tryReadLine(out line) && line.StartsWith("%R\t"u8))
                         {
                             if ((reader.currentLineNumber & LineCheckMask) == 0)
@@ -601,7 +601,7 @@ namespace Drarotro
                     else if (tableName.SequenceEqual("TASK"u8))
                     {
                         sawTaskTable = true;
-                        Dictionary<string, int> columns = readTableColumns(reader, "TASK", new[] { "task_code", "task_name", "task_type" }, MissingIdFilterFive.Instance);
+                        Dictionary<string, int> columns = readTableColumns(reader, "TASK", new[] { "task_code", "task_name", "task_type" }, MissingMilestoneFieldFilter.Instance);
                         while (reader.tryReadLine(out line) && line.StartsWith("%R\t"u8))
                         {
                             if ((reader.currentLineNumber & LineCheckMask) == 0)
@@ -2703,10 +2703,10 @@ namespace Drarotro
         }
         [global::System.Serializable]
         [CompilerGenerated]
-        internal sealed class MissingIdFilterOne : FSharpFunc<KeyValuePair<string, int>, bool>
+        internal sealed class MissingProjectFieldFilter : FSharpFunc<KeyValuePair<string, int>, bool>
         {
             [global::System.Diagnostics.DebuggerNonUserCode]
-            internal MissingIdFilterOne()
+            internal MissingProjectFieldFilter()
             {
             }
             public override bool Invoke(KeyValuePair<string, int> kvp)
@@ -2714,19 +2714,19 @@ namespace Drarotro
                 return kvp.Value == -1;
             }
 
-            internal static readonly MissingIdFilterOne Instance;
+            internal static readonly MissingProjectFieldFilter Instance;
 
-            static MissingIdFilterOne()
+            static MissingProjectFieldFilter()
             {
-                Instance = new MissingIdFilterOne();
+                Instance = new MissingProjectFieldFilter();
             }
         }
         [global::System.Serializable]
         [CompilerGenerated]
-        internal sealed class MissingIdFilterTwo : FSharpFunc<KeyValuePair<string, int>, bool>
+        internal sealed class MissingProjWbsFieldFilter : FSharpFunc<KeyValuePair<string, int>, bool>
         {
             [global::System.Diagnostics.DebuggerNonUserCode]
-            internal MissingIdFilterTwo()
+            internal MissingProjWbsFieldFilter()
             {
             }
             public override bool Invoke(KeyValuePair<string, int> kvp)
@@ -2734,19 +2734,19 @@ namespace Drarotro
                 return kvp.Value == -1;
             }
 
-            internal static readonly MissingIdFilterTwo Instance;
+            internal static readonly MissingProjWbsFieldFilter Instance;
 
-            static MissingIdFilterTwo()
+            static MissingProjWbsFieldFilter()
             {
-                MissingIdFilterTwo.Instance = new MissingIdFilterTwo();
+                MissingProjWbsFieldFilter.Instance = new MissingProjWbsFieldFilter();
             }
         }
         [global::System.Serializable]
         [CompilerGenerated]
-        internal sealed class MissingIdFilterThree : FSharpFunc<KeyValuePair<string, int>, bool>
+        internal sealed class MissingTaskFieldFilter : FSharpFunc<KeyValuePair<string, int>, bool>
         {
             [global::System.Diagnostics.DebuggerNonUserCode]
-            internal MissingIdFilterThree()
+            internal MissingTaskFieldFilter()
             {
             }
             public override bool Invoke(KeyValuePair<string, int> kvp)
@@ -2754,19 +2754,19 @@ namespace Drarotro
                 return kvp.Value == -1;
             }
 
-            internal static readonly MissingIdFilterThree Instance;
+            internal static readonly MissingTaskFieldFilter Instance;
 
-            static MissingIdFilterThree()
+            static MissingTaskFieldFilter()
             {
-                MissingIdFilterThree.Instance = new MissingIdFilterThree();
+                MissingTaskFieldFilter.Instance = new MissingTaskFieldFilter();
             }
         }
         [global::System.Serializable]
         [CompilerGenerated]
-        internal sealed class MissingIdFilterFour : FSharpFunc<KeyValuePair<string, int>, bool>
+        internal sealed class MissingTaskPredFieldFilter : FSharpFunc<KeyValuePair<string, int>, bool>
         {
             [global::System.Diagnostics.DebuggerNonUserCode]
-            internal MissingIdFilterFour()
+            internal MissingTaskPredFieldFilter()
             {
             }
             public override bool Invoke(KeyValuePair<string, int> kvp)
@@ -2774,19 +2774,19 @@ namespace Drarotro
                 return kvp.Value == -1;
             }
 
-            internal static readonly MissingIdFilterFour Instance;
+            internal static readonly MissingTaskPredFieldFilter Instance;
 
-            static MissingIdFilterFour()
+            static MissingTaskPredFieldFilter()
             {
-                MissingIdFilterFour.Instance = new MissingIdFilterFour();
+                MissingTaskPredFieldFilter.Instance = new MissingTaskPredFieldFilter();
             }
         }
         [CompilerGenerated]
         [global::System.Serializable]
-        internal sealed class MissingIdFilterFive : FSharpFunc<KeyValuePair<string, int>, bool>
+        internal sealed class MissingMilestoneFieldFilter : FSharpFunc<KeyValuePair<string, int>, bool>
         {
             [global::System.Diagnostics.DebuggerNonUserCode]
-            internal MissingIdFilterFive()
+            internal MissingMilestoneFieldFilter()
             {
             }
             public override bool Invoke(KeyValuePair<string, int> kvp)
@@ -2794,11 +2794,11 @@ namespace Drarotro
                 return kvp.Value == -1;
             }
 
-            internal static readonly MissingIdFilterFive Instance;
+            internal static readonly MissingMilestoneFieldFilter Instance;
 
-            static MissingIdFilterFive()
+            static MissingMilestoneFieldFilter()
             {
-                Instance = new MissingIdFilterFive();
+                Instance = new MissingMilestoneFieldFilter();
             }
         }
         /// <summary>

@@ -178,10 +178,10 @@ public static partial class XerOutput
         };
         FSharpFunc<KeyValuePair<string, int>, bool> missingFilter = table switch
         {
-            ExportTable.Project => UnmappedEntryFilter.Instance,
-            ExportTable.Task => UnmappedEntryPredicate.Instance,
-            ExportTable.TaskPred => UnmappedKeyFilter.Instance,
-            _ => UnmappedItemFilter.Instance,
+            ExportTable.Project => MissingProjectFieldFilter.Instance,
+            ExportTable.Task => MissingTaskFieldFilter.Instance,
+            ExportTable.TaskPred => MissingTaskPredFieldFilter.Instance,
+            _ => MissingOtherTableFieldFilter.Instance,
         };
         var columns = getColumnIndices(fieldsLine, fields);
         if (SeqModule.Exists(missingFilter, columns))

@@ -7,34 +7,34 @@ using Microsoft.FSharp.Core;
 public static partial class XerOutput
 {
     [Serializable]
-    internal sealed class UnmappedEntryFilter : FSharpFunc<KeyValuePair<string, int>, bool>
+    internal sealed class MissingProjectFieldFilter : FSharpFunc<KeyValuePair<string, int>, bool>
     {
         public override bool Invoke(KeyValuePair<string, int> kvp) => kvp.Value == -1;
 
-        internal static readonly UnmappedEntryFilter Instance = new();
+        internal static readonly MissingProjectFieldFilter Instance = new();
     }
 
     [Serializable]
-    internal sealed class UnmappedEntryPredicate : FSharpFunc<KeyValuePair<string, int>, bool>
+    internal sealed class MissingTaskFieldFilter : FSharpFunc<KeyValuePair<string, int>, bool>
     {
         public override bool Invoke(KeyValuePair<string, int> kvp) => kvp.Value == -1;
 
-        internal static readonly UnmappedEntryPredicate Instance = new();
+        internal static readonly MissingTaskFieldFilter Instance = new();
     }
 
     [Serializable]
-    internal sealed class UnmappedKeyFilter : FSharpFunc<KeyValuePair<string, int>, bool>
+    internal sealed class MissingTaskPredFieldFilter : FSharpFunc<KeyValuePair<string, int>, bool>
     {
         public override bool Invoke(KeyValuePair<string, int> kvp) => kvp.Value == -1;
 
-        internal static readonly UnmappedKeyFilter Instance = new();
+        internal static readonly MissingTaskPredFieldFilter Instance = new();
     }
 
     [Serializable]
-    internal sealed class UnmappedItemFilter : FSharpFunc<KeyValuePair<string, int>, bool>
+    internal sealed class MissingOtherTableFieldFilter : FSharpFunc<KeyValuePair<string, int>, bool>
     {
         public override bool Invoke(KeyValuePair<string, int> kvp) => kvp.Value == -1;
 
-        internal static readonly UnmappedItemFilter Instance = new();
+        internal static readonly MissingOtherTableFieldFilter Instance = new();
     }
 }

@@ -233,7 +233,7 @@ public static class XerScheduleReader
     }
 
     static Dictionary<string, int> readColumns(LineByLineFileStreamReader reader, string table, string[] fields) =>
-        readTableColumns(reader, table, fields, MissingIdFilterOne.Instance);
+        readTableColumns(reader, table, fields, MissingProjectFieldFilter.Instance);
 
     static FSharpValueOption<int> optionalIndex(Dictionary<int, int> index, int key) =>
         index.TryGetValue(key, out var i) ? FSharpValueOption<int>.NewValueSome(i) : FSharpValueOption<int>.ValueNone;
