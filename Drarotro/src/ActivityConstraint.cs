@@ -209,7 +209,7 @@ namespace Drarotro
 
         public bool Equals(object obj, System.Collections.IEqualityComparer comp)
         {
-            return (this == (null))? ((object)obj == null) : ((obj is ActivityConstraint)?(ActivityConstraintModule.equals_with(this, (ActivityConstraint)obj, comp, null)):(false));
+            return (this == (null))? (obj == null) : ((obj is ActivityConstraint)?(ActivityConstraintModule.equals_with(this, (ActivityConstraint)obj, comp, null)):(false));
         }
 
         public bool Equals(ActivityConstraint obj)

@@ -29,7 +29,7 @@ namespace Drarotro
         internal static int ComputeProjectHash(IEqualityComparer comp, CatalogProject project, Unit unitVar)
         {
             static int Mix(int hash, int value) => -1640531527 + (value + ((hash << 6) + (hash >> 2)));
-            static int StringHash(string text) => text == null ? 0 : ((object)text).GetHashCode();
+            static int StringHash(string text) => text == null ? 0 : text.GetHashCode();
 
             int hash = 0;
             hash = Mix(hash, HashCompare.GenericHashWithComparerIntrinsic(comp, project.ExternalsValue));
@@ -92,9 +92,9 @@ namespace Drarotro
 
         internal static bool ProjectsEqualStructural(CatalogProject project, CatalogProject other, Unit unitVar)
         {
-            return project.PlannedStartValue.@long == other.PlannedStartValue.@long
-                && project.CurrentFinishValue.@long == other.CurrentFinishValue.@long
-                && project.MustFinishByValue.@long == other.MustFinishByValue.@long
+            return project.PlannedStartValue.ticks == other.PlannedStartValue.ticks
+                && project.CurrentFinishValue.ticks == other.CurrentFinishValue.ticks
+                && project.MustFinishByValue.ticks == other.MustFinishByValue.ticks
                 && project.IsExternalStubValue == other.IsExternalStubValue
                 && project.NumActivitiesValue == other.NumActivitiesValue
                 && HashCompare.GenericEqualityERIntrinsic(project.LastActivitiesValue, other.LastActivitiesValue)
@@ -105,7 +105,7 @@ namespace Drarotro
         internal static int ComputeParseErrorHash(IEqualityComparer comp, ParseFileCatalogError error, Unit unitVar)
         {
             static int Mix(int hash, int value) => -1640531527 + (value + ((hash << 6) + (hash >> 2)));
-            static int StringHash(string text) => text == null ? 0 : ((object)text).GetHashCode();
+            static int StringHash(string text) => text == null ? 0 : text.GetHashCode();
 
             switch (error)
             {
@@ -710,7 +710,7 @@ namespace Drarotro
             /// This is the primary key into the TASK table of the XER file that this activity came from.
             /// </remarks>
             [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 0)]
-            public int XerId2
+            public int XerId
             {
                 [global::System.Diagnostics.DebuggerNonUserCode]
                 get
@@ -864,7 +864,7 @@ namespace Drarotro
                 }
                 else
                 {
-                    textHash = ((object)text).GetHashCode();
+                    textHash = text.GetHashCode();
                 }
                 hash = -1640531527 + (textHash + ((hash << 6) + (hash >> 2)));
                 text = ActIdValue;
@@ -874,7 +874,7 @@ namespace Drarotro
                 }
                 else
                 {
-                    textHash = ((object)text).GetHashCode();
+                    textHash = text.GetHashCode();
                 }
                 hash = -1640531527 + (textHash + ((hash << 6) + (hash >> 2)));
                 hash = -1640531527 + (XerIdValue + ((hash << 6) + (hash >> 2)));
@@ -1259,7 +1259,7 @@ namespace Drarotro
                 }
                 else
                 {
-                    textHash = ((object)text).GetHashCode();
+                    textHash = text.GetHashCode();
                 }
                 hash = -1640531527 + (textHash + ((hash << 6) + (hash >> 2)));
                 return hash;
@@ -1696,11 +1696,11 @@ namespace Drarotro
                                     {
                                         ParsedDateTime thisDate = DataDateValue;
                                         ParsedDateTime otherDate = obj.DataDateValue;
-                                        if (thisDate.@long == otherDate.@long)
+                                        if (thisDate.ticks == otherDate.ticks)
                                         {
                                             thisDate = RawDataDateValue;
                                             otherDate = obj.RawDataDateValue;
-                                            if (thisDate.@long == otherDate.@long)
+                                            if (thisDate.ticks == otherDate.ticks)
                                             {
                                                 return ProjectsEqualStructural(this, obj, null);
                                             }
@@ -2410,7 +2410,7 @@ namespace Drarotro
             }
             public int GetHashCode(IEqualityComparer comp)
             {
-                if ((object)this != null)
+                if (this != null)
                 {
                     int hash = 0;
                     hash = -1640531527 + (Data0.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
@@ -2424,7 +2424,7 @@ namespace Drarotro
             }
             public bool Equals(object obj, IEqualityComparer comp)
             {
-                if ((object)this != null)
+                if (this != null)
                 {
                     if (obj is Exception ex)
                     {
@@ -2444,11 +2444,11 @@ namespace Drarotro
             }
             internal bool Equals(Exception obj)
             {
-                if ((object)this != null)
+                if (this != null)
                 {
-                    if ((object)obj != null)
+                    if (obj != null)
                     {
-                        if ((object)obj is ParseFileCatalogErrorException parseFileCatalogErrorException)
+                        if (obj is ParseFileCatalogErrorException parseFileCatalogErrorException)
                         {
                             return Data0.Equals(parseFileCatalogErrorException.Data0);
                         }
@@ -2495,7 +2495,7 @@ namespace Drarotro
             }
             public int GetHashCode(IEqualityComparer comp)
             {
-                if ((object)this != null)
+                if (this != null)
                 {
                     return 0;
                 }
@@ -2507,7 +2507,7 @@ namespace Drarotro
             }
             public bool Equals(object obj, IEqualityComparer comp)
             {
-                if ((object)this != null)
+                if (this != null)
                 {
                     if (obj is Exception ex)
                     {
@@ -2527,11 +2527,11 @@ namespace Drarotro
             }
             internal bool Equals(Exception obj)
             {
-                if ((object)this != null)
+                if (this != null)
                 {
-                    if ((object)obj != null)
+                    if (obj != null)
                     {
-                        if ((object)obj is CycleDetectedException)
+                        if (obj is CycleDetectedException)
                         {
                             return true;
                         }
@@ -2539,7 +2539,7 @@ namespace Drarotro
                     }
                     return false;
                 }
-                if ((object)obj != null)
+                if (obj != null)
                 {
                     return false;
                 }
@@ -2939,9 +2939,9 @@ namespace Drarotro
                         int otherTag = obj.Tag;
                         if (thisTag == otherTag)
                         {
-                            if ((object)this is ActualIds actualIds)
+                            if (this is ActualIds actualIds)
                             {
-                                if ((object)obj is ActualIds otherIds)
+                                if (obj is ActualIds otherIds)
                                 {
                                     return HashCompare.GenericComparisonWithComparerIntrinsic(LanguagePrimitives.GenericComparer, actualIds.item, otherIds.item);
                                 }
@@ -2974,9 +2974,9 @@ namespace Drarotro
                         int otherTag = actualLastActivitiesResult.Tag;
                         if (thisTag == otherTag)
                         {
-                            if ((object)this is ActualIds actualIds)
+                            if (this is ActualIds actualIds)
                             {
-                                if ((object)actualLastActivitiesResult is ActualIds otherIds)
+                                if (actualLastActivitiesResult is ActualIds otherIds)
                                 {
                                     return HashCompare.GenericComparisonWithComparerIntrinsic(comp, actualIds.item, otherIds.item);
                                 }
@@ -2999,7 +2999,7 @@ namespace Drarotro
                 if (this != null)
                 {
                     int hash = 0;
-                    if ((object)this is ActualIds actualIds)
+                    if (this is ActualIds actualIds)
                     {
                         hash = 0;
                         hash = -1640531527 + (HashCompare.GenericHashWithComparerIntrinsic(comp, actualIds.item) + ((hash << 6) + (hash >> 2)));
@@ -3023,9 +3023,9 @@ namespace Drarotro
                         int otherTag = actualLastActivitiesResult.Tag;
                         if (thisTag == otherTag)
                         {
-                            if ((object)this is ActualIds actualIds)
+                            if (this is ActualIds actualIds)
                             {
-                                if ((object)actualLastActivitiesResult is ActualIds otherIds)
+                                if (actualLastActivitiesResult is ActualIds otherIds)
                                 {
                                     return HashCompare.GenericEqualityWithComparerIntrinsic(comp, actualIds.item, otherIds.item);
                                 }
@@ -3053,9 +3053,9 @@ namespace Drarotro
                         int otherTag = obj.Tag;
                         if (thisTag == otherTag)
                         {
-                            if ((object)this is ActualIds actualIds)
+                            if (this is ActualIds actualIds)
                             {
-                                if ((object)obj is ActualIds otherIds)
+                                if (obj is ActualIds otherIds)
                                 {
                                     return HashCompare.GenericEqualityERIntrinsic(actualIds.item, otherIds.item);
                                 }

@@ -1,6 +1,6 @@
 /*
  * A date value of an XER file ("2024-03-01 08:00", seconds allowed), parsed straight from the
- * bytes of a row value (see XerParsingHelpers). It holds the DateTime ticks in `long`; an empty
+ * bytes of a row value (see XerParsingHelpers). It holds the DateTime ticks (ticks); an empty
  * or unreadable value is None (0), so dates compare and hash as plain numbers.
  */
 namespace Drarotro;
@@ -13,18 +13,18 @@ public readonly struct ParsedDateTime : IEquatable<ParsedDateTime>, IStructuralE
     /// <summary>
     /// DateTime ticks of the date; 0 when the file gave no date.
     /// </summary>
-    public readonly long @long;
+    public readonly long ticks;
 
     public ParsedDateTime(long ticks)
     {
-        @long = ticks;
+        this.ticks = ticks;
     }
 
     public static ParsedDateTime None => default;
 
-    public bool IsNone => @long == 0;
+    public bool IsNone => ticks == 0;
 
-    public DateTime dateTime => new DateTime(@long);
+    public DateTime dateTime => new DateTime(ticks);
 
     /// <summary>
     /// Parses "yyyy-MM-dd HH:mm" with optional ":ss"; anything else gives None.
@@ -68,13 +68,13 @@ public readonly struct ParsedDateTime : IEquatable<ParsedDateTime>, IStructuralE
         return result;
     }
 
-    public bool Equals(ParsedDateTime other) => @long == other.@long;
+    public bool Equals(ParsedDateTime other) => ticks == other.ticks;
 
     public override bool Equals(object obj) => obj is ParsedDateTime other && Equals(other);
 
     public bool Equals(object obj, IEqualityComparer comp) => Equals(obj);
 
-    public override int GetHashCode() => @long.GetHashCode();
+    public override int GetHashCode() => ticks.GetHashCode();
 
     public int GetHashCode(IEqualityComparer comp) => GetHashCode();
 }
