@@ -75,52 +75,52 @@ public static partial class XerOutput
         {
             if (this is not null)
             {
-                var hashes = 0;
+                var hash = 0;
                 switch (Tag)
                 {
                     case 0:
                     {
-                        var obj = (InputFileNotFound)this;
-                        hashes = 0;
-                        hashes = -1640531527 + (
-                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, obj.item)
-                            + ((hashes << 6) + (hashes >> 2))
+                        var notFound = (InputFileNotFound)this;
+                        hash = 0;
+                        hash = -1640531527 + (
+                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, notFound.item)
+                            + ((hash << 6) + (hash >> 2))
                         );
                     }
-                        return hashes;
+                        return hash;
 
                     case 1:
                     {
-                        var obj = (InputFileOpenUnknown)this;
-                        hashes = 1;
-                        hashes = -1640531527 + (
-                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, obj.item)
-                            + ((hashes << 6) + (hashes >> 2))
+                        var openUnknown = (InputFileOpenUnknown)this;
+                        hash = 1;
+                        hash = -1640531527 + (
+                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, openUnknown.item)
+                            + ((hash << 6) + (hash >> 2))
                         );
                     }
-                        return hashes;
+                        return hash;
 
                     case 2:
                     {
-                        var obj = (OutputFileCreateUnknown)this;
-                        hashes = 2;
-                        hashes = -1640531527 + (
-                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, obj.item)
-                            + ((hashes << 6) + (hashes >> 2))
+                        var createUnknown = (OutputFileCreateUnknown)this;
+                        hash = 2;
+                        hash = -1640531527 + (
+                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, createUnknown.item)
+                            + ((hash << 6) + (hash >> 2))
                         );
                     }
-                        return hashes;
+                        return hash;
 
                     case 4:
                     {
-                        var obj = (Unknown)this;
-                        hashes = 4;
-                        hashes = -1640531527 + (
-                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, obj.item)
-                            + ((hashes << 6) + (hashes >> 2))
+                        var unknown = (Unknown)this;
+                        hash = 4;
+                        hash = -1640531527 + (
+                            LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Exception>(comp, unknown.item)
+                            + ((hash << 6) + (hash >> 2))
                         );
                     }
-                        return hashes;
+                        return hash;
 
                     default:
                         return _tag;
@@ -213,28 +213,28 @@ public static partial class XerOutput
                             case 0:
                             {
                                 var x = (InputFileNotFound)this;
-                                var y = (InputFileNotFound)(ExportScheduleError)obj;
+                                var y = (InputFileNotFound)obj;
                                 return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Exception>(x.item, y.item);
                             }
 
                             case 1:
                             {
                                 var x = (InputFileOpenUnknown)this;
-                                var y = (InputFileOpenUnknown)(ExportScheduleError)obj;
+                                var y = (InputFileOpenUnknown)obj;
                                 return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Exception>(x.item, y.item);
                             }
 
                             case 2:
                             {
                                 var x = (OutputFileCreateUnknown)this;
-                                var y = (OutputFileCreateUnknown)(ExportScheduleError)obj;
+                                var y = (OutputFileCreateUnknown)obj;
                                 return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Exception>(x.item, y.item);
                             }
 
                             case 4:
                             {
                                 var x = (Unknown)this;
-                                var y = (Unknown)(ExportScheduleError)obj;
+                                var y = (Unknown)obj;
                                 return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Exception>(x.item, y.item);
                             }
 

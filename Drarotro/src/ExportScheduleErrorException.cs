@@ -32,11 +32,11 @@ public static partial class XerOutput
         {
             if (this is not null)
             {
-                var hashes = 0;
-                hashes = -1640531527 + (
-                    ((ExportScheduleErrorException)this).Data0.GetHashCode(comp) + ((hashes << 6) + (hashes >> 2))
+                var hash = 0;
+                hash = -1640531527 + (
+                    Data0.GetHashCode(comp) + ((hash << 6) + (hash >> 2))
                 );
-                return hashes;
+                return hash;
             }
             else
                 return 0;
@@ -53,7 +53,7 @@ public static partial class XerOutput
                 {
                     if (other is ExportScheduleErrorException)
                     {
-                        var x = ((ExportScheduleErrorException)this).Data0;
+                        var x = Data0;
                         var y = ((ExportScheduleErrorException)other).Data0;
                         return x.Equals(y, comp);
                     }
@@ -74,7 +74,7 @@ public static partial class XerOutput
                 {
                     if (obj is ExportScheduleErrorException)
                     {
-                        return ((ExportScheduleErrorException)this).Data0.Equals(((ExportScheduleErrorException)obj).Data0);
+                        return Data0.Equals(((ExportScheduleErrorException)obj).Data0);
                     }
                     else
                         return false;

@@ -112,29 +112,29 @@ namespace Drarotro
 
         public int CompareTo(object obj, IComparer comp)
         {
-            LateDateConstraint obj2 = (LateDateConstraint)obj;
+            LateDateConstraint other = (LateDateConstraint)obj;
             if (this != null)
             {
-                if ((LateDateConstraint)obj != null)
+                if (other != null)
                 {
-                    if (this.Tag == obj2.Tag)
+                    if (this.Tag == other.Tag)
                     {
                         if (this is StartOnOrBefore)
                         {
-                            return DateTime.Compare(((StartOnOrBefore)this).item, ((StartOnOrBefore)obj2).item);
+                            return DateTime.Compare(((StartOnOrBefore)this).item, ((StartOnOrBefore)other).item);
                         }
                         else
                         {
-                            return DateTime.Compare(((FinishOnOrBefore)this).item, ((FinishOnOrBefore)obj2).item);
+                            return DateTime.Compare(((FinishOnOrBefore)this).item, ((FinishOnOrBefore)other).item);
                         }
                     }
-                    return Operators.Compare(this.Tag, obj2.Tag);
+                    return Operators.Compare(this.Tag, other.Tag);
                 }
                 return 1;
             }
             else
             {
-                if ((LateDateConstraint)obj != null)
+                if (other != null)
                 {
                     return -1;
                 }
@@ -147,16 +147,16 @@ namespace Drarotro
             if (this is StartOnOrBefore)
             {
                 StartOnOrBefore startOnOrBefore = (StartOnOrBefore)this;
-                int num = 0;
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, startOnOrBefore.item) + ((num << 6) + (num >> 2)));
-                return num;
+                int hash = 0;
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, startOnOrBefore.item) + ((hash << 6) + (hash >> 2)));
+                return hash;
             }
             else if (this is FinishOnOrBefore)
             {
                 FinishOnOrBefore finishOnOrBefore = (FinishOnOrBefore)this;
-                int num = 1;
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, finishOnOrBefore.item) + ((num << 6) + (num >> 2)));
-                return num;
+                int hash = 1;
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, finishOnOrBefore.item) + ((hash << 6) + (hash >> 2)));
+                return hash;
             }
             return 0;
         }
@@ -170,18 +170,18 @@ namespace Drarotro
         {
             if (this != null)
             {
-                LateDateConstraint obj2 = obj as LateDateConstraint;
-                if (obj2 != null)
+                LateDateConstraint other = obj as LateDateConstraint;
+                if (other != null)
                 {
-                    if (this.Tag == obj2.Tag)
+                    if (this.Tag == other.Tag)
                     {
                         if (this is StartOnOrBefore)
                         {
-                            return ((StartOnOrBefore)this).item == ((StartOnOrBefore)obj2).item;
+                            return ((StartOnOrBefore)this).item == ((StartOnOrBefore)other).item;
                         }
                         else
                         {
-                            return ((FinishOnOrBefore)this).item == ((FinishOnOrBefore)obj2).item;
+                            return ((FinishOnOrBefore)this).item == ((FinishOnOrBefore)other).item;
                         }
                     }
                     return false;
@@ -223,10 +223,10 @@ namespace Drarotro
 
         public sealed override bool Equals(object obj)
         {
-            LateDateConstraint obj2 = obj as LateDateConstraint;
-            if (obj2 != null)
+            LateDateConstraint other = obj as LateDateConstraint;
+            if (other != null)
             {
-                return Equals(obj2);
+                return Equals(other);
             }
             return false;
         }
