@@ -1003,13 +1003,13 @@ namespace Drarotro
                 LastActivitiesError lastActivitiesError = (LastActivitiesError)obj;
                 if (this != null)
                 {
-                    if ((LastActivitiesError)obj != null)
+                    if (lastActivitiesError != null)
                     {
                         return 0;
                     }
                     return 1;
                 }
-                if ((LastActivitiesError)obj != null)
+                if (lastActivitiesError != null)
                 {
                     return -1;
                 }
