@@ -36,7 +36,7 @@ public static partial class XerOutput
         {
             return e switch
             {
-                ExportScheduleErrorException ee => FSharpResult<Unit, ExportScheduleError>.NewError(ee.Data0),
+                ExportScheduleErrorException exportError => FSharpResult<Unit, ExportScheduleError>.NewError(exportError.Data0),
                 _ => FSharpResult<Unit, ExportScheduleError>.NewError(ExportScheduleError.NewUnknown(e)),
             };
         }
