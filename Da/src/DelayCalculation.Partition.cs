@@ -375,9 +375,9 @@ namespace Da
                 UnifiedSnapshot before = snapshots[p], after = snapshots[p + 1];
                 var acts = after.schedule.Activities.rawArrayUnsafe;
                 var toRemove = Enumerable.Range(0, before.activityExists.Length).Where(i => before.activityExists[i] && !after.activityExists[i]).ToArray();
-                var eac = new HashSet<int>(Enumerable.Range(0, acts.Length).Where(i => after.activityExists[i] && acts[i].ActualFinish.IsSome && acts[i].ActualStart.IsNone
+                var finishedWithoutStart = new HashSet<int>(Enumerable.Range(0, acts.Length).Where(i => after.activityExists[i] && acts[i].ActualFinish.IsSome && acts[i].ActualStart.IsNone
                     && !(before.activityExists[i] && before.schedule.Activities.rawArrayUnsafe[i].ActualStart.IsSome)));
-                return new Customization.CustomizedDiff(p, before, after, toRemove, eac);
+                return new Customization.CustomizedDiff(p, before, after, toRemove, finishedWithoutStart);
             }).ToArray();
         }
 
@@ -396,7 +396,7 @@ namespace Da
             CachedScheduleInputsAndOutputs replayed = null;
             Simulation.simulateDiff(CancellationToken.None, FSharpFunc<double, Unit>.FromConverter(_ => null), partitioned.simulation.parameters, sim.diff,
                 snapshot => createInputs(partitioned.dataset, snapshot, partitioned.simulation.options), (int)partitioned.dataset.baseDate.TimeOfDay.TotalMinutes,
-                (point, entry) => replayed = point.eventIdx == ptr.eventIdx || replayed == null && point.eventIdx >= 0 ? entry : replayed, ptr.eventIdx < 0 ? sim.diff.before.dataDate : sim.events.rawArrayUnsafe[ptr.eventIdx].dxg);
+                (point, entry) => replayed = point.eventIdx == ptr.eventIdx || replayed == null && point.eventIdx >= 0 ? entry : replayed, ptr.eventIdx < 0 ? sim.diff.before.dataDate : sim.events.rawArrayUnsafe[ptr.eventIdx].finish);
             cache.Add(ptr, replayed);
             return replayed;
         }

@@ -438,8 +438,8 @@ namespace Da
                     1 => filterFromActivitySet(drivingPathActivities(new[] { dataset.simulation.periodSimulations.rawArrayUnsafe[simPtr.periodIdx] })),
                     2 => filterFromActivitySet(drivingPathActivities(dataset.simulation.periodSimulations.rawArrayUnsafe)),
                     3 => filterCritical(state.inputs, state.backwardPassOutput),
-                    4 => filterNearCritical(state.inputs, dataset.simulation.parameters.dyj, state.backwardPassOutput),
-                    5 => filterNonCritical(state.inputs, dataset.simulation.parameters.dyj, state.backwardPassOutput),
+                    4 => filterNearCritical(state.inputs, dataset.simulation.parameters.nearCriticalMinutes, state.backwardPassOutput),
+                    5 => filterNonCritical(state.inputs, dataset.simulation.parameters.nearCriticalMinutes, state.backwardPassOutput),
                     6 => filterUnstarted(state.inputs, state.forwardPassOutput),
                     7 => filterInProgress(state.inputs, state.forwardPassOutput),
                     _ => filterComplete(state.inputs, state.forwardPassOutput)

@@ -117,7 +117,7 @@ namespace Da
         {
             await ganttStoppingTask;
             using var session = model.Cancellation.StartSession();
-            return ResimulateWithTarget(appCtx, model, dataset, newTarget, progress, session, dataset.Partitioned.simulation.parameters.dyj, model.PartitionScheme);
+            return ResimulateWithTarget(appCtx, model, dataset, newTarget, progress, session, dataset.Partitioned.simulation.parameters.nearCriticalMinutes, model.PartitionScheme);
         }
 
         internal static async Task<ResimulationResult> RunResimulationWithNearCriticalMax(Types.ApplicationContext appCtx, Model model, DatasetModel dataset,
@@ -125,7 +125,7 @@ namespace Da
         {
             await ganttStoppingTask;
             using var session = model.Cancellation.StartSession();
-            return ResimulateWithNearCriticalMax(appCtx, model, dataset, nearCriticalMaxMinutes, progress, session, dataset.Partitioned.simulation.parameters.dyi, model.PartitionScheme);
+            return ResimulateWithNearCriticalMax(appCtx, model, dataset, nearCriticalMaxMinutes, progress, session, dataset.Partitioned.simulation.parameters.target, model.PartitionScheme);
         }
 
         /// <summary>The Gantt's structure processor runs again after a reanalysis stopped it.</summary>
@@ -171,7 +171,7 @@ namespace Da
         {
             Framework.Log.Information("dataset analysed in {analysisTimeMs} ms", (long)elapsed.TotalMilliseconds);
             var parameters = partitioned.simulation.parameters;
-            var target = parameters.dyi is Engine.BackwardPassTarget.Activity a ? activityHandle(partitioned, a.Item) : ElementHandle.ProjectFinish;
+            var target = parameters.target is Engine.BackwardPassTarget.Activity a ? activityHandle(partitioned, a.Item) : ElementHandle.ProjectFinish;
             var report = Report.createReportData(model.AppCtx.database, datasetId, partitioned, cache, name);
             var sectionRows = model.ReportSections.Rows;
             sectionRows.Clear();
@@ -180,7 +180,7 @@ namespace Da
                 new NetworkRenderInputs(LabelsMode.ActivityId, ColorsMode.Criticality, model.PartitionScheme, SetModule.Empty<int>(), FSharpValueOption<int>.ValueNone), false);
             var exportOptions = new Annotations.ReportExportOptions(report.exportVM.IsInConsolidatedMode, report.exportVM.ConsolidatedPath, report.exportVM.SeparatedDirectory, report.exportVM.AutoOpen);
             var dataset = new DatasetModel(datasetId, name, partitioned, cache, report, newGanttViewState(model, datasetId, partitioned, cache),
-                FSharpValueOption<TimelineNodePtr>.ValueNone, new Annotations.SimulationState(parameters.dyi, target, parameters.dyj / 60d, false), network,
+                FSharpValueOption<TimelineNodePtr>.ValueNone, new Annotations.SimulationState(parameters.target, target, parameters.nearCriticalMinutes / 60d, false), network,
                 new Annotations.ReportExport(exportOptions), new Annotations.FindState(false, false, true, FSharpValueOption<Annotations.ActivityToFind>.ValueNone),
                 new Annotations.AnnotationsState(Array.Empty<Annotations.AnnotationPage>(), 0));
             return noCmd(model with { Title = name, Modal = ModalDisplay.NoModal, Dataset = FSharpValueOption<DatasetModel>.NewValueSome(dataset) });
@@ -195,7 +195,7 @@ namespace Da
                 Partitioned = partitioned,
                 Report = Report.createReportData(model.AppCtx.database, dataset.Id, partitioned, dataset.Cache, dataset.Name),
                 ViewState = viewState,
-                Simulation = dataset.Simulation with { NearCriticalThresholdHours = partitioned.simulation.parameters.dyj / 60d, IsEditingNearCritical = false },
+                Simulation = dataset.Simulation with { NearCriticalThresholdHours = partitioned.simulation.parameters.nearCriticalMinutes / 60d, IsEditingNearCritical = false },
             };
             return noCmd(model with { Modal = ModalDisplay.NoModal, Dataset = FSharpValueOption<DatasetModel>.NewValueSome(updated) });
         }
@@ -423,7 +423,7 @@ namespace Da
                     return withDataset(model, dataset with { Network = dataset.Network with { IsLegendPaneExpanded = expanded } });
                 case Msg.SetPartitionScheme { Item: var scheme }:
                     var rescheme = updateNetwork(model with { PartitionScheme = scheme }, dataset, inputs => inputs with { partitionScheme = scheme });
-                    return resimulateWithNearCritical(rescheme.Item1, rescheme.Item1.Dataset.Value, dataset.Partitioned.simulation.parameters.dyj / 60d);
+                    return resimulateWithNearCritical(rescheme.Item1, rescheme.Item1.Dataset.Value, dataset.Partitioned.simulation.parameters.nearCriticalMinutes / 60d);
                 case Msg.SetNodeExpansion expansion:
                     return updateNetwork(model, dataset, inputs => inputs with
                     {

@@ -46,7 +46,7 @@ namespace Da
 
         internal static Update RestoreNearCriticalThreshold(Model model, DatasetModel dataset)
         {
-            int nearCriticalMaxMinutes = dataset.Partitioned.simulation.parameters.dyj;
+            int nearCriticalMaxMinutes = dataset.Partitioned.simulation.parameters.nearCriticalMinutes;
             double nearCriticalHours = nearCriticalMaxMinutes / 60d;
             var viewState = Gantt.updateViewStateAfterReanalysis(model.GanttControl, dataset.Partitioned, FSharpValueOption<TimelineEventPtr>.ValueNone, dataset.ViewState);
             var restored = dataset with

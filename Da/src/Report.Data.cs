@@ -221,10 +221,10 @@ namespace Da
             var days = new double[events.Length];
             for (var i = 0; i < events.Length; i++)
             {
-                impact += events[i].dxh;
+                impact += events[i].targetFinishChange;
                 days[i] = impact / 1440.0;
             }
-            return new ImpactChartData(baseDate.AddMinutes(sim.diff.before.dataDate), baseDate.AddMinutes(sim.diff.after.dataDate), events.Select(e => baseDate.AddMinutes(e.dxg)).ToArray(), days);
+            return new ImpactChartData(baseDate.AddMinutes(sim.diff.before.dataDate), baseDate.AddMinutes(sim.diff.after.dataDate), events.Select(e => baseDate.AddMinutes(e.finish)).ToArray(), days);
         }
 
         static ActivitySummary activitySummary(DelayCalculation.PartitionedDataset partitioned, Simulation.DiffSimulation sim, FSharpValueOption<DelayCalculation.CachedScheduleInputsAndOutputs> atStart, FSharpValueOption<DelayCalculation.CachedScheduleInputsAndOutputs> atEnd, FSharpValueOption<string> nearCriticalThreshold, ReportDataVM vm, int actId)
@@ -242,11 +242,11 @@ namespace Da
             var empty = inProgress ? Math.Max(0.0, available - (remStart - remFinish)) : 0.0;
             int progressStart = int.MaxValue, progressFinish = int.MinValue;
             foreach (var ev in sim.events.rawArrayUnsafe)
-                if (ev.dxi is Simulation.SimulationEventDetail.Interval interval
+                if (ev.detail is Simulation.SimulationEventDetail.Interval interval
                     && interval.item.Any(a => a.activityId == actId && (a.status == Simulation.IntervalStatus.Executing || a.status == Simulation.IntervalStatus.ExecutingOutOfSequence)))
                 {
-                    progressStart = Math.Min(progressStart, ev.dxf);
-                    progressFinish = Math.Max(progressFinish, ev.dxg);
+                    progressStart = Math.Min(progressStart, ev.start);
+                    progressFinish = Math.Max(progressFinish, ev.finish);
                 }
             double at(FSharpValueOption<DelayCalculation.CachedScheduleInputsAndOutputs> io, bool start) =>
                 io.IsNone ? double.NaN : fraction((start ? io.Value.forwardPassOutput.actRemEarlyStarts : io.Value.forwardPassOutput.actRemEarlyFinishes).rawArrayUnsafe[actId], periodStart, periodFinish);
@@ -270,9 +270,9 @@ namespace Da
             var baseDate = dataset.baseDate;
             var network = dataset.schedule.data.network;
             var parameters = partitioned.simulation.parameters;
-            var targetActivityId = parameters.dyi is Engine.BackwardPassTarget.Activity target ? FSharpValueOption<int>.NewValueSome(target.Item) : FSharpValueOption<int>.ValueNone;
+            var targetActivityId = parameters.target is Engine.BackwardPassTarget.Activity target ? FSharpValueOption<int>.NewValueSome(target.Item) : FSharpValueOption<int>.ValueNone;
             var targetCode = targetActivityId.IsSome ? FSharpValueOption<string>.NewValueSome(network.activityCodes.rawArrayUnsafe[targetActivityId.Value]) : FSharpValueOption<string>.ValueNone;
-            var nearCriticalThreshold = parameters.dyj > 0 ? FSharpValueOption<string>.NewValueSome((parameters.dyj / 1440.0).ToString("0.#") + " days") : FSharpValueOption<string>.ValueNone;
+            var nearCriticalThreshold = parameters.nearCriticalMinutes > 0 ? FSharpValueOption<string>.NewValueSome((parameters.nearCriticalMinutes / 1440.0).ToString("0.#") + " days") : FSharpValueOption<string>.ValueNone;
             var vm = new ReportDataVM();
             var sims = partitioned.simulation.periodSimulations.rawArrayUnsafe;
             var periods = new PeriodData[sims.Length];
@@ -281,9 +281,9 @@ namespace Da
                 var sim = sims[p];
                 var diff = sim.diff;
                 var events = sim.events.rawArrayUnsafe;
-                var revision = events.FirstOrDefault(e => e.dxi is Simulation.SimulationEventDetail.ScheduleRevised);
+                var revision = events.FirstOrDefault(e => e.detail is Simulation.SimulationEventDetail.ScheduleRevised);
                 var atStart = inputsOutputsCache.tryGet(new Simulation.SimulationPtr(p, -1));
-                var atEnd = revision == null ? FSharpValueOption<DelayCalculation.CachedScheduleInputsAndOutputs>.ValueNone : inputsOutputsCache.tryGet(new Simulation.SimulationPtr(p, revision.dxe));
+                var atEnd = revision == null ? FSharpValueOption<DelayCalculation.CachedScheduleInputsAndOutputs>.ValueNone : inputsOutputsCache.tryGet(new Simulation.SimulationPtr(p, revision.idx));
                 var actIds = Enumerable.Range(0, diff.before.activityExists.Length)
                     .Where(a => (diff.before.activityExists[a] && diff.before.schedule.Activities.rawArrayUnsafe[a].ActualFinish.IsNone) || (diff.after.activityExists[a] && !diff.before.activityExists[a]));
                 var sequence = sim.drivingPathsSequence;
@@ -296,7 +296,7 @@ namespace Da
                     summaryDrivingPaths(network, diff.before, atStart.Value, relIsDriving(Array.IndexOf(sequence, halfStep)), sim.drivingPaths.rawArrayUnsafe[halfStep.pathsIdx], true));
                 periods[p] = new PeriodData(diff.periodIndex, p + 1, p + 1, baseDate.AddMinutes(diff.before.dataDate), baseDate.AddMinutes(diff.after.dataDate),
                     DateRangeFragments(baseDate, p, diff), targetCode, nearCriticalThreshold,
-                    events.Where(e => e.dxi is Simulation.SimulationEventDetail.ScheduleRevised).Sum(e => ((Simulation.SimulationEventDetail.ScheduleRevised)e.dxi).item.Length),
+                    events.Where(e => e.detail is Simulation.SimulationEventDetail.ScheduleRevised).Sum(e => ((Simulation.SimulationEventDetail.ScheduleRevised)e.detail).item.Length),
                     (sim.finishAtEnd - sim.finishAtMid) / 1440.0,
                     actIds.Select(a => activitySummary(partitioned, sim, atStart, atEnd, nearCriticalThreshold, vm, a)).ToArray(),
                     summary, periodDrivingPaths(network, baseDate, sim, relIsDriving), impactChartData(baseDate, sim), vm);

@@ -14,7 +14,7 @@ namespace Da
 {
     static public partial class Simulation
     {
-        internal static void dwr(Simulation.SimulationParameters parameters, Customization.CustomizedDiff diff, List<Simulation.SimulationEvent> events, Drarotro.Scheduling.ScheduleInputs<Types.UnifiedCalendarVersion> scheduleInputs, Drarotro.Scheduling.ScheduleCalculationBuffers engineBuffers, Drarotro.Scheduling.ForwardPassOutput forwardPassOutput, Dictionary<int, int> actMinRemainingBeforeStall, Dictionary<int, int> actDailyOutOfSequenceProgress, FSharpFunc<Drarotro.Scheduling.ForwardPassOutput, int> getTargetFinish, List<int> startingActivities, List<int> finishingActivities, HashSet<(int, int)> startingEarlyActivities, HashSet<(int, int)> finishingEarlyActivities, List<Simulation.EarlyActual> earlyActuals, List<Simulation.OutOfSequenceActivityProgress> oosProgresses, List<Simulation.OutOfSequenceDurationConsumptionInstant> oosConsumptionInstants, List<int[]> drivingPaths, List<Simulation.DrivingPathsInterval> drivingPathsSequence, List<(int, int)> actOosProgressRecoveryBuffer, FSharpRef<Drarotro.Scheduling.BackwardPassOutput> backwardPassOutputA, FSharpRef<Drarotro.Scheduling.BackwardPassOutput> backwardPassOutputB, FSharpRef<int> maxProjectFinish, FSharpRef<int> currTargetFinish, FSharpRef<int> currDrivingPaths, FSharpRef<int> currDrivingPathsFirstEvtIdx, int intervalFinish, bool isDesignatedOosMeasurementTime)
+        internal static void applyActualsAndRecordRecovery(Simulation.SimulationParameters parameters, Customization.CustomizedDiff diff, List<Simulation.SimulationEvent> events, Drarotro.Scheduling.ScheduleInputs<Types.UnifiedCalendarVersion> scheduleInputs, Drarotro.Scheduling.ScheduleCalculationBuffers engineBuffers, Drarotro.Scheduling.ForwardPassOutput forwardPassOutput, Dictionary<int, int> actMinRemainingBeforeStall, Dictionary<int, int> actDailyOutOfSequenceProgress, FSharpFunc<Drarotro.Scheduling.ForwardPassOutput, int> getTargetFinish, List<int> startingActivities, List<int> finishingActivities, HashSet<(int, int)> startingEarlyActivities, HashSet<(int, int)> finishingEarlyActivities, List<Simulation.EarlyActual> earlyActuals, List<Simulation.OutOfSequenceActivityProgress> oosProgresses, List<Simulation.OutOfSequenceDurationConsumptionInstant> oosConsumptionInstants, List<int[]> drivingPaths, List<Simulation.DrivingPathsInterval> drivingPathsSequence, List<(int, int)> actOosProgressRecoveryBuffer, FSharpRef<Drarotro.Scheduling.BackwardPassOutput> backwardPassOutputA, FSharpRef<Drarotro.Scheduling.BackwardPassOutput> backwardPassOutputB, FSharpRef<int> maxProjectFinish, FSharpRef<int> currTargetFinish, FSharpRef<int> currDrivingPaths, FSharpRef<int> currDrivingPathsFirstEvtIdx, int intervalFinish, bool isDesignatedOosMeasurementTime)
         {
             startingEarlyActivities.Clear();
             finishingEarlyActivities.Clear();
@@ -90,8 +90,8 @@ namespace Da
 
             if ((flag || flag4))
             {
-                Drarotro.Scheduling.Engine.schedule(parameters.dyi, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
-                Simulation.dwp(maxProjectFinish, forwardPassOutput);
+                Drarotro.Scheduling.Engine.schedule(parameters.target, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
+                Simulation.updateMaxProjectFinish(maxProjectFinish, forwardPassOutput);
                 idx = getTargetFinish.Invoke(forwardPassOutput);
                 earlyActuals.Clear();
                 oosProgresses.Clear();
@@ -303,9 +303,9 @@ namespace Da
                         }
 
                         num = item;
-                        drivingPathsSequence.Add(createDrivingPathsInterval(currDrivingPaths.contents, currDrivingPathsFirstEvtIdx.contents, simulationEvent.dxe - 1));
+                        drivingPathsSequence.Add(createDrivingPathsInterval(currDrivingPaths.contents, currDrivingPathsFirstEvtIdx.contents, simulationEvent.idx - 1));
                         currDrivingPaths.contents = num;
-                        currDrivingPathsFirstEvtIdx.contents = simulationEvent.dxe;
+                        currDrivingPathsFirstEvtIdx.contents = simulationEvent.idx;
                     }
                 }
 
@@ -349,7 +349,7 @@ namespace Da
                     while (enumerator4.MoveNext())
                     {
                         int current4 = enumerator4.Current;
-                        if (!actMinRemainingBeforeStall.Remove(current4) && !diff.eac.Contains(current4))
+                        if (!actMinRemainingBeforeStall.Remove(current4) && !diff.finishedWithoutStart.Contains(current4))
                         {
                             throw new Exception("finishing act wasn't in actMinRemainingBeforeStall");
                         }

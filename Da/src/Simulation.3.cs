@@ -12,7 +12,7 @@ using Customization;
 
 namespace Da {
     public static partial class Simulation {
-        internal static void dws(CancellationToken token, FSharpFunc<double, Unit> reportFraction,
+        internal static void simulateIntervals(CancellationToken token, FSharpFunc<double, Unit> reportFraction,
             SimulationParameters parameters, CustomizedDiff diff, List<SimulationEvent> events, int periodStart,
             int periodFinish, double periodInvLength, int baseDateDayOffset, int periodReportingUnit,
             ScheduleInputs<Types.UnifiedCalendarVersion> scheduleInputs, ScheduleCalculationBuffers engineBuffers,
@@ -38,16 +38,16 @@ namespace Da {
             while (true) {
                 numSamples.contents = numSamples.contents + 1;
                 Array.Copy(forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe, actRemStartsCopy, actRemStartsCopy.Length);
-                Engine.scheduleWithImpulse(Engine.Impulse.Forward, impulseData, parameters.dyi, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
-                dwp(maxProjectFinish, forwardPassOutput);
+                Engine.scheduleWithImpulse(Engine.Impulse.Forward, impulseData, parameters.target, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
+                updateMaxProjectFinish(maxProjectFinish, forwardPassOutput);
                 int targetFinish = getTargetFinish.Invoke(forwardPassOutput);
                 bool drivingPathsEquivalent = areDrivingPathsEquivalent(backwardPassOutputA.contents, backwardPassOutputB.contents, scheduleInputs);
                 if (!drivingPathsEquivalent) {
                     int[] pathsFound = getDrivingPaths(scheduleInputs, backwardPassOutputB.contents);
-                    FSharpValueOption<int> ees = tryGetCachedDrivingPathsId(drivingPaths, pathsFound, scheduleInputs);
+                    FSharpValueOption<int> cachedId = tryGetCachedDrivingPathsId(drivingPaths, pathsFound, scheduleInputs);
                     int newDrivingPaths;
-                    if (ees.IsSome) {
-                        newDrivingPaths = ees.Value;
+                    if (cachedId.IsSome) {
+                        newDrivingPaths = cachedId.Value;
                     } else {
                         newDrivingPaths = drivingPaths.Count;
                         drivingPaths.Add(pathsFound);
@@ -134,8 +134,8 @@ namespace Da {
                 int nextPotentialIsShiftingChange = (impulseData.minUntilNextPotentialIsShiftingChange == int.MaxValue) ? int.MaxValue : (intervalStart + impulseData.minUntilNextPotentialIsShiftingChange);
                 int nextStartJump = (impulseData.minUntilNextStartJump == int.MaxValue) ? int.MaxValue : (intervalStart + impulseData.minUntilNextStartJump);
                 int nextFinishJump = (impulseData.minUntilNextFinishJump == int.MaxValue) ? int.MaxValue : (intervalStart + impulseData.minUntilNextFinishJump);
-                int nextOosUnknownActual = (upcomingActualStarts.Count > 0) ? upcomingActualStarts.Peek().bau : int.MaxValue;
-                int nextOosUnknownFinish = (upcomingActualFinishes.Count > 0) ? upcomingActualFinishes.Peek().baw : int.MaxValue;
+                int nextOosUnknownActual = (upcomingActualStarts.Count > 0) ? upcomingActualStarts.Peek().instant : int.MaxValue;
+                int nextOosUnknownFinish = (upcomingActualFinishes.Count > 0) ? upcomingActualFinishes.Peek().instant : int.MaxValue;
                 int normalExec = normallyExecutingActivities.Select(act => actMinRemainingBeforeStall[act]).Aggregate(int.MaxValue, Math.Min);
                 int oosExec = outOfSequenceExecutingActivities.Select(act => actMinRemainingBeforeStall[act]).Aggregate(int.MaxValue, Math.Min);
                 int res = Math.Min(normalExec, oosExec);
@@ -161,12 +161,12 @@ namespace Da {
                     int otherNextPotentialChange = int.MaxValue;
                     foreach (int actIdx in postponingActivities) {
                         int otherMin1 = Math.Min(actsTotalFloat.rawArrayUnsafe[actIdx], actsTotalFloat2.rawArrayUnsafe[actIdx]);
-                        int otherMin2 = (otherMin1 > parameters.dyj) ? (otherMin1 - parameters.dyj) : otherMin1;
+                        int otherMin2 = (otherMin1 > parameters.nearCriticalMinutes) ? (otherMin1 - parameters.nearCriticalMinutes) : otherMin1;
                         otherNextPotentialChange = Math.Min(otherNextPotentialChange, otherMin2);
                     }
                     foreach (int actIdx in stallingActivities) {
                         int otherMin1 = actsTotalFloat2.rawArrayUnsafe[actIdx];
-                        int otherMin2 = (otherMin1 > parameters.dyj) ? (otherMin1 - parameters.dyj) : otherMin1;
+                        int otherMin2 = (otherMin1 > parameters.nearCriticalMinutes) ? (otherMin1 - parameters.nearCriticalMinutes) : otherMin1;
                         otherNextPotentialChange = Math.Min(otherNextPotentialChange, otherMin2);
                     }
                     int resolution = intervalStart + otherNextPotentialChange;
@@ -221,11 +221,11 @@ namespace Da {
                     foreach (int actIdx in executingActivitiesWithFinishJump) {
                         actIsShifting.rawArrayUnsafe[actIdx] = new ActShiftingStatus(true, true, (actIsShifting.rawArrayUnsafe[actIdx].payload & 1) != 0);
                     }
-                    Engine.scheduleWithImpulse(Engine.Impulse.Backward, impulseData, parameters.dyi, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
+                    Engine.scheduleWithImpulse(Engine.Impulse.Backward, impulseData, parameters.target, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
                 } else {
-                    Engine.schedule(parameters.dyi, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
+                    Engine.schedule(parameters.target, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
                 }
-                dwp(maxProjectFinish, forwardPassOutput);
+                updateMaxProjectFinish(maxProjectFinish, forwardPassOutput);
                 int targetFinish2 = getTargetFinish.Invoke(forwardPassOutput);
                 int diff2 = targetFinish2 - currTargetFinish.contents;
                 activityIntervals.Clear();
@@ -234,7 +234,7 @@ namespace Da {
                     Criticality criticality2;
                     if (totalFloat <= 0) {
                         criticality2 = Criticality.Critical;
-                    } else if (totalFloat <= parameters.dyj) {
+                    } else if (totalFloat <= parameters.nearCriticalMinutes) {
                         criticality2 = Criticality.NearCritical;
                     } else {
                         criticality2 = Criticality.NonCritical;
@@ -246,7 +246,7 @@ namespace Da {
                     Criticality criticality2;
                     if (totalFloat <= 0) {
                         criticality2 = Criticality.Critical;
-                    } else if (totalFloat <= parameters.dyj) {
+                    } else if (totalFloat <= parameters.nearCriticalMinutes) {
                         criticality2 = Criticality.NearCritical;
                     } else {
                         criticality2 = Criticality.NonCritical;
@@ -258,7 +258,7 @@ namespace Da {
                     Criticality criticality2;
                     if (totalFloat <= 0) {
                         criticality2 = Criticality.Critical;
-                    } else if (totalFloat <= parameters.dyj) {
+                    } else if (totalFloat <= parameters.nearCriticalMinutes) {
                         criticality2 = Criticality.NearCritical;
                     } else {
                         criticality2 = Criticality.NonCritical;
@@ -280,9 +280,9 @@ namespace Da {
                         driving = drivingPaths.Count;
                         drivingPaths.Add(pathsFound);
                     }
-                    drivingPathsSequence.Add(createDrivingPathsInterval(currDrivingPaths.contents, currDrivingPathsFirstEvtIdx.contents, buf.dxe - 1));
+                    drivingPathsSequence.Add(createDrivingPathsInterval(currDrivingPaths.contents, currDrivingPathsFirstEvtIdx.contents, buf.idx - 1));
                     currDrivingPaths.contents = driving;
-                    currDrivingPathsFirstEvtIdx.contents = buf.dxe;
+                    currDrivingPathsFirstEvtIdx.contents = buf.idx;
                 }
                 swap = backwardPassOutputA.contents;
                 backwardPassOutputA.contents = backwardPassOutputB.contents;
@@ -290,13 +290,13 @@ namespace Da {
                 currTargetFinish.contents = targetFinish2;
                 startingActivities.Clear();
                 finishingActivities.Clear();
-                while (upcomingActualStarts.Count > 0 && upcomingActualStarts.Peek().bau == nextEvent3) {
+                while (upcomingActualStarts.Count > 0 && upcomingActualStarts.Peek().instant == nextEvent3) {
                     ActivityStartedEvent ev = upcomingActualStarts.Dequeue();
-                    startingActivities.Add(ev.bat);
+                    startingActivities.Add(ev.activityId);
                 }
-                while (upcomingActualFinishes.Count > 0 && upcomingActualFinishes.Peek().baw == nextEvent3) {
+                while (upcomingActualFinishes.Count > 0 && upcomingActualFinishes.Peek().instant == nextEvent3) {
                     ActivityFinishedEvent ev = upcomingActualFinishes.Dequeue();
-                    finishingActivities.Add(ev.bav);
+                    finishingActivities.Add(ev.activityId);
                 }
                 foreach (int actIdx in activitiesToRemove) {
                     ActivityInputs actInputs = scheduleInputs.activities.rawArrayUnsafe[actIdx];
@@ -321,8 +321,8 @@ namespace Da {
                             actInputs.remainingDuration = 0;
                         }
                     }
-                    Engine.schedule(parameters.dyi, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
-                    dwp(maxProjectFinish, forwardPassOutput);
+                    Engine.schedule(parameters.target, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
+                    updateMaxProjectFinish(maxProjectFinish, forwardPassOutput);
                     int newTargetFinish = getTargetFinish.Invoke(forwardPassOutput);
                     bool newDriving = !areDrivingPathsEquivalent(backwardPassOutputA.contents, backwardPassOutputB.contents, scheduleInputs);
                     if (newDriving) {
@@ -377,7 +377,7 @@ namespace Da {
                     backwardPassOutputB.contents = swap;
                     currTargetFinish.contents = newTargetFinish;
                 }
-                dwr(parameters, diff, events, scheduleInputs, engineBuffers, forwardPassOutput, actMinRemainingBeforeStall, actDailyOutOfSequenceProgress, getTargetFinish, startingActivities, finishingActivities, startingEarlyActivities, finishingEarlyActivities, earlyActuals, oosProgresses, oosConsumptionInstants, drivingPaths, drivingPathsSequence, actOosProgressRecoveryBuffer, backwardPassOutputA, backwardPassOutputB, maxProjectFinish, currTargetFinish, currDrivingPaths, currDrivingPathsFirstEvtIdx, nextEvent3, nextEvent3 == nextReportedDay);
+                applyActualsAndRecordRecovery(parameters, diff, events, scheduleInputs, engineBuffers, forwardPassOutput, actMinRemainingBeforeStall, actDailyOutOfSequenceProgress, getTargetFinish, startingActivities, finishingActivities, startingEarlyActivities, finishingEarlyActivities, earlyActuals, oosProgresses, oosConsumptionInstants, drivingPaths, drivingPathsSequence, actOosProgressRecoveryBuffer, backwardPassOutputA, backwardPassOutputB, maxProjectFinish, currTargetFinish, currDrivingPaths, currDrivingPathsFirstEvtIdx, nextEvent3, nextEvent3 == nextReportedDay);
                 if (normallyExecutingActivities.Count > 0)
                     consumptionIntervals.Add(new DurationConsumptionInterval(intervalStart, nextEvent3, normallyExecutingActivities.ToArray()));
                 if (nextEvent3 >= nextReportingMin.contents) {

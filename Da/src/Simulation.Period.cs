@@ -1,6 +1,6 @@
 /*
  * The simulation of one period: the start snapshot's schedule run forward from its data date to
- * the finish snapshot's (dws), the finish snapshot's actual starts and finishes applied as they
+ * the finish snapshot's (simulateIntervals), the finish snapshot's actual starts and finishes applied as they
  * come, then the finish snapshot's revisions; and the target finish at each step.
  */
 using System;
@@ -40,7 +40,7 @@ namespace Da
         public static DiffSimulation simulateDiff(CancellationToken token, FSharpFunc<double, Unit> reportFraction, SimulationParameters parameters, CustomizedDiff diff,
             Func<int, ScheduleInputs<UnifiedCalendarVersion>> inputsOf, int baseDateDayOffset, Action<SimulationPtr, DelayCalculation.CachedScheduleInputsAndOutputs> cache, int runTo = int.MaxValue)
         {
-            var target = parameters.dyi;
+            var target = parameters.target;
             int periodStart = diff.before.dataDate, periodFinish = diff.after.dataDate;
             var startInputs = inputsOf(diff.before.snapshotIndex);
             var (beforeForward, beforeBackward, beforeFinish) = scheduleOnce(target, startInputs);
@@ -94,16 +94,16 @@ namespace Da
             var oosConsumptionInstants = new List<OutOfSequenceDurationConsumptionInstant>();
             int periodLength = periodFinish - periodStart;
             int reportingUnit = Math.Max(1, periodLength / 100);
-            // the actuals at the period start are applied before dws's first step, as dws applies each later one at the end of the step that reaches it
-            dwr(parameters, diff, events, scheduleInputs, engineBuffers, forwardPassOutput, actMinRemainingBeforeStall, new Dictionary<int, int>(), getTarget,
-                starts.Where(e => e.bau == periodStart).Select(e => e.bat).ToList(), finishes.Where(e => e.baw == periodStart).Select(e => e.bav).ToList(),
+            // the actuals at the period start are applied before simulateIntervals's first step, as simulateIntervals applies each later one at the end of the step that reaches it
+            applyActualsAndRecordRecovery(parameters, diff, events, scheduleInputs, engineBuffers, forwardPassOutput, actMinRemainingBeforeStall, new Dictionary<int, int>(), getTarget,
+                starts.Where(e => e.instant == periodStart).Select(e => e.activityId).ToList(), finishes.Where(e => e.instant == periodStart).Select(e => e.activityId).ToList(),
                 new HashSet<(int, int)>(), new HashSet<(int, int)>(), new List<EarlyActual>(), new List<OutOfSequenceActivityProgress>(), oosConsumptionInstants, drivingPaths,
                 drivingPathsSequence, new List<(int, int)>(), backwardPassOutputA, backwardPassOutputB, new FSharpRef<int>(forwardPassOutput.projectFinish), currTargetFinish,
                 currDrivingPaths, currDrivingPathsFirstEvtIdx, periodStart, false);
-            dws(token, reportFraction, parameters, diff, events, periodStart, Math.Min(runTo, periodFinish), periodLength > 0 ? 1.0 / periodLength : 0.0, baseDateDayOffset, reportingUnit,
+            simulateIntervals(token, reportFraction, parameters, diff, events, periodStart, Math.Min(runTo, periodFinish), periodLength > 0 ? 1.0 / periodLength : 0.0, baseDateDayOffset, reportingUnit,
                 scheduleInputs, engineBuffers, forwardPassOutput, diff.activitiesToRemove, syntheticActualStarts, syntheticActualFinishes,
-                new Queue<ActivityStartedEvent>(starts.Where(e => e.bau > periodStart).OrderBy(e => e.bau)),
-                new Queue<ActivityFinishedEvent>(finishes.Where(e => e.baw > periodStart).OrderBy(e => e.baw)), actMinRemainingBeforeStall,
+                new Queue<ActivityStartedEvent>(starts.Where(e => e.instant > periodStart).OrderBy(e => e.instant)),
+                new Queue<ActivityFinishedEvent>(finishes.Where(e => e.instant > periodStart).OrderBy(e => e.instant)), actMinRemainingBeforeStall,
                 new TypedIndexArray<int>(new int[scheduleInputs.calendars.rawArrayUnsafe.Length]), new Dictionary<int, int>(),
                 actWasPushed, actIsBeingPushed, actIsShifting, pseudoShiftingALAPActs, impulseData, getTarget, new int[numActs],
                 new List<int>(), new List<int>(), new List<int>(), new List<int>(), new HashSet<int>(), new List<int>(), new List<int>(),
@@ -142,7 +142,7 @@ namespace Da
             }
             events.Add(revisionEvent);
             drivingPathsSequence.Add(createDrivingPathsInterval(currDrivingPaths.contents, currDrivingPathsFirstEvtIdx.contents, events.Count - 1));
-            cache(new SimulationPtr(diff.periodIndex, revisionEvent.dxe), new DelayCalculation.CachedScheduleInputsAndOutputs(finishInputs, afterForward, afterBackward));
+            cache(new SimulationPtr(diff.periodIndex, revisionEvent.idx), new DelayCalculation.CachedScheduleInputsAndOutputs(finishInputs, afterForward, afterBackward));
 
             var eventsArray = new TypedIndexArray<SimulationEvent>(events.ToArray());
             var pathsArray = new TypedIndexArray<int[]>(drivingPaths.ToArray());

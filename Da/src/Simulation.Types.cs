@@ -1,7 +1,7 @@
 /*
  * The simulation's records (what Simulation*.cs build and read), the small functions they call
- * (dwp, getDrivingPaths, createDrivingPathsInterval) and the closures of areSimEventSequencesEquivalent
- * and normalizeSimEvents (ayu, ayv, ayx). Times are minutes from the dataset's base date.
+ * (updateMaxProjectFinish, getDrivingPaths, createDrivingPathsInterval) and the closures of areSimEventSequencesEquivalent
+ * and normalizeSimEvents (AreEventsEquivalent, MergeEventRun, ContinuesEventRun). Times are minutes from the dataset's base date.
  */
 using System;
 using System.Collections;
@@ -15,8 +15,8 @@ namespace Da
 {
     public static partial class Simulation
     {
-        /// <summary>dyi: the backward pass target (project finish or an activity); dyj: the near-critical threshold in minutes.</summary>
-        public sealed record SimulationParameters(Engine.BackwardPassTarget dyi, int dyj);
+        /// <summary>target: the backward pass target (project finish or an activity); nearCriticalMinutes: the near-critical threshold in minutes.</summary>
+        public sealed record SimulationParameters(Engine.BackwardPassTarget target, int nearCriticalMinutes);
 
         public enum Criticality { Critical = 0, NearCritical = 1, NonCritical = 2 }
 
@@ -41,17 +41,17 @@ namespace Da
 
         public readonly record struct OutOfSequenceDurationConsumptionInstant(int instant, int activityId, short amount);
 
-        /// <summary>dxc: out-of-sequence progress; dxd: early actuals.</summary>
-        public sealed record RecoveryDetails(OutOfSequenceActivityProgress[] dxc, EarlyActual[] dxd);
+        /// <summary>outOfSequenceProgresses: out-of-sequence progress; earlyActuals: early actuals.</summary>
+        public sealed record RecoveryDetails(OutOfSequenceActivityProgress[] outOfSequenceProgresses, EarlyActual[] earlyActuals);
 
         /// <summary>Activities that consumed duration from start to finish.</summary>
         public sealed record DurationConsumptionInterval(int start, int finish, int[] activities);
 
-        /// <summary>bat: the activity; bau: the instant it started.</summary>
-        public readonly record struct ActivityStartedEvent(int bat, int bau);
+        /// <summary>activityId: the activity; instant: the instant it started.</summary>
+        public readonly record struct ActivityStartedEvent(int activityId, int instant);
 
-        /// <summary>bav: the activity; baw: the instant it finished.</summary>
-        public readonly record struct ActivityFinishedEvent(int bav, int baw);
+        /// <summary>activityId: the activity; instant: the instant it finished.</summary>
+        public readonly record struct ActivityFinishedEvent(int activityId, int instant);
 
         /// <summary>
         /// The kinds of simulation event: Tag 0 FinishJumps, 1 StartJumps, 2 Recovery, 3 Interval, and
@@ -71,11 +71,11 @@ namespace Da
             public static SimulationEventDetail NewInterval(ActivityInterval[] item) => new Interval(item);
         }
 
-        /// <summary>dxe: index in the period's events; dxf..dxg: its start and finish; dxh: the change of the target finish; dxi: what happened.</summary>
-        public sealed record SimulationEvent(int dxe, int dxf, int dxg, int dxh, SimulationEventDetail dxi);
+        /// <summary>idx: index in the period's events; start..finish: its start and finish; targetFinishChange: the change of the target finish; detail: what happened.</summary>
+        public sealed record SimulationEvent(int idx, int start, int finish, int targetFinishChange, SimulationEventDetail detail);
 
-        /// <summary>dxp: index of the driving paths; dxq..dxr: the first and last event they held through (none when no event).</summary>
-        public readonly record struct DrivingPathsInterval(int dxp, FSharpValueOption<int> dxq, FSharpValueOption<int> dxr);
+        /// <summary>pathsIdx: index of the driving paths; firstEvent..lastEvent: the first and last event they held through (none when no event).</summary>
+        public readonly record struct DrivingPathsInterval(int pathsIdx, FSharpValueOption<int> firstEvent, FSharpValueOption<int> lastEvent);
 
         public readonly record struct PostprocessedDrivingPathsInterval(int pathsIdx, FSharpValueOption<int> firstEvent, FSharpValueOption<int> lastEvent, int start, int finish, bool isLastInterval);
 
@@ -107,7 +107,7 @@ namespace Da
             public int GetHashCode(IEqualityComparer comparer) => GetHashCode();
         }
 
-        internal static void dwp(FSharpRef<int> maxProjectFinish, ForwardPassOutput forwardPassOutput)
+        internal static void updateMaxProjectFinish(FSharpRef<int> maxProjectFinish, ForwardPassOutput forwardPassOutput)
         {
             if (forwardPassOutput.projectFinish > maxProjectFinish.contents)
                 maxProjectFinish.contents = forwardPassOutput.projectFinish;
@@ -133,7 +133,7 @@ namespace Da
                 lastEvtIdx >= 0 ? FSharpValueOption<int>.NewValueSome(lastEvtIdx) : FSharpValueOption<int>.ValueNone);
 
         /// <summary>Whether two events of two simulations tell the same: times, target change and details.</summary>
-        internal sealed class ayu : FSharpFunc<Tuple<SimulationEvent, SimulationEvent>, bool>
+        internal sealed class AreEventsEquivalent : FSharpFunc<Tuple<SimulationEvent, SimulationEvent>, bool>
         {
             readonly Dictionary<int, (IntervalStatus, Criticality)> statuses;
             readonly Dictionary<int, (bool, bool)> startFlags;
@@ -141,7 +141,7 @@ namespace Da
             readonly Dictionary<int, (int, int, bool, bool, bool)> actuals;
             readonly Dictionary<int, (short, bool)> progresses;
 
-            internal ayu(Dictionary<int, (IntervalStatus, Criticality)> statuses, Dictionary<int, (bool, bool)> startFlags, Dictionary<int, (bool, bool)> finishFlags,
+            internal AreEventsEquivalent(Dictionary<int, (IntervalStatus, Criticality)> statuses, Dictionary<int, (bool, bool)> startFlags, Dictionary<int, (bool, bool)> finishFlags,
                 Dictionary<int, (int, int, bool, bool, bool)> actuals, Dictionary<int, (short, bool)> progresses)
             {
                 this.statuses = statuses;
@@ -164,9 +164,9 @@ namespace Da
             public override bool Invoke(Tuple<SimulationEvent, SimulationEvent> pair)
             {
                 SimulationEvent e1 = pair.Item1, e2 = pair.Item2;
-                if (e1.dxf != e2.dxf || e1.dxg != e2.dxg || e1.dxh != e2.dxh || e1.dxi.Tag != e2.dxi.Tag)
+                if (e1.start != e2.start || e1.finish != e2.finish || e1.targetFinishChange != e2.targetFinishChange || e1.detail.Tag != e2.detail.Tag)
                     return false;
-                switch (e1.dxi, e2.dxi)
+                switch (e1.detail, e2.detail)
                 {
                     case (SimulationEventDetail.Interval i1, SimulationEventDetail.Interval i2):
                         if (i1.item.Length != i2.item.Length)
@@ -190,24 +190,24 @@ namespace Da
         }
 
         /// <summary>One event for a run of events: the first's detail, from the first's start to the last's finish, their target changes summed, numbered idx.</summary>
-        internal sealed class ayv : OptimizedClosures.FSharpFunc<int, SimulationEvent[], SimulationEvent>
+        internal sealed class MergeEventRun : OptimizedClosures.FSharpFunc<int, SimulationEvent[], SimulationEvent>
         {
-            internal static readonly ayv dzj = new ayv();
+            internal static readonly MergeEventRun Instance = new MergeEventRun();
 
             public override SimulationEvent Invoke(int idx, SimulationEvent[] run) =>
-                new SimulationEvent(idx, run[0].dxf, run[run.Length - 1].dxg, run.Sum(e => e.dxh), run[0].dxi);
+                new SimulationEvent(idx, run[0].start, run[run.Length - 1].finish, run.Sum(e => e.targetFinishChange), run[0].detail);
         }
 
         /// <summary>Whether the next event continues the previous one's run: two intervals of the same activities in the same statuses, the next with no target change.</summary>
-        internal sealed class ayx : OptimizedClosures.FSharpFunc<SimulationEvent, SimulationEvent, bool>
+        internal sealed class ContinuesEventRun : OptimizedClosures.FSharpFunc<SimulationEvent, SimulationEvent, bool>
         {
             readonly Dictionary<int, (IntervalStatus, Criticality)> statuses;
 
-            internal ayx(Dictionary<int, (IntervalStatus, Criticality)> statuses) => this.statuses = statuses;
+            internal ContinuesEventRun(Dictionary<int, (IntervalStatus, Criticality)> statuses) => this.statuses = statuses;
 
             public override bool Invoke(SimulationEvent prev, SimulationEvent next)
             {
-                if (!(prev.dxi is SimulationEventDetail.Interval i1 && next.dxi is SimulationEventDetail.Interval i2) || next.dxh != 0 || i1.item.Length != i2.item.Length)
+                if (!(prev.detail is SimulationEventDetail.Interval i1 && next.detail is SimulationEventDetail.Interval i2) || next.targetFinishChange != 0 || i1.item.Length != i2.item.Length)
                     return false;
                 statuses.Clear();
                 foreach (var x in i1.item)

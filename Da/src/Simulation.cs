@@ -187,16 +187,16 @@ namespace Da
 			RecoveryDetails details1,
 			Unit unitVar)
 		{
-			if (details1.dxc.Length != details2.dxc.Length || details1.dxd.Length != details2.dxd.Length) {
+			if (details1.outOfSequenceProgresses.Length != details2.outOfSequenceProgresses.Length || details1.earlyActuals.Length != details2.earlyActuals.Length) {
 				return false;
 			}
 
 			progresses1ByActId.Clear();
-			foreach (var x in details1.dxc) {
+			foreach (var x in details1.outOfSequenceProgresses) {
 				progresses1ByActId.Add(x.activityId, (x.progressAmount, x.hasImpact));
 			}
 
-			if (!details2.dxc.All(x =>
+			if (!details2.outOfSequenceProgresses.All(x =>
 				progresses1ByActId.TryGetValue(x.activityId, out var y) &&
 				x.progressAmount == y.Item1 &&
 				x.hasImpact == y.Item2)) {
@@ -204,11 +204,11 @@ namespace Da
 			}
 
 			actuals1ByActId.Clear();
-			foreach (var x in details1.dxd) {
+			foreach (var x in details1.earlyActuals) {
 				actuals1ByActId.Add(x.activityId, (x.forecast, x.workingTimeDelta, x.isStart, x.wasInFinishEarlyPassAfterStall, x.hasImpact));
 			}
 
-			return details2.dxd.All(x =>
+			return details2.earlyActuals.All(x =>
 				actuals1ByActId.TryGetValue(x.activityId, out var y) &&
 				x.forecast == y.Item1 &&
 				x.workingTimeDelta == y.Item2 &&
@@ -231,7 +231,7 @@ namespace Da
 			var progresses1ByActId = new System.Collections.Generic.Dictionary<int, (short, bool)>();
 			return
 				Microsoft.FSharp.Collections.ArrayModule.ForAll<Tuple<SimulationEvent, SimulationEvent>>(
-					new ayu(statuesByActivityId, actStart1Flags, actFinish1Flags, actuals1ByActId, progresses1ByActId),
+					new AreEventsEquivalent(statuesByActivityId, actStart1Flags, actFinish1Flags, actuals1ByActId, progresses1ByActId),
 					Microsoft.FSharp.Collections.ArrayModule.Zip<SimulationEvent, SimulationEvent>(simEvents1, simEvents2));
 		}
 
@@ -239,8 +239,8 @@ namespace Da
 		{
 			var statuesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
 			return Microsoft.FSharp.Collections.ArrayModule.MapIndexed<SimulationEvent[], SimulationEvent>(
-				ayv.dzj,
-				UtilFs.Collections.ArrayUtil.chunk<SimulationEvent>(new ayx(statuesByActivityId), simEvents));
+				MergeEventRun.Instance,
+				UtilFs.Collections.ArrayUtil.chunk<SimulationEvent>(new ContinuesEventRun(statuesByActivityId), simEvents));
 		}
 
 		public static PostprocessedDrivingPathsInterval[] postprocessPathsSequence(
@@ -255,10 +255,10 @@ namespace Da
 			for (int i = 0; i < sequence.Length; i++)
 			{
 				DrivingPathsInterval currInterval = sequence[i];
-				int currPathsIndex = currInterval.dxp;
+				int currPathsIndex = currInterval.pathsIdx;
 				int[] currPaths = paths.rawArrayUnsafe[currPathsIndex];
-				FSharpValueOption<int> start = currInterval.dxq;
-				FSharpValueOption<int> finish = currInterval.dxr;
+				FSharpValueOption<int> start = currInterval.firstEvent;
+				FSharpValueOption<int> finish = currInterval.lastEvent;
 
 				int intervalStart;
 				int intervalFinish;
@@ -273,18 +273,18 @@ namespace Da
 						{
 							if (!isLastInterval)
 							{
-								int tag = events.rawArrayUnsafe[j].dxi.Tag;
+								int tag = events.rawArrayUnsafe[j].detail.Tag;
 								isLastInterval = tag == 4 || tag == 5;
 							}
 						}
 
-						intervalStart = events.rawArrayUnsafe[0].dxf;
-						intervalFinish = events.rawArrayUnsafe[0].dxf;
+						intervalStart = events.rawArrayUnsafe[0].start;
+						intervalFinish = events.rawArrayUnsafe[0].start;
 					}
 					else
 					{
-						intervalStart = events.rawArrayUnsafe[0].dxf;
-						intervalFinish = events.rawArrayUnsafe[0].dxf;
+						intervalStart = events.rawArrayUnsafe[0].start;
+						intervalFinish = events.rawArrayUnsafe[0].start;
 						isLastInterval = true;
 					}
 				}
@@ -297,7 +297,7 @@ namespace Da
 					int startIndex = start.Value;
 					int finishIndex = finish.Value;
 					SimulationEvent startEvent = events.rawArrayUnsafe[startIndex];
-					if (startEvent.dxi.Tag == 3)
+					if (startEvent.detail.Tag == 3)
 					{
 						bool hasNewPaths;
 						if (i == 0)
@@ -307,7 +307,7 @@ namespace Da
 						else
 						{
 							set.Clear();
-							int[] prevPaths = paths.rawArrayUnsafe[sequence[i - 1].dxp];
+							int[] prevPaths = paths.rawArrayUnsafe[sequence[i - 1].pathsIdx];
 							UtilFs.Collections.HashSetUtil.__n7409ebe990114def53f57d73<int>(set, currPaths);
 							foreach (int path in prevPaths)
 							{
@@ -317,11 +317,11 @@ namespace Da
 							hasNewPaths = set.Count > 0;
 						}
 
-						intervalFinish = hasNewPaths ? startEvent.dxg : startEvent.dxf;
+						intervalFinish = hasNewPaths ? startEvent.finish : startEvent.start;
 					}
 					else
 					{
-						intervalFinish = startEvent.dxf;
+						intervalFinish = startEvent.start;
 					}
 
 					isLastInterval = false;
@@ -329,12 +329,12 @@ namespace Da
 					{
 						if (!isLastInterval)
 						{
-							int tag = events.rawArrayUnsafe[j].dxi.Tag;
+							int tag = events.rawArrayUnsafe[j].detail.Tag;
 							isLastInterval = tag == 4 || tag == 5;
 						}
 					}
 
-					intervalStart = events.rawArrayUnsafe[startIndex].dxf;
+					intervalStart = events.rawArrayUnsafe[startIndex].start;
 				}
 
 				if (i > 0)
@@ -342,9 +342,9 @@ namespace Da
 					DrivingPathsInterval prevInterval = sequence[i - 1];
 					list.Add(
 						new PostprocessedDrivingPathsInterval(
-							prevInterval.dxp,
-							prevInterval.dxq,
-							intervalStart == intervalFinish ? prevInterval.dxr : currInterval.dxq,
+							prevInterval.pathsIdx,
+							prevInterval.firstEvent,
+							intervalStart == intervalFinish ? prevInterval.lastEvent : currInterval.firstEvent,
 							currIntervalFinish,
 							intervalFinish,
 							currIsLastInterval));
@@ -356,7 +356,7 @@ namespace Da
 
 			DrivingPathsInterval lastInterval = sequence[sequence.Length - 1];
 			SimulationEvent lastEvent = events.rawArrayUnsafe[events.rawArrayUnsafe.Length - 1];
-			var finalInterval = new PostprocessedDrivingPathsInterval(lastInterval.dxp, lastInterval.dxq, lastInterval.dxr, currIntervalFinish, lastEvent.dxg, currIsLastInterval);
+			var finalInterval = new PostprocessedDrivingPathsInterval(lastInterval.pathsIdx, lastInterval.firstEvent, lastInterval.lastEvent, currIntervalFinish, lastEvent.finish, currIsLastInterval);
 			list.Add(finalInterval);
 
 			return list.ToArray();

@@ -86,13 +86,13 @@ namespace Da
             int startDelay = 0, startRecovery = 0, finishDelay = 0, finishRecovery = 0;
             foreach (var ev in sim.events.rawArrayUnsafe)
             {
-                bool isRevision = ev.dxi is Simulation.SimulationEventDetail.ScheduleRevised;
-                if (ev.dxh > 0)
+                bool isRevision = ev.detail is Simulation.SimulationEventDetail.ScheduleRevised;
+                if (ev.targetFinishChange > 0)
                 {
-                    if (isRevision) finishDelay += ev.dxh; else startDelay += ev.dxh;
+                    if (isRevision) finishDelay += ev.targetFinishChange; else startDelay += ev.targetFinishChange;
                 }
-                else if (isRevision) finishRecovery -= ev.dxh;
-                else startRecovery -= ev.dxh;
+                else if (isRevision) finishRecovery -= ev.targetFinishChange;
+                else startRecovery -= ev.targetFinishChange;
             }
             return new TargetFinishStats(startDelay, startRecovery, finishDelay, finishRecovery, startDelay - startRecovery + finishDelay - finishRecovery);
         }
@@ -113,10 +113,10 @@ namespace Da
                 var eventNodes = new List<TimelineNode>();
                 foreach (var ev in sim.events.rawArrayUnsafe.Reverse())
                 {
-                    TimelineNodeType ty = ev.dxi is Simulation.SimulationEventDetail.ScheduleRevised
-                        ? new TimelineNodeType.ScheduleRevisedEvent(new ScheduleRevisedEventProps(p, ev.dxe, new TimelineInterval(ev.dxf, ev.dxg)))
-                        : new TimelineNodeType.SimulationEvent(new SimulationEventProps(p, ev.dxe));
-                    var node = new TimelineNode(nodes.Count, ty, ev.dxf, ev.dxg, root.idx);
+                    TimelineNodeType ty = ev.detail is Simulation.SimulationEventDetail.ScheduleRevised
+                        ? new TimelineNodeType.ScheduleRevisedEvent(new ScheduleRevisedEventProps(p, ev.idx, new TimelineInterval(ev.start, ev.finish)))
+                        : new TimelineNodeType.SimulationEvent(new SimulationEventProps(p, ev.idx));
+                    var node = new TimelineNode(nodes.Count, ty, ev.start, ev.finish, root.idx);
                     nodes.Add(node);
                     eventNodes.Add(node);
                 }
@@ -139,9 +139,9 @@ namespace Da
             var stats = new ActivityProgressStats();
             foreach (var ev in sim.events.rawArrayUnsafe)
             {
-                if (ev.dxi is not Simulation.SimulationEventDetail.Interval interval)
+                if (ev.detail is not Simulation.SimulationEventDetail.Interval interval)
                     continue;
-                int minutes = ev.dxg - ev.dxf;
+                int minutes = ev.finish - ev.start;
                 foreach (var act in interval.item.Where(a => a.activityId == actId))
                 {
                     stats = act.status switch

@@ -104,12 +104,12 @@ public class AnalysisTests
         var (partitioned, _) = Analyse();
         Simulation.Criticality ProcureWhilePostponed(int nearCriticalMinutes) =>
             Reanalyse(partitioned, Engine.BackwardPassTarget.ProjectFinish, nearCriticalMinutes).simulation.periodSimulations.rawArrayUnsafe[0].events.rawArrayUnsafe
-                .Select(ev => ev.dxi).OfType<Simulation.SimulationEventDetail.Interval>().SelectMany(interval => interval.item)
+                .Select(ev => ev.detail).OfType<Simulation.SimulationEventDetail.Interval>().SelectMany(interval => interval.item)
                 .First(interval => interval.activityId == 3 && interval.status == Simulation.IntervalStatus.PostponingStart).criticality;
 
         Assert.Equal(Simulation.Criticality.NonCritical, ProcureWhilePostponed(3359));
         Assert.Equal(Simulation.Criticality.NearCritical, ProcureWhilePostponed(3360));
-        Assert.Equal(3360, Reanalyse(partitioned, Engine.BackwardPassTarget.ProjectFinish, 3360).simulation.parameters.dyj);
+        Assert.Equal(3360, Reanalyse(partitioned, Engine.BackwardPassTarget.ProjectFinish, 3360).simulation.parameters.nearCriticalMinutes);
     }
 
     sealed class CancelOnProgress(CancellationTokenSource cts) : IProgress<CalculationProgress>

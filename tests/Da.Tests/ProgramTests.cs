@@ -170,7 +170,7 @@ public class ProgramTests
         var build = new ElementHandle(FSharpValueOption<int>.NewValueSome(2), "A1020", "Build");
         var changed = UpdateThrough(Msg.NewSetTargetActivityView(build), model);
         Assert.Equal(ModalDisplay.NoModal, changed.Modal);
-        Assert.Equal(Engine.BackwardPassTarget.NewActivity(2), changed.Dataset.Value.Partitioned.simulation.parameters.dyi);
+        Assert.Equal(Engine.BackwardPassTarget.NewActivity(2), changed.Dataset.Value.Partitioned.simulation.parameters.target);
         Assert.Equal("A1020", changed.Dataset.Value.Simulation.TargetHandle.code);
 
         var (processing, _) = update(Msg.NewSetTargetActivityView(build), model);
@@ -241,7 +241,7 @@ public class ProgramTests
         model = update(Msg.StartNearCriticalEdit, model).Item1;
         model = update(Msg.NewEditNearCritical(8), model).Item1;
         model = UpdateThrough(Msg.SubmitNearCriticalEdit, model);
-        Assert.Equal(480, model.Dataset.Value.Partitioned.simulation.parameters.dyj);
+        Assert.Equal(480, model.Dataset.Value.Partitioned.simulation.parameters.nearCriticalMinutes);
         Assert.False(model.Dataset.Value.Simulation.IsEditingNearCritical);
     }
 
