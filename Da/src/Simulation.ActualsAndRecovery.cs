@@ -18,65 +18,61 @@ namespace Da
         {
             startingEarlyActivities.Clear();
             finishingEarlyActivities.Clear();
-            bool flag = ((startingActivities.Count > 0) ? true : (finishingActivities.Count > 0));
-            bool flag2 = flag;
-            if (flag2)
+            bool hasActuals = ((startingActivities.Count > 0) ? true : (finishingActivities.Count > 0));
+            if (hasActuals)
             {
                 Simulation.applyIntervalActuals(scheduleInputs, forwardPassOutput, actDailyOutOfSequenceProgress, startingActivities, finishingActivities, startingEarlyActivities, finishingEarlyActivities, intervalFinish, null);
             }
 
             actOosProgressRecoveryBuffer.Clear();
-            bool flag3;
+            bool measuresOosProgress;
             if (isDesignatedOosMeasurementTime)
             {
-                flag3 = actDailyOutOfSequenceProgress.Count > 0;
+                measuresOosProgress = actDailyOutOfSequenceProgress.Count > 0;
             }
             else
             {
-                flag3 = false;
+                measuresOosProgress = false;
             }
-            bool flag4 = flag3;
             Dictionary<int, int>.Enumerator enumerator;
-            KeyValuePair<int, int> current;
+            KeyValuePair<int, int> progressEntry;
             TypedIndexArray<Drarotro.Scheduling.ActivityInputs> activities;
-            int idx;
+            int newTargetFinish;
             Drarotro.Scheduling.ActivityInputs activity;
-            int num;
-            int num2;
-            TypedIndexArray<int> actRemainingDuration;
-            int idx2;
-            if (flag4)
+            int forecast;
+            int actId;
+            TypedIndexArray<int> earlyDates;
+            int workingTimeDelta;
+            if (measuresOosProgress)
             {
                 enumerator = actDailyOutOfSequenceProgress.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        current = enumerator.Current;
+                        progressEntry = enumerator.Current;
                         activities = scheduleInputs.activities;
-                        idx = current.Key;
-                        activity = activities.rawArrayUnsafe[idx];
-                        num = activity.remainingDuration - current.Value;
-                        actRemainingDuration = diff.after.remainingDurations;
-                        idx2 = current.Key;
-                        num2 = actRemainingDuration.rawArrayUnsafe[idx2];
-                        int num3;
-                        if (num < num2)
+                        actId = progressEntry.Key;
+                        activity = activities.rawArrayUnsafe[actId];
+                        int measuredRemaining = activity.remainingDuration - progressEntry.Value;
+                        TypedIndexArray<int> finishRemainingDurations = diff.after.remainingDurations;
+                        int finishRemaining = finishRemainingDurations.rawArrayUnsafe[actId];
+                        int newRemaining;
+                        if (measuredRemaining < finishRemaining)
                         {
-                            num3 = num2;
+                            newRemaining = finishRemaining;
                         }
                         else
                         {
-                            num3 = num;
+                            newRemaining = measuredRemaining;
                         }
 
-                        idx = num3;
-                        if (activity.remainingDuration != idx)
+                        if (activity.remainingDuration != newRemaining)
                         {
-                            num = activity.remainingDuration - idx;
-                            actOosProgressRecoveryBuffer.Add(new ValueTuple<int, int>(current.Key, num));
-                            activity.remainingDuration = idx;
-                            oosConsumptionInstants.Add(new Simulation.OutOfSequenceDurationConsumptionInstant(intervalFinish, current.Key, (short)num));
+                            int consumed = activity.remainingDuration - newRemaining;
+                            actOosProgressRecoveryBuffer.Add(new ValueTuple<int, int>(progressEntry.Key, consumed));
+                            activity.remainingDuration = newRemaining;
+                            oosConsumptionInstants.Add(new Simulation.OutOfSequenceDurationConsumptionInstant(intervalFinish, progressEntry.Key, (short)consumed));
                         }
                     }
                 }
@@ -88,11 +84,11 @@ namespace Da
                 actDailyOutOfSequenceProgress.Clear();
             }
 
-            if ((flag || flag4))
+            if ((hasActuals || measuresOosProgress))
             {
                 Drarotro.Scheduling.Engine.schedule(parameters.target, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
                 Simulation.updateMaxProjectFinish(maxProjectFinish, forwardPassOutput);
-                idx = getTargetFinish.Invoke(forwardPassOutput);
+                newTargetFinish = getTargetFinish.Invoke(forwardPassOutput);
                 earlyActuals.Clear();
                 oosProgresses.Clear();
                 HashSet<ValueTuple<int, int>>.Enumerator setEnumerator = startingEarlyActivities.GetEnumerator();
@@ -102,85 +98,84 @@ namespace Da
                     while (setEnumerator.MoveNext())
                     {
                         pair = setEnumerator.Current;
-                        num = pair.Item2;
-                        num2 = pair.Item1;
+                        forecast = pair.Item2;
+                        actId = pair.Item1;
                         activities = scheduleInputs.activities;
-                        activity = activities.rawArrayUnsafe[num2];
+                        activity = activities.rawArrayUnsafe[actId];
                         if ((activity.predsOffset_activityType & 7) != 2)
                         {
-                            bool flag6;
-                            if (idx >= currTargetFinish.contents)
+                            bool wasCritical;
+                            if (newTargetFinish >= currTargetFinish.contents)
                             {
-                                flag6 = false;
+                                wasCritical = false;
                             }
                             else
                             {
-                                TypedIndexArray<bool> actStartIsWeaklyCritical = backwardPassOutputA.contents.actStartIsWeaklyCritical;
-                                if (actStartIsWeaklyCritical.rawArrayUnsafe[num2])
+                                TypedIndexArray<bool> isWeaklyCritical = backwardPassOutputA.contents.actStartIsWeaklyCritical;
+                                if (isWeaklyCritical.rawArrayUnsafe[actId])
                                 {
-                                    flag6 = true;
+                                    wasCritical = true;
                                 }
                                 else
                                 {
-                                    actStartIsWeaklyCritical = backwardPassOutputA.contents.actFinishIsWeaklyCritical;
-                                    if (actStartIsWeaklyCritical.rawArrayUnsafe[num2])
+                                    isWeaklyCritical = backwardPassOutputA.contents.actFinishIsWeaklyCritical;
+                                    if (isWeaklyCritical.rawArrayUnsafe[actId])
                                     {
                                         switch ((activity.exists_activityConstraint & 7) - 3)
                                         {
                                             case 0:
-                                                actRemainingDuration = forwardPassOutput.actRemEarlyStarts;
-                                                int num4 = actRemainingDuration.rawArrayUnsafe[num2];
-                                                actRemainingDuration = forwardPassOutput.actLogicalEarlyStarts;
-                                                idx2 = actRemainingDuration.rawArrayUnsafe[num2];
-                                                int num5 = (activity.exists_activityConstraint & 2147483647) >> 3;
-                                                int num6;
-                                                if (idx2 < num5)
+                                                earlyDates = forwardPassOutput.actRemEarlyStarts;
+                                                int remEarlyStart = earlyDates.rawArrayUnsafe[actId];
+                                                earlyDates = forwardPassOutput.actLogicalEarlyStarts;
+                                                int logicalEarlyStart = earlyDates.rawArrayUnsafe[actId];
+                                                int constraintDate = (activity.exists_activityConstraint & int.MaxValue) >> 3;
+                                                int constrainedStart;
+                                                if (logicalEarlyStart < constraintDate)
                                                 {
-                                                    num6 = num5;
+                                                    constrainedStart = constraintDate;
                                                 }
                                                 else
                                                 {
-                                                    num6 = idx2;
+                                                    constrainedStart = logicalEarlyStart;
                                                 }
 
-                                                flag6 = (num4 < num6);
+                                                wasCritical = (remEarlyStart < constrainedStart);
                                                 break;
                                             case 1:
-                                                actRemainingDuration = forwardPassOutput.actRemEarlyStarts;
-                                                int num7 = actRemainingDuration.rawArrayUnsafe[num2];
-                                                actRemainingDuration = forwardPassOutput.actLogicalEarlyStarts;
-                                                if (num7 < actRemainingDuration.rawArrayUnsafe[num2])
+                                                earlyDates = forwardPassOutput.actRemEarlyStarts;
+                                                int remStart = earlyDates.rawArrayUnsafe[actId];
+                                                earlyDates = forwardPassOutput.actLogicalEarlyStarts;
+                                                if (remStart < earlyDates.rawArrayUnsafe[actId])
                                                 {
-                                                    flag6 = true;
+                                                    wasCritical = true;
                                                 }
                                                 else
                                                 {
-                                                    actRemainingDuration = forwardPassOutput.actRemEarlyFinishes;
-                                                    flag6 = (actRemainingDuration.rawArrayUnsafe[num2] < (activity.exists_activityConstraint & 2147483647) >> 3);
+                                                    earlyDates = forwardPassOutput.actRemEarlyFinishes;
+                                                    wasCritical = (earlyDates.rawArrayUnsafe[actId] < (activity.exists_activityConstraint & int.MaxValue) >> 3);
                                                 }
 
                                                 break;
                                             default:
-                                                actRemainingDuration = forwardPassOutput.actRemEarlyStarts;
-                                                int num8 = actRemainingDuration.rawArrayUnsafe[num2];
-                                                actRemainingDuration = forwardPassOutput.actLogicalEarlyStarts;
-                                                flag6 = (num8 < actRemainingDuration.rawArrayUnsafe[num2]);
+                                                earlyDates = forwardPassOutput.actRemEarlyStarts;
+                                                int remainingEarlyStart = earlyDates.rawArrayUnsafe[actId];
+                                                earlyDates = forwardPassOutput.actLogicalEarlyStarts;
+                                                wasCritical = (remainingEarlyStart < earlyDates.rawArrayUnsafe[actId]);
                                                 break;
                                         }
                                     }
                                     else
                                     {
-                                        flag6 = false;
+                                        wasCritical = false;
                                     }
                                 }
                             }
 
-                            bool wasCritical = flag6;
                             TypedIndexArray<ProcessedCalendar> calendar = scheduleInputs.calendars;
-                            idx2 = activity.calendarId;
-                            ProcessedCalendar processedCalendar = calendar.rawArrayUnsafe[idx2];
-                            idx2 = processedCalendar.GetWorkingMinutesBetweenUnsafe(intervalFinish, num);
-                            earlyActuals.Add(new Simulation.EarlyActual(num2, num, idx2, isStart: true, wasInFinishEarlyPassAfterStall: false, wasCritical));
+                            int calendarId = activity.calendarId;
+                            ProcessedCalendar processedCalendar = calendar.rawArrayUnsafe[calendarId];
+                            workingTimeDelta = processedCalendar.GetWorkingMinutesBetweenUnsafe(intervalFinish, forecast);
+                            earlyActuals.Add(new Simulation.EarlyActual(actId, forecast, workingTimeDelta, isStart: true, wasInFinishEarlyPassAfterStall: false, wasCritical));
                         }
                     }
                 }
@@ -196,30 +191,29 @@ namespace Da
                     while (setEnumerator.MoveNext())
                     {
                         pair = setEnumerator.Current;
-                        num = pair.Item2;
-                        num2 = pair.Item1;
+                        forecast = pair.Item2;
+                        actId = pair.Item1;
                         activities = scheduleInputs.activities;
-                        activity = activities.rawArrayUnsafe[num2];
+                        activity = activities.rawArrayUnsafe[actId];
                         if ((activity.predsOffset_activityType & 7) != 1)
                         {
-                            bool flag7;
-                            if (idx < currTargetFinish.contents)
+                            bool wasCritical;
+                            if (newTargetFinish < currTargetFinish.contents)
                             {
-                                TypedIndexArray<bool> actStartIsWeaklyCritical = backwardPassOutputA.contents.actFinishIsWeaklyCritical;
-                                flag7 = actStartIsWeaklyCritical.rawArrayUnsafe[num2];
+                                TypedIndexArray<bool> actFinishIsWeaklyCritical = backwardPassOutputA.contents.actFinishIsWeaklyCritical;
+                                wasCritical = actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
                             }
                             else
                             {
-                                flag7 = false;
+                                wasCritical = false;
                             }
 
-                            bool wasCritical2 = flag7;
                             TypedIndexArray<ProcessedCalendar> calendar = scheduleInputs.calendars;
-                            idx2 = activity.calendarId;
-                            ProcessedCalendar processedCalendar = calendar.rawArrayUnsafe[idx2];
-                            idx2 = processedCalendar.GetWorkingMinutesBetweenUnsafe(intervalFinish, num);
-                            wasInFinishEarlyPassAfterStall = !actMinRemainingBeforeStall.ContainsKey(num2);
-                            earlyActuals.Add(new Simulation.EarlyActual(num2, num, idx2, isStart: false, wasInFinishEarlyPassAfterStall, wasCritical2));
+                            int calendarId = activity.calendarId;
+                            ProcessedCalendar processedCalendar = calendar.rawArrayUnsafe[calendarId];
+                            workingTimeDelta = processedCalendar.GetWorkingMinutesBetweenUnsafe(intervalFinish, forecast);
+                            wasInFinishEarlyPassAfterStall = !actMinRemainingBeforeStall.ContainsKey(actId);
+                            earlyActuals.Add(new Simulation.EarlyActual(actId, forecast, workingTimeDelta, isStart: false, wasInFinishEarlyPassAfterStall, wasCritical));
                         }
                     }
                 }
@@ -233,21 +227,21 @@ namespace Da
                 {
                     while (enumerator2.MoveNext())
                     {
-                        ValueTuple<int, int> current2 = enumerator2.Current;
-                        num = current2.Item2;
-                        num2 = current2.Item1;
-                        bool wasCritical2;
-                        if (idx < currTargetFinish.contents)
+                        ValueTuple<int, int> oosRecovery = enumerator2.Current;
+                        int progress = oosRecovery.Item2;
+                        actId = oosRecovery.Item1;
+                        bool wasCritical;
+                        if (newTargetFinish < currTargetFinish.contents)
                         {
-                            TypedIndexArray<bool> actStartIsWeaklyCritical = backwardPassOutputA.contents.actFinishIsWeaklyCritical;
-                            wasCritical2 = actStartIsWeaklyCritical.rawArrayUnsafe[num2];
+                            TypedIndexArray<bool> actFinishIsWeaklyCritical = backwardPassOutputA.contents.actFinishIsWeaklyCritical;
+                            wasCritical = actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
                         }
                         else
                         {
-                            wasCritical2 = false;
+                            wasCritical = false;
                         }
 
-                        oosProgresses.Add(new Simulation.OutOfSequenceActivityProgress(num2, (short)num, wasCritical2));
+                        oosProgresses.Add(new Simulation.OutOfSequenceActivityProgress(actId, (short)progress, wasCritical));
                     }
                 }
                 finally
@@ -256,86 +250,85 @@ namespace Da
                 }
 
                 Simulation.SimulationEvent simulationEvent;
-                int[] collection;
-                FSharpValueOption<int> fSharpValueOption;
+                int[] pathsFound;
+                FSharpValueOption<int> cachedId;
                 if (earlyActuals.Count > 0 || oosProgresses.Count > 0)
                 {
-                    int num9 = events.Count * 1;
-                    int p = intervalFinish;
-                    int p2 = intervalFinish;
-                    int targetFinishChange = idx - currTargetFinish.contents;
-                    Simulation.OutOfSequenceActivityProgress[] oosProgresses2;
+                    int eventIdx = events.Count;
+                    int eventStart = intervalFinish;
+                    int eventFinish = intervalFinish;
+                    int targetFinishChange = newTargetFinish - currTargetFinish.contents;
+                    Simulation.OutOfSequenceActivityProgress[] oosProgressArray;
                     if (oosProgresses.Count == 0)
                     {
-                        oosProgresses2 = Array.Empty<Simulation.OutOfSequenceActivityProgress>();
+                        oosProgressArray = Array.Empty<Simulation.OutOfSequenceActivityProgress>();
                     }
                     else
                     {
-                        oosProgresses2 = oosProgresses.ToArray();
+                        oosProgressArray = oosProgresses.ToArray();
                     }
 
-                    Simulation.EarlyActual[] earlyProgress;
+                    Simulation.EarlyActual[] earlyActualArray;
                     if (earlyActuals.Count == 0)
                     {
-                        earlyProgress = Array.Empty<Simulation.EarlyActual>();
+                        earlyActualArray = Array.Empty<Simulation.EarlyActual>();
                     }
                     else
                     {
-                        earlyProgress = earlyActuals.ToArray();
+                        earlyActualArray = earlyActuals.ToArray();
                     }
 
-                    simulationEvent = new Simulation.SimulationEvent(num9, p, p2, targetFinishChange, Simulation.SimulationEventDetail.NewRecovery(new Simulation.RecoveryDetails(oosProgresses2, earlyProgress)));
+                    simulationEvent = new Simulation.SimulationEvent(eventIdx, eventStart, eventFinish, targetFinishChange, Simulation.SimulationEventDetail.NewRecovery(new Simulation.RecoveryDetails(oosProgressArray, earlyActualArray)));
                     events.Add(simulationEvent);
                     if (!areDrivingPathsEquivalent(backwardPassOutputA.contents, backwardPassOutputB.contents, scheduleInputs))
                     {
-                        collection = getDrivingPaths(scheduleInputs, backwardPassOutputB.contents);
-                        fSharpValueOption = tryGetCachedDrivingPathsId(drivingPaths, collection, scheduleInputs);
-                        int item;
-                        if (fSharpValueOption.Tag == 0)
+                        pathsFound = getDrivingPaths(scheduleInputs, backwardPassOutputB.contents);
+                        cachedId = tryGetCachedDrivingPathsId(drivingPaths, pathsFound, scheduleInputs);
+                        int pathsId;
+                        if (cachedId.Tag == 0)
                         {
-                            num = drivingPaths.Count * 1;
-                            drivingPaths.Add(collection);
-                            item = num;
+                            int newPathsId = drivingPaths.Count;
+                            drivingPaths.Add(pathsFound);
+                            pathsId = newPathsId;
                         }
                         else
                         {
-                            item = fSharpValueOption.Item;
+                            pathsId = cachedId.Item;
                         }
 
-                        num = item;
                         drivingPathsSequence.Add(createDrivingPathsInterval(currDrivingPaths.contents, currDrivingPathsFirstEvtIdx.contents, simulationEvent.idx - 1));
-                        currDrivingPaths.contents = num;
+                        currDrivingPaths.contents = pathsId;
                         currDrivingPathsFirstEvtIdx.contents = simulationEvent.idx;
                     }
                 }
 
-                Drarotro.Scheduling.BackwardPassOutput backwardPassOutput = backwardPassOutputA.contents;
+                Drarotro.Scheduling.BackwardPassOutput swap = backwardPassOutputA.contents;
                 backwardPassOutputA.contents = backwardPassOutputB.contents;
-                backwardPassOutputB.contents = backwardPassOutput;
-                currTargetFinish.contents = idx;
+                backwardPassOutputB.contents = swap;
+                currTargetFinish.contents = newTargetFinish;
                 List<int>.Enumerator enumerator4 = startingActivities.GetEnumerator();
                 try
                 {
                     while (enumerator4.MoveNext())
                     {
-                        int current3 = enumerator4.Current;
-                        actRemainingDuration = diff.after.remainingDurations;
-                        num2 = actRemainingDuration.rawArrayUnsafe[current3];
+                        int startingActId = enumerator4.Current;
+                        TypedIndexArray<int> finishRemainingDurations = diff.after.remainingDurations;
+                        int finishRemaining = finishRemainingDurations.rawArrayUnsafe[startingActId];
                         Dictionary<int, int> dictionary = actMinRemainingBeforeStall;
-                        int key = current3;
+                        int key = startingActId;
                         activities = scheduleInputs.activities;
-                        idx2 = activities.rawArrayUnsafe[current3].remainingDuration - num2;
-                        int value;
-                        if (0 < idx2)
+                        int remainingDelta = activities.rawArrayUnsafe[startingActId].remainingDuration - finishRemaining;
+                        int minRemaining;
+                        if (0 < remainingDelta)
                         {
-                            value = idx2;
+                            minRemaining = remainingDelta;
                         }
                         else
                         {
-                            value = 0;
+                            minRemaining = 0;
                         }
 
-                        dictionary.Add(key, value);
+                        dictionary.Add(key, minRemaining);
                     }
                 }
                 finally
@@ -348,8 +341,8 @@ namespace Da
                 {
                     while (enumerator4.MoveNext())
                     {
-                        int current4 = enumerator4.Current;
-                        if (!actMinRemainingBeforeStall.Remove(current4) && !diff.finishedWithoutStart.Contains(current4))
+                        int finishingActId = enumerator4.Current;
+                        if (!actMinRemainingBeforeStall.Remove(finishingActId) && !diff.finishedWithoutStart.Contains(finishingActId))
                         {
                             throw new Exception("finishing act wasn't in actMinRemainingBeforeStall");
                         }

@@ -66,11 +66,11 @@ namespace Da {
                             if ((actInputs.exists_activityConstraint & int.MinValue) != 0) {
                                 switch (actStatuses.rawArrayUnsafe[i]) {
                                 case ActivityStatus.NotStarted: {
-                                    bool st = backwardPassOutputA.contents.actStartTotalFloats.rawArrayUnsafe[i] <= 0;
-                                    bool ed = backwardPassOutputA.contents.actFinishTotalFloats.rawArrayUnsafe[i] <= 0;
-                                    if (st || ed) {
-                                        bool canJump = !((st && backwardPassOutputB.contents.actStartIsWeaklyCritical.rawArrayUnsafe[i])
-                                                         || (ed && backwardPassOutputB.contents.actFinishIsWeaklyCritical.rawArrayUnsafe[i]));
+                                    bool startIsCritical = backwardPassOutputA.contents.actStartTotalFloats.rawArrayUnsafe[i] <= 0;
+                                    bool finishIsCritical = backwardPassOutputA.contents.actFinishTotalFloats.rawArrayUnsafe[i] <= 0;
+                                    if (startIsCritical || finishIsCritical) {
+                                        bool canJump = !((startIsCritical && backwardPassOutputB.contents.actStartIsWeaklyCritical.rawArrayUnsafe[i])
+                                                         || (finishIsCritical && backwardPassOutputB.contents.actFinishIsWeaklyCritical.rawArrayUnsafe[i]));
                                         if (!canJump)
                                             finishJumps.Add(new FinishJump(i, true, canJump));
                                     }
@@ -138,15 +138,15 @@ namespace Da {
                 int nextOosUnknownFinish = (upcomingActualFinishes.Count > 0) ? upcomingActualFinishes.Peek().instant : int.MaxValue;
                 int normalExec = normallyExecutingActivities.Select(act => actMinRemainingBeforeStall[act]).Aggregate(int.MaxValue, Math.Min);
                 int oosExec = outOfSequenceExecutingActivities.Select(act => actMinRemainingBeforeStall[act]).Aggregate(int.MaxValue, Math.Min);
-                int res = Math.Min(normalExec, oosExec);
-                int nextCandidateMinRemEnd = (res == int.MaxValue) ? int.MaxValue : (intervalStart + res);
+                int minRemainingBeforeStall = Math.Min(normalExec, oosExec);
+                int nextCandidateMinRemEnd = (minRemainingBeforeStall == int.MaxValue) ? int.MaxValue : (intervalStart + minRemainingBeforeStall);
                 isCriticalShiftingActivity.contents = false;
-                TypedIndexArray<int> actsTotalFloat = backwardPassOutputA.contents.actStartTotalFloats;
-                TypedIndexArray<int> actsTotalFloat2 = backwardPassOutputA.contents.actFinishTotalFloats;
+                TypedIndexArray<int> startTotalFloats = backwardPassOutputA.contents.actStartTotalFloats;
+                TypedIndexArray<int> finishTotalFloats = backwardPassOutputA.contents.actFinishTotalFloats;
                 bool searching = true;
                 for (int i = 0; i < actIsShifting.rawArrayUnsafe.Length && searching; i++) {
                     ActivityInputs actInputs = scheduleInputs.activities.rawArrayUnsafe[i];
-                    if ((actsTotalFloat2.rawArrayUnsafe[i] <= 0 && actInputs.actualFinish >= int.MaxValue) || (actsTotalFloat.rawArrayUnsafe[i] <= 0 && actInputs.actualStart >= int.MaxValue)) {
+                    if ((finishTotalFloats.rawArrayUnsafe[i] <= 0 && actInputs.actualFinish >= int.MaxValue) || (startTotalFloats.rawArrayUnsafe[i] <= 0 && actInputs.actualStart >= int.MaxValue)) {
                         ActShiftingStatus isShiftingStore = actIsShifting.rawArrayUnsafe[i];
                         if ((isShiftingStore.payload & 6) != 0 && !pseudoShiftingALAPActs.Contains(i)) {
                             isCriticalShiftingActivity.contents = true;
@@ -160,14 +160,14 @@ namespace Da {
                 else {
                     int otherNextPotentialChange = int.MaxValue;
                     foreach (int actIdx in postponingActivities) {
-                        int otherMin1 = Math.Min(actsTotalFloat.rawArrayUnsafe[actIdx], actsTotalFloat2.rawArrayUnsafe[actIdx]);
-                        int otherMin2 = (otherMin1 > parameters.nearCriticalMinutes) ? (otherMin1 - parameters.nearCriticalMinutes) : otherMin1;
-                        otherNextPotentialChange = Math.Min(otherNextPotentialChange, otherMin2);
+                        int actFloat = Math.Min(startTotalFloats.rawArrayUnsafe[actIdx], finishTotalFloats.rawArrayUnsafe[actIdx]);
+                        int untilCriticalityChange = (actFloat > parameters.nearCriticalMinutes) ? (actFloat - parameters.nearCriticalMinutes) : actFloat;
+                        otherNextPotentialChange = Math.Min(otherNextPotentialChange, untilCriticalityChange);
                     }
                     foreach (int actIdx in stallingActivities) {
-                        int otherMin1 = actsTotalFloat2.rawArrayUnsafe[actIdx];
-                        int otherMin2 = (otherMin1 > parameters.nearCriticalMinutes) ? (otherMin1 - parameters.nearCriticalMinutes) : otherMin1;
-                        otherNextPotentialChange = Math.Min(otherNextPotentialChange, otherMin2);
+                        int actFloat = finishTotalFloats.rawArrayUnsafe[actIdx];
+                        int untilCriticalityChange = (actFloat > parameters.nearCriticalMinutes) ? (actFloat - parameters.nearCriticalMinutes) : actFloat;
+                        otherNextPotentialChange = Math.Min(otherNextPotentialChange, untilCriticalityChange);
                     }
                     int resolution = intervalStart + otherNextPotentialChange;
                     normalFloatConstraintResolution = (resolution < 0) ? int.MaxValue : resolution;
@@ -175,12 +175,12 @@ namespace Da {
                 int nextReportedDay = (outOfSequenceExecutingActivities.Count > 0 || actDailyOutOfSequenceProgress.Count > 0)
                     ? ((intervalStart + baseDateDayOffset) / 1440 + 1) * 1440 - baseDateDayOffset
                     : int.MaxValue;
-                int nextEvent3 = UtilFs.General.min10(nextPotentialIsShiftingChange, nextStartJump, nextFinishJump, nextOosUnknownActual, nextOosUnknownFinish, nextCandidateMinRemEnd, periodFinish, normalFloatConstraintResolution, nextFutureRemStart.contents, nextReportedDay);
+                int intervalFinish = UtilFs.General.min10(nextPotentialIsShiftingChange, nextStartJump, nextFinishJump, nextOosUnknownActual, nextOosUnknownFinish, nextCandidateMinRemEnd, periodFinish, normalFloatConstraintResolution, nextFutureRemStart.contents, nextReportedDay);
                 int jumpInstant = nextStartJump;
                 executingActivitiesWithFinishJump.Clear();
                 if (normallyExecutingActivities.Count > 0 || outOfSequenceExecutingActivities.Count > 0) {
                     for (int i = 0; i < scheduleInputs.calendars.rawArrayUnsafe.Length; i++) {
-                        workingMinInIntervalByCalId.rawArrayUnsafe[i] = scheduleInputs.calendars.rawArrayUnsafe[i].GetWorkingMinutesBetween(intervalStart, nextEvent3);
+                        workingMinInIntervalByCalId.rawArrayUnsafe[i] = scheduleInputs.calendars.rawArrayUnsafe[i].GetWorkingMinutesBetween(intervalStart, intervalFinish);
                     }
                     foreach (int actIdx in normallyExecutingActivities) {
                         ActivityInputs actInputs = scheduleInputs.activities.rawArrayUnsafe[actIdx];
@@ -193,10 +193,10 @@ namespace Da {
                         int afterConsumption = beforeConsumption - consumedMin;
                         actInputs.remainingDuration = afterConsumption;
                         if (afterConsumption == 0) {
-                            int realtimeDistanceToNextNonworkingPeriod = scheduleInputs.calendars.rawArrayUnsafe[actInputs.calendarId].GetRealTimeDistanceToNextNonworkingPeriodUnsafe(nextEvent3);
+                            int realtimeDistanceToNextNonworkingPeriod = scheduleInputs.calendars.rawArrayUnsafe[actInputs.calendarId].GetRealTimeDistanceToNextNonworkingPeriodUnsafe(intervalFinish);
                             if (realtimeDistanceToNextNonworkingPeriod <= 0) {
                                 executingActivitiesWithFinishJump.Add(actIdx);
-                                jumpInstant = nextEvent3;
+                                jumpInstant = intervalFinish;
                             }
                         }
                     }
@@ -209,15 +209,15 @@ namespace Da {
                         actMinRemainingBeforeStall[actIdx] = previousMinRemaining - consumedMin;
                         FSharpValueOption<int> existing = UtilFs.General.__neced109b72586d28fcac4bd5<int, int>(actDailyOutOfSequenceProgress, actIdx);
                         if (existing.IsSome) {
-                            int newConsignedMin = existing.Value + consumedMin;
-                            actDailyOutOfSequenceProgress[actIdx] = newConsignedMin;
+                            int newConsumedMin = existing.Value + consumedMin;
+                            actDailyOutOfSequenceProgress[actIdx] = newConsumedMin;
                         } else {
                             actDailyOutOfSequenceProgress.Add(actIdx, consumedMin);
                         }
                     }
                 }
-                scheduleInputs.dataDate = nextEvent3;
-                if (nextEvent3 == jumpInstant) {
+                scheduleInputs.dataDate = intervalFinish;
+                if (intervalFinish == jumpInstant) {
                     foreach (int actIdx in executingActivitiesWithFinishJump) {
                         actIsShifting.rawArrayUnsafe[actIdx] = new ActShiftingStatus(true, true, (actIsShifting.rawArrayUnsafe[actIdx].payload & 1) != 0);
                     }
@@ -226,50 +226,50 @@ namespace Da {
                     Engine.schedule(parameters.target, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
                 }
                 updateMaxProjectFinish(maxProjectFinish, forwardPassOutput);
-                int targetFinish2 = getTargetFinish.Invoke(forwardPassOutput);
-                int diff2 = targetFinish2 - currTargetFinish.contents;
+                int intervalTargetFinish = getTargetFinish.Invoke(forwardPassOutput);
+                int targetFinishChange = intervalTargetFinish - currTargetFinish.contents;
                 activityIntervals.Clear();
                 foreach (int actIdx in postponingActivities) {
-                    int totalFloat = Math.Min(actsTotalFloat.rawArrayUnsafe[actIdx], actsTotalFloat2.rawArrayUnsafe[actIdx]);
-                    Criticality criticality2;
+                    int totalFloat = Math.Min(startTotalFloats.rawArrayUnsafe[actIdx], finishTotalFloats.rawArrayUnsafe[actIdx]);
+                    Criticality criticality;
                     if (totalFloat <= 0) {
-                        criticality2 = Criticality.Critical;
+                        criticality = Criticality.Critical;
                     } else if (totalFloat <= parameters.nearCriticalMinutes) {
-                        criticality2 = Criticality.NearCritical;
+                        criticality = Criticality.NearCritical;
                     } else {
-                        criticality2 = Criticality.NonCritical;
+                        criticality = Criticality.NonCritical;
                     }
-                    activityIntervals.Add(new ActivityInterval(actIdx, IntervalStatus.PostponingStart, criticality2));
+                    activityIntervals.Add(new ActivityInterval(actIdx, IntervalStatus.PostponingStart, criticality));
                 }
                 foreach (int actIdx in stallingActivities) {
-                    int totalFloat = actsTotalFloat2.rawArrayUnsafe[actIdx];
-                    Criticality criticality2;
+                    int totalFloat = finishTotalFloats.rawArrayUnsafe[actIdx];
+                    Criticality criticality;
                     if (totalFloat <= 0) {
-                        criticality2 = Criticality.Critical;
+                        criticality = Criticality.Critical;
                     } else if (totalFloat <= parameters.nearCriticalMinutes) {
-                        criticality2 = Criticality.NearCritical;
+                        criticality = Criticality.NearCritical;
                     } else {
-                        criticality2 = Criticality.NonCritical;
+                        criticality = Criticality.NonCritical;
                     }
-                    activityIntervals.Add(new ActivityInterval(actIdx, IntervalStatus.StallingFinish, criticality2));
+                    activityIntervals.Add(new ActivityInterval(actIdx, IntervalStatus.StallingFinish, criticality));
                 }
                 foreach (int actIdx in normallyExecutingActivities) {
-                    int totalFloat = Math.Min(actsTotalFloat.rawArrayUnsafe[actIdx], actsTotalFloat2.rawArrayUnsafe[actIdx]);
-                    Criticality criticality2;
+                    int totalFloat = Math.Min(startTotalFloats.rawArrayUnsafe[actIdx], finishTotalFloats.rawArrayUnsafe[actIdx]);
+                    Criticality criticality;
                     if (totalFloat <= 0) {
-                        criticality2 = Criticality.Critical;
+                        criticality = Criticality.Critical;
                     } else if (totalFloat <= parameters.nearCriticalMinutes) {
-                        criticality2 = Criticality.NearCritical;
+                        criticality = Criticality.NearCritical;
                     } else {
-                        criticality2 = Criticality.NonCritical;
+                        criticality = Criticality.NonCritical;
                     }
-                    activityIntervals.Add(new ActivityInterval(actIdx, IntervalStatus.Executing, criticality2));
+                    activityIntervals.Add(new ActivityInterval(actIdx, IntervalStatus.Executing, criticality));
                 }
                 foreach (int actIdx in outOfSequenceExecutingActivities) {
                     activityIntervals.Add(new ActivityInterval(actIdx, IntervalStatus.ExecutingOutOfSequence, Criticality.NonCritical));
                 }
-                SimulationEvent buf = new SimulationEvent(events.Count, intervalStart, nextEvent3, diff2, SimulationEventDetail.NewInterval(activityIntervals.ToArray()));
-                events.Add(buf);
+                SimulationEvent intervalEvent = new SimulationEvent(events.Count, intervalStart, intervalFinish, targetFinishChange, SimulationEventDetail.NewInterval(activityIntervals.ToArray()));
+                events.Add(intervalEvent);
                 if (!areDrivingPathsEquivalent(backwardPassOutputA.contents, backwardPassOutputB.contents, scheduleInputs)) {
                     int[] pathsFound = getDrivingPaths(scheduleInputs, backwardPassOutputB.contents);
                     FSharpValueOption<int> cachedId = tryGetCachedDrivingPathsId(drivingPaths, pathsFound, scheduleInputs);
@@ -280,44 +280,44 @@ namespace Da {
                         driving = drivingPaths.Count;
                         drivingPaths.Add(pathsFound);
                     }
-                    drivingPathsSequence.Add(createDrivingPathsInterval(currDrivingPaths.contents, currDrivingPathsFirstEvtIdx.contents, buf.idx - 1));
+                    drivingPathsSequence.Add(createDrivingPathsInterval(currDrivingPaths.contents, currDrivingPathsFirstEvtIdx.contents, intervalEvent.idx - 1));
                     currDrivingPaths.contents = driving;
-                    currDrivingPathsFirstEvtIdx.contents = buf.idx;
+                    currDrivingPathsFirstEvtIdx.contents = intervalEvent.idx;
                 }
                 swap = backwardPassOutputA.contents;
                 backwardPassOutputA.contents = backwardPassOutputB.contents;
                 backwardPassOutputB.contents = swap;
-                currTargetFinish.contents = targetFinish2;
+                currTargetFinish.contents = intervalTargetFinish;
                 startingActivities.Clear();
                 finishingActivities.Clear();
-                while (upcomingActualStarts.Count > 0 && upcomingActualStarts.Peek().instant == nextEvent3) {
+                while (upcomingActualStarts.Count > 0 && upcomingActualStarts.Peek().instant == intervalFinish) {
                     ActivityStartedEvent ev = upcomingActualStarts.Dequeue();
                     startingActivities.Add(ev.activityId);
                 }
-                while (upcomingActualFinishes.Count > 0 && upcomingActualFinishes.Peek().instant == nextEvent3) {
+                while (upcomingActualFinishes.Count > 0 && upcomingActualFinishes.Peek().instant == intervalFinish) {
                     ActivityFinishedEvent ev = upcomingActualFinishes.Dequeue();
                     finishingActivities.Add(ev.activityId);
                 }
                 foreach (int actIdx in activitiesToRemove) {
                     ActivityInputs actInputs = scheduleInputs.activities.rawArrayUnsafe[actIdx];
-                    if (actInputs.actualStart >= int.MaxValue && forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[actIdx] == nextEvent3) {
+                    if (actInputs.actualStart >= int.MaxValue && forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[actIdx] == intervalFinish) {
                         startingActivities.Add(actIdx);
-                        syntheticActualStarts.Add(new ActivityStartedEvent(actIdx, nextEvent3));
+                        syntheticActualStarts.Add(new ActivityStartedEvent(actIdx, intervalFinish));
                     }
-                    if (actInputs.actualFinish >= int.MaxValue && forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[actIdx] == nextEvent3) {
+                    if (actInputs.actualFinish >= int.MaxValue && forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[actIdx] == intervalFinish) {
                         finishingActivities.Add(actIdx);
-                        syntheticActualFinishes.Add(new ActivityFinishedEvent(actIdx, nextEvent3));
+                        syntheticActualFinishes.Add(new ActivityFinishedEvent(actIdx, intervalFinish));
                     }
                 }
-                if (nextEvent3 == jumpInstant) {
+                if (intervalFinish == jumpInstant) {
                     activitiesIgnoringStartJump.Clear();
                     foreach (int actIdx in finishingActivities) {
-                        if (activeActivities.Contains(actIdx) && forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[actIdx] == nextEvent3) {
+                        if (activeActivities.Contains(actIdx) && forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[actIdx] == intervalFinish) {
                             activitiesIgnoringStartJump.Add(actIdx);
                             ActivityInputs actInputs = scheduleInputs.activities.rawArrayUnsafe[actIdx];
                             if (actInputs.actualStart >= int.MaxValue)
-                                actInputs.actualStart = nextEvent3;
-                            actInputs.actualFinish = nextEvent3;
+                                actInputs.actualStart = intervalFinish;
+                            actInputs.actualFinish = intervalFinish;
                             actInputs.remainingDuration = 0;
                         }
                     }
@@ -342,11 +342,11 @@ namespace Da {
                     if (newTargetFinish > currTargetFinish.contents) {
                         startJumps.Clear();
                         foreach (int actIdx in postponingActivities) {
-                            bool st = backwardPassOutputA.contents.actStartTotalFloats.rawArrayUnsafe[actIdx] <= 0;
-                            bool ed = backwardPassOutputA.contents.actFinishTotalFloats.rawArrayUnsafe[actIdx] <= 0;
-                            if ((st || ed) && !activitiesIgnoringStartJump.Contains(actIdx)) {
-                                bool canJump = !((st && backwardPassOutputB.contents.actStartIsWeaklyCritical.rawArrayUnsafe[actIdx])
-                                                 || (ed && backwardPassOutputB.contents.actFinishIsWeaklyCritical.rawArrayUnsafe[actIdx]));
+                            bool startIsCritical = backwardPassOutputA.contents.actStartTotalFloats.rawArrayUnsafe[actIdx] <= 0;
+                            bool finishIsCritical = backwardPassOutputA.contents.actFinishTotalFloats.rawArrayUnsafe[actIdx] <= 0;
+                            if ((startIsCritical || finishIsCritical) && !activitiesIgnoringStartJump.Contains(actIdx)) {
+                                bool canJump = !((startIsCritical && backwardPassOutputB.contents.actStartIsWeaklyCritical.rawArrayUnsafe[actIdx])
+                                                 || (finishIsCritical && backwardPassOutputB.contents.actFinishIsWeaklyCritical.rawArrayUnsafe[actIdx]));
                                 if (!canJump)
                                     startJumps.Add(new StartJump(actIdx, true, canJump));
                             }
@@ -368,29 +368,29 @@ namespace Da {
                         }
 
                         if (startJumps.Count > 0)
-                            events.Add(new SimulationEvent(events.Count, nextEvent3, nextEvent3, newTargetFinish - currTargetFinish.contents, SimulationEventDetail.NewStartJumps(startJumps.ToArray())));
+                            events.Add(new SimulationEvent(events.Count, intervalFinish, intervalFinish, newTargetFinish - currTargetFinish.contents, SimulationEventDetail.NewStartJumps(startJumps.ToArray())));
                     } else if (newDriving) {
-                        events.Add(new SimulationEvent(events.Count, nextEvent3, nextEvent3, 0, SimulationEventDetail.NewStartJumps(Array.Empty<StartJump>())));
+                        events.Add(new SimulationEvent(events.Count, intervalFinish, intervalFinish, 0, SimulationEventDetail.NewStartJumps(Array.Empty<StartJump>())));
                     }
                     swap = backwardPassOutputA.contents;
                     backwardPassOutputA.contents = backwardPassOutputB.contents;
                     backwardPassOutputB.contents = swap;
                     currTargetFinish.contents = newTargetFinish;
                 }
-                applyActualsAndRecordRecovery(parameters, diff, events, scheduleInputs, engineBuffers, forwardPassOutput, actMinRemainingBeforeStall, actDailyOutOfSequenceProgress, getTargetFinish, startingActivities, finishingActivities, startingEarlyActivities, finishingEarlyActivities, earlyActuals, oosProgresses, oosConsumptionInstants, drivingPaths, drivingPathsSequence, actOosProgressRecoveryBuffer, backwardPassOutputA, backwardPassOutputB, maxProjectFinish, currTargetFinish, currDrivingPaths, currDrivingPathsFirstEvtIdx, nextEvent3, nextEvent3 == nextReportedDay);
+                applyActualsAndRecordRecovery(parameters, diff, events, scheduleInputs, engineBuffers, forwardPassOutput, actMinRemainingBeforeStall, actDailyOutOfSequenceProgress, getTargetFinish, startingActivities, finishingActivities, startingEarlyActivities, finishingEarlyActivities, earlyActuals, oosProgresses, oosConsumptionInstants, drivingPaths, drivingPathsSequence, actOosProgressRecoveryBuffer, backwardPassOutputA, backwardPassOutputB, maxProjectFinish, currTargetFinish, currDrivingPaths, currDrivingPathsFirstEvtIdx, intervalFinish, intervalFinish == nextReportedDay);
                 if (normallyExecutingActivities.Count > 0)
-                    consumptionIntervals.Add(new DurationConsumptionInterval(intervalStart, nextEvent3, normallyExecutingActivities.ToArray()));
-                if (nextEvent3 >= nextReportingMin.contents) {
-                    reportFraction.Invoke((nextEvent3 - periodStart) * periodInvLength);
-                    while (nextEvent3 >= nextReportingMin.contents) {
+                    consumptionIntervals.Add(new DurationConsumptionInterval(intervalStart, intervalFinish, normallyExecutingActivities.ToArray()));
+                if (intervalFinish >= nextReportingMin.contents) {
+                    reportFraction.Invoke((intervalFinish - periodStart) * periodInvLength);
+                    while (intervalFinish >= nextReportingMin.contents) {
                         nextReportingMin.contents = nextReportingMin.contents + periodReportingUnit;
                     }
                 }
-                if (nextEvent3 >= periodFinish)
+                if (intervalFinish >= periodFinish)
                     break;
                 if ((numSamples.contents & 7) == 0)
                     token.ThrowIfCancellationRequested();
-                intervalStart = nextEvent3;
+                intervalStart = intervalFinish;
             }
         }
     }

@@ -125,14 +125,14 @@ namespace Da
 			bool result = true;
 			while (result && i < prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe.Length)
 			{
-				int q1 = i;
+				int actId = i;
 
 				// compare driving paths
-				bool prevIsDriving = prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[q1] || prevBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[q1];
-				bool currIsDriving = currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[q1] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[q1];
+				bool prevIsDriving = prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || prevBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
+				bool currIsDriving = currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
 				if (prevIsDriving != currIsDriving)
 				{
-					ActivityInputs activity = activities.rawArrayUnsafe[q1];
+					ActivityInputs activity = activities.rawArrayUnsafe[actId];
 					result = prevIsDriving && activity.actualFinish < int.MaxValue || (activity.exists_activityConstraint & int.MinValue) == 0;
 				}
 
@@ -155,12 +155,12 @@ namespace Da
 			bool result = true;
 			while (result && i < currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe.Length)
 			{
-				int q1 = i;
-				ActivityInputs activity = activities.rawArrayUnsafe[q1];
+				int actId = i;
+				ActivityInputs activity = activities.rawArrayUnsafe[actId];
 
 				// compare driving paths
-				bool prevIsDriving = prevDrivingPaths.Contains(q1);
-				bool currIsDriving = (currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[q1] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[q1]) && (activity.exists_activityConstraint & int.MinValue) != 0;
+				bool prevIsDriving = prevDrivingPaths.Contains(actId);
+				bool currIsDriving = (currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId]) && (activity.exists_activityConstraint & int.MinValue) != 0;
 				if (prevIsDriving != currIsDriving)
 				{
 					result = prevIsDriving && activity.actualFinish < int.MaxValue;
@@ -224,23 +224,23 @@ namespace Da
 				return false;
 			}
 
-			var statuesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
+			var statusesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
 			var actStart1Flags = new System.Collections.Generic.Dictionary<int, (bool, bool)>();
 			var actFinish1Flags = new System.Collections.Generic.Dictionary<int, (bool, bool)>();
 			var actuals1ByActId = new System.Collections.Generic.Dictionary<int, (int, int, bool, bool, bool)>();
 			var progresses1ByActId = new System.Collections.Generic.Dictionary<int, (short, bool)>();
 			return
 				Microsoft.FSharp.Collections.ArrayModule.ForAll<Tuple<SimulationEvent, SimulationEvent>>(
-					new AreEventsEquivalent(statuesByActivityId, actStart1Flags, actFinish1Flags, actuals1ByActId, progresses1ByActId),
+					new AreEventsEquivalent(statusesByActivityId, actStart1Flags, actFinish1Flags, actuals1ByActId, progresses1ByActId),
 					Microsoft.FSharp.Collections.ArrayModule.Zip<SimulationEvent, SimulationEvent>(simEvents1, simEvents2));
 		}
 
 		public static SimulationEvent[] normalizeSimEvents(SimulationEvent[] simEvents)
 		{
-			var statuesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
+			var statusesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
 			return Microsoft.FSharp.Collections.ArrayModule.MapIndexed<SimulationEvent[], SimulationEvent>(
 				MergeEventRun.Instance,
-				UtilFs.Collections.ArrayUtil.chunk<SimulationEvent>(new ContinuesEventRun(statuesByActivityId), simEvents));
+				UtilFs.Collections.ArrayUtil.chunk<SimulationEvent>(new ContinuesEventRun(statusesByActivityId), simEvents));
 		}
 
 		public static PostprocessedDrivingPathsInterval[] postprocessPathsSequence(
@@ -248,8 +248,8 @@ namespace Da
 			TypedIndexArray<int[]> paths,
 			DrivingPathsInterval[] sequence)
 		{
-			var list = new List<PostprocessedDrivingPathsInterval>();
-			var set = new System.Collections.Generic.HashSet<int>();
+			var intervals = new List<PostprocessedDrivingPathsInterval>();
+			var newPaths = new System.Collections.Generic.HashSet<int>();
 			int currIntervalFinish = -1;
 			bool currIsLastInterval = false;
 			for (int i = 0; i < sequence.Length; i++)
@@ -306,15 +306,15 @@ namespace Da
 						}
 						else
 						{
-							set.Clear();
+							newPaths.Clear();
 							int[] prevPaths = paths.rawArrayUnsafe[sequence[i - 1].pathsIdx];
-							UtilFs.Collections.HashSetUtil.__n7409ebe990114def53f57d73<int>(set, currPaths);
+							UtilFs.Collections.HashSetUtil.__n7409ebe990114def53f57d73<int>(newPaths, currPaths);
 							foreach (int path in prevPaths)
 							{
-								set.Remove(path);
+								newPaths.Remove(path);
 							}
 
-							hasNewPaths = set.Count > 0;
+							hasNewPaths = newPaths.Count > 0;
 						}
 
 						intervalFinish = hasNewPaths ? startEvent.finish : startEvent.start;
@@ -340,7 +340,7 @@ namespace Da
 				if (i > 0)
 				{
 					DrivingPathsInterval prevInterval = sequence[i - 1];
-					list.Add(
+					intervals.Add(
 						new PostprocessedDrivingPathsInterval(
 							prevInterval.pathsIdx,
 							prevInterval.firstEvent,
@@ -357,9 +357,9 @@ namespace Da
 			DrivingPathsInterval lastInterval = sequence[sequence.Length - 1];
 			SimulationEvent lastEvent = events.rawArrayUnsafe[events.rawArrayUnsafe.Length - 1];
 			var finalInterval = new PostprocessedDrivingPathsInterval(lastInterval.pathsIdx, lastInterval.firstEvent, lastInterval.lastEvent, currIntervalFinish, lastEvent.finish, currIsLastInterval);
-			list.Add(finalInterval);
+			intervals.Add(finalInterval);
 
-			return list.ToArray();
+			return intervals.ToArray();
 		}
 
 		internal static void applyIntervalActuals(
