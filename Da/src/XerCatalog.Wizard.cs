@@ -86,7 +86,7 @@ namespace Da
                 }
                 catch (ErrorMessageException e)
                 {
-                    updateErrorMessage(e.Data0);
+                    updateErrorMessage(e.ErrorMessage);
                 }
                 catch (Exception e)
                 {

@@ -22,14 +22,14 @@ namespace Da
     {
         internal class ErrorMessageException : Exception
         {
-            internal ErrorMessageException(string data0)
+            internal ErrorMessageException(string errorMessage)
             {
-                Data0 = data0;
+                ErrorMessage = errorMessage;
             }
 
-            internal string Data0 { get; }
+            internal string ErrorMessage { get; }
 
-            public override string Message => $"ErrorMessageException \"{Data0}\"";
+            public override string Message => $"ErrorMessageException \"{ErrorMessage}\"";
         }
 
         public partial class BrowseExportPathCommand : ICommand
