@@ -114,7 +114,7 @@ namespace Da
         }
 
         /// <summary>The existing activities whose start or finish drives the target, in id order.</summary>
-        public static int[] getDrivingPaths<a>(ScheduleInputs<a> inputs, BackwardPassOutput backwardPass)
+        public static int[] getDrivingPaths<TCalendarVersion>(ScheduleInputs<TCalendarVersion> inputs, BackwardPassOutput backwardPass)
         {
             var paths = new List<int>();
             for (int i = 0; i < backwardPass.actStartIsWeaklyCritical.rawArrayUnsafe.Length; i++)

@@ -68,10 +68,10 @@ namespace Da
 			}
 		}
 
-		public static FSharpValueOption<int> tryGetCachedDrivingPathsId<a>(
+		public static FSharpValueOption<int> tryGetCachedDrivingPathsId<TCalendarVersion>(
 			System.Collections.Generic.List<int[]> cache,
 			int[] drivingPaths,
-			ScheduleInputs<a> currInputs)
+			ScheduleInputs<TCalendarVersion> currInputs)
 		{
 			TypedIndexArray<ActivityInputs> activities = currInputs.activities;
 			int i = 0;
@@ -110,10 +110,10 @@ namespace Da
 		}
 
 		// note: if all activities in the two event frames are on the same driving paths w.r.t. their respective backward passes, then they had to have also experienced the same changes
-		public static bool areDrivingPathsEquivalent<a>(
+		public static bool areDrivingPathsEquivalent<TCalendarVersion>(
 			BackwardPassOutput prevBackwardPass,
 			BackwardPassOutput currBackwardPass,
-			ScheduleInputs<a> currInputs)
+			ScheduleInputs<TCalendarVersion> currInputs)
 		{
 			TypedIndexArray<bool> prevBackwardPass_actStartIsWeaklyCritical = prevBackwardPass.actStartIsWeaklyCritical;
 			TypedIndexArray<bool> prevBackwardPass_actFinishIsWeaklyCritical = prevBackwardPass.actFinishIsWeaklyCritical;
@@ -142,10 +142,10 @@ namespace Da
 			return result;
 		}
 
-		public static bool areDrivingPathsEquivalentAfterRevisions<a>(
+		public static bool areDrivingPathsEquivalentAfterRevisions<TCalendarVersion>(
 			HashSet<int> prevDrivingPaths,
 			BackwardPassOutput currBackwardPass,
-			ScheduleInputs<a> currInputs)
+			ScheduleInputs<TCalendarVersion> currInputs)
 		{
 			TypedIndexArray<bool> currBackwardPass_actStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
 			TypedIndexArray<bool> currBackwardPass_actFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
