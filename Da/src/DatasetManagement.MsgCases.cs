@@ -223,146 +223,146 @@ namespace Da {
                     return 0;
                 }
                 else {
-                    global::Da.DatasetManagement.Msg _unionEqualsTemp = this;
-                    int tag1 = _unionEqualsTemp.Tag;
-                    if ((tag1 == 1)) {
-                        global::Da.DatasetManagement.Msg.LoadDialogCompletedOrCanceled _unionCaseTemp = ((global::Da.DatasetManagement.Msg.LoadDialogCompletedOrCanceled)(_unionEqualsTemp));
-                        int num = 1;
-                        num = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Core.FSharpOption<global::Da.DatasetManagement.OpenProjectModel>>(comp, _unionCaseTemp.item)) + ((num << 6) + (num >> 2)));
-                        return num;
+                    global::Da.DatasetManagement.Msg msg = this;
+                    int tag = msg.Tag;
+                    if ((tag == 1)) {
+                        global::Da.DatasetManagement.Msg.LoadDialogCompletedOrCanceled msgCase = ((global::Da.DatasetManagement.Msg.LoadDialogCompletedOrCanceled)(msg));
+                        int hash = 1;
+                        hash = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Core.FSharpOption<global::Da.DatasetManagement.OpenProjectModel>>(comp, msgCase.item)) + ((hash << 6) + (hash >> 2)));
+                        return hash;
                     }
                     else {
-                        if ((tag1 == 5)) {
-                            global::Da.DatasetManagement.Msg.BrowseForFilesCompleted _unionCaseTemp = ((global::Da.DatasetManagement.Msg.BrowseForFilesCompleted)(_unionEqualsTemp));
-                            int num = 5;
-                            num = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Core.FSharpOption<string[]>>(comp, _unionCaseTemp.item)) + ((num << 6) + (num >> 2)));
-                            return num;
+                        if ((tag == 5)) {
+                            global::Da.DatasetManagement.Msg.BrowseForFilesCompleted msgCase = ((global::Da.DatasetManagement.Msg.BrowseForFilesCompleted)(msg));
+                            int hash = 5;
+                            hash = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Core.FSharpOption<string[]>>(comp, msgCase.item)) + ((hash << 6) + (hash >> 2)));
+                            return hash;
                         }
                         else {
-                            if ((tag1 == 6)) {
-                                global::Da.DatasetManagement.Msg.BrowseForFolderCompleted _unionCaseTemp = ((global::Da.DatasetManagement.Msg.BrowseForFolderCompleted)(_unionEqualsTemp));
-                                int num = 6;
-                                num = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Core.FSharpOption<string>>(comp, _unionCaseTemp.item)) + ((num << 6) + (num >> 2)));
-                                return num;
+                            if ((tag == 6)) {
+                                global::Da.DatasetManagement.Msg.BrowseForFolderCompleted msgCase = ((global::Da.DatasetManagement.Msg.BrowseForFolderCompleted)(msg));
+                                int hash = 6;
+                                hash = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Core.FSharpOption<string>>(comp, msgCase.item)) + ((hash << 6) + (hash >> 2)));
+                                return hash;
                             }
                             else {
-                                if ((tag1 == 7)) {
-                                    global::Da.DatasetManagement.Msg.DropFiles _unionCaseTemp = ((global::Da.DatasetManagement.Msg.DropFiles)(_unionEqualsTemp));
-                                    int num = 7;
-                                    num = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<string[]>(comp, _unionCaseTemp.item)) + ((num << 6) + (num >> 2)));
-                                    return num;
+                                if ((tag == 7)) {
+                                    global::Da.DatasetManagement.Msg.DropFiles msgCase = ((global::Da.DatasetManagement.Msg.DropFiles)(msg));
+                                    int hash = 7;
+                                    hash = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<string[]>(comp, msgCase.item)) + ((hash << 6) + (hash >> 2)));
+                                    return hash;
                                 }
                                 else {
-                                    if ((tag1 == 8)) {
-                                        global::Da.DatasetManagement.Msg.RemoveNode _unionCaseTemp = ((global::Da.DatasetManagement.Msg.RemoveNode)(_unionEqualsTemp));
-                                        int num = 8;
-                                        num = ((-1640531527 + _unionCaseTemp.item) + ((num << 6) + (num >> 2)));
-                                        return num;
+                                    if ((tag == 8)) {
+                                        global::Da.DatasetManagement.Msg.RemoveNode msgCase = ((global::Da.DatasetManagement.Msg.RemoveNode)(msg));
+                                        int hash = 8;
+                                        hash = ((-1640531527 + msgCase.item) + ((hash << 6) + (hash >> 2)));
+                                        return hash;
                                     }
                                     else {
-                                        if ((tag1 == 9)) {
-                                            global::Da.DatasetManagement.Msg.SetNodeIsActive _unionCaseTemp = ((global::Da.DatasetManagement.Msg.SetNodeIsActive)(_unionEqualsTemp));
-                                            int num = 9;
-                                            num = ((-1640531527 + (_unionCaseTemp.item2 ? 1 : 0)) + ((num << 6) + (num >> 2)));
-                                            num = ((-1640531527 + _unionCaseTemp.item1) + ((num << 6) + (num >> 2)));
-                                            return num;
+                                        if ((tag == 9)) {
+                                            global::Da.DatasetManagement.Msg.SetNodeIsActive msgCase = ((global::Da.DatasetManagement.Msg.SetNodeIsActive)(msg));
+                                            int hash = 9;
+                                            hash = ((-1640531527 + (msgCase.item2 ? 1 : 0)) + ((hash << 6) + (hash >> 2)));
+                                            hash = ((-1640531527 + msgCase.item1) + ((hash << 6) + (hash >> 2)));
+                                            return hash;
                                         }
                                         else {
-                                            if ((tag1 == 10)) {
-                                                global::Da.DatasetManagement.Msg.SetSnapshotIsActive _unionCaseTemp = ((global::Da.DatasetManagement.Msg.SetSnapshotIsActive)(_unionEqualsTemp));
-                                                int num = 10;
-                                                num = ((-1640531527 + (_unionCaseTemp.item2 ? 1 : 0)) + ((num << 6) + (num >> 2)));
-                                                num = ((-1640531527 + _unionCaseTemp.item1) + ((num << 6) + (num >> 2)));
-                                                return num;
+                                            if ((tag == 10)) {
+                                                global::Da.DatasetManagement.Msg.SetSnapshotIsActive msgCase = ((global::Da.DatasetManagement.Msg.SetSnapshotIsActive)(msg));
+                                                int hash = 10;
+                                                hash = ((-1640531527 + (msgCase.item2 ? 1 : 0)) + ((hash << 6) + (hash >> 2)));
+                                                hash = ((-1640531527 + msgCase.item1) + ((hash << 6) + (hash >> 2)));
+                                                return hash;
                                             }
                                             else {
-                                                if ((tag1 == 12)) {
-                                                    global::Da.DatasetManagement.Msg.OpenStoredDataset _unionCaseTemp = ((global::Da.DatasetManagement.Msg.OpenStoredDataset)(_unionEqualsTemp));
-                                                    int num = 12;
-                                                    num = ((-1640531527 + _unionCaseTemp._id) + ((num << 6) + (num >> 2)));
-                                                    return num;
+                                                if ((tag == 12)) {
+                                                    global::Da.DatasetManagement.Msg.OpenStoredDataset msgCase = ((global::Da.DatasetManagement.Msg.OpenStoredDataset)(msg));
+                                                    int hash = 12;
+                                                    hash = ((-1640531527 + msgCase._id) + ((hash << 6) + (hash >> 2)));
+                                                    return hash;
                                                 }
                                                 else {
-                                                    if ((tag1 == 14)) {
-                                                        global::Da.DatasetManagement.Msg.RemoveStoredDataset _unionCaseTemp = ((global::Da.DatasetManagement.Msg.RemoveStoredDataset)(_unionEqualsTemp));
-                                                        int num = 14;
-                                                        num = ((-1640531527 + _unionCaseTemp.item) + ((num << 6) + (num >> 2)));
-                                                        return num;
+                                                    if ((tag == 14)) {
+                                                        global::Da.DatasetManagement.Msg.RemoveStoredDataset msgCase = ((global::Da.DatasetManagement.Msg.RemoveStoredDataset)(msg));
+                                                        int hash = 14;
+                                                        hash = ((-1640531527 + msgCase.item) + ((hash << 6) + (hash >> 2)));
+                                                        return hash;
                                                     }
                                                     else {
-                                                        if ((tag1 == 15)) {
-                                                            global::Da.DatasetManagement.Msg.RemoveStoredDatasetCompleted _unionCaseTemp = ((global::Da.DatasetManagement.Msg.RemoveStoredDatasetCompleted)(_unionEqualsTemp));
-                                                            int num = 15;
-                                                            num = ((-1640531527 + _unionCaseTemp.item) + ((num << 6) + (num >> 2)));
-                                                            return num;
+                                                        if ((tag == 15)) {
+                                                            global::Da.DatasetManagement.Msg.RemoveStoredDatasetCompleted msgCase = ((global::Da.DatasetManagement.Msg.RemoveStoredDatasetCompleted)(msg));
+                                                            int hash = 15;
+                                                            hash = ((-1640531527 + msgCase.item) + ((hash << 6) + (hash >> 2)));
+                                                            return hash;
                                                         }
                                                         else {
-                                                            if ((tag1 == 16)) {
-                                                                global::Da.DatasetManagement.Msg.UpdateAnalysisSetName _unionCaseTemp = ((global::Da.DatasetManagement.Msg.UpdateAnalysisSetName)(_unionEqualsTemp));
-                                                                int num = 16;
-                                                                num = ((-1640531527 + (_unionCaseTemp.item == null ? 0 : _unionCaseTemp.item.GetHashCode())) + ((num << 6) + (num >> 2)));
-                                                                return num;
+                                                            if ((tag == 16)) {
+                                                                global::Da.DatasetManagement.Msg.UpdateAnalysisSetName msgCase = ((global::Da.DatasetManagement.Msg.UpdateAnalysisSetName)(msg));
+                                                                int hash = 16;
+                                                                hash = ((-1640531527 + (msgCase.item == null ? 0 : msgCase.item.GetHashCode())) + ((hash << 6) + (hash >> 2)));
+                                                                return hash;
                                                             }
                                                             else {
-                                                                if ((tag1 == 18)) {
-                                                                    global::Da.DatasetManagement.Msg.LoadDatasetSucceeded _unionCaseTemp = ((global::Da.DatasetManagement.Msg.LoadDatasetSucceeded)(_unionEqualsTemp));
-                                                                    int num = 18;
-                                                                    num = ((-1640531527 + _unionCaseTemp.item.GetHashCode(comp)) + ((num << 6) + (num >> 2)));
-                                                                    return num;
+                                                                if ((tag == 18)) {
+                                                                    global::Da.DatasetManagement.Msg.LoadDatasetSucceeded msgCase = ((global::Da.DatasetManagement.Msg.LoadDatasetSucceeded)(msg));
+                                                                    int hash = 18;
+                                                                    hash = ((-1640531527 + msgCase.item.GetHashCode(comp)) + ((hash << 6) + (hash >> 2)));
+                                                                    return hash;
                                                                 }
                                                                 else {
-                                                                    if ((tag1 == 19)) {
-                                                                        global::Da.DatasetManagement.Msg.LoadDatasetFailed _unionCaseTemp = ((global::Da.DatasetManagement.Msg.LoadDatasetFailed)(_unionEqualsTemp));
-                                                                        int num = 19;
-                                                                        num = ((-1640531527 + _unionCaseTemp.item.GetHashCode(comp)) + ((num << 6) + (num >> 2)));
-                                                                        return num;
+                                                                    if ((tag == 19)) {
+                                                                        global::Da.DatasetManagement.Msg.LoadDatasetFailed msgCase = ((global::Da.DatasetManagement.Msg.LoadDatasetFailed)(msg));
+                                                                        int hash = 19;
+                                                                        hash = ((-1640531527 + msgCase.item.GetHashCode(comp)) + ((hash << 6) + (hash >> 2)));
+                                                                        return hash;
                                                                     }
                                                                     else {
-                                                                        if ((tag1 == 20)) {
-                                                                            global::Da.DatasetManagement.Msg.ShowUnalignedActivitiesDialog _unionCaseTemp = ((global::Da.DatasetManagement.Msg.ShowUnalignedActivitiesDialog)(_unionEqualsTemp));
-                                                                            int num = 20;
-                                                                            num = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Collections.Generic.Dictionary<int, int[]>>(comp, _unionCaseTemp._unalignedActivities)) + ((num << 6) + (num >> 2)));
-                                                                            num = ((-1640531527 + _unionCaseTemp._dataset.GetHashCode(comp)) + ((num << 6) + (num >> 2)));
-                                                                            num = ((-1640531527 + (_unionCaseTemp._datasetName == null ? 0 : _unionCaseTemp._datasetName.GetHashCode())) + ((num << 6) + (num >> 2)));
-                                                                            num = ((-1640531527 + _unionCaseTemp._storedDataset.GetHashCode(comp)) + ((num << 6) + (num >> 2)));
-                                                                            return num;
+                                                                        if ((tag == 20)) {
+                                                                            global::Da.DatasetManagement.Msg.ShowUnalignedActivitiesDialog msgCase = ((global::Da.DatasetManagement.Msg.ShowUnalignedActivitiesDialog)(msg));
+                                                                            int hash = 20;
+                                                                            hash = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Collections.Generic.Dictionary<int, int[]>>(comp, msgCase._unalignedActivities)) + ((hash << 6) + (hash >> 2)));
+                                                                            hash = ((-1640531527 + msgCase._dataset.GetHashCode(comp)) + ((hash << 6) + (hash >> 2)));
+                                                                            hash = ((-1640531527 + (msgCase._datasetName == null ? 0 : msgCase._datasetName.GetHashCode())) + ((hash << 6) + (hash >> 2)));
+                                                                            hash = ((-1640531527 + msgCase._storedDataset.GetHashCode(comp)) + ((hash << 6) + (hash >> 2)));
+                                                                            return hash;
                                                                         }
                                                                         else {
-                                                                            if ((tag1 == 21)) {
-                                                                                global::Da.DatasetManagement.Msg.SetShouldAlignActivities _unionCaseTemp = ((global::Da.DatasetManagement.Msg.SetShouldAlignActivities)(_unionEqualsTemp));
-                                                                                int num = 21;
-                                                                                num = ((-1640531527 + (_unionCaseTemp._shouldAlign ? 1 : 0)) + ((num << 6) + (num >> 2)));
-                                                                                return num;
+                                                                            if ((tag == 21)) {
+                                                                                global::Da.DatasetManagement.Msg.SetShouldAlignActivities msgCase = ((global::Da.DatasetManagement.Msg.SetShouldAlignActivities)(msg));
+                                                                                int hash = 21;
+                                                                                hash = ((-1640531527 + (msgCase._shouldAlign ? 1 : 0)) + ((hash << 6) + (hash >> 2)));
+                                                                                return hash;
                                                                             }
                                                                             else {
-                                                                                if ((tag1 == 24)) {
-                                                                                    global::Da.DatasetManagement.Msg.ShowRdaConversionDialog _unionCaseTemp = ((global::Da.DatasetManagement.Msg.ShowRdaConversionDialog)(_unionEqualsTemp));
-                                                                                    int num = 24;
-                                                                                    num = ((-1640531527 + _unionCaseTemp.item3.GetHashCode(comp)) + ((num << 6) + (num >> 2)));
-                                                                                    num = ((-1640531527 + (_unionCaseTemp._datasetName == null ? 0 : _unionCaseTemp._datasetName.GetHashCode())) + ((num << 6) + (num >> 2)));
-                                                                                    num = ((-1640531527 + _unionCaseTemp._storedDataset.GetHashCode(comp)) + ((num << 6) + (num >> 2)));
-                                                                                    return num;
+                                                                                if ((tag == 24)) {
+                                                                                    global::Da.DatasetManagement.Msg.ShowRdaConversionDialog msgCase = ((global::Da.DatasetManagement.Msg.ShowRdaConversionDialog)(msg));
+                                                                                    int hash = 24;
+                                                                                    hash = ((-1640531527 + msgCase.item3.GetHashCode(comp)) + ((hash << 6) + (hash >> 2)));
+                                                                                    hash = ((-1640531527 + (msgCase._datasetName == null ? 0 : msgCase._datasetName.GetHashCode())) + ((hash << 6) + (hash >> 2)));
+                                                                                    hash = ((-1640531527 + msgCase._storedDataset.GetHashCode(comp)) + ((hash << 6) + (hash >> 2)));
+                                                                                    return hash;
                                                                                 }
                                                                                 else {
-                                                                                    if ((tag1 == 29)) {
-                                                                                        global::Da.DatasetManagement.Msg.OperationCompleted _unionCaseTemp = ((global::Da.DatasetManagement.Msg.OperationCompleted)(_unionEqualsTemp));
-                                                                                        int num = 29;
-                                                                                        num = ((-1640531527 + _unionCaseTemp.item.GetHashCode(comp)) + ((num << 6) + (num >> 2)));
-                                                                                        return num;
+                                                                                    if ((tag == 29)) {
+                                                                                        global::Da.DatasetManagement.Msg.OperationCompleted msgCase = ((global::Da.DatasetManagement.Msg.OperationCompleted)(msg));
+                                                                                        int hash = 29;
+                                                                                        hash = ((-1640531527 + msgCase.item.GetHashCode(comp)) + ((hash << 6) + (hash >> 2)));
+                                                                                        return hash;
                                                                                     }
                                                                                     else {
-                                                                                        if ((tag1 == 30)) {
-                                                                                            global::Da.DatasetManagement.Msg.OperationCompletedOrCanceled _unionCaseTemp = ((global::Da.DatasetManagement.Msg.OperationCompletedOrCanceled)(_unionEqualsTemp));
-                                                                                            int num = 30;
-                                                                                            num = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Core.FSharpOption<global::Da.DatasetManagement.OpenProjectModel>>(comp, _unionCaseTemp.item)) + ((num << 6) + (num >> 2)));
-                                                                                            return num;
+                                                                                        if ((tag == 30)) {
+                                                                                            global::Da.DatasetManagement.Msg.OperationCompletedOrCanceled msgCase = ((global::Da.DatasetManagement.Msg.OperationCompletedOrCanceled)(msg));
+                                                                                            int hash = 30;
+                                                                                            hash = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Core.FSharpOption<global::Da.DatasetManagement.OpenProjectModel>>(comp, msgCase.item)) + ((hash << 6) + (hash >> 2)));
+                                                                                            return hash;
                                                                                         }
                                                                                         else {
-                                                                                            if ((tag1 == 31)) {
-                                                                                                global::Da.DatasetManagement.Msg.External _unionCaseTemp = ((global::Da.DatasetManagement.Msg.External)(_unionEqualsTemp));
-                                                                                                int num = 31;
-                                                                                                num = ((-1640531527 + _unionCaseTemp.item.GetHashCode(comp)) + ((num << 6) + (num >> 2)));
-                                                                                                return num;
+                                                                                            if ((tag == 31)) {
+                                                                                                global::Da.DatasetManagement.Msg.External msgCase = ((global::Da.DatasetManagement.Msg.External)(msg));
+                                                                                                int hash = 31;
+                                                                                                hash = ((-1640531527 + msgCase.item.GetHashCode(comp)) + ((hash << 6) + (hash >> 2)));
+                                                                                                return hash;
                                                                                             }
                                                                                             else {
                                                                                                 return this._tag;
