@@ -151,14 +151,14 @@ namespace Da
                 this.progresses = progresses;
             }
 
-            static bool sameFlags(Dictionary<int, (bool, bool)> flags, (int id, bool a, bool b)[] jumps1, (int id, bool a, bool b)[] jumps2)
+            static bool sameFlags(Dictionary<int, (bool, bool)> flags, (int id, bool isStart, bool canJump)[] jumps1, (int id, bool isStart, bool canJump)[] jumps2)
             {
                 if (jumps1.Length != jumps2.Length)
                     return false;
                 flags.Clear();
                 foreach (var j in jumps1)
-                    flags[j.id] = (j.a, j.b);
-                return jumps2.All(j => flags.TryGetValue(j.id, out var f) && f == (j.a, j.b));
+                    flags[j.id] = (j.isStart, j.canJump);
+                return jumps2.All(j => flags.TryGetValue(j.id, out var f) && f == (j.isStart, j.canJump));
             }
 
             public override bool Invoke(Tuple<SimulationEvent, SimulationEvent> pair)
