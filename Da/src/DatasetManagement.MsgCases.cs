@@ -1,3 +1,6 @@
+/*
+ * DatasetManagement.Msg: the cases 20 to 32 (their constructors and Is* tests) and the union's hash.
+ */
 using System;
 using System.Runtime.CompilerServices;
 using Microsoft.FSharp.Collections;

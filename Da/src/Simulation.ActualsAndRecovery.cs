@@ -1,3 +1,7 @@
+/*
+ * applyActualsAndRecordRecovery: the actuals and the out-of-sequence progress that reach an
+ * instant of the simulation applied, and the recovery they make recorded as an event.
+ */
 using Customization;
 using Da;
 using Microsoft.FSharp.Core;

@@ -1,3 +1,8 @@
+/*
+ * The simulation's run through a period (simulateIntervals): from instant to instant, the
+ * engine's schedule, the finish and start jumps of the target finish, the interval's activities
+ * and their criticality, duration consumed, and the finish snapshot's actuals as they come.
+ */
 using System;
 using System.Collections.Generic;
 using System.Linq;
