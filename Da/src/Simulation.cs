@@ -68,10 +68,10 @@ namespace Da
 			}
 		}
 
-		public static FSharpValueOption<int> tryGetCachedDrivingPathsId<a>(
+		public static FSharpValueOption<int> tryGetCachedDrivingPathsId<TCalendarVersion>(
 			System.Collections.Generic.List<int[]> cache,
 			int[] drivingPaths,
-			ScheduleInputs<a> currInputs)
+			ScheduleInputs<TCalendarVersion> currInputs)
 		{
 			TypedIndexArray<ActivityInputs> activities = currInputs.activities;
 			int i = 0;
@@ -110,10 +110,10 @@ namespace Da
 		}
 
 		// note: if all activities in the two event frames are on the same driving paths w.r.t. their respective backward passes, then they had to have also experienced the same changes
-		public static bool areDrivingPathsEquivalent<a>(
+		public static bool areDrivingPathsEquivalent<TCalendarVersion>(
 			BackwardPassOutput prevBackwardPass,
 			BackwardPassOutput currBackwardPass,
-			ScheduleInputs<a> currInputs)
+			ScheduleInputs<TCalendarVersion> currInputs)
 		{
 			TypedIndexArray<bool> prevBackwardPass_actStartIsWeaklyCritical = prevBackwardPass.actStartIsWeaklyCritical;
 			TypedIndexArray<bool> prevBackwardPass_actFinishIsWeaklyCritical = prevBackwardPass.actFinishIsWeaklyCritical;
@@ -125,14 +125,14 @@ namespace Da
 			bool result = true;
 			while (result && i < prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe.Length)
 			{
-				int q1 = i;
+				int actId = i;
 
 				// compare driving paths
-				bool prevIsDriving = prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[q1] || prevBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[q1];
-				bool currIsDriving = currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[q1] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[q1];
+				bool prevIsDriving = prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || prevBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
+				bool currIsDriving = currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
 				if (prevIsDriving != currIsDriving)
 				{
-					ActivityInputs activity = activities.rawArrayUnsafe[q1];
+					ActivityInputs activity = activities.rawArrayUnsafe[actId];
 					result = prevIsDriving && activity.actualFinish < int.MaxValue || (activity.exists_activityConstraint & int.MinValue) == 0;
 				}
 
@@ -142,10 +142,10 @@ namespace Da
 			return result;
 		}
 
-		public static bool areDrivingPathsEquivalentAfterRevisions<a>(
+		public static bool areDrivingPathsEquivalentAfterRevisions<TCalendarVersion>(
 			HashSet<int> prevDrivingPaths,
 			BackwardPassOutput currBackwardPass,
-			ScheduleInputs<a> currInputs)
+			ScheduleInputs<TCalendarVersion> currInputs)
 		{
 			TypedIndexArray<bool> currBackwardPass_actStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
 			TypedIndexArray<bool> currBackwardPass_actFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
@@ -155,12 +155,12 @@ namespace Da
 			bool result = true;
 			while (result && i < currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe.Length)
 			{
-				int q1 = i;
-				ActivityInputs activity = activities.rawArrayUnsafe[q1];
+				int actId = i;
+				ActivityInputs activity = activities.rawArrayUnsafe[actId];
 
 				// compare driving paths
-				bool prevIsDriving = prevDrivingPaths.Contains(q1);
-				bool currIsDriving = (currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[q1] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[q1]) && (activity.exists_activityConstraint & int.MinValue) != 0;
+				bool prevIsDriving = prevDrivingPaths.Contains(actId);
+				bool currIsDriving = (currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId]) && (activity.exists_activityConstraint & int.MinValue) != 0;
 				if (prevIsDriving != currIsDriving)
 				{
 					result = prevIsDriving && activity.actualFinish < int.MaxValue;
@@ -187,16 +187,16 @@ namespace Da
 			RecoveryDetails details1,
 			Unit unitVar)
 		{
-			if (details1.dxc.Length != details2.dxc.Length || details1.dxd.Length != details2.dxd.Length) {
+			if (details1.outOfSequenceProgresses.Length != details2.outOfSequenceProgresses.Length || details1.earlyActuals.Length != details2.earlyActuals.Length) {
 				return false;
 			}
 
 			progresses1ByActId.Clear();
-			foreach (var x in details1.dxc) {
+			foreach (var x in details1.outOfSequenceProgresses) {
 				progresses1ByActId.Add(x.activityId, (x.progressAmount, x.hasImpact));
 			}
 
-			if (!details2.dxc.All(x =>
+			if (!details2.outOfSequenceProgresses.All(x =>
 				progresses1ByActId.TryGetValue(x.activityId, out var y) &&
 				x.progressAmount == y.Item1 &&
 				x.hasImpact == y.Item2)) {
@@ -204,11 +204,11 @@ namespace Da
 			}
 
 			actuals1ByActId.Clear();
-			foreach (var x in details1.dxd) {
+			foreach (var x in details1.earlyActuals) {
 				actuals1ByActId.Add(x.activityId, (x.forecast, x.workingTimeDelta, x.isStart, x.wasInFinishEarlyPassAfterStall, x.hasImpact));
 			}
 
-			return details2.dxd.All(x =>
+			return details2.earlyActuals.All(x =>
 				actuals1ByActId.TryGetValue(x.activityId, out var y) &&
 				x.forecast == y.Item1 &&
 				x.workingTimeDelta == y.Item2 &&
@@ -224,23 +224,23 @@ namespace Da
 				return false;
 			}
 
-			var statuesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
+			var statusesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
 			var actStart1Flags = new System.Collections.Generic.Dictionary<int, (bool, bool)>();
 			var actFinish1Flags = new System.Collections.Generic.Dictionary<int, (bool, bool)>();
 			var actuals1ByActId = new System.Collections.Generic.Dictionary<int, (int, int, bool, bool, bool)>();
 			var progresses1ByActId = new System.Collections.Generic.Dictionary<int, (short, bool)>();
 			return
 				Microsoft.FSharp.Collections.ArrayModule.ForAll<Tuple<SimulationEvent, SimulationEvent>>(
-					new ayu(statuesByActivityId, actStart1Flags, actFinish1Flags, actuals1ByActId, progresses1ByActId),
+					new AreEventsEquivalent(statusesByActivityId, actStart1Flags, actFinish1Flags, actuals1ByActId, progresses1ByActId),
 					Microsoft.FSharp.Collections.ArrayModule.Zip<SimulationEvent, SimulationEvent>(simEvents1, simEvents2));
 		}
 
 		public static SimulationEvent[] normalizeSimEvents(SimulationEvent[] simEvents)
 		{
-			var statuesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
+			var statusesByActivityId = new System.Collections.Generic.Dictionary<int, (IntervalStatus, Criticality)>();
 			return Microsoft.FSharp.Collections.ArrayModule.MapIndexed<SimulationEvent[], SimulationEvent>(
-				ayv.dzj,
-				UtilFs.Collections.ArrayUtil.chunk<SimulationEvent>(new ayx(statuesByActivityId), simEvents));
+				MergeEventRun.Instance,
+				UtilFs.Collections.ArrayUtil.chunk<SimulationEvent>(new ContinuesEventRun(statusesByActivityId), simEvents));
 		}
 
 		public static PostprocessedDrivingPathsInterval[] postprocessPathsSequence(
@@ -248,17 +248,17 @@ namespace Da
 			TypedIndexArray<int[]> paths,
 			DrivingPathsInterval[] sequence)
 		{
-			var list = new List<PostprocessedDrivingPathsInterval>();
-			var set = new System.Collections.Generic.HashSet<int>();
+			var intervals = new List<PostprocessedDrivingPathsInterval>();
+			var newPaths = new System.Collections.Generic.HashSet<int>();
 			int currIntervalFinish = -1;
 			bool currIsLastInterval = false;
 			for (int i = 0; i < sequence.Length; i++)
 			{
 				DrivingPathsInterval currInterval = sequence[i];
-				int currPathsIndex = currInterval.dxp;
+				int currPathsIndex = currInterval.pathsIdx;
 				int[] currPaths = paths.rawArrayUnsafe[currPathsIndex];
-				FSharpValueOption<int> start = currInterval.dxq;
-				FSharpValueOption<int> finish = currInterval.dxr;
+				FSharpValueOption<int> start = currInterval.firstEvent;
+				FSharpValueOption<int> finish = currInterval.lastEvent;
 
 				int intervalStart;
 				int intervalFinish;
@@ -273,18 +273,18 @@ namespace Da
 						{
 							if (!isLastInterval)
 							{
-								int tag = events.rawArrayUnsafe[j].dxi.Tag;
+								int tag = events.rawArrayUnsafe[j].detail.Tag;
 								isLastInterval = tag == 4 || tag == 5;
 							}
 						}
 
-						intervalStart = events.rawArrayUnsafe[0].dxf;
-						intervalFinish = events.rawArrayUnsafe[0].dxf;
+						intervalStart = events.rawArrayUnsafe[0].start;
+						intervalFinish = events.rawArrayUnsafe[0].start;
 					}
 					else
 					{
-						intervalStart = events.rawArrayUnsafe[0].dxf;
-						intervalFinish = events.rawArrayUnsafe[0].dxf;
+						intervalStart = events.rawArrayUnsafe[0].start;
+						intervalFinish = events.rawArrayUnsafe[0].start;
 						isLastInterval = true;
 					}
 				}
@@ -297,7 +297,7 @@ namespace Da
 					int startIndex = start.Value;
 					int finishIndex = finish.Value;
 					SimulationEvent startEvent = events.rawArrayUnsafe[startIndex];
-					if (startEvent.dxi.Tag == 3)
+					if (startEvent.detail.Tag == 3)
 					{
 						bool hasNewPaths;
 						if (i == 0)
@@ -306,22 +306,22 @@ namespace Da
 						}
 						else
 						{
-							set.Clear();
-							int[] prevPaths = paths.rawArrayUnsafe[sequence[i - 1].dxp];
-							UtilFs.Collections.HashSetUtil.addRange<int>(set, currPaths);
+							newPaths.Clear();
+							int[] prevPaths = paths.rawArrayUnsafe[sequence[i - 1].pathsIdx];
+							UtilFs.Collections.HashSetUtil.addRange<int>(newPaths, currPaths);
 							foreach (int path in prevPaths)
 							{
-								set.Remove(path);
+								newPaths.Remove(path);
 							}
 
-							hasNewPaths = set.Count > 0;
+							hasNewPaths = newPaths.Count > 0;
 						}
 
-						intervalFinish = hasNewPaths ? startEvent.dxg : startEvent.dxf;
+						intervalFinish = hasNewPaths ? startEvent.finish : startEvent.start;
 					}
 					else
 					{
-						intervalFinish = startEvent.dxf;
+						intervalFinish = startEvent.start;
 					}
 
 					isLastInterval = false;
@@ -329,22 +329,22 @@ namespace Da
 					{
 						if (!isLastInterval)
 						{
-							int tag = events.rawArrayUnsafe[j].dxi.Tag;
+							int tag = events.rawArrayUnsafe[j].detail.Tag;
 							isLastInterval = tag == 4 || tag == 5;
 						}
 					}
 
-					intervalStart = events.rawArrayUnsafe[startIndex].dxf;
+					intervalStart = events.rawArrayUnsafe[startIndex].start;
 				}
 
 				if (i > 0)
 				{
 					DrivingPathsInterval prevInterval = sequence[i - 1];
-					list.Add(
+					intervals.Add(
 						new PostprocessedDrivingPathsInterval(
-							prevInterval.dxp,
-							prevInterval.dxq,
-							intervalStart == intervalFinish ? prevInterval.dxr : currInterval.dxq,
+							prevInterval.pathsIdx,
+							prevInterval.firstEvent,
+							intervalStart == intervalFinish ? prevInterval.lastEvent : currInterval.firstEvent,
 							currIntervalFinish,
 							intervalFinish,
 							currIsLastInterval));
@@ -356,10 +356,10 @@ namespace Da
 
 			DrivingPathsInterval lastInterval = sequence[sequence.Length - 1];
 			SimulationEvent lastEvent = events.rawArrayUnsafe[events.rawArrayUnsafe.Length - 1];
-			var finalInterval = new PostprocessedDrivingPathsInterval(lastInterval.dxp, lastInterval.dxq, lastInterval.dxr, currIntervalFinish, lastEvent.dxg, currIsLastInterval);
-			list.Add(finalInterval);
+			var finalInterval = new PostprocessedDrivingPathsInterval(lastInterval.pathsIdx, lastInterval.firstEvent, lastInterval.lastEvent, currIntervalFinish, lastEvent.finish, currIsLastInterval);
+			intervals.Add(finalInterval);
 
-			return list.ToArray();
+			return intervals.ToArray();
 		}
 
 		internal static void applyIntervalActuals(
