@@ -131,9 +131,9 @@ namespace Da {
         if (parentNodeId2.Tag != 0) {
           var parentId2 = parentNodeId2.Item;
           var globalParent = globalNodesById[nodeScheduleIdToGlobalId.rawArrayUnsafe[parentId2]];
-          var globalNode = new Types.UnifiedWbsNode(globalId, node.ShortCode, nodeFullCode, nameId, globalParent.eib + 1, FSharpValueOption<Types.UnifiedWbsNode>.NewValueSome(globalParent), new List<Types.UnifiedWbsNode>());
+          var globalNode = new Types.UnifiedWbsNode(globalId, node.ShortCode, nodeFullCode, nameId, globalParent.level + 1, FSharpValueOption<Types.UnifiedWbsNode>.NewValueSome(globalParent), new List<Types.UnifiedWbsNode>());
           globalNodesById.Add(globalId, globalNode);
-          globalParent.eid.Add(globalNode);
+          globalParent.children.Add(globalNode);
         }
         else {
           globalNodesById.Add(globalId, new Types.UnifiedWbsNode(globalId, node.ShortCode, nodeFullCode, nameId, 0, FSharpValueOption<Types.UnifiedWbsNode>.ValueNone, new List<Types.UnifiedWbsNode>()));

@@ -165,19 +165,19 @@ namespace Da
         /// </summary>
         public sealed partial class GanttWbsActivityUnificationTree : IEquatable<GanttWbsActivityUnificationTree>, IStructuralEquatable
         {
-            public TypedIndexArray<ActivityOrWbsNode> cbv { get; }
+            public TypedIndexArray<ActivityOrWbsNode> rowDirectory { get; }
 
-            public TypedIndexArray<int> cbw { get; }
+            public TypedIndexArray<int> wbsRowLookup { get; }
 
-            public TypedIndexArray<bool> cbx { get; }
+            public TypedIndexArray<bool> fadeWhenExpandedInfo { get; }
 
-            public int[] cby { get; }
+            public int[] flattenedNodeActivityBuffers { get; }
 
-            public WbsNodeStructureInfo[] cbz { get; }
+            public WbsNodeStructureInfo[] wbsNodeStructure { get; }
 
-            public int[] cca { get; }
+            public int[] flattenedActivityRowIds { get; }
 
-            public TypedIndexArray<(int, int)> ccb { get; }
+            public TypedIndexArray<(int, int)> activityRowSegments { get; }
         }
 
         /// <summary>

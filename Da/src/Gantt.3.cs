@@ -6,7 +6,7 @@
  * by case tag first and then by payload, so every value of an earlier case sorts before every
  * value of a later one. RelationshipsTableColumn names a relationships-table column by case and
  * column kind, and WbsNodeSelector is a shared function object that projects a UnifiedWbsNode to
- * its ehz string.
+ * its fullCode string.
  */
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
@@ -27,7 +27,7 @@ namespace Da
     public partial class GanttDataRepository : Da.Shared.IGanttDataRepository
     {
       /// <summary>
-      /// Read by GetRowData through cbv.rawArrayUnsafe, indexed directly by row id when isUsingWbs
+      /// Read by GetRowData through rowDirectory.rawArrayUnsafe, indexed directly by row id when isUsingWbs
       /// is true, so the order of nodes there is the order of rows in the chart.
       /// </summary>
       internal GanttWbsActivityUnificationTree wbsUnificationTree;
@@ -77,7 +77,7 @@ namespace Da
         {
           // The node at position rowId; an activityId equal to int.MinValue marks a WBS node, and any
           // other value marks an activity node.
-          var node = wbsUnificationTree.cbv.rawArrayUnsafe[rowId];
+          var node = wbsUnificationTree.rowDirectory.rawArrayUnsafe[rowId];
 
           // Example: a node with activityId 7 and wbsNodeId 2 yields ActivityRow(7, ValueSome 2), while a node
           // with activityId int.MinValue and wbsNodeId 2 yields WbsRow(2).
@@ -441,7 +441,7 @@ namespace Da
 
     /// <summary>
     /// Function object usable wherever an F# function from UnifiedWbsNode to string is expected; it
-    /// returns the node's ehz field.
+    /// returns the node's fullCode field.
     /// </summary>
     [System.Serializable]
     internal sealed class WbsNodeSelector : FSharpFunc<Types.UnifiedWbsNode, string>
@@ -453,7 +453,7 @@ namespace Da
 
       public override string Invoke(Types.UnifiedWbsNode n)
       {
-        return n.ehz;
+        return n.fullCode;
       }
 
       /// <summary>

@@ -156,8 +156,8 @@ namespace Da {
                     var actId = currentActId.Value;
                     // Both lookups come from wbsUnificationTree. An activity's segment gives in Item1
                     // the index of its first row id in the flattened activity row ids.
-                    var wbsNodeIdsToGanttWbsNodeIds = wbsUnificationTree.cca;
-                    var actIdsAndWbsIds = wbsUnificationTree.ccb;
+                    var wbsNodeIdsToGanttWbsNodeIds = wbsUnificationTree.flattenedActivityRowIds;
+                    var actIdsAndWbsIds = wbsUnificationTree.activityRowSegments;
 
                     // This is the rels array whose indexes SetRowsForSelectedActivity stored as
                     // row ids. Positive rows index it directly, and negative rows index it by

@@ -1,7 +1,8 @@
 /*
- * The Gantt logic the first commit's files call and do not hold: the structural helpers of the
- * view state and unification tree (cat, cbf, cbg), what the Gantt reads of the analysis (states at
- * a point of the simulation come from DelayCalculation.scheduleAt), the view state of an opened
+ * The Gantt logic the other Gantt files call and do not hold: the structural helpers of the
+ * view state and unification tree (hashUnificationTree, equalsFromExpandAllCommand,
+ * equalsFromShowHistoryAnnotations), what the Gantt reads of the analysis (states at a point of
+ * the simulation come from DelayCalculation.scheduleAt), the view state of an opened
  * dataset, the StructureProcessor's constructor and loop (filter, sort, WBS grouping, row
  * encoding), the unification tree built from an encoding and the visible rows under collapsed WBS
  * rows, the view-state setters that store each choice as a dataset setting and read it back, the
@@ -35,23 +36,23 @@ namespace Da
 {
     public static partial class Gantt
     {
-        internal static int cat(IEqualityComparer comp, GanttWbsActivityUnificationTree t, Unit unitVar)
+        internal static int hashUnificationTree(IEqualityComparer comp, GanttWbsActivityUnificationTree t, Unit unitVar)
         {
             static int mix(int hash, int value) => -1640531527 + (value + ((hash << 6) + (hash >> 2)));
             var hash = 0;
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.ccb));
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.cca));
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.cbz));
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.cby));
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.cbx));
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.cbw));
-            return mix(hash, GenericHashWithComparerIntrinsic(comp, t.cbv));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.activityRowSegments));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.flattenedActivityRowIds));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.wbsNodeStructure));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.flattenedNodeActivityBuffers));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.fadeWhenExpandedInfo));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.wbsRowLookup));
+            return mix(hash, GenericHashWithComparerIntrinsic(comp, t.rowDirectory));
         }
 
         /// <summary>
         /// The rest of GanttViewState's structural equality under a comparer, from expandAllCommand on.
         /// </summary>
-        internal static bool cbf(GanttViewState a, GanttViewState b, IEqualityComparer comp, Unit unitVar) =>
+        internal static bool equalsFromExpandAllCommand(GanttViewState a, GanttViewState b, IEqualityComparer comp, Unit unitVar) =>
             GenericEqualityWithComparerIntrinsic(comp, a.expandAllCommand, b.expandAllCommand)
             && GenericEqualityWithComparerIntrinsic(comp, a.collapseAllCommand, b.collapseAllCommand)
             && GenericEqualityWithComparerIntrinsic(comp, a.collapsedWbsRowIds, b.collapsedWbsRowIds)
@@ -64,10 +65,10 @@ namespace Da
         /// <summary>
         /// The rest of GanttViewState's typed equality, from showHistoryAnnotations on.
         /// </summary>
-        internal static bool cbg(GanttViewState a, GanttViewState b, Unit unitVar) =>
+        internal static bool equalsFromShowHistoryAnnotations(GanttViewState a, GanttViewState b, Unit unitVar) =>
             a.showHistoryAnnotations == b.showHistoryAnnotations
             && a.showExceptionLines == b.showExceptionLines
-            && cbf(a, b, LanguagePrimitives.GenericEqualityERComparer, null);
+            && equalsFromExpandAllCommand(a, b, LanguagePrimitives.GenericEqualityERComparer, null);
 
         /// <summary>
         /// A copy of the view state with the given parts replaced.
@@ -112,12 +113,12 @@ namespace Da
         {
             var codes = new List<string>();
             int w = activityWbsNode(partitioned, actId);
-            for (var node = w < 0 ? FSharpValueOption<UnifiedWbsNode>.ValueNone : FSharpValueOption<UnifiedWbsNode>.NewValueSome(wbsNodes(partitioned)[w]); node.IsSome; node = node.Value.eic)
-                codes.Insert(0, node.Value.ehy);
+            for (var node = w < 0 ? FSharpValueOption<UnifiedWbsNode>.ValueNone : FSharpValueOption<UnifiedWbsNode>.NewValueSome(wbsNodes(partitioned)[w]); node.IsSome; node = node.Value.parent)
+                codes.Insert(0, node.Value.shortCode);
             return string.Join(".", codes);
         }
 
-        static string wbsNodeName(PartitionedDataset partitioned, UnifiedWbsNode node) => unifiedData(partitioned).wbsNodeNames.rawArrayUnsafe[node.eia];
+        static string wbsNodeName(PartitionedDataset partitioned, UnifiedWbsNode node) => unifiedData(partitioned).wbsNodeNames.rawArrayUnsafe[node.nameId];
 
         /// <summary>
         /// The activities on any driving path of the periods.
@@ -277,8 +278,8 @@ namespace Da
         /// </summary>
         static int parentRowOf(GanttWbsActivityUnificationTree tree, Dictionary<int, int> wbsParentRows, int rowId)
         {
-            var node = tree.cbv.rawArrayUnsafe[rowId];
-            return node.IsActivity ? tree.cbw.rawArrayUnsafe[node.WbsNodeId] : wbsParentRows[rowId];
+            var node = tree.rowDirectory.rawArrayUnsafe[rowId];
+            return node.IsActivity ? tree.wbsRowLookup.rawArrayUnsafe[node.WbsNodeId] : wbsParentRows[rowId];
         }
 
         /// <summary>
@@ -289,8 +290,8 @@ namespace Da
         {
             if (!groupByWbs)
                 return new List<int>(encoding);
-            var wbsParentRows = tree.cbz.ToDictionary(s => s.rowId, s => s.parentRowId);
-            var hidden = new bool[tree.cbv.rawArrayUnsafe.Length];
+            var wbsParentRows = tree.wbsNodeStructure.ToDictionary(s => s.rowId, s => s.parentRowId);
+            var hidden = new bool[tree.rowDirectory.rawArrayUnsafe.Length];
             var collapsed = new HashSet<int>(collapsedWbsRowIds);
             var rows = new List<int>();
             for (int rowId = 0; rowId < hidden.Length; rowId++)
@@ -310,7 +311,7 @@ namespace Da
         {
             if (!isGroupedByWbs)
                 return FSharpValueOption<int>.NewValueSome(rowId);
-            var node = tree.cbv.rawArrayUnsafe[rowId];
+            var node = tree.rowDirectory.rawArrayUnsafe[rowId];
             return node.IsActivity ? FSharpValueOption<int>.NewValueSome(node.ActivityId) : FSharpValueOption<int>.ValueNone;
         }
 
@@ -321,9 +322,9 @@ namespace Da
         {
             if (!isGroupedByWbs)
                 return encoding.Contains(actId) ? FSharpValueOption<int>.NewValueSome(actId) : FSharpValueOption<int>.ValueNone;
-            var segments = tree.ccb.rawArrayUnsafe;
+            var segments = tree.activityRowSegments.rawArrayUnsafe;
             return actId < segments.Length && segments[actId].Item2 > 0
-                ? FSharpValueOption<int>.NewValueSome(tree.cca[segments[actId].Item1])
+                ? FSharpValueOption<int>.NewValueSome(tree.flattenedActivityRowIds[segments[actId].Item1])
                 : FSharpValueOption<int>.ValueNone;
         }
 
@@ -511,20 +512,20 @@ namespace Da
                 var holdsShown = new Dictionary<int, bool>();
                 bool holds(UnifiedWbsNode node)
                 {
-                    if (!holdsShown.TryGetValue(node.ehx, out var h))
+                    if (!holdsShown.TryGetValue(node.id, out var h))
                     {
-                        h = actsByNode.ContainsKey(node.ehx);
-                        foreach (var child in node.eid)
+                        h = actsByNode.ContainsKey(node.id);
+                        foreach (var child in node.children)
                             h |= holds(child);
-                        holdsShown[node.ehx] = h;
+                        holdsShown[node.id] = h;
                     }
                     return h;
                 }
                 depthFirstStack.Clear();
                 var nodesById = wbsNodes(request.dataset);
-                var roots = nodesById.Where(node => node.eic.IsNone).ToList();
+                var roots = nodesById.Where(node => node.parent.IsNone).ToList();
                 for (int r = roots.Count - 1; r >= 0; r--)
-                    depthFirstStack.Push((roots[r].ehx, 0, 0));
+                    depthFirstStack.Push((roots[r].id, 0, 0));
                 while (depthFirstStack.Count > 0)
                 {
                     var (nodeId, _, _) = depthFirstStack.Pop();
@@ -533,8 +534,8 @@ namespace Da
                     encoding.Add(~nodeId);
                     if (actsByNode.TryGetValue(nodeId, out var nodeActs))
                         encoding.AddRange(nodeActs);
-                    for (int c = node.eid.Count - 1; c >= 0; c--)
-                        depthFirstStack.Push((node.eid[c].ehx, node.eib + 1, 0));
+                    for (int c = node.children.Count - 1; c >= 0; c--)
+                        depthFirstStack.Push((node.children[c].id, node.level + 1, 0));
                 }
                 return encoding;
             }
@@ -556,11 +557,11 @@ namespace Da
             // without WBS grouping the tree is kept, so the collapsed WBS rows are found again once grouped
             var oldTree = viewState.wbsActivityUnificationTree;
             var tree = request.options.groupByWbs
-                ? buildUnificationTree(encoding, numActivities, nodesById.Length, id => nodesById[id].eic.IsSome ? nodesById[id].eic.Value.ehx : -1)
+                ? buildUnificationTree(encoding, numActivities, nodesById.Length, id => nodesById[id].parent.IsSome ? nodesById[id].parent.Value.id : -1)
                 : oldTree;
-            var collapsedNodes = viewState.collapsedWbsRowIds.Select(row => oldTree.cbv.rawArrayUnsafe[row].WbsNodeId).ToList();
+            var collapsedNodes = viewState.collapsedWbsRowIds.Select(row => oldTree.rowDirectory.rawArrayUnsafe[row].WbsNodeId).ToList();
             viewState.collapsedWbsRowIds.Clear();
-            viewState.collapsedWbsRowIds.AddRange(collapsedNodes.Where(node => node < tree.cbw.rawArrayUnsafe.Length && tree.cbw.rawArrayUnsafe[node] >= 0).Select(node => tree.cbw.rawArrayUnsafe[node]));
+            viewState.collapsedWbsRowIds.AddRange(collapsedNodes.Where(node => node < tree.wbsRowLookup.rawArrayUnsafe.Length && tree.wbsRowLookup.rawArrayUnsafe[node] >= 0).Select(node => tree.wbsRowLookup.rawArrayUnsafe[node]));
             repository.inputsOutputsCache = viewState.structureProcessor.inputsOutputsCache;
             repository.wbsUnificationTree = tree;
             repository.isUsingWbs = request.options.groupByWbs;
@@ -574,7 +575,7 @@ namespace Da
             ganttControl.SetRows(visibleRows(request.options.groupByWbs, encoding, tree, viewState.collapsedWbsRowIds));
             ganttControl.encoding = encoding;
             // the selection stays on its activity or WBS node, wherever its row went
-            var wbsRows = tree.cbw.rawArrayUnsafe;
+            var wbsRows = tree.wbsRowLookup.rawArrayUnsafe;
             var selectedRow = viewState.selectedActivity.IsSome ? getRowIdFromActId(request.options.groupByWbs, tree, encoding, viewState.selectedActivity.Value)
                 : viewState.selectedWbsNode.IsSome && request.options.groupByWbs && wbsRows[viewState.selectedWbsNode.Value] >= 0 ? FSharpValueOption<int>.NewValueSome(wbsRows[viewState.selectedWbsNode.Value])
                 : FSharpValueOption<int>.ValueNone;
@@ -587,7 +588,7 @@ namespace Da
         static void storeCollapsed(DatabaseMetadata database, Guid datasetId, GanttViewState viewState)
         {
             var tree = viewState.wbsActivityUnificationTree;
-            var ids = viewState.collapsedWbsRowIds.Select(row => tree.cbv.rawArrayUnsafe[row].WbsNodeId);
+            var ids = viewState.collapsedWbsRowIds.Select(row => tree.rowDirectory.rawArrayUnsafe[row].WbsNodeId);
             Database.tryWriteDatasetSetting(database, datasetId, GanttCollapsedWbsIdsSetting, string.Join(",", ids));
         }
 
@@ -609,7 +610,7 @@ namespace Da
         public static GanttViewState collapseAll(DatabaseMetadata database, Guid datasetId, GanttControlController ganttControl, GanttViewState viewState)
         {
             viewState.collapsedWbsRowIds.Clear();
-            viewState.collapsedWbsRowIds.AddRange(viewState.wbsActivityUnificationTree.cbz.Select(s => s.rowId));
+            viewState.collapsedWbsRowIds.AddRange(viewState.wbsActivityUnificationTree.wbsNodeStructure.Select(s => s.rowId));
             storeCollapsed(database, datasetId, viewState);
             showRows(ganttControl, viewState);
             return viewState;
@@ -633,7 +634,7 @@ namespace Da
         {
             var grouped = viewState.filterGroupSortOptions.groupByWbs;
             var actId = rowId.IsSome ? getActIdFromRowId(grouped, viewState.wbsActivityUnificationTree, rowId.Value) : FSharpValueOption<int>.ValueNone;
-            var wbsNode = rowId.IsSome && actId.IsNone ? FSharpValueOption<int>.NewValueSome(viewState.wbsActivityUnificationTree.cbv.rawArrayUnsafe[rowId.Value].WbsNodeId) : FSharpValueOption<int>.ValueNone;
+            var wbsNode = rowId.IsSome && actId.IsNone ? FSharpValueOption<int>.NewValueSome(viewState.wbsActivityUnificationTree.rowDirectory.rawArrayUnsafe[rowId.Value].WbsNodeId) : FSharpValueOption<int>.ValueNone;
             ganttControl.SetSelectedRow(rowId);
             if (actId.IsSome)
             {
@@ -685,7 +686,7 @@ namespace Da
                 return viewState;
             if (grouped)
             {
-                var wbsParentRows = tree.cbz.ToDictionary(s => s.rowId, s => s.parentRowId);
+                var wbsParentRows = tree.wbsNodeStructure.ToDictionary(s => s.rowId, s => s.parentRowId);
                 for (int parent = parentRowOf(tree, wbsParentRows, rowId.Value); parent >= 0; parent = parentRowOf(tree, wbsParentRows, parent))
                     viewState.collapsedWbsRowIds.Remove(parent);
                 showRows(ganttControl, viewState);
@@ -717,10 +718,10 @@ namespace Da
         static List<int> wbsRowActivities(PartitionedDataset partitioned, GanttWbsActivityUnificationTree tree, int rowId)
         {
             var nodes = wbsNodes(partitioned);
-            var rows = tree.cbv.rawArrayUnsafe;
-            int level = nodes[rows[rowId].WbsNodeId].eib;
+            var rows = tree.rowDirectory.rawArrayUnsafe;
+            int level = nodes[rows[rowId].WbsNodeId].level;
             var acts = new List<int>();
-            for (int r = rowId + 1; r < rows.Length && (rows[r].IsActivity || nodes[rows[r].WbsNodeId].eib > level); r++)
+            for (int r = rowId + 1; r < rows.Length && (rows[r].IsActivity || nodes[rows[r].WbsNodeId].level > level); r++)
                 if (rows[r].IsActivity)
                     acts.Add(rows[r].ActivityId);
             return acts;
@@ -908,11 +909,11 @@ namespace Da
                 }
                 var now = scheduleAt(cache, partitioned, simPtr);
                 var node = wbsNodes(partitioned)[wbsNodeId.Value];
-                var acts = wbsRowActivities(partitioned, tree, tree.cbw.rawArrayUnsafe[node.ehx]);
+                var acts = wbsRowActivities(partitioned, tree, tree.wbsRowLookup.rawArrayUnsafe[node.id]);
                 int earlyStart = acts.Count == 0 ? int.MaxValue : acts.Min(a => now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a]);
                 int earlyFinish = acts.Count == 0 ? int.MinValue : acts.Max(a => now.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a]);
                 int critical = acts.Count(a => Math.Min(now.backwardPassOutput.actStartTotalFloats.rawArrayUnsafe[a], now.backwardPassOutput.actFinishTotalFloats.rawArrayUnsafe[a]) <= 0);
-                currentInfo = new SelectedWbsNodeInfoValues(node.ehy, wbsNodeName(partitioned, node), acts.Count, earlyStart, earlyFinish, critical);
+                currentInfo = new SelectedWbsNodeInfoValues(node.shortCode, wbsNodeName(partitioned, node), acts.Count, earlyStart, earlyFinish, critical);
                 controller.Update(FSharpValueOption<SelectedWbsNodeInfoValues>.NewValueSome(currentInfo), FSharpValueOption<Unit>.ValueNone);
             }
         }

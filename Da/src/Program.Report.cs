@@ -437,7 +437,7 @@ namespace Da
                 var model = modelAndDataset.Item1;
                 var datasetModel = modelAndDataset.Item2;
                 if (param is int rowIdx && model.Modal.Equals(ModalDisplay.NoModal)) {
-                    var node = datasetModel.ViewState.wbsActivityUnificationTree.cbv.rawArrayUnsafe[rowIdx];
+                    var node = datasetModel.ViewState.wbsActivityUnificationTree.rowDirectory.rawArrayUnsafe[rowIdx];
                     if (node.ActivityId != int.MinValue) {
                         return FSharpValueOption<Msg>.NewValueSome(Msg.NewGoToGanttActivity(FSharpValueOption<int>.NewValueSome(node.ActivityId), ActivityFocusBehavior.ZoomToBar));
                     }

@@ -2,7 +2,7 @@
  * Holds immutable chart value types whose equality is structural. GanttWbsActivityUnificationTree
  * keeps seven lookup arrays for rows, WBS nodes, fade flags and activity-row segments. Its
  * equality walks those arrays in one fixed order and stops at the first field that differs, while
- * its hashing is handed to Gantt.cat. ActivityColumnKind and RelationshipColumnKind are tag-only
+ * its hashing is handed to Gantt.hashUnificationTree. ActivityColumnKind and RelationshipColumnKind are tag-only
  * unions: each case property builds a value carrying a small integer tag, and every test,
  * comparison, hash and equality check reads only that tag. Column ordering therefore follows tag
  * order, and a default-initialised value reads as the tag-0 case.
@@ -29,13 +29,13 @@ namespace Da
             /// to both overloads, or two trees that differ only in that field would compare equal.
             /// </summary>
             public GanttWbsActivityUnificationTree(TypedIndexArray<ActivityOrWbsNode> rowDirectory, TypedIndexArray<int> wbsRowLookup, TypedIndexArray<bool> fadeWhenExpandedInfo, int[] flattenedNodeActivityBuffers, Gantt.WbsNodeStructureInfo[] wbsNodeStructure, int[] flattenedActivityRowIds, TypedIndexArray<ValueTuple<int, int>> activityRowSegments) {
-                this.cbv = rowDirectory;
-                this.cbw = wbsRowLookup;
-                this.cbx = fadeWhenExpandedInfo;
-                this.cby = flattenedNodeActivityBuffers;
-                this.cbz = wbsNodeStructure;
-                this.cca = flattenedActivityRowIds;
-                this.ccb = activityRowSegments;
+                this.rowDirectory = rowDirectory;
+                this.wbsRowLookup = wbsRowLookup;
+                this.fadeWhenExpandedInfo = fadeWhenExpandedInfo;
+                this.flattenedNodeActivityBuffers = flattenedNodeActivityBuffers;
+                this.wbsNodeStructure = wbsNodeStructure;
+                this.flattenedActivityRowIds = flattenedActivityRowIds;
+                this.activityRowSegments = activityRowSegments;
             }
 
             /// <summary>
@@ -47,13 +47,13 @@ namespace Da
             }
 
             /// <summary>
-            /// Passes the caller's comparer, this instance and null to Gantt.cat and returns its
+            /// Passes the caller's comparer, this instance and null to Gantt.hashUnificationTree and returns its
             /// value. The parameterless GetHashCode also comes through here, so both hash paths
             /// share that one computation.
             /// </summary>
             public int GetHashCode(IEqualityComparer comp) {
                 if (this != null) {
-                    return Gantt.cat(comp, this, null);
+                    return Gantt.hashUnificationTree(comp, this, null);
                 }
                 return 0;
             }
@@ -80,19 +80,19 @@ namespace Da
                         // fixed order is rowDirectory, wbsRowLookup, fadeWhenExpandedInfo,
                         // flattenedNodeActivityBuffers, wbsNodeStructure, flattenedActivityRowIds,
                         // activityRowSegments.
-                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<ActivityOrWbsNode>>(comp, this.cbv, a.cbv)) {
-                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<int>>(comp, this.cbw, a.cbw)) {
-                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<bool>>(comp, this.cbx, a.cbx)) {
+                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<ActivityOrWbsNode>>(comp, this.rowDirectory, a.rowDirectory)) {
+                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<int>>(comp, this.wbsRowLookup, a.wbsRowLookup)) {
+                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<bool>>(comp, this.fadeWhenExpandedInfo, a.fadeWhenExpandedInfo)) {
                                     // FSharp.Core generic equality compares plain arrays element
                                     // by element. Two int[] buffers with the same contents but
                                     // separate identities therefore count as equal, and elements
                                     // of different arrays must line up index by index.
-                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<int[]>(comp, this.cby, a.cby)) {
-                                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Gantt.WbsNodeStructureInfo[]>(comp, this.cbz, a.cbz)) {
-                                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<int[]>(comp, this.cca, a.cca)) {
+                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<int[]>(comp, this.flattenedNodeActivityBuffers, a.flattenedNodeActivityBuffers)) {
+                                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Gantt.WbsNodeStructureInfo[]>(comp, this.wbsNodeStructure, a.wbsNodeStructure)) {
+                                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<int[]>(comp, this.flattenedActivityRowIds, a.flattenedActivityRowIds)) {
                                                 // The last field decides the result directly, so
                                                 // true comes back only when all seven pairs matched.
-                                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<ValueTuple<int, int>>>(comp, this.ccb, a.ccb);
+                                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<ValueTuple<int, int>>>(comp, this.activityRowSegments, a.activityRowSegments);
                                             }
                                             return false;
                                         }
@@ -137,13 +137,13 @@ namespace Da
                         // Example: two trees built from identical arrays except
                         // activityRowSegments pass the first six checks and fail only at the final
                         // comparison below.
-                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<TypedIndexArray<ActivityOrWbsNode>>(this.cbv, obj.cbv)) {
-                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<TypedIndexArray<int>>(this.cbw, obj.cbw)) {
-                                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<TypedIndexArray<bool>>(this.cbx, obj.cbx)) {
-                                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<int[]>(this.cby, obj.cby)) {
-                                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Gantt.WbsNodeStructureInfo[]>(this.cbz, obj.cbz)) {
-                                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<int[]>(this.cca, obj.cca)) {
-                                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<TypedIndexArray<ValueTuple<int, int>>>(this.ccb, obj.ccb);
+                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<TypedIndexArray<ActivityOrWbsNode>>(this.rowDirectory, obj.rowDirectory)) {
+                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<TypedIndexArray<int>>(this.wbsRowLookup, obj.wbsRowLookup)) {
+                                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<TypedIndexArray<bool>>(this.fadeWhenExpandedInfo, obj.fadeWhenExpandedInfo)) {
+                                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<int[]>(this.flattenedNodeActivityBuffers, obj.flattenedNodeActivityBuffers)) {
+                                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Gantt.WbsNodeStructureInfo[]>(this.wbsNodeStructure, obj.wbsNodeStructure)) {
+                                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<int[]>(this.flattenedActivityRowIds, obj.flattenedActivityRowIds)) {
+                                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<TypedIndexArray<ValueTuple<int, int>>>(this.activityRowSegments, obj.activityRowSegments);
                                             }
                                             return false;
                                         }

@@ -12,11 +12,11 @@ namespace Types
     public sealed record ProjectInfoSDA(string name, string description);
 
     /// <summary>
-    /// A WBS node unified over the snapshots: ehx its id, ehy its short code, ehz its full code
-    /// (the short codes from the root down), eia the id of its name, eib its level (0 at a root),
-    /// eic its parent, eid its children.
+    /// A WBS node unified over the snapshots: its id, its short code, its full code (the short
+    /// codes from the root down), the id of its name, its level (0 at a root), its parent and its
+    /// children.
     /// </summary>
-    public sealed record UnifiedWbsNode(int ehx, string ehy, string ehz, int eia, int eib, FSharpValueOption<UnifiedWbsNode> eic, List<UnifiedWbsNode> eid);
+    public sealed record UnifiedWbsNode(int id, string shortCode, string fullCode, int nameId, int level, FSharpValueOption<UnifiedWbsNode> parent, List<UnifiedWbsNode> children);
 
     /// <summary>A relationship between unified activities.</summary>
     public readonly record struct UnifiedRel(int id, int predId, int succId, RelationshipType relType);

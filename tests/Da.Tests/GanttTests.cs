@@ -73,7 +73,7 @@ public class GanttTests
         internal string[] Rows() => control.Rows.Select(row => repository.GetRowData(row) switch
         {
             GanttRowData.ActivityRow act => partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[act.Item1],
-            GanttRowData.WbsRow wbs => partitioned.dataset.schedule.data.wbsNodes.rawArrayUnsafe[wbs.Item].ehy,
+            GanttRowData.WbsRow wbs => partitioned.dataset.schedule.data.wbsNodes.rawArrayUnsafe[wbs.Item].shortCode,
             _ => null
         }).ToArray();
 
@@ -115,7 +115,7 @@ public class GanttTests
 
         Assert.Equal(new[] { "DEMO", "CON", "A1020", "A1030", "T", "A1040", "A1050", "ENG", "A1000", "A1010" }, screen.Rows());
         var tree = screen.state.wbsActivityUnificationTree;
-        Assert.Equal(new[] { (0, -1), (1, 0), (4, 1), (7, 0) }, tree.cbz.Select(node => (node.rowId, node.parentRowId)));
+        Assert.Equal(new[] { (0, -1), (1, 0), (4, 1), (7, 0) }, tree.wbsNodeStructure.Select(node => (node.rowId, node.parentRowId)));
         Assert.Equal(Some(4), getActIdFromRowId(true, tree, 5));
         Assert.Equal(none, getActIdFromRowId(true, tree, 4));
 

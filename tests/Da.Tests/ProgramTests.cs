@@ -220,7 +220,7 @@ public class ProgramTests
             Assert.Equal(drivingPath, string.Join(" ", shown.GanttControl.Rows.Select(row => shown.GanttRepository.GetRowData(row) switch
             {
                 Gantt.GanttRowData.ActivityRow act => data.schedule.data.network.activityCodes.rawArrayUnsafe[act.Item1],
-                Gantt.GanttRowData.WbsRow wbs => data.schedule.data.wbsNodes.rawArrayUnsafe[wbs.Item].ehy,
+                Gantt.GanttRowData.WbsRow wbs => data.schedule.data.wbsNodes.rawArrayUnsafe[wbs.Item].shortCode,
                 _ => null
             })));
             var details = shown.Dataset.Value.ViewState.scheduleDetailsManager.currentInfo;

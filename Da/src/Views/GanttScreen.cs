@@ -198,7 +198,7 @@ namespace Da.Views
             Types.UnifiedWbsNode WbsNode => dataset.Partitioned.dataset.schedule.data.wbsNodes.rawArrayUnsafe[((Gantt.GanttRowData.WbsRow)Data).Item];
             /// <summary>An activity's code, a WBS node's full code.</summary>
             public string Code => Data is Gantt.GanttRowData.ActivityRow a ? dataset.Partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[a.Item1] : Gantt.WbsNodeSelector.Instance.Invoke(WbsNode);
-            public string Name => Data is Gantt.GanttRowData.WbsRow ? dataset.Partitioned.dataset.schedule.data.wbsNodeNames.rawArrayUnsafe[WbsNode.eia] : owner.ActivityName(((Gantt.GanttRowData.ActivityRow)Data).Item1);
+            public string Name => Data is Gantt.GanttRowData.WbsRow ? dataset.Partitioned.dataset.schedule.data.wbsNodeNames.rawArrayUnsafe[WbsNode.nameId] : owner.ActivityName(((Gantt.GanttRowData.ActivityRow)Data).Item1);
             public string Start => Date(Geometry.start);
             public string Finish => Date(Geometry.finish);
             public FontWeight Weight => Data is Gantt.GanttRowData.WbsRow ? FontWeights.Bold : FontWeights.Normal;
