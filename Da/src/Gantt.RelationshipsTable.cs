@@ -42,7 +42,7 @@ namespace Da {
                 // before the controller's rows are touched, so the table keeps its previous rows.
                 if (partitionedDataset.IsSome) {
                     var dataset = partitionedDataset.Value;
-                    var gen0 = dataset.dataset.schedule.data.network;
+                    var network = dataset.dataset.schedule.data.network;
                     // Sorting uses the activity ordinals of the first schedule in the set, indexed
                     // by activity id.
                     var ordinals = dataset.dataset.snapshots.rawArrayUnsafe[0].activityOrdinals;
@@ -50,9 +50,9 @@ namespace Da {
                     if (isShowingPreds) {
                         // The handle for actId gives the start and count of this activity's block
                         // of predecessor relationships inside predRels.
-                        var genGen = gen0.predHandles.rawArrayUnsafe[actId];
-                        var spanGen = gen0.predRels.rawArrayUnsafe.AsSpan();
-                        var slice = spanGen.Slice(genGen.start, genGen.count);
+                        var handle = network.predHandles.rawArrayUnsafe[actId];
+                        var rels = network.predRels.rawArrayUnsafe.AsSpan();
+                        var slice = rels.Slice(handle.start, handle.count);
 
                         for (int i = 0; i < slice.Length; i++) {
                             var rel = slice[i];
@@ -100,9 +100,9 @@ namespace Da {
 
                         // Same steps as the predecessor branch, but reading succHandles and
                         // succRels.
-                        var genGen = gen0.succHandles.rawArrayUnsafe[actId];
-                        var spanGen = gen0.succRels.AsSpan();
-                        var slice = spanGen.Slice(genGen.start, genGen.count);
+                        var handle = network.succHandles.rawArrayUnsafe[actId];
+                        var rels = network.succRels.AsSpan();
+                        var slice = rels.Slice(handle.start, handle.count);
 
                         for (int i = 0; i < slice.Length; i++) {
                             var rel = slice[i];
@@ -152,17 +152,17 @@ namespace Da {
             /// </summary>
             public void UpdateGanttSlimControlRows() {
                 if (partitionedDataset.IsSome && currentActId.IsSome) {
-                    var parto = partitionedDataset.Value;
+                    var partitioned = partitionedDataset.Value;
                     var actId = currentActId.Value;
                     // Both lookups come from wbsUnificationTree. An activity's segment gives in Item1
                     // the index of its first row id in the flattened activity row ids.
-                    var wbsNodeIdsToGanttWbsNodeIds = wbsUnificationTree.flattenedActivityRowIds;
-                    var actIdsAndWbsIds = wbsUnificationTree.activityRowSegments;
+                    var activityRowIds = wbsUnificationTree.flattenedActivityRowIds;
+                    var activitySegments = wbsUnificationTree.activityRowSegments;
 
                     // This is the rels array whose indexes SetRowsForSelectedActivity stored as
                     // row ids. Positive rows index it directly, and negative rows index it by
                     // their negation.
-                    var relsIncPreds = parto.dataset.schedule.data.network.rels;
+                    var relsIncPreds = partitioned.dataset.schedule.data.network.rels;
                     intBuffer.Clear();
                     intBuffer2.Clear();
                     // intBuffer2 receives the controller's row ids, and intBuffer receives the
@@ -179,17 +179,17 @@ namespace Da {
                             intBuffer.Add(
                                 row switch {
                                     int.MinValue when isUsingWbs =>
-                                        wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[actId].Item1],
+                                        activityRowIds[activitySegments.rawArrayUnsafe[actId].Item1],
                                     int.MinValue =>
                                         actId,
                                     >= 0 when isUsingWbs =>
-                                        wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[row * 1].predId].Item1],
+                                        activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[row].predId].Item1],
                                     >= 0 =>
-                                        relsIncPreds.rawArrayUnsafe[row * 1].predId,
+                                        relsIncPreds.rawArrayUnsafe[row].predId,
                                     < 0 when isUsingWbs =>
-                                        -1 * wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[-row * 1].predId].Item1],
+                                        -1 * activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[-row].predId].Item1],
                                     < 0 =>
-                                        -1 * relsIncPreds.rawArrayUnsafe[-row * 1].predId
+                                        -1 * relsIncPreds.rawArrayUnsafe[-row].predId
                                 }
                             );
                         }
@@ -200,17 +200,17 @@ namespace Da {
                             intBuffer.Add(
                                 row switch {
                                     int.MinValue when isUsingWbs =>
-                                        wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[actId].Item1],
+                                        activityRowIds[activitySegments.rawArrayUnsafe[actId].Item1],
                                     int.MinValue =>
                                         actId,
                                     >= 0 when isUsingWbs =>
-                                        wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[row * 1].succId].Item1],
+                                        activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[row].succId].Item1],
                                     >= 0 =>
-                                        relsIncPreds.rawArrayUnsafe[row * 1].succId,
+                                        relsIncPreds.rawArrayUnsafe[row].succId,
                                     < 0 when isUsingWbs =>
-                                        -1 * wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[-row * 1].succId].Item1],
+                                        -1 * activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[-row].succId].Item1],
                                     < 0 =>
-                                        -1 * relsIncPreds.rawArrayUnsafe[-row * 1].succId
+                                        -1 * relsIncPreds.rawArrayUnsafe[-row].succId
                                 }
                             );
                         }

@@ -90,7 +90,7 @@ namespace Da
         {
           // Without WBS grouping every row is an activity, so row 5 becomes ActivityRow(5,
           // ValueNone) and no WbsRow is produced in this branch.
-          return GanttRowData.NewActivityRow(rowId * 1, FSharpValueOption<int>.ValueNone);
+          return GanttRowData.NewActivityRow(rowId, FSharpValueOption<int>.ValueNone);
         }
       }
     }
@@ -210,18 +210,18 @@ namespace Da
       {
         if (this is ActivityRow activity)
         {
-          int num = 0;
+          int hash = 0;
           // item2 is hashed through comp first, then item1 is mixed in; C# arithmetic is unchecked
           // by default, so overflow wraps instead of throwing.
-          num = -1640531527 + (activity.item2.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-          num = -1640531527 + (activity.item1 + ((num << 6) + (num >> 2)));
-          return num;
+          hash = -1640531527 + (activity.item2.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+          hash = -1640531527 + (activity.item1 + ((hash << 6) + (hash >> 2)));
+          return hash;
         }
 
         var wbs = (WbsRow)this;
-        int wbsNum = 1;
-        wbsNum = -1640531527 + (wbs.item + ((wbsNum << 6) + (wbsNum >> 2)));
-        return wbsNum;
+        int wbsHash = 1;
+        wbsHash = -1640531527 + (wbs.item + ((wbsHash << 6) + (wbsHash >> 2)));
+        return wbsHash;
       }
 
       /// <summary>

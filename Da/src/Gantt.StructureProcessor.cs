@@ -384,11 +384,10 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					int i = actIdx * 1;
 					boolFilterBuffer[actIdx] =
-						(actStartIsWeaklyCritical.rawArrayUnsafe[i]
-						 || actFinishIsWeaklyCritical.rawArrayUnsafe[i]) &&
-						actInpArr.rawArrayUnsafe[i].isComputableActivity;
+						(actStartIsWeaklyCritical.rawArrayUnsafe[actIdx]
+						 || actFinishIsWeaklyCritical.rawArrayUnsafe[actIdx]) &&
+						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				// Reinterprets the bools as bytes without copying; each byte is 1 for a selected
 				// activity and 0 otherwise.
@@ -428,10 +427,9 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					int i = actIdx * 1;
 					boolFilterBuffer[actIdx] =
-						Math.Min(actStartTotalFloats.rawArrayUnsafe[i], actFinishTotalFloats.rawArrayUnsafe[i]) <= 0 &&
-						actInpArr.rawArrayUnsafe[i].isComputableActivity;
+						Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]) <= 0 &&
+						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
@@ -448,11 +446,10 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					int i = actIdx * 1;
-					int tf = Math.Min(actStartTotalFloats.rawArrayUnsafe[i], actFinishTotalFloats.rawArrayUnsafe[i]);
+					int tf = Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]);
 					boolFilterBuffer[actIdx] =
 						0 < tf && tf <= maxNearCriticalFloat &&
-						actInpArr.rawArrayUnsafe[i].isComputableActivity;
+						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
@@ -469,11 +466,10 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					int i = actIdx * 1;
-					int tf = Math.Min(actStartTotalFloats.rawArrayUnsafe[i], actFinishTotalFloats.rawArrayUnsafe[i]);
+					int tf = Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]);
 					boolFilterBuffer[actIdx] =
 						maxNearCriticalFloat < tf &&
-						actInpArr.rawArrayUnsafe[i].isComputableActivity;
+						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
@@ -487,7 +483,7 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					var act = actInpArr.rawArrayUnsafe[actIdx * 1];
+					var act = actInpArr.rawArrayUnsafe[actIdx];
 					boolFilterBuffer[actIdx] =
 						act.actualStart == int.MaxValue &&
 						act.isComputableActivity;
@@ -504,7 +500,7 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					var act = actInpArr.rawArrayUnsafe[actIdx * 1];
+					var act = actInpArr.rawArrayUnsafe[actIdx];
 					boolFilterBuffer[actIdx] =
 						act.actualStart < int.MaxValue &&
 						act.actualFinish == int.MaxValue &&
@@ -521,7 +517,7 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					var act = actInpArr.rawArrayUnsafe[actIdx * 1];
+					var act = actInpArr.rawArrayUnsafe[actIdx];
 					boolFilterBuffer[actIdx] =
 						act.actualFinish < int.MaxValue &&
 						act.isComputableActivity;

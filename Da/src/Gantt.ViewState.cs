@@ -97,27 +97,27 @@ public override string ToString() => PrintFormatToString(new PrintfFormat<FSharp
 public int GetHashCode(IEqualityComparer comp) {
   if (this is not null) {
     
-      var num = 0;
-      num = -1640531527 + (selectedWbsNode.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + ((int)selectedActivitySubView + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (selectedActivity.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (selectedRow.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, exportVM) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, collapsedWbsRowIds) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, collapseAllCommand) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, expandAllCommand) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + ((showExceptionLines ? 1 : 0) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + ((showHistoryAnnotations ? 1 : 0) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, wbsDrivingPathRenderBuffers) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, wbsDrivingPathBufferPool) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (wbsActivityUnificationTree.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, scheduleDetailsManager) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, selectedWbsNodeDetailsManager) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, succsTableManager) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, predsTableManager) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, selectedActivityDetailsManager) + ((num << 6) + (num >> 2)));
-      num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, structureProcessor) + ((num << 6) + (num >> 2)));
-      return -1640531527 + (filterGroupSortOptions.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+      var hash = 0;
+      hash = -1640531527 + (selectedWbsNode.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + ((int)selectedActivitySubView + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (selectedActivity.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (selectedRow.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, exportVM) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, collapsedWbsRowIds) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, collapseAllCommand) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, expandAllCommand) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + ((showExceptionLines ? 1 : 0) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + ((showHistoryAnnotations ? 1 : 0) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, wbsDrivingPathRenderBuffers) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, wbsDrivingPathBufferPool) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (wbsActivityUnificationTree.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, scheduleDetailsManager) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, selectedWbsNodeDetailsManager) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, succsTableManager) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, predsTableManager) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, selectedActivityDetailsManager) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, structureProcessor) + ((hash << 6) + (hash >> 2)));
+      return -1640531527 + (filterGroupSortOptions.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
     
   }
   return 0;
@@ -127,8 +127,8 @@ public sealed override int GetHashCode() => GetHashCode(LanguagePrimitives.Gener
 
 public bool Equals(object obj, IEqualityComparer comp) {
   if (this is not null) {
-    if (obj is GanttViewState obj1) {
-        return filterGroupSortOptions.Equals(obj1.filterGroupSortOptions, comp) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, structureProcessor, obj1.structureProcessor) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, selectedActivityDetailsManager, obj1.selectedActivityDetailsManager) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, predsTableManager, obj1.predsTableManager) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, succsTableManager, obj1.succsTableManager) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, selectedWbsNodeDetailsManager, obj1.selectedWbsNodeDetailsManager) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, scheduleDetailsManager, obj1.scheduleDetailsManager) && (wbsActivityUnificationTree.Equals(obj1.wbsActivityUnificationTree, comp) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, wbsDrivingPathBufferPool, obj1.wbsDrivingPathBufferPool) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, wbsDrivingPathRenderBuffers, obj1.wbsDrivingPathRenderBuffers) && (showHistoryAnnotations == obj1.showHistoryAnnotations && (showExceptionLines == obj1.showExceptionLines && equalsFromExpandAllCommand(this, obj1, comp, null))))))))))));
+    if (obj is GanttViewState other) {
+        return filterGroupSortOptions.Equals(other.filterGroupSortOptions, comp) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, structureProcessor, other.structureProcessor) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, selectedActivityDetailsManager, other.selectedActivityDetailsManager) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, predsTableManager, other.predsTableManager) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, succsTableManager, other.succsTableManager) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, selectedWbsNodeDetailsManager, other.selectedWbsNodeDetailsManager) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, scheduleDetailsManager, other.scheduleDetailsManager) && (wbsActivityUnificationTree.Equals(other.wbsActivityUnificationTree, comp) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, wbsDrivingPathBufferPool, other.wbsDrivingPathBufferPool) && (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, wbsDrivingPathRenderBuffers, other.wbsDrivingPathRenderBuffers) && (showHistoryAnnotations == other.showHistoryAnnotations && (showExceptionLines == other.showExceptionLines && equalsFromExpandAllCommand(this, other, comp, null))))))))))));
     }
     return false;
   }
@@ -146,9 +146,9 @@ public bool Equals(GanttViewState obj) {
 }
 
 public sealed override bool Equals(object obj) {
-  var obj1 = obj as GanttViewState;
-  if (obj1 is not null) {
-    return Equals(obj1);
+  var other = obj as GanttViewState;
+  if (other is not null) {
+    return Equals(other);
   }
   return false;
 }
