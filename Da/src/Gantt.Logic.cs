@@ -949,9 +949,9 @@ namespace Da
 
         // ---------------- unions, sets and the export view model ----------------
 
-        public partial class ReadOnlyHashSet<a>
+        public partial class ReadOnlyHashSet<T>
         {
-            public ReadOnlyHashSet(HashSet<a> inner)
+            public ReadOnlyHashSet(HashSet<T> inner)
             {
                 this.inner = inner;
             }
@@ -1050,7 +1050,7 @@ namespace Da
         /// <summary>
         /// Deletes the files of the folder that an export of the dataset (of the chosen kinds) writes.
         /// </summary>
-        internal static void deleteFilesWithPredicates2(PartitionedDataset partitioned, bool exportStartOfPeriod, bool exportHalfStep, string directory, DateTime baseDate)
+        internal static void deleteExportFiles(PartitionedDataset partitioned, bool exportStartOfPeriod, bool exportHalfStep, string directory, DateTime baseDate)
         {
             if (!Directory.Exists(directory))
                 return;

@@ -237,36 +237,36 @@ namespace Da {
 
         [Serializable]
         [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
-        public partial class ReadOnlyHashSet<a>
-            : IEquatable<ReadOnlyHashSet<a>>, System.Collections.Generic.IEnumerable<a> {
+        public partial class ReadOnlyHashSet<T>
+            : IEquatable<ReadOnlyHashSet<T>>, System.Collections.Generic.IEnumerable<T> {
             /// <summary>
             /// Backing set. The members shown only read it, and Add and Remove work on copies.
             /// </summary>
-            internal System.Collections.Generic.HashSet<a> inner;
-            internal System.Collections.Generic.HashSet<a> Inner => inner;
+            internal System.Collections.Generic.HashSet<T> inner;
+            internal System.Collections.Generic.HashSet<T> Inner => inner;
 
             /// <summary>
             /// Copies the whole inner set, adds to the copy and wraps it, so each call costs time
             /// proportional to the set size and leaves this instance unchanged. Adding an item that
             /// is already present still returns a new wrapper with equal contents.
             /// </summary>
-            public ReadOnlyHashSet<a> Add(a item) {
-                HashSet<a> inner = new HashSet<a>(this.inner);
+            public ReadOnlyHashSet<T> Add(T item) {
+                HashSet<T> inner = new HashSet<T>(this.inner);
                 _ = inner.Add(item);
-                return new ReadOnlyHashSet<a>(inner);
+                return new ReadOnlyHashSet<T>(inner);
             }
 
             /// <summary>
             /// Uses the same copy-then-change pattern as Add; removing an absent item yields an
             /// equal copy.
             /// </summary>
-            public ReadOnlyHashSet<a> Remove(a item) {
-                var inner = new HashSet<a>(this.inner);
+            public ReadOnlyHashSet<T> Remove(T item) {
+                var inner = new HashSet<T>(this.inner);
                 _ = inner.Remove(item);
-                return new ReadOnlyHashSet<a>(inner);
+                return new ReadOnlyHashSet<T>(inner);
             }
 
-            public bool Contains(a item) {
+            public bool Contains(T item) {
                 return inner.Contains(item);
             }
 
@@ -277,8 +277,8 @@ namespace Da {
             /// compares unequal.
             /// </summary>
             public override bool Equals(object other) {
-                if (other is ReadOnlyHashSet<a> rohs) {
-                    return ((IEquatable<ReadOnlyHashSet<a>>)this).Equals(rohs);
+                if (other is ReadOnlyHashSet<T> rohs) {
+                    return ((IEquatable<ReadOnlyHashSet<T>>)this).Equals(rohs);
                 }
 
                 return false;
@@ -298,7 +298,7 @@ namespace Da {
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() =>
                 inner.GetEnumerator();
 
-            System.Collections.Generic.IEnumerator<a> System.Collections.Generic.IEnumerable<a>.GetEnumerator() =>
+            System.Collections.Generic.IEnumerator<T> System.Collections.Generic.IEnumerable<T>.GetEnumerator() =>
                 inner.GetEnumerator();
 
             /// <summary>
@@ -306,7 +306,7 @@ namespace Da {
             /// found in the other. With equal counts that means the same contents, as judged by the
             /// other set's comparer.
             /// </summary>
-            bool IEquatable<ReadOnlyHashSet<a>>.Equals(ReadOnlyHashSet<a> other) {
+            bool IEquatable<ReadOnlyHashSet<T>>.Equals(ReadOnlyHashSet<T> other) {
                 var us = Inner;
                 var them = other.Inner;
 

@@ -20,7 +20,7 @@ public static partial class Gantt
     /// Entry order is fixed here; readonly blocks reassigning the array but not overwriting its
     /// elements.
     /// </summary>
-    internal static readonly ActivitySortField[] columns =
+    internal static readonly ActivitySortField[] sortFields =
     {
         ActivitySortField.ActivityId,
         ActivitySortField.TopoOrdinal,

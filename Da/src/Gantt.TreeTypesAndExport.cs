@@ -187,19 +187,19 @@ namespace Da
         public static GanttViewState setFilterIsActive(
             DatabaseMetadata database, Guid datasetId, PartitionedDataset partitioned, TimelineEventPtr timelineEvtPtr, BuiltInActivityFilter filter, bool isActive, GanttViewState viewState)
         {            
-            var newActIdFilters = viewState.filterGroupSortOptions.activeFilters;
-            ReadOnlyHashSet<BuiltInActivityFilter> newActIdFilters2;
+            var activeFilters = viewState.filterGroupSortOptions.activeFilters;
+            ReadOnlyHashSet<BuiltInActivityFilter> newActiveFilters;
             if (isActive)
             {
-                newActIdFilters2 = newActIdFilters.Add(filter);
+                newActiveFilters = activeFilters.Add(filter);
             }
             else
             {
-                newActIdFilters2 = newActIdFilters.Remove(filter);
+                newActiveFilters = activeFilters.Remove(filter);
             }
 
             var oldSortAndFilters = viewState.filterGroupSortOptions;
-            var newSortAndFilters = oldSortAndFilters with { activeFilters = newActIdFilters2 };
+            var newSortAndFilters = oldSortAndFilters with { activeFilters = newActiveFilters };
 
             var simPtr = TimelineModule.convertToSimPtr(partitioned.timeline, timelineEvtPtr);
             var structureRequest = new Gantt.StructureRequest(true, partitioned, simPtr, newSortAndFilters);
@@ -244,7 +244,7 @@ namespace Da
             reportProgressPercent.Invoke(0);
             try
             {
-                deleteFilesWithPredicates2(partitioned, exportStartOfPeriod, exportHalfStep, directory, dataDate);
+                deleteExportFiles(partitioned, exportStartOfPeriod, exportHalfStep, directory, dataDate);
             }
             catch (Exception ex)
             {
@@ -280,7 +280,7 @@ namespace Da
             {
                 try
                 {
-                    deleteFilesWithPredicates2(partitioned, exportStartOfPeriod, exportHalfStep, directory, dataDate);
+                    deleteExportFiles(partitioned, exportStartOfPeriod, exportHalfStep, directory, dataDate);
                 }
                 catch (Exception ex)
                 {

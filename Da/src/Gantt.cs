@@ -30,7 +30,7 @@ namespace Da
         public const string GanttLastExportContainedPeriodStart = "gantt export period start";
         public const string GanttLastExportContainedHalfStep = "gantt export halfstep";
 
-        public static ActivitySortField[] orderedSortFields => columns;
+        public static ActivitySortField[] orderedSortFields => sortFields;
 
         static int relationshipId(RelationshipInputs rel) =>
             rel.exists_ignored_hasLag_unused_isFinal_relType_id & 0x1FFFFFF;
