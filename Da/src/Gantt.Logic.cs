@@ -1011,13 +1011,13 @@ namespace Da
             public BrowseExportPathCommand(ExportVM vm)
             {
                 this.vm = vm;
-                ev = new Microsoft.FSharp.Control.FSharpEvent<EventHandler, EventArgs>();
+                canExecuteChanged = new Microsoft.FSharp.Control.FSharpEvent<EventHandler, EventArgs>();
             }
 
             public event EventHandler CanExecuteChanged
             {
-                add => ev.Publish.AddHandler(value);
-                remove => ev.Publish.RemoveHandler(value);
+                add => canExecuteChanged.Publish.AddHandler(value);
+                remove => canExecuteChanged.Publish.RemoveHandler(value);
             }
 
             public bool CanExecute(object parameter) => !vm.IsExporting;

@@ -223,7 +223,7 @@ public static partial class Gantt {
     /// All change notifications go through this one event; the null-conditional raise means nothing
     /// happens while no handler is attached.
     /// </summary>
-    private event PropertyChangedEventHandler? _ev;
+    private event PropertyChangedEventHandler? _propertyChanged;
 
     public BrowseExportPathCommand BrowseCommand { get; }
     private string? _exportDirectory;
@@ -234,8 +234,8 @@ public static partial class Gantt {
         // again is silent; CanExport is raised as well because it reads this value.
         if (!string.Equals(value, _exportDirectory)) {
           _exportDirectory = value;
-          _ev?.Invoke(this, new PropertyChangedEventArgs(nameof(ExportDirectory)));
-          _ev?.Invoke(this, new PropertyChangedEventArgs(nameof(CanExport)));
+          _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ExportDirectory)));
+          _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CanExport)));
         }
       }
     }
@@ -249,8 +249,8 @@ public static partial class Gantt {
       set {
         // Unlike ExportDirectory, this setter raises both events even when the value is unchanged.
         _exportStartOfPeriod = value;
-        _ev?.Invoke(this, new PropertyChangedEventArgs(nameof(ExportStartOfPeriod)));
-        _ev?.Invoke(this, new PropertyChangedEventArgs(nameof(CanExport)));
+        _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ExportStartOfPeriod)));
+        _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CanExport)));
       }
     }
 
@@ -260,8 +260,8 @@ public static partial class Gantt {
       get => _exportHalfStep;
       set {
         _exportHalfStep = value;
-        _ev?.Invoke(this, new PropertyChangedEventArgs(nameof(ExportHalfStep)));
-        _ev?.Invoke(this, new PropertyChangedEventArgs(nameof(CanExport)));
+        _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ExportHalfStep)));
+        _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CanExport)));
       }
     }
 
@@ -281,7 +281,7 @@ public static partial class Gantt {
       get => _percentComplete;
       set {
         _percentComplete = value;
-        _ev?.Invoke(this, new PropertyChangedEventArgs(nameof(PercentComplete)));
+        _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(PercentComplete)));
       }
     }
 
@@ -294,7 +294,7 @@ public static partial class Gantt {
       get => _isExporting;
       set {
         _isExporting = value;
-        _ev?.Invoke(this, new PropertyChangedEventArgs(nameof(IsExporting)));
+        _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsExporting)));
       }
     }
 
@@ -303,7 +303,7 @@ public static partial class Gantt {
       get => _autoOpen;
       set {
         _autoOpen = value;
-        _ev?.Invoke(this, new PropertyChangedEventArgs(nameof(AutoOpen)));
+        _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(AutoOpen)));
       }
     }
   }

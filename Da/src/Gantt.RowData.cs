@@ -451,9 +451,9 @@ namespace Da
       {
       }
 
-      public override string Invoke(Types.UnifiedWbsNode n)
+      public override string Invoke(Types.UnifiedWbsNode node)
       {
-        return n.fullCode;
+        return node.fullCode;
       }
 
       /// <summary>
@@ -599,9 +599,9 @@ namespace Da
       /// </summary>
       public int CompareTo(object obj, System.Collections.IComparer comp)
       {
-        var tupledArg = (RelationshipColumnKind)obj;
+        var other = (RelationshipColumnKind)obj;
         int x = this._tag;
-        int y = tupledArg._tag;
+        int y = other._tag;
         if (x == y)
         {
           return 0;
@@ -617,8 +617,7 @@ namespace Da
       /// </summary>
       public int GetHashCode(System.Collections.IEqualityComparer comp)
       {
-        var tupledArg = this;
-        return tupledArg._tag;
+        return this._tag;
       }
 
       public override int GetHashCode()
@@ -633,9 +632,9 @@ namespace Da
       {
         if (obj is RelationshipColumnKind)
         {
-          var tupledArg = (RelationshipColumnKind)obj;
+          var other = (RelationshipColumnKind)obj;
           int x = this._tag;
-          int y = tupledArg._tag;
+          int y = other._tag;
           return x == y;
         }
         else

@@ -46,7 +46,7 @@ public static partial class Gantt
     public partial class BrowseExportPathCommand : ICommand
     {
         internal ExportVM vm;
-        internal FSharpEvent<EventHandler, EventArgs> ev;
+        internal FSharpEvent<EventHandler, EventArgs> canExecuteChanged;
     }
 
     public partial class ScheduleDetailsManager

@@ -1,7 +1,7 @@
 /*
  * Reports export progress and outcome to a WPF view and runs the background work that filters,
  * sorts and groups schedule activities for the timeline chart. ExportVM raises PropertyChanged
- * through the F# event `ev` whenever its result properties change; StartExport and StopExport
+ * through its event `_propertyChanged` whenever its result properties change; StartExport and StopExport
  * bracket one export, and SetResult turns its outcome into a user-facing message. StructureRequest
  * and StructureUpdate are immutable values with F#-style structural equality and hashing.
  * StructureProcessor takes requests through a channel into a background task after
@@ -38,7 +38,7 @@ namespace Da
 				set
 				{
 					_resultMessage = value;
-					_ev?.Invoke(this, new PropertyChangedEventArgs("ResultMessage"));
+					_propertyChanged?.Invoke(this, new PropertyChangedEventArgs("ResultMessage"));
 				}
 			}
 
@@ -48,7 +48,7 @@ namespace Da
 				set
 				{
 					_resultMessageIsError = value;
-					_ev?.Invoke(this, new PropertyChangedEventArgs("ResultMessageIsError"));
+					_propertyChanged?.Invoke(this, new PropertyChangedEventArgs("ResultMessageIsError"));
 				}
 			}
 
@@ -153,8 +153,8 @@ namespace Da
 			/// INotifyPropertyChanged Event.
 			event PropertyChangedEventHandler INotifyPropertyChanged.PropertyChanged
 			{
-				add { _ev += value; }
-				remove { _ev -= value; }
+				add { _propertyChanged += value; }
+				remove { _propertyChanged -= value; }
 			}
 		}
 
