@@ -2,10 +2,10 @@
  * Holds immutable chart value types whose equality is structural. GanttWbsActivityUnificationTree
  * keeps seven lookup arrays for rows, WBS nodes, fade flags and activity-row segments. Its
  * equality walks those arrays in one fixed order and stops at the first field that differs, while
- * its hashing is handed to Gantt.hashUnificationTree. ActivityColumnKind and RelationshipColumnKind are tag-only
- * unions: each case property builds a value carrying a small integer tag, and every test,
- * comparison, hash and equality check reads only that tag. Column ordering therefore follows tag
- * order, and a default-initialised value reads as the tag-0 case.
+ * its hashing is handed to Gantt.hashUnificationTree. ActivityColumnKind and
+ * RelationshipColumnKind are tag-only unions: each case property builds a value carrying a small
+ * integer tag, and every test, comparison, hash and equality check reads only that tag. Column
+ * ordering therefore follows tag order, and a default-initialised value reads as the tag-0 case.
  */
 using Framework;
 using Microsoft.FSharp.Core;
@@ -47,9 +47,9 @@ namespace Da
             }
 
             /// <summary>
-            /// Passes the caller's comparer, this instance and null to Gantt.hashUnificationTree and returns its
-            /// value. The parameterless GetHashCode also comes through here, so both hash paths
-            /// share that one computation.
+            /// Passes the caller's comparer, this instance and null to Gantt.hashUnificationTree and
+            /// returns its value. The parameterless GetHashCode also comes through here, so both
+            /// hash paths share that one computation.
             /// </summary>
             public int GetHashCode(IEqualityComparer comp) {
                 if (this != null) {
