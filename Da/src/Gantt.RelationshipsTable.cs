@@ -5,7 +5,7 @@
  * ordinals. It writes one row per relationship, plus an int.MinValue row for the selected activity
  * itself, and repeat links to the same activity get negated ids. UpdateGanttSlimControlRows must
  * run after it, because it reads currentActId and turns each row id back into an activity id, or
- * into a Gantt WBS node id when isUsingWbs is set, keeping the sign. ReadOnlyHashSet wraps a
+ * into the activity's Gantt row id when isUsingWbs is set, keeping the sign. ReadOnlyHashSet wraps a
  * HashSet and returns a fresh copy on every change, and BuiltInActivityFilter is a fieldless union
  * of nine filter cases.
  */
@@ -147,7 +147,7 @@ namespace Da {
             /// <summary>
             /// Rebuilds the slim Gantt from the table's current rows, so it must follow
             /// SetRowsForSelectedActivity, and it throws if either the dataset or the selected
-            /// activity is missing. Each row id becomes an activity id, or a Gantt WBS node id when
+            /// activity is missing. Each row id becomes an activity id, or its Gantt row id when
             /// isUsingWbs is set. The sign is kept, so repeat rows stay negative in the Gantt too.
             /// </summary>
             public void UpdateGanttSlimControlRows() {
