@@ -36,17 +36,17 @@ namespace Da
 {
     public static partial class Gantt
     {
-        internal static int hashUnificationTree(IEqualityComparer comp, GanttWbsActivityUnificationTree t, Unit unitVar)
+        internal static int hashUnificationTree(IEqualityComparer comp, GanttWbsActivityUnificationTree tree, Unit unitVar)
         {
             static int mix(int hash, int value) => -1640531527 + (value + ((hash << 6) + (hash >> 2)));
             var hash = 0;
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.activityRowSegments));
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.flattenedActivityRowIds));
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.wbsNodeStructure));
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.flattenedNodeActivityBuffers));
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.fadeWhenExpandedInfo));
-            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, t.wbsRowLookup));
-            return mix(hash, GenericHashWithComparerIntrinsic(comp, t.rowDirectory));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, tree.activityRowSegments));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, tree.flattenedActivityRowIds));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, tree.wbsNodeStructure));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, tree.flattenedNodeActivityBuffers));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, tree.fadeWhenExpandedInfo));
+            hash = mix(hash, GenericHashWithComparerIntrinsic(comp, tree.wbsRowLookup));
+            return mix(hash, GenericHashWithComparerIntrinsic(comp, tree.rowDirectory));
         }
 
         /// <summary>

@@ -178,18 +178,18 @@ namespace Da
       /// </summary>
       public int CompareTo(object obj, System.Collections.IComparer comp)
       {
-        var objTemp = (GanttRowData)obj;
-        if (objTemp == null)
+        var other = (GanttRowData)obj;
+        if (other == null)
           return 1;
 
         int thisTag = this.Tag;
-        int objTag = objTemp.Tag;
+        int objTag = other.Tag;
         if (thisTag != objTag)
           return thisTag - objTag;
 
         if (this is ActivityRow thisActivity)
         {
-          var objActivity = (ActivityRow)objTemp;
+          var objActivity = (ActivityRow)other;
           int itemComparison = thisActivity.item1.CompareTo(objActivity.item1);
           if (itemComparison != 0)
             return itemComparison;
@@ -197,7 +197,7 @@ namespace Da
         }
 
         var thisWbs = (WbsRow)this;
-        var objWbs = (WbsRow)objTemp;
+        var objWbs = (WbsRow)other;
         return thisWbs.item.CompareTo(objWbs.item);
       }
 
@@ -242,10 +242,10 @@ namespace Da
         if (this.Tag != other.Tag)
           return false;
 
-        if (this is ActivityRow xx)
+        if (this is ActivityRow thisActivity)
         {
-          var yy = (ActivityRow)other;
-          return xx.item1 == yy.item1 && xx.item2.Equals((object)yy.item2, comp);
+          var otherActivity = (ActivityRow)other;
+          return thisActivity.item1 == otherActivity.item1 && thisActivity.item2.Equals((object)otherActivity.item2, comp);
         }
 
         return ((WbsRow)this).item == ((WbsRow)other).item;
@@ -258,11 +258,11 @@ namespace Da
         if (this.Tag != obj.Tag)
           return false;
 
-        if (this is ActivityRow xx)
+        if (this is ActivityRow thisActivity)
         {
-          var yy = (ActivityRow)obj;
+          var otherActivity = (ActivityRow)obj;
           // Compares item2 with F# ER equality, the semantics of the F# = operator.
-          return xx.item1 == yy.item1 && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(xx.item2, yy.item2);
+          return thisActivity.item1 == otherActivity.item1 && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisActivity.item2, otherActivity.item2);
         }
 
         return ((WbsRow)this).item == ((WbsRow)obj).item;
