@@ -73,26 +73,26 @@ namespace Da
             /// </summary>
             public bool Equals(object obj, IEqualityComparer comp) {
                 if (this != null) {
-                    Gantt.GanttWbsActivityUnificationTree a = obj as Gantt.GanttWbsActivityUnificationTree;
-                    if (a != null) {
+                    Gantt.GanttWbsActivityUnificationTree other = obj as Gantt.GanttWbsActivityUnificationTree;
+                    if (other != null) {
                         // Each nested check runs only if the previous field matched, so a mismatch
                         // in rowDirectory returns false without reading the later arrays. The
                         // fixed order is rowDirectory, wbsRowLookup, fadeWhenExpandedInfo,
                         // flattenedNodeActivityBuffers, wbsNodeStructure, flattenedActivityRowIds,
                         // activityRowSegments.
-                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<ActivityOrWbsNode>>(comp, this.rowDirectory, a.rowDirectory)) {
-                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<int>>(comp, this.wbsRowLookup, a.wbsRowLookup)) {
-                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<bool>>(comp, this.fadeWhenExpandedInfo, a.fadeWhenExpandedInfo)) {
+                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<ActivityOrWbsNode>>(comp, this.rowDirectory, other.rowDirectory)) {
+                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<int>>(comp, this.wbsRowLookup, other.wbsRowLookup)) {
+                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<bool>>(comp, this.fadeWhenExpandedInfo, other.fadeWhenExpandedInfo)) {
                                     // FSharp.Core generic equality compares plain arrays element
                                     // by element. Two int[] buffers with the same contents but
                                     // separate identities therefore count as equal, and elements
                                     // of different arrays must line up index by index.
-                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<int[]>(comp, this.flattenedNodeActivityBuffers, a.flattenedNodeActivityBuffers)) {
-                                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Gantt.WbsNodeStructureInfo[]>(comp, this.wbsNodeStructure, a.wbsNodeStructure)) {
-                                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<int[]>(comp, this.flattenedActivityRowIds, a.flattenedActivityRowIds)) {
+                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<int[]>(comp, this.flattenedNodeActivityBuffers, other.flattenedNodeActivityBuffers)) {
+                                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Gantt.WbsNodeStructureInfo[]>(comp, this.wbsNodeStructure, other.wbsNodeStructure)) {
+                                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<int[]>(comp, this.flattenedActivityRowIds, other.flattenedActivityRowIds)) {
                                                 // The last field decides the result directly, so
                                                 // true comes back only when all seven pairs matched.
-                                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<ValueTuple<int, int>>>(comp, this.activityRowSegments, a.activityRowSegments);
+                                                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<TypedIndexArray<ValueTuple<int, int>>>(comp, this.activityRowSegments, other.activityRowSegments);
                                             }
                                             return false;
                                         }
@@ -181,9 +181,9 @@ namespace Da
             /// as-cast and yields false rather than an exception.
             /// </summary>
             public sealed override bool Equals(object obj) {
-                Gantt.GanttWbsActivityUnificationTree a = obj as Gantt.GanttWbsActivityUnificationTree;
-                if (a != null) {
-                    return this.Equals(a);
+                Gantt.GanttWbsActivityUnificationTree other = obj as Gantt.GanttWbsActivityUnificationTree;
+                if (other != null) {
+                    return this.Equals(other);
                 }
                 return false;
             }
