@@ -5,7 +5,7 @@
  * ordinals. It writes one row per relationship, plus an int.MinValue row for the selected activity
  * itself, and repeat links to the same activity get negated ids. UpdateGanttSlimControlRows must
  * run after it, because it reads currentActId and turns each row id back into an activity id, or
- * into a Gantt WBS node id when isUsingWbs is set, keeping the sign. ReadOnlyHashSet wraps a
+ * into the activity's Gantt row id when isUsingWbs is set, keeping the sign. ReadOnlyHashSet wraps a
  * HashSet and returns a fresh copy on every change, and BuiltInActivityFilter is a fieldless union
  * of nine filter cases.
  */
@@ -42,7 +42,7 @@ namespace Da {
                 // before the controller's rows are touched, so the table keeps its previous rows.
                 if (partitionedDataset.IsSome) {
                     var dataset = partitionedDataset.Value;
-                    var gen0 = dataset.dataset.schedule.data.network;
+                    var network = dataset.dataset.schedule.data.network;
                     // Sorting uses the activity ordinals of the first schedule in the set, indexed
                     // by activity id.
                     var ordinals = dataset.dataset.snapshots.rawArrayUnsafe[0].activityOrdinals;
@@ -50,9 +50,9 @@ namespace Da {
                     if (isShowingPreds) {
                         // The handle for actId gives the start and count of this activity's block
                         // of predecessor relationships inside predRels.
-                        var genGen = gen0.predHandles.rawArrayUnsafe[actId];
-                        var spanGen = gen0.predRels.rawArrayUnsafe.AsSpan();
-                        var slice = spanGen.Slice(genGen.start, genGen.count);
+                        var handle = network.predHandles.rawArrayUnsafe[actId];
+                        var rels = network.predRels.rawArrayUnsafe.AsSpan();
+                        var slice = rels.Slice(handle.start, handle.count);
 
                         for (int i = 0; i < slice.Length; i++) {
                             var rel = slice[i];
@@ -100,9 +100,9 @@ namespace Da {
 
                         // Same steps as the predecessor branch, but reading succHandles and
                         // succRels.
-                        var genGen = gen0.succHandles.rawArrayUnsafe[actId];
-                        var spanGen = gen0.succRels.AsSpan();
-                        var slice = spanGen.Slice(genGen.start, genGen.count);
+                        var handle = network.succHandles.rawArrayUnsafe[actId];
+                        var rels = network.succRels.AsSpan();
+                        var slice = rels.Slice(handle.start, handle.count);
 
                         for (int i = 0; i < slice.Length; i++) {
                             var rel = slice[i];
@@ -147,22 +147,22 @@ namespace Da {
             /// <summary>
             /// Rebuilds the slim Gantt from the table's current rows, so it must follow
             /// SetRowsForSelectedActivity, and it throws if either the dataset or the selected
-            /// activity is missing. Each row id becomes an activity id, or a Gantt WBS node id when
+            /// activity is missing. Each row id becomes an activity id, or its Gantt row id when
             /// isUsingWbs is set. The sign is kept, so repeat rows stay negative in the Gantt too.
             /// </summary>
             public void UpdateGanttSlimControlRows() {
                 if (partitionedDataset.IsSome && currentActId.IsSome) {
-                    var parto = partitionedDataset.Value;
+                    var partitioned = partitionedDataset.Value;
                     var actId = currentActId.Value;
                     // Both lookups come from wbsUnificationTree. An activity's segment gives in Item1
                     // the index of its first row id in the flattened activity row ids.
-                    var wbsNodeIdsToGanttWbsNodeIds = wbsUnificationTree.cca;
-                    var actIdsAndWbsIds = wbsUnificationTree.ccb;
+                    var activityRowIds = wbsUnificationTree.flattenedActivityRowIds;
+                    var activitySegments = wbsUnificationTree.activityRowSegments;
 
                     // This is the rels array whose indexes SetRowsForSelectedActivity stored as
                     // row ids. Positive rows index it directly, and negative rows index it by
                     // their negation.
-                    var relsIncPreds = parto.dataset.schedule.data.network.rels;
+                    var relsIncPreds = partitioned.dataset.schedule.data.network.rels;
                     intBuffer.Clear();
                     intBuffer2.Clear();
                     // intBuffer2 receives the controller's row ids, and intBuffer receives the
@@ -179,17 +179,17 @@ namespace Da {
                             intBuffer.Add(
                                 row switch {
                                     int.MinValue when isUsingWbs =>
-                                        wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[actId].Item1],
+                                        activityRowIds[activitySegments.rawArrayUnsafe[actId].Item1],
                                     int.MinValue =>
                                         actId,
                                     >= 0 when isUsingWbs =>
-                                        wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[row * 1].predId].Item1],
+                                        activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[row].predId].Item1],
                                     >= 0 =>
-                                        relsIncPreds.rawArrayUnsafe[row * 1].predId,
+                                        relsIncPreds.rawArrayUnsafe[row].predId,
                                     < 0 when isUsingWbs =>
-                                        -1 * wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[-row * 1].predId].Item1],
+                                        -1 * activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[-row].predId].Item1],
                                     < 0 =>
-                                        -1 * relsIncPreds.rawArrayUnsafe[-row * 1].predId
+                                        -1 * relsIncPreds.rawArrayUnsafe[-row].predId
                                 }
                             );
                         }
@@ -200,17 +200,17 @@ namespace Da {
                             intBuffer.Add(
                                 row switch {
                                     int.MinValue when isUsingWbs =>
-                                        wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[actId].Item1],
+                                        activityRowIds[activitySegments.rawArrayUnsafe[actId].Item1],
                                     int.MinValue =>
                                         actId,
                                     >= 0 when isUsingWbs =>
-                                        wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[row * 1].succId].Item1],
+                                        activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[row].succId].Item1],
                                     >= 0 =>
-                                        relsIncPreds.rawArrayUnsafe[row * 1].succId,
+                                        relsIncPreds.rawArrayUnsafe[row].succId,
                                     < 0 when isUsingWbs =>
-                                        -1 * wbsNodeIdsToGanttWbsNodeIds[actIdsAndWbsIds.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[-row * 1].succId].Item1],
+                                        -1 * activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[-row].succId].Item1],
                                     < 0 =>
-                                        -1 * relsIncPreds.rawArrayUnsafe[-row * 1].succId
+                                        -1 * relsIncPreds.rawArrayUnsafe[-row].succId
                                 }
                             );
                         }
@@ -237,36 +237,36 @@ namespace Da {
 
         [Serializable]
         [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
-        public partial class ReadOnlyHashSet<a>
-            : IEquatable<ReadOnlyHashSet<a>>, System.Collections.Generic.IEnumerable<a> {
+        public partial class ReadOnlyHashSet<T>
+            : IEquatable<ReadOnlyHashSet<T>>, System.Collections.Generic.IEnumerable<T> {
             /// <summary>
             /// Backing set. The members shown only read it, and Add and Remove work on copies.
             /// </summary>
-            internal System.Collections.Generic.HashSet<a> inner;
-            internal System.Collections.Generic.HashSet<a> Inner => inner;
+            internal System.Collections.Generic.HashSet<T> inner;
+            internal System.Collections.Generic.HashSet<T> Inner => inner;
 
             /// <summary>
             /// Copies the whole inner set, adds to the copy and wraps it, so each call costs time
             /// proportional to the set size and leaves this instance unchanged. Adding an item that
             /// is already present still returns a new wrapper with equal contents.
             /// </summary>
-            public ReadOnlyHashSet<a> Add(a item) {
-                HashSet<a> inner = new HashSet<a>(this.inner);
+            public ReadOnlyHashSet<T> Add(T item) {
+                HashSet<T> inner = new HashSet<T>(this.inner);
                 _ = inner.Add(item);
-                return new ReadOnlyHashSet<a>(inner);
+                return new ReadOnlyHashSet<T>(inner);
             }
 
             /// <summary>
             /// Uses the same copy-then-change pattern as Add; removing an absent item yields an
             /// equal copy.
             /// </summary>
-            public ReadOnlyHashSet<a> Remove(a item) {
-                var inner = new HashSet<a>(this.inner);
+            public ReadOnlyHashSet<T> Remove(T item) {
+                var inner = new HashSet<T>(this.inner);
                 _ = inner.Remove(item);
-                return new ReadOnlyHashSet<a>(inner);
+                return new ReadOnlyHashSet<T>(inner);
             }
 
-            public bool Contains(a item) {
+            public bool Contains(T item) {
                 return inner.Contains(item);
             }
 
@@ -277,8 +277,8 @@ namespace Da {
             /// compares unequal.
             /// </summary>
             public override bool Equals(object other) {
-                if (other is ReadOnlyHashSet<a> rohs) {
-                    return ((IEquatable<ReadOnlyHashSet<a>>)this).Equals(rohs);
+                if (other is ReadOnlyHashSet<T> rohs) {
+                    return ((IEquatable<ReadOnlyHashSet<T>>)this).Equals(rohs);
                 }
 
                 return false;
@@ -298,7 +298,7 @@ namespace Da {
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() =>
                 inner.GetEnumerator();
 
-            System.Collections.Generic.IEnumerator<a> System.Collections.Generic.IEnumerable<a>.GetEnumerator() =>
+            System.Collections.Generic.IEnumerator<T> System.Collections.Generic.IEnumerable<T>.GetEnumerator() =>
                 inner.GetEnumerator();
 
             /// <summary>
@@ -306,7 +306,7 @@ namespace Da {
             /// found in the other. With equal counts that means the same contents, as judged by the
             /// other set's comparer.
             /// </summary>
-            bool IEquatable<ReadOnlyHashSet<a>>.Equals(ReadOnlyHashSet<a> other) {
+            bool IEquatable<ReadOnlyHashSet<T>>.Equals(ReadOnlyHashSet<T> other) {
                 var us = Inner;
                 var them = other.Inner;
 

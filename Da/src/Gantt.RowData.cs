@@ -6,7 +6,7 @@
  * by case tag first and then by payload, so every value of an earlier case sorts before every
  * value of a later one. RelationshipsTableColumn names a relationships-table column by case and
  * column kind, and WbsNodeSelector is a shared function object that projects a UnifiedWbsNode to
- * its ehz string.
+ * its fullCode string.
  */
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
@@ -27,7 +27,7 @@ namespace Da
     public partial class GanttDataRepository : Da.Shared.IGanttDataRepository
     {
       /// <summary>
-      /// Read by GetRowData through cbv.rawArrayUnsafe, indexed directly by row id when isUsingWbs
+      /// Read by GetRowData through rowDirectory.rawArrayUnsafe, indexed directly by row id when isUsingWbs
       /// is true, so the order of nodes there is the order of rows in the chart.
       /// </summary>
       internal GanttWbsActivityUnificationTree wbsUnificationTree;
@@ -77,7 +77,7 @@ namespace Da
         {
           // The node at position rowId; an activityId equal to int.MinValue marks a WBS node, and any
           // other value marks an activity node.
-          var node = wbsUnificationTree.cbv.rawArrayUnsafe[rowId];
+          var node = wbsUnificationTree.rowDirectory.rawArrayUnsafe[rowId];
 
           // Example: a node with activityId 7 and wbsNodeId 2 yields ActivityRow(7, ValueSome 2), while a node
           // with activityId int.MinValue and wbsNodeId 2 yields WbsRow(2).
@@ -90,7 +90,7 @@ namespace Da
         {
           // Without WBS grouping every row is an activity, so row 5 becomes ActivityRow(5,
           // ValueNone) and no WbsRow is produced in this branch.
-          return GanttRowData.NewActivityRow(rowId * 1, FSharpValueOption<int>.ValueNone);
+          return GanttRowData.NewActivityRow(rowId, FSharpValueOption<int>.ValueNone);
         }
       }
     }
@@ -178,18 +178,18 @@ namespace Da
       /// </summary>
       public int CompareTo(object obj, System.Collections.IComparer comp)
       {
-        var objTemp = (GanttRowData)obj;
-        if (objTemp == null)
+        var other = (GanttRowData)obj;
+        if (other == null)
           return 1;
 
         int thisTag = this.Tag;
-        int objTag = objTemp.Tag;
+        int objTag = other.Tag;
         if (thisTag != objTag)
           return thisTag - objTag;
 
         if (this is ActivityRow thisActivity)
         {
-          var objActivity = (ActivityRow)objTemp;
+          var objActivity = (ActivityRow)other;
           int itemComparison = thisActivity.item1.CompareTo(objActivity.item1);
           if (itemComparison != 0)
             return itemComparison;
@@ -197,7 +197,7 @@ namespace Da
         }
 
         var thisWbs = (WbsRow)this;
-        var objWbs = (WbsRow)objTemp;
+        var objWbs = (WbsRow)other;
         return thisWbs.item.CompareTo(objWbs.item);
       }
 
@@ -210,18 +210,18 @@ namespace Da
       {
         if (this is ActivityRow activity)
         {
-          int num = 0;
+          int hash = 0;
           // item2 is hashed through comp first, then item1 is mixed in; C# arithmetic is unchecked
           // by default, so overflow wraps instead of throwing.
-          num = -1640531527 + (activity.item2.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-          num = -1640531527 + (activity.item1 + ((num << 6) + (num >> 2)));
-          return num;
+          hash = -1640531527 + (activity.item2.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+          hash = -1640531527 + (activity.item1 + ((hash << 6) + (hash >> 2)));
+          return hash;
         }
 
         var wbs = (WbsRow)this;
-        int wbsNum = 1;
-        wbsNum = -1640531527 + (wbs.item + ((wbsNum << 6) + (wbsNum >> 2)));
-        return wbsNum;
+        int wbsHash = 1;
+        wbsHash = -1640531527 + (wbs.item + ((wbsHash << 6) + (wbsHash >> 2)));
+        return wbsHash;
       }
 
       /// <summary>
@@ -242,10 +242,10 @@ namespace Da
         if (this.Tag != other.Tag)
           return false;
 
-        if (this is ActivityRow xx)
+        if (this is ActivityRow thisActivity)
         {
-          var yy = (ActivityRow)other;
-          return xx.item1 == yy.item1 && xx.item2.Equals((object)yy.item2, comp);
+          var otherActivity = (ActivityRow)other;
+          return thisActivity.item1 == otherActivity.item1 && thisActivity.item2.Equals((object)otherActivity.item2, comp);
         }
 
         return ((WbsRow)this).item == ((WbsRow)other).item;
@@ -258,11 +258,11 @@ namespace Da
         if (this.Tag != obj.Tag)
           return false;
 
-        if (this is ActivityRow xx)
+        if (this is ActivityRow thisActivity)
         {
-          var yy = (ActivityRow)obj;
+          var otherActivity = (ActivityRow)obj;
           // Compares item2 with F# ER equality, the semantics of the F# = operator.
-          return xx.item1 == yy.item1 && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(xx.item2, yy.item2);
+          return thisActivity.item1 == otherActivity.item1 && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(thisActivity.item2, otherActivity.item2);
         }
 
         return ((WbsRow)this).item == ((WbsRow)obj).item;
@@ -441,7 +441,7 @@ namespace Da
 
     /// <summary>
     /// Function object usable wherever an F# function from UnifiedWbsNode to string is expected; it
-    /// returns the node's ehz field.
+    /// returns the node's fullCode field.
     /// </summary>
     [System.Serializable]
     internal sealed class WbsNodeSelector : FSharpFunc<Types.UnifiedWbsNode, string>
@@ -451,9 +451,9 @@ namespace Da
       {
       }
 
-      public override string Invoke(Types.UnifiedWbsNode n)
+      public override string Invoke(Types.UnifiedWbsNode node)
       {
-        return n.ehz;
+        return node.fullCode;
       }
 
       /// <summary>
@@ -599,9 +599,9 @@ namespace Da
       /// </summary>
       public int CompareTo(object obj, System.Collections.IComparer comp)
       {
-        var tupledArg = (RelationshipColumnKind)obj;
+        var other = (RelationshipColumnKind)obj;
         int x = this._tag;
-        int y = tupledArg._tag;
+        int y = other._tag;
         if (x == y)
         {
           return 0;
@@ -617,8 +617,7 @@ namespace Da
       /// </summary>
       public int GetHashCode(System.Collections.IEqualityComparer comp)
       {
-        var tupledArg = this;
-        return tupledArg._tag;
+        return this._tag;
       }
 
       public override int GetHashCode()
@@ -633,9 +632,9 @@ namespace Da
       {
         if (obj is RelationshipColumnKind)
         {
-          var tupledArg = (RelationshipColumnKind)obj;
+          var other = (RelationshipColumnKind)obj;
           int x = this._tag;
-          int y = tupledArg._tag;
+          int y = other._tag;
           return x == y;
         }
         else

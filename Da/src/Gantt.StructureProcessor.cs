@@ -1,7 +1,7 @@
 /*
  * Reports export progress and outcome to a WPF view and runs the background work that filters,
  * sorts and groups schedule activities for the timeline chart. ExportVM raises PropertyChanged
- * through the F# event `ev` whenever its result properties change; StartExport and StopExport
+ * through its event `_propertyChanged` whenever its result properties change; StartExport and StopExport
  * bracket one export, and SetResult turns its outcome into a user-facing message. StructureRequest
  * and StructureUpdate are immutable values with F#-style structural equality and hashing.
  * StructureProcessor takes requests through a channel into a background task after
@@ -38,7 +38,7 @@ namespace Da
 				set
 				{
 					_resultMessage = value;
-					_ev?.Invoke(this, new PropertyChangedEventArgs("ResultMessage"));
+					_propertyChanged?.Invoke(this, new PropertyChangedEventArgs("ResultMessage"));
 				}
 			}
 
@@ -48,7 +48,7 @@ namespace Da
 				set
 				{
 					_resultMessageIsError = value;
-					_ev?.Invoke(this, new PropertyChangedEventArgs("ResultMessageIsError"));
+					_propertyChanged?.Invoke(this, new PropertyChangedEventArgs("ResultMessageIsError"));
 				}
 			}
 
@@ -153,8 +153,8 @@ namespace Da
 			/// INotifyPropertyChanged Event.
 			event PropertyChangedEventHandler INotifyPropertyChanged.PropertyChanged
 			{
-				add { _ev += value; }
-				remove { _ev -= value; }
+				add { _propertyChanged += value; }
+				remove { _propertyChanged -= value; }
 			}
 		}
 
@@ -384,11 +384,10 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					int i = actIdx * 1;
 					boolFilterBuffer[actIdx] =
-						(actStartIsWeaklyCritical.rawArrayUnsafe[i]
-						 || actFinishIsWeaklyCritical.rawArrayUnsafe[i]) &&
-						actInpArr.rawArrayUnsafe[i].isComputableActivity;
+						(actStartIsWeaklyCritical.rawArrayUnsafe[actIdx]
+						 || actFinishIsWeaklyCritical.rawArrayUnsafe[actIdx]) &&
+						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				// Reinterprets the bools as bytes without copying; each byte is 1 for a selected
 				// activity and 0 otherwise.
@@ -428,10 +427,9 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					int i = actIdx * 1;
 					boolFilterBuffer[actIdx] =
-						Math.Min(actStartTotalFloats.rawArrayUnsafe[i], actFinishTotalFloats.rawArrayUnsafe[i]) <= 0 &&
-						actInpArr.rawArrayUnsafe[i].isComputableActivity;
+						Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]) <= 0 &&
+						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
@@ -448,11 +446,10 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					int i = actIdx * 1;
-					int tf = Math.Min(actStartTotalFloats.rawArrayUnsafe[i], actFinishTotalFloats.rawArrayUnsafe[i]);
+					int tf = Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]);
 					boolFilterBuffer[actIdx] =
 						0 < tf && tf <= maxNearCriticalFloat &&
-						actInpArr.rawArrayUnsafe[i].isComputableActivity;
+						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
@@ -469,11 +466,10 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					int i = actIdx * 1;
-					int tf = Math.Min(actStartTotalFloats.rawArrayUnsafe[i], actFinishTotalFloats.rawArrayUnsafe[i]);
+					int tf = Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]);
 					boolFilterBuffer[actIdx] =
 						maxNearCriticalFloat < tf &&
-						actInpArr.rawArrayUnsafe[i].isComputableActivity;
+						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
@@ -487,7 +483,7 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					var act = actInpArr.rawArrayUnsafe[actIdx * 1];
+					var act = actInpArr.rawArrayUnsafe[actIdx];
 					boolFilterBuffer[actIdx] =
 						act.actualStart == int.MaxValue &&
 						act.isComputableActivity;
@@ -504,7 +500,7 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					var act = actInpArr.rawArrayUnsafe[actIdx * 1];
+					var act = actInpArr.rawArrayUnsafe[actIdx];
 					boolFilterBuffer[actIdx] =
 						act.actualStart < int.MaxValue &&
 						act.actualFinish == int.MaxValue &&
@@ -521,7 +517,7 @@ namespace Da
 				var actInpArr = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					var act = actInpArr.rawArrayUnsafe[actIdx * 1];
+					var act = actInpArr.rawArrayUnsafe[actIdx];
 					boolFilterBuffer[actIdx] =
 						act.actualFinish < int.MaxValue &&
 						act.isComputableActivity;
