@@ -305,7 +305,7 @@ namespace Da
         internal static Task<HashSet<int>> load_readExistingDatasetSnapshots(LoadedDataset loadedDataset, string databasePath, Guid datasetId) => Task.Run(() =>
         {
             var stored = Database.readDatasetSnapshots(new DatabaseMetadata(databasePath), datasetId);
-            var snapshots = loadedDataset.dcu.rawArrayUnsafe;
+            var snapshots = loadedDataset.snapshots.rawArrayUnsafe;
             return Enumerable.Range(0, snapshots.Length)
                 .Where(i => stored.Any(s => s.filePath == snapshots[i].filePath && s.projectId == snapshots[i].projectId)).ToHashSet();
         });
@@ -322,9 +322,9 @@ namespace Da
             var firstLoad = Database.writeDataset(appCtx.database, id, model.analysisSetName, path, loadTime,
                 snapshotsOf(model.rootNodes, model.inactiveNodes).Select(s => (s.snapshot.path, s.snapshot.xerId, s.isActive)));
             var unaligned = new Dictionary<int, int[]>();
-            foreach (var (snapshot, _) in loadedDataset.dcz.Where(count => !storedSnapshots.Contains(count.Item1)))
+            foreach (var (snapshot, _) in loadedDataset.unalignedCounts.Where(count => !storedSnapshots.Contains(count.Item1)))
             {
-                var activities = loadedDataset.dcx.rawArrayUnsafe[snapshot].Activities.rawArrayUnsafe;
+                var activities = loadedDataset.schedules.rawArrayUnsafe[snapshot].Activities.rawArrayUnsafe;
                 unaligned.Add(snapshot, Enumerable.Range(0, activities.Length).Where(i => isUnaligned(activities[i])).ToArray());
             }
             return Tuple.Create(new StoredDataset(id, 0, path, model.analysisSetName, firstLoad, loadTime), model.analysisSetName, loadedDataset, unaligned);
@@ -432,7 +432,7 @@ namespace Da
                 case 23: // SubmitUnalignedActivities
                     var toAlign = model.loadedDataset;
                     return continueAfterUnalignedActivitiesDialog(!model.alignActivities || toAlign.IsNone ? model
-                        : model.With(m => m._loadedDataset = Tuple.Create(toAlign.Value.Item1, toAlign.Value.Item2, alignUnalignedActivities(toAlign.Value.Item3) with { dda = true })), null);
+                        : model.With(m => m._loadedDataset = Tuple.Create(toAlign.Value.Item1, toAlign.Value.Item2, alignUnalignedActivities(toAlign.Value.Item3) with { alignActivities = true })), null);
                 case 26: // SubmitRdaConversion
                     var (storedDataset, datasetName, dataset) = model.loadedDataset.Value;
                     return Tuple.Create(withoutDialogs(model),

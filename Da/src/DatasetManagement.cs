@@ -62,7 +62,7 @@ namespace Da
                     continue;
                 }
 
-                var scheduleInfo = dataset.dcv.rawArrayUnsafe[sch_unalignedActivities.Key];
+                var scheduleInfo = dataset.snapshotInfos.rawArrayUnsafe[sch_unalignedActivities.Key];
                 items.Add(new SuperListBoxItem(
                     items.Count,
                     new
@@ -72,7 +72,7 @@ namespace Da
                         scheduleInfo.description
                     }, itemStylingBindingIndex_override: -1, overrideTemplateIdx: 0));
 
-                var schedule = dataset.dcx.rawArrayUnsafe[sch_unalignedActivities.Key];
+                var schedule = dataset.schedules.rawArrayUnsafe[sch_unalignedActivities.Key];
                 var unalignedActivitiesShownThisSchedule = 0;
                 var stringBuilderCache = new StringBuilder();
 
@@ -169,7 +169,7 @@ namespace Da
             var datasetName = model.loadedDataset.Value.Item2;
             var dataset = model.loadedDataset.Value.Item3;
 
-            var msg = dataset.dcy.Length == 0 ?
+            var msg = dataset.resourceDependentCounts.Length == 0 ?
                 Msg.NewExternal(
                     ExternalMsg.NewDatasetLoaded(
                         storedDataset,
@@ -217,16 +217,16 @@ namespace Da
 
             var items = new List<SuperListBoxItem>();
 
-            foreach (var i_and_unalignedCount in dataset.dcy)
+            foreach (var i_and_unalignedCount in dataset.resourceDependentCounts)
             {
                 items.Add(new SuperListBoxItem(items.Count, new
                 {
                     i_and_unalignedCount.Item2,
-                    dataset.dcv.rawArrayUnsafe[i_and_unalignedCount.Item1].name,
-                    dataset.dcv.rawArrayUnsafe[i_and_unalignedCount.Item1].description
+                    dataset.snapshotInfos.rawArrayUnsafe[i_and_unalignedCount.Item1].name,
+                    dataset.snapshotInfos.rawArrayUnsafe[i_and_unalignedCount.Item1].description
                 }, itemStylingBindingIndex_override: -1, overrideTemplateIdx: 0));
 
-                var schedule = dataset.dcx.rawArrayUnsafe[i_and_unalignedCount.Item1];
+                var schedule = dataset.schedules.rawArrayUnsafe[i_and_unalignedCount.Item1];
                 var shown = 0;
 
                 for (var i = 0; (i < schedule.Activities.rawArrayUnsafe.Length) && (shown < 10); i++)

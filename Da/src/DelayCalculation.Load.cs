@@ -33,23 +33,23 @@ namespace Da
         }
 
         /// <summary>
-        /// The snapshots ordered by data date (dcu), their infos (dcv), ids (dcw, from the file's
-        /// bytes and the project id) and schedules (dcx); the (snapshot index, count) pairs of
-        /// resource-dependent activities (dcy) and of activities not on whole hours (dcz), for the
-        /// snapshots that have any; whether activities are to be aligned (dda), the base date of the
-        /// schedules' minutes (ddb), the dataset's name (ddc) and how long loading took (ddd).
+        /// The snapshots ordered by data date, their infos, ids (from the file's bytes and the
+        /// project id) and schedules; the (snapshot index, count) pairs of resource-dependent
+        /// activities and of activities not on whole hours, for the snapshots that have any; whether
+        /// activities are to be aligned, the base date of the schedules' minutes, the dataset's name
+        /// and how long loading took.
         /// </summary>
         public sealed record LoadedDataset(
-            TypedIndexArray<SnapshotToLoad> dcu,
-            TypedIndexArray<ProjectInfoSDA> dcv,
-            TypedIndexArray<Guid> dcw,
-            TypedIndexArray<Schedule> dcx,
-            (int, int)[] dcy,
-            (int, int)[] dcz,
-            bool dda,
-            DateTime ddb,
-            string ddc,
-            TimeSpan ddd) : IStructuralEquatable
+            TypedIndexArray<SnapshotToLoad> snapshots,
+            TypedIndexArray<ProjectInfoSDA> snapshotInfos,
+            TypedIndexArray<Guid> snapshotIds,
+            TypedIndexArray<Schedule> schedules,
+            (int, int)[] resourceDependentCounts,
+            (int, int)[] unalignedCounts,
+            bool alignActivities,
+            DateTime baseDate,
+            string name,
+            TimeSpan loadingTime) : IStructuralEquatable
         {
             public bool Equals(LoadedDataset other) => other is not null && dbv(this, other, null);
 
@@ -122,18 +122,18 @@ namespace Da
 
         /// <summary>
         /// Moves the actual starts and finishes and the remaining durations of the unaligned
-        /// activities (dcz) to the nearest whole hour, a half hour going up.
+        /// activities (unalignedCounts) to the nearest whole hour, a half hour going up.
         /// </summary>
         public static LoadedDataset alignUnalignedActivities(LoadedDataset dataset) =>
-            dataset with { dcx = convertActivities(dataset.dcx, dataset.dcz, alignToWholeHours), dcz = Array.Empty<(int, int)>() };
+            dataset with { schedules = convertActivities(dataset.schedules, dataset.unalignedCounts, alignToWholeHours), unalignedCounts = Array.Empty<(int, int)>() };
 
-        /// <summary>Makes the resource-dependent activities (dcy) task-dependent: the engine schedules both on the activity's calendar.</summary>
+        /// <summary>Makes the resource-dependent activities (resourceDependentCounts) task-dependent: the engine schedules both on the activity's calendar.</summary>
         public static LoadedDataset convertResourceDependentActivities(LoadedDataset dataset) =>
             dataset with
             {
-                dcx = convertActivities(dataset.dcx, dataset.dcy,
+                schedules = convertActivities(dataset.schedules, dataset.resourceDependentCounts,
                     activity => activity.ActivityType == ActivityType.ResourceDependent ? activity with { ActivityType = ActivityType.TaskDependent } : activity),
-                dcy = Array.Empty<(int, int)>(),
+                resourceDependentCounts = Array.Empty<(int, int)>(),
             };
 
         /// <summary>An actual start or finish off the hour, or a remaining duration that is not whole hours.</summary>

@@ -130,8 +130,8 @@ namespace Da
         /// <summary>The dataset's snapshots under one set of ids.</summary>
         public static UnifiedDataset unify(LoadedDataset loaded)
         {
-            DateTime baseDate = loaded.ddb;
-            Schedule[] schedules = loaded.dcx.rawArrayUnsafe;
+            DateTime baseDate = loaded.baseDate;
+            Schedule[] schedules = loaded.schedules.rawArrayUnsafe;
             int numSnapshots = schedules.Length;
 
             // activities by code, with their names and the union of their predecessors, in order of appearance
@@ -316,11 +316,11 @@ namespace Da
                 var unifiedSchedule = new Schedule(schedule.Project, new TypedIndexArray<Activity>(unifiedActs), new TypedIndexArray<Relationship>(rels), schedule.WbsNodes,
                     extRels.Select(ext => ext with { SuccActId = globalActIdByActCode[schedule.Activities.rawArrayUnsafe[ext.SuccActId].Code] }).ToArray(), schedule.Calendars);
                 string[] counted(IEnumerable<(int, int)> counts, string what) => counts.Where(c => c.Item1 == s).Select(c => $"{c.Item2} {what}").ToArray();
-                snapshots[s] = new UnifiedSnapshot(s, loaded.dcu.rawArrayUnsafe[s], unifiedSchedule, exists, relExists,
+                snapshots[s] = new UnifiedSnapshot(s, loaded.snapshots.rawArrayUnsafe[s], unifiedSchedule, exists, relExists,
                     new TypedIndexArray<int>(nameIds), new TypedIndexArray<int>(wbsIds), new TypedIndexArray<int>(ordinals),
                     dateTimeToMin(baseDate, schedule.Project.DataDate.Value), new TypedIndexArray<int>(finishes),
                     schedule.Project.CurrentFinish.IsSome ? FSharpValueOption<int>.NewValueSome(dateTimeToMin(baseDate, schedule.Project.CurrentFinish.Value)) : FSharpValueOption<int>.ValueNone,
-                    new TypedIndexArray<int>(remaining), counted(loaded.dcy, "resource-dependent activities"), counted(loaded.dcz, "activities not on whole hours"), versionsBySnapshot[s]);
+                    new TypedIndexArray<int>(remaining), counted(loaded.resourceDependentCounts, "resource-dependent activities"), counted(loaded.unalignedCounts, "activities not on whole hours"), versionsBySnapshot[s]);
             }
 
             var wbsNodes = globalNodesById.OrderBy(pair => pair.Key).Select(pair => pair.Value).ToArray();
@@ -330,7 +330,7 @@ namespace Da
             var data = new UnifiedScheduleData(network, new TypedIndexArray<UnifiedWbsNode>(wbsNodes), new TypedIndexArray<string>(wbsNames),
                 new TypedIndexArray<int>(activityWbsNodeIds), new TypedIndexArray<int>(activityCalendarIds), new TypedIndexArray<UnifiedCalendar>(unifiedCalendars),
                 new TypedIndexArray<UnifiedCalendarVersion>(calendarVersions.ToArray()), new TypedIndexArray<(int, ExternalRelationshipWithDrivingDate)[]>(externals));
-            return new UnifiedDataset(baseDate, loaded.ddc, new TypedIndexArray<UnifiedSnapshot>(snapshots),
+            return new UnifiedDataset(baseDate, loaded.name, new TypedIndexArray<UnifiedSnapshot>(snapshots),
                 new UnifiedSchedule<ProcessedCalendar>(data, new TypedIndexArray<ProcessedCalendar>(processedCalendars.ToArray())));
         }
 

@@ -8,9 +8,9 @@ namespace Da {
   public static partial class DelayCalculation {
     internal static int dbt(System.Collections.IEqualityComparer comp, global::Da.DelayCalculation.LoadedDataset @this, Unit unitVar) {
       var hash = 0;
-      hash = -1640531527 + (GenericHashWithComparerIntrinsic<TimeSpan>(comp, @this.ddd) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<TimeSpan>(comp, @this.loadingTime) + ((hash << 6) + (hash >> 2)));
       var seed = -1640531527;
-      var text = @this.ddc;
+      var text = @this.name;
       int textHash;
       if (text == null) {
         textHash = 0;
@@ -19,26 +19,26 @@ namespace Da {
         textHash = text.GetHashCode();
       }
       hash = seed + (textHash + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + (GenericHashWithComparerIntrinsic<DateTime>(comp, @this.ddb) + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + ((@this.dda ? 1 : 0) + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + (GenericHashWithComparerIntrinsic<(int, int)[]>(comp, @this.dcz) + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + (GenericHashWithComparerIntrinsic<(int, int)[]>(comp, @this.dcy) + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(comp, @this.dcx) + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(comp, @this.dcw) + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(comp, @this.dcv) + ((hash << 6) + (hash >> 2)));
-      return -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(comp, @this.dcu) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<DateTime>(comp, @this.baseDate) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + ((@this.alignActivities ? 1 : 0) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<(int, int)[]>(comp, @this.unalignedCounts) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<(int, int)[]>(comp, @this.resourceDependentCounts) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(comp, @this.schedules) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(comp, @this.snapshotIds) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(comp, @this.snapshotInfos) + ((hash << 6) + (hash >> 2)));
+      return -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(comp, @this.snapshots) + ((hash << 6) + (hash >> 2)));
     }
 
     internal static bool dbu(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset that, System.Collections.IEqualityComparer comp, Unit unitVar) {
-      if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(comp, @this.dcu, that.dcu) && GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(comp, @this.dcv, that.dcv)) {
-        if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(comp, @this.dcw, that.dcw)) {
-          if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(comp, @this.dcx, that.dcx)) {
-            if (GenericEqualityWithComparerIntrinsic<(int, int)[]>(comp, @this.dcy, that.dcy)) {
-              if (GenericEqualityWithComparerIntrinsic<(int, int)[]>(comp, @this.dcz, that.dcz)) {
-                if (@this.dda == that.dda) {
-                  if (DateTime.Equals(@this.ddb, that.ddb)) {
-                    if (string.Equals(@this.ddc, that.ddc)) {
-                      return GenericEqualityWithComparerIntrinsic<TimeSpan>(comp, @this.ddd, that.ddd);
+      if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(comp, @this.snapshots, that.snapshots) && GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(comp, @this.snapshotInfos, that.snapshotInfos)) {
+        if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(comp, @this.snapshotIds, that.snapshotIds)) {
+          if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(comp, @this.schedules, that.schedules)) {
+            if (GenericEqualityWithComparerIntrinsic<(int, int)[]>(comp, @this.resourceDependentCounts, that.resourceDependentCounts)) {
+              if (GenericEqualityWithComparerIntrinsic<(int, int)[]>(comp, @this.unalignedCounts, that.unalignedCounts)) {
+                if (@this.alignActivities == that.alignActivities) {
+                  if (DateTime.Equals(@this.baseDate, that.baseDate)) {
+                    if (string.Equals(@this.name, that.name)) {
+                      return GenericEqualityWithComparerIntrinsic<TimeSpan>(comp, @this.loadingTime, that.loadingTime);
                     }
 
                     return false;
@@ -66,16 +66,16 @@ namespace Da {
     }
 
     internal static bool dbv(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset obj, Unit unitVar) {
-      if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(@this.dcu, obj.dcu)) {
-        if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(@this.dcv, obj.dcv)) {
-          if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(@this.dcw, obj.dcw)) {
-            if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(@this.dcx, obj.dcx)) {
-              if (GenericEqualityERIntrinsic<(int, int)[]>(@this.dcy, obj.dcy)) {
-                if (GenericEqualityERIntrinsic<(int, int)[]>(@this.dcz, obj.dcz)) {
-                  if (@this.dda == obj.dda) {
-                    if (DateTime.Equals(@this.ddb, obj.ddb)) {
-                      if (string.Equals(@this.ddc, obj.ddc)) {
-                        return GenericEqualityERIntrinsic<TimeSpan>(@this.ddd, obj.ddd);
+      if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(@this.snapshots, obj.snapshots)) {
+        if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(@this.snapshotInfos, obj.snapshotInfos)) {
+          if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(@this.snapshotIds, obj.snapshotIds)) {
+            if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(@this.schedules, obj.schedules)) {
+              if (GenericEqualityERIntrinsic<(int, int)[]>(@this.resourceDependentCounts, obj.resourceDependentCounts)) {
+                if (GenericEqualityERIntrinsic<(int, int)[]>(@this.unalignedCounts, obj.unalignedCounts)) {
+                  if (@this.alignActivities == obj.alignActivities) {
+                    if (DateTime.Equals(@this.baseDate, obj.baseDate)) {
+                      if (string.Equals(@this.name, obj.name)) {
+                        return GenericEqualityERIntrinsic<TimeSpan>(@this.loadingTime, obj.loadingTime);
                       }
 
                       return false;

@@ -87,10 +87,10 @@ public class DatasetDialogTests
         var loaded = (ExternalMsg.DatasetLoaded)((Msg.External)Run(Msg.SubmitRdaConversion, m => m.IsExternal)).Item;
 
         var dataset = loaded.Item3;
-        Assert.Equal(new[] { "demo-1.xer", "demo-3.xer" }, dataset.dcu.rawArrayUnsafe.Select(s => Path.GetFileName(s.filePath)));
-        Assert.True(dataset.dda);
-        Assert.Empty(dataset.dcy);
-        var activities = dataset.dcx.rawArrayUnsafe.SelectMany(schedule => schedule.Activities.rawArrayUnsafe).ToArray();
+        Assert.Equal(new[] { "demo-1.xer", "demo-3.xer" }, dataset.snapshots.rawArrayUnsafe.Select(s => Path.GetFileName(s.filePath)));
+        Assert.True(dataset.alignActivities);
+        Assert.Empty(dataset.resourceDependentCounts);
+        var activities = dataset.schedules.rawArrayUnsafe.SelectMany(schedule => schedule.Activities.rawArrayUnsafe).ToArray();
         Assert.All(activities.Where(a => a.Code == "A1010"), design => Assert.Equal(0, design.ActualStart.Value.Minute));
         Assert.All(activities.Where(a => a.Code == "A1030"), procure => Assert.Equal(ActivityType.TaskDependent, procure.ActivityType));
         Assert.Equal("demo-1", loaded.datasetName);

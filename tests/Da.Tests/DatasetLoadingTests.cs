@@ -27,24 +27,24 @@ public class DatasetLoadingTests
     }
 
     static Activity Find(LoadedDataset dataset, int snapshot, string code) =>
-        dataset.dcx.rawArrayUnsafe[snapshot].Activities.rawArrayUnsafe.Single(activity => activity.Code == code);
+        dataset.schedules.rawArrayUnsafe[snapshot].Activities.rawArrayUnsafe.Single(activity => activity.Code == code);
 
     [Fact]
     public void LoadsTheSnapshotsInDataDateOrder()
     {
         var dataset = Load();
 
-        Assert.Equal(new[] { Snapshot(1), Snapshot(2), Snapshot(3) }, dataset.dcu.rawArrayUnsafe);
+        Assert.Equal(new[] { Snapshot(1), Snapshot(2), Snapshot(3) }, dataset.snapshots.rawArrayUnsafe);
         Assert.Equal(new[] { "demo-1.xer, data date 2024-01-08 08:00", "demo-2.xer, data date 2024-01-15 08:00", "demo-3.xer, data date 2024-01-22 08:00" },
-            dataset.dcv.rawArrayUnsafe.Select(info => info.description));
-        Assert.All(dataset.dcv.rawArrayUnsafe, info => Assert.Equal("DEMO", info.name));
-        Assert.Equal(new[] { 6, 6, 6 }, dataset.dcx.rawArrayUnsafe.Select(schedule => schedule.Activities.rawArrayUnsafe.Length));
-        Assert.Single(dataset.dcx.rawArrayUnsafe[0].ExternalRelationships);
-        Assert.Equal(3, dataset.dcw.rawArrayUnsafe.Distinct().Count());
-        Assert.Equal(new[] { (0, 1), (1, 1), (2, 1) }, dataset.dcy);
-        Assert.Equal(new[] { (0, 1), (1, 2), (2, 1) }, dataset.dcz);
-        Assert.Equal((true, baseDate, "Demo"), (dataset.dda, dataset.ddb, dataset.ddc));
-        Assert.Equal(dataset.dcw.rawArrayUnsafe, Load().dcw.rawArrayUnsafe);
+            dataset.snapshotInfos.rawArrayUnsafe.Select(info => info.description));
+        Assert.All(dataset.snapshotInfos.rawArrayUnsafe, info => Assert.Equal("DEMO", info.name));
+        Assert.Equal(new[] { 6, 6, 6 }, dataset.schedules.rawArrayUnsafe.Select(schedule => schedule.Activities.rawArrayUnsafe.Length));
+        Assert.Single(dataset.schedules.rawArrayUnsafe[0].ExternalRelationships);
+        Assert.Equal(3, dataset.snapshotIds.rawArrayUnsafe.Distinct().Count());
+        Assert.Equal(new[] { (0, 1), (1, 1), (2, 1) }, dataset.resourceDependentCounts);
+        Assert.Equal(new[] { (0, 1), (1, 2), (2, 1) }, dataset.unalignedCounts);
+        Assert.Equal((true, baseDate, "Demo"), (dataset.alignActivities, dataset.baseDate, dataset.name));
+        Assert.Equal(dataset.snapshotIds.rawArrayUnsafe, Load().snapshotIds.rawArrayUnsafe);
     }
 
     [Fact]
@@ -53,7 +53,7 @@ public class DatasetLoadingTests
         var dataset = Load();
         var aligned = alignUnalignedActivities(dataset);
 
-        Assert.Empty(aligned.dcz);
+        Assert.Empty(aligned.unalignedCounts);
         Assert.All(new[] { 0, 1, 2 }, snapshot => Assert.Equal(new DateTime(2024, 1, 1, 9, 0, 0), Find(aligned, snapshot, "A1010").ActualStart.Value));
         Assert.Equal(24 * 60, Find(aligned, 1, "A1030").RemainingDuration);
         Assert.Equal(new DateTime(2024, 1, 10, 16, 0, 0), Find(aligned, 1, "A1010").ActualFinish.Value);
@@ -65,7 +65,7 @@ public class DatasetLoadingTests
     {
         var converted = convertResourceDependentActivities(Load());
 
-        Assert.Empty(converted.dcy);
+        Assert.Empty(converted.resourceDependentCounts);
         Assert.All(new[] { 0, 1, 2 }, snapshot => Assert.Equal(ActivityType.TaskDependent, Find(converted, snapshot, "A1030").ActivityType));
         Assert.Equal(ActivityType.StartMilestone, Find(converted, 0, "A1000").ActivityType);
     }
@@ -85,7 +85,7 @@ public class DatasetLoadingTests
     public void EqualityWithAComparerComparesTheSnapshots()
     {
         var dataset = Load();
-        var other = dataset with { dcu = new TypedIndexArray<SnapshotToLoad>(dataset.dcu.rawArrayUnsafe.Reverse().ToArray()) };
+        var other = dataset with { snapshots = new TypedIndexArray<SnapshotToLoad>(dataset.snapshots.rawArrayUnsafe.Reverse().ToArray()) };
 
         Assert.False(((IStructuralEquatable)dataset).Equals(other, LanguagePrimitives.GenericEqualityComparer));
         Assert.True(((IStructuralEquatable)dataset).Equals(dataset with { }, LanguagePrimitives.GenericEqualityComparer));
