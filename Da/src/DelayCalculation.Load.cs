@@ -51,17 +51,17 @@ namespace Da
             string name,
             TimeSpan loadingTime) : IStructuralEquatable
         {
-            public bool Equals(LoadedDataset other) => other is not null && dbv(this, other, null);
+            public bool Equals(LoadedDataset other) => other is not null && loadedDatasetEquals(this, other, null);
 
-            public override int GetHashCode() => dbt(LanguagePrimitives.GenericEqualityComparer, this, null);
+            public override int GetHashCode() => loadedDatasetHash(LanguagePrimitives.GenericEqualityComparer, this, null);
 
-            public bool Equals(object other, IEqualityComparer comparer) => other is LoadedDataset that && dbu(this, that, comparer, null);
+            public bool Equals(object other, IEqualityComparer comparer) => other is LoadedDataset that && loadedDatasetEqualsWithComparer(this, that, comparer, null);
 
-            public int GetHashCode(IEqualityComparer comparer) => dbt(comparer, this, null);
+            public int GetHashCode(IEqualityComparer comparer) => loadedDatasetHash(comparer, this, null);
         }
 
-        /// <summary>An activity as the unification sees it: its code (dep), its names (deq) and its predecessors with the relationship types (des).</summary>
-        public sealed record UnificationActivity(string dep, List<string> deq, List<(UnificationActivity, RelationshipType)> des);
+        /// <summary>An activity as the unification sees it: its code, its names and its predecessors with the relationship types.</summary>
+        public sealed record UnificationActivity(string code, List<string> names, List<(UnificationActivity, RelationshipType)> predecessors);
 
         /// <summary>The base date of every loaded dataset (minute 0 of its schedules), fixed before the dates that XER files hold.</summary>
         public static readonly DateTime baseDate = new DateTime(1990, 1, 1);
@@ -189,11 +189,11 @@ namespace Da
         };
 
         /// <summary>Orders WBS child node ids by short code, then by id.</summary>
-        internal sealed class aru : OptimizedClosures.FSharpFunc<int, int, int>
+        internal sealed class WbsChildOrder : OptimizedClosures.FSharpFunc<int, int, int>
         {
             readonly TypedIndexArray<WbsNode> nodes;
 
-            internal aru(TypedIndexArray<WbsNode> nodes) => this.nodes = nodes;
+            internal WbsChildOrder(TypedIndexArray<WbsNode> nodes) => this.nodes = nodes;
 
             public override int Invoke(int a, int b)
             {
@@ -202,22 +202,22 @@ namespace Da
             }
         }
 
-        /// <summary>A date as minutes from baseDate (Calendars.dateTimeToMin); arx..asa are the same closure for each date of dca.</summary>
-        internal class arw : FSharpFunc<DateTime, int>
+        /// <summary>A date as minutes from baseDate (Calendars.dateTimeToMin); RemainingStartToMinutes..ActualFinishToMinutes are the same closure for each date of externalRelationshipWithDrivingDate.</summary>
+        internal class DateToMinutes : FSharpFunc<DateTime, int>
         {
             readonly DateTime baseDate;
 
-            internal arw(DateTime baseDate) => this.baseDate = baseDate;
+            internal DateToMinutes(DateTime baseDate) => this.baseDate = baseDate;
 
             public override int Invoke(DateTime date) => Calendars.dateTimeToMin(baseDate, date);
         }
 
-        internal sealed class arx(DateTime baseDate) : arw(baseDate);
+        internal sealed class RemainingStartToMinutes(DateTime baseDate) : DateToMinutes(baseDate);
 
-        internal sealed class ary(DateTime baseDate) : arw(baseDate);
+        internal sealed class RemainingFinishToMinutes(DateTime baseDate) : DateToMinutes(baseDate);
 
-        internal sealed class arz(DateTime baseDate) : arw(baseDate);
+        internal sealed class ActualStartToMinutes(DateTime baseDate) : DateToMinutes(baseDate);
 
-        internal sealed class asa(DateTime baseDate) : arw(baseDate);
+        internal sealed class ActualFinishToMinutes(DateTime baseDate) : DateToMinutes(baseDate);
     }
 }

@@ -1,6 +1,6 @@
 /*
  * The analysis of a loaded dataset: its snapshots unified under one set of activity,
- * relationship, WBS and calendar ids (DelayCalculation.cs.cs's dbx, dbz and dca), cut into
+ * relationship, WBS and calendar ids (DelayCalculation.cs.cs's unifyWbsNode, unifyActivity and externalRelationshipWithDrivingDate), cut into
  * periods between consecutive snapshots, each period simulated (Simulation.simulateDiff), and the
  * timeline of the results; reanalysis reruns the simulation on the unified snapshots with another
  * target or near-critical threshold.
@@ -107,10 +107,10 @@ namespace Da
             var index = new Dictionary<UnificationActivity, int>(ReferenceEqualityComparer.Instance);
             for (int i = 0; i < activities.Count; i++)
                 index.Add(activities[i], i);
-            var predCounts = activities.Select(act => act.des.Count).ToArray();
+            var predCounts = activities.Select(act => act.predecessors.Count).ToArray();
             var succs = activities.Select(_ => new List<int>()).ToArray();
             for (int i = 0; i < activities.Count; i++)
-                foreach (var (pred, _) in activities[i].des)
+                foreach (var (pred, _) in activities[i].predecessors)
                     succs[index[pred]].Add(i);
             var ready = new Queue<int>(Enumerable.Range(0, activities.Count).Where(i => predCounts[i] == 0));
             var order = new List<UnificationActivity>();
@@ -123,7 +123,7 @@ namespace Da
                         ready.Enqueue(succ);
             }
             if (order.Count < activities.Count)
-                throw new InvalidOperationException("the snapshots' relationships together form a cycle: " + string.Join(", ", activities.Where((_, i) => predCounts[i] > 0).Select(act => act.dep)));
+                throw new InvalidOperationException("the snapshots' relationships together form a cycle: " + string.Join(", ", activities.Where((_, i) => predCounts[i] > 0).Select(act => act.code)));
             return order;
         }
 
@@ -148,8 +148,8 @@ namespace Da
                         byCode.Add(act.Code, unified);
                         appearance.Add(unified);
                     }
-                    if (!unified.deq.Contains(act.Name))
-                        unified.deq.Add(act.Name);
+                    if (!unified.names.Contains(act.Name))
+                        unified.names.Add(act.Name);
                 }
             }
             foreach (Schedule schedule in schedules)
@@ -158,11 +158,11 @@ namespace Da
                 {
                     Activity pred = schedule.Activities.rawArrayUnsafe[rel.PredActId], succ = schedule.Activities.rawArrayUnsafe[rel.SuccActId];
                     if (isScheduled(pred) && isScheduled(succ) && predKeys.Add((pred.Code, succ.Code, rel.RelType)))
-                        byCode[succ.Code].des.Add((byCode[pred.Code], rel.RelType));
+                        byCode[succ.Code].predecessors.Add((byCode[pred.Code], rel.RelType));
                 }
             }
 
-            // global ids in the engine's order (dbz)
+            // global ids in the engine's order (unifyActivity)
             List<UnificationActivity> ordered = topologicalOrder(appearance);
             int numActs = ordered.Count, numRels = predKeys.Count;
             var activityNames = new Drarotro.Helpers.AutoIncrementDictionary<(int, string)>();
@@ -174,7 +174,7 @@ namespace Da
             var actCodes = new string[numActs];
             FSharpRef<int> nextActId = new(0), nextRelId = new(0);
             foreach (var act in ordered)
-                dbz(activityNames, globalActIdByActCode, globalRelIdByGlobalActIds, predRels, predHandles, deferred, actCodes, nextActId, nextRelId, act);
+                unifyActivity(activityNames, globalActIdByActCode, globalRelIdByGlobalActIds, predRels, predHandles, deferred, actCodes, nextActId, nextRelId, act);
             foreach (var (relId, predCode, succId, relType) in deferred)
             {
                 int predId = globalActIdByActCode[predCode];
@@ -197,7 +197,7 @@ namespace Da
             var network = new UnifiedNetwork(new TypedIndexArray<string>(actCodes), new TypedIndexArray<string>(names),
                 new TypedIndexArray<RelsHandle>(predHandles), new TypedIndexArray<UnifiedRel>(predRels), new TypedIndexArray<RelsHandle>(succHandles), succRels);
 
-            // WBS by full code (dbx), calendars by index
+            // WBS by full code (unifyWbsNode), calendars by index
             var fullCodeToNodeGlobalId = new Drarotro.Helpers.AutoIncrementDictionary<string>();
             var globalNodesById = new Dictionary<int, UnifiedWbsNode>();
             var wbsNodeNames = new Drarotro.Helpers.AutoIncrementDictionary<string>();
@@ -207,7 +207,7 @@ namespace Da
             var versionsBySnapshot = new TypedIndexArray<UnifiedCalendarVersion>[numSnapshots];
             for (int s = 0; s < numSnapshots; s++)
             {
-                // the project node, which the reader leaves out, as the one root dbx expects (full code "*")
+                // the project node, which the reader leaves out, as the one root unifyWbsNode expects (full code "*")
                 var read = schedules[s].WbsNodes.rawArrayUnsafe;
                 var project = schedules[s].Project;
                 var nodes = new TypedIndexArray<WbsNode>(read.Select(node => node.ParentNodeId.IsSome ? node : node with { ParentNodeId = FSharpValueOption<int>.NewValueSome(read.Length) })
@@ -218,7 +218,7 @@ namespace Da
                 nodeGlobalIdsBySnapshot[s] = new TypedIndexArray<int>(new int[nodes.rawArrayUnsafe.Length]);
                 var fullCodes = new TypedIndexArray<string>(new string[nodes.rawArrayUnsafe.Length]);
                 foreach (var root in nodes.rawArrayUnsafe.Where(node => node.ParentNodeId.IsNone))
-                    dbx(fullCodeToNodeGlobalId, globalNodesById, wbsNodeNames, nodes, childIds, fullCodes, nodeGlobalIdsBySnapshot[s], root);
+                    unifyWbsNode(fullCodeToNodeGlobalId, globalNodesById, wbsNodeNames, nodes, childIds, fullCodes, nodeGlobalIdsBySnapshot[s], root);
 
                 var calendars = schedules[s].Calendars.Value.rawArrayUnsafe;
                 versionsBySnapshot[s] = new TypedIndexArray<UnifiedCalendarVersion>(calendars.Select((calendar, k) =>
@@ -311,7 +311,7 @@ namespace Da
                     var drivingDate = date.IsNone ? FSharpValueOption<int>.ValueNone : FSharpValueOption<int>.NewValueSome(
                         drivingDateOfLag(dateTimeToMin(baseDate, date.Value), ext.lag, calendars.rawArrayUnsafe[calId]));
                     var extProj = new ProjectInfo(ext.ExternalProjectId, "", FSharpValueOption<DateTime>.ValueNone, schedule.Project.SourceFilePath);
-                    return (actId, dca(baseDate, extProj, FSharpValueOption<int>.NewValueSome(calId), drivingDate, ext));
+                    return (actId, externalRelationshipWithDrivingDate(baseDate, extProj, FSharpValueOption<int>.NewValueSome(calId), drivingDate, ext));
                 }).ToArray();
                 var unifiedSchedule = new Schedule(schedule.Project, new TypedIndexArray<Activity>(unifiedActs), new TypedIndexArray<Relationship>(rels), schedule.WbsNodes,
                     extRels.Select(ext => ext with { SuccActId = globalActIdByActCode[schedule.Activities.rawArrayUnsafe[ext.SuccActId].Code] }).ToArray(), schedule.Calendars);

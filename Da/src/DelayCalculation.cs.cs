@@ -6,7 +6,7 @@ namespace Da {
 
   [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Module)]
   public static partial class DelayCalculation {
-    internal static int dbt(System.Collections.IEqualityComparer comp, global::Da.DelayCalculation.LoadedDataset @this, Unit unitVar) {
+    internal static int loadedDatasetHash(System.Collections.IEqualityComparer comp, global::Da.DelayCalculation.LoadedDataset @this, Unit unitVar) {
       var hash = 0;
       hash = -1640531527 + (GenericHashWithComparerIntrinsic<TimeSpan>(comp, @this.loadingTime) + ((hash << 6) + (hash >> 2)));
       var seed = -1640531527;
@@ -29,7 +29,7 @@ namespace Da {
       return -1640531527 + (GenericHashWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(comp, @this.snapshots) + ((hash << 6) + (hash >> 2)));
     }
 
-    internal static bool dbu(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset that, System.Collections.IEqualityComparer comp, Unit unitVar) {
+    internal static bool loadedDatasetEqualsWithComparer(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset that, System.Collections.IEqualityComparer comp, Unit unitVar) {
       if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(comp, @this.snapshots, that.snapshots) && GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(comp, @this.snapshotInfos, that.snapshotInfos)) {
         if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(comp, @this.snapshotIds, that.snapshotIds)) {
           if (GenericEqualityWithComparerIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(comp, @this.schedules, that.schedules)) {
@@ -65,7 +65,7 @@ namespace Da {
       return false;
     }
 
-    internal static bool dbv(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset obj, Unit unitVar) {
+    internal static bool loadedDatasetEquals(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset obj, Unit unitVar) {
       if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(@this.snapshots, obj.snapshots)) {
         if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(@this.snapshotInfos, obj.snapshotInfos)) {
           if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(@this.snapshotIds, obj.snapshotIds)) {
@@ -105,7 +105,7 @@ namespace Da {
       return false;
     }
 
-    internal static void dbx(global::Drarotro.Helpers.AutoIncrementDictionary<string> fullCodeToNodeGlobalId, Dictionary<int, Types.UnifiedWbsNode> globalNodesById, global::Drarotro.Helpers.AutoIncrementDictionary<string> wbsNodeNames, global::UtilFs.Collections.TypedIndexArray<global::Drarotro.WbsNode> nodes, global::UtilFs.Collections.TypedIndexArray<global::System.Collections.Generic.List<int>> nodeIdToChildIds, global::UtilFs.Collections.TypedIndexArray<string> fullCodes, global::UtilFs.Collections.TypedIndexArray<int> nodeScheduleIdToGlobalId, global::Drarotro.WbsNode node) {
+    internal static void unifyWbsNode(global::Drarotro.Helpers.AutoIncrementDictionary<string> fullCodeToNodeGlobalId, Dictionary<int, Types.UnifiedWbsNode> globalNodesById, global::Drarotro.Helpers.AutoIncrementDictionary<string> wbsNodeNames, global::UtilFs.Collections.TypedIndexArray<global::Drarotro.WbsNode> nodes, global::UtilFs.Collections.TypedIndexArray<global::System.Collections.Generic.List<int>> nodeIdToChildIds, global::UtilFs.Collections.TypedIndexArray<string> fullCodes, global::UtilFs.Collections.TypedIndexArray<int> nodeScheduleIdToGlobalId, global::Drarotro.WbsNode node) {
       string fullCode;
       var parentNodeId = node.ParentNodeId;
       if (parentNodeId.Tag == 0) {
@@ -142,12 +142,12 @@ namespace Da {
 
       var id3 = node.Id;
       var list = nodeIdToChildIds.rawArrayUnsafe[id3];
-      list.Sort(new aru(nodes).Invoke);
+      list.Sort(new WbsChildOrder(nodes).Invoke);
       var enumerator = list.GetEnumerator();
       try {
         while (enumerator.MoveNext()) {
           var childId = enumerator.Current;
-          dbx(fullCodeToNodeGlobalId, globalNodesById, wbsNodeNames, nodes, nodeIdToChildIds, fullCodes, nodeScheduleIdToGlobalId, nodes.rawArrayUnsafe[childId]);
+          unifyWbsNode(fullCodeToNodeGlobalId, globalNodesById, wbsNodeNames, nodes, nodeIdToChildIds, fullCodes, nodeScheduleIdToGlobalId, nodes.rawArrayUnsafe[childId]);
         }
       }
       finally {
@@ -155,35 +155,35 @@ namespace Da {
       }
     }
 
-    internal static void dbz(global::Drarotro.Helpers.AutoIncrementDictionary<(int, string)> activityNames, Dictionary<string, int> globalActIdByActCode, Dictionary<(int, int, global::Drarotro.RelationshipType), int> globalRelIdByGlobalActIds, Types.UnifiedRel[] globalPredRels, Types.RelsHandle[] globalPredHandles, List<(int, string, int, global::Drarotro.RelationshipType)> deferredPredRels, string[] actCodes, FSharpRef<int> nextGlobalActId, FSharpRef<int> nextGlobalRelId, global::Da.DelayCalculation.UnificationActivity act) {
-      globalActIdByActCode.Add(act.dep, nextGlobalActId.contents);
-      globalPredHandles[nextGlobalActId.contents] = new Types.RelsHandle(nextGlobalRelId.contents, act.des.Count);
-      actCodes[nextGlobalActId.contents] = act.dep;
-      foreach (var name in act.deq) {
+    internal static void unifyActivity(global::Drarotro.Helpers.AutoIncrementDictionary<(int, string)> activityNames, Dictionary<string, int> globalActIdByActCode, Dictionary<(int, int, global::Drarotro.RelationshipType), int> globalRelIdByGlobalActIds, Types.UnifiedRel[] globalPredRels, Types.RelsHandle[] globalPredHandles, List<(int, string, int, global::Drarotro.RelationshipType)> deferredPredRels, string[] actCodes, FSharpRef<int> nextGlobalActId, FSharpRef<int> nextGlobalRelId, global::Da.DelayCalculation.UnificationActivity act) {
+      globalActIdByActCode.Add(act.code, nextGlobalActId.contents);
+      globalPredHandles[nextGlobalActId.contents] = new Types.RelsHandle(nextGlobalRelId.contents, act.predecessors.Count);
+      actCodes[nextGlobalActId.contents] = act.code;
+      foreach (var name in act.names) {
         var nameId = activityNames.GetOrIncrement((nextGlobalActId.contents, name));
       }
 
-      for (var i = 0; i <= act.des.Count - 1; i++) {
-        var pred = act.des[i];
+      for (var i = 0; i <= act.predecessors.Count - 1; i++) {
+        var pred = act.predecessors[i];
         var relType = pred.Item2;
         var predActivity = pred.Item1;
         var relId = nextGlobalRelId.contents + i * 1;
-        var predGlobalId = UtilFs.General.__neced109b72586d28fcac4bd5(globalActIdByActCode, predActivity.dep);
+        var predGlobalId = UtilFs.General.__neced109b72586d28fcac4bd5(globalActIdByActCode, predActivity.code);
         if (predGlobalId.Tag != 0) {
           globalRelIdByGlobalActIds.Add((predGlobalId.Item, nextGlobalActId.contents, relType), relId);
           globalPredRels[relId] = new Types.UnifiedRel(relId, predGlobalId.Item, nextGlobalActId.contents, relType);
         }
         else {
-          deferredPredRels.Add((relId, predActivity.dep, nextGlobalActId.contents, relType));
+          deferredPredRels.Add((relId, predActivity.code, nextGlobalActId.contents, relType));
         }
       }
 
       nextGlobalActId.contents += 1;
-      nextGlobalRelId.contents += act.des.Count * 1;
+      nextGlobalRelId.contents += act.predecessors.Count * 1;
     }
 
-    internal static Types.ExternalRelationshipWithDrivingDate dca(DateTime baseDate, Drarotro.ProjectInfo extProj, FSharpValueOption<int> extCal, FSharpValueOption<int> drivingDate, Drarotro.ExternalRelationship extRel) {
-      return new Types.ExternalRelationshipWithDrivingDate(extProj.ProjectId, extProj.ProjectName, ValueOption.Map<DateTime, int>(new arw(baseDate), extProj.DataDate), extRel.externalActivityId, extRel.externalActivityName, ValueOption.Map<DateTime, int>(new arx(baseDate), extRel.externalActivityRemStart), ValueOption.Map<DateTime, int>(new ary(baseDate), extRel.externalActivityRemFinish), ValueOption.Map<DateTime, int>(new arz(baseDate), extRel.externalActivityActualStart), ValueOption.Map<DateTime, int>(new asa(baseDate), extRel.externalActivityActualFinish), extRel.relType, extRel.lag, extCal, drivingDate);
+    internal static Types.ExternalRelationshipWithDrivingDate externalRelationshipWithDrivingDate(DateTime baseDate, Drarotro.ProjectInfo extProj, FSharpValueOption<int> extCal, FSharpValueOption<int> drivingDate, Drarotro.ExternalRelationship extRel) {
+      return new Types.ExternalRelationshipWithDrivingDate(extProj.ProjectId, extProj.ProjectName, ValueOption.Map<DateTime, int>(new DateToMinutes(baseDate), extProj.DataDate), extRel.externalActivityId, extRel.externalActivityName, ValueOption.Map<DateTime, int>(new RemainingStartToMinutes(baseDate), extRel.externalActivityRemStart), ValueOption.Map<DateTime, int>(new RemainingFinishToMinutes(baseDate), extRel.externalActivityRemFinish), ValueOption.Map<DateTime, int>(new ActualStartToMinutes(baseDate), extRel.externalActivityActualStart), ValueOption.Map<DateTime, int>(new ActualFinishToMinutes(baseDate), extRel.externalActivityActualFinish), extRel.relType, extRel.lag, extCal, drivingDate);
     }
   }
 }
