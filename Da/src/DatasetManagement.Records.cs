@@ -1,7 +1,7 @@
 /*
- * The members of DatasetManagement's records and unions that DatasetManagement.2-5.cs and Da.Cs.cs
- * name and leave out: NodeStats, the stored datasets' order, OpenProjectModel's equality,
- * ExternalMsg and the Msg cases' debugger views.
+ * The members of DatasetManagement's records and unions that DatasetManagement.Model.cs,
+ * DatasetManagement.Msg.*.cs and Da.Cs.cs name and leave out: NodeStats, the stored datasets'
+ * order, OpenProjectModel's equality, ExternalMsg and the Msg cases' debugger views.
  */
 using System;
 using System.Collections;

@@ -1,7 +1,8 @@
 /*
  * The dataset dialog's Elmish child: init and update over the model and messages of
- * DatasetManagement.2-5.cs. Files are scanned, datasets loaded, saved, read back and removed in
- * the background (Cmd.OfTask); the file and folder pickers are WPF's and run only in their commands.
+ * DatasetManagement.Model.cs and DatasetManagement.Msg.*.cs. Files are scanned, datasets loaded,
+ * saved, read back and removed in the background (Cmd.OfTask); the file and folder pickers are
+ * WPF's and run only in their commands.
  */
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,10 @@
 /*
  * The analysis of a loaded dataset: its snapshots unified under one set of activity,
- * relationship, WBS and calendar ids (DelayCalculation.cs.cs's unifyWbsNode, unifyActivity and externalRelationshipWithDrivingDate), cut into
- * periods between consecutive snapshots, each period simulated (Simulation.simulateDiff), and the
- * timeline of the results; reanalysis reruns the simulation on the unified snapshots with another
- * target or near-critical threshold.
+ * relationship, WBS and calendar ids (DelayCalculation.Unification.cs's unifyWbsNode,
+ * unifyActivity and externalRelationshipWithDrivingDate), cut into periods between consecutive
+ * snapshots, each period simulated (Simulation.simulateDiff), and the timeline of the results;
+ * reanalysis reruns the simulation on the unified snapshots with another target or near-critical
+ * threshold.
  *
  * Unified activity ids follow the order in which the engine's inputs builder visits the union of
  * the snapshots' networks, so an activity's id is also its index in every snapshot's

@@ -3,7 +3,7 @@
  * ReportSections controller, and the loaded section: the overview's counts, validation and
  * cumulative chart, or a period's summary, impact chart, activities (each with a button to it on
  * the Gantt), driving paths and validation; the export, the revision sort keys and the go to the
- * period's last instant with activity (Program.2.cs handlers).
+ * period's last instant with activity (Program.ViewHandlers.cs handlers).
  */
 using System;
 using System.Linq;
