@@ -85,10 +85,10 @@ namespace Da
             
             public int CompareTo(object obj, IComparer comp)
             {
-                var tupledArg = ((Da.DatasetManagement.StoredDataset)obj, comp); var that = tupledArg.Item1;
+                var that = (Da.DatasetManagement.StoredDataset)obj;
                 if (this != null)
                 {
-                    if (tupledArg.Item1 != null)
+                    if (that != null)
                     {
                         var x = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Guid>(comp, _id, that._id);
                         if (x < 0) return x; else if (x > 0) return x;
@@ -98,7 +98,7 @@ namespace Da
                 }
                 else
                 {
-                    if (tupledArg.Item1 != null) return -1; else return 0;
+                    if (that != null) return -1; else return 0;
                 }
             }
             
@@ -106,14 +106,14 @@ namespace Da
             {
                 if (this != null)
                 {
-                    int num = 0;
-                    num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, _lastLoad) + (((num << 6) + (num >> 2))));
-                    num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, _firstLoad) + (((num << 6) + (num >> 2))));
-                    num = -1640531527 + (((((object)_name == null)) ? (0) : (((object)_name).GetHashCode())) + (((num << 6) + (num >> 2))));
-                    num = -1640531527 + (((((object)_path == null)) ? (0) : (((object)_path).GetHashCode())) + (((num << 6) + (num >> 2))));
-                    num = -1640531527 + (_listBoxId + (((num << 6) + (num >> 2))));
-                    num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Guid>(comp, _id) + (((num << 6) + (num >> 2))));
-                    return num;
+                    int hashCode = 0;
+                    hashCode = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, _lastLoad) + (((hashCode << 6) + (hashCode >> 2))));
+                    hashCode = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, _firstLoad) + (((hashCode << 6) + (hashCode >> 2))));
+                    hashCode = -1640531527 + (((((object)_name == null)) ? (0) : (((object)_name).GetHashCode())) + (((hashCode << 6) + (hashCode >> 2))));
+                    hashCode = -1640531527 + (((((object)_path == null)) ? (0) : (((object)_path).GetHashCode())) + (((hashCode << 6) + (hashCode >> 2))));
+                    hashCode = -1640531527 + (_listBoxId + (((hashCode << 6) + (hashCode >> 2))));
+                    hashCode = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Guid>(comp, _id) + (((hashCode << 6) + (hashCode >> 2))));
+                    return hashCode;
                 }
                 else return 0;
             }
@@ -213,17 +213,16 @@ namespace Da
 
             ValueTask<(IEnumerable<int>, int, Da.Views.SuperSearchProvidedHandleTypes, string, TOperationId)> Da.Views.ISuperSearchBoxProvider.GetFilteredInHandles<TOperationId>(string searchText, TOperationId operationId)
             {
-                var ss = this.storedDatasets;
+                var datasets = this.storedDatasets;
                 var resultsBuf = this.resultsBuf;
                 resultsBuf.Clear();
-                for (int i = 0; i < ss.Length; i = i + 1)
+                for (int i = 0; i < datasets.Length; i++)
                 {
-                    var d = ss[i];
-                    if (d._name.Contains(searchText, StringComparison.OrdinalIgnoreCase))
+                    var dataset = datasets[i];
+                    if (dataset._name.Contains(searchText, StringComparison.OrdinalIgnoreCase))
                     {
-                        resultsBuf.Add(d._listBoxId);
+                        resultsBuf.Add(dataset._listBoxId);
                     }
-                    else { }
                 }
 
                 return ValueTask.FromResult(((IEnumerable<int>)resultsBuf, resultsBuf.Count, Da.Views.SuperSearchProvidedHandleTypes.IsNodeAbsoluteListBoxIds, searchText, operationId));

@@ -25,7 +25,7 @@ namespace Da
             return await saveDataset_afterDebounce(appCtx, model, loadedDataset, newSnapshots, null);
         }
 
-        internal static Task<Tuple<StoredDataset, string, LoadedDataset, Dictionary<int, int[]>>> saveLoadedDataset(Types.ApplicationContext appCtx, OpenProjectModel model, LoadedDataset loadedDataset, Unit unitVar0)
+        internal static Task<Tuple<StoredDataset, string, LoadedDataset, Dictionary<int, int[]>>> saveLoadedDataset(Types.ApplicationContext appCtx, OpenProjectModel model, LoadedDataset loadedDataset, Unit unitVar)
         {
             async Task<Tuple<StoredDataset, string, LoadedDataset, Dictionary<int, int[]>>> savingLogic()
             {
@@ -36,9 +36,9 @@ namespace Da
                 }
                 else
                 {
-                    var preloadedSchedulesDb = appCtx.database.path;
-                    var preloadedSchedulesDbAttach = model.storedDatasets[model.selectedStoredDatasetIdx.Value].id;
-                    newSnapshots = await load_readExistingDatasetSnapshots(loadedDataset, preloadedSchedulesDb, preloadedSchedulesDbAttach);
+                    var databasePath = appCtx.database.path;
+                    var datasetId = model.storedDatasets[model.selectedStoredDatasetIdx.Value].id;
+                    newSnapshots = await load_readExistingDatasetSnapshots(loadedDataset, databasePath, datasetId);
                 }
                 return await saveDataset(appCtx, model, loadedDataset, newSnapshots, null);
             }
@@ -54,15 +54,15 @@ namespace Da
 
             var items =
                 new List<SuperListBoxItem>(capacity: unalignedActivities.Count);
-            foreach (var sch_unalignedActivities in unalignedActivities)
+            foreach (var unalignedOfSnapshot in unalignedActivities)
             {
-                var unalignedActivitiesThisSchedule = sch_unalignedActivities.Value.Length;
+                var unalignedActivitiesThisSchedule = unalignedOfSnapshot.Value.Length;
                 if (unalignedActivitiesThisSchedule == 0)
                 {
                     continue;
                 }
 
-                var scheduleInfo = dataset.snapshotInfos.rawArrayUnsafe[sch_unalignedActivities.Key];
+                var scheduleInfo = dataset.snapshotInfos.rawArrayUnsafe[unalignedOfSnapshot.Key];
                 items.Add(new SuperListBoxItem(
                     items.Count,
                     new
@@ -72,13 +72,13 @@ namespace Da
                         scheduleInfo.description
                     }, itemStylingBindingIndex_override: -1, overrideTemplateIdx: 0));
 
-                var schedule = dataset.schedules.rawArrayUnsafe[sch_unalignedActivities.Key];
+                var schedule = dataset.schedules.rawArrayUnsafe[unalignedOfSnapshot.Key];
                 var unalignedActivitiesShownThisSchedule = 0;
                 var stringBuilderCache = new StringBuilder();
 
-                for (var i = 0; (i < sch_unalignedActivities.Value.Length) && (unalignedActivitiesShownThisSchedule < 10); i++)
+                for (var i = 0; (i < unalignedOfSnapshot.Value.Length) && (unalignedActivitiesShownThisSchedule < 10); i++)
                 {
-                    var index = sch_unalignedActivities.Value[i];
+                    var index = unalignedOfSnapshot.Value[i];
 
                     var activity = schedule.Activities.rawArrayUnsafe[index];
 
@@ -217,16 +217,16 @@ namespace Da
 
             var items = new List<SuperListBoxItem>();
 
-            foreach (var i_and_unalignedCount in dataset.resourceDependentCounts)
+            foreach (var snapshotCount in dataset.resourceDependentCounts)
             {
                 items.Add(new SuperListBoxItem(items.Count, new
                 {
-                    i_and_unalignedCount.Item2,
-                    dataset.snapshotInfos.rawArrayUnsafe[i_and_unalignedCount.Item1].name,
-                    dataset.snapshotInfos.rawArrayUnsafe[i_and_unalignedCount.Item1].description
+                    snapshotCount.Item2,
+                    dataset.snapshotInfos.rawArrayUnsafe[snapshotCount.Item1].name,
+                    dataset.snapshotInfos.rawArrayUnsafe[snapshotCount.Item1].description
                 }, itemStylingBindingIndex_override: -1, overrideTemplateIdx: 0));
 
-                var schedule = dataset.schedules.rawArrayUnsafe[i_and_unalignedCount.Item1];
+                var schedule = dataset.schedules.rawArrayUnsafe[snapshotCount.Item1];
                 var shown = 0;
 
                 for (var i = 0; (i < schedule.Activities.rawArrayUnsafe.Length) && (shown < 10); i++)
@@ -248,11 +248,11 @@ namespace Da
                     shown++;
                 }
 
-                if (shown < i_and_unalignedCount.Item2)
+                if (shown < snapshotCount.Item2)
                 {
                     items.Add(new SuperListBoxItem(
                         items.Count,
-                        i_and_unalignedCount.Item2 - shown,
+                        snapshotCount.Item2 - shown,
                         itemStylingBindingIndex_override: -1,
                         overrideTemplateIdx: 2)); /* count of the activities not shown */
                 }

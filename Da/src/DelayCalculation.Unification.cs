@@ -119,29 +119,25 @@ namespace Da {
             }, null));
       }
 
-      var nodeFullCode = fullCode;
-      var id = node.Id;
-      fullCodes.rawArrayUnsafe[id] = nodeFullCode;
-      var globalId = fullCodeToNodeGlobalId.GetOrIncrement(nodeFullCode);
-      var id2 = node.Id;
-      nodeScheduleIdToGlobalId.rawArrayUnsafe[id2] = globalId;
+      fullCodes.rawArrayUnsafe[node.Id] = fullCode;
+      var globalId = fullCodeToNodeGlobalId.GetOrIncrement(fullCode);
+      nodeScheduleIdToGlobalId.rawArrayUnsafe[node.Id] = globalId;
       var nameId = wbsNodeNames.GetOrIncrement(node.Name);
       if (UtilFs.General.__neced109b72586d28fcac4bd5(globalNodesById, globalId).Tag == 0) {
         var parentNodeId2 = node.ParentNodeId;
         if (parentNodeId2.Tag != 0) {
           var parentId2 = parentNodeId2.Item;
           var globalParent = globalNodesById[nodeScheduleIdToGlobalId.rawArrayUnsafe[parentId2]];
-          var globalNode = new Types.UnifiedWbsNode(globalId, node.ShortCode, nodeFullCode, nameId, globalParent.eib + 1, FSharpValueOption<Types.UnifiedWbsNode>.NewValueSome(globalParent), new List<Types.UnifiedWbsNode>());
+          var globalNode = new Types.UnifiedWbsNode(globalId, node.ShortCode, fullCode, nameId, globalParent.eib + 1, FSharpValueOption<Types.UnifiedWbsNode>.NewValueSome(globalParent), new List<Types.UnifiedWbsNode>());
           globalNodesById.Add(globalId, globalNode);
           globalParent.eid.Add(globalNode);
         }
         else {
-          globalNodesById.Add(globalId, new Types.UnifiedWbsNode(globalId, node.ShortCode, nodeFullCode, nameId, 0, FSharpValueOption<Types.UnifiedWbsNode>.ValueNone, new List<Types.UnifiedWbsNode>()));
+          globalNodesById.Add(globalId, new Types.UnifiedWbsNode(globalId, node.ShortCode, fullCode, nameId, 0, FSharpValueOption<Types.UnifiedWbsNode>.ValueNone, new List<Types.UnifiedWbsNode>()));
         }
       }
 
-      var id3 = node.Id;
-      var list = nodeIdToChildIds.rawArrayUnsafe[id3];
+      var list = nodeIdToChildIds.rawArrayUnsafe[node.Id];
       list.Sort(new WbsChildOrder(nodes).Invoke);
       var enumerator = list.GetEnumerator();
       try {
@@ -160,14 +156,14 @@ namespace Da {
       globalPredHandles[nextGlobalActId.contents] = new Types.RelsHandle(nextGlobalRelId.contents, act.predecessors.Count);
       actCodes[nextGlobalActId.contents] = act.code;
       foreach (var name in act.names) {
-        var nameId = activityNames.GetOrIncrement((nextGlobalActId.contents, name));
+        activityNames.GetOrIncrement((nextGlobalActId.contents, name));
       }
 
       for (var i = 0; i <= act.predecessors.Count - 1; i++) {
         var pred = act.predecessors[i];
         var relType = pred.Item2;
         var predActivity = pred.Item1;
-        var relId = nextGlobalRelId.contents + i * 1;
+        var relId = nextGlobalRelId.contents + i;
         var predGlobalId = UtilFs.General.__neced109b72586d28fcac4bd5(globalActIdByActCode, predActivity.code);
         if (predGlobalId.Tag != 0) {
           globalRelIdByGlobalActIds.Add((predGlobalId.Item, nextGlobalActId.contents, relType), relId);
@@ -179,7 +175,7 @@ namespace Da {
       }
 
       nextGlobalActId.contents += 1;
-      nextGlobalRelId.contents += act.predecessors.Count * 1;
+      nextGlobalRelId.contents += act.predecessors.Count;
     }
 
     internal static Types.ExternalRelationshipWithDrivingDate externalRelationshipWithDrivingDate(DateTime baseDate, Drarotro.ProjectInfo extProj, FSharpValueOption<int> extCal, FSharpValueOption<int> drivingDate, Drarotro.ExternalRelationship extRel) {

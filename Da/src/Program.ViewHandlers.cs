@@ -16,8 +16,8 @@ public static partial class Program
 {
 public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty;
 
-	internal static Msg handleBtnActivityOnGanttClick(Model m, DatasetModel<GanttViewState> d, ActivateActivityCommandOptions options, FSharpValueOption<int> matchValue, Unit unitVar) {
-		int activityIdx = matchValue.Item;
+	internal static Msg handleBtnActivityOnGanttClick(Model m, DatasetModel<GanttViewState> d, ActivateActivityCommandOptions options, FSharpValueOption<int> activity, Unit unitVar) {
+		int activityIdx = activity.Item;
 		switch (m.Gui.Tag) {
 		case Gui.Tags.cgPicker:
 			return Msg.NewSetActivityToFind(FSharpValueOption<ElementHandle>.NewValueSome(activityHandle(d.Partitioned, activityIdx)), true);
@@ -47,13 +47,12 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 
 	internal static Msg handleBtnGoToLastInstantWithActivityClick(object param, Model m, Unit unitVar) {
 		int sectionIdx = (int)param;
-		int idx = sectionIdx * 1;
 		FSharpValueOption<DatasetModel<GanttViewState>> dataset = m.Dataset;
 		if (dataset.IsNone) {
 			return Msg.NoOp;
 		}
 		DatasetModel<GanttViewState> d = dataset.Value;
-		LoadedReportSection section = d.Report.sections.rawArrayUnsafe[idx];
+		LoadedReportSection section = d.Report.sections.rawArrayUnsafe[sectionIdx];
 		if (!(section is LoadedReportSection.Period period)) {
 			return Msg.NoOp;
 		}
