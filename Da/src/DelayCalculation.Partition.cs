@@ -456,7 +456,7 @@ namespace Da
         /// <summary>
         /// Reanalysis: the simulation rerun on the unified snapshots of an analysed dataset (source)
         /// with a new target or near-critical threshold. appCtx and partitionScheme (the Network
-        /// view's, a type no file defines yet) are the caller's and pass through untouched.
+        /// view's) are the caller's and pass through untouched.
         /// </summary>
         public static Cancellable<PartitionedDataset> resimulationPipeline<TPartitionScheme>(CancellationToken token, IProgress<CalculationProgress> progress, ApplicationContext appCtx,
             ScheduleInputsOutputsCache cache, Engine.BackwardPassTarget target, int nearCriticalMinutes, SchedulingOptions schedulingOptions, TPartitionScheme partitionScheme,

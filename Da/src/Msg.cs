@@ -104,10 +104,10 @@ public static partial class Program
     public class GoToGanttActivity : Msg
     {
       internal readonly FSharpValueOption<int> item1;
-      internal readonly ActivityFocusBehavior _focusBehvaior;
-      internal GoToGanttActivity(FSharpValueOption<int> item1, ActivityFocusBehavior _focusBehvaior) : base(59) { this.item1 = item1; this._focusBehvaior = _focusBehvaior; }
+      internal readonly ActivityFocusBehavior _focusBehavior;
+      internal GoToGanttActivity(FSharpValueOption<int> item1, ActivityFocusBehavior _focusBehavior) : base(59) { this.item1 = item1; this._focusBehavior = _focusBehavior; }
       public FSharpValueOption<int> Item1 => item1;
-      public ActivityFocusBehavior focusBehvaior => _focusBehvaior;
+      public ActivityFocusBehavior focusBehavior => _focusBehavior;
     }
     [Serializable, DebuggerDisplay("{__DebugDisplay(),nq}")]
     public class ChangeRevisionSortKey : Msg

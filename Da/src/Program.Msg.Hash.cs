@@ -246,7 +246,7 @@ namespace Da
             case 59: {
                 var self = (GoToGanttActivity)(object)this;
                 hashCode = 59;
-                hashCode = (-1640531527 + self._focusBehvaior.GetHashCode(comp)) + ((hashCode << 6) + (hashCode >> 2));
+                hashCode = (-1640531527 + self._focusBehavior.GetHashCode(comp)) + ((hashCode << 6) + (hashCode >> 2));
                 hashCode = (-1640531527 + self.item1.GetHashCode(comp)) + ((hashCode << 6) + (hashCode >> 2));
                 return hashCode;
               }

@@ -24,7 +24,7 @@ public static partial class Program {
         public bool IsNextAnnotationPage => this.Tag == 57;
         public static Msg NewGoToNetworkActivity(FSharpValueOption<int> item) => new Msg.GoToNetworkActivity(item);
         public bool IsGoToNetworkActivity => this.Tag == 58;
-        public static Msg NewGoToGanttActivity(FSharpValueOption<int> item1, Da.Shared.ActivityFocusBehavior _focusBehvaior) => new Msg.GoToGanttActivity(item1, _focusBehvaior);
+        public static Msg NewGoToGanttActivity(FSharpValueOption<int> item1, Da.Shared.ActivityFocusBehavior _focusBehavior) => new Msg.GoToGanttActivity(item1, _focusBehavior);
         public bool IsGoToGanttActivity => this.Tag == 59;
         public static Msg NewChangeRevisionSortKey(SyntheticEventKind item1, int _keyNumber, Da.Shared.RevisionKey item3) => new Msg.ChangeRevisionSortKey(item1, _keyNumber, item3);
         public bool IsChangeRevisionSortKey => this.Tag == 60;

@@ -438,7 +438,7 @@ namespace Da
                     FocusOnVertex(dataset, activityId);
                     return activityId.IsSome ? updateNetwork(model, dataset, inputs => inputs with { selectedNode = activityId }) : noCmd(model);
                 case Msg.GoToGanttActivity go:
-                    return go.Item1.IsSome ? goToActivity(model, dataset, go.Item1.Value, go.focusBehvaior) : noCmd(model);
+                    return go.Item1.IsSome ? goToActivity(model, dataset, go.Item1.Value, go.focusBehavior) : noCmd(model);
                 case Msg.SetIsFindActive find:
                     var findModel = model with { Gui = find.isActive ? Gui.cgPicker : model.Screen.IsGantt ? Gui.slGantt : Gui.report };
                     var findDataset = dataset with { FindState = dataset.FindState with { IsActive = find.isActive, OpenSearchAutomatically = find.openSearchAutomatically } };
