@@ -139,15 +139,8 @@ namespace Da {
 
       var list = nodeIdToChildIds.rawArrayUnsafe[node.Id];
       list.Sort(new WbsChildOrder(nodes).Invoke);
-      var enumerator = list.GetEnumerator();
-      try {
-        while (enumerator.MoveNext()) {
-          var childId = enumerator.Current;
-          unifyWbsNode(fullCodeToNodeGlobalId, globalNodesById, wbsNodeNames, nodes, nodeIdToChildIds, fullCodes, nodeScheduleIdToGlobalId, nodes.rawArrayUnsafe[childId]);
-        }
-      }
-      finally {
-        enumerator.Dispose();
+      foreach (var childId in list) {
+        unifyWbsNode(fullCodeToNodeGlobalId, globalNodesById, wbsNodeNames, nodes, nodeIdToChildIds, fullCodes, nodeScheduleIdToGlobalId, nodes.rawArrayUnsafe[childId]);
       }
     }
 
