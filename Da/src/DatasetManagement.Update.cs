@@ -303,7 +303,7 @@ namespace Da
         /// The indices of the loaded snapshots that the stored dataset datasetId already held
         /// (their unaligned activities were shown when it was loaded before).
         /// </summary>
-        internal static Task<HashSet<int>> load_readExistingDatasetSnapshots(LoadedDataset loadedDataset, string databasePath, Guid datasetId) => Task.Run(() =>
+        internal static Task<HashSet<int>> readExistingDatasetSnapshots(LoadedDataset loadedDataset, string databasePath, Guid datasetId) => Task.Run(() =>
         {
             var stored = Database.readDatasetSnapshots(new DatabaseMetadata(databasePath), datasetId);
             var snapshots = loadedDataset.snapshots.rawArrayUnsafe;
@@ -315,7 +315,7 @@ namespace Da
         /// Stores the dataset (the open stored one, or a new one) with the model's snapshots, and
         /// gives the unaligned activities of each snapshot it did not hold before.
         /// </summary>
-        internal static Task<SavedDataset> saveDataset_afterDebounce(ApplicationContext appCtx, OpenProjectModel model, LoadedDataset loadedDataset, HashSet<int> storedSnapshots, Unit unitVar) => Task.Run(() =>
+        internal static Task<SavedDataset> saveDatasetAfterDebounce(ApplicationContext appCtx, OpenProjectModel model, LoadedDataset loadedDataset, HashSet<int> storedSnapshots, Unit unitVar) => Task.Run(() =>
         {
             var id = model.selectedStoredDatasetIdx == null ? Guid.NewGuid() : model.storedDatasets[model.selectedStoredDatasetIdx.Value].id;
             var path = model.rootNodes.Length == 0 ? "" : model.rootNodes[0].path;

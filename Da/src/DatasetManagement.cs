@@ -22,7 +22,7 @@ namespace Da
         {
             await saveDatasetDebouncer.Processing;
 
-            return await saveDataset_afterDebounce(appCtx, model, loadedDataset, newSnapshots, null);
+            return await saveDatasetAfterDebounce(appCtx, model, loadedDataset, newSnapshots, null);
         }
 
         internal static Task<Tuple<StoredDataset, string, LoadedDataset, Dictionary<int, int[]>>> saveLoadedDataset(Types.ApplicationContext appCtx, OpenProjectModel model, LoadedDataset loadedDataset, Unit unitVar)
@@ -38,7 +38,7 @@ namespace Da
                 {
                     var databasePath = appCtx.database.path;
                     var datasetId = model.storedDatasets[model.selectedStoredDatasetIdx.Value].id;
-                    newSnapshots = await load_readExistingDatasetSnapshots(loadedDataset, databasePath, datasetId);
+                    newSnapshots = await readExistingDatasetSnapshots(loadedDataset, databasePath, datasetId);
                 }
                 return await saveDataset(appCtx, model, loadedDataset, newSnapshots, null);
             }
