@@ -1,7 +1,8 @@
 /*
  * The dataset dialog's Elmish child: init and update over the model and messages of
- * DatasetManagement.2-5.cs. Files are scanned, datasets loaded, saved, read back and removed in
- * the background (Cmd.OfTask); the file and folder pickers are WPF's and run only in their commands.
+ * DatasetManagement.Model.cs and DatasetManagement.Msg.*.cs. Files are scanned, datasets loaded,
+ * saved, read back and removed in the background (Cmd.OfTask); the file and folder pickers are
+ * WPF's and run only in their commands.
  */
 using System;
 using System.Collections.Generic;
@@ -302,10 +303,10 @@ namespace Da
         /// The indices of the loaded snapshots that the stored dataset datasetId already held
         /// (their unaligned activities were shown when it was loaded before).
         /// </summary>
-        internal static Task<HashSet<int>> load_readExistingDatasetSnapshots(LoadedDataset loadedDataset, string databasePath, Guid datasetId) => Task.Run(() =>
+        internal static Task<HashSet<int>> readExistingDatasetSnapshots(LoadedDataset loadedDataset, string databasePath, Guid datasetId) => Task.Run(() =>
         {
             var stored = Database.readDatasetSnapshots(new DatabaseMetadata(databasePath), datasetId);
-            var snapshots = loadedDataset.dcu.rawArrayUnsafe;
+            var snapshots = loadedDataset.snapshots.rawArrayUnsafe;
             return Enumerable.Range(0, snapshots.Length)
                 .Where(i => stored.Any(s => s.filePath == snapshots[i].filePath && s.projectId == snapshots[i].projectId)).ToHashSet();
         });
@@ -314,7 +315,7 @@ namespace Da
         /// Stores the dataset (the open stored one, or a new one) with the model's snapshots, and
         /// gives the unaligned activities of each snapshot it did not hold before.
         /// </summary>
-        internal static Task<SavedDataset> saveDataset_afterDebounce(ApplicationContext appCtx, OpenProjectModel model, LoadedDataset loadedDataset, HashSet<int> storedSnapshots, Unit unitVar) => Task.Run(() =>
+        internal static Task<SavedDataset> saveDatasetAfterDebounce(ApplicationContext appCtx, OpenProjectModel model, LoadedDataset loadedDataset, HashSet<int> storedSnapshots, Unit unitVar) => Task.Run(() =>
         {
             var id = model.selectedStoredDatasetIdx == null ? Guid.NewGuid() : model.storedDatasets[model.selectedStoredDatasetIdx.Value].id;
             var path = model.rootNodes.Length == 0 ? "" : model.rootNodes[0].path;
@@ -322,9 +323,9 @@ namespace Da
             var firstLoad = Database.writeDataset(appCtx.database, id, model.analysisSetName, path, loadTime,
                 snapshotsOf(model.rootNodes, model.inactiveNodes).Select(s => (s.snapshot.path, s.snapshot.xerId, s.isActive)));
             var unaligned = new Dictionary<int, int[]>();
-            foreach (var (snapshot, _) in loadedDataset.dcz.Where(count => !storedSnapshots.Contains(count.Item1)))
+            foreach (var (snapshot, _) in loadedDataset.unalignedCounts.Where(count => !storedSnapshots.Contains(count.Item1)))
             {
-                var activities = loadedDataset.dcx.rawArrayUnsafe[snapshot].Activities.rawArrayUnsafe;
+                var activities = loadedDataset.schedules.rawArrayUnsafe[snapshot].Activities.rawArrayUnsafe;
                 unaligned.Add(snapshot, Enumerable.Range(0, activities.Length).Where(i => isUnaligned(activities[i])).ToArray());
             }
             return Tuple.Create(new StoredDataset(id, 0, path, model.analysisSetName, firstLoad, loadTime), model.analysisSetName, loadedDataset, unaligned);
@@ -432,7 +433,7 @@ namespace Da
                 case 23: // SubmitUnalignedActivities
                     var toAlign = model.loadedDataset;
                     return continueAfterUnalignedActivitiesDialog(!model.alignActivities || toAlign.IsNone ? model
-                        : model.With(m => m._loadedDataset = Tuple.Create(toAlign.Value.Item1, toAlign.Value.Item2, alignUnalignedActivities(toAlign.Value.Item3) with { dda = true })), null);
+                        : model.With(m => m._loadedDataset = Tuple.Create(toAlign.Value.Item1, toAlign.Value.Item2, alignUnalignedActivities(toAlign.Value.Item3) with { alignActivities = true })), null);
                 case 26: // SubmitRdaConversion
                     var (storedDataset, datasetName, dataset) = model.loadedDataset.Value;
                     return Tuple.Create(withoutDialogs(model),

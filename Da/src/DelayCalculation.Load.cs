@@ -3,7 +3,7 @@
  * are read with XerScheduleReader.readSchedules (one base date for all) and ordered by data date into
  * a LoadedDataset, or a LoadFailureInfo naming the file and why it failed. Beside it the two
  * conversions the dialog's Submit steps apply (whole-hour alignment, resource-dependent to
- * task-dependent activities), the unification records and the closures of DelayCalculation.cs.cs.
+ * task-dependent activities), the unification records and the closures of DelayCalculation.Unification.cs.
  */
 using System;
 using System.Collections;
@@ -33,35 +33,35 @@ namespace Da
         }
 
         /// <summary>
-        /// The snapshots ordered by data date (dcu), their infos (dcv), ids (dcw, from the file's
-        /// bytes and the project id) and schedules (dcx); the (snapshot index, count) pairs of
-        /// resource-dependent activities (dcy) and of activities not on whole hours (dcz), for the
-        /// snapshots that have any; whether activities are to be aligned (dda), the base date of the
-        /// schedules' minutes (ddb), the dataset's name (ddc) and how long loading took (ddd).
+        /// The snapshots ordered by data date, their infos, ids (from the file's bytes and the
+        /// project id) and schedules; the (snapshot index, count) pairs of resource-dependent
+        /// activities and of activities not on whole hours, for the snapshots that have any; whether
+        /// activities are to be aligned, the base date of the schedules' minutes, the dataset's name
+        /// and how long loading took.
         /// </summary>
         public sealed record LoadedDataset(
-            TypedIndexArray<SnapshotToLoad> dcu,
-            TypedIndexArray<ProjectInfoSDA> dcv,
-            TypedIndexArray<Guid> dcw,
-            TypedIndexArray<Schedule> dcx,
-            (int, int)[] dcy,
-            (int, int)[] dcz,
-            bool dda,
-            DateTime ddb,
-            string ddc,
-            TimeSpan ddd) : IStructuralEquatable
+            TypedIndexArray<SnapshotToLoad> snapshots,
+            TypedIndexArray<ProjectInfoSDA> snapshotInfos,
+            TypedIndexArray<Guid> snapshotIds,
+            TypedIndexArray<Schedule> schedules,
+            (int, int)[] resourceDependentCounts,
+            (int, int)[] unalignedCounts,
+            bool alignActivities,
+            DateTime baseDate,
+            string name,
+            TimeSpan loadingTime) : IStructuralEquatable
         {
-            public bool Equals(LoadedDataset other) => other is not null && dbv(this, other, null);
+            public bool Equals(LoadedDataset other) => other is not null && loadedDatasetEquals(this, other, null);
 
-            public override int GetHashCode() => dbt(LanguagePrimitives.GenericEqualityComparer, this, null);
+            public override int GetHashCode() => loadedDatasetHash(LanguagePrimitives.GenericEqualityComparer, this, null);
 
-            public bool Equals(object other, IEqualityComparer comparer) => other is LoadedDataset that && dbu(this, that, comparer, null);
+            public bool Equals(object other, IEqualityComparer comparer) => other is LoadedDataset that && loadedDatasetEqualsWithComparer(this, that, comparer, null);
 
-            public int GetHashCode(IEqualityComparer comparer) => dbt(comparer, this, null);
+            public int GetHashCode(IEqualityComparer comparer) => loadedDatasetHash(comparer, this, null);
         }
 
-        /// <summary>An activity as the unification sees it: its code (dep), its names (deq) and its predecessors with the relationship types (des).</summary>
-        public sealed record UnificationActivity(string dep, List<string> deq, List<(UnificationActivity, RelationshipType)> des);
+        /// <summary>An activity as the unification sees it: its code, its names and its predecessors with the relationship types.</summary>
+        public sealed record UnificationActivity(string code, List<string> names, List<(UnificationActivity, RelationshipType)> predecessors);
 
         /// <summary>The base date of every loaded dataset (minute 0 of its schedules), fixed before the dates that XER files hold.</summary>
         public static readonly DateTime baseDate = new DateTime(1990, 1, 1);
@@ -122,18 +122,18 @@ namespace Da
 
         /// <summary>
         /// Moves the actual starts and finishes and the remaining durations of the unaligned
-        /// activities (dcz) to the nearest whole hour, a half hour going up.
+        /// activities (unalignedCounts) to the nearest whole hour, a half hour going up.
         /// </summary>
         public static LoadedDataset alignUnalignedActivities(LoadedDataset dataset) =>
-            dataset with { dcx = convertActivities(dataset.dcx, dataset.dcz, alignToWholeHours), dcz = Array.Empty<(int, int)>() };
+            dataset with { schedules = convertActivities(dataset.schedules, dataset.unalignedCounts, alignToWholeHours), unalignedCounts = Array.Empty<(int, int)>() };
 
-        /// <summary>Makes the resource-dependent activities (dcy) task-dependent: the engine schedules both on the activity's calendar.</summary>
+        /// <summary>Makes the resource-dependent activities (resourceDependentCounts) task-dependent: the engine schedules both on the activity's calendar.</summary>
         public static LoadedDataset convertResourceDependentActivities(LoadedDataset dataset) =>
             dataset with
             {
-                dcx = convertActivities(dataset.dcx, dataset.dcy,
+                schedules = convertActivities(dataset.schedules, dataset.resourceDependentCounts,
                     activity => activity.ActivityType == ActivityType.ResourceDependent ? activity with { ActivityType = ActivityType.TaskDependent } : activity),
-                dcy = Array.Empty<(int, int)>(),
+                resourceDependentCounts = Array.Empty<(int, int)>(),
             };
 
         /// <summary>An actual start or finish off the hour, or a remaining duration that is not whole hours.</summary>
@@ -189,11 +189,11 @@ namespace Da
         };
 
         /// <summary>Orders WBS child node ids by short code, then by id.</summary>
-        internal sealed class aru : OptimizedClosures.FSharpFunc<int, int, int>
+        internal sealed class WbsChildOrder : OptimizedClosures.FSharpFunc<int, int, int>
         {
             readonly TypedIndexArray<WbsNode> nodes;
 
-            internal aru(TypedIndexArray<WbsNode> nodes) => this.nodes = nodes;
+            internal WbsChildOrder(TypedIndexArray<WbsNode> nodes) => this.nodes = nodes;
 
             public override int Invoke(int a, int b)
             {
@@ -202,22 +202,22 @@ namespace Da
             }
         }
 
-        /// <summary>A date as minutes from baseDate (Calendars.dateTimeToMin); arx..asa are the same closure for each date of dca.</summary>
-        internal class arw : FSharpFunc<DateTime, int>
+        /// <summary>A date as minutes from baseDate (Calendars.dateTimeToMin); RemainingStartToMinutes..ActualFinishToMinutes are the same closure for each date of externalRelationshipWithDrivingDate.</summary>
+        internal class DateToMinutes : FSharpFunc<DateTime, int>
         {
             readonly DateTime baseDate;
 
-            internal arw(DateTime baseDate) => this.baseDate = baseDate;
+            internal DateToMinutes(DateTime baseDate) => this.baseDate = baseDate;
 
             public override int Invoke(DateTime date) => Calendars.dateTimeToMin(baseDate, date);
         }
 
-        internal sealed class arx(DateTime baseDate) : arw(baseDate);
+        internal sealed class RemainingStartToMinutes(DateTime baseDate) : DateToMinutes(baseDate);
 
-        internal sealed class ary(DateTime baseDate) : arw(baseDate);
+        internal sealed class RemainingFinishToMinutes(DateTime baseDate) : DateToMinutes(baseDate);
 
-        internal sealed class arz(DateTime baseDate) : arw(baseDate);
+        internal sealed class ActualStartToMinutes(DateTime baseDate) : DateToMinutes(baseDate);
 
-        internal sealed class asa(DateTime baseDate) : arw(baseDate);
+        internal sealed class ActualFinishToMinutes(DateTime baseDate) : DateToMinutes(baseDate);
     }
 }

@@ -1,9 +1,10 @@
 /*
  * The analysis of a loaded dataset: its snapshots unified under one set of activity,
- * relationship, WBS and calendar ids (DelayCalculation.cs.cs's dbx, dbz and dca), cut into
- * periods between consecutive snapshots, each period simulated (Simulation.simulateDiff), and the
- * timeline of the results; reanalysis reruns the simulation on the unified snapshots with another
- * target or near-critical threshold.
+ * relationship, WBS and calendar ids (DelayCalculation.Unification.cs's unifyWbsNode,
+ * unifyActivity and externalRelationshipWithDrivingDate), cut into periods between consecutive
+ * snapshots, each period simulated (Simulation.simulateDiff), and the timeline of the results;
+ * reanalysis reruns the simulation on the unified snapshots with another target or near-critical
+ * threshold.
  *
  * Unified activity ids follow the order in which the engine's inputs builder visits the union of
  * the snapshots' networks, so an activity's id is also its index in every snapshot's
@@ -107,10 +108,10 @@ namespace Da
             var index = new Dictionary<UnificationActivity, int>(ReferenceEqualityComparer.Instance);
             for (int i = 0; i < activities.Count; i++)
                 index.Add(activities[i], i);
-            var predCounts = activities.Select(act => act.des.Count).ToArray();
+            var predCounts = activities.Select(act => act.predecessors.Count).ToArray();
             var succs = activities.Select(_ => new List<int>()).ToArray();
             for (int i = 0; i < activities.Count; i++)
-                foreach (var (pred, _) in activities[i].des)
+                foreach (var (pred, _) in activities[i].predecessors)
                     succs[index[pred]].Add(i);
             var ready = new Queue<int>(Enumerable.Range(0, activities.Count).Where(i => predCounts[i] == 0));
             var order = new List<UnificationActivity>();
@@ -123,15 +124,15 @@ namespace Da
                         ready.Enqueue(succ);
             }
             if (order.Count < activities.Count)
-                throw new InvalidOperationException("the snapshots' relationships together form a cycle: " + string.Join(", ", activities.Where((_, i) => predCounts[i] > 0).Select(act => act.dep)));
+                throw new InvalidOperationException("the snapshots' relationships together form a cycle: " + string.Join(", ", activities.Where((_, i) => predCounts[i] > 0).Select(act => act.code)));
             return order;
         }
 
         /// <summary>The dataset's snapshots under one set of ids.</summary>
         public static UnifiedDataset unify(LoadedDataset loaded)
         {
-            DateTime baseDate = loaded.ddb;
-            Schedule[] schedules = loaded.dcx.rawArrayUnsafe;
+            DateTime baseDate = loaded.baseDate;
+            Schedule[] schedules = loaded.schedules.rawArrayUnsafe;
             int numSnapshots = schedules.Length;
 
             // activities by code, with their names and the union of their predecessors, in order of appearance
@@ -148,8 +149,8 @@ namespace Da
                         byCode.Add(act.Code, unified);
                         appearance.Add(unified);
                     }
-                    if (!unified.deq.Contains(act.Name))
-                        unified.deq.Add(act.Name);
+                    if (!unified.names.Contains(act.Name))
+                        unified.names.Add(act.Name);
                 }
             }
             foreach (Schedule schedule in schedules)
@@ -158,11 +159,11 @@ namespace Da
                 {
                     Activity pred = schedule.Activities.rawArrayUnsafe[rel.PredActId], succ = schedule.Activities.rawArrayUnsafe[rel.SuccActId];
                     if (isScheduled(pred) && isScheduled(succ) && predKeys.Add((pred.Code, succ.Code, rel.RelType)))
-                        byCode[succ.Code].des.Add((byCode[pred.Code], rel.RelType));
+                        byCode[succ.Code].predecessors.Add((byCode[pred.Code], rel.RelType));
                 }
             }
 
-            // global ids in the engine's order (dbz)
+            // global ids in the engine's order (unifyActivity)
             List<UnificationActivity> ordered = topologicalOrder(appearance);
             int numActs = ordered.Count, numRels = predKeys.Count;
             var activityNames = new Drarotro.Helpers.AutoIncrementDictionary<(int, string)>();
@@ -174,7 +175,7 @@ namespace Da
             var actCodes = new string[numActs];
             FSharpRef<int> nextActId = new(0), nextRelId = new(0);
             foreach (var act in ordered)
-                dbz(activityNames, globalActIdByActCode, globalRelIdByGlobalActIds, predRels, predHandles, deferred, actCodes, nextActId, nextRelId, act);
+                unifyActivity(activityNames, globalActIdByActCode, globalRelIdByGlobalActIds, predRels, predHandles, deferred, actCodes, nextActId, nextRelId, act);
             foreach (var (relId, predCode, succId, relType) in deferred)
             {
                 int predId = globalActIdByActCode[predCode];
@@ -197,7 +198,7 @@ namespace Da
             var network = new UnifiedNetwork(new TypedIndexArray<string>(actCodes), new TypedIndexArray<string>(names),
                 new TypedIndexArray<RelsHandle>(predHandles), new TypedIndexArray<UnifiedRel>(predRels), new TypedIndexArray<RelsHandle>(succHandles), succRels);
 
-            // WBS by full code (dbx), calendars by index
+            // WBS by full code (unifyWbsNode), calendars by index
             var fullCodeToNodeGlobalId = new Drarotro.Helpers.AutoIncrementDictionary<string>();
             var globalNodesById = new Dictionary<int, UnifiedWbsNode>();
             var wbsNodeNames = new Drarotro.Helpers.AutoIncrementDictionary<string>();
@@ -207,7 +208,7 @@ namespace Da
             var versionsBySnapshot = new TypedIndexArray<UnifiedCalendarVersion>[numSnapshots];
             for (int s = 0; s < numSnapshots; s++)
             {
-                // the project node, which the reader leaves out, as the one root dbx expects (full code "*")
+                // the project node, which the reader leaves out, as the one root unifyWbsNode expects (full code "*")
                 var read = schedules[s].WbsNodes.rawArrayUnsafe;
                 var project = schedules[s].Project;
                 var nodes = new TypedIndexArray<WbsNode>(read.Select(node => node.ParentNodeId.IsSome ? node : node with { ParentNodeId = FSharpValueOption<int>.NewValueSome(read.Length) })
@@ -218,7 +219,7 @@ namespace Da
                 nodeGlobalIdsBySnapshot[s] = new TypedIndexArray<int>(new int[nodes.rawArrayUnsafe.Length]);
                 var fullCodes = new TypedIndexArray<string>(new string[nodes.rawArrayUnsafe.Length]);
                 foreach (var root in nodes.rawArrayUnsafe.Where(node => node.ParentNodeId.IsNone))
-                    dbx(fullCodeToNodeGlobalId, globalNodesById, wbsNodeNames, nodes, childIds, fullCodes, nodeGlobalIdsBySnapshot[s], root);
+                    unifyWbsNode(fullCodeToNodeGlobalId, globalNodesById, wbsNodeNames, nodes, childIds, fullCodes, nodeGlobalIdsBySnapshot[s], root);
 
                 var calendars = schedules[s].Calendars.Value.rawArrayUnsafe;
                 versionsBySnapshot[s] = new TypedIndexArray<UnifiedCalendarVersion>(calendars.Select((calendar, k) =>
@@ -311,16 +312,16 @@ namespace Da
                     var drivingDate = date.IsNone ? FSharpValueOption<int>.ValueNone : FSharpValueOption<int>.NewValueSome(
                         drivingDateOfLag(dateTimeToMin(baseDate, date.Value), ext.lag, calendars.rawArrayUnsafe[calId]));
                     var extProj = new ProjectInfo(ext.ExternalProjectId, "", FSharpValueOption<DateTime>.ValueNone, schedule.Project.SourceFilePath);
-                    return (actId, dca(baseDate, extProj, FSharpValueOption<int>.NewValueSome(calId), drivingDate, ext));
+                    return (actId, externalRelationshipWithDrivingDate(baseDate, extProj, FSharpValueOption<int>.NewValueSome(calId), drivingDate, ext));
                 }).ToArray();
                 var unifiedSchedule = new Schedule(schedule.Project, new TypedIndexArray<Activity>(unifiedActs), new TypedIndexArray<Relationship>(rels), schedule.WbsNodes,
                     extRels.Select(ext => ext with { SuccActId = globalActIdByActCode[schedule.Activities.rawArrayUnsafe[ext.SuccActId].Code] }).ToArray(), schedule.Calendars);
                 string[] counted(IEnumerable<(int, int)> counts, string what) => counts.Where(c => c.Item1 == s).Select(c => $"{c.Item2} {what}").ToArray();
-                snapshots[s] = new UnifiedSnapshot(s, loaded.dcu.rawArrayUnsafe[s], unifiedSchedule, exists, relExists,
+                snapshots[s] = new UnifiedSnapshot(s, loaded.snapshots.rawArrayUnsafe[s], unifiedSchedule, exists, relExists,
                     new TypedIndexArray<int>(nameIds), new TypedIndexArray<int>(wbsIds), new TypedIndexArray<int>(ordinals),
                     dateTimeToMin(baseDate, schedule.Project.DataDate.Value), new TypedIndexArray<int>(finishes),
                     schedule.Project.CurrentFinish.IsSome ? FSharpValueOption<int>.NewValueSome(dateTimeToMin(baseDate, schedule.Project.CurrentFinish.Value)) : FSharpValueOption<int>.ValueNone,
-                    new TypedIndexArray<int>(remaining), counted(loaded.dcy, "resource-dependent activities"), counted(loaded.dcz, "activities not on whole hours"), versionsBySnapshot[s]);
+                    new TypedIndexArray<int>(remaining), counted(loaded.resourceDependentCounts, "resource-dependent activities"), counted(loaded.unalignedCounts, "activities not on whole hours"), versionsBySnapshot[s]);
             }
 
             var wbsNodes = globalNodesById.OrderBy(pair => pair.Key).Select(pair => pair.Value).ToArray();
@@ -330,7 +331,7 @@ namespace Da
             var data = new UnifiedScheduleData(network, new TypedIndexArray<UnifiedWbsNode>(wbsNodes), new TypedIndexArray<string>(wbsNames),
                 new TypedIndexArray<int>(activityWbsNodeIds), new TypedIndexArray<int>(activityCalendarIds), new TypedIndexArray<UnifiedCalendar>(unifiedCalendars),
                 new TypedIndexArray<UnifiedCalendarVersion>(calendarVersions.ToArray()), new TypedIndexArray<(int, ExternalRelationshipWithDrivingDate)[]>(externals));
-            return new UnifiedDataset(baseDate, loaded.ddc, new TypedIndexArray<UnifiedSnapshot>(snapshots),
+            return new UnifiedDataset(baseDate, loaded.name, new TypedIndexArray<UnifiedSnapshot>(snapshots),
                 new UnifiedSchedule<ProcessedCalendar>(data, new TypedIndexArray<ProcessedCalendar>(processedCalendars.ToArray())));
         }
 
@@ -455,7 +456,7 @@ namespace Da
         /// <summary>
         /// Reanalysis: the simulation rerun on the unified snapshots of an analysed dataset (source)
         /// with a new target or near-critical threshold. appCtx and partitionScheme (the Network
-        /// view's, a type no file defines yet) are the caller's and pass through untouched.
+        /// view's) are the caller's and pass through untouched.
         /// </summary>
         public static Cancellable<PartitionedDataset> resimulationPipeline<TPartitionScheme>(CancellationToken token, IProgress<CalculationProgress> progress, ApplicationContext appCtx,
             ScheduleInputsOutputsCache cache, Engine.BackwardPassTarget target, int nearCriticalMinutes, SchedulingOptions schedulingOptions, TPartitionScheme partitionScheme,
