@@ -1,8 +1,8 @@
 /*
  * The engine's lag arithmetic, the SDA retained-logic ALAP finalisation, the P6 and
  * progress-override backward steps and ImpulseData's comparer-based hash and equality.
- * The backward steps follow backwardPassProcessActivitySDARetainedLogic (Engine.4.cs) without its
- * scratch buffers: a successor's backward start is its remaining early start.
+ * The backward steps follow backwardPassProcessActivitySDARetainedLogic (Engine.SdaBackwardStep.cs)
+ * without its scratch buffers: a successor's backward start is its remaining early start.
  */
 using System;
 using System.Collections;
