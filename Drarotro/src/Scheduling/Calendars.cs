@@ -6,7 +6,7 @@
  * minute, a finish back to the end of the previous working period. The calendar keeps per-day
  * cumulative working minutes over the days that carry exceptions (binary search there) and
  * extends the weekly pattern arithmetically outside them, so every function is exact at any date.
- * jv / jw are the index tables that Vectorization.VectorIndexTables fills.
+ * IndexValues / NegatedIndexValues are the index tables that Vectorization.VectorIndexTables fills.
  */
 using System;
 using System.Collections.Generic;
@@ -16,8 +16,8 @@ namespace Drarotro.Scheduling
 {
     public static class Calendars
     {
-        internal static readonly int[] jv = new int[System.Numerics.Vector<int>.Count];
-        internal static readonly int[] jw = new int[System.Numerics.Vector<int>.Count];
+        internal static readonly int[] IndexValues = new int[System.Numerics.Vector<int>.Count];
+        internal static readonly int[] NegatedIndexValues = new int[System.Numerics.Vector<int>.Count];
 
         /// <summary>Whole minutes from baseDate to d, for d not before baseDate.</summary>
         public static int dateTimeToMin(DateTime baseDate, DateTime d) =>

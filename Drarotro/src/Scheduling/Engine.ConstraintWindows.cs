@@ -28,38 +28,38 @@ public static partial class Engine        {
     public override (int, int) Invoke(Unit unitVar) {
       // The constraint date comes from clearing the sign bit of exists_activityConstraint and
       // shifting out its low three bits.
-      int cs = (activity.exists_activityConstraint &  Int32.MaxValue) >> 3, s;
+      int constraintDate = (activity.exists_activityConstraint &  Int32.MaxValue) >> 3, milestoneDate;
       if  (activityType == ActivityType.FinishMilestone) {
-        int sta = cs < dataDate ? dataDate: cs;
-        s = calendar.ShiftToNextStartOrFinish(sta);
-        return (s, s);
+        int startDate = constraintDate < dataDate ? dataDate: constraintDate;
+        milestoneDate = calendar.ShiftToNextStartOrFinish(startDate);
+        return (milestoneDate, milestoneDate);
       }
       
-      int csWorkTime = calendar.ToWorkingTime(cs);
+      int constraintWorkTime = calendar.ToWorkingTime(constraintDate);
       // Here the constraint acts as a finish, and the start steps remDuration back from it in
-      // working time. For example, csWorkTime 100 and remDuration 30 give working time 70. When
-      // remDuration exceeds csWorkTime, dataDate - 1 forces the data-date branch.
-      int s1 = remDuration > csWorkTime?
+      // working time. For example, constraintWorkTime 100 and remDuration 30 give working time 70. When
+      // remDuration exceeds constraintWorkTime, dataDate - 1 forces the data-date branch.
+      int start = remDuration > constraintWorkTime?
         dataDate -1:
         (hasBackwardImpulse ?
-          calendar.ToRealTimeFinish(csWorkTime - remDuration):
-          calendar.ToRealTimeStart (csWorkTime - remDuration));
+          calendar.ToRealTimeFinish(constraintWorkTime - remDuration):
+          calendar.ToRealTimeStart (constraintWorkTime - remDuration));
       
       // If that start falls before the data date, the activity instead begins at the data date and
       // runs remDuration of working time from there.
-      if (dataDate > s1) {
+      if (dataDate > start) {
         int dataDateWorkTime = calendar.ToWorkingTime(dataDate),
-          fStart = hasBackwardImpulse?
+          dataDateStart = hasBackwardImpulse?
             calendar.ToRealTimeFinish(dataDateWorkTime):
             calendar.ToRealTimeStart (dataDateWorkTime),
-          fFinish = calendar.ToRealTimeFinish (dataDateWorkTime + remDuration),
-          ffFinish = fStart < fFinish? fFinish: fStart;
-        return (fStart, ffFinish);
+          durationFinish = calendar.ToRealTimeFinish (dataDateWorkTime + remDuration),
+          finish = dataDateStart < durationFinish? durationFinish: dataDateStart;
+        return (dataDateStart, finish);
       }
       else {
-        int f = calendar.ToRealTimeFinish (csWorkTime),
-          fs = s1 < f? f: s1;
-        return (s1, fs);
+        int constraintFinish = calendar.ToRealTimeFinish (constraintWorkTime),
+          finish = start < constraintFinish? constraintFinish: start;
+        return (start, finish);
       }
     }
   }   
@@ -90,18 +90,18 @@ public static partial class Engine        {
     
     public override (int, int) Invoke(Unit unitVar) {
       if (constraintType == ActivityConstraintType.StartOn) {
-        int cs = (activity.exists_activityConstraint &  Int32.MaxValue) >> 3;
+        int constraintDate = (activity.exists_activityConstraint &  Int32.MaxValue) >> 3;
         // A start-on constraint only moves the activity later. When the constraint is not after
         // remStart, the remaining dates are kept.
-        if (cs > remStart) {
-          int csMax = cs < dataDate? dataDate: cs,
-            csWorkTime = calendar.ToWorkingTime(csMax),
-            s = hasBackwardImpulse?
-              calendar.ToRealTimeFinish(csWorkTime):
-              calendar.ToRealTimeStart (csWorkTime),
-            csf = calendar.ToRealTimeFinish(csWorkTime + remDuration),
-            f = s < csf? csf: s;
-          return (s, f);
+        if (constraintDate > remStart) {
+          int startDate = constraintDate < dataDate? dataDate: constraintDate,
+            startWorkTime = calendar.ToWorkingTime(startDate),
+            start = hasBackwardImpulse?
+              calendar.ToRealTimeFinish(startWorkTime):
+              calendar.ToRealTimeStart (startWorkTime),
+            durationFinish = calendar.ToRealTimeFinish(startWorkTime + remDuration),
+            finish = start < durationFinish? durationFinish: start;
+          return (start, finish);
         }
         else {
           return (remStart, remFinish);
@@ -111,20 +111,20 @@ public static partial class Engine        {
         // For a finish-on constraint the start is backed off from the constraint by remDuration.
         // If that would go below working time zero, the start becomes 0. Milestones instead shift
         // the constraint date itself.
-        int cf = (activity.exists_activityConstraint & Int32.MaxValue) >> 3,
-          cfWorkTime = calendar.ToWorkingTime(cf),
-          s = activityType == ActivityType.FinishMilestone?
-            calendar.ShiftToNextStartOrFinish(cf):
-            (cfWorkTime < remDuration?
+        int constraintDate = (activity.exists_activityConstraint & Int32.MaxValue) >> 3,
+          constraintWorkTime = calendar.ToWorkingTime(constraintDate),
+          start = activityType == ActivityType.FinishMilestone?
+            calendar.ShiftToNextStartOrFinish(constraintDate):
+            (constraintWorkTime < remDuration?
               0:
               hasBackwardImpulse?
-                calendar.ToRealTimeFinish(cfWorkTime - remDuration):
-                calendar.ToRealTimeStart (cfWorkTime - remDuration)),
-            ff = calendar.ToRealTimeFinish(cfWorkTime),
-            f = s < ff? ff: s;
+                calendar.ToRealTimeFinish(constraintWorkTime - remDuration):
+                calendar.ToRealTimeStart (constraintWorkTime - remDuration)),
+            constraintFinish = calendar.ToRealTimeFinish(constraintWorkTime),
+            finish = start < constraintFinish? constraintFinish: start;
         // The constraint is applied only when it pushes the finish past remFinish.
-        if (f > remFinish) {
-          return (s, f);
+        if (finish > remFinish) {
+          return (start, finish);
         }
         else {
           return (remStart, remFinish);

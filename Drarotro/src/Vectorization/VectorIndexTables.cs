@@ -16,20 +16,20 @@ namespace Vectorization
         {
             IndexScratch = ArrayModule.ZeroCreate<int>(sys.Numerics.Vector<int>.Count);
             int index = 0;
-            while (index < Drarotro.Scheduling.Calendars.jv.Length)
+            while (index < Drarotro.Scheduling.Calendars.IndexValues.Length)
             {
-                Drarotro.Scheduling.Calendars.jv[index] = index;
+                Drarotro.Scheduling.Calendars.IndexValues[index] = index;
                 index = index + 1;
             }
-            IndexVector = new System.Numerics.Vector<int>(Drarotro.Scheduling.Calendars.jv);
+            IndexVector = new System.Numerics.Vector<int>(Drarotro.Scheduling.Calendars.IndexValues);
             NegatedIndexScratch = ArrayModule.ZeroCreate<int>(sys.Numerics.Vector<int>.Count);
             int negatedIndex = 0;
-            while (negatedIndex < Drarotro.Scheduling.Calendars.jw.Length)
+            while (negatedIndex < Drarotro.Scheduling.Calendars.NegatedIndexValues.Length)
             {
-                Drarotro.Scheduling.Calendars.jw[negatedIndex] = 0 - negatedIndex;
+                Drarotro.Scheduling.Calendars.NegatedIndexValues[negatedIndex] = 0 - negatedIndex;
                 negatedIndex = negatedIndex + 1;
             }
-            NegatedIndexVector = new System.Numerics.Vector<int>(Drarotro.Scheduling.Calendars.jw);
+            NegatedIndexVector = new System.Numerics.Vector<int>(Drarotro.Scheduling.Calendars.NegatedIndexValues);
         }
     }
 }
