@@ -80,8 +80,8 @@ namespace Drarotro.Scheduling
             TypedIndexArray<int> earlyStarts = forwardOutput.actRemEarlyStarts;
             TypedIndexArray<int> earlyFinishes = forwardOutput.actRemEarlyFinishes;
             Calendars.ProcessedCalendar calendar = schedule.calendars.rawArrayUnsafe[activity.calendarId];
-            int startFloatDrivingProjectFinish = int.MaxValue;
-            int finishFloatDrivingProjectFinish = int.MaxValue;
+            int minStartSideSuccessorStart = int.MaxValue;
+            int minStartSideSuccessorCutoff = int.MaxValue;
             InstantWithStability startCutoff = InstantWithStability.MaxValue;
             InstantWithStability finishCutoff = InstantWithStability.MaxValue;
             bool startIsDriven = false;
@@ -160,9 +160,9 @@ namespace Drarotro.Scheduling
                 else
                 {
                     // Links from this activity's start.
-                    startFloatDrivingProjectFinish = Math.Min(startFloatDrivingProjectFinish, successorDate);
+                    minStartSideSuccessorStart = Math.Min(minStartSideSuccessorStart, successorDate);
                     int laggedCutoff = remLag == 0 || cutoff == int.MaxValue ? cutoff : calendar.ToRealTimeStart(calendar.ToWorkingTime(cutoff) - remLag);
-                    finishFloatDrivingProjectFinish = Math.Min(finishFloatDrivingProjectFinish, laggedCutoff);
+                    minStartSideSuccessorCutoff = Math.Min(minStartSideSuccessorCutoff, laggedCutoff);
                     startCutoff = MinInstant(startCutoff, laggedCeiling);
                     startGap = Math.Min(startGap, gap);
                     startIsDriven = startIsDriven || (drivingDate >= cutoff && drivingDateIsActive);
@@ -197,7 +197,7 @@ namespace Drarotro.Scheduling
             bool finishIsWeaklyCritical = finishIsDriven || (!hasTarget && earlyFinish == forwardOutput.projectFinish);
             backwardOutput.actFinishIsWeaklyCritical.rawArrayUnsafe[activity.id] = finishIsWeaklyCritical;
             int ownCutoff = startIsDriven || (finishIsWeaklyCritical && (!activity.isFinished || earlyStart == earlyFinish)) ? startAsFinish : int.MaxValue;
-            backwardOutput.actStartWeakCriticalityCutoff.rawArrayUnsafe[activity.id] = activity.isStarted ? Math.Min(ownCutoff, finishFloatDrivingProjectFinish) : ownCutoff;
+            backwardOutput.actStartWeakCriticalityCutoff.rawArrayUnsafe[activity.id] = activity.isStarted ? Math.Min(ownCutoff, minStartSideSuccessorCutoff) : ownCutoff;
 
             // Limits of the late dates: a started activity keeps only its finish-side limits;
             // without a target the project finish bounds them too.

@@ -25,7 +25,7 @@ namespace Drarotro.Scheduling
         /// either pins the target activity or writes late dates, floats and criticality flags. When
         /// targetActivityId is None, floats are also bounded by forwardOutput.projectFinish.
         /// </summary>
-        internal static void backwardPassProcessActivitySDARetainedLogic<a>(FSharpValueOption<int> targetActivityId, ScheduleInputs<a> schedule, ScheduleCalculationBuffers buffers, bool isForwardImpulse, HashSet<int> pseudoShiftingActsOutput, ForwardPassOutput forwardOutput, BackwardPassOutput backwardOutput, ActivityInputs activity)
+        internal static void backwardPassProcessActivitySDARetainedLogic<T>(FSharpValueOption<int> targetActivityId, ScheduleInputs<T> schedule, ScheduleCalculationBuffers buffers, bool isForwardImpulse, HashSet<int> pseudoShiftingActsOutput, ForwardPassOutput forwardOutput, BackwardPassOutput backwardOutput, ActivityInputs activity)
         {
             // The early start and finish arrays are handed to ApplyShiftedRemainingDates and read
             // again after the shift, so later steps see the shifted dates.
@@ -60,31 +60,31 @@ namespace Drarotro.Scheduling
             // successor's finish.
             Calendars.ProcessedCalendar calendar = schedule.calendars.rawArrayUnsafe[activity.calendarId];
             // Every running minimum starts at "no limit". With no live links,
-            // startFloatDrivingProjectFinish stays int.MaxValue, so the Math.Min for a started
+            // minStartSideSuccessorStart stays int.MaxValue, so the Math.Min for a started
             // activity just returns its early start.
-            int startFloatDrivingProjectFinish = int.MaxValue;
-            int finishFloatDrivingProjectFinish = int.MaxValue;
-            InstantWithStability remStartWeakCriticalityCutoff = InstantWithStability.MaxValue;
-            InstantWithStability remFinishWeakCriticalityCutoff = InstantWithStability.MaxValue;
+            int minStartSideSuccessorStart = int.MaxValue;
+            int minStartSideSuccessorCutoff = int.MaxValue;
+            InstantWithStability startCutoff = InstantWithStability.MaxValue;
+            InstantWithStability finishCutoff = InstantWithStability.MaxValue;
 
-            bool anyPredessorIsDrivingStart = false;
-            bool anyPredecessorIsDrivingFinish = false;
+            bool startIsDriven = false;
+            bool finishIsDriven = false;
             // These hold the smallest working-minute gap, over all links of one side, between a
             // link's driving date and the successor's backward start; they bound the
             // expected-finish shift.
-            int anyPredecessorIsWeaklyCriticalAtStart = int.MaxValue;
-            int anyPredecessorIsWeaklyCriticalAtFinish = int.MaxValue;
+            int startGap = int.MaxValue;
+            int finishGap = int.MaxValue;
 
             // A negative offset means the activity has no successor relationships and the loop is
             // skipped. Otherwise the first record is always read before the final bit is tested.
             bool hasMoreSuccessorRelationships = activity.succsOffset >= 0;
-            int successorRelationshipsEnd = activity.succsOffset;
+            int succIndex = activity.succsOffset;
             while (hasMoreSuccessorRelationships)
             {
-                RelationshipInputs relationship = schedule.successorRelationships[successorRelationshipsEnd];
+                RelationshipInputs relationship = schedule.successorRelationships[succIndex];
                 // The low 25 bits (mask 2^25 − 1) index the per-relationship arrays, while
                 // relationship.relatedId indexes activities.
-                int successorActivityId = relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431;
+                int relId = relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431;
 
                 // exists bit set, ignored bit clear
                 if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & unchecked((int)0xC0000000)) == int.MinValue)
@@ -100,16 +100,16 @@ namespace Drarotro.Scheduling
                     // never driving, and it adds nothing to the running minimums.
                     if (successorConstraint == ActivityConstraintType.MandatoryStart || successorConstraint == ActivityConstraintType.MandatoryFinish)
                     {
-                        relTotalFloat.rawArrayUnsafe[successorActivityId] = int.MaxValue;
-                        relIsDriving.rawArrayUnsafe[successorActivityId] = false;
+                        relTotalFloat.rawArrayUnsafe[relId] = int.MaxValue;
+                        relIsDriving.rawArrayUnsafe[relId] = false;
                     }
                     else
                     {
                         Calendars.ProcessedCalendar successorCalendar = schedule.calendars.rawArrayUnsafe[successorActivity.calendarId];
 
-                        int successorRemLateStart;
-                        InstantWithStability successorRemLateStart_withCiel;
-                        int successorRemLateFinish;
+                        int successorDate;
+                        InstantWithStability ceiling;
+                        int cutoff;
                         // Chooses the successor dates the link is measured against. Start-side
                         // links use the successor's backward start, the earlier of its late start
                         // and logical late start, and its start cutoff. Other types use dates from
@@ -118,9 +118,9 @@ namespace Drarotro.Scheduling
                         {
                             case Drarotro.RelationshipType.FinishToStart:
                             case Drarotro.RelationshipType.StartToStart:
-                                successorRemLateStart = actBackwardRemStarts.rawArrayUnsafe[relationship.relatedId];
-                                successorRemLateStart_withCiel = MinInstant(actLateStarts.rawArrayUnsafe[relationship.relatedId], actLogicalLateStarts.rawArrayUnsafe[relationship.relatedId]);
-                                successorRemLateFinish = actStartWeakCriticalityCutoff.rawArrayUnsafe[relationship.relatedId];
+                                successorDate = actBackwardRemStarts.rawArrayUnsafe[relationship.relatedId];
+                                ceiling = MinInstant(actLateStarts.rawArrayUnsafe[relationship.relatedId], actLogicalLateStarts.rawArrayUnsafe[relationship.relatedId]);
+                                cutoff = actStartWeakCriticalityCutoff.rawArrayUnsafe[relationship.relatedId];
                                 break;
                             default:
                             {
@@ -128,32 +128,32 @@ namespace Drarotro.Scheduling
                                 // The successor counts as driven when its finish is weakly
                                 // critical, or when its start is weakly critical and it has no
                                 // actual start (actualStart of int.MaxValue).
-                                bool successorStartIsDrivenByProjectFinish =
+                                bool successorIsDriven =
                                     (actStartIsWeaklyCritical.rawArrayUnsafe[relationship.relatedId] && !(successorActivity.actualStart < int.MaxValue)) ||
                                     actFinishIsWeaklyCritical.rawArrayUnsafe[relationship.relatedId];
 
                                 // When driven, the successor's early finish is rounded through
                                 // working time to a real-time finish; otherwise int.MaxValue means
                                 // no limit.
-                                int successorLateStart = successorStartIsDrivenByProjectFinish
+                                int successorFinishCutoff = successorIsDriven
                                     ? successorCalendar.ToRealTimeFinishUnsafe(successorCalendar.ToWorkingTimeUnsafe(successorRemFinish))
                                     : int.MaxValue;
 
                                 // An entry overrides the early finish. The ceiling becomes the
                                 // later of that stable instant and the successor's late finish;
                                 // for example, entry 500 and late finish 480 gives 500.
-                                if (trueRemFinishesForActsAffectedByP6Bug.TryGetValue(relationship.relatedId, out int overtakableInstant))
+                                if (trueRemFinishesForActsAffectedByP6Bug.TryGetValue(relationship.relatedId, out int trueFinish))
                                 {
-                                    InstantWithStability overtakableSuccessorLateStarts = InstantWithStability.CreateNoMaxValue(overtakableInstant, true);
-                                    successorRemLateStart = overtakableInstant;
-                                    successorRemLateStart_withCiel = MaxInstant(overtakableSuccessorLateStarts, actLateFinishes.rawArrayUnsafe[relationship.relatedId]);
+                                    InstantWithStability trueFinishInstant = InstantWithStability.CreateNoMaxValue(trueFinish, true);
+                                    successorDate = trueFinish;
+                                    ceiling = MaxInstant(trueFinishInstant, actLateFinishes.rawArrayUnsafe[relationship.relatedId]);
                                 }
                                 else
                                 {
-                                    successorRemLateStart = successorRemFinish;
-                                    successorRemLateStart_withCiel = actLateFinishes.rawArrayUnsafe[relationship.relatedId];
+                                    successorDate = successorRemFinish;
+                                    ceiling = actLateFinishes.rawArrayUnsafe[relationship.relatedId];
                                 }
-                                successorRemLateFinish = successorLateStart;
+                                cutoff = successorFinishCutoff;
                                 break;
                             }
                         }
@@ -161,13 +161,13 @@ namespace Drarotro.Scheduling
                         // With the hasLag bit (0x20000000) set and a nonzero lag, the lag in
                         // working minutes is subtracted from the ceiling. An unlimited ceiling is
                         // left as is, so "no limit" never turns into a finite date.
-                        InstantWithStability laggedSuccessorRemLateStart_withCiel;
+                        InstantWithStability laggedCeiling;
                         if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 0x20000000) != 0)
                         {
-                            int successorStartToStartLag = relRemLags.rawArrayUnsafe[successorActivityId];
-                            if (successorStartToStartLag == 0 || successorRemLateStart_withCiel.IsMaxValue)
+                            int remLag = relRemLags.rawArrayUnsafe[relId];
+                            if (remLag == 0 || ceiling.IsMaxValue)
                             {
-                                laggedSuccessorRemLateStart_withCiel = successorRemLateStart_withCiel;
+                                laggedCeiling = ceiling;
                             }
                             else
                             {
@@ -175,22 +175,22 @@ namespace Drarotro.Scheduling
                                 // example, working minute 1000 with lag 120 gives 880. A stable
                                 // ceiling then maps back to a real-time start and an unstable one
                                 // to a real-time finish, and its stability flag is kept.
-                                int successorStartToStartLagWorkingTime = calendar.ToWorkingTime(successorRemLateStart_withCiel.Instant);
-                                laggedSuccessorRemLateStart_withCiel = successorRemLateStart_withCiel.IsStable
-                                    ? InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeStart(successorStartToStartLagWorkingTime - successorStartToStartLag), true)
-                                    : InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinish(successorStartToStartLagWorkingTime - successorStartToStartLag), false);
+                                int ceilingWorkingTime = calendar.ToWorkingTime(ceiling.Instant);
+                                laggedCeiling = ceiling.IsStable
+                                    ? InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeStart(ceilingWorkingTime - remLag), true)
+                                    : InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinish(ceilingWorkingTime - remLag), false);
                             }
                         }
                         else
                         {
-                            laggedSuccessorRemLateStart_withCiel = successorRemLateStart_withCiel;
+                            laggedCeiling = ceiling;
                         }
 
-                        int relDrivingDate = relDrivingDates.rawArrayUnsafe[successorActivityId];
+                        int relDrivingDate = relDrivingDates.rawArrayUnsafe[relId];
                         // The link drives when the working-minute count on the successor's
                         // calendar from the driving date to the successor's backward start is zero
                         // or less, that is, when the driving date has reached that start.
-                        relIsDriving.rawArrayUnsafe[successorActivityId] = successorCalendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, successorRemLateStart) <= 0;
+                        relIsDriving.rawArrayUnsafe[relId] = successorCalendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, successorDate) <= 0;
 
                         int relationshipTotalFloat;
                         // Folds the link into the running state. FS and FF links update the
@@ -201,25 +201,25 @@ namespace Drarotro.Scheduling
                             case Drarotro.RelationshipType.FinishToStart:
                             case Drarotro.RelationshipType.FinishToFinish:
                             {
-                                remFinishWeakCriticalityCutoff = MinInstant(remFinishWeakCriticalityCutoff, laggedSuccessorRemLateStart_withCiel);
+                                finishCutoff = MinInstant(finishCutoff, laggedCeiling);
 
                                 // The gap from the driving date to the unlagged backward start
                                 // feeds the shift bound; the float uses the unlagged ceiling, with
                                 // an unlimited ceiling giving int.MaxValue.
-                                int remDrivingDate_calendarTime = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, successorRemLateStart);
-                                int successorRemLateFinish_calendarTime = successorRemLateStart_withCiel.IsMaxValue
+                                int gap = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, successorDate);
+                                int relFloat = ceiling.IsMaxValue
                                     ? int.MaxValue
-                                    : calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, successorRemLateStart_withCiel.Instant);
+                                    : calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, ceiling.Instant);
 
-                                anyPredecessorIsWeaklyCriticalAtFinish = Math.Min(anyPredecessorIsWeaklyCriticalAtFinish, remDrivingDate_calendarTime);
+                                finishGap = Math.Min(finishGap, gap);
 
                                 // Once any link sets this flag it stays set. Because
-                                // successorRemLateFinish may be int.MaxValue, such a link can only
+                                // cutoff may be int.MaxValue, such a link can only
                                 // set it if its driving date is int.MaxValue as well.
-                                anyPredecessorIsDrivingFinish = anyPredecessorIsDrivingFinish ||
-                                    (relDrivingDate >= successorRemLateFinish && relDrivingDateIsActive.rawArrayUnsafe[successorActivityId]);
+                                finishIsDriven = finishIsDriven ||
+                                    (relDrivingDate >= cutoff && relDrivingDateIsActive.rawArrayUnsafe[relId]);
 
-                                relationshipTotalFloat = successorRemLateFinish_calendarTime;
+                                relationshipTotalFloat = relFloat;
                                 break;
                             }
                             // For a started activity under ignoreRetainedLogicForStartToStart, an
@@ -232,67 +232,67 @@ namespace Drarotro.Scheduling
                             {
                                 // Reached by SS links not caught by the guard above and by every
                                 // type other than FS and FF.
-                                startFloatDrivingProjectFinish = Math.Min(startFloatDrivingProjectFinish, successorRemLateStart);
+                                minStartSideSuccessorStart = Math.Min(minStartSideSuccessorStart, successorDate);
 
-                                int laggedSuccessorRemLateFinish;
+                                int laggedCutoff;
                                 if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 0x20000000) != 0)
                                 {
-                                    int successorStartToFinishLag = relRemLags.rawArrayUnsafe[successorActivityId];
+                                    int remLag = relRemLags.rawArrayUnsafe[relId];
                                     // The lag is applied as above, but the result is always
                                     // converted as a real-time start; a zero lag or an unlimited
                                     // value passes through unchanged.
-                                    laggedSuccessorRemLateFinish = successorStartToFinishLag == 0 || successorRemLateFinish == int.MaxValue
-                                        ? successorRemLateFinish
-                                        : calendar.ToRealTimeStart(calendar.ToWorkingTime(successorRemLateFinish) - successorStartToFinishLag);
+                                    laggedCutoff = remLag == 0 || cutoff == int.MaxValue
+                                        ? cutoff
+                                        : calendar.ToRealTimeStart(calendar.ToWorkingTime(cutoff) - remLag);
                                 }
                                 else
                                 {
-                                    laggedSuccessorRemLateFinish = successorRemLateFinish;
+                                    laggedCutoff = cutoff;
                                 }
 
-                                finishFloatDrivingProjectFinish = Math.Min(finishFloatDrivingProjectFinish, laggedSuccessorRemLateFinish);
-                                remStartWeakCriticalityCutoff = MinInstant(remStartWeakCriticalityCutoff, laggedSuccessorRemLateStart_withCiel);
+                                minStartSideSuccessorCutoff = Math.Min(minStartSideSuccessorCutoff, laggedCutoff);
+                                startCutoff = MinInstant(startCutoff, laggedCeiling);
 
-                                int remDrivingDate_calendarTime = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, successorRemLateStart);
-                                int successorRemLateFinish_calendarTime = successorRemLateStart_withCiel.IsMaxValue
+                                int gap = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, successorDate);
+                                int relFloat = ceiling.IsMaxValue
                                     ? int.MaxValue
-                                    : calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, successorRemLateStart_withCiel.Instant);
+                                    : calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDate, ceiling.Instant);
 
-                                anyPredecessorIsWeaklyCriticalAtStart = Math.Min(anyPredecessorIsWeaklyCriticalAtStart, remDrivingDate_calendarTime);
+                                startGap = Math.Min(startGap, gap);
 
                                 // The driving test mirrors the finish side: the driving date at or
                                 // after the successor's cutoff, and marked active by the forward
                                 // pass.
-                                anyPredessorIsDrivingStart = anyPredessorIsDrivingStart ||
-                                    (relDrivingDate >= successorRemLateFinish && relDrivingDateIsActive.rawArrayUnsafe[successorActivityId]);
+                                startIsDriven = startIsDriven ||
+                                    (relDrivingDate >= cutoff && relDrivingDateIsActive.rawArrayUnsafe[relId]);
 
-                                relationshipTotalFloat = successorRemLateFinish_calendarTime;
+                                relationshipTotalFloat = relFloat;
                                 break;
                             }
                         }
                         // The same value is used for both link sides: working minutes from the
                         // driving date to the unlagged ceiling.
-                        relTotalFloat.rawArrayUnsafe[successorActivityId] = relationshipTotalFloat;
+                        relTotalFloat.rawArrayUnsafe[relId] = relationshipTotalFloat;
                     }
                 }
                 else
                 {
                     // Links whose exists bit is clear or whose ignored bit is set get unlimited
                     // float and are never driving.
-                    relTotalFloat.rawArrayUnsafe[successorActivityId] = int.MaxValue;
-                    relIsDriving.rawArrayUnsafe[successorActivityId] = false;
+                    relTotalFloat.rawArrayUnsafe[relId] = int.MaxValue;
+                    relIsDriving.rawArrayUnsafe[relId] = false;
                 }
 
                 // The index moves on before the final bit is tested, so consecutive records are
                 // read until the flagged one.
-                successorRelationshipsEnd = successorRelationshipsEnd + 1;
+                succIndex = succIndex + 1;
                 // the final bit marks the last successor relationship of the activity
                 hasMoreSuccessorRelationships = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 0x08000000) == 0;
             }
 
             // The smallest lagged ceiling over start-side links is stored here; other activities
             // read it when this activity is their successor.
-            actLogicalLateStarts.rawArrayUnsafe[activity.id] = remStartWeakCriticalityCutoff;
+            actLogicalLateStarts.rawArrayUnsafe[activity.id] = startCutoff;
 
             // Only unstarted expected-finish activities shift. The amount is the smallest of the
             // two gap minimums and the working minutes from early finish to project finish. For
@@ -300,8 +300,8 @@ namespace Drarotro.Scheduling
             // is just the minutes to project finish. Zero or less moves nothing.
             if ((ActivityConstraintType)(activity.exists_activityConstraint & 0b111) == ActivityConstraintType.ExpectedFinish && !(activity.actualStart < int.MaxValue))
             {
-                int timeSchedZero = calendar.GetWorkingMinutesBetween(actEarlyFinishes.rawArrayUnsafe[activity.id], forwardOutput.projectFinish);
-                int minToShift = Math.Min(Math.Min(anyPredecessorIsWeaklyCriticalAtStart, anyPredecessorIsWeaklyCriticalAtFinish), timeSchedZero);
+                int minutesToProjectFinish = calendar.GetWorkingMinutesBetween(actEarlyFinishes.rawArrayUnsafe[activity.id], forwardOutput.projectFinish);
+                int minToShift = Math.Min(Math.Min(startGap, finishGap), minutesToProjectFinish);
                 if (minToShift > 0)
                 {
                     ApplyShiftedRemainingDates(isForwardImpulse, pseudoShiftingActsOutput, forwardOutput, activity, actEarlyStarts, actEarlyFinishes, calendar, minToShift, null);
@@ -321,7 +321,7 @@ namespace Drarotro.Scheduling
             if (hasTargetActivity && targetActivityId.Value == activity.id)
             {
                 actBackwardRemStarts.rawArrayUnsafe[activity.id] = activity.actualStart < int.MaxValue
-                    ? Math.Min(actEarlyStart, startFloatDrivingProjectFinish)
+                    ? Math.Min(actEarlyStart, minStartSideSuccessorStart)
                     : actEarlyStart;
                 actStartWeakCriticalityCutoff.rawArrayUnsafe[activity.id] = calendar.ToRealTimeFinishUnsafe(calendar.ToWorkingTimeUnsafe(actEarlyStart));
                 SetInitialLateDates(forwardOutput, activity, actLateStarts, actLateFinishes, actTotalFloatDrivenByProjectFinish, actStartTotalFloats, actFinishTotalFloats, actStartIsWeaklyCritical, actFinishIsWeaklyCritical, calendar, actEarlyStart, null);
@@ -329,54 +329,54 @@ namespace Drarotro.Scheduling
             }
 
             actTotalFloatDrivenByProjectFinish.rawArrayUnsafe[activity.id] = false;
-            actStartIsWeaklyCritical.rawArrayUnsafe[activity.id] = anyPredessorIsDrivingStart;
+            actStartIsWeaklyCritical.rawArrayUnsafe[activity.id] = startIsDriven;
             // Without a target, an activity finishing exactly at project finish is weakly critical
             // at its finish even if no link drives it.
-            bool finishIsWeaklyCritical = anyPredecessorIsDrivingFinish || (!hasTargetActivity && actEarlyFinish == forwardOutput.projectFinish);
+            bool finishIsWeaklyCritical = finishIsDriven || (!hasTargetActivity && actEarlyFinish == forwardOutput.projectFinish);
             actFinishIsWeaklyCritical.rawArrayUnsafe[activity.id] = finishIsWeaklyCritical;
 
             // A finite cutoff, the early start rounded to a real-time finish, is kept only if the
             // start is driven, or if the finish is weakly critical and the activity is unfinished
             // or has equal early start and finish; otherwise int.MaxValue.
-            int actRemFinish =
-                anyPredessorIsDrivingStart || (finishIsWeaklyCritical && (!(activity.actualFinish < int.MaxValue) || actEarlyStart == actEarlyFinish))
+            int ownCutoff =
+                startIsDriven || (finishIsWeaklyCritical && (!(activity.actualFinish < int.MaxValue) || actEarlyStart == actEarlyFinish))
                     ? calendar.ToRealTimeFinishUnsafe(calendar.ToWorkingTimeUnsafe(actEarlyStart))
                     : int.MaxValue;
 
-            (int minRemFinish, int minTargetRemFinish) = activity.actualStart < int.MaxValue
-                ? (Math.Min(actEarlyStart, startFloatDrivingProjectFinish), Math.Min(actRemFinish, finishFloatDrivingProjectFinish))
-                : (actEarlyStart, actRemFinish);
+            (int backwardRemStart, int weakCriticalityCutoff) = activity.actualStart < int.MaxValue
+                ? (Math.Min(actEarlyStart, minStartSideSuccessorStart), Math.Min(ownCutoff, minStartSideSuccessorCutoff))
+                : (actEarlyStart, ownCutoff);
             // For a started activity both stored values are capped by the start-side minimums from
             // the loop; predecessors read them as this successor's backward start and cutoff.
-            actBackwardRemStarts.rawArrayUnsafe[activity.id] = minRemFinish;
-            actStartWeakCriticalityCutoff.rawArrayUnsafe[activity.id] = minTargetRemFinish;
+            actBackwardRemStarts.rawArrayUnsafe[activity.id] = backwardRemStart;
+            actStartWeakCriticalityCutoff.rawArrayUnsafe[activity.id] = weakCriticalityCutoff;
 
             // A started activity drops its successor-driven start limit, so only finish-side
             // limits remain.
-            InstantWithStability successorRemLate_resourceDriven = activity.actualStart < int.MaxValue
+            InstantWithStability startLimit = activity.actualStart < int.MaxValue
                 ? InstantWithStability.MaxValue
-                : remStartWeakCriticalityCutoff;
+                : startCutoff;
 
-            InstantWithStability actRemLateStart_includingAlapLogicalLateDate;
-            InstantWithStability actRemLateFinish_limit;
+            InstantWithStability lateStartLimit;
+            InstantWithStability lateFinishLimit;
             // Builds the limits for computeActivityLateDates. Start milestones put every limit on
             // the start, finish milestones put it on the finish, and other types split them.
             if (hasTargetActivity)
             {
                 if (activityType == ActivityType.StartMilestone)
                 {
-                    actRemLateStart_includingAlapLogicalLateDate = MinInstant(successorRemLate_resourceDriven, remFinishWeakCriticalityCutoff);
-                    actRemLateFinish_limit = InstantWithStability.MaxValue;
+                    lateStartLimit = MinInstant(startLimit, finishCutoff);
+                    lateFinishLimit = InstantWithStability.MaxValue;
                 }
                 else if (activityType == ActivityType.FinishMilestone)
                 {
-                    actRemLateStart_includingAlapLogicalLateDate = InstantWithStability.MaxValue;
-                    actRemLateFinish_limit = MinInstant(successorRemLate_resourceDriven, remFinishWeakCriticalityCutoff);
+                    lateStartLimit = InstantWithStability.MaxValue;
+                    lateFinishLimit = MinInstant(startLimit, finishCutoff);
                 }
                 else
                 {
-                    actRemLateStart_includingAlapLogicalLateDate = successorRemLate_resourceDriven;
-                    actRemLateFinish_limit = remFinishWeakCriticalityCutoff;
+                    lateStartLimit = startLimit;
+                    lateFinishLimit = finishCutoff;
                 }
             }
             else
@@ -386,23 +386,23 @@ namespace Drarotro.Scheduling
                 InstantWithStability projectFinishInstant = InstantWithStability.CreateNoMaxValue(forwardOutput.projectFinish, true);
                 if (activityType == ActivityType.StartMilestone)
                 {
-                    actRemLateStart_includingAlapLogicalLateDate = MinInstant(MinInstant(successorRemLate_resourceDriven, projectFinishInstant), remFinishWeakCriticalityCutoff);
-                    actRemLateFinish_limit = InstantWithStability.MaxValue;
+                    lateStartLimit = MinInstant(MinInstant(startLimit, projectFinishInstant), finishCutoff);
+                    lateFinishLimit = InstantWithStability.MaxValue;
                 }
                 else if (activityType == ActivityType.FinishMilestone)
                 {
-                    actRemLateStart_includingAlapLogicalLateDate = InstantWithStability.MaxValue;
-                    actRemLateFinish_limit = MinInstant(MinInstant(successorRemLate_resourceDriven, projectFinishInstant), remFinishWeakCriticalityCutoff);
+                    lateStartLimit = InstantWithStability.MaxValue;
+                    lateFinishLimit = MinInstant(MinInstant(startLimit, projectFinishInstant), finishCutoff);
                 }
                 else
                 {
-                    actRemLateStart_includingAlapLogicalLateDate = successorRemLate_resourceDriven;
-                    actRemLateFinish_limit = MinInstant(projectFinishInstant, remFinishWeakCriticalityCutoff);
+                    lateStartLimit = startLimit;
+                    lateFinishLimit = MinInstant(projectFinishInstant, finishCutoff);
                 }
             }
 
             (InstantWithStability actRemLateStart, InstantWithStability actRemLateFinish) =
-                computeActivityLateDates<a>(schedule, activity, (actRemLateStart_includingAlapLogicalLateDate, actRemLateFinish_limit));
+                computeActivityLateDates<T>(schedule, activity, (lateStartLimit, lateFinishLimit));
             // Stores the late dates computed from those limits, so predecessors processed later
             // read them.
             actLateStarts.rawArrayUnsafe[activity.id] = actRemLateStart;
