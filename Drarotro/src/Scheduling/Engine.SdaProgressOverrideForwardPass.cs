@@ -28,53 +28,53 @@ namespace Drarotro.Scheduling {
         internal static ValueTuple<int, int> ComputeLogicalDates (int dataDate, Dictionary<int, int> trueRemFinishesForActivitiesAffectedByP6Bug, ActivityInputs activity, Calendars.ProcessedCalendar calendar, int remDuration, bool hasBackwardImpulse, int inputLogicalStart, int inputLogicalFinish, Unit unitVar) {
             // When fewer than remDuration working units precede the logical finish, no start can
             // be derived; int.MinValue then makes the forward branch below always win.
-            var t = calendar.ToWorkingTime(inputLogicalFinish);
-            var impulseConstrainedStart_ =
-                t < remDuration
+            var workingFinish = calendar.ToWorkingTime(inputLogicalFinish);
+            var finishDerivedStart =
+                workingFinish < remDuration
                     ? int32.MinValue
                     : hasBackwardImpulse
-                        ? calendar.ToRealTimeFinish(t - remDuration)
-                        : calendar.ToRealTimeStart(t - remDuration);
-            ValueTuple<int, int> tuple2;
+                        ? calendar.ToRealTimeFinish(workingFinish - remDuration)
+                        : calendar.ToRealTimeStart(workingFinish - remDuration);
+            ValueTuple<int, int> remDates;
             // Non-short-circuit | evaluates both sides. Example: logical start 100, finish-derived
             // start 90 gives the forward branch from 100. Logical start 80, finish-derived start
             // 90 and data date 70 give the else branch, so the start moves to 90.
-            if (inputLogicalStart >= impulseConstrainedStart_ | dataDate > impulseConstrainedStart_) {
-                var t1 = calendar.ToWorkingTime(Math.Max(inputLogicalStart, dataDate));
-                var startImpulsed = hasBackwardImpulse ? calendar.ToRealTimeFinish(t1) : calendar.ToRealTimeStart(t1);
+            if (inputLogicalStart >= finishDerivedStart | dataDate > finishDerivedStart) {
+                var workingStart = calendar.ToWorkingTime(Math.Max(inputLogicalStart, dataDate));
+                var forwardStart = hasBackwardImpulse ? calendar.ToRealTimeFinish(workingStart) : calendar.ToRealTimeStart(workingStart);
                 // Max keeps the finish from preceding the start when the start-side and
                 // finish-side mappings of the working instants differ.
-                var finishImpulsed = Math.Max(startImpulsed, calendar.ToRealTimeFinish(t1 + remDuration));
+                var forwardFinish = Math.Max(forwardStart, calendar.ToRealTimeFinish(workingStart + remDuration));
                 // On an exact tie the forward rebuild and the shifted logical finish can disagree,
                 // and the shifted finish is then stored per activity id. Dictionary.Add throws on
                 // a repeated id, so each activity may reach this point at most once per pass.
-                if (inputLogicalStart == impulseConstrainedStart_) {
+                if (inputLogicalStart == finishDerivedStart) {
                     var trueFinish = calendar.ShiftToNextStartOrFinish(inputLogicalFinish);
-                    if (finishImpulsed != trueFinish) {
+                    if (forwardFinish != trueFinish) {
                         trueRemFinishesForActivitiesAffectedByP6Bug.Add(activity.id, trueFinish);
                     }
                 }
-                tuple2 = (startImpulsed, finishImpulsed);
+                remDates = (forwardStart, forwardFinish);
             } else {
-                var constrainedStart = impulseConstrainedStart_;
+                var constrainedStart = finishDerivedStart;
                 // The finish is the logical finish moved to the next start-or-finish boundary of
                 // the calendar; Max below stops it preceding the start.
                 var constrainedFinish = calendar.ShiftToNextStartOrFinish(inputLogicalFinish);
-                tuple2 = (constrainedStart, Math.Max(constrainedStart, constrainedFinish));
+                remDates = (constrainedStart, Math.Max(constrainedStart, constrainedFinish));
             }
-            (int, int) tuple4 = tuple2;
-            var constrainedStart_ = tuple4.Item1;
-            var constrainedFinish_ = tuple4.Item2;
+            (int, int) dates = remDates;
+            var remStart = dates.Item1;
+            var remFinish = dates.Item2;
             // int.MaxValue means no actual, so this branch is for completed activities. Their
             // start is the actual start capped at the data date, raised to the logical start;
             // their finish is the actual finish capped at the data date, raised to the later
             // logical date.
             if (activity.actualFinish < Int32.MaxValue) {
-                var aDataDate = Math.Min(dataDate, activity.actualStart);
-                var aDataDate_ = Math.Min(dataDate, activity.actualFinish);
-                return (Math.Max(inputLogicalStart, aDataDate), Math.Max(Math.Max(inputLogicalStart, inputLogicalFinish), aDataDate_));
+                var cappedStart = Math.Min(dataDate, activity.actualStart);
+                var cappedFinish = Math.Min(dataDate, activity.actualFinish);
+                return (Math.Max(inputLogicalStart, cappedStart), Math.Max(Math.Max(inputLogicalStart, inputLogicalFinish), cappedFinish));
             }
-            return (constrainedStart_, constrainedFinish_);
+            return (remStart, remFinish);
         }
         /// <summary>
         /// Entry point used by the forward pass. It delegates when a logical finish exists (not
@@ -86,20 +86,20 @@ namespace Drarotro.Scheduling {
             // Example: data date 500, actual start 300, actual finish 600, logical start
             // int.MinValue gives (300, 500), because the actual finish is capped at the data date.
             if (activity.actualFinish < Int32.MaxValue) {
-                var aDataDate = Math.Min(dataDate, activity.actualStart);
-                var aDataDate_ = Math.Min(dataDate, activity.actualFinish);
-                return (Math.Max(inputLogicalStart, aDataDate), Math.Max(inputLogicalStart, aDataDate_));
+                var cappedStart = Math.Min(dataDate, activity.actualStart);
+                var cappedFinish = Math.Min(dataDate, activity.actualFinish);
+                return (Math.Max(inputLogicalStart, cappedStart), Math.Max(inputLogicalStart, cappedFinish));
             }
-            var inputLogicalStart_ = Math.Max(inputLogicalStart, dataDate);
-            var impulsedStart = calendar.ToWorkingTime(inputLogicalStart_);
-            int32 tuple2;
+            var laterStart = Math.Max(inputLogicalStart, dataDate);
+            var workingStart = calendar.ToWorkingTime(laterStart);
+            int32 start;
             if (hasBackwardImpulse) {
-                tuple2 = calendar.ToRealTimeFinishUnsafe(impulsedStart);
+                start = calendar.ToRealTimeFinishUnsafe(workingStart);
             } else {
-                tuple2 = calendar.ToRealTimeStartUnsafe(impulsedStart);
+                start = calendar.ToRealTimeStartUnsafe(workingStart);
             }
-            var unconstrainedStart = tuple2;
-            var unconstrainedFinish = calendar.ToRealTimeFinish(impulsedStart + remDuration);
+            var unconstrainedStart = start;
+            var unconstrainedFinish = calendar.ToRealTimeFinish(workingStart + remDuration);
             // Max keeps the finish from preceding the start when the remaining duration is zero.
             int32 finish = Math.Max(unconstrainedStart, unconstrainedFinish);
             return (unconstrainedStart, finish);
@@ -118,8 +118,8 @@ namespace Drarotro.Scheduling {
             var remEarlyStarts = output.actRemEarlyStarts;
             var remEarlyFinishes = output.actRemEarlyFinishes;
             var statuses = output.actStatuses;
-            var drivingDatess = output.relDrivingDates;
-            var lags = schedule.remLags;
+            var relDrivingDates = output.relDrivingDates;
+            var remLags = schedule.remLags;
             var trueRemFinishesForActivitiesAffectedByP6Bug = output.trueRemFinishesForActivitiesAffectedByP6Bug;
             // Cleared before any activity is processed, because ComputeLogicalDates adds with Add,
             // which throws on an id left from an earlier pass, and stale finishes would feed the
@@ -143,18 +143,18 @@ namespace Drarotro.Scheduling {
                     // Any other enum value aborts before any activity is processed.
                     throw new Exception("impossible");
             }
-            var autoCompute = impulseData.RemainingBeforeStallByActivity;
-            var impulsedDuringCpmUpdate = impulseData.WasPushedOutputFlags;
-            var everImpulsed = impulseData.IsBeingPushedOutputFlags;
+            var minRemainingBeforeStall = impulseData.RemainingBeforeStallByActivity;
+            var actWasPushed = impulseData.WasPushedOutputFlags;
+            var actIsBeingPushed = impulseData.IsBeingPushedOutputFlags;
             var actShiftingStatuses = impulseData.ShiftingOutputStatuses;
-            var activityShouldPotentiallyStillHaveShiftingStatusSetBecauseOfItsRelationships = impulseData.PseudoShiftingALAPActivities;
+            var pseudoShiftingALAPActs = impulseData.PseudoShiftingALAPActivities;
             // int.MaxValue stands for no upcoming change; these minimums are accumulated across
             // all activities and published only under a forward impulse.
             var minUntilNextPotentialIsShiftingChange = Int32.MaxValue;
             var minUntilNextStartJump = Int32.MaxValue;
             var minUntilNextFinishJump = Int32.MaxValue;
             // Project finish accumulator; it stays 0 when no activity is processed.
-            var s = 0;
+            var projectFinish = 0;
 
             // Returns the finish ComputeLogicalDates recorded for this activity in this pass, or
             // the fallback when none was recorded.
@@ -175,37 +175,37 @@ namespace Drarotro.Scheduling {
                     var activityType = (Drarotro.ActivityType)(activity.predsOffset_activityType & 0x0000_0007);
                     var constraintType = (ActivityConstraintType)(activity.exists_activityConstraint & 0x0000_0007);
                     var activityCalendar = schedule.calendars.rawArrayUnsafe[activity.calendarId];
-                    var init_remDuration_ = activity.remainingDuration;
+                    var remDuration = activity.remainingDuration;
                     // Backward mapping applies only when this activity's own shifting status has a
                     // bit from mask 6 set.
                     var backwardIsInEffect = hasBackwardImpulse ? (actShiftingStatuses.rawArrayUnsafe[activity.id].StatusFlags & 6) != 0 : false;
                     // A logical date becomes int.MinValue once the matching actual exists, so
                     // progress rather than logic fixes it. A missing finish also sends
                     // ComputeLogicalDatesUnsafe down its forward-building path.
-                    int32 ntb = activity.actualStart < Int32.MaxValue ? Int32.MinValue : logicalStart,
-                        ntb_ = activity.actualFinish < Int32.MaxValue ? Int32.MinValue : logicalFinish;
+                    int32 unstartedLogicalStart = activity.actualStart < Int32.MaxValue ? Int32.MinValue : logicalStart,
+                        unfinishedLogicalFinish = activity.actualFinish < Int32.MaxValue ? Int32.MinValue : logicalFinish;
 
-                    ValueTuple<int, int> init_constrained;
+                    ValueTuple<int, int> remDates;
                     // A finish milestone uses one date for both ends. That date is its actual
                     // finish capped at the data date, or otherwise the later of the logical finish
                     // and the data date, moved to the next start-or-finish boundary.
                     if (activityType == Drarotro.ActivityType.FinishMilestone) {
                         var milestoneDate = activity.actualFinish < Int32.MaxValue
-                            ? Math.Max(ntb_, Math.Min(dataDate, activity.actualFinish))
-                            : activityCalendar.ShiftToNextStartOrFinish(Math.Max(ntb_, dataDate));
-                        init_constrained = (milestoneDate, milestoneDate);
+                            ? Math.Max(unfinishedLogicalFinish, Math.Min(dataDate, activity.actualFinish))
+                            : activityCalendar.ShiftToNextStartOrFinish(Math.Max(unfinishedLogicalFinish, dataDate));
+                        remDates = (milestoneDate, milestoneDate);
                     } else {
-                        init_constrained = ComputeLogicalDatesUnsafe(dataDate, trueRemFinishesForActivitiesAffectedByP6Bug, activity, activityCalendar, init_remDuration_, backwardIsInEffect, ntb, ntb_, null);
+                        remDates = ComputeLogicalDatesUnsafe(dataDate, trueRemFinishesForActivitiesAffectedByP6Bug, activity, activityCalendar, remDuration, backwardIsInEffect, unstartedLogicalStart, unfinishedLogicalFinish, null);
                     }
-                    var (init_constrainedStart_In, init_constrainedFinish_In) = init_constrained;
+                    var (remStart, remFinish) = remDates;
 
-                    var isStartOrLateConstraint = constraintType == ActivityConstraintType.MandatoryStart | constraintType == ActivityConstraintType.MandatoryFinish;
+                    var hasMandatoryConstraint = constraintType == ActivityConstraintType.MandatoryStart | constraintType == ActivityConstraintType.MandatoryFinish;
                     ValueTuple<int, int> constrained;
                     // Bit value 4 marks a constraint. It applies to activities without an actual
                     // start, and to started ones only for mandatory start or mandatory finish
                     // constraints.
                     if ((activity.hasSuspension_hasExternalEarlyStart_isConstrained & 4) != 0
-                        && (activity.actualStart >= Int32.MaxValue || isStartOrLateConstraint)) {
+                        && (activity.actualStart >= Int32.MaxValue || hasMandatoryConstraint)) {
                         if (constraintType == ActivityConstraintType.MandatoryStart) {
                             // The date sits above the three type bits, with the sign bit masked
                             // off. Example: field 0x8000_0051 gives type bits 1 and date 10.
@@ -213,18 +213,18 @@ namespace Drarotro.Scheduling {
                             // The start is the later of the constraint date and the data date,
                             // mapped like a logical start; the finish adds the remaining working
                             // duration.
-                            var t = activityCalendar.ToWorkingTime(Math.Max(constraintDate, dataDate));
-                            var constrainedStart_ = backwardIsInEffect ? activityCalendar.ToRealTimeFinish(t) : activityCalendar.ToRealTimeStart(t);
-                            constrained = (constrainedStart_, Math.Max(constrainedStart_, activityCalendar.ToRealTimeFinish(t + init_remDuration_)));
+                            var workingStart = activityCalendar.ToWorkingTime(Math.Max(constraintDate, dataDate));
+                            var mandatoryStart = backwardIsInEffect ? activityCalendar.ToRealTimeFinish(workingStart) : activityCalendar.ToRealTimeStart(workingStart);
+                            constrained = (mandatoryStart, Math.Max(mandatoryStart, activityCalendar.ToRealTimeFinish(workingStart + remDuration)));
                         } else if (constraintType == ActivityConstraintType.MandatoryFinish) {
-                            constrained = new ActivityTypeWindowThunk(dataDate, activity, activityType, activityCalendar, init_remDuration_, backwardIsInEffect).Invoke(null);
+                            constrained = new ActivityTypeWindowThunk(dataDate, activity, activityType, activityCalendar, remDuration, backwardIsInEffect).Invoke(null);
                         } else {
-                            constrained = new ConstrainedRemDatesGeneralThunk(dataDate, activity, activityType, constraintType, activityCalendar, init_remDuration_, init_constrainedStart_In, init_constrainedFinish_In, backwardIsInEffect).Invoke(null);
+                            constrained = new ConstrainedRemDatesGeneralThunk(dataDate, activity, activityType, constraintType, activityCalendar, remDuration, remStart, remFinish, backwardIsInEffect).Invoke(null);
                         }
                     } else {
                         // Unconstrained or ineligible activities keep the dates from the logical
                         // computation.
-                        constrained = (init_constrainedStart_In, init_constrainedFinish_In);
+                        constrained = (remStart, remFinish);
                     }
                     var (constrainedStart, constrainedFinish) = constrained;
 
@@ -235,13 +235,13 @@ namespace Drarotro.Scheduling {
                         var canBePushed = activity.actualFinish < Int32.MaxValue
                             ? false
                             : activity.actualStart < Int32.MaxValue
-                                ? autoCompute[activity.id] == 0
+                                ? minRemainingBeforeStall[activity.id] == 0
                                 : true;
                         // Only unfinished activities whose start isn't held by an active
                         // mandatory start or mandatory finish constraint scan their predecessors.
                         // Otherwise both slacks stay at int.MaxValue.
                         var followsDrivingPredecessors = activity.actualFinish >= Int32.MaxValue
-                            && ((activity.hasSuspension_hasExternalEarlyStart_isConstrained & 4) == 0 || !isStartOrLateConstraint);
+                            && ((activity.hasSuspension_hasExternalEarlyStart_isConstrained & 4) == 0 || !hasMandatoryConstraint);
                         var isAtDataDate = constrainedStart == dataDate && canBePushed;
                         var startSlack = Int32.MaxValue;
                         var finishSlack = Int32.MaxValue;
@@ -260,7 +260,7 @@ namespace Drarotro.Scheduling {
                                 // The low 25 bits index the per-relationship driving dates and
                                 // lags.
                                 var relId = relFlags & 0x01FF_FFFF;
-                                var drivingDate = drivingDatess.rawArrayUnsafe[relId];
+                                var drivingDate = relDrivingDates.rawArrayUnsafe[relId];
                                 var pred = schedule.activities.rawArrayUnsafe[rel.relatedId];
                                 var predCalendar = schedule.calendars.rawArrayUnsafe[pred.calendarId];
                                 if (drivingDate < 0) { throw new Exception("fix"); }
@@ -288,7 +288,7 @@ namespace Drarotro.Scheduling {
                                 // bounds the next jump: positive lags bound finish jumps, negative
                                 // lags bound start jumps.
                                 if ((relFlags & 0x2000_0000) != 0 && isDriving) {
-                                    var lag = lags.rawArrayUnsafe[relId];
+                                    var lag = remLags.rawArrayUnsafe[relId];
                                     if (lag > 0) {
                                         minUntilNextFinishJump = Math.Min(minUntilNextFinishJump, predCalendar.GetRealTimeDistanceToNextNonworkingPeriod(drivingDate));
                                     } else if (lag < 0) {
@@ -345,7 +345,7 @@ namespace Drarotro.Scheduling {
                                     }
                                     var pred = schedule.activities.rawArrayUnsafe[rel.relatedId];
                                     var predCalendar = schedule.calendars.rawArrayUnsafe[pred.calendarId];
-                                    var drivingDate = drivingDatess.rawArrayUnsafe[relFlags & 0x01FF_FFFF];
+                                    var drivingDate = relDrivingDates.rawArrayUnsafe[relFlags & 0x01FF_FFFF];
                                     if (drivingDate < 0) { throw new Exception("fix"); }
                                     // As in the first scan, types 1 and 3 give no slack once the
                                     // predecessor has started.
@@ -367,9 +367,9 @@ namespace Drarotro.Scheduling {
                             && activityType != Drarotro.ActivityType.FinishMilestone
                                 ? (startSlack == 0, finishSlack == 0 || (startSlack == 0 && pushedStart == pushedFinish))
                                 : (isPushed, isPushed);
-                        impulsedDuringCpmUpdate.rawArrayUnsafe[activity.id] = wasPushed;
+                        actWasPushed.rawArrayUnsafe[activity.id] = wasPushed;
                         actShiftingStatuses.rawArrayUnsafe[activity.id] = new ActShiftingStatus(startShifting, finishShifting, false);
-                        everImpulsed.rawArrayUnsafe[activity.id] = minSlack == 0;
+                        actIsBeingPushed.rawArrayUnsafe[activity.id] = minSlack == 0;
                         // Zero slack is excluded, so this minimum is the nearest nonzero slack in
                         // working minutes.
                         minUntilNextPotentialIsShiftingChange = Math.Min(minUntilNextPotentialIsShiftingChange, minSlack == 0 ? Int32.MaxValue : minSlack);
@@ -392,21 +392,21 @@ namespace Drarotro.Scheduling {
                     remEarlyStarts.rawArrayUnsafe[activity.id] = finalStart;
                     remEarlyFinishes.rawArrayUnsafe[activity.id] = finalFinish;
                     // Status comes from the actuals alone. Example: an actual finish of 400 and
-                    // computed finishes of 620 and 580 give s = 620.
+                    // computed finishes of 620 and 580 give projectFinish = 620.
                     if (activity.actualFinish < Int32.MaxValue) {
                         statuses.rawArrayUnsafe[activity.id] = ActivityStatus.Completed;
-                        s = Math.Max(s, activity.actualFinish);
+                        projectFinish = Math.Max(projectFinish, activity.actualFinish);
                     } else {
                         statuses.rawArrayUnsafe[activity.id] = activity.actualStart < Int32.MaxValue
                             ? ActivityStatus.InProgress
                             : ActivityStatus.NotStarted;
-                        s = Math.Max(s, finalFinish);
+                        projectFinish = Math.Max(projectFinish, finalFinish);
                     }
                 }
             }
-            output.projectFinish = s;
+            output.projectFinish = projectFinish;
             // Without finalisation, the post-ALAP finish equals projectFinish.
-            if (finalizeALAPs) { doALAPFinalizationAlternate(schedule, hasForwardImpulse, activityShouldPotentiallyStillHaveShiftingStatusSetBecauseOfItsRelationships, output); }
+            if (finalizeALAPs) { doALAPFinalizationAlternate(schedule, hasForwardImpulse, pseudoShiftingALAPActs, output); }
             else { output.postALAPProjectFinish = output.projectFinish; }
             // Other impulse modes leave impulseData's minimums at their earlier values.
             if (hasForwardImpulse) {

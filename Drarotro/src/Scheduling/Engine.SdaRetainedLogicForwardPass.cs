@@ -11,9 +11,9 @@ namespace Drarotro.Scheduling
     //---------------------------------------------------------------------
 
 
-    public static void forwardPassSDARetainedLogic<a>(
+    public static void forwardPassSDARetainedLogic<T>(
       bool finalizeALAPs,
-      ScheduleInputs<a> schedule,
+      ScheduleInputs<T> schedule,
       ScheduleCalculationBuffers buffers,
       ForwardPassOutput output,
       Impulse impulse,
@@ -28,11 +28,11 @@ namespace Drarotro.Scheduling
       var dataDate = schedule.dataDate;
       output.inputDataDate = dataDate; // set in forward pass for clarity that this is a ~purely~ forward pass output
 
-      var ES = output.actRemEarlyStarts;
-      var EF = output.actRemEarlyFinishes;
+      var remEarlyStarts = output.actRemEarlyStarts;
+      var remEarlyFinishes = output.actRemEarlyFinishes;
       var statuses = output.actStatuses;
-      var relFinishDates = output.relDrivingDates;
-      var LS = output.actLogicalEarlyStarts;
+      var relDrivingDates = output.relDrivingDates;
+      var logicalEarlyStarts = output.actLogicalEarlyStarts;
       var remLags = schedule.remLags;
       var trueRemFinishesForP6BugActivities = output.trueRemFinishesForActivitiesAffectedByP6Bug;
 
@@ -48,11 +48,11 @@ namespace Drarotro.Scheduling
 
       if (forwardImpulse) impulseData.pseudoShiftingALAPActsOutput.Clear();
 
-      var dragLag = impulseData.actMinRemainingBeforeStall;
-      var backwardShiftingChanges = impulseData.actWasPushedOutput;
-      var forwardShiftingChanges = impulseData.actIsBeingPushedOutput;
+      var minRemainingBeforeStall = impulseData.actMinRemainingBeforeStall;
+      var actWasPushed = impulseData.actWasPushedOutput;
+      var actIsBeingPushed = impulseData.actIsBeingPushedOutput;
       var actShiftingStatuses = impulseData.actIsShiftingOutput;
-      var forwardDirThrus = impulseData.pseudoShiftingALAPActsOutput;
+      var pseudoShiftingALAPActs = impulseData.pseudoShiftingALAPActsOutput;
 
       var minUntilNextPotentialIsShiftingChange_aux = Int32.MaxValue;
       var minUntilNextStartJump_aux = Int32.MaxValue;
@@ -66,7 +66,7 @@ namespace Drarotro.Scheduling
         var related = schedule.activities.rawArrayUnsafe[rel.relatedId];
         var relatedCal = schedule.calendars.rawArrayUnsafe[related.calendarId];
         var relId = rel.exists_ignored_hasLag_unused_isFinal_relType_id & RelIdMask;
-        var drivingDate = relFinishDates.rawArrayUnsafe[relId];
+        var drivingDate = relDrivingDates.rawArrayUnsafe[relId];
 
         if ((actShiftingStatuses.rawArrayUnsafe[rel.relatedId].StatusFlags & 2) == 0) return Int32.MaxValue;
         if (related.actualFinish == Int32.MaxValue)
@@ -74,7 +74,7 @@ namespace Drarotro.Scheduling
 
         var remLag = remLags.rawArrayUnsafe[relId];
         return remLag != 0 ?
-          relatedCal.ToRealTimeStart(relatedCal.ToWorkingTimeForPotentialNegative(drivingDate) - remLag) - EF.rawArrayUnsafe[rel.relatedId] +
+          relatedCal.ToRealTimeStart(relatedCal.ToWorkingTimeForPotentialNegative(drivingDate) - remLag) - remEarlyFinishes.rawArrayUnsafe[rel.relatedId] +
             relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, targetFinish) :
           targetFinish - drivingDate;
       }
@@ -85,14 +85,14 @@ namespace Drarotro.Scheduling
         var related = schedule.activities.rawArrayUnsafe[rel.relatedId];
         var relatedCal = schedule.calendars.rawArrayUnsafe[related.calendarId];
         var relId = rel.exists_ignored_hasLag_unused_isFinal_relType_id & RelIdMask;
-        var drivingDate = relFinishDates.rawArrayUnsafe[relId];
+        var drivingDate = relDrivingDates.rawArrayUnsafe[relId];
         var relatedFlags = actShiftingStatuses.rawArrayUnsafe[rel.relatedId].StatusFlags;
 
         if (related.actualStart == Int32.MaxValue)
           return (relatedFlags & 4) != 0 ? relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, targetFinish) : Int32.MaxValue;
         if ((relatedFlags & 1) == 0) return Int32.MaxValue;
 
-        var relatedStart = LS.rawArrayUnsafe[rel.relatedId];
+        var relatedStart = logicalEarlyStarts.rawArrayUnsafe[rel.relatedId];
         var remLag = remLags.rawArrayUnsafe[relId];
         return remLag != 0 ?
           relatedCal.ToRealTimeStart(relatedCal.ToWorkingTimeForPotentialNegative(drivingDate) - remLag) - relatedStart +
@@ -107,69 +107,69 @@ namespace Drarotro.Scheduling
 
         if ((act.exists_activityConstraint & Int32.MinValue) != 0) // activity is ignored if the exists flag is not set
         {
-          var (laxEs, laxEf) = computeLogicalDatesSDARetainedLogic(impulse, actShiftingStatuses, schedule, act, output);
+          var (logicalStart, logicalFinish) = computeLogicalDatesSDARetainedLogic(impulse, actShiftingStatuses, schedule, act, output);
 
           var actType = (Drarotro.ActivityType) (act.predsOffset_activityType & 7);
           var constraintType = (ActivityConstraintType) (act.exists_activityConstraint & 7);
           var cal = schedule.calendars.rawArrayUnsafe[act.calendarId];
-          var rd = act.remainingDuration;
-          var hasWorkPerformed_backwardPass = false;
+          var remDuration = act.remainingDuration;
+          var backwardIsInEffect = false;
 
           if (backwardImpulse)
-            hasWorkPerformed_backwardPass = (actShiftingStatuses.rawArrayUnsafe[act.id].StatusFlags & 6) != 0;
+            backwardIsInEffect = (actShiftingStatuses.rawArrayUnsafe[act.id].StatusFlags & 6) != 0;
 
           int actStart, actFinish;
           if (actType == Drarotro.ActivityType.FinishMilestone)
           {
             var milestoneDate = act.actualFinish < Int32.MaxValue ?
-              Math.Max(laxEf, Math.Min(dataDate, act.actualFinish)) :
-              cal.ShiftToNextStartOrFinish(Math.Max(laxEf, dataDate));
+              Math.Max(logicalFinish, Math.Min(dataDate, act.actualFinish)) :
+              cal.ShiftToNextStartOrFinish(Math.Max(logicalFinish, dataDate));
             (actStart, actFinish) = (milestoneDate, milestoneDate);
           }
           else
-            (actStart, actFinish) = ComputeLogicalDatesBackwardImpulseGuarded(dataDate, trueRemFinishesForP6BugActivities, act, laxEs, laxEf, cal, rd, hasWorkPerformed_backwardPass, null);
+            (actStart, actFinish) = ComputeLogicalDatesBackwardImpulseGuarded(dataDate, trueRemFinishesForP6BugActivities, act, logicalStart, logicalFinish, cal, remDuration, backwardIsInEffect, null);
 
           if ((act.hasSuspension_hasExternalEarlyStart_isConstrained & 4) != 0)
           {
-            var hasStartConstraint =
+            var hasMandatoryConstraint =
               constraintType == ActivityConstraintType.MandatoryStart ||
               constraintType == ActivityConstraintType.MandatoryFinish;
 
-            if (act.actualStart == Int32.MaxValue || hasStartConstraint)
+            if (act.actualStart == Int32.MaxValue || hasMandatoryConstraint)
             {
-              int actStart1, actFinish1;
+              int constrainedStart, constrainedFinish;
               if (constraintType == ActivityConstraintType.MandatoryStart)
               {
                 var constraintDate = (act.exists_activityConstraint & Int32.MaxValue) >> 3;
                 var workingStart = cal.ToWorkingTime(Math.Max(constraintDate, dataDate));
-                actStart1 = hasWorkPerformed_backwardPass ? cal.ToRealTimeFinish(workingStart) : cal.ToRealTimeStart(workingStart);
-                actFinish1 = Math.Max(actStart1, cal.ToRealTimeFinish(workingStart + rd));
+                constrainedStart = backwardIsInEffect ? cal.ToRealTimeFinish(workingStart) : cal.ToRealTimeStart(workingStart);
+                constrainedFinish = Math.Max(constrainedStart, cal.ToRealTimeFinish(workingStart + remDuration));
               }
               else if (constraintType == ActivityConstraintType.MandatoryFinish)
-                (actStart1, actFinish1) = new ActivityTypeWindowThunk(dataDate, act, actType, cal, rd, hasWorkPerformed_backwardPass).Invoke(null);
+                (constrainedStart, constrainedFinish) = new ActivityTypeWindowThunk(dataDate, act, actType, cal, remDuration, backwardIsInEffect).Invoke(null);
               else
-                (actStart1, actFinish1) = new ConstrainedRemDatesGeneralThunk(dataDate, act, actType, constraintType, cal, rd, actStart, actFinish, hasWorkPerformed_backwardPass).Invoke(null);
+                (constrainedStart, constrainedFinish) = new ConstrainedRemDatesGeneralThunk(dataDate, act, actType, constraintType, cal, remDuration, actStart, actFinish, backwardIsInEffect).Invoke(null);
 
-              if (hasStartConstraint)
+              if (hasMandatoryConstraint)
               {
-                LS.rawArrayUnsafe[act.id] = Int32.MinValue; // reset early start logic propagation
+                logicalEarlyStarts.rawArrayUnsafe[act.id] = Int32.MinValue; // reset early start logic propagation
 
                 if (act.actualFinish < Int32.MaxValue)
                 {
                   actStart = Math.Min(dataDate, act.actualStart);
                   actFinish = Math.Min(dataDate, act.actualFinish);
                 }
-                else (actStart, actFinish) = (actStart1, actFinish1);
+                else (actStart, actFinish) = (constrainedStart, constrainedFinish);
               }
-              else (actStart, actFinish) = (actStart1, actFinish1);
+              else (actStart, actFinish) = (constrainedStart, constrainedFinish);
             }
           }
 
           if (forwardImpulse)
           {
-            var newEarlyStart =
+            var canBePushed =
               act.actualFinish != Int32.MaxValue ? false :
-              act.actualStart != Int32.MaxValue ? dragLag[act.id] == 0 :
+              act.actualStart != Int32.MaxValue ? minRemainingBeforeStall[act.id] == 0 :
               true;
 
             var retainedLogicApplies =
@@ -177,7 +177,7 @@ namespace Drarotro.Scheduling
               !(constraintType == ActivityConstraintType.MandatoryStart ||
                 constraintType == ActivityConstraintType.MandatoryFinish);
 
-            var ignoreAssociatedConstraint = actStart == dataDate && newEarlyStart;
+            var isAtDataDate = actStart == dataDate && canBePushed;
 
             var earliestPossibleMaterialImpactOfLogicStart = Int32.MaxValue;
             var earliestPossibleMaterialImpactOfForwardPassStart = Int32.MaxValue;
@@ -195,7 +195,7 @@ namespace Drarotro.Scheduling
                 var relId = rel.exists_ignored_hasLag_unused_isFinal_relType_id & RelIdMask;
                 var relType = (RelType) ((rel.exists_ignored_hasLag_unused_isFinal_relType_id >> RelTypeShift) & 3);
                 var relatedFlags = actShiftingStatuses.rawArrayUnsafe[rel.relatedId].StatusFlags;
-                var drivingDate = relFinishDates.rawArrayUnsafe[relId];
+                var drivingDate = relDrivingDates.rawArrayUnsafe[relId];
                 var related = schedule.activities.rawArrayUnsafe[rel.relatedId];
                 var relatedCal = schedule.calendars.rawArrayUnsafe[related.calendarId];
                 var remLag = remLags.rawArrayUnsafe[relId];
@@ -211,18 +211,18 @@ namespace Drarotro.Scheduling
                     if (related.actualFinish == Int32.MaxValue)
                       (linkSatisfied, impact, logicalImpact) = (true,
                         relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, actStart),
-                        laxEs == Int32.MinValue ? Int32.MaxValue : relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, laxEs));
+                        logicalStart == Int32.MinValue ? Int32.MaxValue : relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, logicalStart));
                     else if (remLag != 0)
                     {
-                      var lagDiff = relatedCal.ToRealTimeStart(relatedCal.ToWorkingTimeForPotentialNegative(drivingDate) - remLag) - EF.rawArrayUnsafe[rel.relatedId];
+                      var lagDiff = relatedCal.ToRealTimeStart(relatedCal.ToWorkingTimeForPotentialNegative(drivingDate) - remLag) - remEarlyFinishes.rawArrayUnsafe[rel.relatedId];
                       (linkSatisfied, impact, logicalImpact) = (lagDiff == 0,
                         lagDiff + relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, actStart),
-                        laxEs == Int32.MinValue ? Int32.MaxValue : lagDiff + relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, laxEs));
+                        logicalStart == Int32.MinValue ? Int32.MaxValue : lagDiff + relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, logicalStart));
                     }
                     else
                       (linkSatisfied, impact, logicalImpact) = (true,
                         actStart - drivingDate,
-                        laxEs == Int32.MinValue ? Int32.MaxValue : laxEs - drivingDate);
+                        logicalStart == Int32.MinValue ? Int32.MaxValue : logicalStart - drivingDate);
                     break;
                   }
                   case RelType.StartToStart:
@@ -233,23 +233,23 @@ namespace Drarotro.Scheduling
                     {
                       if ((relatedFlags & 1) == 0) break;
 
-                      var relatedStart = LS.rawArrayUnsafe[rel.relatedId];
+                      var relatedStart = logicalEarlyStarts.rawArrayUnsafe[rel.relatedId];
                       if (remLag != 0)
                       {
                         var lagDiff = relatedCal.ToRealTimeStart(relatedCal.ToWorkingTimeForPotentialNegative(drivingDate) - remLag) - relatedStart;
                         (linkSatisfied, impact, logicalImpact) = (lagDiff == 0,
                           lagDiff + relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, actStart),
-                          laxEs == Int32.MinValue ? Int32.MaxValue : lagDiff + relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, laxEs));
+                          logicalStart == Int32.MinValue ? Int32.MaxValue : lagDiff + relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, logicalStart));
                       }
                       else
                         (linkSatisfied, impact, logicalImpact) = (true,
                           actStart - relatedStart,
-                          laxEs == Int32.MinValue ? Int32.MaxValue : laxEs - relatedStart);
+                          logicalStart == Int32.MinValue ? Int32.MaxValue : logicalStart - relatedStart);
                     }
                     else if ((relatedFlags & 4) != 0)
                       (linkSatisfied, impact, logicalImpact) = (true,
                         relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, actStart),
-                        laxEs == Int32.MinValue ? Int32.MaxValue : relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, laxEs));
+                        logicalStart == Int32.MinValue ? Int32.MaxValue : relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, logicalStart));
                     break;
                   }
                   case RelType.FinishToFinish:
@@ -263,7 +263,7 @@ namespace Drarotro.Scheduling
                         relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, targetFinish), Int32.MaxValue);
                     else if (remLag != 0)
                     {
-                      var lagDiff = relatedCal.ToRealTimeStart(relatedCal.ToWorkingTimeForPotentialNegative(drivingDate) - remLag) - EF.rawArrayUnsafe[rel.relatedId];
+                      var lagDiff = relatedCal.ToRealTimeStart(relatedCal.ToWorkingTimeForPotentialNegative(drivingDate) - remLag) - remEarlyFinishes.rawArrayUnsafe[rel.relatedId];
                       (linkSatisfied, impact, logicalImpact) = (lagDiff == 0,
                         lagDiff + relatedCal.GetWorkingMinutesBetweenForPotentialNegativeStart(drivingDate, targetFinish), Int32.MaxValue);
                     }
@@ -279,7 +279,7 @@ namespace Drarotro.Scheduling
                     {
                       if ((relatedFlags & 1) == 0) break;
 
-                      var relatedStart = LS.rawArrayUnsafe[rel.relatedId];
+                      var relatedStart = logicalEarlyStarts.rawArrayUnsafe[rel.relatedId];
                       if (remLag != 0)
                       {
                         var lagDiff = relatedCal.ToRealTimeStart(relatedCal.ToWorkingTimeForPotentialNegative(drivingDate) - remLag) - relatedStart;
@@ -317,21 +317,21 @@ namespace Drarotro.Scheduling
             var hasShiftingChange =
               earliestPossibleMaterialImpactOfForwardPassStart == 0 ||
               earliestPossibleMaterialImpactOfForwardPassFinish == 0 ||
-              actStart > ES.rawArrayUnsafe[act.id] ||
-              actFinish > EF.rawArrayUnsafe[act.id];
+              actStart > remEarlyStarts.rawArrayUnsafe[act.id] ||
+              actFinish > remEarlyFinishes.rawArrayUnsafe[act.id];
 
-            var (actStart1, actFinish1) = (actStart, actFinish);
+            var (pushedStart, pushedFinish) = (actStart, actFinish);
             if (act.actualFinish == Int32.MaxValue &&
-              (earliestPossibleMaterialImpactOfForwardPassStart == 0 || earliestPossibleMaterialImpactOfForwardPassFinish == 0 || ignoreAssociatedConstraint))
+              (earliestPossibleMaterialImpactOfForwardPassStart == 0 || earliestPossibleMaterialImpactOfForwardPassFinish == 0 || isAtDataDate))
             {
-              var assocProcessedActFinish = cal.ToRealTimeStart(cal.ToWorkingTimeUnsafe(actFinish));
-              (actStart1, actFinish1) = actType == Drarotro.ActivityType.FinishMilestone ?
-                (assocProcessedActFinish, assocProcessedActFinish) : (actStart, assocProcessedActFinish);
+              var snappedFinish = cal.ToRealTimeStart(cal.ToWorkingTimeUnsafe(actFinish));
+              (pushedStart, pushedFinish) = actType == Drarotro.ActivityType.FinishMilestone ?
+                (snappedFinish, snappedFinish) : (actStart, snappedFinish);
             }
 
-            if (actFinish != actFinish1)
+            if (actFinish != pushedFinish)
             {
-              ignoreAssociatedConstraint = actStart1 == dataDate && newEarlyStart;
+              isAtDataDate = pushedStart == dataDate && canBePushed;
               earliestPossibleMaterialImpactOfForwardPassFinish = Int32.MaxValue;
 
               if (actType == Drarotro.ActivityType.FinishMilestone)
@@ -346,8 +346,8 @@ namespace Drarotro.Scheduling
 
                     var relType = (RelType) ((rel.exists_ignored_hasLag_unused_isFinal_relType_id >> RelTypeShift) & 3);
                     var candidate = relType == RelType.FinishToStart || relType == RelType.FinishToFinish ?
-                      finishDrivenImpact(rel, actFinish1) :
-                      startDrivenImpact(rel, actFinish1);
+                      finishDrivenImpact(rel, pushedFinish) :
+                      startDrivenImpact(rel, pushedFinish);
 
                     earliestPossibleMaterialImpactOfForwardPassFinish = Math.Min(earliestPossibleMaterialImpactOfForwardPassFinish, candidate);
                   }
@@ -360,16 +360,16 @@ namespace Drarotro.Scheduling
 
                   var relType = (RelType) ((rel.exists_ignored_hasLag_unused_isFinal_relType_id >> RelTypeShift) & 3);
                   if (relType == RelType.FinishToFinish)
-                    earliestPossibleMaterialImpactOfForwardPassFinish = Math.Min(earliestPossibleMaterialImpactOfForwardPassFinish, finishDrivenImpact(rel, actFinish1));
+                    earliestPossibleMaterialImpactOfForwardPassFinish = Math.Min(earliestPossibleMaterialImpactOfForwardPassFinish, finishDrivenImpact(rel, pushedFinish));
                   else if (relType == RelType.StartToFinish)
-                    earliestPossibleMaterialImpactOfForwardPassFinish = Math.Min(earliestPossibleMaterialImpactOfForwardPassFinish, startDrivenImpact(rel, actFinish1));
+                    earliestPossibleMaterialImpactOfForwardPassFinish = Math.Min(earliestPossibleMaterialImpactOfForwardPassFinish, startDrivenImpact(rel, pushedFinish));
                 }
             }
 
             var earliestPossibleMaterialImpact =
               Math.Min(earliestPossibleMaterialImpactOfForwardPassStart, earliestPossibleMaterialImpactOfForwardPassFinish);
 
-            var mayShift = earliestPossibleMaterialImpact == 0 || ignoreAssociatedConstraint;
+            var mayShift = earliestPossibleMaterialImpact == 0 || isAtDataDate;
 
             bool startShifts, finishShifts;
             if (act.actualFinish < Int32.MaxValue &&
@@ -377,15 +377,15 @@ namespace Drarotro.Scheduling
               actType != Drarotro.ActivityType.FinishMilestone)
             {
               startShifts = earliestPossibleMaterialImpactOfForwardPassStart == 0;
-              finishShifts = earliestPossibleMaterialImpactOfForwardPassFinish == 0 || (startShifts && actStart1 == actFinish1);
+              finishShifts = earliestPossibleMaterialImpactOfForwardPassFinish == 0 || (startShifts && pushedStart == pushedFinish);
             }
             else (startShifts, finishShifts) = (mayShift, mayShift);
 
             var logicalStartShifts = earliestPossibleMaterialImpactOfLogicStart == 0;
 
-            backwardShiftingChanges.rawArrayUnsafe[act.id] = hasShiftingChange;
+            actWasPushed.rawArrayUnsafe[act.id] = hasShiftingChange;
             actShiftingStatuses.rawArrayUnsafe[act.id] = new ActShiftingStatus(startShifts, finishShifts, logicalStartShifts);
-            forwardShiftingChanges.rawArrayUnsafe[act.id] = earliestPossibleMaterialImpact == 0;
+            actIsBeingPushed.rawArrayUnsafe[act.id] = earliestPossibleMaterialImpact == 0;
 
             minUntilNextPotentialIsShiftingChange_aux = Math.Min(minUntilNextPotentialIsShiftingChange_aux, Math.Min(
               earliestPossibleMaterialImpact == 0 ? Int32.MaxValue : earliestPossibleMaterialImpact,
@@ -393,7 +393,7 @@ namespace Drarotro.Scheduling
 
             if (logicalStartShifts && act.actualStart < Int32.MaxValue)
             {
-              var nextJump = cal.GetRealTimeDistanceToNextNonworkingPeriod(laxEs);
+              var nextJump = cal.GetRealTimeDistanceToNextNonworkingPeriod(logicalStart);
               if (nextJump > 0)
                 minUntilNextPotentialIsShiftingChange_aux = Math.Min(minUntilNextPotentialIsShiftingChange_aux, nextJump);
             }
@@ -401,17 +401,17 @@ namespace Drarotro.Scheduling
             if (mayShift && act.actualFinish == Int32.MaxValue)
             {
               if (actType != Drarotro.ActivityType.FinishMilestone)
-                minUntilNextStartJump_aux = Math.Min(minUntilNextStartJump_aux, cal.GetRealTimeDistanceToNextNonworkingPeriod(actStart1));
+                minUntilNextStartJump_aux = Math.Min(minUntilNextStartJump_aux, cal.GetRealTimeDistanceToNextNonworkingPeriod(pushedStart));
 
               if (actType != Drarotro.ActivityType.StartMilestone)
-                minUntilNextFinishJump_aux = Math.Min(minUntilNextFinishJump_aux, cal.GetRealTimeDistanceToNextNonworkingPeriod(actFinish1));
+                minUntilNextFinishJump_aux = Math.Min(minUntilNextFinishJump_aux, cal.GetRealTimeDistanceToNextNonworkingPeriod(pushedFinish));
             }
 
-            (actStart, actFinish) = (actStart1, actFinish1);
+            (actStart, actFinish) = (pushedStart, pushedFinish);
           }
 
-          ES.rawArrayUnsafe[act.id] = actStart;
-          EF.rawArrayUnsafe[act.id] = actFinish;
+          remEarlyStarts.rawArrayUnsafe[act.id] = actStart;
+          remEarlyFinishes.rawArrayUnsafe[act.id] = actFinish;
 
           if (act.actualFinish < Int32.MaxValue)
           {
@@ -429,7 +429,7 @@ namespace Drarotro.Scheduling
       output.projectFinish = projFinish;
 
       if (finalizeALAPs)
-        doALAPFinalizationSDARetainedLogic(schedule, forwardImpulse, forwardDirThrus, buffers, output);
+        doALAPFinalizationSDARetainedLogic(schedule, forwardImpulse, pseudoShiftingALAPActs, buffers, output);
       else output.postALAPProjectFinish = output.projectFinish;
 
       if (forwardImpulse)
