@@ -24,7 +24,7 @@ public static partial class Engine        {
     public static ImpulseData empty => SchedulingDefaults.DefaultValues.EmptyImpulse;
   }
 
-  internal sealed partial class ActivityTypeWindowThunk : FSharpFunc<Unit, (int, int)> {
+  internal sealed partial class MandatoryFinishWindowThunk : FSharpFunc<Unit, (int, int)> {
     public override (int, int) Invoke(Unit unitVar) {
       // The constraint date comes from clearing the sign bit of exists_activityConstraint and
       // shifting out its low three bits.

@@ -155,7 +155,7 @@ namespace Drarotro.Scheduling
                 return new ValueTuple<int, int>(start, (start >= durationFinish) ? start : durationFinish);
             }
             return (constraintType == ActivityConstraintType.MandatoryFinish) ?
-                new ActivityTypeWindowThunk(dataDate, activity, activityType, calendar, remDuration, hasBackwardImpulse).Invoke(null) :
+                new MandatoryFinishWindowThunk(dataDate, activity, activityType, calendar, remDuration, hasBackwardImpulse).Invoke(null) :
                 new ConstrainedRemDatesGeneralThunk(dataDate, activity, activityType, constraintType, calendar, remDuration, remStart, remFinish, hasBackwardImpulse).Invoke(null);
         }
 
@@ -329,7 +329,7 @@ namespace Drarotro.Scheduling
                         }
                         else if (constraintType == ActivityConstraintType.MandatoryFinish)
                         {
-                            constrainedDates = new ActivityTypeWindowThunk(dataDate, activity, activityType, calendar,
+                            constrainedDates = new MandatoryFinishWindowThunk(dataDate, activity, activityType, calendar,
                                 remDuration, false).Invoke(null);
                         }
                         else

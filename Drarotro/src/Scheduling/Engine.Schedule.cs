@@ -116,15 +116,15 @@ namespace Drarotro.Scheduling {
                 // activity goes to the progress-override step whatever currentForwardPassMode
                 // holds, and buffers are not passed.
                 if (schedule.useProgressOverride){
-                    int minWorkActivityIndex=schedule.topoSortedActivityIds.Length-1;
-                    int activeActivityIndex=schedule.activeActivityOffset;
+                    int index=schedule.topoSortedActivityIds.Length-1;
+                    int firstActive=schedule.activeActivityOffset;
                     // Same guard as in BackwardPassByMode: with an empty id array or an offset
                     // past the end, nothing is visited.
-                    if(activeActivityIndex<=minWorkActivityIndex){
+                    if(firstActive<=index){
                         do{
                             UtilFs.Collections.TypedIndexArray<ActivityInputs> activities=schedule.activities;
-                            Int32 activityIterIndex=schedule.topoSortedActivityIds[minWorkActivityIndex];
-                            ActivityInputs activity=activities.rawArrayUnsafe[activityIterIndex];
+                            Int32 activityId=schedule.topoSortedActivityIds[index];
+                            ActivityInputs activity=activities.rawArrayUnsafe[activityId];
                             Int32 exists_activityConstraint=activity.exists_activityConstraint;
                             // Same sign-bit test as in BackwardPassByMode decides between
                             // processing and clearing.
@@ -134,8 +134,8 @@ namespace Drarotro.Scheduling {
                                 backwardPassClearActivityOutput<T>(schedule,activity,output);
                             // The exit test offset != index + 1 stops after position
                             // activeActivityOffset, the same range that BackwardPassByMode walks.
-                            minWorkActivityIndex=minWorkActivityIndex-1;
-                        }while(activeActivityIndex!=minWorkActivityIndex+1);
+                            index=index-1;
+                        }while(firstActive!=index+1);
                     }
                 }
                 else
@@ -146,14 +146,14 @@ namespace Drarotro.Scheduling {
             if (target is Engine.BackwardPassTarget.Activity== false)
                 return;
             {
-                bool[] output1=output.actTotalFloatDrivenByProjectFinish.rawArrayUnsafe;
+                bool[] floatDrivenFlags=output.actTotalFloatDrivenByProjectFinish.rawArrayUnsafe;
                 int start=schedule.activeActivityOffset;
-                UtilFs.Collections.TypedIndexArray<bool> output0=output.actTotalFloatDrivenByProjectFinish;
+                UtilFs.Collections.TypedIndexArray<bool> floatDrivenArray=output.actTotalFloatDrivenByProjectFinish;
                 // Runs after all per-activity steps, so with an activity target no active activity
                 // reports float driven by the project finish. Example: an array of length 10 with
                 // offset 3 is set to false at positions 3 to 9, a count of 7; positions below the
                 // offset stay as they were.
-                ArrayModule.Fill<bool>(output1, start, ((output0.rawArrayUnsafe.Length - schedule.activeActivityOffset)), false);
+                ArrayModule.Fill<bool>(floatDrivenFlags, start, ((floatDrivenArray.rawArrayUnsafe.Length - schedule.activeActivityOffset)), false);
             }
         }
         
@@ -444,12 +444,12 @@ namespace Drarotro.Scheduling {
             }
 
             public int GetHashCode(IEqualityComparer comp) {
-                int num = 0;
-                // num starts at 0, so the shift terms add nothing and the hash is the fixed
+                int hash = 0;
+                // hash starts at 0, so the shift terms add nothing and the hash is the fixed
                 // constant plus the flag byte. Each of the eight possible bytes gets its own hash;
                 // flags 5 give -1640531522.
-                num = -1640531527 + (this.StatusFlags + ((num << 6) + (num >> 2)));
-                return num;
+                hash = -1640531527 + (this.StatusFlags + ((hash << 6) + (hash >> 2)));
+                return hash;
             }
 
             public override int GetHashCode() {

@@ -217,7 +217,7 @@ namespace Drarotro.Scheduling {
                             var mandatoryStart = backwardIsInEffect ? activityCalendar.ToRealTimeFinish(workingStart) : activityCalendar.ToRealTimeStart(workingStart);
                             constrained = (mandatoryStart, Math.Max(mandatoryStart, activityCalendar.ToRealTimeFinish(workingStart + remDuration)));
                         } else if (constraintType == ActivityConstraintType.MandatoryFinish) {
-                            constrained = new ActivityTypeWindowThunk(dataDate, activity, activityType, activityCalendar, remDuration, backwardIsInEffect).Invoke(null);
+                            constrained = new MandatoryFinishWindowThunk(dataDate, activity, activityType, activityCalendar, remDuration, backwardIsInEffect).Invoke(null);
                         } else {
                             constrained = new ConstrainedRemDatesGeneralThunk(dataDate, activity, activityType, constraintType, activityCalendar, remDuration, remStart, remFinish, backwardIsInEffect).Invoke(null);
                         }

@@ -146,7 +146,7 @@ namespace Drarotro.Scheduling
                 constrainedFinish = Math.Max(constrainedStart, cal.ToRealTimeFinish(workingStart + remDuration));
               }
               else if (constraintType == ActivityConstraintType.MandatoryFinish)
-                (constrainedStart, constrainedFinish) = new ActivityTypeWindowThunk(dataDate, act, actType, cal, remDuration, backwardIsInEffect).Invoke(null);
+                (constrainedStart, constrainedFinish) = new MandatoryFinishWindowThunk(dataDate, act, actType, cal, remDuration, backwardIsInEffect).Invoke(null);
               else
                 (constrainedStart, constrainedFinish) = new ConstrainedRemDatesGeneralThunk(dataDate, act, actType, constraintType, cal, remDuration, actStart, actFinish, backwardIsInEffect).Invoke(null);
 

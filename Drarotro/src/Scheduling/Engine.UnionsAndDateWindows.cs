@@ -200,13 +200,13 @@ namespace Drarotro.Scheduling {
 				object obj, System.Collections.IEqualityComparer comparer
 			) {
 				bool
-					tag1 = (this is AnalyzeSetAdditionTime),
-					tag2 = (obj is AnalyzeSetAdditionTime);
+					thisIsAnalyze = (this is AnalyzeSetAdditionTime),
+					otherIsAnalyze = (obj is AnalyzeSetAdditionTime);
 
 				if (this is not null) {
 					if (obj is CriticalSetCalculationMode that) {
-						if (tag1 == tag2) {
-							if (tag1) {
+						if (thisIsAnalyze == otherIsAnalyze) {
+							if (thisIsAnalyze) {
 								AnalyzeSetAdditionTime
 									_this = (AnalyzeSetAdditionTime)this,
 									_that = (AnalyzeSetAdditionTime)that;
@@ -227,13 +227,13 @@ namespace Drarotro.Scheduling {
 			/// <inheritdoc/>
 			public bool Equals(CriticalSetCalculationMode? obj) {
 				bool
-						tag1 = (this is AnalyzeSetAdditionTime),
-						tag2 = (obj is AnalyzeSetAdditionTime);
+						thisIsAnalyze = (this is AnalyzeSetAdditionTime),
+						otherIsAnalyze = (obj is AnalyzeSetAdditionTime);
 
 				if (this is not null) {
 					if (obj is not null) {
-						if (tag1 == tag2) {
-							if (tag1) {
+						if (thisIsAnalyze == otherIsAnalyze) {
+							if (thisIsAnalyze) {
 								AnalyzeSetAdditionTime
 									_this = (AnalyzeSetAdditionTime)this,
 									_obj = (AnalyzeSetAdditionTime)obj;
@@ -293,50 +293,50 @@ namespace Drarotro.Scheduling {
 			}
 
 			public override (int, int) Invoke(Unit unitVar) {
-				int wFinish = calendar.ToWorkingTime(logicalFinish);
+				int workingFinish = calendar.ToWorkingTime(logicalFinish);
 
-				int projRemFinish =
-					wFinish < remDuration ? int.MinValue
-					: hasBackwardImpulse ? calendar.ToRealTimeFinish(wFinish - remDuration)
-					: calendar.ToRealTimeStart(wFinish - remDuration);
+				int finishDerivedStart =
+					workingFinish < remDuration ? int.MinValue
+					: hasBackwardImpulse ? calendar.ToRealTimeFinish(workingFinish - remDuration)
+					: calendar.ToRealTimeStart(workingFinish - remDuration);
 
 				int remStart, remFinish;
-				if (logicalStart >= projRemFinish || dataDate > projRemFinish) {
-					int wDataDate = calendar.ToWorkingTime(System.Math.Max(dataDate, logicalStart));
+				if (logicalStart >= finishDerivedStart || dataDate > finishDerivedStart) {
+					int workingStart = calendar.ToWorkingTime(System.Math.Max(dataDate, logicalStart));
 
 					// remaining early start
 					remStart = hasBackwardImpulse
-						? calendar.ToRealTimeFinish(wDataDate)
-						: calendar.ToRealTimeStart(wDataDate);
+						? calendar.ToRealTimeFinish(workingStart)
+						: calendar.ToRealTimeStart(workingStart);
 
 					// remaining early finish
-					remFinish = System.Math.Max(remStart, calendar.ToRealTimeFinish(wDataDate + remDuration));
+					remFinish = System.Math.Max(remStart, calendar.ToRealTimeFinish(workingStart + remDuration));
 
-					if (logicalStart == projRemFinish) {
-						int recalcProjRemFinish = calendar.ShiftToNextStartOrFinish(logicalFinish);
-						if (remFinish != recalcProjRemFinish)
-							trueRemFinishesForActivitiesAffectedByP6Bug.Add(activity.id, recalcProjRemFinish);
+					if (logicalStart == finishDerivedStart) {
+						int trueFinish = calendar.ShiftToNextStartOrFinish(logicalFinish);
+						if (remFinish != trueFinish)
+							trueRemFinishesForActivitiesAffectedByP6Bug.Add(activity.id, trueFinish);
 					}
 				} else {
-					remStart = projRemFinish;
-					remFinish = System.Math.Max(projRemFinish, calendar.ShiftToNextStartOrFinish(logicalFinish));
+					remStart = finishDerivedStart;
+					remFinish = System.Math.Max(finishDerivedStart, calendar.ShiftToNextStartOrFinish(logicalFinish));
 				}
 
 				if (activity.isFinished) {
-					int actualStart = System.Math.Min(dataDate, activity.actualStart);
-					int actualFinish = System.Math.Min(dataDate, activity.actualFinish);
+					int cappedStart = System.Math.Min(dataDate, activity.actualStart);
+					int cappedFinish = System.Math.Min(dataDate, activity.actualFinish);
 
 					if (isP6Mode) {
 						int logicalBound = System.Math.Max(logicalStart, logicalFinish);
 						return (
-							System.Math.Max(logicalBound, actualStart),
-							System.Math.Max(logicalBound, actualFinish)
+							System.Math.Max(logicalBound, cappedStart),
+							System.Math.Max(logicalBound, cappedFinish)
 						);
 					}
 
 					return (
-						System.Math.Max(logicalStart, actualStart),
-						System.Math.Max(System.Math.Max(logicalStart, logicalFinish), actualFinish)
+						System.Math.Max(logicalStart, cappedStart),
+						System.Math.Max(System.Math.Max(logicalStart, logicalFinish), cappedFinish)
 					);
 				}
 
@@ -393,18 +393,18 @@ namespace Drarotro.Scheduling {
 					);
 				}
 
-				int wS = calendar.ToWorkingTime(System.Math.Max(dataDate, logicalStart));
-				int realS = hasBackwardImpulse
-					? calendar.ToRealTimeFinishUnsafe(wS)
-					: calendar.ToRealTimeStartUnsafe(wS);
+				int workingStart = calendar.ToWorkingTime(System.Math.Max(dataDate, logicalStart));
+				int remStart = hasBackwardImpulse
+					? calendar.ToRealTimeFinishUnsafe(workingStart)
+					: calendar.ToRealTimeStartUnsafe(workingStart);
 
-				int realF = calendar.ToRealTimeFinish(wS + remDuration);
-				return (realS, System.Math.Max(realS, realF));
+				int durationFinish = calendar.ToRealTimeFinish(workingStart + remDuration);
+				return (remStart, System.Math.Max(remStart, durationFinish));
 			}
 		}
 
 		[System.Serializable]
-		internal sealed partial class ActivityTypeWindowThunk : FSharpFunc<Unit, (int, int)> {
+		internal sealed partial class MandatoryFinishWindowThunk : FSharpFunc<Unit, (int, int)> {
 			public int dataDate;
 			public ActivityInputs activity;
 			public Drarotro.ActivityType activityType;
@@ -412,7 +412,7 @@ namespace Drarotro.Scheduling {
 			public int remDuration;
 			public bool hasBackwardImpulse;
 
-			internal ActivityTypeWindowThunk(
+			internal MandatoryFinishWindowThunk(
 				int dataDate,
 				ActivityInputs activity,
 				Drarotro.ActivityType activityType,
