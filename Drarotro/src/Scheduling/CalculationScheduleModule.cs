@@ -59,30 +59,29 @@ namespace Drarotro.Scheduling
       var actualDates = Drarotro.Helpers.mapActualDates(baseDate, act);
       int actualStart = actualDates.Item1;
       int actualFinish = actualDates.Item2;
-      int calendarOffset = act.CalendarId * 1;
+      int calendarId = act.CalendarId * 1;
       Drarotro.ActivityType actType = act.ActivityType;
-      int predRelOffset = (firstPredRelOffset << 3) + (int) actType;
-      int succRelOffset = firstSuccRelOffset;
-      int volHardInfOrSup = 0;
-      int remainingWork;
+      int predsOffsetAndType = (firstPredRelOffset << 3) + (int) actType;
+      int succsOffset = firstSuccRelOffset;
+      int existsAndConstraint = 0;
+      int remainingDuration;
       if (actualFinish >= int.MaxValue)
       {
-        remainingWork = act.RemainingDuration;
+        remainingDuration = act.RemainingDuration;
       }
       else
       {
-        remainingWork = 0;
+        remainingDuration = 0;
       }
-      ActivityInputs activityInputs = new ActivityInputs(actInputsId, calendarOffset, predRelOffset, succRelOffset, volHardInfOrSup, remainingWork, actualStart, actualFinish, (byte) 0);
+      ActivityInputs activityInputs = new ActivityInputs(actInputsId, calendarId, predsOffsetAndType, succsOffset, existsAndConstraint, remainingDuration, actualStart, actualFinish, (byte) 0);
       int constraint = Drarotro.Helpers.mapActivityConstraint(baseDate, act.ActivityConstraint);
       activityInputs.exists_activityConstraint = int.MinValue | constraint;
-      ActivityInputs inputsCopy = activityInputs;
       int flags;
       if ((constraint & 7) > 0)
         flags = (int) activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained | 4;
       else
         flags = (int) activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained & 251;
-      inputsCopy.hasSuspension_hasExternalEarlyStart_isConstrained = (byte) flags;
+      activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained = (byte) flags;
       activities.rawArrayUnsafe[actInputsId] = activityInputs;
       activityConstraints.rawArrayUnsafe[actInputsId] = act.ActivityConstraint;
       ValueTuple<FSharpValueOption<DateTime>, FSharpValueOption<DateTime>> suspendResume = act.SuspendResume;
@@ -547,8 +546,8 @@ namespace Drarotro.Scheduling
 
       public int GetHashCode(IEqualityComparer comp)
       {
-        int num = 0;
-        return -1640531527 + (this.Data0.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+        int hash = 0;
+        return -1640531527 + (this.Data0.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
       }
 
       public override int GetHashCode()

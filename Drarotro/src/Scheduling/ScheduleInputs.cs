@@ -11,7 +11,7 @@ namespace Drarotro.Scheduling
     public sealed class ScheduleInputs<TCalendarVersion> : IEquatable<ScheduleInputs<TCalendarVersion>>, IStructuralEquatable
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public int DataDateDay;
+        public int DataDateValue;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         internal TypedIndexArray<ActivityInputs> activityList;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -45,7 +45,7 @@ namespace Drarotro.Scheduling
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         public bool ExpectedFinishesUsed;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public bool RetainedLogicIgnored;
+        public bool RetainedLogicIgnoredForStartToStart;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         public bool ProgressOverrideUsed;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -64,12 +64,12 @@ namespace Drarotro.Scheduling
             [System.Diagnostics.DebuggerNonUserCode]
             get
             {
-                return DataDateDay;
+                return DataDateValue;
             }
             [System.Diagnostics.DebuggerNonUserCode]
             set
             {
-                DataDateDay = value;
+                DataDateValue = value;
             }
         }
         [CompilationMapping(SourceConstructFlags.Field, 1)]
@@ -232,12 +232,12 @@ namespace Drarotro.Scheduling
             [System.Diagnostics.DebuggerNonUserCode]
             get
             {
-                return RetainedLogicIgnored;
+                return RetainedLogicIgnoredForStartToStart;
             }
             [System.Diagnostics.DebuggerNonUserCode]
             set
             {
-                RetainedLogicIgnored = value;
+                RetainedLogicIgnoredForStartToStart = value;
             }
         }
         [CompilationMapping(SourceConstructFlags.Field, 18)]
@@ -321,7 +321,7 @@ namespace Drarotro.Scheduling
         }
         public ScheduleInputs(int dataDate, TypedIndexArray<ActivityInputs> activities, TypedIndexArray<int> activityNames, TypedIndexArray<int> activityWbsNodes, TypedIndexArray<ActivityConstraint> activityConstraints, Dictionary<int, ValueTuple<int, int>> activitySuspendResumeDates, Dictionary<int, ExternalEarlyStartDate> activityExternalEarlyStarts, TypedIndexArray<Calendars.ProcessedCalendar> calendars, TypedIndexArray<TCalendarVersion> calendarVersions, TypedIndexArray<RelationshipInputs> predecessorRelationships, RelationshipInputs[] successorRelationships, TypedIndexArray<int> lags, TypedIndexArray<int> remLags, TypedIndexArray<bool> wbsNodeExists, TypedIndexArray<int> wbsNodeNames, bool areExternalRelationshipsActive, bool useExpectedFinishes, bool ignoreRetainedLogicForStartToStart, bool useProgressOverride, int structure, int[] topoSortedActivityIds, List<int> topoSortedAlapActivityIds, int activeActivityOffset, ForwardPassMode currentForwardPassMode)
         {
-            this.DataDateDay = dataDate;
+            this.DataDateValue = dataDate;
             this.activityList = activities;
             this.activityNameIds = activityNames;
             this.activityWbsNodeIds = activityWbsNodes;
@@ -338,7 +338,7 @@ namespace Drarotro.Scheduling
             this.wbsNodeNameIds = wbsNodeNames;
             this.ExternalRelationsActive = areExternalRelationshipsActive;
             this.ExpectedFinishesUsed = useExpectedFinishes;
-            this.RetainedLogicIgnored = ignoreRetainedLogicForStartToStart;
+            this.RetainedLogicIgnoredForStartToStart = ignoreRetainedLogicForStartToStart;
             this.ProgressOverrideUsed = useProgressOverride;
             this.StructureLevel = structure;
             this.TopoSortedIds = topoSortedActivityIds;
@@ -356,31 +356,31 @@ namespace Drarotro.Scheduling
         {
             if (this != null)
             {
-                int num = 0;
-                num = -1640531527 + (ForwardPassState.GetHashCode(comp) + (num << 6) + (num >> 2));
-                num = -1640531527 + (ActiveOffset + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<List<int>>(comp, topoSortedAlapIds) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<int[]>(comp, TopoSortedIds) + (num << 6) + (num >> 2));
-                num = -1640531527 + (StructureLevel + (num << 6) + (num >> 2));
-                num = -1640531527 + ((ProgressOverrideUsed ? 1 : 0) + (num << 6) + (num >> 2));
-                num = -1640531527 + ((RetainedLogicIgnored ? 1 : 0) + (num << 6) + (num >> 2));
-                num = -1640531527 + ((ExpectedFinishesUsed ? 1 : 0) + (num << 6) + (num >> 2));
-                num = -1640531527 + ((ExternalRelationsActive ? 1 : 0) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, wbsNodeNameIds) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<bool>>(comp, wbsNodeExistsFlags) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, remainingLags) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, lagValues) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<RelationshipInputs[]>(comp, successorLinks) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<RelationshipInputs>>(comp, predecessorLinks) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<TCalendarVersion>>(comp, calendarVersionList) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Calendars.ProcessedCalendar>>(comp, calendarList) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Dictionary<int, ExternalEarlyStartDate>>(comp, externalEarlyStartMap) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Dictionary<int, ValueTuple<int, int>>>(comp, suspendResumeWindows) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Drarotro.ActivityConstraint>>(comp, constraintList) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, activityWbsNodeIds) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, activityNameIds) + (num << 6) + (num >> 2));
-                num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Drarotro.Scheduling.ActivityInputs>>(comp, activityList) + (num << 6) + (num >> 2));
-                return -1640531527 + (DataDateDay + (num << 6) + (num >> 2));
+                int hash = 0;
+                hash = -1640531527 + (ForwardPassState.GetHashCode(comp) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (ActiveOffset + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<List<int>>(comp, topoSortedAlapIds) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<int[]>(comp, TopoSortedIds) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (StructureLevel + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + ((ProgressOverrideUsed ? 1 : 0) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + ((RetainedLogicIgnoredForStartToStart ? 1 : 0) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + ((ExpectedFinishesUsed ? 1 : 0) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + ((ExternalRelationsActive ? 1 : 0) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, wbsNodeNameIds) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<bool>>(comp, wbsNodeExistsFlags) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, remainingLags) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, lagValues) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<RelationshipInputs[]>(comp, successorLinks) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<RelationshipInputs>>(comp, predecessorLinks) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<TCalendarVersion>>(comp, calendarVersionList) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Calendars.ProcessedCalendar>>(comp, calendarList) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Dictionary<int, ExternalEarlyStartDate>>(comp, externalEarlyStartMap) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Dictionary<int, ValueTuple<int, int>>>(comp, suspendResumeWindows) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Drarotro.ActivityConstraint>>(comp, constraintList) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, activityWbsNodeIds) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<int>>(comp, activityNameIds) + (hash << 6) + (hash >> 2));
+                hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Drarotro.Scheduling.ActivityInputs>>(comp, activityList) + (hash << 6) + (hash >> 2));
+                return -1640531527 + (DataDateValue + (hash << 6) + (hash >> 2));
             }
             return 0;
         }
@@ -397,7 +397,7 @@ namespace Drarotro.Scheduling
                 ScheduleInputs<TCalendarVersion> scheduleInputs = obj as ScheduleInputs<TCalendarVersion>;
                 if ((object)scheduleInputs != null)
                 {
-                    if (DataDateDay == scheduleInputs.DataDateDay)
+                    if (DataDateValue == scheduleInputs.DataDateValue)
                     {
                         if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, activityList, scheduleInputs.activityList))
                         {
@@ -431,7 +431,7 @@ namespace Drarotro.Scheduling
                                                                                 {
                                                                                     if (ExpectedFinishesUsed == scheduleInputs.ExpectedFinishesUsed)
                                                                                     {
-                                                                                        if (RetainedLogicIgnored == scheduleInputs.RetainedLogicIgnored)
+                                                                                        if (RetainedLogicIgnoredForStartToStart == scheduleInputs.RetainedLogicIgnoredForStartToStart)
                                                                                         {
                                                                                             if (ProgressOverrideUsed == scheduleInputs.ProgressOverrideUsed)
                                                                                             {
@@ -509,7 +509,7 @@ namespace Drarotro.Scheduling
             {
                 if (obj != null)
                 {
-                    if (DataDateDay == obj.DataDateDay)
+                    if (DataDateValue == obj.DataDateValue)
                     {
                         if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(activityList, obj.activityList))
                         {
@@ -543,7 +543,7 @@ namespace Drarotro.Scheduling
                                                                                 {
                                                                                     if (ExpectedFinishesUsed == obj.ExpectedFinishesUsed)
                                                                                     {
-                                                                                        if (RetainedLogicIgnored == obj.RetainedLogicIgnored)
+                                                                                        if (RetainedLogicIgnoredForStartToStart == obj.RetainedLogicIgnoredForStartToStart)
                                                                                         {
                                                                                             if (ProgressOverrideUsed == obj.ProgressOverrideUsed)
                                                                                             {
