@@ -120,7 +120,7 @@ namespace Drarotro.Scheduling
     /// </summary>
     public Boolean isComputableActivity => Exists && ActivityType != ActivityType.LevelOfEffort && ActivityType != ActivityType.WbsSummary;
 
-    public Int32 PredsOffset => (predsOffset_activityType >> 3) * 1;
+    public Int32 PredsOffset => (predsOffset_activityType >> 3);
 
     public ActivityType ActivityType { get => (ActivityType)(predsOffset_activityType & 7); set => predsOffset_activityType = (predsOffset_activityType & -8) + (Int32)value; }
 
@@ -218,7 +218,7 @@ namespace Drarotro.Scheduling
 
     public RelationshipType RelType { get => (RelationshipType)((exists_ignored_hasLag_unused_isFinal_relType_id >> 25) & 3); set => exists_ignored_hasLag_unused_isFinal_relType_id = (((Int32)value << 25) | (exists_ignored_hasLag_unused_isFinal_relType_id & -100663297)); }
 
-    public Int32 Id => (exists_ignored_hasLag_unused_isFinal_relType_id & 33554431) * 1;
+    public Int32 Id => (exists_ignored_hasLag_unused_isFinal_relType_id & 33554431);
 
     public Int32 RelatedActivityId => relatedId;
 

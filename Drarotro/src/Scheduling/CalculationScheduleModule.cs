@@ -59,7 +59,7 @@ namespace Drarotro.Scheduling
       var actualDates = Drarotro.Helpers.mapActualDates(baseDate, act);
       int actualStart = actualDates.Item1;
       int actualFinish = actualDates.Item2;
-      int calendarId = act.CalendarId * 1;
+      int calendarId = act.CalendarId;
       Drarotro.ActivityType actType = act.ActivityType;
       int predsOffsetAndType = (firstPredRelOffset << 3) + (int) actType;
       int succsOffset = firstSuccRelOffset;
@@ -73,14 +73,14 @@ namespace Drarotro.Scheduling
       {
         remainingDuration = 0;
       }
-      ActivityInputs activityInputs = new ActivityInputs(actInputsId, calendarId, predsOffsetAndType, succsOffset, existsAndConstraint, remainingDuration, actualStart, actualFinish, (byte) 0);
+      ActivityInputs activityInputs = new ActivityInputs(actInputsId, calendarId, predsOffsetAndType, succsOffset, existsAndConstraint, remainingDuration, actualStart, actualFinish, 0);
       int constraint = Drarotro.Helpers.mapActivityConstraint(baseDate, act.ActivityConstraint);
       activityInputs.exists_activityConstraint = int.MinValue | constraint;
       int flags;
       if ((constraint & 7) > 0)
-        flags = (int) activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained | 4;
+        flags = activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained | 4;
       else
-        flags = (int) activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained & 251;
+        flags = activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained & 251;
       activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained = (byte) flags;
       activities.rawArrayUnsafe[actInputsId] = activityInputs;
       activityConstraints.rawArrayUnsafe[actInputsId] = act.ActivityConstraint;
@@ -89,15 +89,15 @@ namespace Drarotro.Scheduling
       FSharpValueOption<DateTime> resume = suspendResume.Item2;
       if (suspend.IsValueSome || resume.IsValueSome)
       {
-        activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained = (byte) ((uint) activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained | 1U);
+        activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained = (byte) (activityInputs.hasSuspension_hasExternalEarlyStart_isConstrained | 1);
         int suspendMin;
         if (suspend.IsValueSome)
-          suspendMin = Calendars.dateTimeToMin(baseDate, suspend.Item) * 1;
+          suspendMin = Calendars.dateTimeToMin(baseDate, suspend.Item);
         else
           suspendMin = int.MinValue;
         int resumeMin;
         if (resume.IsValueSome)
-          resumeMin = Calendars.dateTimeToMin(baseDate, resume.Item) * 1;
+          resumeMin = Calendars.dateTimeToMin(baseDate, resume.Item);
         else
           resumeMin = int.MinValue;
         activitySuspendResume.Add(actInputsId, new ValueTuple<int, int>(suspendMin, resumeMin));

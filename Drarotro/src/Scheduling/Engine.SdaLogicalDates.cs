@@ -22,12 +22,12 @@ public static partial class Engine
     TypedIndexArray<int> relDrivingDates = output.relDrivingDates;
     TypedIndexArray<ActivityRetainedAncestorFlags> retAncestorFlags = output.actRetainedAncestorFlags;
     TypedIndexArray<bool> relDrivingIsActive = output.relDrivingDateIsActive;
-    bool hasMore = (activity.predsOffset_activityType >> 3) * 1 >= 0;
-    int index = (activity.predsOffset_activityType >> 3) * 1;
+    bool hasMore = (activity.predsOffset_activityType >> 3) >= 0;
+    int index = (activity.predsOffset_activityType >> 3);
     while (hasMore)
     {
       RelationshipInputs relationship = schedule.predecessorRelationships.rawArrayUnsafe[index];
-      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431) * 1;
+      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431);
       if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & -1073741824) != int.MinValue)
       {
         relDrivingDates.rawArrayUnsafe[relId] = int.MinValue;
@@ -155,12 +155,12 @@ public static partial class Engine
     TypedIndexArray<ActivityRetainedAncestorFlags> retAncestorFlags = output.actRetainedAncestorFlags;
     TypedIndexArray<bool> relDrivingIsActive = output.relDrivingDateIsActive;
     TypedIndexArray<int> actLogicalEarlyStarts = output.actLogicalEarlyStarts;
-    bool hasMore = (activity.predsOffset_activityType >> 3) * 1 >= 0;
-    int index = (activity.predsOffset_activityType >> 3) * 1;
+    bool hasMore = (activity.predsOffset_activityType >> 3) >= 0;
+    int index = (activity.predsOffset_activityType >> 3);
     while (hasMore)
     {
       RelationshipInputs relationship = schedule.predecessorRelationships.rawArrayUnsafe[index];
-      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431) * 1;
+      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431);
       if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & -1073741824) != int.MinValue)
       {
         relDrivingDates.rawArrayUnsafe[relId] = int.MinValue;
@@ -342,7 +342,7 @@ public static partial class Engine
     bool finishFlag = hasRetainedStartPred || hasRetainedFinishPred;
     byte startBits = startFlag ? (byte) 2 : (byte) 0;
     byte finishBits = finishFlag ? (byte) 1 : (byte) 0;
-    retAncestorFlags.rawArrayUnsafe[activity.id] = new ActivityRetainedAncestorFlags((byte) ((uint) startBits | (uint) finishBits));
+    retAncestorFlags.rawArrayUnsafe[activity.id] = new ActivityRetainedAncestorFlags((byte) (startBits | finishBits));
     ValueTuple<int, int> result;
     switch ((activity.predsOffset_activityType & 7) - 1)
     {
@@ -376,7 +376,7 @@ public static partial class Engine
     for (int index = 0; index < successors.Length; index = index + 1)
     {
       RelationshipInputs relationship = successors[index];
-      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431) * 1;
+      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431);
       output.relTotalFloat.rawArrayUnsafe[relId] = int.MaxValue;
       output.relIsDriving.rawArrayUnsafe[relId] = false;
     }
