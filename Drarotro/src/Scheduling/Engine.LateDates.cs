@@ -98,7 +98,7 @@ public static partial class Engine
         return lateDates;
     }
     internal static void ApplyShiftedRemainingDates(bool isForwardImpulse, HashSet<int> pseudoShiftingActsOutput, ForwardPassOutput forwardOutput, ActivityInputs activity, TypedIndexArray<int> actRemStarts, TypedIndexArray<int> actRemFinishes, ProcessedCalendar calendar, int minToShift, Unit unitVar) {
-        ValueTuple<int, int> newDates; int id; int id_2; int newStart; int newFinish; int id_3; int id_4;
+        ValueTuple<int, int> newDates; int id; int newStart; int newFinish;
         switch ((activity.predsOffset_activityType & 7) - 1) {
             case 0:
             {
@@ -118,8 +118,7 @@ public static partial class Engine
             {
                 id = activity.id;
                 newStart = calendar.ToRealTimeStart(calendar.ToWorkingTime(actRemStarts.rawArrayUnsafe[id]) + minToShift);
-                id_2 = activity.id;
-                newFinish = calendar.ToRealTimeFinish(calendar.ToWorkingTime(actRemFinishes.rawArrayUnsafe[id_2]) + minToShift);
+                newFinish = calendar.ToRealTimeFinish(calendar.ToWorkingTime(actRemFinishes.rawArrayUnsafe[id]) + minToShift);
                 int finish;
                 if (newStart < newFinish) { finish = newFinish; }
                 else { finish = newStart; }
@@ -133,10 +132,8 @@ public static partial class Engine
         if (oldPostALAPProjectFinish < newFinish) { postALAPProjectFinish = newFinish; }
         else { postALAPProjectFinish = oldPostALAPProjectFinish; }
         forwardOutput.postALAPProjectFinish = postALAPProjectFinish;
-        id_3 = activity.id;
-        actRemStarts.rawArrayUnsafe[id_3] = newStart;
-        id_4 = activity.id;
-        actRemFinishes.rawArrayUnsafe[id_4] = newFinish;
+        actRemStarts.rawArrayUnsafe[id] = newStart;
+        actRemFinishes.rawArrayUnsafe[id] = newFinish;
         if (isForwardImpulse) {
             pseudoShiftingActsOutput.Add(activity.id);
             return;

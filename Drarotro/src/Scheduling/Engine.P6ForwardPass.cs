@@ -23,7 +23,7 @@ namespace Drarotro.Scheduling
             RelationshipInputs relationship;
             Drarotro.RelationshipType relType;
             int startGap;
-            int workDateOrDuration;
+            int successorDate;
             int minGap;
             int linkGap;
             ValueTuple<int, int> newDates;
@@ -39,10 +39,10 @@ namespace Drarotro.Scheduling
                     calendar = schedule.calendars.rawArrayUnsafe[activity.calendarId];
                     startGap = int.MaxValue;
                     int finishGap = int.MaxValue;
-                    int succsOffset = activity.succsOffset;
-                    while (succsOffset >= 0)
+                    int succIndex = activity.succsOffset;
+                    while (succIndex >= 0)
                     {
-                        relationship = schedule.successorRelationships[succsOffset];
+                        relationship = schedule.successorRelationships[succIndex];
                         relType = (Drarotro.RelationshipType)((relationship.exists_ignored_hasLag_unused_isFinal_relType_id >> 25 & 3));
                         if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & -1073741824) == int.MinValue)
                         {
@@ -50,10 +50,10 @@ namespace Drarotro.Scheduling
                             {
                                 case Drarotro.RelationshipType.FinishToStart:
                                 case Drarotro.RelationshipType.StartToStart:
-                                    workDateOrDuration = remainingEarlyStarts.rawArrayUnsafe[relationship.relatedId];
+                                    successorDate = remainingEarlyStarts.rawArrayUnsafe[relationship.relatedId];
                                     break;
                                 default:
-                                    workDateOrDuration = remainingEarlyFinishes.rawArrayUnsafe[relationship.relatedId];
+                                    successorDate = remainingEarlyFinishes.rawArrayUnsafe[relationship.relatedId];
                                     break;
                             }
                             switch (relType)
@@ -61,27 +61,27 @@ namespace Drarotro.Scheduling
                                 case Drarotro.RelationshipType.FinishToStart:
                                 case Drarotro.RelationshipType.FinishToFinish:
                                     minGap = finishGap;
-                                    linkGap = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDates.rawArrayUnsafe[relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431], workDateOrDuration);
+                                    linkGap = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDates.rawArrayUnsafe[relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431], successorDate);
 
                                     finishGap = ((minGap < linkGap) ? minGap : linkGap);
                                     break;
                                 default:
                                     minGap = startGap;
-                                    linkGap = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDates.rawArrayUnsafe[relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431], workDateOrDuration);
+                                    linkGap = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDates.rawArrayUnsafe[relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431], successorDate);
 
                                     startGap = ((minGap < linkGap) ? minGap : linkGap);
                                     break;
                             }
                         }
-                        succsOffset++;
+                        succIndex++;
                         if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 134217728) != 0)
                         {
                             break;
                         }
                     }
-                    workDateOrDuration = calendar.GetWorkingMinutesBetween(remainingEarlyFinishes.rawArrayUnsafe[activity.id], output.projectFinish);
+                    int minutesToProjectFinish = calendar.GetWorkingMinutesBetween(remainingEarlyFinishes.rawArrayUnsafe[activity.id], output.projectFinish);
 
-                    int minToShift = ((activity.actualStart < int.MaxValue) ? ((finishGap < workDateOrDuration) ? finishGap : workDateOrDuration) : ((((startGap < finishGap) ? startGap : finishGap) < workDateOrDuration) ? (((startGap < finishGap) ? startGap : finishGap)) : workDateOrDuration));
+                    int minToShift = ((activity.actualStart < int.MaxValue) ? ((finishGap < minutesToProjectFinish) ? finishGap : minutesToProjectFinish) : ((((startGap < finishGap) ? startGap : finishGap) < minutesToProjectFinish) ? (((startGap < finishGap) ? startGap : finishGap)) : minutesToProjectFinish));
                     if (minToShift > 0)
                     {
                         ValueTuple<int, int> shiftedDates;

@@ -13,7 +13,7 @@ namespace Drarotro.Scheduling;
 
 public static partial class Engine
 {
-  internal static (int, int) computeLogicalDatesSDAProgressOverride<T>(Engine.Impulse impulse, TypedIndexArray<Engine.ActShiftingStatus> actImpulse, ScheduleInputs<T> schedule, ActivityInputs activity, ForwardPassOutput output)
+  internal static (int, int) computeLogicalDatesSDAProgressOverride<T>(Engine.Impulse impulse, TypedIndexArray<Engine.ActShiftingStatus> actShiftingStatuses, ScheduleInputs<T> schedule, ActivityInputs activity, ForwardPassOutput output)
   {
     ActivityRetainedAncestorFlags retainedAncestorFlags = default;
     int logicalStart = int.MinValue;
@@ -48,9 +48,9 @@ public static partial class Engine
           {
             int lag = schedule.lags.rawArrayUnsafe[relId];
             Calendars.ProcessedCalendar calendar = schedule.calendars.rawArrayUnsafe[pred.calendarId];
-            if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
+            if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithFinishEndpoint(predFinish, lag, calendar);
-            else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
+            else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithStartEndpoint(predFinish, lag, calendar);
             else
               drivingDate = applyLag(predFinish, lag, calendar);
@@ -86,9 +86,9 @@ public static partial class Engine
           {
             int lag = schedule.lags.rawArrayUnsafe[relId];
             Calendars.ProcessedCalendar calendar = schedule.calendars.rawArrayUnsafe[pred.calendarId];
-            if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
+            if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithFinishEndpoint(predStart, lag, calendar);
-            else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
+            else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithStartEndpoint(predStart, lag, calendar);
             else
               drivingDate = applyLag(predStart, lag, calendar);
@@ -143,7 +143,7 @@ public static partial class Engine
     return new ValueTuple<int, int>(result.Item1, result.Item2);
   }
 
-  internal static (int, int) computeLogicalDatesSDARetainedLogic<T>(Engine.Impulse impulse, TypedIndexArray<Engine.ActShiftingStatus> actImpulse, ScheduleInputs<T> schedule, ActivityInputs activity, ForwardPassOutput output)
+  internal static (int, int) computeLogicalDatesSDARetainedLogic<T>(Engine.Impulse impulse, TypedIndexArray<Engine.ActShiftingStatus> actShiftingStatuses, ScheduleInputs<T> schedule, ActivityInputs activity, ForwardPassOutput output)
   {
     int logicalStart = int.MinValue;
     int logicalFinish = int.MinValue;
@@ -183,9 +183,9 @@ public static partial class Engine
             int remLag = remLags.rawArrayUnsafe[relId];
             if (pred.actualFinish >= int.MaxValue)
             {
-              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0)
+              if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0)
                 drivingDate = applyLagWithFinishEndpoint(predFinish, remLag, calendar);
-              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0)
+              else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0)
                 drivingDate = applyLagWithStartEndpoint(predFinish, remLag, calendar);
               else
                 drivingDate = applyLag(predFinish, remLag, calendar);
@@ -194,9 +194,9 @@ public static partial class Engine
             else
             {
               int shifted;
-              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
+              if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
                 shifted = applyLagWithFinishEndpoint(predFinish, remLag, calendar);
-              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
+              else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
                 shifted = applyLagWithStartEndpoint(predFinish, remLag, calendar);
               else
                 shifted = applyLag(predFinish, remLag, calendar);
@@ -252,9 +252,9 @@ public static partial class Engine
               int shifted;
               if (predLogicalStart == int.MinValue)
                 shifted = int.MinValue;
-              else if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
+              else if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
                 shifted = applyLagWithFinishEndpoint(predLogicalStart, remLag, calendar);
-              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
+              else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
                 shifted = applyLagWithStartEndpoint(predLogicalStart, remLag, calendar);
               else
                 shifted = applyLag(predLogicalStart, remLag, calendar);
@@ -263,9 +263,9 @@ public static partial class Engine
             }
             else if (pred.actualStart >= int.MaxValue)
             {
-              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0)
+              if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0)
                 drivingDate = applyLagWithFinishEndpoint(predStart, remLag, calendar);
-              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0)
+              else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0)
                 drivingDate = applyLagWithStartEndpoint(predStart, remLag, calendar);
               else
                 drivingDate = applyLag(predStart, remLag, calendar);
@@ -274,9 +274,9 @@ public static partial class Engine
             else
             {
               int shifted;
-              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
+              if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
                 shifted = applyLagWithFinishEndpoint(predStart, remLag, calendar);
-              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
+              else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
                 shifted = applyLagWithStartEndpoint(predStart, remLag, calendar);
               else
                 shifted = applyLag(predStart, remLag, calendar);
