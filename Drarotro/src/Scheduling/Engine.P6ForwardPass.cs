@@ -164,7 +164,7 @@ namespace Drarotro.Scheduling
         {
             get
             {
-                return SchedulingDefaults.DefaultValues.ActivityIdSet;
+                return SchedulingDefaults.DefaultValues.EmptyActivityIds;
             }
         }
 

@@ -24,7 +24,7 @@ namespace SchedulingDefaults
                 UtilFs.Collections.TypedIndexArray<Drarotro.Scheduling.Engine.ActShiftingStatus>.Empty,
                 new HashSet<int>());
 
-        internal static readonly HashSet<int> ActivityIdSet = new HashSet<int>();
+        internal static readonly HashSet<int> EmptyActivityIds = new HashSet<int>();
 
         internal static int ImpulseCount = 0;
     }
