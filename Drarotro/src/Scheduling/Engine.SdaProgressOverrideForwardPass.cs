@@ -15,7 +15,6 @@ using UtilFs;
 using UtilFs.Collections;
 
 namespace Drarotro.Scheduling {
-    using int32 = System.Int32;
 
     public static partial class Engine {
         /// <summary>
@@ -31,7 +30,7 @@ namespace Drarotro.Scheduling {
             var workingFinish = calendar.ToWorkingTime(inputLogicalFinish);
             var finishDerivedStart =
                 workingFinish < remDuration
-                    ? int32.MinValue
+                    ? Int32.MinValue
                     : hasBackwardImpulse
                         ? calendar.ToRealTimeFinish(workingFinish - remDuration)
                         : calendar.ToRealTimeStart(workingFinish - remDuration);
@@ -92,7 +91,7 @@ namespace Drarotro.Scheduling {
             }
             var laterStart = Math.Max(inputLogicalStart, dataDate);
             var workingStart = calendar.ToWorkingTime(laterStart);
-            int32 start;
+            Int32 start;
             if (hasBackwardImpulse) {
                 start = calendar.ToRealTimeFinishUnsafe(workingStart);
             } else {
@@ -101,7 +100,7 @@ namespace Drarotro.Scheduling {
             var unconstrainedStart = start;
             var unconstrainedFinish = calendar.ToRealTimeFinish(workingStart + remDuration);
             // Max keeps the finish from preceding the start when the remaining duration is zero.
-            int32 finish = Math.Max(unconstrainedStart, unconstrainedFinish);
+            Int32 finish = Math.Max(unconstrainedStart, unconstrainedFinish);
             return (unconstrainedStart, finish);
         }
 
@@ -182,7 +181,7 @@ namespace Drarotro.Scheduling {
                     // A logical date becomes int.MinValue once the matching actual exists, so
                     // progress rather than logic fixes it. A missing finish also sends
                     // ComputeLogicalDatesUnsafe down its forward-building path.
-                    int32 unstartedLogicalStart = activity.actualStart < Int32.MaxValue ? Int32.MinValue : logicalStart,
+                    Int32 unstartedLogicalStart = activity.actualStart < Int32.MaxValue ? Int32.MinValue : logicalStart,
                         unfinishedLogicalFinish = activity.actualFinish < Int32.MaxValue ? Int32.MinValue : logicalFinish;
 
                     ValueTuple<int, int> remDates;
@@ -228,7 +227,7 @@ namespace Drarotro.Scheduling {
                     }
                     var (constrainedStart, constrainedFinish) = constrained;
 
-                    int32 finalStart, finalFinish;
+                    Int32 finalStart, finalFinish;
                     if (hasForwardImpulse) {
                         // Completed activities are never pushed; in-progress ones are pushed only
                         // when their RemainingBeforeStallByActivity entry is 0.
@@ -309,7 +308,7 @@ namespace Drarotro.Scheduling {
                         var wasPushed = startSlack == 0 | finishSlack == 0
                             | constrainedStart > remEarlyStarts.rawArrayUnsafe[activity.id]
                             | constrainedFinish > remEarlyFinishes.rawArrayUnsafe[activity.id];
-                        int32 pushedStart, pushedFinish;
+                        Int32 pushedStart, pushedFinish;
                         // A pushed activity, or one sitting at the data date, has its finish
                         // re-expressed through working time with the start-side mapping; finish
                         // milestones take that date for both ends.

@@ -1,20 +1,18 @@
 using Microsoft.FSharp.Collections;
 
-using sys = System;
-
 namespace Vectorization
 {
     internal static class VectorIndexTables
     {
-        internal static readonly sys.Numerics.Vector<int> IndexVector;
+        internal static readonly System.Numerics.Vector<int> IndexVector;
         internal static readonly int[] IndexScratch;
-        internal static readonly sys.Numerics.Vector<int> NegatedIndexVector;
+        internal static readonly System.Numerics.Vector<int> NegatedIndexVector;
         internal static readonly int[] NegatedIndexScratch;
         internal static int Cursor;
 
         static VectorIndexTables()
         {
-            IndexScratch = ArrayModule.ZeroCreate<int>(sys.Numerics.Vector<int>.Count);
+            IndexScratch = ArrayModule.ZeroCreate<int>(System.Numerics.Vector<int>.Count);
             int index = 0;
             while (index < Drarotro.Scheduling.Calendars.IndexValues.Length)
             {
@@ -22,7 +20,7 @@ namespace Vectorization
                 index = index + 1;
             }
             IndexVector = new System.Numerics.Vector<int>(Drarotro.Scheduling.Calendars.IndexValues);
-            NegatedIndexScratch = ArrayModule.ZeroCreate<int>(sys.Numerics.Vector<int>.Count);
+            NegatedIndexScratch = ArrayModule.ZeroCreate<int>(System.Numerics.Vector<int>.Count);
             int negatedIndex = 0;
             while (negatedIndex < Drarotro.Scheduling.Calendars.NegatedIndexValues.Length)
             {
