@@ -140,7 +140,7 @@ public static partial class Engine
         break;
     }
     output.actLogicalEarlyStarts.rawArrayUnsafe[activity.id] = result.Item1;
-    return new ValueTuple<int, int>(result.Item1, result.Item2);
+    return result;
   }
 
   internal static (int, int) computeLogicalDatesSDARetainedLogic<T>(Engine.Impulse impulse, TypedIndexArray<Engine.ActShiftingStatus> actShiftingStatuses, ScheduleInputs<T> schedule, ActivityInputs activity, ForwardPassOutput output)
@@ -338,9 +338,8 @@ public static partial class Engine
       logicalStart = logicalStart < resumeDate ? resumeDate : logicalStart;
       hasRetainedStartPred = hasRetainedStartPred || resumeDate > inputDataDate;
     }
-    bool startFlag = hasRetainedStartPred;
     bool finishFlag = hasRetainedStartPred || hasRetainedFinishPred;
-    byte startBits = startFlag ? (byte) 2 : (byte) 0;
+    byte startBits = hasRetainedStartPred ? (byte) 2 : (byte) 0;
     byte finishBits = finishFlag ? (byte) 1 : (byte) 0;
     retAncestorFlags.rawArrayUnsafe[activity.id] = new ActivityRetainedAncestorFlags((byte) (startBits | finishBits));
     ValueTuple<int, int> result;
@@ -357,7 +356,7 @@ public static partial class Engine
         break;
     }
     output.actLogicalEarlyStarts.rawArrayUnsafe[activity.id] = result.Item1;
-    return new ValueTuple<int, int>(result.Item1, result.Item2);
+    return result;
   }
 
   internal static void backwardPassClearActivityOutput<T>(ScheduleInputs<T> schedule, ActivityInputs activity, BackwardPassOutput output)

@@ -55,15 +55,13 @@ namespace Drarotro.Scheduling {
                 }
                 remDates = (forwardStart, forwardFinish);
             } else {
-                var constrainedStart = finishDerivedStart;
                 // The finish is the logical finish moved to the next start-or-finish boundary of
                 // the calendar; Max below stops it preceding the start.
                 var constrainedFinish = calendar.ShiftToNextStartOrFinish(inputLogicalFinish);
-                remDates = (constrainedStart, Math.Max(constrainedStart, constrainedFinish));
+                remDates = (finishDerivedStart, Math.Max(finishDerivedStart, constrainedFinish));
             }
-            (int, int) dates = remDates;
-            var remStart = dates.Item1;
-            var remFinish = dates.Item2;
+            var remStart = remDates.Item1;
+            var remFinish = remDates.Item2;
             // int.MaxValue means no actual, so this branch is for completed activities. Their
             // start is the actual start capped at the data date, raised to the logical start;
             // their finish is the actual finish capped at the data date, raised to the later
@@ -97,11 +95,10 @@ namespace Drarotro.Scheduling {
             } else {
                 start = calendar.ToRealTimeStartUnsafe(workingStart);
             }
-            var unconstrainedStart = start;
             var unconstrainedFinish = calendar.ToRealTimeFinish(workingStart + remDuration);
             // Max keeps the finish from preceding the start when the remaining duration is zero.
-            Int32 finish = Math.Max(unconstrainedStart, unconstrainedFinish);
-            return (unconstrainedStart, finish);
+            Int32 finish = Math.Max(start, unconstrainedFinish);
+            return (start, finish);
         }
 
         /// <summary>
