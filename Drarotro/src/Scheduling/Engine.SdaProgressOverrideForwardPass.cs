@@ -243,8 +243,8 @@ namespace Drarotro.Scheduling {
                         var finishSlack = Int32.MaxValue;
                         var preds = Drarotro.Helpers.getActivityPredecessorRelationships(schedule, activity);
                         if (followsDrivingPredecessors) {
-                            for (var index2 = 0; index2 < preds.Length; index2++) {
-                                var rel = preds[index2];
+                            for (var predIndex = 0; predIndex < preds.Length; predIndex++) {
+                                var rel = preds[predIndex];
                                 var relFlags = rel.exists_ignored_hasLag_unused_isFinal_relType_id;
                                 // A relationship counts only if it has bit 31 set and bit 30
                                 // clear, and only if its predecessor has a shifting bit from mask
@@ -328,8 +328,8 @@ namespace Drarotro.Scheduling {
                                 startSlack = Int32.MaxValue;
                             }
                             if (followsDrivingPredecessors) {
-                                for (var index2 = 0; index2 < preds.Length; index2++) {
-                                    var rel = preds[index2];
+                                for (var predIndex = 0; predIndex < preds.Length; predIndex++) {
+                                    var rel = preds[predIndex];
                                     var relFlags = rel.exists_ignored_hasLag_unused_isFinal_relType_id;
                                     if ((relFlags & unchecked((int)0xC000_0000)) != Int32.MinValue
                                         || (actShiftingStatuses.rawArrayUnsafe[rel.relatedId].StatusFlags & 6) == 0) {
