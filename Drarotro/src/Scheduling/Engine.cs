@@ -204,7 +204,7 @@ namespace Drarotro.Scheduling
 
             // Collect the maximum driving early-start and early-finish dates from among all incoming relationships.
             int drivingEarlyStart = Int32.MinValue, drivingEarlyFinish = Int32.MinValue;
-            int data_date = output.inputDataDate;
+            int dataDate = output.inputDataDate;
             var relRemainingLag = schedule.remLags;
             var relDrivingDates = output.relDrivingDates;
             var retainedFlagsArray = output.actRetainedAncestorFlags;
@@ -246,11 +246,11 @@ namespace Drarotro.Scheduling
 
                                 var lagRemLag = pred.actualFinish < Int32.MaxValue && activity.actualFinish < Int32.MaxValue
                                     ? 0
-                                    : (pred.actualFinish <= data_date
-                                        ? Math.Max(0, lag - predCalendar.GetWorkingMinutesBetween(pred.actualFinish, data_date))
+                                    : (pred.actualFinish <= dataDate
+                                        ? Math.Max(0, lag - predCalendar.GetWorkingMinutesBetween(pred.actualFinish, dataDate))
                                         : lag);
                                 relDrivingDate = lagEarlyFinish;
-                                relDrivingDateActivelyScheduled = pred.actualFinish >= Int32.MaxValue || lagEarlyFinish > data_date;
+                                relDrivingDateActivelyScheduled = pred.actualFinish >= Int32.MaxValue || lagEarlyFinish > dataDate;
                                 relRemLag = lagRemLag;
                             }
                             else
@@ -269,7 +269,7 @@ namespace Drarotro.Scheduling
                             if (pred.actualStart < Int32.MaxValue)
                             {
                                 var actualStart = pred.actualStart;
-                                predRemEarlyStart = Math.Min(data_date, actualStart);
+                                predRemEarlyStart = Math.Min(dataDate, actualStart);
                             }
                             else
                             {
@@ -283,11 +283,11 @@ namespace Drarotro.Scheduling
 
                                 var lagRemLag = activity.actualFinish < Int32.MaxValue && pred.actualStart < Int32.MaxValue
                                     ? 0
-                                    : (pred.actualStart <= data_date
-                                        ? Math.Max(0, lag - predCalendar.GetWorkingMinutesBetween(pred.actualStart, data_date))
+                                    : (pred.actualStart <= dataDate
+                                        ? Math.Max(0, lag - predCalendar.GetWorkingMinutesBetween(pred.actualStart, dataDate))
                                         : lag);
                                 relDrivingDate = lagEarlyStart;
-                                relDrivingDateActivelyScheduled = pred.actualStart >= Int32.MaxValue || lagEarlyStart > data_date;
+                                relDrivingDateActivelyScheduled = pred.actualStart >= Int32.MaxValue || lagEarlyStart > dataDate;
                                 relRemLag = lagRemLag;
                             }
                             else if (pred.actualStart < Int32.MaxValue)
@@ -352,9 +352,9 @@ namespace Drarotro.Scheduling
         {
             // Collect the maximum driving early-start and early-finish dates from among all incoming relationships.
             int drivingEarlyStart = Int32.MinValue, drivingEarlyFinish = Int32.MinValue;
-            bool drivingEarlyStartActivelyScheduled_mut = false;
-            bool drivingEarlyFinishActivelyScheduled_mut = false;
-            int data_date = output.inputDataDate;
+            bool drivingEarlyStartActivelyScheduled = false;
+            bool drivingEarlyFinishActivelyScheduled = false;
+            int dataDate = output.inputDataDate;
             var relRemainingLag = schedule.remLags;
             var relDrivingDates = output.relDrivingDates;
             var retainedFlagsArray = output.actRetainedAncestorFlags;
@@ -394,11 +394,11 @@ namespace Drarotro.Scheduling
 
                         var lagRemLag = pred.actualFinish < Int32.MaxValue && activity.actualFinish < Int32.MaxValue
                             ? 0
-                            : (pred.actualFinish <= data_date
-                                ? Math.Max(0, lag - predCalendar.GetWorkingMinutesBetween(pred.actualFinish, data_date))
+                            : (pred.actualFinish <= dataDate
+                                ? Math.Max(0, lag - predCalendar.GetWorkingMinutesBetween(pred.actualFinish, dataDate))
                                 : lag);
-                        relDrivingDate = lagRemLag == 0 ? predRemEarlyFinish : applyLag(Math.Max(data_date, predRemEarlyFinish), lagRemLag, predCalendar);
-                        relDrivingDateActivelyScheduled = pred.actualFinish >= Int32.MaxValue || relDrivingDate > data_date
+                        relDrivingDate = lagRemLag == 0 ? predRemEarlyFinish : applyLag(Math.Max(dataDate, predRemEarlyFinish), lagRemLag, predCalendar);
+                        relDrivingDateActivelyScheduled = pred.actualFinish >= Int32.MaxValue || relDrivingDate > dataDate
                             || retainedFlagsArray.rawArrayUnsafe[predIndex].HasRetainedFinishPred;
                         relRemLag = lagRemLag;
                     }
@@ -419,22 +419,22 @@ namespace Drarotro.Scheduling
                         var predCalendar = schedule.calendars[pred.calendarId];
                         var lag = schedule.lags[iRel];
                         var predActStart = pred.actualStart;
-                        var lagEarlyStart = applyLag(Math.Min(data_date, predActStart), lag, predCalendar);
+                        var lagEarlyStart = applyLag(Math.Min(dataDate, predActStart), lag, predCalendar);
                         // See similar code to 'remLag' above.
                         var lagRemLag = activity.actualFinish < Int32.MaxValue && pred.actualStart < Int32.MaxValue
                             ? 0
-                            : (pred.actualStart <= data_date
-                                ? Math.Max(0, lag - predCalendar.GetWorkingMinutesBetween(pred.actualStart, data_date))
+                            : (pred.actualStart <= dataDate
+                                ? Math.Max(0, lag - predCalendar.GetWorkingMinutesBetween(pred.actualStart, dataDate))
                                 : lag);
 
                         relDrivingDate = lagEarlyStart;
-                        relDrivingDateActivelyScheduled = lagEarlyStart > data_date;
+                        relDrivingDateActivelyScheduled = lagEarlyStart > dataDate;
                         relRemLag = lagRemLag;
                     }
                     else
                     {
                         var predActStart = pred.actualStart;
-                        var lagEarlyStart = Math.Min(data_date, predActStart);
+                        var lagEarlyStart = Math.Min(dataDate, predActStart);
 
                         relRemLag = 0;
                         relDrivingDate = lagEarlyStart;
@@ -452,11 +452,11 @@ namespace Drarotro.Scheduling
 
                         var lagRemLag = activity.actualFinish < Int32.MaxValue && pred.actualStart < Int32.MaxValue
                             ? 0
-                            : (pred.actualStart <= data_date
-                                ? Math.Max(0, lag - predCalendar.GetWorkingMinutesBetween(pred.actualStart, data_date))
+                            : (pred.actualStart <= dataDate
+                                ? Math.Max(0, lag - predCalendar.GetWorkingMinutesBetween(pred.actualStart, dataDate))
                                 : lag);
-                        relDrivingDate = lagRemLag == 0 ? predRemEarlyStart : applyLag(Math.Max(data_date, predRemEarlyStart), lagRemLag, predCalendar);
-                        relDrivingDateActivelyScheduled = pred.actualFinish >= Int32.MaxValue || relDrivingDate > data_date
+                        relDrivingDate = lagRemLag == 0 ? predRemEarlyStart : applyLag(Math.Max(dataDate, predRemEarlyStart), lagRemLag, predCalendar);
+                        relDrivingDateActivelyScheduled = pred.actualFinish >= Int32.MaxValue || relDrivingDate > dataDate
                             || retainedFlagsArray.rawArrayUnsafe[predIndex].HasRetainedStartPred;
                         relRemLag = lagRemLag;
                     }
@@ -476,12 +476,12 @@ namespace Drarotro.Scheduling
                 if (relType == RelationshipType.FinishToStart || relType == RelationshipType.StartToStart)
                 {
                     drivingEarlyStart = Math.Max(drivingEarlyStart, relDrivingDate);
-                    drivingEarlyStartActivelyScheduled_mut |= relDrivingDateActivelyScheduled;
+                    drivingEarlyStartActivelyScheduled |= relDrivingDateActivelyScheduled;
                 }
                 else
                 {
                     drivingEarlyFinish = Math.Max(drivingEarlyFinish, relDrivingDate);
-                    drivingEarlyFinishActivelyScheduled_mut |= relDrivingDateActivelyScheduled;
+                    drivingEarlyFinishActivelyScheduled |= relDrivingDateActivelyScheduled;
                 }
             }
 
@@ -491,7 +491,7 @@ namespace Drarotro.Scheduling
                 var externalES = schedule.activityExternalEarlyStarts[activity.id];
                 var externalESDate = externalES.Date;
                 drivingEarlyStart = Math.Max(drivingEarlyStart, externalESDate);
-                drivingEarlyStartActivelyScheduled_mut |= externalESDate > data_date;
+                drivingEarlyStartActivelyScheduled |= externalESDate > dataDate;
             }
 
             // Each #SuspendDate or #ResumeDate value acts like a causal/contributing predecessor.
@@ -500,14 +500,14 @@ namespace Drarotro.Scheduling
                 var suspendResumeDates = schedule.activitySuspendResumeDates[activity.id];
                 var suspendResumeDate = suspendResumeDates.Item2;
                 drivingEarlyStart = Math.Max(drivingEarlyStart, suspendResumeDate);
-                drivingEarlyStartActivelyScheduled_mut |= suspendResumeDate > data_date;
+                drivingEarlyStartActivelyScheduled |= suspendResumeDate > dataDate;
             }
 
             // N.B. Here, we store 'retained logic' in the production environment.
-            bool anyActivelyScheduled = drivingEarlyStartActivelyScheduled_mut || drivingEarlyFinishActivelyScheduled_mut;
+            bool anyActivelyScheduled = drivingEarlyStartActivelyScheduled || drivingEarlyFinishActivelyScheduled;
             retainedFlagsArray.rawArrayUnsafe[activity.id] =
                 new ActivityRetainedAncestorFlags(
-                    (byte)((drivingEarlyStartActivelyScheduled_mut ? 2 : 0) | (anyActivelyScheduled ? 1 : 0)));
+                    (byte)((drivingEarlyStartActivelyScheduled ? 2 : 0) | (anyActivelyScheduled ? 1 : 0)));
             return coerceAndStoreLogicalDates(output, activity, drivingEarlyStart, drivingEarlyFinish);
         }
     }
