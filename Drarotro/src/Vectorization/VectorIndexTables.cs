@@ -1,35 +1,33 @@
 using Microsoft.FSharp.Collections;
 
-using sys = System;
-
 namespace Vectorization
 {
     internal static class VectorIndexTables
     {
-        internal static readonly sys.Numerics.Vector<int> IndexVector;
+        internal static readonly System.Numerics.Vector<int> IndexVector;
         internal static readonly int[] IndexScratch;
-        internal static readonly sys.Numerics.Vector<int> NegatedIndexVector;
+        internal static readonly System.Numerics.Vector<int> NegatedIndexVector;
         internal static readonly int[] NegatedIndexScratch;
         internal static int Cursor;
 
         static VectorIndexTables()
         {
-            IndexScratch = ArrayModule.ZeroCreate<int>(sys.Numerics.Vector<int>.Count);
+            IndexScratch = ArrayModule.ZeroCreate<int>(System.Numerics.Vector<int>.Count);
             int index = 0;
-            while (index < Drarotro.Scheduling.Calendars.jv.Length)
+            while (index < Drarotro.Scheduling.Calendars.IndexValues.Length)
             {
-                Drarotro.Scheduling.Calendars.jv[index] = index;
+                Drarotro.Scheduling.Calendars.IndexValues[index] = index;
                 index = index + 1;
             }
-            IndexVector = new System.Numerics.Vector<int>(Drarotro.Scheduling.Calendars.jv);
-            NegatedIndexScratch = ArrayModule.ZeroCreate<int>(sys.Numerics.Vector<int>.Count);
+            IndexVector = new System.Numerics.Vector<int>(Drarotro.Scheduling.Calendars.IndexValues);
+            NegatedIndexScratch = ArrayModule.ZeroCreate<int>(System.Numerics.Vector<int>.Count);
             int negatedIndex = 0;
-            while (negatedIndex < Drarotro.Scheduling.Calendars.jw.Length)
+            while (negatedIndex < Drarotro.Scheduling.Calendars.NegatedIndexValues.Length)
             {
-                Drarotro.Scheduling.Calendars.jw[negatedIndex] = 0 - negatedIndex;
+                Drarotro.Scheduling.Calendars.NegatedIndexValues[negatedIndex] = 0 - negatedIndex;
                 negatedIndex = negatedIndex + 1;
             }
-            NegatedIndexVector = new System.Numerics.Vector<int>(Drarotro.Scheduling.Calendars.jw);
+            NegatedIndexVector = new System.Numerics.Vector<int>(Drarotro.Scheduling.Calendars.NegatedIndexValues);
         }
     }
 }

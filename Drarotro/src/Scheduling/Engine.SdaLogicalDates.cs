@@ -13,7 +13,7 @@ namespace Drarotro.Scheduling;
 
 public static partial class Engine
 {
-  internal static (int, int) computeLogicalDatesSDAProgressOverride<T>(Engine.Impulse impulse, TypedIndexArray<Engine.ActShiftingStatus> actImpulse, ScheduleInputs<T> schedule, ActivityInputs activity, ForwardPassOutput output)
+  internal static (int, int) computeLogicalDatesSDAProgressOverride<T>(Engine.Impulse impulse, TypedIndexArray<Engine.ActShiftingStatus> actShiftingStatuses, ScheduleInputs<T> schedule, ActivityInputs activity, ForwardPassOutput output)
   {
     ActivityRetainedAncestorFlags retainedAncestorFlags = default;
     int logicalStart = int.MinValue;
@@ -22,12 +22,12 @@ public static partial class Engine
     TypedIndexArray<int> relDrivingDates = output.relDrivingDates;
     TypedIndexArray<ActivityRetainedAncestorFlags> retAncestorFlags = output.actRetainedAncestorFlags;
     TypedIndexArray<bool> relDrivingIsActive = output.relDrivingDateIsActive;
-    bool hasMore = (activity.predsOffset_activityType >> 3) * 1 >= 0;
-    int index = (activity.predsOffset_activityType >> 3) * 1;
+    bool hasMore = (activity.predsOffset_activityType >> 3) >= 0;
+    int index = (activity.predsOffset_activityType >> 3);
     while (hasMore)
     {
       RelationshipInputs relationship = schedule.predecessorRelationships.rawArrayUnsafe[index];
-      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431) * 1;
+      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431);
       if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & -1073741824) != int.MinValue)
       {
         relDrivingDates.rawArrayUnsafe[relId] = int.MinValue;
@@ -48,9 +48,9 @@ public static partial class Engine
           {
             int lag = schedule.lags.rawArrayUnsafe[relId];
             Calendars.ProcessedCalendar calendar = schedule.calendars.rawArrayUnsafe[pred.calendarId];
-            if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
+            if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithFinishEndpoint(predFinish, lag, calendar);
-            else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
+            else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithStartEndpoint(predFinish, lag, calendar);
             else
               drivingDate = applyLag(predFinish, lag, calendar);
@@ -86,9 +86,9 @@ public static partial class Engine
           {
             int lag = schedule.lags.rawArrayUnsafe[relId];
             Calendars.ProcessedCalendar calendar = schedule.calendars.rawArrayUnsafe[pred.calendarId];
-            if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
+            if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithFinishEndpoint(predStart, lag, calendar);
-            else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
+            else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 6) != 0)
               drivingDate = applyLagWithStartEndpoint(predStart, lag, calendar);
             else
               drivingDate = applyLag(predStart, lag, calendar);
@@ -140,10 +140,10 @@ public static partial class Engine
         break;
     }
     output.actLogicalEarlyStarts.rawArrayUnsafe[activity.id] = result.Item1;
-    return new ValueTuple<int, int>(result.Item1, result.Item2);
+    return result;
   }
 
-  internal static (int, int) computeLogicalDatesSDARetainedLogic<T>(Engine.Impulse impulse, TypedIndexArray<Engine.ActShiftingStatus> actImpulse, ScheduleInputs<T> schedule, ActivityInputs activity, ForwardPassOutput output)
+  internal static (int, int) computeLogicalDatesSDARetainedLogic<T>(Engine.Impulse impulse, TypedIndexArray<Engine.ActShiftingStatus> actShiftingStatuses, ScheduleInputs<T> schedule, ActivityInputs activity, ForwardPassOutput output)
   {
     int logicalStart = int.MinValue;
     int logicalFinish = int.MinValue;
@@ -155,12 +155,12 @@ public static partial class Engine
     TypedIndexArray<ActivityRetainedAncestorFlags> retAncestorFlags = output.actRetainedAncestorFlags;
     TypedIndexArray<bool> relDrivingIsActive = output.relDrivingDateIsActive;
     TypedIndexArray<int> actLogicalEarlyStarts = output.actLogicalEarlyStarts;
-    bool hasMore = (activity.predsOffset_activityType >> 3) * 1 >= 0;
-    int index = (activity.predsOffset_activityType >> 3) * 1;
+    bool hasMore = (activity.predsOffset_activityType >> 3) >= 0;
+    int index = (activity.predsOffset_activityType >> 3);
     while (hasMore)
     {
       RelationshipInputs relationship = schedule.predecessorRelationships.rawArrayUnsafe[index];
-      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431) * 1;
+      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431);
       if ((relationship.exists_ignored_hasLag_unused_isFinal_relType_id & -1073741824) != int.MinValue)
       {
         relDrivingDates.rawArrayUnsafe[relId] = int.MinValue;
@@ -183,9 +183,9 @@ public static partial class Engine
             int remLag = remLags.rawArrayUnsafe[relId];
             if (pred.actualFinish >= int.MaxValue)
             {
-              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0)
+              if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0)
                 drivingDate = applyLagWithFinishEndpoint(predFinish, remLag, calendar);
-              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0)
+              else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0)
                 drivingDate = applyLagWithStartEndpoint(predFinish, remLag, calendar);
               else
                 drivingDate = applyLag(predFinish, remLag, calendar);
@@ -194,9 +194,9 @@ public static partial class Engine
             else
             {
               int shifted;
-              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
+              if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
                 shifted = applyLagWithFinishEndpoint(predFinish, remLag, calendar);
-              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
+              else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 2) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predFinish) + 1) - 1 == predFinish)
                 shifted = applyLagWithStartEndpoint(predFinish, remLag, calendar);
               else
                 shifted = applyLag(predFinish, remLag, calendar);
@@ -252,9 +252,9 @@ public static partial class Engine
               int shifted;
               if (predLogicalStart == int.MinValue)
                 shifted = int.MinValue;
-              else if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
+              else if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
                 shifted = applyLagWithFinishEndpoint(predLogicalStart, remLag, calendar);
-              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
+              else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 1) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predLogicalStart) + 1) - 1 == predLogicalStart)
                 shifted = applyLagWithStartEndpoint(predLogicalStart, remLag, calendar);
               else
                 shifted = applyLag(predLogicalStart, remLag, calendar);
@@ -263,9 +263,9 @@ public static partial class Engine
             }
             else if (pred.actualStart >= int.MaxValue)
             {
-              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0)
+              if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0)
                 drivingDate = applyLagWithFinishEndpoint(predStart, remLag, calendar);
-              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0)
+              else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0)
                 drivingDate = applyLagWithStartEndpoint(predStart, remLag, calendar);
               else
                 drivingDate = applyLag(predStart, remLag, calendar);
@@ -274,9 +274,9 @@ public static partial class Engine
             else
             {
               int shifted;
-              if (impulse == Engine.Impulse.Backward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
+              if (impulse == Engine.Impulse.Backward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
                 shifted = applyLagWithFinishEndpoint(predStart, remLag, calendar);
-              else if (impulse == Engine.Impulse.Forward && (actImpulse.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
+              else if (impulse == Engine.Impulse.Forward && (actShiftingStatuses.rawArrayUnsafe[relatedId].StatusFlags & 4) != 0 && calendar.ToRealTimeFinish(calendar.ToWorkingTime(predStart) + 1) - 1 == predStart)
                 shifted = applyLagWithStartEndpoint(predStart, remLag, calendar);
               else
                 shifted = applyLag(predStart, remLag, calendar);
@@ -338,11 +338,10 @@ public static partial class Engine
       logicalStart = logicalStart < resumeDate ? resumeDate : logicalStart;
       hasRetainedStartPred = hasRetainedStartPred || resumeDate > inputDataDate;
     }
-    bool startFlag = hasRetainedStartPred;
     bool finishFlag = hasRetainedStartPred || hasRetainedFinishPred;
-    byte startBits = startFlag ? (byte) 2 : (byte) 0;
+    byte startBits = hasRetainedStartPred ? (byte) 2 : (byte) 0;
     byte finishBits = finishFlag ? (byte) 1 : (byte) 0;
-    retAncestorFlags.rawArrayUnsafe[activity.id] = new ActivityRetainedAncestorFlags((byte) ((uint) startBits | (uint) finishBits));
+    retAncestorFlags.rawArrayUnsafe[activity.id] = new ActivityRetainedAncestorFlags((byte) (startBits | finishBits));
     ValueTuple<int, int> result;
     switch ((activity.predsOffset_activityType & 7) - 1)
     {
@@ -357,7 +356,7 @@ public static partial class Engine
         break;
     }
     output.actLogicalEarlyStarts.rawArrayUnsafe[activity.id] = result.Item1;
-    return new ValueTuple<int, int>(result.Item1, result.Item2);
+    return result;
   }
 
   internal static void backwardPassClearActivityOutput<T>(ScheduleInputs<T> schedule, ActivityInputs activity, BackwardPassOutput output)
@@ -376,7 +375,7 @@ public static partial class Engine
     for (int index = 0; index < successors.Length; index = index + 1)
     {
       RelationshipInputs relationship = successors[index];
-      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431) * 1;
+      int relId = (relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431);
       output.relTotalFloat.rawArrayUnsafe[relId] = int.MaxValue;
       output.relIsDriving.rawArrayUnsafe[relId] = false;
     }
