@@ -1,6 +1,6 @@
 /*
  * The members of DatasetManagement's records and unions that DatasetManagement.Model.cs,
- * DatasetManagement.Msg.*.cs and Da.Cs.cs name and leave out: NodeStats, the stored datasets'
+ * DatasetManagement.ExternalMsgAndMsgCases.cs and DatasetManagement.Msg.*.cs name and leave out: NodeStats, the stored datasets'
  * order, OpenProjectModel's equality, ExternalMsg and the Msg cases' debugger views.
  */
 using System;
