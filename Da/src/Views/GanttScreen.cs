@@ -1,6 +1,6 @@
 /*
  * The Gantt screen: the menus of sort, grouping, filters, exception lines and delay annotations
- * (Program.Report.cs closures), collapse/expand, selection moves and the export; the Gantt control
+ * (Program.DatasetViewBindings.cs closures), collapse/expand, selection moves and the export; the Gantt control
  * (GanttControlView: a row per row id of the model's GanttControlController, its bar at the
  * current instant from the GanttDataRepository, selection, highlight and focus, columns); the
  * details pane beside it: the schedule, the selected WBS node and activity (details or its
