@@ -13,7 +13,7 @@ namespace Da
                 [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
                 get
                 {
-                    return this.cyq;
+                    return this._emptyWorkDays;
                 }
             }
 
@@ -23,7 +23,7 @@ namespace Da
                 [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
                 get
                 {
-                    return this.cyr;
+                    return this._isComplete;
                 }
             }
 
@@ -33,7 +33,7 @@ namespace Da
                 [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
                 get
                 {
-                    return this.cys;
+                    return this._stats;
                 }
             }
 
@@ -43,7 +43,7 @@ namespace Da
                 [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
                 get
                 {
-                    return this.cyt;
+                    return this._timelineData;
                 }
             }
 
@@ -53,7 +53,7 @@ namespace Da
                 [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
                 get
                 {
-                    return this.cyu;
+                    return this._nearCriticalThreshold;
                 }
             }
 
@@ -63,24 +63,24 @@ namespace Da
                 [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
                 get
                 {
-                    return this.cyv;
+                    return this._vm;
                 }
             }
 
             public ActivitySummary(int id, string code, string name, double remDurationStartWorkDays, double remDurationFinishWorkDays, double totalAvailableWorkDays, double emptyWorkDays, bool isComplete, Da.TimelineAggregation.ActivityProgressStats stats, Da.Shared.ActivityTimelineData timelineData, global::Microsoft.FSharp.Core.FSharpValueOption<string> nearCriticalThreshold, Da.Report.ReportDataVM vm)
             {
-                this.cyk = id;
-                this.cyl = code;
-                this.cym = name;
-                this.cyn = remDurationStartWorkDays;
-                this.cyo = remDurationFinishWorkDays;
-                this.cyp = totalAvailableWorkDays;
-                this.cyq = emptyWorkDays;
-                this.cyr = isComplete;
-                this.cys = stats;
-                this.cyt = timelineData;
-                this.cyu = nearCriticalThreshold;
-                this.cyv = vm;
+                this._id = id;
+                this._code = code;
+                this._name = name;
+                this._remDurationStartWorkDays = remDurationStartWorkDays;
+                this._remDurationFinishWorkDays = remDurationFinishWorkDays;
+                this._totalAvailableWorkDays = totalAvailableWorkDays;
+                this._emptyWorkDays = emptyWorkDays;
+                this._isComplete = isComplete;
+                this._stats = stats;
+                this._timelineData = timelineData;
+                this._nearCriticalThreshold = nearCriticalThreshold;
+                this._vm = vm;
             }
 
             public override string ToString()
@@ -92,7 +92,7 @@ namespace Da
             {
                 if (this == null)
                     return 0;
-                return global::Da.Report.cvq(comp, this, null);
+                return global::Da.Report.hashActivitySummary(comp, this, null);
             }
 
             public sealed override int GetHashCode()
@@ -107,10 +107,10 @@ namespace Da
                 if (obj is ActivitySummary)
                 {
                     ActivitySummary that = (ActivitySummary)obj;
-                    if (this.cyk == that.cyk ? string.Equals(this.cyl, that.cyl) ? string.Equals(this.cym, that.cym) : false : false)
+                    if (this._id == that._id ? string.Equals(this._code, that._code) ? string.Equals(this._name, that._name) : false : false)
                     {
-                        if (this.cyn == that.cyn)
-                            return global::Da.Report.cvr(this, that, comp, null);
+                        if (this._remDurationStartWorkDays == that._remDurationStartWorkDays)
+                            return global::Da.Report.activitySummariesEqualFromRemFinish(this, that, comp, null);
                         else
                             return false;
                     }
@@ -128,10 +128,10 @@ namespace Da
                 if (obj != null)
                 {
                     ActivitySummary that = obj;
-                    if (this.cyk == that.cyk ? string.Equals(this.cyl, that.cyl) ? string.Equals(this.cym, that.cym) : false : false)
+                    if (this._id == that._id ? string.Equals(this._code, that._code) ? string.Equals(this._name, that._name) : false : false)
                     {
-                        double x = this.cyn;
-                        double y = that.cyn;
+                        double x = this._remDurationStartWorkDays;
+                        double y = that._remDurationStartWorkDays;
                         bool startEqual;
                         if (x == y)
                             startEqual = true;
@@ -139,15 +139,15 @@ namespace Da
                             startEqual = x != x && !(y == y);
                         if (startEqual == true)
                         {
-                            x = this.cyo;
-                            y = that.cyo;
+                            x = this._remDurationFinishWorkDays;
+                            y = that._remDurationFinishWorkDays;
                             bool finishEqual;
                             if (x == y)
                                 finishEqual = true;
                             else
                                 finishEqual = x != x && !(y == y);
                             if (finishEqual == true)
-                                return global::Da.Report.cvs(this, that, null);
+                                return global::Da.Report.activitySummariesEqualFromAvailable(this, that, null);
                             else
                                 return false;
                         }
@@ -496,7 +496,7 @@ namespace Da
                         r = global::System.String.CompareOrdinal(this._id, (obj._id));
                         if (r != 0)
                             return r;
-                        return global::Da.Report.cvu(this, obj, null);
+                        return global::Da.Report.compareDrivingPathsAfterId(this, obj, null);
                     }
                     else
                         return 1;
@@ -523,7 +523,7 @@ namespace Da
                         r = global::System.String.CompareOrdinal(this._id, (that._id));
                         if (r != 0)
                             return r;
-                        return global::Da.Report.cvw(comp, this, that, null);
+                        return global::Da.Report.compareDrivingPathsAfterIdWith(comp, this, that, null);
                     }
                     else
                         return 1;
@@ -538,7 +538,7 @@ namespace Da
             {
                 if (this == null)
                     return 0;
-                return global::Da.Report.cvx(comp, this, null);
+                return global::Da.Report.hashDrivingPath(comp, this, null);
             }
 
             public sealed override int GetHashCode()
@@ -553,7 +553,7 @@ namespace Da
                 if (obj is DrivingPathInfo)
                 {
                     DrivingPathInfo that = (DrivingPathInfo)obj;
-                    return global::System.String.Equals(this._id, that._id) && global::System.DateTime.Equals(this._start, that._start) && global::Da.Report.cvy(this, that, comp, null);
+                    return global::System.String.Equals(this._id, that._id) && global::System.DateTime.Equals(this._start, that._start) && global::Da.Report.drivingPathsEqualFromFinish(this, that, comp, null);
                 }
                 else
                     return false;
@@ -564,7 +564,7 @@ namespace Da
                 if (this != null)
                 {
                     if (obj != null)
-                        return global::Da.Report.cvz(this, obj, null);
+                        return global::Da.Report.drivingPathsEqual(this, obj, null);
                     else
                         return false;
                 }
@@ -653,7 +653,7 @@ namespace Da
             public int CompareTo(PeriodSummaryDrivingPathsInfo obj)
             {
                 if (this != null)
-                    return global::Da.Report.cwa(this, obj, null);
+                    return global::Da.Report.comparePeriodSummaryDrivingPathsInfo(this, obj, null);
                 else if (obj != null)
                     return -1;
                 else

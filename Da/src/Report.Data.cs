@@ -1,6 +1,6 @@
 /*
- * Report: the records' missing pieces (ActivityLabel, TrimmedPathsSummary, the equality helpers
- * cvn…cwa that the records call, ReportDataVM's event) and the builder of ReportData.
+ * Report: the records' missing pieces (ActivityLabel, TrimmedPathsSummary, the comparison,
+ * equality and hash helpers that the records call, ReportDataVM's event) and the builder of ReportData.
  */
 using System;
 using System.Collections;
@@ -31,15 +31,15 @@ namespace Da
         {
             public ReportDataVM()
             {
-                ev = new FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs>();
+                propertyChanged = new FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs>();
                 currentTransform = new Shared.ActivityTimelineTransform(0.0, 1.0, 0.0, 1.0);
                 currentRange = Shared.TimescaleRange.day;
             }
 
             public event PropertyChangedEventHandler PropertyChanged
             {
-                add { ev.Publish.AddHandler(value); }
-                remove { ev.Publish.RemoveHandler(value); }
+                add { propertyChanged.Publish.AddHandler(value); }
+                remove { propertyChanged.Publish.RemoveHandler(value); }
             }
         }
 
@@ -80,46 +80,46 @@ namespace Da
         static object[] lastValidationFields(PeriodValidationErrors e) =>
             new object[] { e._overallNetImpactError, e._startDateXerError, e._finishDateXerError, e._finishDateAlignmentError };
 
-        internal static int cvn(PeriodValidationErrors @this, PeriodValidationErrors obj, Unit unitVar) =>
+        internal static int compareValidationErrorsAfterRevision(PeriodValidationErrors @this, PeriodValidationErrors obj, Unit unitVar) =>
             compareFields(LanguagePrimitives.GenericComparer, lastValidationFields(@this), lastValidationFields(obj));
 
-        internal static int cvo(IComparer comp, PeriodValidationErrors @this, PeriodValidationErrors that, int c, Unit unitVar) =>
+        internal static int compareValidationErrorsAfterRevisionWith(IComparer comp, PeriodValidationErrors @this, PeriodValidationErrors that, int c, Unit unitVar) =>
             c != 0 ? c : compareFields(comp, lastValidationFields(@this), lastValidationFields(that));
 
-        internal static bool cvp(PeriodValidationErrors @this, object obj, IEqualityComparer comp, Unit unitVar) =>
+        internal static bool validationErrorsEqualWith(PeriodValidationErrors @this, object obj, IEqualityComparer comp, Unit unitVar) =>
             obj is PeriodValidationErrors that
             && fieldsEqual(comp, new object[] { @this._progressNetImpactError, @this._revisionNetImpactError }, new object[] { that._progressNetImpactError, that._revisionNetImpactError })
             && fieldsEqual(comp, lastValidationFields(@this), lastValidationFields(that));
 
         static object[] activitySummaryFields(ActivitySummary s, int from) =>
-            new object[] { s.cyk, s.cyl, s.cym, s.cyn, s.cyo, s.cyp, s.cyq, s.cyr, s.cys, s.cyt, s.cyu, s.cyv }[from..];
+            new object[] { s._id, s._code, s._name, s._remDurationStartWorkDays, s._remDurationFinishWorkDays, s._totalAvailableWorkDays, s._emptyWorkDays, s._isComplete, s._stats, s._timelineData, s._nearCriticalThreshold, s._vm }[from..];
 
-        internal static int cvq(IEqualityComparer comp, ActivitySummary @this, Unit unitVar) => hashFields(comp, activitySummaryFields(@this, 0));
+        internal static int hashActivitySummary(IEqualityComparer comp, ActivitySummary @this, Unit unitVar) => hashFields(comp, activitySummaryFields(@this, 0));
 
-        internal static bool cvr(ActivitySummary @this, ActivitySummary that, IEqualityComparer comp, Unit unitVar) =>
+        internal static bool activitySummariesEqualFromRemFinish(ActivitySummary @this, ActivitySummary that, IEqualityComparer comp, Unit unitVar) =>
             fieldsEqual(comp, activitySummaryFields(@this, 4), activitySummaryFields(that, 4));
 
-        internal static bool cvs(ActivitySummary @this, ActivitySummary that, Unit unitVar) =>
+        internal static bool activitySummariesEqualFromAvailable(ActivitySummary @this, ActivitySummary that, Unit unitVar) =>
             fieldsEqual(null, activitySummaryFields(@this, 5), activitySummaryFields(that, 5));
 
         static object[] drivingPathFields(DrivingPathInfo p, int from) =>
             new object[] { p._id, p._start, p._finish, p._startIdx, p._finishIdx, p._startInstant, p._finishInstant, p._useBeforeNames, p._acts, p._orderDiffersFromPrevious }[from..];
 
-        internal static int cvu(DrivingPathInfo @this, DrivingPathInfo obj, Unit unitVar) =>
+        internal static int compareDrivingPathsAfterId(DrivingPathInfo @this, DrivingPathInfo obj, Unit unitVar) =>
             compareFields(LanguagePrimitives.GenericComparer, drivingPathFields(@this, 1), drivingPathFields(obj, 1));
 
-        internal static int cvw(IComparer comp, DrivingPathInfo @this, DrivingPathInfo that, Unit unitVar) =>
+        internal static int compareDrivingPathsAfterIdWith(IComparer comp, DrivingPathInfo @this, DrivingPathInfo that, Unit unitVar) =>
             compareFields(comp, drivingPathFields(@this, 1), drivingPathFields(that, 1));
 
-        internal static int cvx(IEqualityComparer comp, DrivingPathInfo @this, Unit unitVar) => hashFields(comp, drivingPathFields(@this, 0));
+        internal static int hashDrivingPath(IEqualityComparer comp, DrivingPathInfo @this, Unit unitVar) => hashFields(comp, drivingPathFields(@this, 0));
 
-        internal static bool cvy(DrivingPathInfo @this, DrivingPathInfo that, IEqualityComparer comp, Unit unitVar) =>
+        internal static bool drivingPathsEqualFromFinish(DrivingPathInfo @this, DrivingPathInfo that, IEqualityComparer comp, Unit unitVar) =>
             fieldsEqual(comp, drivingPathFields(@this, 2), drivingPathFields(that, 2));
 
-        internal static bool cvz(DrivingPathInfo @this, DrivingPathInfo obj, Unit unitVar) =>
+        internal static bool drivingPathsEqual(DrivingPathInfo @this, DrivingPathInfo obj, Unit unitVar) =>
             fieldsEqual(null, drivingPathFields(@this, 0), drivingPathFields(obj, 0));
 
-        internal static int cwa(PeriodSummaryDrivingPathsInfo @this, PeriodSummaryDrivingPathsInfo obj, Unit unitVar) =>
+        internal static int comparePeriodSummaryDrivingPathsInfo(PeriodSummaryDrivingPathsInfo @this, PeriodSummaryDrivingPathsInfo obj, Unit unitVar) =>
             obj == null ? 1 : @this.CompareTo(obj, LanguagePrimitives.GenericComparer);
 
         /// <summary>The activities a snapshot's load warnings or errors count ("N resource-dependent activities").</summary>

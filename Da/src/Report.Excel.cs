@@ -44,13 +44,13 @@ namespace Da
             internal BrowseExportPathCommand(ExportVM vm)
             {
                 this.vm = vm;
-                ev = new FSharpEvent<EventHandler, EventArgs>();
+                canExecuteChanged = new FSharpEvent<EventHandler, EventArgs>();
             }
 
             public event EventHandler CanExecuteChanged
             {
-                add { ev.Publish.AddHandler(value); }
-                remove { ev.Publish.RemoveHandler(value); }
+                add { canExecuteChanged.Publish.AddHandler(value); }
+                remove { canExecuteChanged.Publish.RemoveHandler(value); }
             }
 
             public bool CanExecute(object parameter) => !vm.IsExporting;
@@ -90,12 +90,12 @@ namespace Da
         }
 
         /// <summary>Renders the period table's legend into a stream (on the UI thread).</summary>
-        internal sealed class ReportStreamWriter
+        internal sealed class PeriodTableLegendWriter
         {
             readonly bool showNearCritical;
             readonly MemoryStream stream;
 
-            internal ReportStreamWriter(bool showNearCritical, MemoryStream stream)
+            internal PeriodTableLegendWriter(bool showNearCritical, MemoryStream stream)
             {
                 this.showNearCritical = showNearCritical;
                 this.stream = stream;
@@ -199,7 +199,7 @@ namespace Da
         }
 
         /// <summary>Writes the overview workbook.</summary>
-        internal static FSharpValueOption<ExportError> cxg(Dispatcher dispatcher, DelayCalculation.PartitionedDataset partitioned, ReportData reportData, int maxLongestPathFragments, CancellationToken token, FSharpFunc<int, Unit> progress, string overviewPath)
+        internal static FSharpValueOption<ExportError> writeOverviewWorkbook(Dispatcher dispatcher, DelayCalculation.PartitionedDataset partitioned, ReportData reportData, int maxLongestPathFragments, CancellationToken token, FSharpFunc<int, Unit> progress, string overviewPath)
         {
             var chart = render(dispatcher, s => RenderCurCumChart(reportData, s));
             using var workbook = new XLWorkbook();
@@ -213,7 +213,7 @@ namespace Da
         }
 
         /// <summary>Writes one period's workbook.</summary>
-        internal static FSharpValueOption<ExportError> cxh(Dispatcher dispatcher, DelayCalculation.PartitionedDataset partitioned, DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache, DpiScale dpiScale, ReportData reportData, byte[] plusIcon, byte[] minusIcon, byte[] periodSummaryTableLegend, CancellationToken token, FSharpFunc<int, Unit> progress, string periodPath, PeriodData period)
+        internal static FSharpValueOption<ExportError> writePeriodWorkbook(Dispatcher dispatcher, DelayCalculation.PartitionedDataset partitioned, DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache, DpiScale dpiScale, ReportData reportData, byte[] plusIcon, byte[] minusIcon, byte[] periodSummaryTableLegend, CancellationToken token, FSharpFunc<int, Unit> progress, string periodPath, PeriodData period)
         {
             using var workbook = new XLWorkbook();
             writePeriodWorksheet(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, plusIcon, minusIcon, periodSummaryTableLegend, token, period, workbook.AddWorksheet(periodSheetName(period)));
@@ -235,8 +235,8 @@ namespace Da
 
         static (byte[], byte[], byte[]) renderIcons(Dispatcher dispatcher, bool showNearCritical)
         {
-            var (plus, minus) = dispatcher.Invoke(CreateCheckUncheckIcons);
-            return (plus.ToArray(), minus.ToArray(), export_(dispatcher, showNearCritical, null).ToArray());
+            var (plus, minus) = dispatcher.Invoke(CreatePlusMinusIcons);
+            return (plus.ToArray(), minus.ToArray(), renderPeriodTableLegendImage(dispatcher, showNearCritical, null).ToArray());
         }
 
         internal static FSharpValueOption<ExportError> exportConsolidated(Dispatcher dispatcher, CancellationToken token, FSharpFunc<int, Unit> reportProgressPercent, Types.DatabaseMetadata database, Guid datasetId, DelayCalculation.PartitionedDataset partitioned, bool showNearCritical, DelayCalculation.ScheduleInputsOutputsCache inputsOutputsCache, DpiScale dpiScale, ReportData reportData, int maxLongestPathFragments, string path)

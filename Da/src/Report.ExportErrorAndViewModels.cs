@@ -15,14 +15,14 @@ namespace Da
         {
             public DateTime PeriodStart
             {
-                get { return _firstDate; }
-                set { _firstDate = value; }
+                get { return _periodStart; }
+                set { _periodStart = value; }
             }
 
             public DateTime PeriodFinish
             {
-                get { return _secondDate; }
-                set { _secondDate = value; }
+                get { return _periodFinish; }
+                set { _periodFinish = value; }
             }
 
             public Shared.ActivityTimelineTransform CurrentTransform
@@ -42,7 +42,7 @@ namespace Da
 
                         CurrentRange = new Shared.TimescaleRange(start, finish);
 
-                        ev.Trigger(this, new PropertyChangedEventArgs("CurrentTransform"));
+                        propertyChanged.Trigger(this, new PropertyChangedEventArgs("CurrentTransform"));
                     }
                 }
             }
@@ -56,7 +56,7 @@ namespace Da
 
                     if (hasChanged)
                     {
-                        ev.Trigger(this, new PropertyChangedEventArgs("CurrentRange"));
+                        propertyChanged.Trigger(this, new PropertyChangedEventArgs("CurrentRange"));
                     }
                 }
             }
@@ -174,7 +174,7 @@ namespace Da
         [Serializable]
         public partial class ExportVM : INotifyPropertyChanged
         {
-            internal FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs> ev =
+            internal FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs> propertyChanged =
                 new FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs>();
 
             internal BrowseExportPathCommand browseCommand;
@@ -197,8 +197,8 @@ namespace Da
                     if (value != isInConsolidatedMode)
                     {
                         isInConsolidatedMode = value;
-                        ev.Trigger(this, new PropertyChangedEventArgs("IsInConsolidatedMode"));
-                        ev.Trigger(this, new PropertyChangedEventArgs("CanExport"));
+                        propertyChanged.Trigger(this, new PropertyChangedEventArgs("IsInConsolidatedMode"));
+                        propertyChanged.Trigger(this, new PropertyChangedEventArgs("CanExport"));
                     }
                 }
             }
@@ -211,8 +211,8 @@ namespace Da
                     if (!string.Equals(value, consolidatedPath))
                     {
                         consolidatedPath = value;
-                        ev.Trigger(this, new PropertyChangedEventArgs("ConsolidatedPath"));
-                        ev.Trigger(this, new PropertyChangedEventArgs("CanExport"));
+                        propertyChanged.Trigger(this, new PropertyChangedEventArgs("ConsolidatedPath"));
+                        propertyChanged.Trigger(this, new PropertyChangedEventArgs("CanExport"));
                     }
                 }
             }
@@ -225,8 +225,8 @@ namespace Da
                     if (!string.Equals(value, separatedDirectory))
                     {
                         separatedDirectory = value;
-                        ev.Trigger(this, new PropertyChangedEventArgs("SeparatedDirectory"));
-                        ev.Trigger(this, new PropertyChangedEventArgs("CanExport"));
+                        propertyChanged.Trigger(this, new PropertyChangedEventArgs("SeparatedDirectory"));
+                        propertyChanged.Trigger(this, new PropertyChangedEventArgs("CanExport"));
                     }
                 }
             }
@@ -250,7 +250,7 @@ namespace Da
                 set
                 {
                     percentComplete = value;
-                    ev.Trigger(this, new PropertyChangedEventArgs("PercentComplete"));
+                    propertyChanged.Trigger(this, new PropertyChangedEventArgs("PercentComplete"));
                 }
             }
 
@@ -260,7 +260,7 @@ namespace Da
                 set
                 {
                     isExporting = value;
-                    ev.Trigger(this, new PropertyChangedEventArgs("IsExporting"));
+                    propertyChanged.Trigger(this, new PropertyChangedEventArgs("IsExporting"));
                 }
             }
 
@@ -270,7 +270,7 @@ namespace Da
                 set
                 {
                     autoOpen = value;
-                    ev.Trigger(this, new PropertyChangedEventArgs("AutoOpen"));
+                    propertyChanged.Trigger(this, new PropertyChangedEventArgs("AutoOpen"));
                 }
             }
 
@@ -280,7 +280,7 @@ namespace Da
                 set
                 {
                     resultMessage = value;
-                    ev.Trigger(this, new PropertyChangedEventArgs("ResultMessage"));
+                    propertyChanged.Trigger(this, new PropertyChangedEventArgs("ResultMessage"));
                 }
             }
 
@@ -290,7 +290,7 @@ namespace Da
                 set
                 {
                     resultMessageIsError = value;
-                    ev.Trigger(this, new PropertyChangedEventArgs("ResultMessageIsError"));
+                    propertyChanged.Trigger(this, new PropertyChangedEventArgs("ResultMessageIsError"));
                 }
             }
 
@@ -352,38 +352,38 @@ namespace Da
 
             event PropertyChangedEventHandler INotifyPropertyChanged.PropertyChanged
             {
-                add { ev.Publish.AddHandler(value); }
-                remove { ev.Publish.RemoveHandler(value); }
+                add { propertyChanged.Publish.AddHandler(value); }
+                remove { propertyChanged.Publish.RemoveHandler(value); }
             }
         }
 
         [Serializable]
         public sealed partial class ActivitySummary : IEquatable<ActivitySummary>, IStructuralEquatable
         {
-            internal int cyk;
-            internal string cyl;
-            internal string cym;
-            internal double cyn;
-            internal double cyo;
-            internal double cyp;
-            internal double cyq;
-            internal bool cyr;
-            internal TimelineAggregation.ActivityProgressStats cys;
-            internal Shared.ActivityTimelineData cyt;
-            internal FSharpValueOption<string> cyu;
-            internal ReportDataVM cyv;
+            internal int _id;
+            internal string _code;
+            internal string _name;
+            internal double _remDurationStartWorkDays;
+            internal double _remDurationFinishWorkDays;
+            internal double _totalAvailableWorkDays;
+            internal double _emptyWorkDays;
+            internal bool _isComplete;
+            internal TimelineAggregation.ActivityProgressStats _stats;
+            internal Shared.ActivityTimelineData _timelineData;
+            internal FSharpValueOption<string> _nearCriticalThreshold;
+            internal ReportDataVM _vm;
 
-            public int id => cyk;
+            public int id => _id;
 
-            public string code => cyl;
+            public string code => _code;
 
-            public string name => cym;
+            public string name => _name;
 
-            public double remDurationStartWorkDays => cyn;
+            public double remDurationStartWorkDays => _remDurationStartWorkDays;
 
-            public double remDurationFinishWorkDays => cyo;
+            public double remDurationFinishWorkDays => _remDurationFinishWorkDays;
 
-            public double totalAvailableWorkDays => cyp;
+            public double totalAvailableWorkDays => _totalAvailableWorkDays;
         }
     }
 }

@@ -110,7 +110,7 @@ public static partial class Report
 
         public override FSharpValueOption<Report.ExportError> Invoke(Unit unitVar0)
         {
-            var result = Report.cxg(dispatcher, partitioned, reportData, maxLongestPathFragments, linkedCts.Token, Report.createProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, 0), overviewPath);
+            var result = Report.writeOverviewWorkbook(dispatcher, partitioned, reportData, maxLongestPathFragments, linkedCts.Token, Report.createProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, 0), overviewPath);
             if (result.Tag != 0)
             {
                 var b = result.Item;
@@ -174,7 +174,7 @@ public static partial class Report
 
         public override FSharpValueOption<Report.ExportError> Invoke(Unit unitVar0)
         {
-            var result = Report.cxh(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, plusIcon, minusIcon, periodSummaryTableLegend, linkedCts.Token, Report.createProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, period.reportSectionId), periodPath, period);
+            var result = Report.writePeriodWorkbook(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, plusIcon, minusIcon, periodSummaryTableLegend, linkedCts.Token, Report.createProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, period.reportSectionId), periodPath, period);
             if (result.Tag != 0)
             {
                 var b = result.Item;
@@ -252,6 +252,6 @@ public static partial class Report
     {
         internal ExportVM vm;
 
-        internal FSharpEvent<EventHandler, EventArgs> ev;
+        internal FSharpEvent<EventHandler, EventArgs> canExecuteChanged;
     }
 }

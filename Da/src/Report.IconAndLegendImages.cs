@@ -11,11 +11,11 @@ namespace Da
 
   public static partial class Report
   {
-    internal static (MemoryStream, MemoryStream) CreateCheckUncheckIcons() 
+    internal static (MemoryStream, MemoryStream) CreatePlusMinusIcons() 
     {
-      var onCheckUncheckMemStream = new MemoryStream();
+      var plusIconStream = new MemoryStream();
       {
-        var viewbox = new Grid
+        var icon = new Grid
         {
           Children =
           {
@@ -26,23 +26,23 @@ namespace Da
           }
         };
 
-        viewbox.Measure(new Size(18, 18));
-        viewbox.Arrange(new Rect(new Size(18, 18)));
-        viewbox.UpdateLayout();
+        icon.Measure(new Size(18, 18));
+        icon.Arrange(new Rect(new Size(18, 18)));
+        icon.UpdateLayout();
 
         RenderTargetBitmap rtb =
           new RenderTargetBitmap(18, 18, 96, 96, PixelFormats.Pbgra32);
 
-        rtb.Render(viewbox);
+        rtb.Render(icon);
 
         PngBitmapEncoder pngImage = new PngBitmapEncoder();
         pngImage.Frames.Add(BitmapFrame.Create(rtb));
-        pngImage.Save(onCheckUncheckMemStream);
+        pngImage.Save(plusIconStream);
       }
 
-      var onUncheckCheckMemStream = new MemoryStream();
+      var minusIconStream = new MemoryStream();
       {
-        var viewbox = new Grid
+        var icon = new Grid
         {
           Children =
           {
@@ -53,28 +53,28 @@ namespace Da
           }
         };
 
-        viewbox.Measure(new Size(18, 18));
-        viewbox.Arrange(new Rect(new Size(18, 18)));
-        viewbox.UpdateLayout();
+        icon.Measure(new Size(18, 18));
+        icon.Arrange(new Rect(new Size(18, 18)));
+        icon.UpdateLayout();
 
         RenderTargetBitmap rtb =
           new RenderTargetBitmap(18, 18, 96, 96, PixelFormats.Pbgra32);
 
-        rtb.Render(viewbox);
+        rtb.Render(icon);
 
         PngBitmapEncoder pngImage = new PngBitmapEncoder();
         pngImage.Frames.Add(BitmapFrame.Create(rtb));
-        pngImage.Save(onUncheckCheckMemStream);
+        pngImage.Save(minusIconStream);
       }
 
-      return (onCheckUncheckMemStream, onUncheckCheckMemStream);
+      return (plusIconStream, minusIconStream);
     }
 
     internal static void RenderPeriodTableLegend(
       bool showNearCritical,
       MemoryStream stream)
     {
-      var viewbox = new ReportControlPeriodTableLegend
+      var legend = new ReportControlPeriodTableLegend
       {
         DataContext =
           new
@@ -83,20 +83,20 @@ namespace Da
           }
       };
 
-      viewbox.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
-      viewbox.Arrange(new Rect(viewbox.DesiredSize));
-      viewbox.UpdateLayout();
+      legend.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
+      legend.Arrange(new Rect(legend.DesiredSize));
+      legend.UpdateLayout();
 
       var targetRenderBitmap =
         new RenderTargetBitmap
         (
-          (int)Math.Ceiling(viewbox.ActualWidth),
-          (int)Math.Ceiling(viewbox.ActualHeight),
+          (int)Math.Ceiling(legend.ActualWidth),
+          (int)Math.Ceiling(legend.ActualHeight),
           96,
           96,
           PixelFormats.Pbgra32);
 
-      targetRenderBitmap.Render(viewbox);
+      targetRenderBitmap.Render(legend);
 
       PngBitmapEncoder pngImage = new PngBitmapEncoder();
       pngImage.Frames.Add(BitmapFrame.Create(targetRenderBitmap));

@@ -8,13 +8,13 @@ namespace Da
         [Serializable]
         public partial class ReportDataVM : System.ComponentModel.INotifyPropertyChanged
         {
-            internal Microsoft.FSharp.Control.FSharpEvent<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs> ev;
+            internal Microsoft.FSharp.Control.FSharpEvent<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs> propertyChanged;
             internal Da.Shared.ActivityTimelineTransform currentTransform;
             internal Da.Shared.TimescaleRange currentRange;
             internal Da.Shared.ActivityTimelineToolTipData currentToolTipData;
             // Fields
-            internal DateTime _firstDate;
-            internal DateTime _secondDate;
+            internal DateTime _periodStart;
+            internal DateTime _periodFinish;
         }
 
         [Serializable]
@@ -319,7 +319,7 @@ namespace Da
                         {
                             return i;
                         }
-                        return Report.cvn(this, obj, null);
+                        return Report.compareValidationErrorsAfterRevision(this, obj, null);
                     }
                     else
                     {
@@ -363,7 +363,7 @@ namespace Da
                         {
                             return c;
                         }
-                        return Report.cvo(comp, this, other, c, null);
+                        return Report.compareValidationErrorsAfterRevisionWith(comp, this, other, c, null);
                     }
                     else
                     {
@@ -406,7 +406,7 @@ namespace Da
             {
                 if (this != null)
                 {
-                    return Report.cvp(this, obj, comp, null);
+                    return Report.validationErrorsEqualWith(this, obj, comp, null);
                 }
                 else
                 {

@@ -172,10 +172,10 @@ namespace Da
             return new PeriodSheetWriter(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, token);
         }
 
-        internal static MemoryStream export_(Dispatcher dispatcher, bool showNearCritical, Unit unitVar0)
+        internal static MemoryStream renderPeriodTableLegendImage(Dispatcher dispatcher, bool showNearCritical, Unit unitVar0)
         {
             var stream = new MemoryStream();
-            dispatcher.Invoke<Unit>(new Func<Unit>(new ReportStreamWriter(showNearCritical, stream).Invoke));
+            dispatcher.Invoke<Unit>(new Func<Unit>(new PeriodTableLegendWriter(showNearCritical, stream).Invoke));
             return stream;
         }
 
