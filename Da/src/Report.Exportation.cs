@@ -46,9 +46,9 @@ public static partial class Report
             this.reportData = reportData;
         }
 
-        public override FSharpFunc<int, FSharpFunc<bool, FSharpFunc<Stack<GanttControlGeometry.ComputeTileGeometryArgs>, FSharpFunc<Stream, FSharpFunc<Stream, FSharpFunc<Report.PeriodData, FSharpFunc<IXLWorksheet, Unit>>>>>>> Invoke(CancellationToken arg00)
+        public override FSharpFunc<int, FSharpFunc<bool, FSharpFunc<Stack<GanttControlGeometry.ComputeTileGeometryArgs>, FSharpFunc<Stream, FSharpFunc<Stream, FSharpFunc<Report.PeriodData, FSharpFunc<IXLWorksheet, Unit>>>>>>> Invoke(CancellationToken token)
         {
-            return Report.createPeriodSheetWriter(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, arg00);
+            return Report.createPeriodSheetWriter(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, token);
         }
     }
 
@@ -113,9 +113,9 @@ public static partial class Report
             var result = Report.writeOverviewWorkbook(dispatcher, partitioned, reportData, maxLongestPathFragments, linkedCts.Token, Report.createProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, 0), overviewPath);
             if (result.Tag != 0)
             {
-                var b = result.Item;
+                var error = result.Item;
                 linkedCts.Cancel();
-                return FSharpValueOption<Report.ExportError>.NewValueSome(b);
+                return FSharpValueOption<Report.ExportError>.NewValueSome(error);
             }
             else
                 return FSharpValueOption<Report.ExportError>.ValueNone;
@@ -177,9 +177,9 @@ public static partial class Report
             var result = Report.writePeriodWorkbook(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, plusIcon, minusIcon, periodSummaryTableLegend, linkedCts.Token, Report.createProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, period.reportSectionId), periodPath, period);
             if (result.Tag != 0)
             {
-                var b = result.Item;
+                var error = result.Item;
                 linkedCts.Cancel();
-                return FSharpValueOption<Report.ExportError>.NewValueSome(b);
+                return FSharpValueOption<Report.ExportError>.NewValueSome(error);
             }
             else
                 return FSharpValueOption<Report.ExportError>.ValueNone;
@@ -216,13 +216,13 @@ public static partial class Report
             {
                 default:
                     return 0;
-                case 2:
+                case Report.ExportError.Tags.SaveAsFailedLockedByOtherProcess:
                     return 1;
-                case 4:
+                case Report.ExportError.Tags.SaveAsFailedDueToFileExtension:
                     return 2;
-                case 3:
+                case Report.ExportError.Tags.SaveAsFailedUnknown:
                     return 3;
-                case 5:
+                case Report.ExportError.Tags.Unknown:
                     return 4;
             }
         }
@@ -238,9 +238,9 @@ public static partial class Report
         {
         }
 
-        public override FSharpOption<Report.ExportError> Invoke(FSharpValueOption<Report.ExportError> _arg1)
+        public override FSharpOption<Report.ExportError> Invoke(FSharpValueOption<Report.ExportError> result)
         {
-            return UtilFs.ValueOption.toOption(_arg1);
+            return UtilFs.ValueOption.toOption(result);
         }
 
         internal static readonly ExportErrorToOption Instance = new ExportErrorToOption();

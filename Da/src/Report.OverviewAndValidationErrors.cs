@@ -346,7 +346,7 @@ namespace Da
                 PeriodValidationErrors other = (PeriodValidationErrors)obj;
                 if (this != null)
                 {
-                    if (((PeriodValidationErrors)obj) != null)
+                    if (other != null)
                     {
                         int c;
                         c = this._progressNetImpactError.CompareTo(other._progressNetImpactError, comp);
@@ -370,7 +370,7 @@ namespace Da
                         return 1;
                     }
                 }
-                else if (((PeriodValidationErrors)obj) != null)
+                else if (other != null)
                 {
                     return -1;
                 }
@@ -554,7 +554,7 @@ namespace Da
                             return i;
                         }
                         comp = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-                        return (((int)this._expectedTimeSpanMinutes) > ((int)obj._expectedTimeSpanMinutes)) ? 1 : ((int)this._expectedTimeSpanMinutes) < ((int)obj._expectedTimeSpanMinutes) ? -1 : 0;
+                        return (this._expectedTimeSpanMinutes > obj._expectedTimeSpanMinutes) ? 1 : this._expectedTimeSpanMinutes < obj._expectedTimeSpanMinutes ? -1 : 0;
                     }
                     else
                     {
@@ -581,7 +581,7 @@ namespace Da
                 ImpactValidationError other = (ImpactValidationError)obj;
                 if (this != null)
                 {
-                    if (((ImpactValidationError)obj) != null)
+                    if (other != null)
                     {
                         int c;
                         c = DateTime.Compare(this._date1, other._date1);
@@ -602,14 +602,14 @@ namespace Da
                         {
                             return c;
                         }
-                        return (((int)this._expectedTimeSpanMinutes) > ((int)other._expectedTimeSpanMinutes)) ? 1 : ((int)this._expectedTimeSpanMinutes) < ((int)other._expectedTimeSpanMinutes) ? -1 : 0;
+                        return (this._expectedTimeSpanMinutes > other._expectedTimeSpanMinutes) ? 1 : this._expectedTimeSpanMinutes < other._expectedTimeSpanMinutes ? -1 : 0;
                     }
                     else
                     {
                         return 1;
                     }
                 }
-                else if (((ImpactValidationError)obj) != null)
+                else if (other != null)
                 {
                     return -1;
                 }
@@ -626,7 +626,7 @@ namespace Da
                 {
                     int hashCode;
                     hashCode = 0;
-                    hashCode = -1640531527 + ((int)this._expectedTimeSpanMinutes + ((hashCode << 6) + (hashCode >> 2)));
+                    hashCode = -1640531527 + (this._expectedTimeSpanMinutes + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this._date2) + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this._date1) + ((hashCode << 6) + (hashCode >> 2)));
                     return hashCode;
@@ -650,7 +650,7 @@ namespace Da
                         {
                             if (this._date2.Equals(impactValidationError._date2))
                             {
-                                return ((int)this._expectedTimeSpanMinutes) == ((int)impactValidationError._expectedTimeSpanMinutes);
+                                return this._expectedTimeSpanMinutes == impactValidationError._expectedTimeSpanMinutes;
                             }
                             else
                             {
@@ -683,7 +683,7 @@ namespace Da
                         {
                             if (this._date2.Equals(obj._date2))
                             {
-                                return ((int)this._expectedTimeSpanMinutes) == ((int)obj._expectedTimeSpanMinutes);
+                                return this._expectedTimeSpanMinutes == obj._expectedTimeSpanMinutes;
                             }
                             else
                             {

@@ -96,12 +96,12 @@ public static partial class Report
             {
                 return 1;
             }
-            int result = _start.CompareTo((object)obj._start, LanguagePrimitives.GenericComparer);
+            int result = _start.CompareTo(obj._start, LanguagePrimitives.GenericComparer);
             if (result != 0)
             {
                 return result;
             }
-            return _halfStep.CompareTo((object)obj._halfStep, LanguagePrimitives.GenericComparer);
+            return _halfStep.CompareTo(obj._halfStep, LanguagePrimitives.GenericComparer);
         }
 
         public int CompareTo(object? obj)
@@ -116,12 +116,12 @@ public static partial class Report
             {
                 return 1;
             }
-            int result = _start.CompareTo((object)other._start, comp);
+            int result = _start.CompareTo(other._start, comp);
             if (result != 0)
             {
                 return result;
             }
-            return _halfStep.CompareTo((object)other._halfStep, comp);
+            return _halfStep.CompareTo(other._halfStep, comp);
         }
 
         public int GetHashCode(IEqualityComparer comp)
@@ -141,8 +141,8 @@ public static partial class Report
         {
             if (obj is PeriodSummaryDrivingPaths other)
             {
-                return _start.Equals((object)other._start, comp)
-                    && _halfStep.Equals((object)other._halfStep, comp);
+                return _start.Equals(other._start, comp)
+                    && _halfStep.Equals(other._halfStep, comp);
             }
             return false;
         }
@@ -402,9 +402,9 @@ public static partial class Report
                 && _numScheduleRevisions == other._numScheduleRevisions
                 && _revisionImpactDays == other._revisionImpactDays
                 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, _activitySummaries, other._activitySummaries)
-                && _summaryDrivingPaths.Equals((object)other._summaryDrivingPaths, comp)
+                && _summaryDrivingPaths.Equals(other._summaryDrivingPaths, comp)
                 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, _drivingPaths, other._drivingPaths)
-                && _impactChartData.Equals((object)other._impactChartData, comp)
+                && _impactChartData.Equals(other._impactChartData, comp)
                 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, _vm, other._vm);
         }
 

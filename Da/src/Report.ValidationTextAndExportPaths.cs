@@ -9,32 +9,32 @@ namespace Da;
 
 public static partial class Report {
     internal static Report.PeriodValidationErrors validateImpactPeriodDates(DelayCalculation.PartitionedDataset partitioned, System.DateTime baseDate, Microsoft.FSharp.Core.FSharpValueOption<int> targetActivityId, int idx, Simulation.DiffSimulation sim) {
-        var a = targetActivityId.IsSome ? ValidateTargetDates(baseDate, targetActivityId, sim) : ValidateProjectDates(baseDate, sim);
-        var xerStartError = a.Item1; var xerFinishError = a.Item2;
-        var dateAligmentError = idx != partitioned.simulation.periodSimulations.rawArrayUnsafe.Length - 1 && sim.finishAtEnd != partitioned.simulation.periodSimulations.rawArrayUnsafe[idx + 1].finishAtStart ? FSharpValueOption<DateAligmentValidationError>.NewValueSome(new Report.DateAligmentValidationError(baseDate.AddMinutes((double)sim.finishAtEnd), baseDate.AddMinutes((double)partitioned.simulation.periodSimulations.rawArrayUnsafe[idx + 1].finishAtStart))) : FSharpValueOption<DateAligmentValidationError>.ValueNone;
+        var xerErrors = targetActivityId.IsSome ? ValidateTargetDates(baseDate, targetActivityId, sim) : ValidateProjectDates(baseDate, sim);
+        var xerStartError = xerErrors.Item1; var xerFinishError = xerErrors.Item2;
+        var dateAligmentError = idx != partitioned.simulation.periodSimulations.rawArrayUnsafe.Length - 1 && sim.finishAtEnd != partitioned.simulation.periodSimulations.rawArrayUnsafe[idx + 1].finishAtStart ? FSharpValueOption<DateAligmentValidationError>.NewValueSome(new Report.DateAligmentValidationError(baseDate.AddMinutes(sim.finishAtEnd), baseDate.AddMinutes(partitioned.simulation.periodSimulations.rawArrayUnsafe[idx + 1].finishAtStart))) : FSharpValueOption<DateAligmentValidationError>.ValueNone;
         var periodNodeType = partitioned.timeline.periodRoots.rawArrayUnsafe[sim.diff.periodIndex].ty;
         var targetFinishStats = periodNodeType is TimelineNodeType.TimelinePeriod timelinePeriod ? timelinePeriod.item.targetFinishStats : throw new System.Exception("impossible");
-        var startImpactMismatch = sim.finishAtMid - sim.finishAtStart != targetFinishStats.startDelay - targetFinishStats.startRecovery ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes((double)sim.finishAtStart), baseDate.AddMinutes((double)sim.finishAtMid), targetFinishStats.startDelay - targetFinishStats.startRecovery)) : FSharpValueOption<ImpactValidationError>.ValueNone;
-        var endImpactMismatch = sim.finishAtEnd - sim.finishAtMid != targetFinishStats.finishDelay - targetFinishStats.finishRecovery ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes((double)sim.finishAtMid), baseDate.AddMinutes((double)sim.finishAtEnd), targetFinishStats.finishDelay - targetFinishStats.finishRecovery)) : FSharpValueOption<ImpactValidationError>.ValueNone;
-        var netImpactMismatch = sim.finishAtEnd - sim.finishAtStart != targetFinishStats.netImpact ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes((double)sim.finishAtStart), baseDate.AddMinutes((double)sim.finishAtEnd), targetFinishStats.netImpact)) : FSharpValueOption<ImpactValidationError>.ValueNone;
+        var startImpactMismatch = sim.finishAtMid - sim.finishAtStart != targetFinishStats.startDelay - targetFinishStats.startRecovery ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes(sim.finishAtStart), baseDate.AddMinutes(sim.finishAtMid), targetFinishStats.startDelay - targetFinishStats.startRecovery)) : FSharpValueOption<ImpactValidationError>.ValueNone;
+        var endImpactMismatch = sim.finishAtEnd - sim.finishAtMid != targetFinishStats.finishDelay - targetFinishStats.finishRecovery ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes(sim.finishAtMid), baseDate.AddMinutes(sim.finishAtEnd), targetFinishStats.finishDelay - targetFinishStats.finishRecovery)) : FSharpValueOption<ImpactValidationError>.ValueNone;
+        var netImpactMismatch = sim.finishAtEnd - sim.finishAtStart != targetFinishStats.netImpact ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes(sim.finishAtStart), baseDate.AddMinutes(sim.finishAtEnd), targetFinishStats.netImpact)) : FSharpValueOption<ImpactValidationError>.ValueNone;
         return new Report.PeriodValidationErrors(startImpactMismatch, endImpactMismatch, netImpactMismatch, xerStartError, xerFinishError, dateAligmentError);
     }
 
     internal static string getValidationString(DelayCalculation.PartitionedDataset partitioned, System.DateTime baseDate, Microsoft.FSharp.Core.FSharpValueOption<string> targetActivityIdString, int idx, Simulation.DiffSimulation sim, TargetFinishStats targetFinishStats, int cumStart, int cumFinish, Microsoft.FSharp.Core.FSharpValueOption<int> xerCumStart, Microsoft.FSharp.Core.FSharpValueOption<int> xerCumFinish, bool startMatchesPrevFinish, bool startDatesMatch, bool finishDatesMatch, bool netAgreesWithDates, Microsoft.FSharp.Core.Unit unitVar) {
-        var b = new System.Text.StringBuilder();
-        if (!startMatchesPrevFinish) { b.AppendLine("The calculated target finish date at the end of the previous period (" + baseDate.AddMinutes((double)partitioned.simulation.periodSimulations.rawArrayUnsafe[idx - 1].finishAtEnd).ToString() + ") does not match the calculated target finish date at the start of the current period (" + baseDate.AddMinutes((double)cumStart).ToString() + ").").AppendLine(); }
+        var message = new System.Text.StringBuilder();
+        if (!startMatchesPrevFinish) { message.AppendLine("The calculated target finish date at the end of the previous period (" + baseDate.AddMinutes(partitioned.simulation.periodSimulations.rawArrayUnsafe[idx - 1].finishAtEnd).ToString() + ") does not match the calculated target finish date at the start of the current period (" + baseDate.AddMinutes(cumStart).ToString() + ").").AppendLine(); }
         if (!startDatesMatch) {
-            if (targetActivityIdString.IsSome) { b.Append("Calculated target finish date at period start is " + baseDate.AddMinutes((double)cumStart).ToString() + ", which does not match xer date for activity '" + targetActivityIdString.Item + "' of " + baseDate.AddMinutes((double)xerCumStart.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.before.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
-            else { b.Append("Calculated project finish date at period start is " + baseDate.AddMinutes((double)cumStart).ToString() + ", which does not match xer date of " + baseDate.AddMinutes((double)xerCumStart.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.before.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
+            if (targetActivityIdString.IsSome) { message.Append("Calculated target finish date at period start is " + baseDate.AddMinutes(cumStart).ToString() + ", which does not match xer date for activity '" + targetActivityIdString.Item + "' of " + baseDate.AddMinutes(xerCumStart.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.before.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
+            else { message.Append("Calculated project finish date at period start is " + baseDate.AddMinutes(cumStart).ToString() + ", which does not match xer date of " + baseDate.AddMinutes(xerCumStart.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.before.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
         }
         if (!finishDatesMatch) {
-            if (targetActivityIdString.IsSome) { b.Append("Calculated target finish date at period finish is " + baseDate.AddMinutes((double)cumFinish).ToString() + ", which does not match xer date for activity '" + targetActivityIdString.Item + "' of " + baseDate.AddMinutes((double)xerCumFinish.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.after.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
-            else { b.Append("Calculated project finish date at period finish is " + baseDate.AddMinutes((double)cumFinish).ToString() + ", which does not match xer date of " + baseDate.AddMinutes((double)xerCumFinish.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.after.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
+            if (targetActivityIdString.IsSome) { message.Append("Calculated target finish date at period finish is " + baseDate.AddMinutes(cumFinish).ToString() + ", which does not match xer date for activity '" + targetActivityIdString.Item + "' of " + baseDate.AddMinutes(xerCumFinish.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.after.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
+            else { message.Append("Calculated project finish date at period finish is " + baseDate.AddMinutes(cumFinish).ToString() + ", which does not match xer date of " + baseDate.AddMinutes(xerCumFinish.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.after.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
         }
-        if (startDatesMatch && finishDatesMatch && !netAgreesWithDates) { b.AppendLine("The calculated net impact to the target finish date (" + (targetFinishStats.netImpact / 1440.0).ToString("0.#") + " days) does not match the actual delta of that date from period start to period finish (" + ((cumFinish - cumStart) / 1440.0).ToString("0.#") + " days).").AppendLine(); }
-        if (startDatesMatch && finishDatesMatch) { b.Append("Please contact Belrovel."); }
-        else { b.Append("Please contact Belrovel if the source of the problem is not apparent."); }
-        return ((object)b).ToString();
+        if (startDatesMatch && finishDatesMatch && !netAgreesWithDates) { message.AppendLine("The calculated net impact to the target finish date (" + (targetFinishStats.netImpact / 1440.0).ToString("0.#") + " days) does not match the actual delta of that date from period start to period finish (" + ((cumFinish - cumStart) / 1440.0).ToString("0.#") + " days).").AppendLine(); }
+        if (startDatesMatch && finishDatesMatch) { message.Append("Please contact Belrovel."); }
+        else { message.Append("Please contact Belrovel if the source of the problem is not apparent."); }
+        return message.ToString();
     }
 
     internal static Drarotro.Scheduling.Calendars.ProcessedCalendar getPeriodCalendar(UtilFs.Collections.TypedIndexArray<Types.UnifiedCalendar> unifiedCalendars, UtilFs.Collections.TypedIndexArray<Types.UnifiedCalendarVersion> calendarVersions, UtilFs.Collections.TypedIndexArray<Drarotro.Scheduling.Calendars.ProcessedCalendar> processedCalendars, Customization.CustomizedDiff diff, UtilFs.Collections.TypedIndexArray<int> activityCalendarIds, int actId) => processedCalendars.rawArrayUnsafe[calendarVersions.rawArrayUnsafe[unifiedCalendars.rawArrayUnsafe[activityCalendarIds.rawArrayUnsafe[actId]].versionIdsBySnapshot.rawArrayUnsafe[diff.before.snapshotIndex]].processedCalendarId];
@@ -108,25 +108,25 @@ public static partial class Report {
     public static string getPeriodFileName(Da.Report.PeriodData period) { return "Period " + period.periodNumber.ToString() + " (Start DD = " + period.periodStart.ToString("MMM-dd-yy") + ").xlsx"; }
 
     internal static string appendValidateAggregatePathTitleToStringBuilder(System.Text.StringBuilder sb, System.Collections.Generic.List<(int, int)> fragmentStringPathNumSpans, System.Collections.Generic.List<(int, int)> fragmentStringActIdSpans, int totalNumFragments, ActivityLabel<string, string>[][] fragments) {
-        var sb1 = sb.Clear(); fragmentStringPathNumSpans.Clear(); fragmentStringActIdSpans.Clear();
+        sb.Clear(); fragmentStringPathNumSpans.Clear(); fragmentStringActIdSpans.Clear();
         for (var i = 0; i < fragments.Length; i = i + 1) {
-            if (i > 0) { var sb3 = sb.AppendLine().AppendLine(); }
+            if (i > 0) { sb.AppendLine().AppendLine(); }
             if (totalNumFragments > 1) {
                 var prevLength = sb.Length;
-                var sb2 = sb.Append("Path ").Append(i + 1).Append(" of ").Append(totalNumFragments).Append(": ");
+                sb.Append("Path ").Append(i + 1).Append(" of ").Append(totalNumFragments).Append(": ");
                 fragmentStringPathNumSpans.Add(new System.ValueTuple<int, int>(prevLength, sb.Length - prevLength));
             }
             var fragment = fragments[i];
             for (var j = 0; j < fragment.Length; j = j + 1) {
-                var actName__4 = fragment[j];
-                fragmentStringActIdSpans.Add(new System.ValueTuple<int, int>(sb.Length, actName__4.actId.Length + 2));
+                var label = fragment[j];
+                fragmentStringActIdSpans.Add(new System.ValueTuple<int, int>(sb.Length, label.actId.Length + 2));
                 sb = sb.Append('[');
-                sb = sb.Append(actName__4.actId);
-                sb = sb.Append(']').Append(' ').Append(actName__4.actName).Append(" ▸ ");
+                sb = sb.Append(label.actId);
+                sb = sb.Append(']').Append(' ').Append(label.actName).Append(" ▸ ");
             }
             if (fragment.Length > 0) { sb = sb.Remove(sb.Length - 3, 3); }
         }
-        return ((object)sb).ToString();
+        return sb.ToString();
     }
 
     /// <summary>
@@ -135,10 +135,10 @@ public static partial class Report {
     internal static void setCellComment(ClosedXML.Excel.XLColor errorBackgroundRed, ClosedXML.Excel.XLColor errorBorderRed, ClosedXML.Excel.IXLCell cell, string[] msg) {
         var comment = cell.CreateComment();
         for (var i = 0; i < msg.Length; i = i + 1) {
-            if (i > 0) { var text = comment.AddNewLine(); }
-            if (!string.Equals(msg[i], "")) { var text = comment.AddText(msg[i]); }
+            if (i > 0) { comment.AddNewLine(); }
+            if (!string.Equals(msg[i], "")) { comment.AddText(msg[i]); }
         }
-        var __ = comment.Style.Size.SetAutomaticSize();
+        comment.Style.Size.SetAutomaticSize();
         comment.Style.ColorsAndLines.FillColor = errorBackgroundRed;
         comment.Style.ColorsAndLines.LineColor = errorBorderRed;
     }
