@@ -38,8 +38,8 @@ namespace Da {
             public bool Equals(ExportMode obj) {
                 if (obj is null) return false;
                 if ((this is Separated) != (obj is Separated)) return false;
-                if (this is Consolidated s1 && obj is Consolidated s2) return s1.path == s2.path;
-                if (this is Separated c1 && obj is Separated c2) return c1.directory == c2.directory;
+                if (this is Consolidated c1 && obj is Consolidated c2) return c1.path == c2.path;
+                if (this is Separated s1 && obj is Separated s2) return s1.directory == s2.directory;
                 return false;
             }
             public sealed override bool Equals(object obj) {

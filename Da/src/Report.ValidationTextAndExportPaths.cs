@@ -80,10 +80,10 @@ public static partial class Report {
           (report).vm.PeriodFinish = period.periodFinish;
         }
         {
-          var matchValue = global::UtilFs.General.Map.tryGetv<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(sectionId, report.storedTimelineAdjustments);
-          if ((matchValue.IsSome)) {
-            var newTransform = matchValue.Item.Item1;
-            var newRange = matchValue.Item.Item2;
+          var storedAdjustment = global::UtilFs.General.Map.tryGetv<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(sectionId, report.storedTimelineAdjustments);
+          if ((storedAdjustment.IsSome)) {
+            var newTransform = storedAdjustment.Item.Item1;
+            var newRange = storedAdjustment.Item.Item2;
             (report).vm.CurrentTransform = (newTransform);
             (report).vm.CurrentRange = (newRange);
           }
