@@ -12,7 +12,6 @@ namespace Da
             internal Da.Shared.ActivityTimelineTransform currentTransform;
             internal Da.Shared.TimescaleRange currentRange;
             internal Da.Shared.ActivityTimelineToolTipData currentToolTipData;
-            // Fields
             internal DateTime _periodStart;
             internal DateTime _periodFinish;
         }
@@ -83,7 +82,6 @@ namespace Da
                 }
             }
 
-            // Constructors
             public ProjectOverviewData(string datasetName, UtilFs.Collections.TypedIndexArray<PeriodValidationErrors> periodValidationErrors, Da.Shared.CurCumChartData overallCurCumChartData, int totalNumResourceDependentActivities, int totalNumSnapshotsWithResourceDependentActivities, int totalNumUnalignedActivities, int totalNumSnapshotsWithUnalignedActivities)
             {
                 this._datasetName = datasetName;
@@ -511,7 +509,6 @@ namespace Da
                 }
             }
 
-            // Constructors
             public ImpactValidationError(DateTime date1, DateTime date2, int expectedTimeSpanMinutes)
             {
                 this._date1 = date1;
@@ -519,7 +516,6 @@ namespace Da
                 this._expectedTimeSpanMinutes = expectedTimeSpanMinutes;
             }
 
-            // Methods
             public override string ToString()
             {
                 return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<ImpactValidationError, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<ImpactValidationError, string>, Microsoft.FSharp.Core.Unit, string, string>("%+A")).Invoke(this);
@@ -531,9 +527,7 @@ namespace Da
                 {
                     if (obj != null)
                     {
-                        System.Collections.IComparer comp;
                         int i;
-                        comp = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
                         i = DateTime.Compare(this._date1, obj._date1);
                         if (i < 0)
                         {
@@ -543,7 +537,6 @@ namespace Da
                         {
                             return i;
                         }
-                        comp = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
                         i = DateTime.Compare(this._date2, obj._date2);
                         if (i < 0)
                         {
@@ -553,7 +546,6 @@ namespace Da
                         {
                             return i;
                         }
-                        comp = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
                         return (this._expectedTimeSpanMinutes > obj._expectedTimeSpanMinutes) ? 1 : this._expectedTimeSpanMinutes < obj._expectedTimeSpanMinutes ? -1 : 0;
                     }
                     else
