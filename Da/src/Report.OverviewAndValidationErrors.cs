@@ -8,13 +8,12 @@ namespace Da
         [Serializable]
         public partial class ReportDataVM : System.ComponentModel.INotifyPropertyChanged
         {
-            internal Microsoft.FSharp.Control.FSharpEvent<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs> ev;
+            internal Microsoft.FSharp.Control.FSharpEvent<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs> propertyChanged;
             internal Da.Shared.ActivityTimelineTransform currentTransform;
             internal Da.Shared.TimescaleRange currentRange;
             internal Da.Shared.ActivityTimelineToolTipData currentToolTipData;
-            // Fields
-            internal DateTime _firstDate;
-            internal DateTime _secondDate;
+            internal DateTime _periodStart;
+            internal DateTime _periodFinish;
         }
 
         [Serializable]
@@ -83,7 +82,6 @@ namespace Da
                 }
             }
 
-            // Constructors
             public ProjectOverviewData(string datasetName, UtilFs.Collections.TypedIndexArray<PeriodValidationErrors> periodValidationErrors, Da.Shared.CurCumChartData overallCurCumChartData, int totalNumResourceDependentActivities, int totalNumSnapshotsWithResourceDependentActivities, int totalNumUnalignedActivities, int totalNumSnapshotsWithUnalignedActivities)
             {
                 this._datasetName = datasetName;
@@ -319,7 +317,7 @@ namespace Da
                         {
                             return i;
                         }
-                        return Report.cvn(this, obj, null);
+                        return Report.compareValidationErrorsAfterRevision(this, obj, null);
                     }
                     else
                     {
@@ -346,7 +344,7 @@ namespace Da
                 PeriodValidationErrors other = (PeriodValidationErrors)obj;
                 if (this != null)
                 {
-                    if (((PeriodValidationErrors)obj) != null)
+                    if (other != null)
                     {
                         int c;
                         c = this._progressNetImpactError.CompareTo(other._progressNetImpactError, comp);
@@ -363,14 +361,14 @@ namespace Da
                         {
                             return c;
                         }
-                        return Report.cvo(comp, this, other, c, null);
+                        return Report.compareValidationErrorsAfterRevisionWith(comp, this, other, c, null);
                     }
                     else
                     {
                         return 1;
                     }
                 }
-                else if (((PeriodValidationErrors)obj) != null)
+                else if (other != null)
                 {
                     return -1;
                 }
@@ -406,7 +404,7 @@ namespace Da
             {
                 if (this != null)
                 {
-                    return Report.cvp(this, obj, comp, null);
+                    return Report.validationErrorsEqualWith(this, obj, comp, null);
                 }
                 else
                 {
@@ -511,7 +509,6 @@ namespace Da
                 }
             }
 
-            // Constructors
             public ImpactValidationError(DateTime date1, DateTime date2, int expectedTimeSpanMinutes)
             {
                 this._date1 = date1;
@@ -519,7 +516,6 @@ namespace Da
                 this._expectedTimeSpanMinutes = expectedTimeSpanMinutes;
             }
 
-            // Methods
             public override string ToString()
             {
                 return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<ImpactValidationError, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<ImpactValidationError, string>, Microsoft.FSharp.Core.Unit, string, string>("%+A")).Invoke(this);
@@ -531,9 +527,7 @@ namespace Da
                 {
                     if (obj != null)
                     {
-                        System.Collections.IComparer comp;
                         int i;
-                        comp = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
                         i = DateTime.Compare(this._date1, obj._date1);
                         if (i < 0)
                         {
@@ -543,7 +537,6 @@ namespace Da
                         {
                             return i;
                         }
-                        comp = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
                         i = DateTime.Compare(this._date2, obj._date2);
                         if (i < 0)
                         {
@@ -553,8 +546,7 @@ namespace Da
                         {
                             return i;
                         }
-                        comp = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-                        return (((int)this._expectedTimeSpanMinutes) > ((int)obj._expectedTimeSpanMinutes)) ? 1 : ((int)this._expectedTimeSpanMinutes) < ((int)obj._expectedTimeSpanMinutes) ? -1 : 0;
+                        return (this._expectedTimeSpanMinutes > obj._expectedTimeSpanMinutes) ? 1 : this._expectedTimeSpanMinutes < obj._expectedTimeSpanMinutes ? -1 : 0;
                     }
                     else
                     {
@@ -581,7 +573,7 @@ namespace Da
                 ImpactValidationError other = (ImpactValidationError)obj;
                 if (this != null)
                 {
-                    if (((ImpactValidationError)obj) != null)
+                    if (other != null)
                     {
                         int c;
                         c = DateTime.Compare(this._date1, other._date1);
@@ -602,14 +594,14 @@ namespace Da
                         {
                             return c;
                         }
-                        return (((int)this._expectedTimeSpanMinutes) > ((int)other._expectedTimeSpanMinutes)) ? 1 : ((int)this._expectedTimeSpanMinutes) < ((int)other._expectedTimeSpanMinutes) ? -1 : 0;
+                        return (this._expectedTimeSpanMinutes > other._expectedTimeSpanMinutes) ? 1 : this._expectedTimeSpanMinutes < other._expectedTimeSpanMinutes ? -1 : 0;
                     }
                     else
                     {
                         return 1;
                     }
                 }
-                else if (((ImpactValidationError)obj) != null)
+                else if (other != null)
                 {
                     return -1;
                 }
@@ -626,7 +618,7 @@ namespace Da
                 {
                     int hashCode;
                     hashCode = 0;
-                    hashCode = -1640531527 + ((int)this._expectedTimeSpanMinutes + ((hashCode << 6) + (hashCode >> 2)));
+                    hashCode = -1640531527 + (this._expectedTimeSpanMinutes + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this._date2) + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this._date1) + ((hashCode << 6) + (hashCode >> 2)));
                     return hashCode;
@@ -650,7 +642,7 @@ namespace Da
                         {
                             if (this._date2.Equals(impactValidationError._date2))
                             {
-                                return ((int)this._expectedTimeSpanMinutes) == ((int)impactValidationError._expectedTimeSpanMinutes);
+                                return this._expectedTimeSpanMinutes == impactValidationError._expectedTimeSpanMinutes;
                             }
                             else
                             {
@@ -683,7 +675,7 @@ namespace Da
                         {
                             if (this._date2.Equals(obj._date2))
                             {
-                                return ((int)this._expectedTimeSpanMinutes) == ((int)obj._expectedTimeSpanMinutes);
+                                return this._expectedTimeSpanMinutes == obj._expectedTimeSpanMinutes;
                             }
                             else
                             {
