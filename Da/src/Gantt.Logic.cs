@@ -763,9 +763,9 @@ namespace Da
         {
             internal readonly List<UnifiedRel> relsSortBuf = new();
             internal readonly List<SuperListBoxItem> controllerRowsBuf = new();
-            internal readonly HashSet<int> actIdGrouper = new();
-            internal readonly List<int> intBuffer = new();
-            internal readonly List<int> intBuffer2 = new();
+            internal readonly HashSet<int> relatedActIdsWithRow = new();
+            internal readonly List<int> ganttRowIds = new();
+            internal readonly List<int> tableRowIds = new();
             internal FSharpValueOption<PartitionedDataset> partitionedDataset;
             internal FSharpValueOption<int> currentActId;
             internal GanttWbsActivityUnificationTree wbsUnificationTree;

@@ -36,7 +36,7 @@ namespace Da {
                 // selected activity.
                 relsSortBuf.Clear();
                 controllerRowsBuf.Clear();
-                actIdGrouper.Clear();
+                relatedActIdsWithRow.Clear();
 
                 // Without a dataset the method throws below, after the buffers are cleared but
                 // before the controller's rows are touched, so the table keeps its previous rows.
@@ -71,15 +71,15 @@ namespace Da {
                             }
                         );
 
-                        foreach (var x in relsSortBuf) {
-                            // actIdGrouper.Add returning false means this predecessor already has
+                        foreach (var rel in relsSortBuf) {
+                            // relatedActIdsWithRow.Add returning false means this predecessor already has
                             // a row. Because of the sort, the first link to an activity keeps a
                             // positive id and every later link to it is negated. Example: sorted
                             // relationship ids 5, 9, 2, where 9 and 2 both point at activity 12,
                             // give rows 5, 9, -2.
-                            bool isDummy = !actIdGrouper.Add(x.predId);
+                            bool isDummy = !relatedActIdsWithRow.Add(rel.predId);
                             int dummyMultiplier = isDummy ? -1 : 1;
-                            int clickableId = dummyMultiplier * x.id;
+                            int clickableId = dummyMultiplier * rel.id;
 
                             // Only the first constructor argument varies per row; it is the signed
                             // id that UpdateGanttSlimControlRows decodes.
@@ -118,12 +118,12 @@ namespace Da {
                             }
                         );
 
-                        foreach (var x in relsSortBuf) {
+                        foreach (var rel in relsSortBuf) {
                             // Repeat detection is keyed on succId here, so a second link to the
                             // same successor gets a negated id.
-                            bool isDummy = !actIdGrouper.Add(x.succId);
+                            bool isDummy = !relatedActIdsWithRow.Add(rel.succId);
                             int dummyMultiplier = isDummy ? -1 : 1;
-                            int clickableId = dummyMultiplier * x.id;
+                            int clickableId = dummyMultiplier * rel.id;
 
                             controllerRowsBuf.Add(
                                 new SuperListBoxItem(clickableId, "", -1, 0, false, false, false, false, false)
@@ -162,55 +162,55 @@ namespace Da {
                     // This is the rels array whose indexes SetRowsForSelectedActivity stored as
                     // row ids. Positive rows index it directly, and negative rows index it by
                     // their negation.
-                    var relsIncPreds = partitioned.dataset.schedule.data.network.rels;
-                    intBuffer.Clear();
-                    intBuffer2.Clear();
-                    // intBuffer2 receives the controller's row ids, and intBuffer receives the
+                    var rels = partitioned.dataset.schedule.data.network.rels;
+                    ganttRowIds.Clear();
+                    tableRowIds.Clear();
+                    // tableRowIds receives the controller's row ids, and ganttRowIds receives the
                     // mapped values, one per row in the same order.
-                    controller.Rows.CollectOrderedIds(intBuffer2);
+                    controller.Rows.CollectOrderedIds(tableRowIds);
 
                     if (isShowingPreds) {
-                        foreach (var row in intBuffer2) {
+                        foreach (var row in tableRowIds) {
                             // The int.MinValue arms must come before the < 0 arms. int.MinValue is
                             // also negative, and negating it overflows back to int.MinValue, which
                             // cannot serve as an index. Example without WBS: rows 5, 9, -2,
                             // int.MinValue, with rels[5] pointing at 40, rels[9] and rels[2] both
                             // pointing at 12, and actId 30, give 40, 12, -12, 30.
-                            intBuffer.Add(
+                            ganttRowIds.Add(
                                 row switch {
                                     int.MinValue when isUsingWbs =>
                                         activityRowIds[activitySegments.rawArrayUnsafe[actId].Item1],
                                     int.MinValue =>
                                         actId,
                                     >= 0 when isUsingWbs =>
-                                        activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[row].predId].Item1],
+                                        activityRowIds[activitySegments.rawArrayUnsafe[rels.rawArrayUnsafe[row].predId].Item1],
                                     >= 0 =>
-                                        relsIncPreds.rawArrayUnsafe[row].predId,
+                                        rels.rawArrayUnsafe[row].predId,
                                     < 0 when isUsingWbs =>
-                                        -1 * activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[-row].predId].Item1],
+                                        -1 * activityRowIds[activitySegments.rawArrayUnsafe[rels.rawArrayUnsafe[-row].predId].Item1],
                                     < 0 =>
-                                        -1 * relsIncPreds.rawArrayUnsafe[-row].predId
+                                        -1 * rels.rawArrayUnsafe[-row].predId
                                 }
                             );
                         }
                     } else {
                         // Mirror of the predecessor mapping, reading succId instead of predId,
                         // with the same arm order for the same reason.
-                        foreach (var row in intBuffer2) {
-                            intBuffer.Add(
+                        foreach (var row in tableRowIds) {
+                            ganttRowIds.Add(
                                 row switch {
                                     int.MinValue when isUsingWbs =>
                                         activityRowIds[activitySegments.rawArrayUnsafe[actId].Item1],
                                     int.MinValue =>
                                         actId,
                                     >= 0 when isUsingWbs =>
-                                        activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[row].succId].Item1],
+                                        activityRowIds[activitySegments.rawArrayUnsafe[rels.rawArrayUnsafe[row].succId].Item1],
                                     >= 0 =>
-                                        relsIncPreds.rawArrayUnsafe[row].succId,
+                                        rels.rawArrayUnsafe[row].succId,
                                     < 0 when isUsingWbs =>
-                                        -1 * activityRowIds[activitySegments.rawArrayUnsafe[relsIncPreds.rawArrayUnsafe[-row].succId].Item1],
+                                        -1 * activityRowIds[activitySegments.rawArrayUnsafe[rels.rawArrayUnsafe[-row].succId].Item1],
                                     < 0 =>
-                                        -1 * relsIncPreds.rawArrayUnsafe[-row].succId
+                                        -1 * rels.rawArrayUnsafe[-row].succId
                                 }
                             );
                         }
@@ -220,7 +220,7 @@ namespace Da {
                     // table.
                     ganttSlimController.ClearRows();
                     ganttSlimController.SetViewportTopY(controller.Rows.ViewportTopY);
-                    ganttSlimController.AddRows(intBuffer);
+                    ganttSlimController.AddRows(ganttRowIds);
                 } else {
                     throw new Exception("cannot call when either partitionedDataset or currentActId is missing");
                 }
@@ -315,8 +315,8 @@ namespace Da {
                 }
 
                 bool res = true;
-                foreach (var x in us)
-                    if (them.Contains(x)) {
+                foreach (var item in us)
+                    if (them.Contains(item)) {
 
                     } else {
                         res = false;

@@ -573,15 +573,15 @@ namespace Da
       /// </summary>
       public int CompareTo(RelationshipColumnKind obj)
       {
-        int x = this._tag;
-        int y = obj._tag;
-        if (x == y)
+        int thisTag = this._tag;
+        int otherTag = obj._tag;
+        if (thisTag == otherTag)
         {
           return 0;
         }
         else
         {
-          return x - y;
+          return thisTag - otherTag;
         }
       }
 
@@ -600,15 +600,15 @@ namespace Da
       public int CompareTo(object obj, System.Collections.IComparer comp)
       {
         var other = (RelationshipColumnKind)obj;
-        int x = this._tag;
-        int y = other._tag;
-        if (x == y)
+        int thisTag = this._tag;
+        int otherTag = other._tag;
+        if (thisTag == otherTag)
         {
           return 0;
         }
         else
         {
-          return x - y;
+          return thisTag - otherTag;
         }
       }
 
@@ -633,9 +633,9 @@ namespace Da
         if (obj is RelationshipColumnKind)
         {
           var other = (RelationshipColumnKind)obj;
-          int x = this._tag;
-          int y = other._tag;
-          return x == y;
+          int thisTag = this._tag;
+          int otherTag = other._tag;
+          return thisTag == otherTag;
         }
         else
         {
@@ -645,9 +645,9 @@ namespace Da
 
       public bool Equals(RelationshipColumnKind obj)
       {
-        int x = this._tag;
-        int y = obj._tag;
-        return x == y;
+        int thisTag = this._tag;
+        int otherTag = obj._tag;
+        return thisTag == otherTag;
       }
 
       /// <summary>

@@ -80,14 +80,14 @@ namespace Da
 					// The cases are tested in order, and anything unmatched falls through to the
 					// generic message.
 					ExportError err = complete.Item.Value;
-					string errorDescrip;
+					string errorMessage;
 					if (err.IsCouldNotCreateDirectory)
 					{
-						errorDescrip = "Export failed: the output directory could not be created; please try creating the directory manually.";
+						errorMessage = "Export failed: the output directory could not be created; please try creating the directory manually.";
 					}
 					else if (err.IsDirectoryOverwriteScanFailed)
 					{
-						errorDescrip = "Export failed: an error occurred when attempting to scan the output directory for pre-existing files.";
+						errorMessage = "Export failed: an error occurred when attempting to scan the output directory for pre-existing files.";
 					}
 					else if (err is ExportError.ScheduleExportFailed scheduleExportFailed)
 					{
@@ -96,30 +96,30 @@ namespace Da
 						var schedErr = scheduleExportFailed.Item;
 						if (schedErr.IsInputFileNotFound)
 						{
-							errorDescrip = "Export failed: one or more of the original .xer files could not be found (have they been moved since opening the dataset?)";
+							errorMessage = "Export failed: one or more of the original .xer files could not be found (have they been moved since opening the dataset?)";
 						}
 						else if (schedErr.IsInputFileOpenUnknown)
 						{
-							errorDescrip = "Export failed: one or more of the original .xer files could not be opened";
+							errorMessage = "Export failed: one or more of the original .xer files could not be opened";
 						}
 						else if (schedErr.IsOutputFileCreateUnknown)
 						{
-							errorDescrip = "Export failed: one or more of the exported files could not be created (is the export directory protected?)";
+							errorMessage = "Export failed: one or more of the exported files could not be created (is the export directory protected?)";
 						}
 						else if (schedErr.IsInvalidHeaderLine)
 						{
-							errorDescrip = "Export failed: one or more of the original .xer files has an invalid format";
+							errorMessage = "Export failed: one or more of the original .xer files has an invalid format";
 						}
 						else
 						{
-							errorDescrip = "The export failed; please contact Belrovel.";
+							errorMessage = "The export failed; please contact Belrovel.";
 						}
 					}
 					else
 					{
-						errorDescrip = "The export failed; please contact Belrovel.";
+						errorMessage = "The export failed; please contact Belrovel.";
 					}
-					ResultMessage = errorDescrip;
+					ResultMessage = errorMessage;
 					ResultMessageIsError = true;
 				}
 				else
@@ -358,11 +358,11 @@ namespace Da
 			/// Stops the timer first so each arming fires at most once. Errors from Change, such as
 			/// on a timer that is already disposed, are ignored, so the dispatch still runs.
 			/// </summary>
-			internal void updateTimerTick(object timerObj)
+			internal void updateTimerTick(object timer)
 			{
 				try
 				{
-					((Timer)timerObj).Change(Timeout.Infinite, Timeout.Infinite);
+					((Timer)timer).Change(Timeout.Infinite, Timeout.Infinite);
 				}
 				catch (Exception)
 				{
@@ -381,13 +381,13 @@ namespace Da
 			{
 				var actStartIsWeaklyCritical = backwardPass.actStartIsWeaklyCritical;
 				var actFinishIsWeaklyCritical = backwardPass.actFinishIsWeaklyCritical;
-				var actInpArr = scheduleInputs.activities;
+				var activities = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
 					boolFilterBuffer[actIdx] =
 						(actStartIsWeaklyCritical.rawArrayUnsafe[actIdx]
 						 || actFinishIsWeaklyCritical.rawArrayUnsafe[actIdx]) &&
-						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
+						activities.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				// Reinterprets the bools as bytes without copying; each byte is 1 for a selected
 				// activity and 0 otherwise.
@@ -408,11 +408,11 @@ namespace Da
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
 
-			internal ReadOnlySpan<byte> filterFromActivityArray(TypedIndexArray<bool> arr)
+			internal ReadOnlySpan<byte> filterFromActivityArray(TypedIndexArray<bool> isSelected)
 			{
 				// Copies exactly buffer-length entries, so the source array must be at least as
 				// long as the activity count.
-				Array.Copy(arr.rawArrayUnsafe, boolFilterBuffer, boolFilterBuffer.Length);
+				Array.Copy(isSelected.rawArrayUnsafe, boolFilterBuffer, boolFilterBuffer.Length);
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
 
@@ -424,12 +424,12 @@ namespace Da
 			{
 				var actStartTotalFloats = backwardPass.actStartTotalFloats;
 				var actFinishTotalFloats = backwardPass.actFinishTotalFloats;
-				var actInpArr = scheduleInputs.activities;
+				var activities = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
 					boolFilterBuffer[actIdx] =
 						Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]) <= 0 &&
-						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
+						activities.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
@@ -443,13 +443,13 @@ namespace Da
 			{
 				var actStartTotalFloats = backwardPass.actStartTotalFloats;
 				var actFinishTotalFloats = backwardPass.actFinishTotalFloats;
-				var actInpArr = scheduleInputs.activities;
+				var activities = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					int tf = Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]);
+					int totalFloat = Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]);
 					boolFilterBuffer[actIdx] =
-						0 < tf && tf <= maxNearCriticalFloat &&
-						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
+						0 < totalFloat && totalFloat <= maxNearCriticalFloat &&
+						activities.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
@@ -463,13 +463,13 @@ namespace Da
 			{
 				var actStartTotalFloats = backwardPass.actStartTotalFloats;
 				var actFinishTotalFloats = backwardPass.actFinishTotalFloats;
-				var actInpArr = scheduleInputs.activities;
+				var activities = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					int tf = Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]);
+					int totalFloat = Math.Min(actStartTotalFloats.rawArrayUnsafe[actIdx], actFinishTotalFloats.rawArrayUnsafe[actIdx]);
 					boolFilterBuffer[actIdx] =
-						maxNearCriticalFloat < tf &&
-						actInpArr.rawArrayUnsafe[actIdx].isComputableActivity;
+						maxNearCriticalFloat < totalFloat &&
+						activities.rawArrayUnsafe[actIdx].isComputableActivity;
 				}
 				return MemoryMarshal.Cast<bool, byte>(boolFilterBuffer.AsSpan());
 			}
@@ -480,10 +480,10 @@ namespace Da
 			/// </summary>
 			internal ReadOnlySpan<byte> filterUnstarted<T>(ScheduleInputs<T> scheduleInputs, ForwardPassOutput forwardPass)
 			{
-				var actInpArr = scheduleInputs.activities;
+				var activities = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					var act = actInpArr.rawArrayUnsafe[actIdx];
+					var act = activities.rawArrayUnsafe[actIdx];
 					boolFilterBuffer[actIdx] =
 						act.actualStart == int.MaxValue &&
 						act.isComputableActivity;
@@ -497,10 +497,10 @@ namespace Da
 			/// </summary>
 			internal ReadOnlySpan<byte> filterInProgress<T>(ScheduleInputs<T> scheduleInputs, ForwardPassOutput forwardPass)
 			{
-				var actInpArr = scheduleInputs.activities;
+				var activities = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					var act = actInpArr.rawArrayUnsafe[actIdx];
+					var act = activities.rawArrayUnsafe[actIdx];
 					boolFilterBuffer[actIdx] =
 						act.actualStart < int.MaxValue &&
 						act.actualFinish == int.MaxValue &&
@@ -514,10 +514,10 @@ namespace Da
 			/// </summary>
 			internal ReadOnlySpan<byte> filterComplete<T>(ScheduleInputs<T> scheduleInputs, ForwardPassOutput forwardPass)
 			{
-				var actInpArr = scheduleInputs.activities;
+				var activities = scheduleInputs.activities;
 				for (int actIdx = 0; actIdx < boolFilterBuffer.Length; actIdx++)
 				{
-					var act = actInpArr.rawArrayUnsafe[actIdx];
+					var act = activities.rawArrayUnsafe[actIdx];
 					boolFilterBuffer[actIdx] =
 						act.actualFinish < int.MaxValue &&
 						act.isComputableActivity;

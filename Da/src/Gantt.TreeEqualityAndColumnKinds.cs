@@ -525,13 +525,13 @@ namespace Da
             /// first. With the defined tags 0 to 11, the result stays between -11 and 11.
             /// </summary>
             public int CompareTo(Gantt.ActivityColumnKind obj) {
-                int a = this._tag;
-                int b = obj._tag;
-                if (a == b) {
+                int thisTag = this._tag;
+                int otherTag = obj._tag;
+                if (thisTag == otherTag) {
                     return 0;
                 }
                 else {
-                    return a - b;
+                    return thisTag - otherTag;
                 }
             }
 
@@ -548,14 +548,14 @@ namespace Da
             /// CompareTo does. It also throws when obj is null or of another type.
             /// </summary>
             public int CompareTo(object obj, IComparer comp) {
-                Gantt.ActivityColumnKind a = (Gantt.ActivityColumnKind)obj;
-                int b = this._tag;
-                int c = a._tag;
-                if (b == c) {
+                Gantt.ActivityColumnKind other = (Gantt.ActivityColumnKind)obj;
+                int thisTag = this._tag;
+                int otherTag = other._tag;
+                if (thisTag == otherTag) {
                     return 0;
                 }
                 else {
-                    return b - c;
+                    return thisTag - otherTag;
                 }
             }
 
@@ -577,10 +577,10 @@ namespace Da
             /// </summary>
             public bool Equals(object obj, IEqualityComparer comp) {
                 if (obj is Gantt.ActivityColumnKind) {
-                    Gantt.ActivityColumnKind a = (Gantt.ActivityColumnKind)obj;
-                    int b = this._tag;
-                    int c = a._tag;
-                    return b == c;
+                    Gantt.ActivityColumnKind other = (Gantt.ActivityColumnKind)obj;
+                    int thisTag = this._tag;
+                    int otherTag = other._tag;
+                    return thisTag == otherTag;
                 }
                 else {
                     return false;
@@ -592,9 +592,9 @@ namespace Da
             /// compare.
             /// </summary>
             public bool Equals(Gantt.ActivityColumnKind obj) {
-                int a = this._tag;
-                int b = obj._tag;
-                return a == b;
+                int thisTag = this._tag;
+                int otherTag = obj._tag;
+                return thisTag == otherTag;
             }
 
             /// <summary>

@@ -235,7 +235,7 @@ namespace Da
         /// <summary>
         /// Performs the export to an xer file from the data in a gantt chart.
         /// </summary>
-        public static Cancellable<FSharpValueOption<ExportError>> export(CancellationToken token, FSharpFunc<int, Unit> reportProgressPercent, DatabaseMetadata database, Guid datasetId, PartitionedDataset partitioned, ScheduleInputsOutputsCache inputsOutpusCache, bool exportStartOfPeriod, bool exportHalfStep, string directory)
+        public static Cancellable<FSharpValueOption<ExportError>> export(CancellationToken token, FSharpFunc<int, Unit> reportProgressPercent, DatabaseMetadata database, Guid datasetId, PartitionedDataset partitioned, ScheduleInputsOutputsCache inputsOutputsCache, bool exportStartOfPeriod, bool exportHalfStep, string directory)
         {
             var sw = Stopwatch.StartNew();
 
@@ -251,7 +251,7 @@ namespace Da
                 Framework.Log.Error(ex, "couldn't clear export files initially");
             }
 
-            var partialRes = FSharpValueOption<ExportError>.ValueNone;
+            var result = FSharpValueOption<ExportError>.ValueNone;
             try
             {
                 if (!System.IO.Directory.Exists(directory))
@@ -261,22 +261,22 @@ namespace Da
             }
             catch (Exception)
             {
-                partialRes = FSharpValueOption<ExportError>.NewValueSome(ExportError.CouldNotCreateDirectory);
+                result = FSharpValueOption<ExportError>.NewValueSome(ExportError.CouldNotCreateDirectory);
             }
 
-            if (partialRes.IsNone)
+            if (result.IsNone)
             {
                 try
                 {
-                    partialRes = exportWithOutput(token, reportProgressPercent, database, datasetId, partitioned, inputsOutpusCache, exportStartOfPeriod, exportHalfStep, directory, dataDate);
+                    result = exportWithOutput(token, reportProgressPercent, database, datasetId, partitioned, inputsOutputsCache, exportStartOfPeriod, exportHalfStep, directory, dataDate);
                 }
                 catch (Exception)
                 {
-                    partialRes = FSharpValueOption<ExportError>.NewValueSome(ExportError.Unknown);
+                    result = FSharpValueOption<ExportError>.NewValueSome(ExportError.Unknown);
                 }
             }
 
-            if (partialRes.IsSome || token.IsCancellationRequested)
+            if (result.IsSome || token.IsCancellationRequested)
             {
                 try
                 {
@@ -288,9 +288,9 @@ namespace Da
                 }
             }
 
-            if (partialRes.IsSome)
+            if (result.IsSome)
             {
-                var exportError = partialRes.Item;
+                var exportError = result.Item;
                 var reportExportFailureReason =
                     exportError.IsCouldNotCreateDirectory ? "couldn't create output dir" :
                     exportError.IsDirectoryOverwriteScanFailed ? "dir scan failed" :
@@ -315,7 +315,7 @@ namespace Da
             }
             else
             {
-                return Cancellable<FSharpValueOption<ExportError>>.NewComplete(partialRes);
+                return Cancellable<FSharpValueOption<ExportError>>.NewComplete(result);
             }
         }
     }

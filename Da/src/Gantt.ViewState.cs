@@ -159,8 +159,8 @@ public sealed override bool Equals(object obj) {
 internal sealed class UpdateTimerTickCallback {
 [DebuggerBrowsable(DebuggerBrowsableState.Never)]
 public StructureProcessor? @this;
-internal void Invoke(object delegateArg0) {
-  @this!.updateTimerTick(delegateArg0);
+internal void Invoke(object timer) {
+  @this!.updateTimerTick(timer);
 }
 }
 
