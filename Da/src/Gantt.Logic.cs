@@ -112,8 +112,8 @@ namespace Da
         static string wbsPath(PartitionedDataset partitioned, int actId)
         {
             var codes = new List<string>();
-            int w = activityWbsNode(partitioned, actId);
-            for (var node = w < 0 ? FSharpValueOption<UnifiedWbsNode>.ValueNone : FSharpValueOption<UnifiedWbsNode>.NewValueSome(wbsNodes(partitioned)[w]); node.IsSome; node = node.Value.parent)
+            int wbsNodeId = activityWbsNode(partitioned, actId);
+            for (var node = wbsNodeId < 0 ? FSharpValueOption<UnifiedWbsNode>.ValueNone : FSharpValueOption<UnifiedWbsNode>.NewValueSome(wbsNodes(partitioned)[wbsNodeId]); node.IsSome; node = node.Value.parent)
                 codes.Insert(0, node.Value.shortCode);
             return string.Join(".", codes);
         }
@@ -242,17 +242,17 @@ namespace Da
             void closeNode()
             {
                 if (currentNode < 0) return;
-                int k = structure.Count - 1;
-                var s = structure[k];
-                structure[k] = new WbsNodeStructureInfo(s.rowId, s.parentRowId, segStart, nodeActivities.Count - segStart);
+                int last = structure.Count - 1;
+                var open = structure[last];
+                structure[last] = new WbsNodeStructureInfo(open.rowId, open.parentRowId, segStart, nodeActivities.Count - segStart);
             }
             for (int rowId = 0; rowId < encoding.Count; rowId++)
             {
-                int e = encoding[rowId];
-                if (e < 0)
+                int entry = encoding[rowId];
+                if (entry < 0)
                 {
                     closeNode();
-                    currentNode = ~e;
+                    currentNode = ~entry;
                     segStart = nodeActivities.Count;
                     wbsRowLookup[currentNode] = rowId;
                     fade[rowId] = true;
@@ -262,10 +262,10 @@ namespace Da
                 }
                 else
                 {
-                    rows[rowId] = ActivityOrWbsNode.CreateActivity(currentNode, e);
-                    nodeActivities.Add(e);
-                    actSegments[e] = (e, 1);
-                    actRows[e] = rowId;
+                    rows[rowId] = ActivityOrWbsNode.CreateActivity(currentNode, entry);
+                    nodeActivities.Add(entry);
+                    actSegments[entry] = (entry, 1);
+                    actRows[entry] = rowId;
                 }
             }
             closeNode();
@@ -824,21 +824,21 @@ namespace Da
                         1 => hours(state.inputs.lags.rawArrayUnsafe[r.id]),
                         _ => state.backwardPassOutput.relIsDriving.rawArrayUnsafe[r.id] ? "Yes" : "No"
                     };
-                int a = rel is UnifiedRel x ? (tag == 1 ? x.predId : x.succId) : currentActId.Value;
+                int actId = rel is UnifiedRel relationship ? (tag == 1 ? relationship.predId : relationship.succId) : currentActId.Value;
                 var backward = state.backwardPassOutput;
                 return kind switch
                 {
-                    0 => activityCode(partitioned, a),
-                    1 => activityName(partitioned, state, a),
-                    2 => hours(state.inputs.activities.rawArrayUnsafe[a].remainingDuration),
-                    3 => date(state.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a]),
-                    4 => date(state.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a]),
-                    5 => date(backward.actRemLateStarts.rawArrayUnsafe[a].Instant),
-                    6 => date(backward.actRemLateFinishes.rawArrayUnsafe[a].Instant),
-                    7 => hours(backward.actStartTotalFloats.rawArrayUnsafe[a]),
-                    8 => hours(backward.actFinishTotalFloats.rawArrayUnsafe[a]),
-                    9 => hours(Math.Min(backward.actStartTotalFloats.rawArrayUnsafe[a], backward.actFinishTotalFloats.rawArrayUnsafe[a])),
-                    10 => backward.actStartIsWeaklyCritical.rawArrayUnsafe[a] || backward.actFinishIsWeaklyCritical.rawArrayUnsafe[a] ? "Yes" : "No",
+                    0 => activityCode(partitioned, actId),
+                    1 => activityName(partitioned, state, actId),
+                    2 => hours(state.inputs.activities.rawArrayUnsafe[actId].remainingDuration),
+                    3 => date(state.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[actId]),
+                    4 => date(state.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[actId]),
+                    5 => date(backward.actRemLateStarts.rawArrayUnsafe[actId].Instant),
+                    6 => date(backward.actRemLateFinishes.rawArrayUnsafe[actId].Instant),
+                    7 => hours(backward.actStartTotalFloats.rawArrayUnsafe[actId]),
+                    8 => hours(backward.actFinishTotalFloats.rawArrayUnsafe[actId]),
+                    9 => hours(Math.Min(backward.actStartTotalFloats.rawArrayUnsafe[actId], backward.actFinishTotalFloats.rawArrayUnsafe[actId])),
+                    10 => backward.actStartIsWeaklyCritical.rawArrayUnsafe[actId] || backward.actFinishIsWeaklyCritical.rawArrayUnsafe[actId] ? "Yes" : "No",
                     _ => ""
                 };
             }

@@ -113,7 +113,7 @@ public static partial class Gantt {
     /// </summary>
     public bool Equals(object? obj, IEqualityComparer comp) =>
       obj is FilterGroupSortOptions other
-      && sortField.Equals((object)other.sortField, comp)
+      && sortField.Equals(other.sortField, comp)
       && sortAscending == other.sortAscending
       && groupByWbs == other.groupByWbs
       && enableFiltering == other.enableFiltering
@@ -186,7 +186,7 @@ public static partial class Gantt {
       // and that comparison uses the given comparer.
       if (obj is not ExportError other || _tag != other._tag) return false;
       if (Tag == 2) {
-        return ((ScheduleExportFailed)this).Item.Equals((object)((ScheduleExportFailed)other).Item, comp);
+        return ((ScheduleExportFailed)this).Item.Equals(((ScheduleExportFailed)other).Item, comp);
       }
       return true;
     }

@@ -77,14 +77,14 @@ namespace Da {
                             // positive id and every later link to it is negated. Example: sorted
                             // relationship ids 5, 9, 2, where 9 and 2 both point at activity 12,
                             // give rows 5, 9, -2.
-                            bool isDummy = !relatedActIdsWithRow.Add(rel.predId);
-                            int dummyMultiplier = isDummy ? -1 : 1;
-                            int clickableId = dummyMultiplier * rel.id;
+                            bool isRepeatLink = !relatedActIdsWithRow.Add(rel.predId);
+                            int idSign = isRepeatLink ? -1 : 1;
+                            int rowId = idSign * rel.id;
 
                             // Only the first constructor argument varies per row; it is the signed
                             // id that UpdateGanttSlimControlRows decodes.
                             controllerRowsBuf.Add(
-                                new SuperListBoxItem(clickableId, "", -1, 0, false, false, false, false, false)
+                                new SuperListBoxItem(rowId, "", -1, 0, false, false, false, false, false)
                             );
                         }
 
@@ -121,12 +121,12 @@ namespace Da {
                         foreach (var rel in relsSortBuf) {
                             // Repeat detection is keyed on succId here, so a second link to the
                             // same successor gets a negated id.
-                            bool isDummy = !relatedActIdsWithRow.Add(rel.succId);
-                            int dummyMultiplier = isDummy ? -1 : 1;
-                            int clickableId = dummyMultiplier * rel.id;
+                            bool isRepeatLink = !relatedActIdsWithRow.Add(rel.succId);
+                            int idSign = isRepeatLink ? -1 : 1;
+                            int rowId = idSign * rel.id;
 
                             controllerRowsBuf.Add(
-                                new SuperListBoxItem(clickableId, "", -1, 0, false, false, false, false, false)
+                                new SuperListBoxItem(rowId, "", -1, 0, false, false, false, false, false)
                             );
                         }
                     }

@@ -20,15 +20,15 @@ using Microsoft.FSharp.Core;
 using Model = Da.Program.Model;
 using Msg = Da.Program.Msg;
 using DatasetModel = Annotations.DatasetModel<Da.Gantt.GanttViewState>;
-using Closure = Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<bool, System.Tuple<Da.Program.Model, Annotations.DatasetModel<Da.Gantt.GanttViewState>>, Da.Program.Msg>;
-using Test = Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Da.Program.Model, Annotations.DatasetModel<Da.Gantt.GanttViewState>>, bool>;
+using SetterClosure = Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<bool, System.Tuple<Da.Program.Model, Annotations.DatasetModel<Da.Gantt.GanttViewState>>, Da.Program.Msg>;
+using IsOnTest = Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Da.Program.Model, Annotations.DatasetModel<Da.Gantt.GanttViewState>>, bool>;
 
 namespace Da.Views
 {
     public class GanttScreen : DockPanel
     {
         readonly Action<Msg> send;
-        readonly List<(CheckBox box, Test isOn)> toggles = new();
+        readonly List<(CheckBox box, IsOnTest isOn)> toggles = new();
         readonly ComboBox sortField = new ComboBox { ItemsSource = new[] { ActivitySortField.ActivityId, ActivitySortField.TopoOrdinal, ActivitySortField.RemainingEarlyStart, ActivitySortField.RemainingEarlyFinish } };
         readonly GanttControlView chart;
         readonly ContentControl details = new ContentControl();
@@ -86,9 +86,9 @@ namespace Da.Views
             Children.Add(pane);
         }
 
-        static Test Is(Func<DatasetModel, bool> test) => FSharpFunc<Tuple<Model, DatasetModel>, bool>.FromConverter(md => test(md.Item2));
+        static IsOnTest Is(Func<DatasetModel, bool> test) => FSharpFunc<Tuple<Model, DatasetModel>, bool>.FromConverter(modelAndDataset => test(modelAndDataset.Item2));
 
-        CheckBox Toggle(string text, Test isOn, Func<bool, Msg> msg)
+        CheckBox Toggle(string text, IsOnTest isOn, Func<bool, Msg> msg)
         {
             var box = new CheckBox { Content = text, Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center };
             box.Click += (_, _) => send(msg(box.IsChecked == true));
@@ -96,7 +96,7 @@ namespace Da.Views
             return box;
         }
 
-        CheckBox Toggle(string text, Test isOn, Closure set) => Toggle(text, isOn, on => set.Invoke(on, Tuple.Create(model, dataset)));
+        CheckBox Toggle(string text, IsOnTest isOn, SetterClosure set) => Toggle(text, isOn, on => set.Invoke(on, Tuple.Create(model, dataset)));
 
         public void Update(Model newModel, DatasetModel newDataset)
         {
@@ -197,7 +197,7 @@ namespace Da.Views
             string Date(double minutes) => double.IsNaN(minutes) || minutes >= int.MaxValue ? "" : dataset.Partitioned.dataset.baseDate.AddMinutes(minutes).ToString("dd-MMM-yy HH:mm");
             Types.UnifiedWbsNode WbsNode => dataset.Partitioned.dataset.schedule.data.wbsNodes.rawArrayUnsafe[((Gantt.GanttRowData.WbsRow)Data).Item];
             /// <summary>An activity's code, a WBS node's full code.</summary>
-            public string Code => Data is Gantt.GanttRowData.ActivityRow a ? dataset.Partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[a.Item1] : Gantt.WbsNodeSelector.Instance.Invoke(WbsNode);
+            public string Code => Data is Gantt.GanttRowData.ActivityRow a ? dataset.Partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[a.Item1] : Gantt.WbsNodeFullCode.Instance.Invoke(WbsNode);
             public string Name => Data is Gantt.GanttRowData.WbsRow ? dataset.Partitioned.dataset.schedule.data.wbsNodeNames.rawArrayUnsafe[WbsNode.nameId] : owner.ActivityName(((Gantt.GanttRowData.ActivityRow)Data).Item1);
             public string Start => Date(Geometry.start);
             public string Finish => Date(Geometry.finish);
