@@ -73,8 +73,8 @@ namespace Da
         /// <summary>
         /// A copy of the view state with the given parts replaced.
         /// </summary>
-        internal static GanttViewState copyViewState(GanttViewState v, FilterGroupSortOptions options = null, GanttWbsActivityUnificationTree tree = null, bool? showHistoryAnnotations = null, bool? showExceptionLines = null, FSharpValueOption<int>? selectedRow = null, FSharpValueOption<int>? selectedActivity = null, SelectedActivityDetailsSubView? subView = null, FSharpValueOption<int>? selectedWbsNode = null) =>
-            new GanttViewState(options ?? v.filterGroupSortOptions, v.structureProcessor, v.selectedActivityDetailsManager, v.predsTableManager, v.succsTableManager, v.selectedWbsNodeDetailsManager, v.scheduleDetailsManager, tree ?? v.wbsActivityUnificationTree, v.wbsDrivingPathBufferPool, v.wbsDrivingPathRenderBuffers, showHistoryAnnotations ?? v.showHistoryAnnotations, showExceptionLines ?? v.showExceptionLines, v.expandAllCommand, v.collapseAllCommand, v.collapsedWbsRowIds, v.exportVM, selectedRow ?? v.selectedRow, selectedActivity ?? v.selectedActivity, subView ?? v.selectedActivitySubView, selectedWbsNode ?? v.selectedWbsNode);
+        internal static GanttViewState copyViewState(GanttViewState viewState, FilterGroupSortOptions options = null, GanttWbsActivityUnificationTree tree = null, bool? showHistoryAnnotations = null, bool? showExceptionLines = null, FSharpValueOption<int>? selectedRow = null, FSharpValueOption<int>? selectedActivity = null, SelectedActivityDetailsSubView? subView = null, FSharpValueOption<int>? selectedWbsNode = null) =>
+            new GanttViewState(options ?? viewState.filterGroupSortOptions, viewState.structureProcessor, viewState.selectedActivityDetailsManager, viewState.predsTableManager, viewState.succsTableManager, viewState.selectedWbsNodeDetailsManager, viewState.scheduleDetailsManager, tree ?? viewState.wbsActivityUnificationTree, viewState.wbsDrivingPathBufferPool, viewState.wbsDrivingPathRenderBuffers, showHistoryAnnotations ?? viewState.showHistoryAnnotations, showExceptionLines ?? viewState.showExceptionLines, viewState.expandAllCommand, viewState.collapseAllCommand, viewState.collapsedWbsRowIds, viewState.exportVM, selectedRow ?? viewState.selectedRow, selectedActivity ?? viewState.selectedActivity, subView ?? viewState.selectedActivitySubView, selectedWbsNode ?? viewState.selectedWbsNode);
 
         static string lower(bool value) => value ? "true" : "false";
 
@@ -82,7 +82,7 @@ namespace Da
         /// A stored setting of a dataset, or null.
         /// </summary>
         static string readSetting(DatabaseMetadata database, Guid datasetId, string name) =>
-            Database.tryReadDatasetSetting(database, datasetId, name) is { IsSome: true } v ? v.Value : null;
+            Database.tryReadDatasetSetting(database, datasetId, name) is { IsSome: true } stored ? stored.Value : null;
 
         // ---------------- what the Gantt reads of the analysis ----------------
 
@@ -1080,9 +1080,9 @@ namespace Da
                 foreach (var (ptr, fileName) in exportFiles(partitioned, p, exportStartOfPeriod, exportHalfStep, baseDate))
                 {
                     var state = scheduleAt(inputsOutputsCache, partitioned, ptr);
-                    var res = XerOutput.exportModifiedSchedule(token, snapshot.schedule.Project, Array.Empty<int>(), modifiedActs, baseDate, state.inputs, Path.Combine(directory, fileName));
-                    if (res.IsError)
-                        return FSharpValueOption<ExportError>.NewValueSome(ExportError.NewScheduleExportFailed(res.ErrorValue));
+                    var exportResult = XerOutput.exportModifiedSchedule(token, snapshot.schedule.Project, Array.Empty<int>(), modifiedActs, baseDate, state.inputs, Path.Combine(directory, fileName));
+                    if (exportResult.IsError)
+                        return FSharpValueOption<ExportError>.NewValueSome(ExportError.NewScheduleExportFailed(exportResult.ErrorValue));
                 }
                 reportProgressPercent.Invoke((p + 1) * 100 / periods.Length);
             }

@@ -251,9 +251,9 @@ namespace Da {
             /// is already present still returns a new wrapper with equal contents.
             /// </summary>
             public ReadOnlyHashSet<T> Add(T item) {
-                HashSet<T> inner = new HashSet<T>(this.inner);
-                _ = inner.Add(item);
-                return new ReadOnlyHashSet<T>(inner);
+                HashSet<T> copy = new HashSet<T>(this.inner);
+                _ = copy.Add(item);
+                return new ReadOnlyHashSet<T>(copy);
             }
 
             /// <summary>
@@ -261,9 +261,9 @@ namespace Da {
             /// equal copy.
             /// </summary>
             public ReadOnlyHashSet<T> Remove(T item) {
-                var inner = new HashSet<T>(this.inner);
-                _ = inner.Remove(item);
-                return new ReadOnlyHashSet<T>(inner);
+                var copy = new HashSet<T>(this.inner);
+                _ = copy.Remove(item);
+                return new ReadOnlyHashSet<T>(copy);
             }
 
             public bool Contains(T item) {
@@ -314,15 +314,15 @@ namespace Da {
                     return false;
                 }
 
-                bool res = true;
+                bool allFound = true;
                 foreach (var item in us)
                     if (them.Contains(item)) {
 
                     } else {
-                        res = false;
+                        allFound = false;
                     }
 
-                return res;
+                return allFound;
             }
         }
 
@@ -549,7 +549,7 @@ namespace Da {
             [System.Diagnostics.DebuggerNonUserCode]
             [System.Runtime.CompilerServices.SpecialName]
             internal object __DebugDisplay() {
-                Microsoft.FSharp.Core.FSharpFunc<BuiltInActivityFilter, string> clo =
+                Microsoft.FSharp.Core.FSharpFunc<BuiltInActivityFilter, string> formatter =
                     Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<
                         Microsoft.FSharp.Core.FSharpFunc<BuiltInActivityFilter, string>
                     >(
@@ -561,7 +561,7 @@ namespace Da {
                             string>
                         ("%+0.8A")
                     );
-                return clo.Invoke(this);
+                return formatter.Invoke(this);
             }
         }
 

@@ -143,27 +143,27 @@ namespace Da
           return 1;
 
         int thisTag = this.Tag;
-        int objTag = obj.Tag;
+        int otherTag = obj.Tag;
         // Tags are 0 or 1, so the subtraction yields -1 or 1 and cannot overflow.
-        if (thisTag != objTag)
-          return thisTag - objTag;
+        if (thisTag != otherTag)
+          return thisTag - otherTag;
 
         if (this is ActivityRow thisActivity)
         {
           // The tags matched and this is an ActivityRow, so obj is one too and the cast succeeds.
-          var objActivity = (ActivityRow)obj;
-          int itemComparison = thisActivity.item1.CompareTo(objActivity.item1);
+          var otherActivity = (ActivityRow)obj;
+          int itemComparison = thisActivity.item1.CompareTo(otherActivity.item1);
           if (itemComparison != 0)
             return itemComparison;
           // item2 is compared through the F# generic comparer, which orders ValueNone and
           // ValueSome values.
-          return thisActivity.item2.CompareTo((object)objActivity.item2, LanguagePrimitives.GenericComparer);
+          return thisActivity.item2.CompareTo((object)otherActivity.item2, LanguagePrimitives.GenericComparer);
         }
 
         // Both are WbsRow here because the tags matched and this is not an ActivityRow.
         var thisWbs = (WbsRow)this;
-        var objWbs = (WbsRow)obj;
-        return thisWbs.item.CompareTo(objWbs.item);
+        var otherWbs = (WbsRow)obj;
+        return thisWbs.item.CompareTo(otherWbs.item);
       }
 
       /// <summary>
@@ -183,22 +183,22 @@ namespace Da
           return 1;
 
         int thisTag = this.Tag;
-        int objTag = other.Tag;
-        if (thisTag != objTag)
-          return thisTag - objTag;
+        int otherTag = other.Tag;
+        if (thisTag != otherTag)
+          return thisTag - otherTag;
 
         if (this is ActivityRow thisActivity)
         {
-          var objActivity = (ActivityRow)other;
-          int itemComparison = thisActivity.item1.CompareTo(objActivity.item1);
+          var otherActivity = (ActivityRow)other;
+          int itemComparison = thisActivity.item1.CompareTo(otherActivity.item1);
           if (itemComparison != 0)
             return itemComparison;
-          return thisActivity.item2.CompareTo((object)objActivity.item2, comp);
+          return thisActivity.item2.CompareTo((object)otherActivity.item2, comp);
         }
 
         var thisWbs = (WbsRow)this;
-        var objWbs = (WbsRow)other;
-        return thisWbs.item.CompareTo(objWbs.item);
+        var otherWbs = (WbsRow)other;
+        return thisWbs.item.CompareTo(otherWbs.item);
       }
 
       /// <summary>
