@@ -17,7 +17,7 @@ namespace Da
     public static partial class Gantt
     {
         /// <summary>
-        /// A struct of two integers. One denoting the rowId of the wbs node in the gantt, and
+        /// A struct of two integers. One denoting the id of the row's wbs node, and
         /// the other denoting the activityId if the row is an activity
         /// </summary>
         public readonly struct ActivityOrWbsNode : IEquatable<ActivityOrWbsNode>, IStructuralEquatable, IComparable<ActivityOrWbsNode>, IComparable, IStructuralComparable
