@@ -868,18 +868,18 @@ namespace Da
                     controller.Update(FSharpValueOption<SelectedActivityInfoValues>.ValueNone, FSharpValueOption<SelectedActivityInfoTrends>.ValueNone);
                     return;
                 }
-                int a = actId.Value;
+                int activityId = actId.Value;
                 var now = scheduleAt(cache, partitioned, simPtr);
                 var start = scheduleAt(cache, partitioned, new SimulationPtr(simPtr.periodIdx, -1));
-                var act = now.inputs.activities.rawArrayUnsafe[a];
-                int totalFloat(CachedScheduleInputsAndOutputs s) => Math.Min(s.backwardPassOutput.actStartTotalFloats.rawArrayUnsafe[a], s.backwardPassOutput.actFinishTotalFloats.rawArrayUnsafe[a]);
+                var act = now.inputs.activities.rawArrayUnsafe[activityId];
+                int totalFloat(CachedScheduleInputsAndOutputs s) => Math.Min(s.backwardPassOutput.actStartTotalFloats.rawArrayUnsafe[activityId], s.backwardPassOutput.actFinishTotalFloats.rawArrayUnsafe[activityId]);
                 var preds = DrarotroHelpers.getActivityPredecessorRelationships(now.inputs, act).Length;
                 var succs = DrarotroHelpers.getActivitySuccessorRelationships(now.inputs, act).Length;
-                currentInfo = new SelectedActivityInfoValues(activityCode(partitioned, a), activityName(partitioned, now, a), wbsPath(partitioned, a), act.remainingDuration, act.actualStart, act.actualFinish,
-                    now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a], now.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a], totalFloat(now),
-                    now.backwardPassOutput.actStartIsWeaklyCritical.rawArrayUnsafe[a] || now.backwardPassOutput.actFinishIsWeaklyCritical.rawArrayUnsafe[a], preds, succs);
-                currentTrends = new SelectedActivityInfoTrends(now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a] - start.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[a],
-                    now.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a] - start.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[a], totalFloat(now) - totalFloat(start));
+                currentInfo = new SelectedActivityInfoValues(activityCode(partitioned, activityId), activityName(partitioned, now, activityId), wbsPath(partitioned, activityId), act.remainingDuration, act.actualStart, act.actualFinish,
+                    now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[activityId], now.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[activityId], totalFloat(now),
+                    now.backwardPassOutput.actStartIsWeaklyCritical.rawArrayUnsafe[activityId] || now.backwardPassOutput.actFinishIsWeaklyCritical.rawArrayUnsafe[activityId], preds, succs);
+                currentTrends = new SelectedActivityInfoTrends(now.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[activityId] - start.forwardPassOutput.actRemEarlyStarts.rawArrayUnsafe[activityId],
+                    now.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[activityId] - start.forwardPassOutput.actRemEarlyFinishes.rawArrayUnsafe[activityId], totalFloat(now) - totalFloat(start));
                 controller.Update(FSharpValueOption<SelectedActivityInfoValues>.NewValueSome(currentInfo), FSharpValueOption<SelectedActivityInfoTrends>.NewValueSome(currentTrends));
             }
         }
