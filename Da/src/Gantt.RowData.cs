@@ -5,7 +5,7 @@
  * GanttRowData that is an ActivityRow or a WbsRow. GanttRowData and RelationshipColumnKind compare
  * by case tag first and then by payload, so every value of an earlier case sorts before every
  * value of a later one. RelationshipsTableColumn names a relationships-table column by case and
- * column kind, and WbsNodeFullCode is a shared function object that projects a UnifiedWbsNode to
+ * column kind, and WbsNodeSelector is a shared function object that projects a UnifiedWbsNode to
  * its fullCode string.
  */
 using Microsoft.FSharp.Core;
@@ -444,10 +444,10 @@ namespace Da
     /// returns the node's fullCode field.
     /// </summary>
     [System.Serializable]
-    internal sealed class WbsNodeFullCode : FSharpFunc<Types.UnifiedWbsNode, string>
+    internal sealed class WbsNodeSelector : FSharpFunc<Types.UnifiedWbsNode, string>
     {
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal WbsNodeFullCode()
+      internal WbsNodeSelector()
       {
       }
 
@@ -459,7 +459,7 @@ namespace Da
       /// <summary>
       /// The class has no state, so this one shared instance serves every caller.
       /// </summary>
-      internal static readonly Gantt.WbsNodeFullCode Instance = new WbsNodeFullCode();
+      internal static readonly Gantt.WbsNodeSelector Instance = new WbsNodeSelector();
     }
 
     [System.Serializable]

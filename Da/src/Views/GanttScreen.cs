@@ -197,7 +197,7 @@ namespace Da.Views
             string Date(double minutes) => double.IsNaN(minutes) || minutes >= int.MaxValue ? "" : dataset.Partitioned.dataset.baseDate.AddMinutes(minutes).ToString("dd-MMM-yy HH:mm");
             Types.UnifiedWbsNode WbsNode => dataset.Partitioned.dataset.schedule.data.wbsNodes.rawArrayUnsafe[((Gantt.GanttRowData.WbsRow)Data).Item];
             /// <summary>An activity's code, a WBS node's full code.</summary>
-            public string Code => Data is Gantt.GanttRowData.ActivityRow activity ? dataset.Partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[activity.Item1] : Gantt.WbsNodeFullCode.Instance.Invoke(WbsNode);
+            public string Code => Data is Gantt.GanttRowData.ActivityRow activity ? dataset.Partitioned.dataset.schedule.data.network.activityCodes.rawArrayUnsafe[activity.Item1] : Gantt.WbsNodeSelector.Instance.Invoke(WbsNode);
             public string Name => Data is Gantt.GanttRowData.WbsRow ? dataset.Partitioned.dataset.schedule.data.wbsNodeNames.rawArrayUnsafe[WbsNode.nameId] : owner.ActivityName(((Gantt.GanttRowData.ActivityRow)Data).Item1);
             public string Start => Date(Geometry.start);
             public string Finish => Date(Geometry.finish);
