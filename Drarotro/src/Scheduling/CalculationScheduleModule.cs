@@ -103,7 +103,7 @@ namespace Drarotro.Scheduling
         activitySuspendResume.Add(actInputsId, new ValueTuple<int, int>(suspendMin, resumeMin));
       }
       Drarotro.ActivityConstraint activityConstraint = act.ActivityConstraint;
-      if (activityConstraint.Equals((object) Drarotro.ActivityConstraint.AsLateAsPossible, LanguagePrimitives.GenericEqualityComparer))
+      if (activityConstraint.Equals(Drarotro.ActivityConstraint.AsLateAsPossible, LanguagePrimitives.GenericEqualityComparer))
         topoSortedAlapActivityIds.Add(actInputsId);
     }
 
@@ -147,11 +147,11 @@ namespace Drarotro.Scheduling
 
       // Left over: the activities on cycles and those after them; peel off those with no
       // left-over successor until only the cycles (and what joins them) remain.
-      var left = new HashSet<int>(acts.Where(act => IsScheduled(schedule, act.Id) && predCounts[act.Id] > 0).Select(act => act.Id));
+      var leftOver = new HashSet<int>(acts.Where(act => IsScheduled(schedule, act.Id) && predCounts[act.Id] > 0).Select(act => act.Id));
       bool removed = true;
       while (removed)
-        removed = left.RemoveWhere(id => !schedule.Successors.rawArrayUnsafe[id].Any(rel => left.Contains(rel.SuccActId))) > 0;
-      throw new CreationFailedExn(CreationError.NewCycleDetected(left.OrderBy(id => id).Select(id => acts[id]).ToArray()));
+        removed = leftOver.RemoveWhere(id => !schedule.Successors.rawArrayUnsafe[id].Any(rel => leftOver.Contains(rel.SuccActId))) > 0;
+      throw new CreationFailedExn(CreationError.NewCycleDetected(leftOver.OrderBy(id => id).Select(id => acts[id]).ToArray()));
     }
 
     /// <summary>
@@ -559,7 +559,7 @@ namespace Drarotro.Scheduling
       {
         Exception exception = obj as Exception;
         if (exception != null)
-          return exception is CalculationScheduleModule.CreationFailedExn other && this.Data0.Equals((object) other.Data0, comp);
+          return exception is CalculationScheduleModule.CreationFailedExn other && this.Data0.Equals(other.Data0, comp);
         return false;
       }
 

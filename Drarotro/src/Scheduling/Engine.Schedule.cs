@@ -53,7 +53,7 @@ namespace Drarotro.Scheduling {
                         // The mask is int.MinValue, the sign bit. Only an activity with that bit
                         // set is processed; any other activity has its backward output reset by
                         // backwardPassClearActivityOutput.
-                        if (((activityInputs.exists_activityConstraint & -2147483648) != 0)) {
+                        if (((activityInputs.exists_activityConstraint & int.MinValue) != 0)) {
                             backwardPassProcessActivityP6RetainedLogic<T>(targetActivity, schedule, forwardOutput, output, activityInputs);
                         } else {
                             backwardPassClearActivityOutput<T>(schedule, activityInputs, output);
@@ -74,7 +74,7 @@ namespace Drarotro.Scheduling {
                         int activityId;
                         activityId = (schedule.topoSortedActivityIds[index]);
                         activityInputs = (activities.rawArrayUnsafe[activityId]);
-                        if (((activityInputs.exists_activityConstraint & -2147483648) != 0)) {
+                        if (((activityInputs.exists_activityConstraint & int.MinValue) != 0)) {
                             // Unlike the P6 step, the SDA step also receives the buffers, whether
                             // the impulse is Forward, and the pseudo-shifting ALAP set taken from
                             // impulseData.
@@ -106,7 +106,7 @@ namespace Drarotro.Scheduling {
             // NewActivity(7) gives ValueSome 7.
             if (target is Engine.BackwardPassTarget.Activity)
             {
-                Engine.BackwardPassTarget.Activity activity = (Engine.BackwardPassTarget.Activity)(object)target;
+                Engine.BackwardPassTarget.Activity activity = (Engine.BackwardPassTarget.Activity)target;
                 targetActivity = FSharpValueOption<int>.NewValueSome(activity.item);
             }
             else
@@ -544,7 +544,7 @@ namespace Drarotro.Scheduling {
             /// values are the same object.
             /// </summary>
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
-            internal static readonly BackwardPassTarget _unique_ProjectFinish = (BackwardPassTarget)new BackwardPassTarget._ProjectFinish();
+            internal static readonly BackwardPassTarget _unique_ProjectFinish = new BackwardPassTarget._ProjectFinish();
 
             /// <summary>
             /// The internal constructor keeps code outside the assembly from deriving further
@@ -576,7 +576,7 @@ namespace Drarotro.Scheduling {
 
             [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
             public static BackwardPassTarget NewActivity(int item) {
-                return (BackwardPassTarget)new BackwardPassTarget.Activity(item);
+                return new BackwardPassTarget.Activity(item);
             }
 
             /// <summary>Returns true if backwardPassTarget is Activity</summary>

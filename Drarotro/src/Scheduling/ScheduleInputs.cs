@@ -395,7 +395,7 @@ namespace Drarotro.Scheduling
             if (this != null)
             {
                 ScheduleInputs<TCalendarVersion> scheduleInputs = obj as ScheduleInputs<TCalendarVersion>;
-                if ((object)scheduleInputs != null)
+                if (scheduleInputs != null)
                 {
                     if (DataDateValue == scheduleInputs.DataDateValue)
                     {
@@ -443,9 +443,7 @@ namespace Drarotro.Scheduling
                                                                                                         {
                                                                                                             if (ActiveOffset == scheduleInputs.ActiveOffset)
                                                                                                             {
-                                                                                                                ForwardPassMode forwardPassMode = ForwardPassState;
-                                                                                                                ForwardPassMode other = scheduleInputs.ForwardPassState;
-                                                                                                                return forwardPassMode.Equals((object)other, comp);
+                                                                                                                return ForwardPassState.Equals(scheduleInputs.ForwardPassState, comp);
                                                                                                             }
                                                                                                             return false;
                                                                                                         }
@@ -611,7 +609,7 @@ namespace Drarotro.Scheduling
         public sealed override bool Equals(object obj)
         {
             ScheduleInputs<TCalendarVersion> scheduleInputs = obj as ScheduleInputs<TCalendarVersion>;
-            if ((object)scheduleInputs != null)
+            if (scheduleInputs != null)
             {
                 return Equals(scheduleInputs);
             }
