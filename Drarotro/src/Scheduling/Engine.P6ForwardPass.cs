@@ -1,12 +1,6 @@
-using System.Resources;
 using System;
 using System.Collections.Generic;
 using Microsoft.FSharp.Core;
-using Microsoft.FSharp.Collections;
-using Microsoft.FSharp.Control;
-using Microsoft.FSharp.Linq;
-using Microsoft.FSharp.Reflection;
-using Microsoft.FSharp.NativeInterop;
 using UtilFs.Collections;
 namespace Drarotro.Scheduling
 {
@@ -26,7 +20,6 @@ namespace Drarotro.Scheduling
             int successorDate;
             int minGap;
             int linkGap;
-            ValueTuple<int, int> newDates;
             projectFinish = output.projectFinish;
             remainingEarlyStarts = output.actRemEarlyStarts;
             remainingEarlyFinishes = output.actRemEarlyFinishes;
@@ -101,13 +94,12 @@ namespace Drarotro.Scheduling
                                 shiftedDates = new ValueTuple<int, int>(shiftedStart, (shiftedStart >= shiftedFinish) ? shiftedStart : shiftedFinish);
                                 break;
                         }
-                        newDates = shiftedDates;
-                        if (projectFinish < newDates.Item2)
+                        if (projectFinish < shiftedDates.Item2)
                         {
-                            projectFinish = newDates.Item2;
+                            projectFinish = shiftedDates.Item2;
                         }
-                        remainingEarlyStarts.rawArrayUnsafe[activity.id] = newDates.Item1;
-                        remainingEarlyFinishes.rawArrayUnsafe[activity.id] = newDates.Item2;
+                        remainingEarlyStarts.rawArrayUnsafe[activity.id] = shiftedDates.Item1;
+                        remainingEarlyFinishes.rawArrayUnsafe[activity.id] = shiftedDates.Item2;
                         if (isForwardImpulse)
                         {
                             pseudoShiftingActsOutput.Add(activity.id);

@@ -338,9 +338,9 @@ public static partial class Engine
       logicalStart = logicalStart < resumeDate ? resumeDate : logicalStart;
       hasRetainedStartPred = hasRetainedStartPred || resumeDate > inputDataDate;
     }
-    bool finishFlag = hasRetainedStartPred || hasRetainedFinishPred;
+    bool anyRetainedPred = hasRetainedStartPred || hasRetainedFinishPred;
     byte startBits = hasRetainedStartPred ? (byte) 2 : (byte) 0;
-    byte finishBits = finishFlag ? (byte) 1 : (byte) 0;
+    byte finishBits = anyRetainedPred ? (byte) 1 : (byte) 0;
     retAncestorFlags.rawArrayUnsafe[activity.id] = new ActivityRetainedAncestorFlags((byte) (startBits | finishBits));
     ValueTuple<int, int> result;
     switch ((activity.predsOffset_activityType & 7) - 1)

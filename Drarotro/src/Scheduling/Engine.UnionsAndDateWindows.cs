@@ -60,12 +60,12 @@ namespace Drarotro.Scheduling {
 				if (this is not null) {
 					if (obj is BackwardPassTarget that) {
 						bool 
-							isActivity1 = (this is Activity),
-							isActivity2 = (obj is Activity);
+							thisIsActivity = (this is Activity),
+							otherIsActivity = (obj is Activity);
 							
-						if (isActivity1 == isActivity2) {
+						if (thisIsActivity == otherIsActivity) {
 							#pragma warning disable IDE0150
-							return isActivity1
+							return thisIsActivity
 								? ((Activity)this).item == ((Activity)that).item
 								: true;
 							#pragma warning restore IDE0150
@@ -79,12 +79,12 @@ namespace Drarotro.Scheduling {
 				if (this is not null) {
 					if (obj is not null) {
 						bool 
-							isActivity1 = (this is Activity),
-							isActivity2 = (obj is Activity);
+							thisIsActivity = (this is Activity),
+							otherIsActivity = (obj is Activity);
 							
-						if (isActivity1 == isActivity2) {
+						if (thisIsActivity == otherIsActivity) {
 							#pragma warning disable IDE0150
-							return isActivity1
+							return thisIsActivity
 								? ((Activity)this).item == ((Activity)obj).item
 								: true;
 							#pragma warning restore IDE0150

@@ -207,7 +207,6 @@ namespace Drarotro.Scheduling
             int dataDate = output.inputDataDate;
             var relRemainingLag = schedule.remLags;
             var relDrivingDates = output.relDrivingDates;
-            var retainedFlagsArray = output.actRetainedAncestorFlags;
             var relDrivingDateIsActive = output.relDrivingDateIsActive;
             int i = activity.predsOffset_activityType >> 3;
             bool hasMorePreds = i >= 0;
