@@ -44,16 +44,11 @@ namespace Drarotro.Scheduling {
                 // the last index, as with an empty id array where index starts at -1.
                 if (index >= firstActive) {
                     do {
-                        ActivityInputs activityInputs;
-                        UtilFs.Collections.TypedIndexArray<ActivityInputs> activities;
-                        activities = (schedule.activities);
-                        int activityId;
-                        activityId = (schedule.topoSortedActivityIds[index]);
-                        activityInputs = (activities.rawArrayUnsafe[activityId]);
+                        ActivityInputs activityInputs = schedule.activities.rawArrayUnsafe[schedule.topoSortedActivityIds[index]];
                         // The mask is int.MinValue, the sign bit. Only an activity with that bit
                         // set is processed; any other activity has its backward output reset by
                         // backwardPassClearActivityOutput.
-                        if (((activityInputs.exists_activityConstraint & int.MinValue) != 0)) {
+                        if ((activityInputs.exists_activityConstraint & int.MinValue) != 0) {
                             backwardPassProcessActivityP6RetainedLogic<T>(targetActivity, schedule, forwardOutput, output, activityInputs);
                         } else {
                             backwardPassClearActivityOutput<T>(schedule, activityInputs, output);
@@ -68,13 +63,8 @@ namespace Drarotro.Scheduling {
                 firstActive = schedule.activeActivityOffset;
                 if (index >= firstActive) {
                     do {
-                        ActivityInputs activityInputs;
-                        UtilFs.Collections.TypedIndexArray<ActivityInputs> activities;
-                        activities = (schedule.activities);
-                        int activityId;
-                        activityId = (schedule.topoSortedActivityIds[index]);
-                        activityInputs = (activities.rawArrayUnsafe[activityId]);
-                        if (((activityInputs.exists_activityConstraint & int.MinValue) != 0)) {
+                        ActivityInputs activityInputs = schedule.activities.rawArrayUnsafe[schedule.topoSortedActivityIds[index]];
+                        if ((activityInputs.exists_activityConstraint & int.MinValue) != 0) {
                             // Unlike the P6 step, the SDA step also receives the buffers, whether
                             // the impulse is Forward, and the pseudo-shifting ALAP set taken from
                             // impulseData.
@@ -122,13 +112,10 @@ namespace Drarotro.Scheduling {
                     // past the end, nothing is visited.
                     if(firstActive<=index){
                         do{
-                            UtilFs.Collections.TypedIndexArray<ActivityInputs> activities=schedule.activities;
-                            Int32 activityId=schedule.topoSortedActivityIds[index];
-                            ActivityInputs activity=activities.rawArrayUnsafe[activityId];
-                            Int32 exists_activityConstraint=activity.exists_activityConstraint;
+                            ActivityInputs activity=schedule.activities.rawArrayUnsafe[schedule.topoSortedActivityIds[index]];
                             // Same sign-bit test as in BackwardPassByMode decides between
                             // processing and clearing.
-                            if((exists_activityConstraint&int.MinValue)!=0){
+                            if((activity.exists_activityConstraint&int.MinValue)!=0){
                                 backwardPassProcessActivityProgressOverride<T>(targetActivity,schedule,isForwardImpulse,impulseData.PseudoShiftingALAPActivities,forwardOutput,output,activity);
                             }else
                                 backwardPassClearActivityOutput<T>(schedule,activity,output);
@@ -147,13 +134,11 @@ namespace Drarotro.Scheduling {
                 return;
             {
                 bool[] floatDrivenFlags=output.actTotalFloatDrivenByProjectFinish.rawArrayUnsafe;
-                int start=schedule.activeActivityOffset;
-                UtilFs.Collections.TypedIndexArray<bool> floatDrivenArray=output.actTotalFloatDrivenByProjectFinish;
                 // Runs after all per-activity steps, so with an activity target no active activity
                 // reports float driven by the project finish. Example: an array of length 10 with
                 // offset 3 is set to false at positions 3 to 9, a count of 7; positions below the
                 // offset stay as they were.
-                ArrayModule.Fill<bool>(floatDrivenFlags, start, ((floatDrivenArray.rawArrayUnsafe.Length - schedule.activeActivityOffset)), false);
+                ArrayModule.Fill<bool>(floatDrivenFlags, schedule.activeActivityOffset, floatDrivenFlags.Length - schedule.activeActivityOffset, false);
             }
         }
         
