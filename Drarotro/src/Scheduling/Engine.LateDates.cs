@@ -9,20 +9,19 @@ namespace Drarotro.Scheduling;
 public static partial class Engine
 {
     internal static ValueTuple<InstantWithStability, InstantWithStability> ResolveOpenEndedDates(ActivityInputs activity, InstantWithStability logicalStart, InstantWithStability logicalFinish, ProcessedCalendar calendar, Unit unitVar) {
-        int knownInstant; int knownWorkingTime; InstantWithStability adjustedDate; InstantWithStability knownDate; ValueTuple<InstantWithStability, InstantWithStability> dates; InstantWithStability otherDate;
+        int knownInstant; int knownWorkingTime; InstantWithStability knownDate; ValueTuple<InstantWithStability, InstantWithStability> dates; InstantWithStability otherDate;
         if (logicalStart.IsMaxValue) {
             knownInstant = logicalFinish.Instant;
             knownWorkingTime = calendar.ToWorkingTime(knownInstant);
             if (logicalFinish.IsStable) {
-                if (calendar.ToRealTimeStartUnsafe(knownWorkingTime) == knownInstant) { adjustedDate = InstantWithStability.CreateNoMaxValue(knownInstant, true); }
-                else { adjustedDate = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinishUnsafe(knownWorkingTime), true); }
+                if (calendar.ToRealTimeStartUnsafe(knownWorkingTime) == knownInstant) { knownDate = InstantWithStability.CreateNoMaxValue(knownInstant, true); }
+                else { knownDate = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinishUnsafe(knownWorkingTime), true); }
             }
             else {
                 var calendarFinish = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinishUnsafe(knownWorkingTime), true);
-                if (LanguagePrimitives.HashCompare.GenericLessThanIntrinsic(logicalFinish, calendarFinish)) { adjustedDate = logicalFinish; }
-                else { adjustedDate = calendarFinish; }
+                if (LanguagePrimitives.HashCompare.GenericLessThanIntrinsic(logicalFinish, calendarFinish)) { knownDate = logicalFinish; }
+                else { knownDate = calendarFinish; }
             }
-            knownDate = adjustedDate;
             if (knownDate.IsStable) { otherDate = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeStart(knownWorkingTime - activity.remainingDuration), true); }
             else { otherDate = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinish(knownWorkingTime - activity.remainingDuration), false); }
             dates = new ValueTuple<InstantWithStability, InstantWithStability>(otherDate, knownDate);
@@ -31,11 +30,10 @@ public static partial class Engine
             knownInstant = logicalStart.Instant;
             knownWorkingTime = calendar.ToWorkingTime(knownInstant);
             if (logicalStart.IsStable) {
-                if (calendar.ToRealTimeStartUnsafe(knownWorkingTime) == knownInstant) { adjustedDate = InstantWithStability.CreateNoMaxValue(knownInstant, true); }
-                else { adjustedDate = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinishUnsafe(knownWorkingTime), false); }
+                if (calendar.ToRealTimeStartUnsafe(knownWorkingTime) == knownInstant) { knownDate = InstantWithStability.CreateNoMaxValue(knownInstant, true); }
+                else { knownDate = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinishUnsafe(knownWorkingTime), false); }
             }
-            else { adjustedDate = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinishUnsafe(knownWorkingTime), false); }
-            knownDate = adjustedDate;
+            else { knownDate = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinishUnsafe(knownWorkingTime), false); }
             if (knownDate.IsStable) { otherDate = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeStart(knownWorkingTime + activity.remainingDuration), true); }
             else { otherDate = InstantWithStability.CreateNoMaxValue(calendar.ToRealTimeFinish(knownWorkingTime + activity.remainingDuration), false); }
             dates = new ValueTuple<InstantWithStability, InstantWithStability>(knownDate, otherDate);
@@ -136,7 +134,6 @@ public static partial class Engine
         actRemFinishes.rawArrayUnsafe[id] = newFinish;
         if (isForwardImpulse) {
             pseudoShiftingActsOutput.Add(activity.id);
-            return;
         }
     }
 }

@@ -203,13 +203,13 @@ namespace Drarotro.Scheduling
             if (inputLogicalFinish <= int.MinValue)
                 if (activity.actualFinish < int.MaxValue)
                 {
-                    int start = activity.actualStart;
-                    int date = (dataDate < start) ? dataDate : start;
-                    start = ((inputLogicalStart < date) ? date : inputLogicalStart);
-                    date = activity.actualFinish;
-                    int cappedFinish = (dataDate < date) ? dataDate : date;
-                    date = ((inputLogicalStart < cappedFinish) ? cappedFinish : inputLogicalStart);
-                    return new ValueTuple<int, int>(start, date);
+                    int actualStart = activity.actualStart;
+                    int cappedStart = (dataDate < actualStart) ? dataDate : actualStart;
+                    int start = ((inputLogicalStart < cappedStart) ? cappedStart : inputLogicalStart);
+                    int actualFinish = activity.actualFinish;
+                    int cappedFinish = (dataDate < actualFinish) ? dataDate : actualFinish;
+                    int finish = ((inputLogicalStart < cappedFinish) ? cappedFinish : inputLogicalStart);
+                    return new ValueTuple<int, int>(start, finish);
                 }
                 else
                 {
