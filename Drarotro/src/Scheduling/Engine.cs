@@ -97,7 +97,7 @@ namespace Drarotro.Scheduling
             ScheduleInputs<T> schedule, ActivityInputs activity, RelationshipInputs predRelationship)
             {
                 var predActivity = schedule.activities[predRelationship.relatedId];
-                var remainingLag = schedule.lags[predRelationship.Id];
+                var lag = schedule.lags[predRelationship.Id];
                 var predCalendar = schedule.calendars[predActivity.calendarId];
 
                 var relType = predRelationship.RelType;
@@ -110,13 +110,13 @@ namespace Drarotro.Scheduling
                     else if (predActivity.actualFinish < Int32.MaxValue && predActivity.actualFinish <= schedule.dataDate)
                     {
                         // See similar code below in `computeLogicalDatesP6ProgressOverride`
-                        int remLag0 = remainingLag - predCalendar.GetWorkingMinutesBetween(
+                        int remLag = lag - predCalendar.GetWorkingMinutesBetween(
                             predActivity.actualFinish, schedule.dataDate);
-                        return remLag0 > 0 ? remLag0 : 0;
+                        return remLag > 0 ? remLag : 0;
                     }
                     else
                     {
-                        return remainingLag;
+                        return lag;
                     }
                 }
                 else if (relType == RelationshipType.StartToStart)
@@ -128,19 +128,19 @@ namespace Drarotro.Scheduling
                     else if (predActivity.actualStart < Int32.MaxValue && predActivity.actualStart <= schedule.dataDate)
                     {
                         // See similar code below in `computeLogicalDatesP6ProgressOverride`
-                        int remLag0 = remainingLag - predCalendar.GetWorkingMinutesBetween(
+                        int remLag = lag - predCalendar.GetWorkingMinutesBetween(
                             predActivity.actualStart, schedule.dataDate);
-                        return remLag0 > 0 ? remLag0 : 0;
+                        return remLag > 0 ? remLag : 0;
                     }
                     else
                     {
-                        return remainingLag;
+                        return lag;
                     }
                 }
                 else
                 {
                     return computeRemainingLag(schedule.dataDate, relType,
-                        true, remainingLag, predCalendar, predActivity.actualStart,
+                        true, lag, predCalendar, predActivity.actualStart,
                         predActivity.actualFinish, activity.actualFinish < Int32.MaxValue);
                 }
             }
@@ -151,7 +151,7 @@ namespace Drarotro.Scheduling
             ForwardPassOutput output, ActivityInputs activity, int logicalStart, int logicalFinish)
         {
             int minEarlyStart;
-            // NOTE: We don't actually store the logical early finishes;  see notes below in `scheduleEarlyDatesP6Like`.
+            // NOTE: We don't actually store the logical early finishes.
             switch ((activity.predsOffset_activityType & 7) - 1)
             {
                 // StartMilestone
