@@ -20,7 +20,7 @@ public static partial class Engine
     int logicalFinish = int.MinValue;
     int inputDataDate = output.inputDataDate;
     TypedIndexArray<int> relDrivingDates = output.relDrivingDates;
-    TypedIndexArray<ActivityRetainedAncestorFlags> retAncestorFlags = output.actRetainedAncestorFlags;
+    TypedIndexArray<ActivityRetainedAncestorFlags> actRetainedAncestorFlags = output.actRetainedAncestorFlags;
     TypedIndexArray<bool> relDrivingIsActive = output.relDrivingDateIsActive;
     bool hasMore = (activity.predsOffset_activityType >> 3) >= 0;
     int index = (activity.predsOffset_activityType >> 3);
@@ -125,7 +125,7 @@ public static partial class Engine
       int resumeDate = suspendResume.Item2;
       logicalStart = logicalStart < resumeDate ? resumeDate : logicalStart;
     }
-    retAncestorFlags.rawArrayUnsafe[activity.id] = retainedAncestorFlags;
+    actRetainedAncestorFlags.rawArrayUnsafe[activity.id] = retainedAncestorFlags;
     ValueTuple<int, int> result;
     switch ((activity.predsOffset_activityType & 7) - 1)
     {
@@ -152,7 +152,7 @@ public static partial class Engine
     int inputDataDate = output.inputDataDate;
     TypedIndexArray<int> remLags = schedule.remLags;
     TypedIndexArray<int> relDrivingDates = output.relDrivingDates;
-    TypedIndexArray<ActivityRetainedAncestorFlags> retAncestorFlags = output.actRetainedAncestorFlags;
+    TypedIndexArray<ActivityRetainedAncestorFlags> actRetainedAncestorFlags = output.actRetainedAncestorFlags;
     TypedIndexArray<bool> relDrivingIsActive = output.relDrivingDateIsActive;
     TypedIndexArray<int> actLogicalEarlyStarts = output.actLogicalEarlyStarts;
     bool hasMore = (activity.predsOffset_activityType >> 3) >= 0;
@@ -209,13 +209,13 @@ public static partial class Engine
               }
               else
                 drivingDate = shifted;
-              isActive = drivingDate > inputDataDate || retAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedFinishPred;
+              isActive = drivingDate > inputDataDate || actRetainedAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedFinishPred;
             }
           }
           else
           {
             drivingDate = predFinish;
-            isActive = pred.actualFinish >= int.MaxValue || retAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedFinishPred;
+            isActive = pred.actualFinish >= int.MaxValue || actRetainedAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedFinishPred;
           }
         }
         else if (relationshipType == RelationshipType.StartToStart && schedule.ignoreRetainedLogicForStartToStart && pred.actualStart < int.MaxValue)
@@ -259,7 +259,7 @@ public static partial class Engine
               else
                 shifted = applyLag(predLogicalStart, remLag, calendar);
               drivingDate = lagged < shifted ? shifted : lagged;
-              isActive = drivingDate > inputDataDate || retAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedStartPred;
+              isActive = drivingDate > inputDataDate || actRetainedAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedStartPred;
             }
             else if (pred.actualStart >= int.MaxValue)
             {
@@ -289,7 +289,7 @@ public static partial class Engine
               }
               else
                 drivingDate = shifted;
-              isActive = drivingDate > inputDataDate || retAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedStartPred;
+              isActive = drivingDate > inputDataDate || actRetainedAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedStartPred;
             }
           }
           else if (predInProgress)
@@ -298,12 +298,12 @@ public static partial class Engine
             int start = inputDataDate < actualStart ? inputDataDate : actualStart;
             int predLogicalStart = actLogicalEarlyStarts.rawArrayUnsafe[relatedId];
             drivingDate = start < predLogicalStart ? predLogicalStart : start;
-            isActive = retAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedStartPred;
+            isActive = actRetainedAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedStartPred;
           }
           else
           {
             drivingDate = predStart;
-            isActive = pred.actualStart >= int.MaxValue || retAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedStartPred;
+            isActive = pred.actualStart >= int.MaxValue || actRetainedAncestorFlags.rawArrayUnsafe[relatedId].HasRetainedStartPred;
           }
         }
         relDrivingDates.rawArrayUnsafe[relId] = drivingDate;
@@ -341,7 +341,7 @@ public static partial class Engine
     bool anyRetainedPred = hasRetainedStartPred || hasRetainedFinishPred;
     byte startBits = hasRetainedStartPred ? (byte) 2 : (byte) 0;
     byte finishBits = anyRetainedPred ? (byte) 1 : (byte) 0;
-    retAncestorFlags.rawArrayUnsafe[activity.id] = new ActivityRetainedAncestorFlags((byte) (startBits | finishBits));
+    actRetainedAncestorFlags.rawArrayUnsafe[activity.id] = new ActivityRetainedAncestorFlags((byte) (startBits | finishBits));
     ValueTuple<int, int> result;
     switch ((activity.predsOffset_activityType & 7) - 1)
     {

@@ -115,8 +115,8 @@ namespace Drarotro.Scheduling {
 
 			[Microsoft.FSharp.Core.CompilationMapping(SourceConstructFlags.UnionCase, 1)]
 			public static CriticalSetCalculationMode NewAnalyzeSetAdditionTime(
-				TypedIndexArray<bool> _activityWillBeShifting
-			) => new CriticalSetCalculationMode.AnalyzeSetAdditionTime(_activityWillBeShifting);
+				TypedIndexArray<bool> activityWillBeShifting
+			) => new CriticalSetCalculationMode.AnalyzeSetAdditionTime(activityWillBeShifting);
 
 			public bool IsNormal => this is _Normal;
 
@@ -136,8 +136,8 @@ namespace Drarotro.Scheduling {
 			public class AnalyzeSetAdditionTime : CriticalSetCalculationMode {
 				internal readonly TypedIndexArray<bool> _activityWillBeShifting;
 				internal AnalyzeSetAdditionTime(
-					TypedIndexArray<bool> _activityWillBeShifting
-				) => this._activityWillBeShifting = _activityWillBeShifting;
+					TypedIndexArray<bool> activityWillBeShifting
+				) => this._activityWillBeShifting = activityWillBeShifting;
 
 				/// <inheritdoc/>
 				public TypedIndexArray<bool> activityWillBeShifting => this._activityWillBeShifting;
@@ -181,12 +181,12 @@ namespace Drarotro.Scheduling {
 					int tag = 0;
 					
 					if (this is AnalyzeSetAdditionTime) {
-						var _this = (AnalyzeSetAdditionTime)this;
+						var thisCase = (AnalyzeSetAdditionTime)this;
 						tag = 1;
 						return -1640531527 + (
 							LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(
 								comparer,
-								(_this._activityWillBeShifting )
+								(thisCase._activityWillBeShifting )
 							) + ((tag << 6) + (tag >> 2))
 						);
 					} else return 0;
@@ -208,14 +208,14 @@ namespace Drarotro.Scheduling {
 						if (thisIsAnalyze == otherIsAnalyze) {
 							if (thisIsAnalyze) {
 								AnalyzeSetAdditionTime
-									_this = (AnalyzeSetAdditionTime)this,
-									_that = (AnalyzeSetAdditionTime)that;
+									thisCase = (AnalyzeSetAdditionTime)this,
+									otherCase = (AnalyzeSetAdditionTime)that;
 
 								return true
 								&& LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(
 									comparer,
-									_this._activityWillBeShifting,
-									_that._activityWillBeShifting
+									thisCase._activityWillBeShifting,
+									otherCase._activityWillBeShifting
 								)
 								;
 							} else return true;
@@ -235,13 +235,13 @@ namespace Drarotro.Scheduling {
 						if (thisIsAnalyze == otherIsAnalyze) {
 							if (thisIsAnalyze) {
 								AnalyzeSetAdditionTime
-									_this = (AnalyzeSetAdditionTime)this,
-									_obj = (AnalyzeSetAdditionTime)obj;
+									thisCase = (AnalyzeSetAdditionTime)this,
+									otherCase = (AnalyzeSetAdditionTime)obj;
 
 								return true
 								&& LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(
-									(_this._activityWillBeShifting ),
-									(_obj._activityWillBeShifting )
+									(thisCase._activityWillBeShifting ),
+									(otherCase._activityWillBeShifting )
 								)
 								;
 							} else return true;
