@@ -43,7 +43,7 @@ public static partial class Engine
     }
     internal static ValueTuple<InstantWithStability, InstantWithStability> ResolveZeroLengthDates(ActivityInputs activity, InstantWithStability logicalStart, InstantWithStability logicalFinish, ProcessedCalendar calendar, Unit unitVar) {
         InstantWithStability earlierDate; int earlierInstant; int earlierWorkingTime; InstantWithStability singleDate;
-        if ((activity.predsOffset_activityType & 7) == 2) {
+        if ((ActivityType)(activity.predsOffset_activityType & 7) == ActivityType.FinishMilestone) {
             if (LanguagePrimitives.HashCompare.GenericLessThanIntrinsic(logicalStart, logicalFinish)) { earlierDate = logicalStart; }
             else { earlierDate = logicalFinish; }
             earlierInstant = earlierDate.Instant;
@@ -59,7 +59,7 @@ public static partial class Engine
             singleDate = earlierDate;
             return new ValueTuple<InstantWithStability, InstantWithStability>(singleDate, singleDate);
         }
-        else if (activity.remainingDuration == 0 || (activity.predsOffset_activityType & 7) == 1) {
+        else if (activity.remainingDuration == 0 || (ActivityType)(activity.predsOffset_activityType & 7) == ActivityType.StartMilestone) {
             if (LanguagePrimitives.HashCompare.GenericLessThanIntrinsic(logicalStart, logicalFinish)) { earlierDate = logicalStart; }
             else { earlierDate = logicalFinish; }
             earlierInstant = earlierDate.Instant;

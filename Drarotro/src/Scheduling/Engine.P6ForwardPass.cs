@@ -27,7 +27,7 @@ namespace Drarotro.Scheduling
             for (int index = schedule.activeActivityOffset; index <= schedule.topoSortedActivityIds.Length - 1; index++)
             {
                 activity = schedule.activities.rawArrayUnsafe[schedule.topoSortedActivityIds[index]];
-                if ((activity.exists_activityConstraint & 7) == 5 && activity.actualStart == int.MaxValue)
+                if ((ActivityConstraintType)(activity.exists_activityConstraint & 7) == ActivityConstraintType.ExpectedFinish && activity.actualStart == int.MaxValue)
                 {
                     calendar = schedule.calendars.rawArrayUnsafe[activity.calendarId];
                     startGap = int.MaxValue;
