@@ -62,7 +62,6 @@ namespace Drarotro.Scheduling
       int calendarId = act.CalendarId;
       Drarotro.ActivityType actType = act.ActivityType;
       int predsOffsetAndType = (firstPredRelOffset << 3) + (int) actType;
-      int succsOffset = firstSuccRelOffset;
       int existsAndConstraint = 0;
       int remainingDuration;
       if (actualFinish >= int.MaxValue)
@@ -73,7 +72,7 @@ namespace Drarotro.Scheduling
       {
         remainingDuration = 0;
       }
-      ActivityInputs activityInputs = new ActivityInputs(actInputsId, calendarId, predsOffsetAndType, succsOffset, existsAndConstraint, remainingDuration, actualStart, actualFinish, 0);
+      ActivityInputs activityInputs = new ActivityInputs(actInputsId, calendarId, predsOffsetAndType, firstSuccRelOffset, existsAndConstraint, remainingDuration, actualStart, actualFinish, 0);
       int constraint = Drarotro.Helpers.mapActivityConstraint(baseDate, act.ActivityConstraint);
       activityInputs.exists_activityConstraint = int.MinValue | constraint;
       int flags;
@@ -102,8 +101,7 @@ namespace Drarotro.Scheduling
           resumeMin = int.MinValue;
         activitySuspendResume.Add(actInputsId, new ValueTuple<int, int>(suspendMin, resumeMin));
       }
-      Drarotro.ActivityConstraint activityConstraint = act.ActivityConstraint;
-      if (activityConstraint.Equals(Drarotro.ActivityConstraint.AsLateAsPossible, LanguagePrimitives.GenericEqualityComparer))
+      if (act.ActivityConstraint.Equals(Drarotro.ActivityConstraint.AsLateAsPossible, LanguagePrimitives.GenericEqualityComparer))
         topoSortedAlapActivityIds.Add(actInputsId);
     }
 
