@@ -18,7 +18,6 @@ namespace Drarotro.Scheduling
             Drarotro.RelationshipType relType;
             int startGap;
             int successorDate;
-            int minGap;
             int linkGap;
             projectFinish = output.projectFinish;
             remainingEarlyStarts = output.actRemEarlyStarts;
@@ -53,16 +52,14 @@ namespace Drarotro.Scheduling
                             {
                                 case Drarotro.RelationshipType.FinishToStart:
                                 case Drarotro.RelationshipType.FinishToFinish:
-                                    minGap = finishGap;
                                     linkGap = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDates.rawArrayUnsafe[relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431], successorDate);
 
-                                    finishGap = ((minGap < linkGap) ? minGap : linkGap);
+                                    finishGap = ((finishGap < linkGap) ? finishGap : linkGap);
                                     break;
                                 default:
-                                    minGap = startGap;
                                     linkGap = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDates.rawArrayUnsafe[relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431], successorDate);
 
-                                    startGap = ((minGap < linkGap) ? minGap : linkGap);
+                                    startGap = ((startGap < linkGap) ? startGap : linkGap);
                                     break;
                             }
                         }
