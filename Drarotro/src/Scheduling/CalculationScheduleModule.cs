@@ -198,11 +198,11 @@ namespace Drarotro.Scheduling
       var succLinks = new RelationshipInputs[rels.Length];
       void Pack(RelationshipInputs[] links, int offset, IEnumerable<Drarotro.Relationship> actRels, Func<Drarotro.Relationship, int> relatedScheduleId)
       {
-        Drarotro.Relationship[] list = actRels.Where(rel => IsScheduled(schedule, relatedScheduleId(rel))).ToArray();
-        for (int k = 0; k < list.Length; k++)
+        Drarotro.Relationship[] scheduledRels = actRels.Where(rel => IsScheduled(schedule, relatedScheduleId(rel))).ToArray();
+        for (int k = 0; k < scheduledRels.Length; k++)
           links[offset + k] = new RelationshipInputs(
-            RelationshipInputs.GetExistsIgnoredHasLagIsFinalRelTypeId(true, false, list[k].Lag != 0, k == list.Length - 1, list[k].RelType, relIds[list[k]]),
-            actScheduleIdToInputsId[relatedScheduleId(list[k])]);
+            RelationshipInputs.GetExistsIgnoredHasLagIsFinalRelTypeId(true, false, scheduledRels[k].Lag != 0, k == scheduledRels.Length - 1, scheduledRels[k].RelType, relIds[scheduledRels[k]]),
+            actScheduleIdToInputsId[relatedScheduleId(scheduledRels[k])]);
       }
       foreach (ActivityInputs activity in activities.rawArrayUnsafe)
       {
