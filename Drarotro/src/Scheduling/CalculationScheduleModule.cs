@@ -62,7 +62,6 @@ namespace Drarotro.Scheduling
       int calendarId = act.CalendarId;
       Drarotro.ActivityType actType = act.ActivityType;
       int predsOffsetAndType = (firstPredRelOffset << 3) + (int) actType;
-      int succsOffset = firstSuccRelOffset;
       int existsAndConstraint = 0;
       int remainingDuration;
       if (actualFinish >= int.MaxValue)
@@ -73,7 +72,7 @@ namespace Drarotro.Scheduling
       {
         remainingDuration = 0;
       }
-      ActivityInputs activityInputs = new ActivityInputs(actInputsId, calendarId, predsOffsetAndType, succsOffset, existsAndConstraint, remainingDuration, actualStart, actualFinish, 0);
+      ActivityInputs activityInputs = new ActivityInputs(actInputsId, calendarId, predsOffsetAndType, firstSuccRelOffset, existsAndConstraint, remainingDuration, actualStart, actualFinish, 0);
       int constraint = Drarotro.Helpers.mapActivityConstraint(baseDate, act.ActivityConstraint);
       activityInputs.exists_activityConstraint = int.MinValue | constraint;
       int flags;
@@ -102,8 +101,7 @@ namespace Drarotro.Scheduling
           resumeMin = int.MinValue;
         activitySuspendResume.Add(actInputsId, new ValueTuple<int, int>(suspendMin, resumeMin));
       }
-      Drarotro.ActivityConstraint activityConstraint = act.ActivityConstraint;
-      if (activityConstraint.Equals((object) Drarotro.ActivityConstraint.AsLateAsPossible, LanguagePrimitives.GenericEqualityComparer))
+      if (act.ActivityConstraint.Equals(Drarotro.ActivityConstraint.AsLateAsPossible, LanguagePrimitives.GenericEqualityComparer))
         topoSortedAlapActivityIds.Add(actInputsId);
     }
 
@@ -147,11 +145,11 @@ namespace Drarotro.Scheduling
 
       // Left over: the activities on cycles and those after them; peel off those with no
       // left-over successor until only the cycles (and what joins them) remain.
-      var left = new HashSet<int>(acts.Where(act => IsScheduled(schedule, act.Id) && predCounts[act.Id] > 0).Select(act => act.Id));
+      var leftOver = new HashSet<int>(acts.Where(act => IsScheduled(schedule, act.Id) && predCounts[act.Id] > 0).Select(act => act.Id));
       bool removed = true;
       while (removed)
-        removed = left.RemoveWhere(id => !schedule.Successors.rawArrayUnsafe[id].Any(rel => left.Contains(rel.SuccActId))) > 0;
-      throw new CreationFailedExn(CreationError.NewCycleDetected(left.OrderBy(id => id).Select(id => acts[id]).ToArray()));
+        removed = leftOver.RemoveWhere(id => !schedule.Successors.rawArrayUnsafe[id].Any(rel => leftOver.Contains(rel.SuccActId))) > 0;
+      throw new CreationFailedExn(CreationError.NewCycleDetected(leftOver.OrderBy(id => id).Select(id => acts[id]).ToArray()));
     }
 
     /// <summary>
@@ -200,11 +198,11 @@ namespace Drarotro.Scheduling
       var succLinks = new RelationshipInputs[rels.Length];
       void Pack(RelationshipInputs[] links, int offset, IEnumerable<Drarotro.Relationship> actRels, Func<Drarotro.Relationship, int> relatedScheduleId)
       {
-        Drarotro.Relationship[] list = actRels.Where(rel => IsScheduled(schedule, relatedScheduleId(rel))).ToArray();
-        for (int k = 0; k < list.Length; k++)
+        Drarotro.Relationship[] scheduledRels = actRels.Where(rel => IsScheduled(schedule, relatedScheduleId(rel))).ToArray();
+        for (int k = 0; k < scheduledRels.Length; k++)
           links[offset + k] = new RelationshipInputs(
-            RelationshipInputs.GetExistsIgnoredHasLagIsFinalRelTypeId(true, false, list[k].Lag != 0, k == list.Length - 1, list[k].RelType, relIds[list[k]]),
-            actScheduleIdToInputsId[relatedScheduleId(list[k])]);
+            RelationshipInputs.GetExistsIgnoredHasLagIsFinalRelTypeId(true, false, scheduledRels[k].Lag != 0, k == scheduledRels.Length - 1, scheduledRels[k].RelType, relIds[scheduledRels[k]]),
+            actScheduleIdToInputsId[relatedScheduleId(scheduledRels[k])]);
       }
       foreach (ActivityInputs activity in activities.rawArrayUnsafe)
       {
@@ -559,7 +557,7 @@ namespace Drarotro.Scheduling
       {
         Exception exception = obj as Exception;
         if (exception != null)
-          return exception is CalculationScheduleModule.CreationFailedExn other && this.Data0.Equals((object) other.Data0, comp);
+          return exception is CalculationScheduleModule.CreationFailedExn other && this.Data0.Equals(other.Data0, comp);
         return false;
       }
 

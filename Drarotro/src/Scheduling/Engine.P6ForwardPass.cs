@@ -1,12 +1,6 @@
-using System.Resources;
 using System;
 using System.Collections.Generic;
 using Microsoft.FSharp.Core;
-using Microsoft.FSharp.Collections;
-using Microsoft.FSharp.Control;
-using Microsoft.FSharp.Linq;
-using Microsoft.FSharp.Reflection;
-using Microsoft.FSharp.NativeInterop;
 using UtilFs.Collections;
 namespace Drarotro.Scheduling
 {
@@ -24,9 +18,7 @@ namespace Drarotro.Scheduling
             Drarotro.RelationshipType relType;
             int startGap;
             int successorDate;
-            int minGap;
             int linkGap;
-            ValueTuple<int, int> newDates;
             projectFinish = output.projectFinish;
             remainingEarlyStarts = output.actRemEarlyStarts;
             remainingEarlyFinishes = output.actRemEarlyFinishes;
@@ -34,7 +26,7 @@ namespace Drarotro.Scheduling
             for (int index = schedule.activeActivityOffset; index <= schedule.topoSortedActivityIds.Length - 1; index++)
             {
                 activity = schedule.activities.rawArrayUnsafe[schedule.topoSortedActivityIds[index]];
-                if ((activity.exists_activityConstraint & 7) == 5 && activity.actualStart == int.MaxValue)
+                if ((ActivityConstraintType)(activity.exists_activityConstraint & 7) == ActivityConstraintType.ExpectedFinish && activity.actualStart == int.MaxValue)
                 {
                     calendar = schedule.calendars.rawArrayUnsafe[activity.calendarId];
                     startGap = int.MaxValue;
@@ -60,16 +52,14 @@ namespace Drarotro.Scheduling
                             {
                                 case Drarotro.RelationshipType.FinishToStart:
                                 case Drarotro.RelationshipType.FinishToFinish:
-                                    minGap = finishGap;
                                     linkGap = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDates.rawArrayUnsafe[relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431], successorDate);
 
-                                    finishGap = ((minGap < linkGap) ? minGap : linkGap);
+                                    finishGap = ((finishGap < linkGap) ? finishGap : linkGap);
                                     break;
                                 default:
-                                    minGap = startGap;
                                     linkGap = calendar.GetWorkingMinutesBetweenForPotentialNegativeStart(relDrivingDates.rawArrayUnsafe[relationship.exists_ignored_hasLag_unused_isFinal_relType_id & 33554431], successorDate);
 
-                                    startGap = ((minGap < linkGap) ? minGap : linkGap);
+                                    startGap = ((startGap < linkGap) ? startGap : linkGap);
                                     break;
                             }
                         }
@@ -101,13 +91,12 @@ namespace Drarotro.Scheduling
                                 shiftedDates = new ValueTuple<int, int>(shiftedStart, (shiftedStart >= shiftedFinish) ? shiftedStart : shiftedFinish);
                                 break;
                         }
-                        newDates = shiftedDates;
-                        if (projectFinish < newDates.Item2)
+                        if (projectFinish < shiftedDates.Item2)
                         {
-                            projectFinish = newDates.Item2;
+                            projectFinish = shiftedDates.Item2;
                         }
-                        remainingEarlyStarts.rawArrayUnsafe[activity.id] = newDates.Item1;
-                        remainingEarlyFinishes.rawArrayUnsafe[activity.id] = newDates.Item2;
+                        remainingEarlyStarts.rawArrayUnsafe[activity.id] = shiftedDates.Item1;
+                        remainingEarlyFinishes.rawArrayUnsafe[activity.id] = shiftedDates.Item2;
                         if (isForwardImpulse)
                         {
                             pseudoShiftingActsOutput.Add(activity.id);
@@ -211,13 +200,13 @@ namespace Drarotro.Scheduling
             if (inputLogicalFinish <= int.MinValue)
                 if (activity.actualFinish < int.MaxValue)
                 {
-                    int start = activity.actualStart;
-                    int date = (dataDate < start) ? dataDate : start;
-                    start = ((inputLogicalStart < date) ? date : inputLogicalStart);
-                    date = activity.actualFinish;
-                    int cappedFinish = (dataDate < date) ? dataDate : date;
-                    date = ((inputLogicalStart < cappedFinish) ? cappedFinish : inputLogicalStart);
-                    return new ValueTuple<int, int>(start, date);
+                    int actualStart = activity.actualStart;
+                    int cappedStart = (dataDate < actualStart) ? dataDate : actualStart;
+                    int start = ((inputLogicalStart < cappedStart) ? cappedStart : inputLogicalStart);
+                    int actualFinish = activity.actualFinish;
+                    int cappedFinish = (dataDate < actualFinish) ? dataDate : actualFinish;
+                    int finish = ((inputLogicalStart < cappedFinish) ? cappedFinish : inputLogicalStart);
+                    return new ValueTuple<int, int>(start, finish);
                 }
                 else
                 {
