@@ -63,14 +63,14 @@ namespace Da
                 {
                     if (currentStep < 3)
                     {
-                        var (sortedList, numProjects) = await Task.Run(() => getSortedList(session.token, progress), session.token);
+                        var (sortedList, numProjects) = await Task.Run(() => scanMilestones(session.token, progress), session.token);
                         updateStep2MilestonesTable(numProjects, sortedList);
                         updateStep(3);
                     }
                     else
                     {
                         var (path, ids, dir, subDirs) = (exportPath, selectedActivityIds.ToArray(), xerDirectory, includeSubDirectories);
-                        var (sortedList, numProjects) = await Task.Run(() => getProcessXerDirsWork(session.token, progress, subDirs, path, ids, dir, dir), session.token);
+                        var (sortedList, numProjects) = await Task.Run(() => writeCatalog(session.token, progress, subDirs, path, ids, dir, dir), session.token);
                         updateStep2MilestonesTable(numProjects, sortedList);
                         updateSuccessMessage($"Catalog of {numProjects:N0} projects written to {path}");
                         if (autoOpen)

@@ -18,11 +18,11 @@ namespace Da
         public partial class ExportXerCatalogVM
         {
             /// <summary>
-            /// relativePaths holds each file's name; when isBaseDirActuallyDir (some file lies in a
-            /// subfolder) a file is named by its path relative to xerDirectoryDirectory instead.
+            /// fileNames holds each file's name; when hasSubfolderFiles (some file lies in a
+            /// subfolder) a file is named by its path relative to baseDirectory instead.
             /// The chosen ids' columns follow the order of the selected ids.
             /// </summary>
-            internal void exportWorkbook<TError>(CancellationToken token, bool isBaseDirActuallyDir, string[] relativePaths, string xerDirectoryDirectory,
+            internal void exportWorkbook<TError>(CancellationToken token, bool hasSubfolderFiles, string[] fileNames, string baseDirectory,
                 (string, FSharpResult<XerCatalogParser.FileCatalog, TError>)[] results, string exportPath)
             {
                 var ids = selectedActivityIds.ToArray();
@@ -41,7 +41,7 @@ namespace Da
                 {
                     token.ThrowIfCancellationRequested();
                     var (file, result) = results[i];
-                    var name = isBaseDirActuallyDir ? Path.ChangeExtension(Path.GetRelativePath(xerDirectoryDirectory, file), null) : relativePaths[i];
+                    var name = hasSubfolderFiles ? Path.ChangeExtension(Path.GetRelativePath(baseDirectory, file), null) : fileNames[i];
                     if (result.IsError)
                     {
                         failedRow++;

@@ -313,8 +313,7 @@ namespace Da
             {
                 get
                 {
-                    var provider = milestonesTableSearchProvider;
-                    return UtilFs.ValueOption.getOrElse<ISuperSearchBoxProvider>(null, provider);
+                    return UtilFs.ValueOption.getOrElse<ISuperSearchBoxProvider>(null, milestonesTableSearchProvider);
                 }
             }
 
@@ -466,7 +465,7 @@ namespace Da
                 }
             }
 
-            private (ActivityStringsSortedList, int) getSortedList(CancellationToken token, IProgress<int> progress)
+            private (ActivityStringsSortedList, int) scanMilestones(CancellationToken token, IProgress<int> progress)
             {
                 string[] files;
                 try
@@ -562,9 +561,9 @@ namespace Da
                 return (sortedList, numProjects);
             }
 
-            private (ActivityStringsSortedList, int) getProcessXerDirsWork(
+            private (ActivityStringsSortedList, int) writeCatalog(
                 CancellationToken token, IProgress<int> progress, bool includeSubDirectories, string exportPath,
-                string[] selectedActivityIds, string xerDirectory, string xerDirectoryDirectory)
+                string[] selectedActivityIds, string xerDirectory, string baseDirectory)
             {
                 string[] files;
                 try
@@ -672,28 +671,28 @@ namespace Da
                 var sortedList = collectedStringsSet.BuildSortedList(token, encoding, true);
                 progress.Report(90);
 
-                var isBaseDirActuallyDir = false;
-                var relativePaths = new string[results.Length];
-                for (var j = 0; j < relativePaths.Length; j++)
+                var hasSubfolderFiles = false;
+                var fileNames = new string[results.Length];
+                for (var j = 0; j < fileNames.Length; j++)
                 {
                     var xerPath = results[j].Item1;
                     string name;
                     try
                     {
                         var fileName = Path.GetFileNameWithoutExtension(xerPath);
-                        isBaseDirActuallyDir = isBaseDirActuallyDir
+                        hasSubfolderFiles = hasSubfolderFiles
                             || xerPath.Length - fileName.Length - ".xer".Length - 1 > xerDirectory.Length;
                         name = fileName;
                     }
                     catch (Exception)
                     {
-                        isBaseDirActuallyDir = true;
+                        hasSubfolderFiles = true;
                         name = xerPath;
                     }
-                    relativePaths[j] = name;
+                    fileNames[j] = name;
                 }
 
-                exportWorkbook<XerCatalogParser.ParseFileCatalogError>(token, isBaseDirActuallyDir, relativePaths, xerDirectoryDirectory, results, exportPath);
+                exportWorkbook<XerCatalogParser.ParseFileCatalogError>(token, hasSubfolderFiles, fileNames, baseDirectory, results, exportPath);
                 progress.Report(99);
 
                 return (sortedList, numProjects);
