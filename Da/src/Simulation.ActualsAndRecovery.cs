@@ -22,7 +22,7 @@ namespace Da
         {
             startingEarlyActivities.Clear();
             finishingEarlyActivities.Clear();
-            bool hasActuals = ((startingActivities.Count > 0) ? true : (finishingActivities.Count > 0));
+            bool hasActuals = startingActivities.Count > 0 || finishingActivities.Count > 0;
             if (hasActuals)
             {
                 Simulation.applyIntervalActuals(scheduleInputs, forwardPassOutput, actDailyOutOfSequenceProgress, startingActivities, finishingActivities, startingEarlyActivities, finishingEarlyActivities, intervalFinish, null);
@@ -38,7 +38,7 @@ namespace Da
             {
                 measuresOosProgress = false;
             }
-            Dictionary<int, int>.Enumerator enumerator;
+            Dictionary<int, int>.Enumerator progressEnumerator;
             KeyValuePair<int, int> progressEntry;
             TypedIndexArray<Drarotro.Scheduling.ActivityInputs> activities;
             int newTargetFinish;
@@ -49,12 +49,12 @@ namespace Da
             int workingTimeDelta;
             if (measuresOosProgress)
             {
-                enumerator = actDailyOutOfSequenceProgress.GetEnumerator();
+                progressEnumerator = actDailyOutOfSequenceProgress.GetEnumerator();
                 try
                 {
-                    while (enumerator.MoveNext())
+                    while (progressEnumerator.MoveNext())
                     {
-                        progressEntry = enumerator.Current;
+                        progressEntry = progressEnumerator.Current;
                         activities = scheduleInputs.activities;
                         actId = progressEntry.Key;
                         activity = activities.rawArrayUnsafe[actId];
@@ -82,7 +82,7 @@ namespace Da
                 }
                 finally
                 {
-                    enumerator.Dispose();
+                    progressEnumerator.Dispose();
                 }
 
                 actDailyOutOfSequenceProgress.Clear();
@@ -95,15 +95,15 @@ namespace Da
                 newTargetFinish = getTargetFinish.Invoke(forwardPassOutput);
                 earlyActuals.Clear();
                 oosProgresses.Clear();
-                HashSet<ValueTuple<int, int>>.Enumerator setEnumerator = startingEarlyActivities.GetEnumerator();
-                ValueTuple<int, int> pair;
+                HashSet<ValueTuple<int, int>>.Enumerator earlyActivityEnumerator = startingEarlyActivities.GetEnumerator();
+                ValueTuple<int, int> earlyActivity;
                 try
                 {
-                    while (setEnumerator.MoveNext())
+                    while (earlyActivityEnumerator.MoveNext())
                     {
-                        pair = setEnumerator.Current;
-                        forecast = pair.Item2;
-                        actId = pair.Item1;
+                        earlyActivity = earlyActivityEnumerator.Current;
+                        forecast = earlyActivity.Item2;
+                        actId = earlyActivity.Item1;
                         activities = scheduleInputs.activities;
                         activity = activities.rawArrayUnsafe[actId];
                         if ((activity.predsOffset_activityType & 7) != 2)
@@ -175,9 +175,9 @@ namespace Da
                                 }
                             }
 
-                            TypedIndexArray<ProcessedCalendar> calendar = scheduleInputs.calendars;
+                            TypedIndexArray<ProcessedCalendar> calendars = scheduleInputs.calendars;
                             int calendarId = activity.calendarId;
-                            ProcessedCalendar processedCalendar = calendar.rawArrayUnsafe[calendarId];
+                            ProcessedCalendar processedCalendar = calendars.rawArrayUnsafe[calendarId];
                             workingTimeDelta = processedCalendar.GetWorkingMinutesBetweenUnsafe(intervalFinish, forecast);
                             earlyActuals.Add(new Simulation.EarlyActual(actId, forecast, workingTimeDelta, isStart: true, wasInFinishEarlyPassAfterStall: false, wasCritical));
                         }
@@ -185,18 +185,18 @@ namespace Da
                 }
                 finally
                 {
-                    setEnumerator.Dispose();
+                    earlyActivityEnumerator.Dispose();
                 }
 
-                setEnumerator = finishingEarlyActivities.GetEnumerator();
+                earlyActivityEnumerator = finishingEarlyActivities.GetEnumerator();
                 bool wasInFinishEarlyPassAfterStall;
                 try
                 {
-                    while (setEnumerator.MoveNext())
+                    while (earlyActivityEnumerator.MoveNext())
                     {
-                        pair = setEnumerator.Current;
-                        forecast = pair.Item2;
-                        actId = pair.Item1;
+                        earlyActivity = earlyActivityEnumerator.Current;
+                        forecast = earlyActivity.Item2;
+                        actId = earlyActivity.Item1;
                         activities = scheduleInputs.activities;
                         activity = activities.rawArrayUnsafe[actId];
                         if ((activity.predsOffset_activityType & 7) != 1)
@@ -212,9 +212,9 @@ namespace Da
                                 wasCritical = false;
                             }
 
-                            TypedIndexArray<ProcessedCalendar> calendar = scheduleInputs.calendars;
+                            TypedIndexArray<ProcessedCalendar> calendars = scheduleInputs.calendars;
                             int calendarId = activity.calendarId;
-                            ProcessedCalendar processedCalendar = calendar.rawArrayUnsafe[calendarId];
+                            ProcessedCalendar processedCalendar = calendars.rawArrayUnsafe[calendarId];
                             workingTimeDelta = processedCalendar.GetWorkingMinutesBetweenUnsafe(intervalFinish, forecast);
                             wasInFinishEarlyPassAfterStall = !actMinRemainingBeforeStall.ContainsKey(actId);
                             earlyActuals.Add(new Simulation.EarlyActual(actId, forecast, workingTimeDelta, isStart: false, wasInFinishEarlyPassAfterStall, wasCritical));
@@ -223,15 +223,15 @@ namespace Da
                 }
                 finally
                 {
-                    setEnumerator.Dispose();
+                    earlyActivityEnumerator.Dispose();
                 }
 
-                List<ValueTuple<int, int>>.Enumerator enumerator2 = actOosProgressRecoveryBuffer.GetEnumerator();
+                List<ValueTuple<int, int>>.Enumerator recoveryEnumerator = actOosProgressRecoveryBuffer.GetEnumerator();
                 try
                 {
-                    while (enumerator2.MoveNext())
+                    while (recoveryEnumerator.MoveNext())
                     {
-                        ValueTuple<int, int> oosRecovery = enumerator2.Current;
+                        ValueTuple<int, int> oosRecovery = recoveryEnumerator.Current;
                         int progress = oosRecovery.Item2;
                         actId = oosRecovery.Item1;
                         bool wasCritical;
@@ -250,7 +250,7 @@ namespace Da
                 }
                 finally
                 {
-                    enumerator2.Dispose();
+                    recoveryEnumerator.Dispose();
                 }
 
                 Simulation.SimulationEvent simulationEvent;
@@ -289,7 +289,7 @@ namespace Da
                         pathsFound = getDrivingPaths(scheduleInputs, backwardPassOutputB.contents);
                         cachedId = tryGetCachedDrivingPathsId(drivingPaths, pathsFound, scheduleInputs);
                         int pathsId;
-                        if (cachedId.Tag == 0)
+                        if (cachedId.IsNone)
                         {
                             int newPathsId = drivingPaths.Count;
                             drivingPaths.Add(pathsFound);
@@ -310,16 +310,14 @@ namespace Da
                 backwardPassOutputA.contents = backwardPassOutputB.contents;
                 backwardPassOutputB.contents = swap;
                 currTargetFinish.contents = newTargetFinish;
-                List<int>.Enumerator enumerator4 = startingActivities.GetEnumerator();
+                List<int>.Enumerator actEnumerator = startingActivities.GetEnumerator();
                 try
                 {
-                    while (enumerator4.MoveNext())
+                    while (actEnumerator.MoveNext())
                     {
-                        int startingActId = enumerator4.Current;
+                        int startingActId = actEnumerator.Current;
                         TypedIndexArray<int> finishRemainingDurations = diff.after.remainingDurations;
                         int finishRemaining = finishRemainingDurations.rawArrayUnsafe[startingActId];
-                        Dictionary<int, int> dictionary = actMinRemainingBeforeStall;
-                        int key = startingActId;
                         activities = scheduleInputs.activities;
                         int remainingDelta = activities.rawArrayUnsafe[startingActId].remainingDuration - finishRemaining;
                         int minRemaining;
@@ -332,20 +330,20 @@ namespace Da
                             minRemaining = 0;
                         }
 
-                        dictionary.Add(key, minRemaining);
+                        actMinRemainingBeforeStall.Add(startingActId, minRemaining);
                     }
                 }
                 finally
                 {
-                    enumerator4.Dispose();
+                    actEnumerator.Dispose();
                 }
 
-                enumerator4 = finishingActivities.GetEnumerator();
+                actEnumerator = finishingActivities.GetEnumerator();
                 try
                 {
-                    while (enumerator4.MoveNext())
+                    while (actEnumerator.MoveNext())
                     {
-                        int finishingActId = enumerator4.Current;
+                        int finishingActId = actEnumerator.Current;
                         if (!actMinRemainingBeforeStall.Remove(finishingActId) && !diff.finishedWithoutStart.Contains(finishingActId))
                         {
                             throw new Exception("finishing act wasn't in actMinRemainingBeforeStall");
@@ -354,7 +352,7 @@ namespace Da
                 }
                 finally
                 {
-                    enumerator4.Dispose();
+                    actEnumerator.Dispose();
                 }
             }
         }

@@ -129,8 +129,8 @@ namespace Da {
                         } else if (remEarlyStart > intervalStart) {
                             if (actInputs.actualStart < int.MaxValue && !(actInputs.actualFinish < int.MaxValue) && actMinRemainingBeforeStall[i] > 0)
                                 outOfSequenceExecutingActivities.Add(i);
-                            ActShiftingStatus isShiftingStore = actIsShifting.rawArrayUnsafe[i];
-                            if ((isShiftingStore.payload & 6) == 0 || pseudoShiftingALAPActs.Contains(i)) {
+                            ActShiftingStatus shiftingStatus = actIsShifting.rawArrayUnsafe[i];
+                            if ((shiftingStatus.payload & 6) == 0 || pseudoShiftingALAPActs.Contains(i)) {
                                 nextFutureRemStart.contents = Math.Min(nextFutureRemStart.contents, remEarlyStart);
                             }
                         }
@@ -141,9 +141,9 @@ namespace Da {
                 int nextFinishJump = (impulseData.minUntilNextFinishJump == int.MaxValue) ? int.MaxValue : (intervalStart + impulseData.minUntilNextFinishJump);
                 int nextOosUnknownActual = (upcomingActualStarts.Count > 0) ? upcomingActualStarts.Peek().instant : int.MaxValue;
                 int nextOosUnknownFinish = (upcomingActualFinishes.Count > 0) ? upcomingActualFinishes.Peek().instant : int.MaxValue;
-                int normalExec = normallyExecutingActivities.Select(act => actMinRemainingBeforeStall[act]).Aggregate(int.MaxValue, Math.Min);
-                int oosExec = outOfSequenceExecutingActivities.Select(act => actMinRemainingBeforeStall[act]).Aggregate(int.MaxValue, Math.Min);
-                int minRemainingBeforeStall = Math.Min(normalExec, oosExec);
+                int normalMinRemaining = normallyExecutingActivities.Select(act => actMinRemainingBeforeStall[act]).Aggregate(int.MaxValue, Math.Min);
+                int oosMinRemaining = outOfSequenceExecutingActivities.Select(act => actMinRemainingBeforeStall[act]).Aggregate(int.MaxValue, Math.Min);
+                int minRemainingBeforeStall = Math.Min(normalMinRemaining, oosMinRemaining);
                 int nextCandidateMinRemEnd = (minRemainingBeforeStall == int.MaxValue) ? int.MaxValue : (intervalStart + minRemainingBeforeStall);
                 isCriticalShiftingActivity.contents = false;
                 TypedIndexArray<int> startTotalFloats = backwardPassOutputA.contents.actStartTotalFloats;
@@ -152,8 +152,8 @@ namespace Da {
                 for (int i = 0; i < actIsShifting.rawArrayUnsafe.Length && searching; i++) {
                     ActivityInputs actInputs = scheduleInputs.activities.rawArrayUnsafe[i];
                     if ((finishTotalFloats.rawArrayUnsafe[i] <= 0 && actInputs.actualFinish >= int.MaxValue) || (startTotalFloats.rawArrayUnsafe[i] <= 0 && actInputs.actualStart >= int.MaxValue)) {
-                        ActShiftingStatus isShiftingStore = actIsShifting.rawArrayUnsafe[i];
-                        if ((isShiftingStore.payload & 6) != 0 && !pseudoShiftingALAPActs.Contains(i)) {
+                        ActShiftingStatus shiftingStatus = actIsShifting.rawArrayUnsafe[i];
+                        if ((shiftingStatus.payload & 6) != 0 && !pseudoShiftingALAPActs.Contains(i)) {
                             isCriticalShiftingActivity.contents = true;
                             searching = false;
                         }
@@ -278,15 +278,15 @@ namespace Da {
                 if (!areDrivingPathsEquivalent(backwardPassOutputA.contents, backwardPassOutputB.contents, scheduleInputs)) {
                     int[] pathsFound = getDrivingPaths(scheduleInputs, backwardPassOutputB.contents);
                     FSharpValueOption<int> cachedId = tryGetCachedDrivingPathsId(drivingPaths, pathsFound, scheduleInputs);
-                    int driving;
+                    int newDrivingPaths;
                     if (cachedId.IsSome) {
-                        driving = cachedId.Value;
+                        newDrivingPaths = cachedId.Value;
                     } else {
-                        driving = drivingPaths.Count;
+                        newDrivingPaths = drivingPaths.Count;
                         drivingPaths.Add(pathsFound);
                     }
                     drivingPathsSequence.Add(createDrivingPathsInterval(currDrivingPaths.contents, currDrivingPathsFirstEvtIdx.contents, intervalEvent.idx - 1));
-                    currDrivingPaths.contents = driving;
+                    currDrivingPaths.contents = newDrivingPaths;
                     currDrivingPathsFirstEvtIdx.contents = intervalEvent.idx;
                 }
                 swap = backwardPassOutputA.contents;
@@ -329,19 +329,19 @@ namespace Da {
                     Engine.schedule(parameters.target, scheduleInputs, engineBuffers, forwardPassOutput, backwardPassOutputB.contents);
                     updateMaxProjectFinish(maxProjectFinish, forwardPassOutput);
                     int newTargetFinish = getTargetFinish.Invoke(forwardPassOutput);
-                    bool newDriving = !areDrivingPathsEquivalent(backwardPassOutputA.contents, backwardPassOutputB.contents, scheduleInputs);
-                    if (newDriving) {
+                    bool drivingPathsChanged = !areDrivingPathsEquivalent(backwardPassOutputA.contents, backwardPassOutputB.contents, scheduleInputs);
+                    if (drivingPathsChanged) {
                         int[] pathsFound = getDrivingPaths(scheduleInputs, backwardPassOutputB.contents);
                         FSharpValueOption<int> cachedId = tryGetCachedDrivingPathsId(drivingPaths, pathsFound, scheduleInputs);
-                        int driving;
+                        int newDrivingPaths;
                         if (cachedId.IsSome) {
-                            driving = cachedId.Value;
+                            newDrivingPaths = cachedId.Value;
                         } else {
-                            driving = drivingPaths.Count;
+                            newDrivingPaths = drivingPaths.Count;
                             drivingPaths.Add(pathsFound);
                         }
                         drivingPathsSequence.Add(createDrivingPathsInterval(currDrivingPaths.contents, currDrivingPathsFirstEvtIdx.contents, events.Count - 1));
-                        currDrivingPaths.contents = driving;
+                        currDrivingPaths.contents = newDrivingPaths;
                         currDrivingPathsFirstEvtIdx.contents = events.Count;
                     }
                     if (newTargetFinish > currTargetFinish.contents) {
@@ -374,7 +374,7 @@ namespace Da {
 
                         if (startJumps.Count > 0)
                             events.Add(new SimulationEvent(events.Count, intervalFinish, intervalFinish, newTargetFinish - currTargetFinish.contents, SimulationEventDetail.NewStartJumps(startJumps.ToArray())));
-                    } else if (newDriving) {
+                    } else if (drivingPathsChanged) {
                         events.Add(new SimulationEvent(events.Count, intervalFinish, intervalFinish, 0, SimulationEventDetail.NewStartJumps(Array.Empty<StartJump>())));
                     }
                     swap = backwardPassOutputA.contents;
