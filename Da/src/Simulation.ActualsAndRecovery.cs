@@ -175,10 +175,7 @@ namespace Da
                                 }
                             }
 
-                            TypedIndexArray<ProcessedCalendar> calendars = scheduleInputs.calendars;
-                            int calendarId = activity.calendarId;
-                            ProcessedCalendar processedCalendar = calendars.rawArrayUnsafe[calendarId];
-                            workingTimeDelta = processedCalendar.GetWorkingMinutesBetweenUnsafe(intervalFinish, forecast);
+                            workingTimeDelta = scheduleInputs.calendars.rawArrayUnsafe[activity.calendarId].GetWorkingMinutesBetweenUnsafe(intervalFinish, forecast);
                             earlyActuals.Add(new Simulation.EarlyActual(actId, forecast, workingTimeDelta, isStart: true, wasInFinishEarlyPassAfterStall: false, wasCritical));
                         }
                     }
@@ -204,18 +201,14 @@ namespace Da
                             bool wasCritical;
                             if (newTargetFinish < currTargetFinish.contents)
                             {
-                                TypedIndexArray<bool> actFinishIsWeaklyCritical = backwardPassOutputA.contents.actFinishIsWeaklyCritical;
-                                wasCritical = actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
+                                wasCritical = backwardPassOutputA.contents.actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
                             }
                             else
                             {
                                 wasCritical = false;
                             }
 
-                            TypedIndexArray<ProcessedCalendar> calendars = scheduleInputs.calendars;
-                            int calendarId = activity.calendarId;
-                            ProcessedCalendar processedCalendar = calendars.rawArrayUnsafe[calendarId];
-                            workingTimeDelta = processedCalendar.GetWorkingMinutesBetweenUnsafe(intervalFinish, forecast);
+                            workingTimeDelta = scheduleInputs.calendars.rawArrayUnsafe[activity.calendarId].GetWorkingMinutesBetweenUnsafe(intervalFinish, forecast);
                             wasInFinishEarlyPassAfterStall = !actMinRemainingBeforeStall.ContainsKey(actId);
                             earlyActuals.Add(new Simulation.EarlyActual(actId, forecast, workingTimeDelta, isStart: false, wasInFinishEarlyPassAfterStall, wasCritical));
                         }
@@ -237,8 +230,7 @@ namespace Da
                         bool wasCritical;
                         if (newTargetFinish < currTargetFinish.contents)
                         {
-                            TypedIndexArray<bool> actFinishIsWeaklyCritical = backwardPassOutputA.contents.actFinishIsWeaklyCritical;
-                            wasCritical = actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
+                            wasCritical = backwardPassOutputA.contents.actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
                         }
                         else
                         {

@@ -257,17 +257,17 @@ namespace Da
 				DrivingPathsInterval currInterval = sequence[i];
 				int currPathsIndex = currInterval.pathsIdx;
 				int[] currPaths = paths.rawArrayUnsafe[currPathsIndex];
-				FSharpValueOption<int> start = currInterval.firstEvent;
-				FSharpValueOption<int> finish = currInterval.lastEvent;
+				FSharpValueOption<int> firstEventIdx = currInterval.firstEvent;
+				FSharpValueOption<int> lastEventIdx = currInterval.lastEvent;
 
 				int intervalStart;
 				int intervalFinish;
 				bool isLastInterval;
-				if (start.IsNone)
+				if (firstEventIdx.IsNone)
 				{
-					if (finish.IsSome)
+					if (lastEventIdx.IsSome)
 					{
-						int finishIndex = finish.Value;
+						int finishIndex = lastEventIdx.Value;
 						isLastInterval = false;
 						for (int j = 0; j <= finishIndex; j++)
 						{
@@ -288,14 +288,14 @@ namespace Da
 						isLastInterval = true;
 					}
 				}
-				else if (finish.IsNone)
+				else if (lastEventIdx.IsNone)
 				{
 					throw new Exception("impossible");
 				}
 				else
 				{
-					int startIndex = start.Value;
-					int finishIndex = finish.Value;
+					int startIndex = firstEventIdx.Value;
+					int finishIndex = lastEventIdx.Value;
 					SimulationEvent startEvent = events.rawArrayUnsafe[startIndex];
 					if (startEvent.detail.Tag == 3)
 					{

@@ -712,11 +712,11 @@ namespace Da
                 this.idBuffer = idBuffer;
             }
 
-            ValueTask<(IEnumerable<int>, int, SuperSearchProvidedHandleTypes, string, TId)> ISuperSearchBoxProvider.GetFilteredInHandles<TId>(string searchText, TId operationId)
+            ValueTask<(IEnumerable<int>, int, SuperSearchProvidedHandleTypes, string, TOperationId)> ISuperSearchBoxProvider.GetFilteredInHandles<TOperationId>(string searchText, TOperationId operationId)
             {
                 idBuffer.Clear();
                 vm.searchMilestonesTable(sortedStringsList, idBuffer, searchText);
-                return ValueTask.FromResult<(IEnumerable<int>, int, SuperSearchProvidedHandleTypes, string, TId)>(
+                return ValueTask.FromResult<(IEnumerable<int>, int, SuperSearchProvidedHandleTypes, string, TOperationId)>(
                     (idBuffer, idBuffer.Count, SuperSearchProvidedHandleTypes.Milestones, searchText, operationId));
             }
         }
