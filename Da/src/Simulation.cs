@@ -1,3 +1,9 @@
+/*
+ * The simulation's helpers: the cache of distinct driving paths and whether two backward passes
+ * drive the target alike; the comparison and merging of event sequences; the driving paths'
+ * intervals as the timeline shows them (postprocessPathsSequence); and the actual starts and
+ * finishes applied to the inputs at an interval's end (applyIntervalActuals).
+ */
 using System;
 using System.Collections.Generic;
 using Microsoft.FSharp.Core;

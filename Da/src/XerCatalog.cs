@@ -1,3 +1,9 @@
+/*
+ * The XER catalog wizard's view-model (ExportXerCatalogVM): its state and bound properties, the
+ * scan of a folder's XER files for the milestones to pick from (scanMilestones) and the scan that
+ * writes the catalog of the picked ones (writeCatalog); the milestone table's search provider, the
+ * export path's browse command, and each command's link to the view-model.
+ */
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
