@@ -121,21 +121,21 @@ namespace Da
 			BackwardPassOutput currBackwardPass,
 			ScheduleInputs<TCalendarVersion> currInputs)
 		{
-			TypedIndexArray<bool> prevBackwardPass_actStartIsWeaklyCritical = prevBackwardPass.actStartIsWeaklyCritical;
-			TypedIndexArray<bool> prevBackwardPass_actFinishIsWeaklyCritical = prevBackwardPass.actFinishIsWeaklyCritical;
-			TypedIndexArray<bool> currBackwardPass_actStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
-			TypedIndexArray<bool> currBackwardPass_actFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
+			TypedIndexArray<bool> prevStartIsWeaklyCritical = prevBackwardPass.actStartIsWeaklyCritical;
+			TypedIndexArray<bool> prevFinishIsWeaklyCritical = prevBackwardPass.actFinishIsWeaklyCritical;
+			TypedIndexArray<bool> currStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
+			TypedIndexArray<bool> currFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
 
 			TypedIndexArray<ActivityInputs> activities = currInputs.activities;
 			int i = 0;
 			bool result = true;
-			while (result && i < prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe.Length)
+			while (result && i < prevStartIsWeaklyCritical.rawArrayUnsafe.Length)
 			{
 				int actId = i;
 
 				// compare driving paths
-				bool prevIsDriving = prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || prevBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
-				bool currIsDriving = currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
+				bool prevIsDriving = prevStartIsWeaklyCritical.rawArrayUnsafe[actId] || prevFinishIsWeaklyCritical.rawArrayUnsafe[actId];
+				bool currIsDriving = currStartIsWeaklyCritical.rawArrayUnsafe[actId] || currFinishIsWeaklyCritical.rawArrayUnsafe[actId];
 				if (prevIsDriving != currIsDriving)
 				{
 					ActivityInputs activity = activities.rawArrayUnsafe[actId];
@@ -153,20 +153,20 @@ namespace Da
 			BackwardPassOutput currBackwardPass,
 			ScheduleInputs<TCalendarVersion> currInputs)
 		{
-			TypedIndexArray<bool> currBackwardPass_actStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
-			TypedIndexArray<bool> currBackwardPass_actFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
+			TypedIndexArray<bool> currStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
+			TypedIndexArray<bool> currFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
 
 			TypedIndexArray<ActivityInputs> activities = currInputs.activities;
 			int i = 0;
 			bool result = true;
-			while (result && i < currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe.Length)
+			while (result && i < currStartIsWeaklyCritical.rawArrayUnsafe.Length)
 			{
 				int actId = i;
 				ActivityInputs activity = activities.rawArrayUnsafe[actId];
 
 				// compare driving paths
 				bool prevIsDriving = prevDrivingPaths.Contains(actId);
-				bool currIsDriving = (currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId]) && (activity.exists_activityConstraint & int.MinValue) != 0;
+				bool currIsDriving = (currStartIsWeaklyCritical.rawArrayUnsafe[actId] || currFinishIsWeaklyCritical.rawArrayUnsafe[actId]) && (activity.exists_activityConstraint & int.MinValue) != 0;
 				if (prevIsDriving != currIsDriving)
 				{
 					result = prevIsDriving && activity.actualFinish < int.MaxValue;
