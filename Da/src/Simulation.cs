@@ -362,8 +362,7 @@ namespace Da
 
 			DrivingPathsInterval lastInterval = sequence[sequence.Length - 1];
 			SimulationEvent lastEvent = events.rawArrayUnsafe[events.rawArrayUnsafe.Length - 1];
-			var finalInterval = new PostprocessedDrivingPathsInterval(lastInterval.pathsIdx, lastInterval.firstEvent, lastInterval.lastEvent, currIntervalFinish, lastEvent.finish, currIsLastInterval);
-			intervals.Add(finalInterval);
+			intervals.Add(new PostprocessedDrivingPathsInterval(lastInterval.pathsIdx, lastInterval.firstEvent, lastInterval.lastEvent, currIntervalFinish, lastEvent.finish, currIsLastInterval));
 
 			return intervals.ToArray();
 		}
