@@ -1,3 +1,9 @@
+/*
+ * The simulation's helpers: the cache of distinct driving paths and whether two backward passes
+ * drive the target alike; the comparison and merging of event sequences; the driving paths'
+ * intervals as the timeline shows them (postprocessPathsSequence); and the actual starts and
+ * finishes applied to the inputs at an interval's end (applyIntervalActuals).
+ */
 using System;
 using System.Collections.Generic;
 using Microsoft.FSharp.Core;
@@ -115,21 +121,21 @@ namespace Da
 			BackwardPassOutput currBackwardPass,
 			ScheduleInputs<TCalendarVersion> currInputs)
 		{
-			TypedIndexArray<bool> prevBackwardPass_actStartIsWeaklyCritical = prevBackwardPass.actStartIsWeaklyCritical;
-			TypedIndexArray<bool> prevBackwardPass_actFinishIsWeaklyCritical = prevBackwardPass.actFinishIsWeaklyCritical;
-			TypedIndexArray<bool> currBackwardPass_actStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
-			TypedIndexArray<bool> currBackwardPass_actFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
+			TypedIndexArray<bool> prevStartIsWeaklyCritical = prevBackwardPass.actStartIsWeaklyCritical;
+			TypedIndexArray<bool> prevFinishIsWeaklyCritical = prevBackwardPass.actFinishIsWeaklyCritical;
+			TypedIndexArray<bool> currStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
+			TypedIndexArray<bool> currFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
 
 			TypedIndexArray<ActivityInputs> activities = currInputs.activities;
 			int i = 0;
 			bool result = true;
-			while (result && i < prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe.Length)
+			while (result && i < prevStartIsWeaklyCritical.rawArrayUnsafe.Length)
 			{
 				int actId = i;
 
 				// compare driving paths
-				bool prevIsDriving = prevBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || prevBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
-				bool currIsDriving = currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId];
+				bool prevIsDriving = prevStartIsWeaklyCritical.rawArrayUnsafe[actId] || prevFinishIsWeaklyCritical.rawArrayUnsafe[actId];
+				bool currIsDriving = currStartIsWeaklyCritical.rawArrayUnsafe[actId] || currFinishIsWeaklyCritical.rawArrayUnsafe[actId];
 				if (prevIsDriving != currIsDriving)
 				{
 					ActivityInputs activity = activities.rawArrayUnsafe[actId];
@@ -147,20 +153,20 @@ namespace Da
 			BackwardPassOutput currBackwardPass,
 			ScheduleInputs<TCalendarVersion> currInputs)
 		{
-			TypedIndexArray<bool> currBackwardPass_actStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
-			TypedIndexArray<bool> currBackwardPass_actFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
+			TypedIndexArray<bool> currStartIsWeaklyCritical = currBackwardPass.actStartIsWeaklyCritical;
+			TypedIndexArray<bool> currFinishIsWeaklyCritical = currBackwardPass.actFinishIsWeaklyCritical;
 
 			TypedIndexArray<ActivityInputs> activities = currInputs.activities;
 			int i = 0;
 			bool result = true;
-			while (result && i < currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe.Length)
+			while (result && i < currStartIsWeaklyCritical.rawArrayUnsafe.Length)
 			{
 				int actId = i;
 				ActivityInputs activity = activities.rawArrayUnsafe[actId];
 
 				// compare driving paths
 				bool prevIsDriving = prevDrivingPaths.Contains(actId);
-				bool currIsDriving = (currBackwardPass_actStartIsWeaklyCritical.rawArrayUnsafe[actId] || currBackwardPass_actFinishIsWeaklyCritical.rawArrayUnsafe[actId]) && (activity.exists_activityConstraint & int.MinValue) != 0;
+				bool currIsDriving = (currStartIsWeaklyCritical.rawArrayUnsafe[actId] || currFinishIsWeaklyCritical.rawArrayUnsafe[actId]) && (activity.exists_activityConstraint & int.MinValue) != 0;
 				if (prevIsDriving != currIsDriving)
 				{
 					result = prevIsDriving && activity.actualFinish < int.MaxValue;
@@ -257,17 +263,17 @@ namespace Da
 				DrivingPathsInterval currInterval = sequence[i];
 				int currPathsIndex = currInterval.pathsIdx;
 				int[] currPaths = paths.rawArrayUnsafe[currPathsIndex];
-				FSharpValueOption<int> start = currInterval.firstEvent;
-				FSharpValueOption<int> finish = currInterval.lastEvent;
+				FSharpValueOption<int> firstEventIdx = currInterval.firstEvent;
+				FSharpValueOption<int> lastEventIdx = currInterval.lastEvent;
 
 				int intervalStart;
 				int intervalFinish;
 				bool isLastInterval;
-				if (start.IsNone)
+				if (firstEventIdx.IsNone)
 				{
-					if (finish.IsSome)
+					if (lastEventIdx.IsSome)
 					{
-						int finishIndex = finish.Value;
+						int finishIndex = lastEventIdx.Value;
 						isLastInterval = false;
 						for (int j = 0; j <= finishIndex; j++)
 						{
@@ -288,14 +294,14 @@ namespace Da
 						isLastInterval = true;
 					}
 				}
-				else if (finish.IsNone)
+				else if (lastEventIdx.IsNone)
 				{
 					throw new Exception("impossible");
 				}
 				else
 				{
-					int startIndex = start.Value;
-					int finishIndex = finish.Value;
+					int startIndex = firstEventIdx.Value;
+					int finishIndex = lastEventIdx.Value;
 					SimulationEvent startEvent = events.rawArrayUnsafe[startIndex];
 					if (startEvent.detail.Tag == 3)
 					{
@@ -356,8 +362,7 @@ namespace Da
 
 			DrivingPathsInterval lastInterval = sequence[sequence.Length - 1];
 			SimulationEvent lastEvent = events.rawArrayUnsafe[events.rawArrayUnsafe.Length - 1];
-			var finalInterval = new PostprocessedDrivingPathsInterval(lastInterval.pathsIdx, lastInterval.firstEvent, lastInterval.lastEvent, currIntervalFinish, lastEvent.finish, currIsLastInterval);
-			intervals.Add(finalInterval);
+			intervals.Add(new PostprocessedDrivingPathsInterval(lastInterval.pathsIdx, lastInterval.firstEvent, lastInterval.lastEvent, currIntervalFinish, lastEvent.finish, currIsLastInterval));
 
 			return intervals.ToArray();
 		}

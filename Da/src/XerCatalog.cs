@@ -1,3 +1,9 @@
+/*
+ * The XER catalog wizard's view-model (ExportXerCatalogVM): its state and bound properties, the
+ * scan of a folder's XER files for the milestones to pick from (scanMilestones) and the scan that
+ * writes the catalog of the picked ones (writeCatalog); the milestone table's search provider, the
+ * export path's browse command, and each command's link to the view-model.
+ */
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -313,8 +319,7 @@ namespace Da
             {
                 get
                 {
-                    var provider = milestonesTableSearchProvider;
-                    return UtilFs.ValueOption.getOrElse<ISuperSearchBoxProvider>(null, provider);
+                    return UtilFs.ValueOption.getOrElse<ISuperSearchBoxProvider>(null, milestonesTableSearchProvider);
                 }
             }
 
@@ -466,7 +471,7 @@ namespace Da
                 }
             }
 
-            private (ActivityStringsSortedList, int) getSortedList(CancellationToken token, IProgress<int> progress)
+            private (ActivityStringsSortedList, int) scanMilestones(CancellationToken token, IProgress<int> progress)
             {
                 string[] files;
                 try
@@ -562,9 +567,9 @@ namespace Da
                 return (sortedList, numProjects);
             }
 
-            private (ActivityStringsSortedList, int) getProcessXerDirsWork(
+            private (ActivityStringsSortedList, int) writeCatalog(
                 CancellationToken token, IProgress<int> progress, bool includeSubDirectories, string exportPath,
-                string[] selectedActivityIds, string xerDirectory, string xerDirectoryDirectory)
+                string[] selectedActivityIds, string xerDirectory, string baseDirectory)
             {
                 string[] files;
                 try
@@ -672,28 +677,28 @@ namespace Da
                 var sortedList = collectedStringsSet.BuildSortedList(token, encoding, true);
                 progress.Report(90);
 
-                var isBaseDirActuallyDir = false;
-                var relativePaths = new string[results.Length];
-                for (var j = 0; j < relativePaths.Length; j++)
+                var hasSubfolderFiles = false;
+                var fileNames = new string[results.Length];
+                for (var j = 0; j < fileNames.Length; j++)
                 {
                     var xerPath = results[j].Item1;
                     string name;
                     try
                     {
                         var fileName = Path.GetFileNameWithoutExtension(xerPath);
-                        isBaseDirActuallyDir = isBaseDirActuallyDir
+                        hasSubfolderFiles = hasSubfolderFiles
                             || xerPath.Length - fileName.Length - ".xer".Length - 1 > xerDirectory.Length;
                         name = fileName;
                     }
                     catch (Exception)
                     {
-                        isBaseDirActuallyDir = true;
+                        hasSubfolderFiles = true;
                         name = xerPath;
                     }
-                    relativePaths[j] = name;
+                    fileNames[j] = name;
                 }
 
-                exportWorkbook<XerCatalogParser.ParseFileCatalogError>(token, isBaseDirActuallyDir, relativePaths, xerDirectoryDirectory, results, exportPath);
+                exportWorkbook<XerCatalogParser.ParseFileCatalogError>(token, hasSubfolderFiles, fileNames, baseDirectory, results, exportPath);
                 progress.Report(99);
 
                 return (sortedList, numProjects);
@@ -713,11 +718,11 @@ namespace Da
                 this.idBuffer = idBuffer;
             }
 
-            ValueTask<(IEnumerable<int>, int, SuperSearchProvidedHandleTypes, string, TId)> ISuperSearchBoxProvider.GetFilteredInHandles<TId>(string searchText, TId operationId)
+            ValueTask<(IEnumerable<int>, int, SuperSearchProvidedHandleTypes, string, TOperationId)> ISuperSearchBoxProvider.GetFilteredInHandles<TOperationId>(string searchText, TOperationId operationId)
             {
                 idBuffer.Clear();
                 vm.searchMilestonesTable(sortedStringsList, idBuffer, searchText);
-                return ValueTask.FromResult<(IEnumerable<int>, int, SuperSearchProvidedHandleTypes, string, TId)>(
+                return ValueTask.FromResult<(IEnumerable<int>, int, SuperSearchProvidedHandleTypes, string, TOperationId)>(
                     (idBuffer, idBuffer.Count, SuperSearchProvidedHandleTypes.Milestones, searchText, operationId));
             }
         }
