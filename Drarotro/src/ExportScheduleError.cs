@@ -253,9 +253,9 @@ public static partial class XerOutput
         }
         public sealed override bool Equals(object? obj)
         {
-            if (obj is ExportScheduleError v)
+            if (obj is ExportScheduleError other)
             {
-                return Equals(v);
+                return Equals(other);
             }
             else
                 return false;

@@ -53,9 +53,9 @@ public static partial class XerOutput
                 {
                     if (other is ExportScheduleErrorException)
                     {
-                        var x = Data0;
-                        var y = ((ExportScheduleErrorException)other).Data0;
-                        return x.Equals(y, comp);
+                        var thisError = Data0;
+                        var otherError = ((ExportScheduleErrorException)other).Data0;
+                        return thisError.Equals(otherError, comp);
                     }
                     else
                         return false;
@@ -87,9 +87,9 @@ public static partial class XerOutput
         }
         public override bool Equals(object? obj)
         {
-            if (obj is Exception v)
+            if (obj is Exception exception)
             {
-                return Equals(v);
+                return Equals(exception);
             }
             else
                 return false;

@@ -781,13 +781,13 @@ namespace Drarotro
             }
             public int CompareTo(CatalogLastActivityInfo obj)
             {
-                int result;
+                int xerIdOrder;
                 int thisId = XerIdValue;
                 int otherId = obj.XerIdValue;
-                result = ((thisId > otherId) ? 1 : 0) - ((thisId < otherId) ? 1 : 0);
-                if (result >= 0)
+                xerIdOrder = ((thisId > otherId) ? 1 : 0) - ((thisId < otherId) ? 1 : 0);
+                if (xerIdOrder >= 0)
                 {
-                    if (result <= 0)
+                    if (xerIdOrder <= 0)
                     {
                         int actIdOrder = string.CompareOrdinal(ActIdValue, obj.ActIdValue);
                         if (actIdOrder >= 0)
@@ -809,9 +809,9 @@ namespace Drarotro
                         }
                         return actIdOrder;
                     }
-                    return result;
+                    return xerIdOrder;
                 }
-                return result;
+                return xerIdOrder;
             }
             public int CompareTo(object obj)
             {
@@ -819,26 +819,26 @@ namespace Drarotro
             }
             public int CompareTo(object obj, IComparer comp)
             {
-                CatalogLastActivityInfo catalogLastActivityInfo = (CatalogLastActivityInfo)obj;
-                int result;
+                CatalogLastActivityInfo other = (CatalogLastActivityInfo)obj;
+                int xerIdOrder;
                 int thisId = XerIdValue;
-                int otherId = catalogLastActivityInfo.XerIdValue;
-                result = ((thisId > otherId) ? 1 : 0) - ((thisId < otherId) ? 1 : 0);
-                if (result >= 0)
+                int otherId = other.XerIdValue;
+                xerIdOrder = ((thisId > otherId) ? 1 : 0) - ((thisId < otherId) ? 1 : 0);
+                if (xerIdOrder >= 0)
                 {
-                    if (result <= 0)
+                    if (xerIdOrder <= 0)
                     {
-                        int actIdOrder = string.CompareOrdinal(ActIdValue, catalogLastActivityInfo.ActIdValue);
+                        int actIdOrder = string.CompareOrdinal(ActIdValue, other.ActIdValue);
                         if (actIdOrder >= 0)
                         {
                             if (actIdOrder <= 0)
                             {
-                                int actNameOrder = string.CompareOrdinal(ActNameValue, catalogLastActivityInfo.ActNameValue);
+                                int actNameOrder = string.CompareOrdinal(ActNameValue, other.ActNameValue);
                                 if (actNameOrder >= 0)
                                 {
                                     if (actNameOrder <= 0)
                                     {
-                                        return DateTime.Compare(DateValue, catalogLastActivityInfo.DateValue);
+                                        return DateTime.Compare(DateValue, other.DateValue);
                                     }
                                     return actNameOrder;
                                 }
@@ -848,9 +848,9 @@ namespace Drarotro
                         }
                         return actIdOrder;
                     }
-                    return result;
+                    return xerIdOrder;
                 }
-                return result;
+                return xerIdOrder;
             }
             public int GetHashCode(IEqualityComparer comp)
             {
@@ -888,14 +888,14 @@ namespace Drarotro
             {
                 if (obj is CatalogLastActivityInfo)
                 {
-                    CatalogLastActivityInfo catalogLastActivityInfo = (CatalogLastActivityInfo)obj;
-                    if (XerIdValue == catalogLastActivityInfo.XerIdValue)
+                    CatalogLastActivityInfo other = (CatalogLastActivityInfo)obj;
+                    if (XerIdValue == other.XerIdValue)
                     {
-                        if (string.Equals(ActIdValue, catalogLastActivityInfo.ActIdValue))
+                        if (string.Equals(ActIdValue, other.ActIdValue))
                         {
-                            if (string.Equals(ActNameValue, catalogLastActivityInfo.ActNameValue))
+                            if (string.Equals(ActNameValue, other.ActNameValue))
                             {
-                                return DateTime.Equals(DateValue, catalogLastActivityInfo.DateValue);
+                                return DateTime.Equals(DateValue, other.DateValue);
                             }
                             return false;
                         }
@@ -1000,16 +1000,16 @@ namespace Drarotro
             }
             public int CompareTo(object obj, IComparer comp)
             {
-                LastActivitiesError lastActivitiesError = (LastActivitiesError)obj;
+                LastActivitiesError other = (LastActivitiesError)obj;
                 if (this != null)
                 {
-                    if (lastActivitiesError != null)
+                    if (other != null)
                     {
                         return 0;
                     }
                     return 1;
                 }
-                if (lastActivitiesError != null)
+                if (other != null)
                 {
                     return -1;
                 }
@@ -1057,9 +1057,9 @@ namespace Drarotro
             }
             public sealed override bool Equals(object obj)
             {
-                if (obj is LastActivitiesError lastActivitiesError)
+                if (obj is LastActivitiesError other)
                 {
-                    return Equals(lastActivitiesError);
+                    return Equals(other);
                 }
                 return false;
             }
@@ -1193,11 +1193,11 @@ namespace Drarotro
             }
             public int CompareTo(ExternalProjectInfo obj)
             {
-                int result;
-                result = string.CompareOrdinal(ProjectIdValue, obj.ProjectIdValue);
-                if (result >= 0)
+                int projIdOrder;
+                projIdOrder = string.CompareOrdinal(ProjectIdValue, obj.ProjectIdValue);
+                if (projIdOrder >= 0)
                 {
-                    if (result <= 0)
+                    if (projIdOrder <= 0)
                     {
                         int stubOrder = (ProjectIsStubValue ? 1 : 0) - (obj.ProjectIsStubValue ? 1 : 0);
                         if (stubOrder >= 0)
@@ -1212,9 +1212,9 @@ namespace Drarotro
                         }
                         return stubOrder;
                     }
-                    return result;
+                    return projIdOrder;
                 }
-                return result;
+                return projIdOrder;
             }
             public int CompareTo(object obj)
             {
@@ -1222,29 +1222,29 @@ namespace Drarotro
             }
             public int CompareTo(object obj, IComparer comp)
             {
-                ExternalProjectInfo externalProjectInfo = (ExternalProjectInfo)obj;
-                int result;
-                result = string.CompareOrdinal(ProjectIdValue, externalProjectInfo.ProjectIdValue);
-                if (result >= 0)
+                ExternalProjectInfo other = (ExternalProjectInfo)obj;
+                int projIdOrder;
+                projIdOrder = string.CompareOrdinal(ProjectIdValue, other.ProjectIdValue);
+                if (projIdOrder >= 0)
                 {
-                    if (result <= 0)
+                    if (projIdOrder <= 0)
                     {
-                        int stubOrder = (ProjectIsStubValue ? 1 : 0) - (externalProjectInfo.ProjectIsStubValue ? 1 : 0);
+                        int stubOrder = (ProjectIsStubValue ? 1 : 0) - (other.ProjectIsStubValue ? 1 : 0);
                         if (stubOrder >= 0)
                         {
                             if (stubOrder <= 0)
                             {
                                 int thisCount = NumExternalRelationshipsValue;
-                                int otherCount = externalProjectInfo.NumExternalRelationshipsValue;
+                                int otherCount = other.NumExternalRelationshipsValue;
                                 return ((thisCount > otherCount) ? 1 : 0) - ((thisCount < otherCount) ? 1 : 0);
                             }
                             return stubOrder;
                         }
                         return stubOrder;
                     }
-                    return result;
+                    return projIdOrder;
                 }
-                return result;
+                return projIdOrder;
             }
             public int GetHashCode(IEqualityComparer comp)
             {
@@ -1272,12 +1272,12 @@ namespace Drarotro
             {
                 if (obj is ExternalProjectInfo)
                 {
-                    ExternalProjectInfo externalProjectInfo = (ExternalProjectInfo)obj;
-                    if (string.Equals(ProjectIdValue, externalProjectInfo.ProjectIdValue))
+                    ExternalProjectInfo other = (ExternalProjectInfo)obj;
+                    if (string.Equals(ProjectIdValue, other.ProjectIdValue))
                     {
-                        if (ProjectIsStubValue == externalProjectInfo.ProjectIsStubValue)
+                        if (ProjectIsStubValue == other.ProjectIsStubValue)
                         {
-                            return NumExternalRelationshipsValue == externalProjectInfo.NumExternalRelationshipsValue;
+                            return NumExternalRelationshipsValue == other.NumExternalRelationshipsValue;
                         }
                         return false;
                     }
@@ -1638,27 +1638,27 @@ namespace Drarotro
             {
                 if (this != null)
                 {
-                    if (obj is CatalogProject catalogProject)
+                    if (obj is CatalogProject other)
                     {
-                        if (XerIdValue == catalogProject.XerIdValue)
+                        if (XerIdValue == other.XerIdValue)
                         {
-                            if (string.Equals(ContainingFileValue, catalogProject.ContainingFileValue))
+                            if (string.Equals(ContainingFileValue, other.ContainingFileValue))
                             {
-                                if (string.Equals(ProjectIdValue, catalogProject.ProjectIdValue))
+                                if (string.Equals(ProjectIdValue, other.ProjectIdValue))
                                 {
                                     FSharpValueOption<string> thisName = ProjectNameValue;
-                                    FSharpValueOption<string> otherName = catalogProject.ProjectNameValue;
+                                    FSharpValueOption<string> otherName = other.ProjectNameValue;
                                     if (thisName.Equals(otherName, comp))
                                     {
                                         ParsedDateTime thisDataDate = DataDateValue;
-                                        ParsedDateTime otherDataDate = catalogProject.DataDateValue;
+                                        ParsedDateTime otherDataDate = other.DataDateValue;
                                         if (thisDataDate.Equals(otherDataDate, comp))
                                         {
                                             ParsedDateTime thisRawDataDate = RawDataDateValue;
-                                            ParsedDateTime otherRawDataDate = catalogProject.RawDataDateValue;
+                                            ParsedDateTime otherRawDataDate = other.RawDataDateValue;
                                             if (thisRawDataDate.Equals(otherRawDataDate, comp))
                                             {
-                                                return ProjectsEqualWithComparer(this, catalogProject, comp, null);
+                                                return ProjectsEqualWithComparer(this, other, comp, null);
                                             }
                                             return false;
                                         }
@@ -1726,9 +1726,9 @@ namespace Drarotro
             }
             public sealed override bool Equals(object obj)
             {
-                if (obj is CatalogProject catalogProject)
+                if (obj is CatalogProject other)
                 {
-                    return Equals(catalogProject);
+                    return Equals(other);
                 }
                 return false;
             }
@@ -1810,11 +1810,11 @@ namespace Drarotro
             {
                 if (this != null)
                 {
-                    if (obj is FileCatalog fileCatalog)
+                    if (obj is FileCatalog other)
                     {
-                        if (HashCompare.GenericEqualityWithComparerIntrinsic(comp, ProjectsArray, fileCatalog.ProjectsArray))
+                        if (HashCompare.GenericEqualityWithComparerIntrinsic(comp, ProjectsArray, other.ProjectsArray))
                         {
-                            return NumFailedProjectsValue == fileCatalog.NumFailedProjectsValue;
+                            return NumFailedProjectsValue == other.NumFailedProjectsValue;
                         }
                         return false;
                     }
@@ -1848,9 +1848,9 @@ namespace Drarotro
             }
             public sealed override bool Equals(object obj)
             {
-                if (obj is FileCatalog fileCatalog)
+                if (obj is FileCatalog other)
                 {
-                    return Equals(fileCatalog);
+                    return Equals(other);
                 }
                 return false;
             }
@@ -2037,9 +2037,9 @@ namespace Drarotro
             {
                 if (this != null)
                 {
-                    if (obj is ParseFileCatalogError parseFileCatalogError)
+                    if (obj is ParseFileCatalogError other)
                     {
-                        return ParseErrorsEqualWithComparer(this, parseFileCatalogError, comp, null);
+                        return ParseErrorsEqualWithComparer(this, other, comp, null);
                     }
                     return false;
                 }
@@ -2063,9 +2063,9 @@ namespace Drarotro
             }
             public sealed override bool Equals(object obj)
             {
-                if (obj is ParseFileCatalogError parseFileCatalogError)
+                if (obj is ParseFileCatalogError other)
                 {
-                    return Equals(parseFileCatalogError);
+                    return Equals(other);
                 }
                 return false;
             }
@@ -2428,9 +2428,9 @@ namespace Drarotro
                 {
                     if (obj is Exception ex)
                     {
-                        if (ex is ParseFileCatalogErrorException parseFileCatalogErrorException)
+                        if (ex is ParseFileCatalogErrorException other)
                         {
-                            return Data0.Equals(parseFileCatalogErrorException.Data0, comp);
+                            return Data0.Equals(other.Data0, comp);
                         }
                         return false;
                     }
@@ -2448,9 +2448,9 @@ namespace Drarotro
                 {
                     if (obj != null)
                     {
-                        if (obj is ParseFileCatalogErrorException parseFileCatalogErrorException)
+                        if (obj is ParseFileCatalogErrorException other)
                         {
-                            return Data0.Equals(parseFileCatalogErrorException.Data0);
+                            return Data0.Equals(other.Data0);
                         }
                         return false;
                     }
@@ -2621,21 +2621,21 @@ namespace Drarotro
             }
             public int CompareTo(PredRelationship obj)
             {
-                int result;
+                int taskIdOrder;
                 int thisId = TaskIdValue;
                 int otherId = obj.TaskIdValue;
-                result = ((thisId > otherId) ? 1 : 0) - ((thisId < otherId) ? 1 : 0);
-                if (result >= 0)
+                taskIdOrder = ((thisId > otherId) ? 1 : 0) - ((thisId < otherId) ? 1 : 0);
+                if (taskIdOrder >= 0)
                 {
-                    if (result <= 0)
+                    if (taskIdOrder <= 0)
                     {
                         thisId = PredTaskIdValue;
                         otherId = obj.PredTaskIdValue;
                         return ((thisId > otherId) ? 1 : 0) - ((thisId < otherId) ? 1 : 0);
                     }
-                    return result;
+                    return taskIdOrder;
                 }
-                return result;
+                return taskIdOrder;
             }
             public int CompareTo(object obj)
             {
@@ -2643,22 +2643,22 @@ namespace Drarotro
             }
             public int CompareTo(object obj, IComparer comp)
             {
-                PredRelationship predRelationship = (PredRelationship)obj;
-                int result;
+                PredRelationship other = (PredRelationship)obj;
+                int taskIdOrder;
                 int thisId = TaskIdValue;
-                int otherId = predRelationship.TaskIdValue;
-                result = ((thisId > otherId) ? 1 : 0) - ((thisId < otherId) ? 1 : 0);
-                if (result >= 0)
+                int otherId = other.TaskIdValue;
+                taskIdOrder = ((thisId > otherId) ? 1 : 0) - ((thisId < otherId) ? 1 : 0);
+                if (taskIdOrder >= 0)
                 {
-                    if (result <= 0)
+                    if (taskIdOrder <= 0)
                     {
                         thisId = PredTaskIdValue;
-                        otherId = predRelationship.PredTaskIdValue;
+                        otherId = other.PredTaskIdValue;
                         return ((thisId > otherId) ? 1 : 0) - ((thisId < otherId) ? 1 : 0);
                     }
-                    return result;
+                    return taskIdOrder;
                 }
-                return result;
+                return taskIdOrder;
             }
             public int GetHashCode(IEqualityComparer comp)
             {
@@ -2675,10 +2675,10 @@ namespace Drarotro
             {
                 if (obj is PredRelationship)
                 {
-                    PredRelationship predRelationship = (PredRelationship)obj;
-                    if (TaskIdValue == predRelationship.TaskIdValue)
+                    PredRelationship other = (PredRelationship)obj;
+                    if (TaskIdValue == other.TaskIdValue)
                     {
-                        return PredTaskIdValue == predRelationship.PredTaskIdValue;
+                        return PredTaskIdValue == other.PredTaskIdValue;
                     }
                     return false;
                 }
@@ -2965,18 +2965,18 @@ namespace Drarotro
             }
             public int CompareTo(object obj, IComparer comp)
             {
-                ActualLastActivitiesResult actualLastActivitiesResult = (ActualLastActivitiesResult)obj;
+                ActualLastActivitiesResult other = (ActualLastActivitiesResult)obj;
                 if (this != null)
                 {
-                    if (actualLastActivitiesResult != null)
+                    if (other != null)
                     {
                         int thisTag = Tag;
-                        int otherTag = actualLastActivitiesResult.Tag;
+                        int otherTag = other.Tag;
                         if (thisTag == otherTag)
                         {
                             if (this is ActualIds actualIds)
                             {
-                                if (actualLastActivitiesResult is ActualIds otherIds)
+                                if (other is ActualIds otherIds)
                                 {
                                     return HashCompare.GenericComparisonWithComparerIntrinsic(comp, actualIds.item, otherIds.item);
                                 }
@@ -2988,7 +2988,7 @@ namespace Drarotro
                     }
                     return 1;
                 }
-                if (actualLastActivitiesResult != null)
+                if (other != null)
                 {
                     return -1;
                 }
@@ -3017,15 +3017,15 @@ namespace Drarotro
             {
                 if (this != null)
                 {
-                    if (obj is ActualLastActivitiesResult actualLastActivitiesResult)
+                    if (obj is ActualLastActivitiesResult other)
                     {
                         int thisTag = Tag;
-                        int otherTag = actualLastActivitiesResult.Tag;
+                        int otherTag = other.Tag;
                         if (thisTag == otherTag)
                         {
                             if (this is ActualIds actualIds)
                             {
-                                if (actualLastActivitiesResult is ActualIds otherIds)
+                                if (other is ActualIds otherIds)
                                 {
                                     return HashCompare.GenericEqualityWithComparerIntrinsic(comp, actualIds.item, otherIds.item);
                                 }
@@ -3075,9 +3075,9 @@ namespace Drarotro
             }
             public sealed override bool Equals(object obj)
             {
-                if (obj is ActualLastActivitiesResult actualLastActivitiesResult)
+                if (obj is ActualLastActivitiesResult other)
                 {
-                    return Equals(actualLastActivitiesResult);
+                    return Equals(other);
                 }
                 return false;
             }

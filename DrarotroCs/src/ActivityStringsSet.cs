@@ -199,7 +199,7 @@ namespace Drarotro.Cs
         /// 1. It uses the same approach as Add: write first, then commit only when the entry is
         /// new.
         /// </summary>
-        void add(ReadOnlySpan<byte> idAndName, ReadOnlySpan<byte> casedIdAndName, int count)
+        void AddEncoded(ReadOnlySpan<byte> idAndName, ReadOnlySpan<byte> casedIdAndName, int count)
         {
             if (currBufferOffset + idAndName.Length > currBuffer.Length)
             {
@@ -245,7 +245,7 @@ namespace Drarotro.Cs
                 var idAndNameSpan = other.buffers[bufferIdx].AsSpan(bufferOffset, length);
                 var casedIdAndNameSpan = other.casedBuffers[bufferIdx].AsSpan(bufferOffset, length);
 
-                add(idAndNameSpan, casedIdAndNameSpan, count);
+                AddEncoded(idAndNameSpan, casedIdAndNameSpan, count);
             }
         }
 

@@ -28,9 +28,9 @@ namespace Drarotro.Cs
 
             var max = int.MinValue;
             // Reduces the per-lane maxima to one value.
-            for (var index = 0; index < increment; index++)
+            for (var lane = 0; lane < increment; lane++)
             {
-                max = Math.Max(max, maxVec[index]);
+                max = Math.Max(max, maxVec[lane]);
             }
 
             for (; i < array.Length; i++)

@@ -132,8 +132,8 @@ public static class XerScheduleReader
                         {
                             continue;
                         }
-                        var wbsId = tryParseInt(row[columns["wbs_id"]], out var w) ? w : -1;
-                        var clndrId = tryParseInt(row[columns["clndr_id"]], out var c) ? c : -1;
+                        var wbsId = tryParseInt(row[columns["wbs_id"]], out var parsedWbsId) ? parsedWbsId : -1;
+                        var clndrId = tryParseInt(row[columns["clndr_id"]], out var parsedClndrId) ? parsedClndrId : -1;
                         tryParseHoursAsMinutes(row[columns["remain_drtn_hr_cnt"]], out var remaining);
                         var activity = new Activity(0, taskId, encoding.GetString(row[columns["task_code"]]), encoding.GetString(row[columns["task_name"]]),
                             activityType(row[columns["task_type"]]), 0, remaining,
@@ -233,7 +233,7 @@ public static class XerScheduleReader
     }
 
     static Dictionary<string, int> readColumns(LineByLineFileStreamReader reader, string table, string[] fields) =>
-        readTableColumns(reader, table, fields, MissingProjectFieldFilter.Instance);
+        readTableColumns(reader, table, fields, FSharpFunc<KeyValuePair<string, int>, bool>.FromConverter(column => column.Value == -1));
 
     static FSharpValueOption<int> optionalIndex(Dictionary<int, int> index, int key) =>
         index.TryGetValue(key, out var i) ? FSharpValueOption<int>.NewValueSome(i) : FSharpValueOption<int>.ValueNone;
@@ -274,11 +274,11 @@ public static class XerScheduleReader
         {
             return ActivityConstraint.AsSoonAsPossible;
         }
-        var d = parsed.dateTime;
-        if (type.SequenceEqual("CS_MSO"u8)) return ActivityConstraint.NewStartOn(d);
-        if (type.SequenceEqual("CS_MEO"u8)) return ActivityConstraint.NewFinishOn(d);
-        if (type.SequenceEqual("CS_MANDSTART"u8)) return ActivityConstraint.NewMandatoryStart(d);
-        if (type.SequenceEqual("CS_MANDFIN"u8)) return ActivityConstraint.NewMandatoryFinish(d);
+        var constraintDate = parsed.dateTime;
+        if (type.SequenceEqual("CS_MSO"u8)) return ActivityConstraint.NewStartOn(constraintDate);
+        if (type.SequenceEqual("CS_MEO"u8)) return ActivityConstraint.NewFinishOn(constraintDate);
+        if (type.SequenceEqual("CS_MANDSTART"u8)) return ActivityConstraint.NewMandatoryStart(constraintDate);
+        if (type.SequenceEqual("CS_MANDFIN"u8)) return ActivityConstraint.NewMandatoryFinish(constraintDate);
         var early = earlyConstraint(type, parsed);
         if (early != null)
         {
