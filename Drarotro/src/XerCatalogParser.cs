@@ -34,22 +34,15 @@ namespace Drarotro
             int hash = 0;
             hash = Mix(hash, HashCompare.GenericHashWithComparerIntrinsic(comp, project.ExternalsValue));
             hash = Mix(hash, HashCompare.GenericHashWithComparerIntrinsic(comp, project.SelectedActivityDatesValue));
-            FSharpResult<CatalogLastActivityInfo[], LastActivitiesError> lastActivities = project.LastActivitiesValue;
-            hash = Mix(hash, lastActivities.GetHashCode(comp));
+            hash = Mix(hash, project.LastActivitiesValue.GetHashCode(comp));
             hash = Mix(hash, project.NumActivitiesValue);
             hash = Mix(hash, project.IsExternalStubValue ? 1 : 0);
-            ParsedDateTime date = project.MustFinishByValue;
-            hash = Mix(hash, date.GetHashCode(comp));
-            date = project.CurrentFinishValue;
-            hash = Mix(hash, date.GetHashCode(comp));
-            date = project.PlannedStartValue;
-            hash = Mix(hash, date.GetHashCode(comp));
-            date = project.RawDataDateValue;
-            hash = Mix(hash, date.GetHashCode(comp));
-            date = project.DataDateValue;
-            hash = Mix(hash, date.GetHashCode(comp));
-            FSharpValueOption<string> projectName = project.ProjectNameValue;
-            hash = Mix(hash, projectName.GetHashCode(comp));
+            hash = Mix(hash, project.MustFinishByValue.GetHashCode(comp));
+            hash = Mix(hash, project.CurrentFinishValue.GetHashCode(comp));
+            hash = Mix(hash, project.PlannedStartValue.GetHashCode(comp));
+            hash = Mix(hash, project.RawDataDateValue.GetHashCode(comp));
+            hash = Mix(hash, project.DataDateValue.GetHashCode(comp));
+            hash = Mix(hash, project.ProjectNameValue.GetHashCode(comp));
             hash = Mix(hash, StringHash(project.ProjectIdValue));
             hash = Mix(hash, StringHash(project.ContainingFileValue));
             hash = Mix(hash, project.XerIdValue);
@@ -58,21 +51,15 @@ namespace Drarotro
 
         internal static bool ProjectsEqualWithComparer(CatalogProject project, CatalogProject other, IEqualityComparer comp, Unit unitVar)
         {
-            ParsedDateTime thisDate = project.PlannedStartValue;
-            ParsedDateTime otherDate = other.PlannedStartValue;
-            if (!thisDate.Equals(otherDate, comp))
+            if (!project.PlannedStartValue.Equals(other.PlannedStartValue, comp))
             {
                 return false;
             }
-            thisDate = project.CurrentFinishValue;
-            otherDate = other.CurrentFinishValue;
-            if (!thisDate.Equals(otherDate, comp))
+            if (!project.CurrentFinishValue.Equals(other.CurrentFinishValue, comp))
             {
                 return false;
             }
-            thisDate = project.MustFinishByValue;
-            otherDate = other.MustFinishByValue;
-            if (!thisDate.Equals(otherDate, comp))
+            if (!project.MustFinishByValue.Equals(other.MustFinishByValue, comp))
             {
                 return false;
             }
@@ -80,9 +67,7 @@ namespace Drarotro
             {
                 return false;
             }
-            FSharpResult<CatalogLastActivityInfo[], LastActivitiesError> thisLastActivities = project.LastActivitiesValue;
-            FSharpResult<CatalogLastActivityInfo[], LastActivitiesError> otherLastActivities = other.LastActivitiesValue;
-            if (!thisLastActivities.Equals(otherLastActivities, comp))
+            if (!project.LastActivitiesValue.Equals(other.LastActivitiesValue, comp))
             {
                 return false;
             }
