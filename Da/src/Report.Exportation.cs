@@ -111,11 +111,10 @@ public static partial class Report
         public override FSharpValueOption<Report.ExportError> Invoke(Unit unitVar0)
         {
             var result = Report.writeOverviewWorkbook(dispatcher, partitioned, reportData, maxLongestPathFragments, linkedCts.Token, Report.createProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, 0), overviewPath);
-            if (result.Tag != 0)
+            if (result.IsSome)
             {
-                var error = result.Item;
                 linkedCts.Cancel();
-                return FSharpValueOption<Report.ExportError>.NewValueSome(error);
+                return FSharpValueOption<Report.ExportError>.NewValueSome(result.Item);
             }
             else
                 return FSharpValueOption<Report.ExportError>.ValueNone;
@@ -175,11 +174,10 @@ public static partial class Report
         public override FSharpValueOption<Report.ExportError> Invoke(Unit unitVar0)
         {
             var result = Report.writePeriodWorkbook(dispatcher, partitioned, inputsOutputsCache, dpiScale, reportData, plusIcon, minusIcon, periodSummaryTableLegend, linkedCts.Token, Report.createProgressReporter(reportProgressPercent, percentCompleteByFuncIndex, invNumFuncs, period.reportSectionId), periodPath, period);
-            if (result.Tag != 0)
+            if (result.IsSome)
             {
-                var error = result.Item;
                 linkedCts.Cancel();
-                return FSharpValueOption<Report.ExportError>.NewValueSome(error);
+                return FSharpValueOption<Report.ExportError>.NewValueSome(result.Item);
             }
             else
                 return FSharpValueOption<Report.ExportError>.ValueNone;

@@ -30,14 +30,14 @@ namespace Da
         icon.Arrange(new Rect(new Size(18, 18)));
         icon.UpdateLayout();
 
-        RenderTargetBitmap rtb =
+        RenderTargetBitmap bitmap =
           new RenderTargetBitmap(18, 18, 96, 96, PixelFormats.Pbgra32);
 
-        rtb.Render(icon);
+        bitmap.Render(icon);
 
-        PngBitmapEncoder pngImage = new PngBitmapEncoder();
-        pngImage.Frames.Add(BitmapFrame.Create(rtb));
-        pngImage.Save(plusIconStream);
+        PngBitmapEncoder encoder = new PngBitmapEncoder();
+        encoder.Frames.Add(BitmapFrame.Create(bitmap));
+        encoder.Save(plusIconStream);
       }
 
       var minusIconStream = new MemoryStream();
@@ -57,14 +57,14 @@ namespace Da
         icon.Arrange(new Rect(new Size(18, 18)));
         icon.UpdateLayout();
 
-        RenderTargetBitmap rtb =
+        RenderTargetBitmap bitmap =
           new RenderTargetBitmap(18, 18, 96, 96, PixelFormats.Pbgra32);
 
-        rtb.Render(icon);
+        bitmap.Render(icon);
 
-        PngBitmapEncoder pngImage = new PngBitmapEncoder();
-        pngImage.Frames.Add(BitmapFrame.Create(rtb));
-        pngImage.Save(minusIconStream);
+        PngBitmapEncoder encoder = new PngBitmapEncoder();
+        encoder.Frames.Add(BitmapFrame.Create(bitmap));
+        encoder.Save(minusIconStream);
       }
 
       return (plusIconStream, minusIconStream);
@@ -87,7 +87,7 @@ namespace Da
       legend.Arrange(new Rect(legend.DesiredSize));
       legend.UpdateLayout();
 
-      var targetRenderBitmap =
+      var bitmap =
         new RenderTargetBitmap
         (
           (int)Math.Ceiling(legend.ActualWidth),
@@ -96,11 +96,11 @@ namespace Da
           96,
           PixelFormats.Pbgra32);
 
-      targetRenderBitmap.Render(legend);
+      bitmap.Render(legend);
 
-      PngBitmapEncoder pngImage = new PngBitmapEncoder();
-      pngImage.Frames.Add(BitmapFrame.Create(targetRenderBitmap));
-      pngImage.Save(stream);
+      PngBitmapEncoder encoder = new PngBitmapEncoder();
+      encoder.Frames.Add(BitmapFrame.Create(bitmap));
+      encoder.Save(stream);
     }
   }
 }

@@ -214,15 +214,15 @@ namespace Da
         {
             Stopwatch stopwatch = Stopwatch.StartNew();
 
-            FSharpValueOption<ExportError> res =
+            FSharpValueOption<ExportError> result =
                 mode is ExportMode.Consolidated consolidated
                     ? exportConsolidated(dispatcher, token, reportProgressPercent, database, datasetId, partitioned, showNearCritical, inputsOutputsCache, dpiScale, reportData, maxLongestPathFragments, consolidated.path)
                     : exportSeparated(dispatcher, token, reportProgressPercent, database, datasetId, partitioned, showNearCritical, inputsOutputsCache, dpiScale, reportData, maxLongestPathFragments, ((ExportMode.Separated)mode).directory);
 
-            if (res.IsSome)
+            if (result.IsSome)
             {
                 string reason;
-                switch (res.Item.Tag)
+                switch (result.Item.Tag)
                 {
                     case ExportError.Tags.CouldNotCreateDirectory:
                         reason = "couldn't create output dir";
@@ -254,7 +254,7 @@ namespace Da
             {
                 return Types.Cancellable<FSharpValueOption<ExportError>>.Canceled;
             }
-            return Types.Cancellable<FSharpValueOption<ExportError>>.NewComplete(res);
+            return Types.Cancellable<FSharpValueOption<ExportError>>.NewComplete(result);
         }
 
         [Serializable]

@@ -8,21 +8,21 @@ using Microsoft.FSharp.Core;
 namespace Da;
 
 public static partial class Report {
-    internal static Report.PeriodValidationErrors validateImpactPeriodDates(DelayCalculation.PartitionedDataset partitioned, System.DateTime baseDate, Microsoft.FSharp.Core.FSharpValueOption<int> targetActivityId, int idx, Simulation.DiffSimulation sim) {
+    internal static Report.PeriodValidationErrors validateImpactPeriodDates(DelayCalculation.PartitionedDataset partitioned, System.DateTime baseDate, Microsoft.FSharp.Core.FSharpValueOption<int> targetActivityId, int periodIdx, Simulation.DiffSimulation sim) {
         var xerErrors = targetActivityId.IsSome ? ValidateTargetDates(baseDate, targetActivityId, sim) : ValidateProjectDates(baseDate, sim);
         var xerStartError = xerErrors.Item1; var xerFinishError = xerErrors.Item2;
-        var dateAligmentError = idx != partitioned.simulation.periodSimulations.rawArrayUnsafe.Length - 1 && sim.finishAtEnd != partitioned.simulation.periodSimulations.rawArrayUnsafe[idx + 1].finishAtStart ? FSharpValueOption<DateAligmentValidationError>.NewValueSome(new Report.DateAligmentValidationError(baseDate.AddMinutes(sim.finishAtEnd), baseDate.AddMinutes(partitioned.simulation.periodSimulations.rawArrayUnsafe[idx + 1].finishAtStart))) : FSharpValueOption<DateAligmentValidationError>.ValueNone;
+        var dateAlignmentError = periodIdx != partitioned.simulation.periodSimulations.rawArrayUnsafe.Length - 1 && sim.finishAtEnd != partitioned.simulation.periodSimulations.rawArrayUnsafe[periodIdx + 1].finishAtStart ? FSharpValueOption<DateAligmentValidationError>.NewValueSome(new Report.DateAligmentValidationError(baseDate.AddMinutes(sim.finishAtEnd), baseDate.AddMinutes(partitioned.simulation.periodSimulations.rawArrayUnsafe[periodIdx + 1].finishAtStart))) : FSharpValueOption<DateAligmentValidationError>.ValueNone;
         var periodNodeType = partitioned.timeline.periodRoots.rawArrayUnsafe[sim.diff.periodIndex].ty;
         var targetFinishStats = periodNodeType is TimelineNodeType.TimelinePeriod timelinePeriod ? timelinePeriod.item.targetFinishStats : throw new System.Exception("impossible");
         var startImpactMismatch = sim.finishAtMid - sim.finishAtStart != targetFinishStats.startDelay - targetFinishStats.startRecovery ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes(sim.finishAtStart), baseDate.AddMinutes(sim.finishAtMid), targetFinishStats.startDelay - targetFinishStats.startRecovery)) : FSharpValueOption<ImpactValidationError>.ValueNone;
         var endImpactMismatch = sim.finishAtEnd - sim.finishAtMid != targetFinishStats.finishDelay - targetFinishStats.finishRecovery ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes(sim.finishAtMid), baseDate.AddMinutes(sim.finishAtEnd), targetFinishStats.finishDelay - targetFinishStats.finishRecovery)) : FSharpValueOption<ImpactValidationError>.ValueNone;
         var netImpactMismatch = sim.finishAtEnd - sim.finishAtStart != targetFinishStats.netImpact ? FSharpValueOption<ImpactValidationError>.NewValueSome(new Report.ImpactValidationError(baseDate.AddMinutes(sim.finishAtStart), baseDate.AddMinutes(sim.finishAtEnd), targetFinishStats.netImpact)) : FSharpValueOption<ImpactValidationError>.ValueNone;
-        return new Report.PeriodValidationErrors(startImpactMismatch, endImpactMismatch, netImpactMismatch, xerStartError, xerFinishError, dateAligmentError);
+        return new Report.PeriodValidationErrors(startImpactMismatch, endImpactMismatch, netImpactMismatch, xerStartError, xerFinishError, dateAlignmentError);
     }
 
-    internal static string getValidationString(DelayCalculation.PartitionedDataset partitioned, System.DateTime baseDate, Microsoft.FSharp.Core.FSharpValueOption<string> targetActivityIdString, int idx, Simulation.DiffSimulation sim, TargetFinishStats targetFinishStats, int cumStart, int cumFinish, Microsoft.FSharp.Core.FSharpValueOption<int> xerCumStart, Microsoft.FSharp.Core.FSharpValueOption<int> xerCumFinish, bool startMatchesPrevFinish, bool startDatesMatch, bool finishDatesMatch, bool netAgreesWithDates, Microsoft.FSharp.Core.Unit unitVar) {
+    internal static string getValidationString(DelayCalculation.PartitionedDataset partitioned, System.DateTime baseDate, Microsoft.FSharp.Core.FSharpValueOption<string> targetActivityIdString, int periodIdx, Simulation.DiffSimulation sim, TargetFinishStats targetFinishStats, int cumStart, int cumFinish, Microsoft.FSharp.Core.FSharpValueOption<int> xerCumStart, Microsoft.FSharp.Core.FSharpValueOption<int> xerCumFinish, bool startMatchesPrevFinish, bool startDatesMatch, bool finishDatesMatch, bool netAgreesWithDates, Microsoft.FSharp.Core.Unit unitVar) {
         var message = new System.Text.StringBuilder();
-        if (!startMatchesPrevFinish) { message.AppendLine("The calculated target finish date at the end of the previous period (" + baseDate.AddMinutes(partitioned.simulation.periodSimulations.rawArrayUnsafe[idx - 1].finishAtEnd).ToString() + ") does not match the calculated target finish date at the start of the current period (" + baseDate.AddMinutes(cumStart).ToString() + ").").AppendLine(); }
+        if (!startMatchesPrevFinish) { message.AppendLine("The calculated target finish date at the end of the previous period (" + baseDate.AddMinutes(partitioned.simulation.periodSimulations.rawArrayUnsafe[periodIdx - 1].finishAtEnd).ToString() + ") does not match the calculated target finish date at the start of the current period (" + baseDate.AddMinutes(cumStart).ToString() + ").").AppendLine(); }
         if (!startDatesMatch) {
             if (targetActivityIdString.IsSome) { message.Append("Calculated target finish date at period start is " + baseDate.AddMinutes(cumStart).ToString() + ", which does not match xer date for activity '" + targetActivityIdString.Item + "' of " + baseDate.AddMinutes(xerCumStart.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.before.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
             else { message.Append("Calculated project finish date at period start is " + baseDate.AddMinutes(cumStart).ToString() + ", which does not match xer date of " + baseDate.AddMinutes(xerCumStart.Value).ToString() + ". ").AppendLine("Please verify that the .xer file (" + sim.diff.before.source.filePath + ") has up-to-date dates (i.e. the schedule was recalculated before exporting).").AppendLine(); }
@@ -66,35 +66,34 @@ public static partial class Report {
     }
 
     public static global::Da.Report.ReportData goToSection(global::Controls.SuperListBoxController controller, global::Da.Report.ReportData report, int sectionId) {
-      if ((sectionId != report.loadedSection)) {
+      if (sectionId != report.loadedSection) {
         var resetTransform = new global::Da.Shared.ActivityTimelineTransform(0.0, 1.0, 0.0, 1.0);
-        var newTransforms = (report.vm.currentTransform.Equals((object)resetTransform, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)) ? ((global::Microsoft.FSharp.Collections.MapModule.Remove<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(report.loadedSection, report.storedTimelineAdjustments))) : ((global::Microsoft.FSharp.Collections.MapModule.Add<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(report.loadedSection, new global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>(report.vm.currentTransform, report.vm.currentRange), report.storedTimelineAdjustments)));
-        if ((sectionId == 0)) {
-          (report).vm.PeriodStart = global::System.DateTime.MinValue;
-          (report).vm.PeriodFinish = global::System.DateTime.MinValue;
+        var newTransforms = (report.vm.currentTransform.Equals(resetTransform, global::Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)) ? ((global::Microsoft.FSharp.Collections.MapModule.Remove<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(report.loadedSection, report.storedTimelineAdjustments))) : ((global::Microsoft.FSharp.Collections.MapModule.Add<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(report.loadedSection, new global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>(report.vm.currentTransform, report.vm.currentRange), report.storedTimelineAdjustments)));
+        if (sectionId == 0) {
+          report.vm.PeriodStart = global::System.DateTime.MinValue;
+          report.vm.PeriodFinish = global::System.DateTime.MinValue;
         }
         else {
-          var i = (sectionId - 1);
-          var period = (report).periods.rawArrayUnsafe[i];
-          (report).vm.PeriodStart = period.periodStart;
-          (report).vm.PeriodFinish = period.periodFinish;
+          var period = report.periods.rawArrayUnsafe[sectionId - 1];
+          report.vm.PeriodStart = period.periodStart;
+          report.vm.PeriodFinish = period.periodFinish;
         }
         {
           var storedAdjustment = global::UtilFs.General.Map.tryGetv<int, global::System.ValueTuple<global::Da.Shared.ActivityTimelineTransform, global::Da.Shared.TimescaleRange>>(sectionId, report.storedTimelineAdjustments);
-          if ((storedAdjustment.IsSome)) {
+          if (storedAdjustment.IsSome) {
             var newTransform = storedAdjustment.Item.Item1;
             var newRange = storedAdjustment.Item.Item2;
-            (report).vm.CurrentTransform = (newTransform);
-            (report).vm.CurrentRange = (newRange);
+            report.vm.CurrentTransform = newTransform;
+            report.vm.CurrentRange = newRange;
           }
           else {
             var newRange = (sectionId == 0) ? emptyRange : new global::Da.Shared.TimescaleRange(report.periods.rawArrayUnsafe[sectionId - 1].periodStart, report.periods.rawArrayUnsafe[sectionId - 1].periodFinish);
-            (report).vm.CurrentTransform = (new global::Da.Shared.ActivityTimelineTransform(0.0, 1.0, 0.0, 1.0));
-            (report).vm.CurrentRange = (newRange);
+            report.vm.CurrentTransform = new global::Da.Shared.ActivityTimelineTransform(0.0, 1.0, 0.0, 1.0);
+            report.vm.CurrentRange = newRange;
           }
         }
-        (controller).UpdateTemplateId(report.loadedSection, 0);
-        (controller).UpdateTemplateId((sectionId), 1);
+        controller.UpdateTemplateId(report.loadedSection, 0);
+        controller.UpdateTemplateId(sectionId, 1);
         return report with { loadedSection = sectionId, storedTimelineAdjustments = newTransforms };
       }
       else {
@@ -132,11 +131,11 @@ public static partial class Report {
     /// <summary>
     /// Helper method to assign a comment to a cell
     /// </summary>
-    internal static void setCellComment(ClosedXML.Excel.XLColor errorBackgroundRed, ClosedXML.Excel.XLColor errorBorderRed, ClosedXML.Excel.IXLCell cell, string[] msg) {
+    internal static void setCellComment(ClosedXML.Excel.XLColor errorBackgroundRed, ClosedXML.Excel.XLColor errorBorderRed, ClosedXML.Excel.IXLCell cell, string[] lines) {
         var comment = cell.CreateComment();
-        for (var i = 0; i < msg.Length; i = i + 1) {
+        for (var i = 0; i < lines.Length; i = i + 1) {
             if (i > 0) { comment.AddNewLine(); }
-            if (!string.Equals(msg[i], "")) { comment.AddText(msg[i]); }
+            if (!string.Equals(lines[i], "")) { comment.AddText(lines[i]); }
         }
         comment.Style.Size.SetAutomaticSize();
         comment.Style.ColorsAndLines.FillColor = errorBackgroundRed;
