@@ -293,8 +293,8 @@ namespace Da
                 if (obj is DrivingPathActInfo)
                 {
                     DrivingPathActInfo that = ((DrivingPathActInfo)obj);
-                    bool r = this._act == that._act;
-                    if (r == true)
+                    bool sameAct = this._act == that._act;
+                    if (sameAct == true)
                     {
                         bool sameAdded = this._wasAdded == that._wasAdded;
                         if (sameAdded == true)
@@ -311,8 +311,8 @@ namespace Da
 
             public bool Equals(DrivingPathActInfo obj)
             {
-                bool r = this._act == obj._act;
-                if (r == true)
+                bool sameAct = this._act == obj._act;
+                if (sameAct == true)
                 {
                     bool sameAdded = this._wasAdded == obj._wasAdded;
                     if (sameAdded == true)

@@ -125,20 +125,20 @@ namespace Da
                 {
                     if (obj is ProjectOverviewData)
                     {
-                        ProjectOverviewData projectOverviewData = (ProjectOverviewData)obj;
-                        if (string.Equals(this._datasetName, projectOverviewData._datasetName))
+                        ProjectOverviewData that = (ProjectOverviewData)obj;
+                        if (string.Equals(this._datasetName, that._datasetName))
                         {
-                            if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this._periodValidationErrors, projectOverviewData._periodValidationErrors))
+                            if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this._periodValidationErrors, that._periodValidationErrors))
                             {
-                                if (this._overallCurCumChartData.Equals(projectOverviewData._overallCurCumChartData))
+                                if (this._overallCurCumChartData.Equals(that._overallCurCumChartData))
                                 {
-                                    if (this._totalNumResourceDependentActivities == projectOverviewData._totalNumResourceDependentActivities)
+                                    if (this._totalNumResourceDependentActivities == that._totalNumResourceDependentActivities)
                                     {
-                                        if (this._totalNumSnapshotsWithResourceDependentActivities == projectOverviewData._totalNumSnapshotsWithResourceDependentActivities)
+                                        if (this._totalNumSnapshotsWithResourceDependentActivities == that._totalNumSnapshotsWithResourceDependentActivities)
                                         {
-                                            if (this._totalNumUnalignedActivities == projectOverviewData._totalNumUnalignedActivities)
+                                            if (this._totalNumUnalignedActivities == that._totalNumUnalignedActivities)
                                             {
-                                                return this._totalNumSnapshotsWithUnalignedActivities == projectOverviewData._totalNumSnapshotsWithUnalignedActivities;
+                                                return this._totalNumSnapshotsWithUnalignedActivities == that._totalNumSnapshotsWithUnalignedActivities;
                                             }
                                             return false;
                                         }
@@ -208,10 +208,10 @@ namespace Da
 
             public sealed override bool Equals(object obj)
             {
-                ProjectOverviewData projectOverviewData = obj as ProjectOverviewData;
-                if (projectOverviewData != null)
+                ProjectOverviewData that = obj as ProjectOverviewData;
+                if (that != null)
                 {
-                    return Equals(projectOverviewData);
+                    return Equals(that);
                 }
                 return false;
             }
@@ -469,10 +469,10 @@ namespace Da
 
             public sealed override bool Equals(object obj)
             {
-                PeriodValidationErrors periodValidationErrors = obj as PeriodValidationErrors;
-                if (periodValidationErrors != null)
+                PeriodValidationErrors that = obj as PeriodValidationErrors;
+                if (that != null)
                 {
-                    return Equals(periodValidationErrors);
+                    return Equals(that);
                 }
                 return false;
             }
@@ -637,12 +637,12 @@ namespace Da
                 {
                     if (obj is ImpactValidationError)
                     {
-                        ImpactValidationError impactValidationError = (ImpactValidationError)obj;
-                        if (this._date1.Equals(impactValidationError._date1))
+                        ImpactValidationError that = (ImpactValidationError)obj;
+                        if (this._date1.Equals(that._date1))
                         {
-                            if (this._date2.Equals(impactValidationError._date2))
+                            if (this._date2.Equals(that._date2))
                             {
-                                return this._expectedTimeSpanMinutes == impactValidationError._expectedTimeSpanMinutes;
+                                return this._expectedTimeSpanMinutes == that._expectedTimeSpanMinutes;
                             }
                             else
                             {
@@ -700,10 +700,10 @@ namespace Da
 
             public sealed override bool Equals(object obj)
             {
-                ImpactValidationError impactValidationError = obj as ImpactValidationError;
-                if (impactValidationError != null)
+                ImpactValidationError that = obj as ImpactValidationError;
+                if (that != null)
                 {
-                    return Equals(impactValidationError);
+                    return Equals(that);
                 }
                 return false;
             }
@@ -713,10 +713,10 @@ namespace Da
         {
             public sealed override bool Equals(object obj)
             {
-                DateAligmentValidationError dateAligmentValidationError = obj as DateAligmentValidationError;
-                if (dateAligmentValidationError != null)
+                DateAligmentValidationError that = obj as DateAligmentValidationError;
+                if (that != null)
                 {
-                    return Equals(dateAligmentValidationError);
+                    return Equals(that);
                 }
                 return false;
             }
