@@ -87,7 +87,7 @@ public static partial class Report {
             report.vm.CurrentRange = newRange;
           }
           else {
-            var newRange = (sectionId == 0) ? emptyRange : new global::Da.Shared.TimescaleRange(report.periods.rawArrayUnsafe[sectionId - 1].periodStart, report.periods.rawArrayUnsafe[sectionId - 1].periodFinish);
+            var newRange = (sectionId == 0) ? noPeriodRange : new global::Da.Shared.TimescaleRange(report.periods.rawArrayUnsafe[sectionId - 1].periodStart, report.periods.rawArrayUnsafe[sectionId - 1].periodFinish);
             report.vm.CurrentTransform = new global::Da.Shared.ActivityTimelineTransform(0.0, 1.0, 0.0, 1.0);
             report.vm.CurrentRange = newRange;
           }

@@ -38,7 +38,8 @@ public static partial class Report
     public const int PathsTableMajorHeaderRow  = 2;
     public const int PathsTableStartCol        = 2;
 
-    public static TimescaleRange emptyRange => TimescaleRange.day;
+    /// <summary>The range shown where no period is loaded (the overview): one day.</summary>
+    public static TimescaleRange noPeriodRange => TimescaleRange.day;
 
     internal static void FollowPath(Dictionary<int, List<int>> pathsSuccs, Dictionary<int, int> numPaths, int actId, int pathIdx, List<int> path)
     {
@@ -97,7 +98,7 @@ public static partial class Report
         return ArrayModule.SortBy(FSharpFunc<int, int>.FromConverter(p => beforeOrdering.rawArrayUnsafe[p]), paths);
     }
 
-    internal static TextFragment[] DateRangeFragments(DateTime baseDate, int idx, Customization.CustomizedDiff diff)
+    internal static TextFragment[] DateRangeFragments(DateTime baseDate, int periodIdx, Customization.CustomizedDiff diff)
     {
         var from = baseDate.AddMinutes(diff.before.dataDate);
         var to   = baseDate.AddMinutes(diff.after.dataDate);
