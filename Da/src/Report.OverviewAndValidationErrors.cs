@@ -307,7 +307,6 @@ namespace Da
                         {
                             return i;
                         }
-                        comp = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
                         i = this._revisionNetImpactError.CompareTo(obj._revisionNetImpactError, comp);
                         if (i < 0)
                         {
@@ -382,8 +381,7 @@ namespace Da
             {
                 if (this != null)
                 {
-                    int hashCode;
-                    hashCode = 0;
+                    int hashCode = 0;
                     hashCode = -1640531527 + (this._finishDateAlignmentError.GetHashCode(comp) + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (this._finishDateXerError.GetHashCode(comp) + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (this._startDateXerError.GetHashCode(comp) + ((hashCode << 6) + (hashCode >> 2)));
@@ -616,8 +614,7 @@ namespace Da
             {
                 if (this != null)
                 {
-                    int hashCode;
-                    hashCode = 0;
+                    int hashCode = 0;
                     hashCode = -1640531527 + (this._expectedTimeSpanMinutes + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this._date2) + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this._date1) + ((hashCode << 6) + (hashCode >> 2)));
