@@ -125,20 +125,20 @@ namespace Da
                 {
                     if (obj is ProjectOverviewData)
                     {
-                        ProjectOverviewData projectOverviewData = (ProjectOverviewData)obj;
-                        if (string.Equals(this._datasetName, projectOverviewData._datasetName))
+                        ProjectOverviewData that = (ProjectOverviewData)obj;
+                        if (string.Equals(this._datasetName, that._datasetName))
                         {
-                            if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this._periodValidationErrors, projectOverviewData._periodValidationErrors))
+                            if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this._periodValidationErrors, that._periodValidationErrors))
                             {
-                                if (this._overallCurCumChartData.Equals(projectOverviewData._overallCurCumChartData))
+                                if (this._overallCurCumChartData.Equals(that._overallCurCumChartData))
                                 {
-                                    if (this._totalNumResourceDependentActivities == projectOverviewData._totalNumResourceDependentActivities)
+                                    if (this._totalNumResourceDependentActivities == that._totalNumResourceDependentActivities)
                                     {
-                                        if (this._totalNumSnapshotsWithResourceDependentActivities == projectOverviewData._totalNumSnapshotsWithResourceDependentActivities)
+                                        if (this._totalNumSnapshotsWithResourceDependentActivities == that._totalNumSnapshotsWithResourceDependentActivities)
                                         {
-                                            if (this._totalNumUnalignedActivities == projectOverviewData._totalNumUnalignedActivities)
+                                            if (this._totalNumUnalignedActivities == that._totalNumUnalignedActivities)
                                             {
-                                                return this._totalNumSnapshotsWithUnalignedActivities == projectOverviewData._totalNumSnapshotsWithUnalignedActivities;
+                                                return this._totalNumSnapshotsWithUnalignedActivities == that._totalNumSnapshotsWithUnalignedActivities;
                                             }
                                             return false;
                                         }
@@ -208,10 +208,10 @@ namespace Da
 
             public sealed override bool Equals(object obj)
             {
-                ProjectOverviewData projectOverviewData = obj as ProjectOverviewData;
-                if (projectOverviewData != null)
+                ProjectOverviewData that = obj as ProjectOverviewData;
+                if (that != null)
                 {
-                    return Equals(projectOverviewData);
+                    return Equals(that);
                 }
                 return false;
             }
@@ -307,7 +307,6 @@ namespace Da
                         {
                             return i;
                         }
-                        comp = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
                         i = this._revisionNetImpactError.CompareTo(obj._revisionNetImpactError, comp);
                         if (i < 0)
                         {
@@ -382,8 +381,7 @@ namespace Da
             {
                 if (this != null)
                 {
-                    int hashCode;
-                    hashCode = 0;
+                    int hashCode = 0;
                     hashCode = -1640531527 + (this._finishDateAlignmentError.GetHashCode(comp) + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (this._finishDateXerError.GetHashCode(comp) + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (this._startDateXerError.GetHashCode(comp) + ((hashCode << 6) + (hashCode >> 2)));
@@ -469,10 +467,10 @@ namespace Da
 
             public sealed override bool Equals(object obj)
             {
-                PeriodValidationErrors periodValidationErrors = obj as PeriodValidationErrors;
-                if (periodValidationErrors != null)
+                PeriodValidationErrors that = obj as PeriodValidationErrors;
+                if (that != null)
                 {
-                    return Equals(periodValidationErrors);
+                    return Equals(that);
                 }
                 return false;
             }
@@ -616,8 +614,7 @@ namespace Da
             {
                 if (this != null)
                 {
-                    int hashCode;
-                    hashCode = 0;
+                    int hashCode = 0;
                     hashCode = -1640531527 + (this._expectedTimeSpanMinutes + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this._date2) + ((hashCode << 6) + (hashCode >> 2)));
                     hashCode = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, this._date1) + ((hashCode << 6) + (hashCode >> 2)));
@@ -637,12 +634,12 @@ namespace Da
                 {
                     if (obj is ImpactValidationError)
                     {
-                        ImpactValidationError impactValidationError = (ImpactValidationError)obj;
-                        if (this._date1.Equals(impactValidationError._date1))
+                        ImpactValidationError that = (ImpactValidationError)obj;
+                        if (this._date1.Equals(that._date1))
                         {
-                            if (this._date2.Equals(impactValidationError._date2))
+                            if (this._date2.Equals(that._date2))
                             {
-                                return this._expectedTimeSpanMinutes == impactValidationError._expectedTimeSpanMinutes;
+                                return this._expectedTimeSpanMinutes == that._expectedTimeSpanMinutes;
                             }
                             else
                             {
@@ -700,10 +697,10 @@ namespace Da
 
             public sealed override bool Equals(object obj)
             {
-                ImpactValidationError impactValidationError = obj as ImpactValidationError;
-                if (impactValidationError != null)
+                ImpactValidationError that = obj as ImpactValidationError;
+                if (that != null)
                 {
-                    return Equals(impactValidationError);
+                    return Equals(that);
                 }
                 return false;
             }
@@ -713,10 +710,10 @@ namespace Da
         {
             public sealed override bool Equals(object obj)
             {
-                DateAligmentValidationError dateAligmentValidationError = obj as DateAligmentValidationError;
-                if (dateAligmentValidationError != null)
+                DateAligmentValidationError that = obj as DateAligmentValidationError;
+                if (that != null)
                 {
-                    return Equals(dateAligmentValidationError);
+                    return Equals(that);
                 }
                 return false;
             }
