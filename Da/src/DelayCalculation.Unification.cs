@@ -65,17 +65,17 @@ namespace Da {
       return false;
     }
 
-    internal static bool loadedDatasetEquals(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset obj, Unit unitVar) {
-      if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(@this.snapshots, obj.snapshots)) {
-        if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(@this.snapshotInfos, obj.snapshotInfos)) {
-          if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(@this.snapshotIds, obj.snapshotIds)) {
-            if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(@this.schedules, obj.schedules)) {
-              if (GenericEqualityERIntrinsic<(int, int)[]>(@this.resourceDependentCounts, obj.resourceDependentCounts)) {
-                if (GenericEqualityERIntrinsic<(int, int)[]>(@this.unalignedCounts, obj.unalignedCounts)) {
-                  if (@this.alignActivities == obj.alignActivities) {
-                    if (DateTime.Equals(@this.baseDate, obj.baseDate)) {
-                      if (string.Equals(@this.name, obj.name)) {
-                        return GenericEqualityERIntrinsic<TimeSpan>(@this.loadingTime, obj.loadingTime);
+    internal static bool loadedDatasetEquals(global::Da.DelayCalculation.LoadedDataset @this, global::Da.DelayCalculation.LoadedDataset that, Unit unitVar) {
+      if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<DelayCalculation.SnapshotToLoad>>(@this.snapshots, that.snapshots)) {
+        if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Types.ProjectInfoSDA>>(@this.snapshotInfos, that.snapshotInfos)) {
+          if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Guid>>(@this.snapshotIds, that.snapshotIds)) {
+            if (GenericEqualityERIntrinsic<UtilFs.Collections.TypedIndexArray<Drarotro.Schedule>>(@this.schedules, that.schedules)) {
+              if (GenericEqualityERIntrinsic<(int, int)[]>(@this.resourceDependentCounts, that.resourceDependentCounts)) {
+                if (GenericEqualityERIntrinsic<(int, int)[]>(@this.unalignedCounts, that.unalignedCounts)) {
+                  if (@this.alignActivities == that.alignActivities) {
+                    if (DateTime.Equals(@this.baseDate, that.baseDate)) {
+                      if (string.Equals(@this.name, that.name)) {
+                        return GenericEqualityERIntrinsic<TimeSpan>(@this.loadingTime, that.loadingTime);
                       }
 
                       return false;
@@ -137,9 +137,9 @@ namespace Da {
         }
       }
 
-      var list = nodeIdToChildIds.rawArrayUnsafe[node.Id];
-      list.Sort(new WbsChildOrder(nodes).Invoke);
-      foreach (var childId in list) {
+      var childIds = nodeIdToChildIds.rawArrayUnsafe[node.Id];
+      childIds.Sort(new WbsChildOrder(nodes).Invoke);
+      foreach (var childId in childIds) {
         unifyWbsNode(fullCodeToNodeGlobalId, globalNodesById, wbsNodeNames, nodes, nodeIdToChildIds, fullCodes, nodeScheduleIdToGlobalId, nodes.rawArrayUnsafe[childId]);
       }
     }

@@ -25,17 +25,17 @@ namespace Da
 
     public static partial class Program
     {
-        /// <summary>Where an activity button was clicked: the Report, the find picker, the Gantt's slim Gantt.</summary>
+        /// <summary>Where an activity button was clicked: the Report, the find picker, the Gantt.</summary>
         public sealed class Gui
         {
             public static class Tags
             {
-                public const int report = 0, cgPicker = 1, slGantt = 2;
+                public const int report = 0, findPicker = 1, gantt = 2;
             }
 
             public static Gui report { get; } = new Gui(Tags.report);
-            public static Gui cgPicker { get; } = new Gui(Tags.cgPicker);
-            public static Gui slGantt { get; } = new Gui(Tags.slGantt);
+            public static Gui findPicker { get; } = new Gui(Tags.findPicker);
+            public static Gui gantt { get; } = new Gui(Tags.gantt);
 
             Gui(int tag) => Tag = tag;
 

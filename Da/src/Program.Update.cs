@@ -44,13 +44,13 @@ namespace Da
         }
 
         /// <summary>The node of the timeline an instant falls in: the event node of its period holding it, else the period's node.</summary>
-        internal static TimelineNode getNodeFromCurrentInstant<T>(Annotations.DatasetModel<T> d, int instant)
+        internal static TimelineNode getNodeFromCurrentInstant<T>(Annotations.DatasetModel<T> dataset, int instant)
         {
-            var timeline = d.Partitioned.timeline;
+            var timeline = dataset.Partitioned.timeline;
             var roots = timeline.periodRoots.rawArrayUnsafe;
-            int p = Math.Max(0, Array.FindLastIndex(roots, root => root.startInstant <= instant));
-            var events = timeline.timelineEventNodesByPeriod.rawArrayUnsafe[p].eventNodes;
-            return events.FirstOrDefault(node => node.startInstant <= instant && instant < node.finishInstant) ?? roots[p];
+            int period = Math.Max(0, Array.FindLastIndex(roots, root => root.startInstant <= instant));
+            var events = timeline.timelineEventNodesByPeriod.rawArrayUnsafe[period].eventNodes;
+            return events.FirstOrDefault(node => node.startInstant <= instant && instant < node.finishInstant) ?? roots[period];
         }
 
         static Update noCmd(Model model) => Tuple.Create(model, Cmds.Empty);
@@ -322,7 +322,7 @@ namespace Da
                     }
                     return Tuple.Create(model, Cmd.batch<IEnumerable<Cmds>, Msg>(cmds));
                 case Msg.SelectScreen { Item: var screen }:
-                    return noCmd(model with { Screen = screen, Gui = model.Gui.Tag == Gui.Tags.cgPicker ? model.Gui : screen.IsGantt ? Gui.slGantt : Gui.report });
+                    return noCmd(model with { Screen = screen, Gui = model.Gui.Tag == Gui.Tags.findPicker ? model.Gui : screen.IsGantt ? Gui.gantt : Gui.report });
                 case Msg.UpdatePanes panes:
                     writeSetting(model.AppCtx, panes.setting, FormattableString.Invariant($"{panes.setting};{panes.state.size};{(panes.state.isCollapsed ? "true" : "false")}"));
                     return noCmd(model with { Panes = panes.Item1 });
@@ -440,7 +440,7 @@ namespace Da
                 case Msg.GoToGanttActivity go:
                     return go.Item1.IsSome ? goToActivity(model, dataset, go.Item1.Value, go.focusBehavior) : noCmd(model);
                 case Msg.SetIsFindActive find:
-                    var findModel = model with { Gui = find.isActive ? Gui.cgPicker : model.Screen.IsGantt ? Gui.slGantt : Gui.report };
+                    var findModel = model with { Gui = find.isActive ? Gui.findPicker : model.Screen.IsGantt ? Gui.gantt : Gui.report };
                     var findDataset = dataset with { FindState = dataset.FindState with { IsActive = find.isActive, OpenSearchAutomatically = find.openSearchAutomatically } };
                     return find.isActive ? withDataset(findModel, findDataset) : ClearActivityToFind(findModel, findDataset);
                 case Msg.SetActivityToFind toFind:

@@ -16,15 +16,15 @@ public static partial class Program
 {
 public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty;
 
-	internal static Msg handleBtnActivityOnGanttClick(Model m, DatasetModel<GanttViewState> d, ActivateActivityCommandOptions options, FSharpValueOption<int> activity, Unit unitVar) {
+	internal static Msg handleBtnActivityOnGanttClick(Model model, DatasetModel<GanttViewState> datasetModel, ActivateActivityCommandOptions options, FSharpValueOption<int> activity, Unit unitVar) {
 		int activityIdx = activity.Item;
-		switch (m.Gui.Tag) {
-		case Gui.Tags.cgPicker:
-			return Msg.NewSetActivityToFind(FSharpValueOption<ElementHandle>.NewValueSome(activityHandle(d.Partitioned, activityIdx)), true);
-		case Gui.Tags.slGantt:
+		switch (model.Gui.Tag) {
+		case Gui.Tags.findPicker:
+			return Msg.NewSetActivityToFind(FSharpValueOption<ElementHandle>.NewValueSome(activityHandle(datasetModel.Partitioned, activityIdx)), true);
+		case Gui.Tags.gantt:
 			return Msg.NewGoToGanttActivity(FSharpValueOption<int>.NewValueSome(activityIdx), options.focusBehavior);
 		}
-		FSharpValueOption<DatasetModel<GanttViewState>> dataset = m.Dataset;
+		FSharpValueOption<DatasetModel<GanttViewState>> dataset = model.Dataset;
 		if (dataset.IsNone) {
 			return Msg.NoOp;
 		}
@@ -45,19 +45,19 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 
 
 
-	internal static Msg handleBtnGoToLastInstantWithActivityClick(object param, Model m, Unit unitVar) {
+	internal static Msg handleBtnGoToLastInstantWithActivityClick(object param, Model model, Unit unitVar) {
 		int sectionIdx = (int)param;
-		FSharpValueOption<DatasetModel<GanttViewState>> dataset = m.Dataset;
+		FSharpValueOption<DatasetModel<GanttViewState>> dataset = model.Dataset;
 		if (dataset.IsNone) {
 			return Msg.NoOp;
 		}
-		DatasetModel<GanttViewState> d = dataset.Value;
-		LoadedReportSection section = d.Report.sections.rawArrayUnsafe[sectionIdx];
+		DatasetModel<GanttViewState> loaded = dataset.Value;
+		LoadedReportSection section = loaded.Report.sections.rawArrayUnsafe[sectionIdx];
 		if (!(section is LoadedReportSection.Period period)) {
 			return Msg.NoOp;
 		}
 		int reportPeriodSectionIdx = period.item;
-		TimelineNode[] eventNodes = d.Partitioned.timeline.timelineEventNodesByPeriod.rawArrayUnsafe[reportPeriodSectionIdx].eventNodes;
+		TimelineNode[] eventNodes = loaded.Partitioned.timeline.timelineEventNodesByPeriod.rawArrayUnsafe[reportPeriodSectionIdx].eventNodes;
 		if (eventNodes.Length == 0) {
 			return Msg.NoOp;
 		}
@@ -73,9 +73,9 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 	}
 
 
-	internal static Msg handleSetCurrentInstantRequested(object param, DatasetModel<GanttViewState> d, Unit unitVar) {
+	internal static Msg handleSetCurrentInstantRequested(object param, DatasetModel<GanttViewState> dataset, Unit unitVar) {
 		SetCurrentInstantParameter req = (SetCurrentInstantParameter)param;
-		FSharpValueOption<TimelineNodePtr> current = d.CurrentInstant;
+		FSharpValueOption<TimelineNodePtr> current = dataset.CurrentInstant;
 		TimelineNode newNode;
 		int instant;
 		if (req.restrictedToCurrentInterval && current.IsSome) {
@@ -84,7 +84,7 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 			instant = Math.Min(notBeforeStart, TimelineModule.getFinishInstant(node));
 			newNode = node;
 		} else {
-			newNode = getNodeFromCurrentInstant<GanttViewState>(d, req.instant);
+			newNode = getNodeFromCurrentInstant<GanttViewState>(dataset, req.instant);
 			instant = req.instant;
 		}
 		if (current.IsSome && current.Value.nodeIdx == newNode.idx && current.Value.instant == instant) {
@@ -94,10 +94,10 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 	}
 
 
-	internal static Msg handleMoveCurrentInstantRequested(object param, Model m, DatasetModel<GanttViewState> d, Unit unitVar) {
+	internal static Msg handleMoveCurrentInstantRequested(object param, Model model, DatasetModel<GanttViewState> dataset, Unit unitVar) {
 		MoveCurrentInstantParameter req = (MoveCurrentInstantParameter)param;
 		double step = req.goBackward ? -1.0 : 1.0;
-		DateTime currentTime = d.CurrentTime;
+		DateTime currentTime = dataset.CurrentTime;
 		DateTime time;
 		switch (req.unit) {
 		case MoveCurrentInstantUnit.Day:
@@ -112,13 +112,13 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 		default:
 			throw new Exception("impossible");
 		}
-		int minute = Calendars.dateTimeToMinForPotentialNegative(d.Partitioned.dataset.baseDate, time);
-		GanttControlSessionParams sessionParams = m.GanttControl.SessionParams.Value;
+		int minute = Calendars.dateTimeToMinForPotentialNegative(dataset.Partitioned.dataset.baseDate, time);
+		GanttControlSessionParams sessionParams = model.GanttControl.SessionParams.Value;
 		CoordinateInterval bounds = sessionParams.currentInstantBounds;
 		int start = (int)bounds.Start;
 		int finish = (int)bounds.Finish;
 		int newInstant = Math.Max(start, Math.Min(finish, minute));
-		FSharpValueOption<TimelineNodePtr> current = d.CurrentInstant;
+		FSharpValueOption<TimelineNodePtr> current = dataset.CurrentInstant;
 		TimelineNode newNode;
 		int instant;
 		if (req.restrictedToCurrentInterval && current.IsSome) {
@@ -127,7 +127,7 @@ public static AnnotationPage emptyAnnotationPage => AnnotationPageDefaults.empty
 			instant = Math.Min(notBeforeStart, TimelineModule.getFinishInstant(node));
 			newNode = node;
 		} else {
-			newNode = getNodeFromCurrentInstant<GanttViewState>(d, newInstant);
+			newNode = getNodeFromCurrentInstant<GanttViewState>(dataset, newInstant);
 			instant = newInstant;
 		}
 		if (current.IsSome && current.Value.nodeIdx == newNode.idx && current.Value.instant == instant) {
