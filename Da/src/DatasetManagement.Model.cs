@@ -66,8 +66,8 @@ namespace Da
                 {
                     if (obj != null)
                     {
-                        var x = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Guid>(LanguagePrimitives.GenericComparer, _id, (obj)._id);
-                        if (x < 0) return x; else if (x > 0) return x;
+                        var byId = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Guid>(LanguagePrimitives.GenericComparer, _id, (obj)._id);
+                        if (byId < 0) return byId; else if (byId > 0) return byId;
                         return DatasetManagement.CompareStoredDatasetRest(this, obj, null);
                     }
                     else return 1;
@@ -90,9 +90,9 @@ namespace Da
                 {
                     if (that != null)
                     {
-                        var x = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Guid>(comp, _id, that._id);
-                        if (x < 0) return x; else if (x > 0) return x;
-                        return DatasetManagement.CompareStoredDatasetRestWithComparer(this, that, null);
+                        var byId = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Guid>(comp, _id, that._id);
+                        if (byId < 0) return byId; else if (byId > 0) return byId;
+                        return DatasetManagement.CompareStoredDatasetRest(this, that, null);
                     }
                     else return 1;
                 }
@@ -109,8 +109,8 @@ namespace Da
                     int hashCode = 0;
                     hashCode = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, _lastLoad) + (((hashCode << 6) + (hashCode >> 2))));
                     hashCode = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, _firstLoad) + (((hashCode << 6) + (hashCode >> 2))));
-                    hashCode = -1640531527 + (((((object)_name == null)) ? (0) : (((object)_name).GetHashCode())) + (((hashCode << 6) + (hashCode >> 2))));
-                    hashCode = -1640531527 + (((((object)_path == null)) ? (0) : (((object)_path).GetHashCode())) + (((hashCode << 6) + (hashCode >> 2))));
+                    hashCode = -1640531527 + ((((_name == null)) ? (0) : (_name.GetHashCode())) + (((hashCode << 6) + (hashCode >> 2))));
+                    hashCode = -1640531527 + ((((_path == null)) ? (0) : (_path.GetHashCode())) + (((hashCode << 6) + (hashCode >> 2))));
                     hashCode = -1640531527 + (_listBoxId + (((hashCode << 6) + (hashCode >> 2))));
                     hashCode = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Guid>(comp, _id) + (((hashCode << 6) + (hashCode >> 2))));
                     return hashCode;
@@ -154,7 +154,7 @@ namespace Da
                     }
                     else return false;
                 }
-                else return (object)obj == null;
+                else return obj == null;
             }
             
             public bool Equals(Da.DatasetManagement.StoredDataset obj)
@@ -187,7 +187,7 @@ namespace Da
                     }
                     else return false;
                 }
-                else return (object)obj == null;
+                else return obj == null;
             }
             
             public override sealed bool Equals(object obj)

@@ -41,30 +41,30 @@ namespace Da {
               case UpdateAnalysisSetName self:
                   return string.Equals(self.item, ((UpdateAnalysisSetName)other).item);
               case LoadDatasetSucceeded self:
-                  return self.item.Equals((object)((LoadDatasetSucceeded)other).item, comp);
+                  return self.item.Equals(((LoadDatasetSucceeded)other).item, comp);
               case LoadDatasetFailed self:
-                  return self.item.Equals((object)((LoadDatasetFailed)other).item, comp);
+                  return self.item.Equals(((LoadDatasetFailed)other).item, comp);
               case ShowUnalignedActivitiesDialog self: {
                   var that = (ShowUnalignedActivitiesDialog)other;
-                  return self._storedDataset.Equals((object)that._storedDataset, comp)
+                  return self._storedDataset.Equals(that._storedDataset, comp)
                       && string.Equals(self._datasetName, that._datasetName)
-                      && self._dataset.Equals((object)that._dataset, comp)
+                      && self._dataset.Equals(that._dataset, comp)
                       && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, self._unalignedActivities, that._unalignedActivities);
               }
               case SetShouldAlignActivities self:
                   return self._shouldAlign == ((SetShouldAlignActivities)other)._shouldAlign;
               case ShowRdaConversionDialog self: {
                   var that = (ShowRdaConversionDialog)other;
-                  return self._storedDataset.Equals((object)that._storedDataset, comp)
+                  return self._storedDataset.Equals(that._storedDataset, comp)
                       && string.Equals(self._datasetName, that._datasetName)
-                      && self.item3.Equals((object)that.item3, comp);
+                      && self.item3.Equals(that.item3, comp);
               }
               case OperationCompleted self:
-                  return self.item.Equals((object)((OperationCompleted)other).item, comp);
+                  return self.item.Equals(((OperationCompleted)other).item, comp);
               case OperationCompletedOrCanceled self:
                   return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, self.item, ((OperationCompletedOrCanceled)other).item);
               case External self:
-                  return self.item.Equals((object)((External)other).item, comp);
+                  return self.item.Equals(((External)other).item, comp);
               default:
                   return true;
           }

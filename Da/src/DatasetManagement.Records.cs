@@ -39,20 +39,17 @@ namespace Da
         }
 
         /// <summary>Orders stored datasets by the fields after the id: list id, path, name, first and last load.</summary>
-        internal static int CompareStoredDatasetRest(StoredDataset @this, StoredDataset obj, Unit unitVar)
+        internal static int CompareStoredDatasetRest(StoredDataset @this, StoredDataset that, Unit unitVar)
         {
-            var byListBoxId = @this._listBoxId.CompareTo(obj._listBoxId);
+            var byListBoxId = @this._listBoxId.CompareTo(that._listBoxId);
             if (byListBoxId != 0) return byListBoxId;
-            var byPath = string.CompareOrdinal(@this._path, obj._path);
+            var byPath = string.CompareOrdinal(@this._path, that._path);
             if (byPath != 0) return byPath;
-            var byName = string.CompareOrdinal(@this._name, obj._name);
+            var byName = string.CompareOrdinal(@this._name, that._name);
             if (byName != 0) return byName;
-            var byFirstLoad = @this._firstLoad.CompareTo(obj._firstLoad);
-            return byFirstLoad != 0 ? byFirstLoad : @this._lastLoad.CompareTo(obj._lastLoad);
+            var byFirstLoad = @this._firstLoad.CompareTo(that._firstLoad);
+            return byFirstLoad != 0 ? byFirstLoad : @this._lastLoad.CompareTo(that._lastLoad);
         }
-
-        internal static int CompareStoredDatasetRestWithComparer(StoredDataset @this, StoredDataset that, Unit unitVar) =>
-            CompareStoredDatasetRest(@this, that, null);
 
         public sealed partial class OpenProjectModel
         {
