@@ -74,7 +74,7 @@ namespace Da
 
                 var schedule = dataset.schedules.rawArrayUnsafe[unalignedOfSnapshot.Key];
                 var unalignedActivitiesShownThisSchedule = 0;
-                var stringBuilderCache = new StringBuilder();
+                var unalignedValues = new StringBuilder();
 
                 for (var i = 0; (i < unalignedOfSnapshot.Value.Length) && (unalignedActivitiesShownThisSchedule < 10); i++)
                 {
@@ -82,30 +82,30 @@ namespace Da
 
                     var activity = schedule.Activities.rawArrayUnsafe[index];
 
-                    stringBuilderCache.Clear();
+                    unalignedValues.Clear();
                     if (activity.ActualStart.IsSome && (activity.ActualStart.Value.Minute != 0))
                     {
-                        stringBuilderCache.Append($"act. start = {activity.ActualStart.Value.ToString()}");
+                        unalignedValues.Append($"act. start = {activity.ActualStart.Value.ToString()}");
                     }
 
                     if (activity.ActualFinish.IsSome && (activity.ActualFinish.Value.Minute != 0))
                     {
-                        if (stringBuilderCache.Length > 0)
+                        if (unalignedValues.Length > 0)
                         {
-                            stringBuilderCache.Append(", ");
+                            unalignedValues.Append(", ");
                         }
 
-                        stringBuilderCache.Append($"act. finish = {activity.ActualFinish.Value.ToString()}");
+                        unalignedValues.Append($"act. finish = {activity.ActualFinish.Value.ToString()}");
                     }
 
                     if ((activity.RemainingDuration % 60) != 0)
                     {
-                        if (stringBuilderCache.Length > 0)
+                        if (unalignedValues.Length > 0)
                         {
-                            stringBuilderCache.Append(", ");
+                            unalignedValues.Append(", ");
                         }
 
-                        stringBuilderCache.Append($"rem. dur. = {(activity.RemainingDuration / 60d).ToString("N2")} hrs"); /* remaining duration is in minutes; shown here in hours */
+                        unalignedValues.Append($"rem. dur. = {(activity.RemainingDuration / 60d).ToString("N2")} hrs"); /* remaining duration is in minutes; shown here in hours */
                     }
 
                     items.Add(new SuperListBoxItem(
@@ -114,7 +114,7 @@ namespace Da
                         {
                             activity.Code,
                             Name = activity.Name,
-                            chances = stringBuilderCache.ToString()
+                            chances = unalignedValues.ToString()
                         }, itemStylingBindingIndex_override: -1, overrideTemplateIdx: 1));
                     unalignedActivitiesShownThisSchedule += 1;
                 }

@@ -3,7 +3,7 @@
  * are read with XerScheduleReader.readSchedules (one base date for all) and ordered by data date into
  * a LoadedDataset, or a LoadFailureInfo naming the file and why it failed. Beside it the two
  * conversions the dialog's Submit steps apply (whole-hour alignment, resource-dependent to
- * task-dependent activities), the unification records and the closures of DelayCalculation.Unification.cs.
+ * task-dependent activities), the unification records and the closures of DelayCalculation.LoadedDatasetEqualityAndUnification.cs.
  */
 using System;
 using System.Collections;

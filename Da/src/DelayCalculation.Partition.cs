@@ -1,6 +1,6 @@
 /*
  * The analysis of a loaded dataset: its snapshots unified under one set of activity,
- * relationship, WBS and calendar ids (DelayCalculation.Unification.cs's unifyWbsNode,
+ * relationship, WBS and calendar ids (DelayCalculation.LoadedDatasetEqualityAndUnification.cs's unifyWbsNode,
  * unifyActivity and externalRelationshipWithDrivingDate), cut into periods between consecutive
  * snapshots, each period simulated (Simulation.simulateDiff), and the timeline of the results;
  * reanalysis reruns the simulation on the unified snapshots with another target or near-critical
