@@ -219,7 +219,7 @@ namespace Da {
                 }
             }
             public sealed override int GetHashCode() {
-                return this.GetHashCode(((global::System.Collections.IEqualityComparer)(Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)));
+                return this.GetHashCode(Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer);
             }
             public int GetHashCode(global::System.Collections.IEqualityComparer comp) {
                 if ((this == null)) {

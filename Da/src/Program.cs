@@ -15,11 +15,11 @@ namespace Da
     public static partial class Program
     {
         public static Tuple<Model, FSharpList<FSharpFunc<FSharpFunc<TMsg, Unit>, Unit>>> ifDatasetExists<TMsg>(
-            FSharpFunc<DatasetModel, Tuple<Model, FSharpList<FSharpFunc<FSharpFunc<TMsg, Unit>, Unit>>>> f,
+            FSharpFunc<DatasetModel, Tuple<Model, FSharpList<FSharpFunc<FSharpFunc<TMsg, Unit>, Unit>>>> onDataset,
             Model model)
         {
             if (model.Dataset.IsSome)
-                return f.Invoke(model.Dataset.Value);
+                return onDataset.Invoke(model.Dataset.Value);
             return Tuple.Create(model, FSharpList<FSharpFunc<FSharpFunc<TMsg, Unit>, Unit>>.Empty);
         }
 
