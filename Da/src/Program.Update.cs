@@ -69,21 +69,21 @@ namespace Da
         /// <summary>The model at start, with the stored settings read back; it checks the licence first.</summary>
         public static Update init(Types.ApplicationContext appCtx, DispatchHolder dispatch, Action shutDownApplication)
         {
-            var panes = paneSettings.Select(name => (name, value: readSetting(appCtx, name))).Where(p => p.value.IsSome)
-                .Select(p => p.value.Value.Split(';')).Aggregate(MapModule.Empty<string, ScreenPaneState>(), (map, parts) =>
+            var panes = paneSettings.Select(name => (name, value: readSetting(appCtx, name))).Where(pane => pane.value.IsSome)
+                .Select(pane => pane.value.Value.Split(';')).Aggregate(MapModule.Empty<string, ScreenPaneState>(), (map, parts) =>
                     map.Add(parts[0], new ScreenPaneState(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), parts[2] == "true")));
-            var columns = readSetting(appCtx, GanttColumnsSetting) is { IsSome: true } c && c.Value.Length > 0
-                ? c.Value.Split(',').Select(col => col.Split(':')).Select(p => new GanttColumn(p[0], double.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture))).ToArray()
+            var columns = readSetting(appCtx, GanttColumnsSetting) is { IsSome: true } stored && stored.Value.Length > 0
+                ? stored.Value.Split(',').Select(col => col.Split(':')).Select(parts => new GanttColumn(parts[0], double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture))).ToArray()
                 : Array.Empty<GanttColumn>();
             var keys = MapModule.Empty<string, RevisionKey>();
             var directions = MapModule.Empty<string, RevisionKeyDirection>();
             foreach (var kind in Enum.GetValues<SyntheticEventKind>())
-                for (int n = 0; n < 3; n++)
+                for (int keyNumber = 0; keyNumber < 3; keyNumber++)
                 {
-                    if (readSetting(appCtx, revisionSetting(kind, n, "key")) is { IsSome: true } key)
-                        keys = keys.Add(revisionSetting(kind, n, "key"), Enum.Parse<RevisionKey>(key.Value));
-                    if (readSetting(appCtx, revisionSetting(kind, n, "direction")) is { IsSome: true } dir)
-                        directions = directions.Add(revisionSetting(kind, n, "direction"), Enum.Parse<RevisionKeyDirection>(dir.Value));
+                    if (readSetting(appCtx, revisionSetting(kind, keyNumber, "key")) is { IsSome: true } key)
+                        keys = keys.Add(revisionSetting(kind, keyNumber, "key"), Enum.Parse<RevisionKey>(key.Value));
+                    if (readSetting(appCtx, revisionSetting(kind, keyNumber, "direction")) is { IsSome: true } dir)
+                        directions = directions.Add(revisionSetting(kind, keyNumber, "direction"), Enum.Parse<RevisionKeyDirection>(dir.Value));
                 }
             var model = new Model(appCtx, "Delay Analysis", new LicenseState(false, ""), ModalDisplay.NoModal, Gui.report, Screen.Report, null,
                 FSharpValueOption<DatasetModel>.ValueNone, new Views.GanttControlController(), new Controls.SuperListBoxController(), new Gantt.GanttDataRepository(),
