@@ -166,11 +166,11 @@ namespace Da
             BackwardPassTarget newTarget,
             IProgress<DelayCalculation.CalculationProgress> progress,
             Helpers.CancellationSession cancellationSession,
-            int nearCriticalMax,
+            int nearCriticalMinutes,
             Da.Shared.TimelinePartitionScheme partitionScheme)
         {
             dataset.Cache.Clear();
-            return DelayCalculation.resimulationPipeline(cancellationSession.token, progress, appCtx, dataset.Cache, newTarget, nearCriticalMax, model.SchedulingOptions, partitionScheme, dataset.Partitioned.dataset);
+            return DelayCalculation.resimulationPipeline(cancellationSession.token, progress, appCtx, dataset.Cache, newTarget, nearCriticalMinutes, model.SchedulingOptions, partitionScheme, dataset.Partitioned.dataset);
         }
 
         internal static Task<ResimulationResult> ResimulateWithTargetAfterGanttStopped(
