@@ -15,11 +15,11 @@ namespace Da
     public static partial class Program
     {
         public static Tuple<Model, FSharpList<FSharpFunc<FSharpFunc<TMsg, Unit>, Unit>>> ifDatasetExists<TMsg>(
-            FSharpFunc<DatasetModel, Tuple<Model, FSharpList<FSharpFunc<FSharpFunc<TMsg, Unit>, Unit>>>> f,
+            FSharpFunc<DatasetModel, Tuple<Model, FSharpList<FSharpFunc<FSharpFunc<TMsg, Unit>, Unit>>>> onDataset,
             Model model)
         {
             if (model.Dataset.IsSome)
-                return f.Invoke(model.Dataset.Value);
+                return onDataset.Invoke(model.Dataset.Value);
             return Tuple.Create(model, FSharpList<FSharpFunc<FSharpFunc<TMsg, Unit>, Unit>>.Empty);
         }
 
@@ -166,11 +166,11 @@ namespace Da
             BackwardPassTarget newTarget,
             IProgress<DelayCalculation.CalculationProgress> progress,
             Helpers.CancellationSession cancellationSession,
-            int nearCriticalMax,
+            int nearCriticalMinutes,
             Da.Shared.TimelinePartitionScheme partitionScheme)
         {
             dataset.Cache.Clear();
-            return DelayCalculation.resimulationPipeline(cancellationSession.token, progress, appCtx, dataset.Cache, newTarget, nearCriticalMax, model.SchedulingOptions, partitionScheme, dataset.Partitioned.dataset);
+            return DelayCalculation.resimulationPipeline(cancellationSession.token, progress, appCtx, dataset.Cache, newTarget, nearCriticalMinutes, model.SchedulingOptions, partitionScheme, dataset.Partitioned.dataset);
         }
 
         internal static Task<ResimulationResult> ResimulateWithTargetAfterGanttStopped(
